@@ -1,0 +1,6 @@
+public class AppInitedEvent : AbstractEvent
+{
+    public AppInitedEvent()
+    {
+    }
+}

@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using Assets.Scripts.Common.Application;
+using Assets.Scripts.Common.Events;
+using Assets.Scripts.Pool.Controller.ServerEventInterpret;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Communication;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Player;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Popups;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Shop;
+using Assets.Scripts.Pool.Controller.ServerEventRouter;
+using Assets.Scripts.Pool.Events.Account;
+using Assets.Scripts.Pool.Events.Cache;
+using Assets.Scripts.Pool.Events.Chat;
+using Assets.Scripts.Pool.Events.Inventory;
+using Assets.Scripts.Pool.Events.Notification;
+using Assets.Scripts.Pool.Events.Tasker;
+using Assets.Scripts.Pool.Game.Events;
+using Assets.Scripts.Pool.Pack.Filters;
+using Assets.Scripts.Pool.Pack.Pools;
+using Assets.Scripts.Pool.VO.Game;
+using Drarorel.Framework.Client.Core;
+using Assets.Scripts.Pool.Controller.ServerEventPreProcessor;
+using Assets.Scripts.Pool.View.Screen;
+using Assets.Scripts.Pool.View.Hud.Base;
+using Assets.Scripts.Utils;
+using Assets.Scripts.Common.Events.View;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Connection;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Status;
+using Assets.Scripts.Pool.Controller.Tooltips.Conditions;
+using Assets.Scripts.Pool.Controller.Tooltips.StepActions;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.Task;
+using Assets.Scripts.Pool.Events.Tooltips;
+using Assets.Scripts.Pool.Pack.EventInterpret.Processors.Shop;
+using Assets.Scripts.Utils.Decorators.Audio;
+using Assets.Scripts.Utils.Decorators.Visual;
+using Drarorel.Diagnostics;
+
+namespace Assets.Scripts.Pool.Controller.AppFsm
+{
+    /// <summary>
+    /// State controller that holds incoming events until its screen has finished transitioning in,
+    /// then runs them through preprocessors and priority-ordered processors.
+    /// </summary>
+    public abstract class DeferringStateCtrl<TScreen> : AbstractStateCtrl<TScreen>
+        where TScreen : AbstractViewScreen, new()
+    {
+        private bool initialEventEmited;
+        protected List<AbstractControllerEventPreprocessor> eventPreprocessors;
+        protected SortedList<int, List<AbstractControllerEventProcessor>> bucketedProcessors;
+        protected List<AbstractControllerEvent> processedEvents;
+        private bool isProcessingInProgress;
+        private bool newProcessingTriggered;
+
+
+        protected DeferringStateCtrl()
+        {
+        }
+
+        public override void Init()
+        {
+            base.Init();
+
+            processedEvents = new List<AbstractControllerEvent>();
+
+            InitPreprocessors();
+            BucketProcessors();
+        }
+
+        protected virtual void InitPreprocessors()
+        {
+            eventPreprocessors = new List<AbstractControllerEventPreprocessor>();
+        }
+        private void BucketProcessors()
+        {
+            // IntDescComparer orders keys so higher priorities are visited first; processors with
+            // equal priority share one bucket in their registration order.
+            bucketedProcessors = new SortedList<int, List<AbstractControllerEventProcessor>>(new IntDescComparer());
+            foreach (AbstractControllerEventProcessor p in eventProcessors)
+            {
+                if (!bucketedProcessors.ContainsKey(p.Priority()))
+                {
+                    bucketedProcessors.Add(p.Priority(), new List<AbstractControllerEventProcessor>());
+                }
+                bucketedProcessors[p.Priority()].Add(p);
+            }
+        }
+        protected override void TransitionInFinished()
+        {
+            base.TransitionInFinished();
+            // Until this flag is set, TryProcessEvent only queues events, so nothing is handled
+            // while the screen is still animating in.
+            initialEventEmited = true;
+            ProcessQueuedEvents();
+        }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+
+            // Iterates a copy because matching events are removed from the list during the loop.
+            // Non-persisting events still queued are marked processed and dropped; others stay in
+            // the list.
+            foreach (AbstractControllerEvent e in processedEvents.ToArray())
+            {
+                if (e is NonPersistingControllerEvent)
+                {
+                    processedEvents.Remove(e);
+                    router.SetEventProcessed(e);
+                }
+            }
+        }
+
+        public override void TryProcessEvent(AbstractControllerEvent e)
+        {
+            // An event is queued only if at least one processor can handle it; otherwise it is not
+            // added here. The first match suffices, so an event is queued at most once per call.
+            foreach (AbstractControllerEventProcessor p in eventProcessors)
+            {
+                if (p.CanProcess(e))
+                {
+                    processedEvents.Add(e);
+                    break;
+                }
+            }
+            if (initialEventEmited)
+            {
+                ProcessQueuedEvents();
+            }
+        }
+
+        protected void ProcessQueuedEvents()
+        {
+            // A transition may start mid-pass (a processor can switch state), so this is checked
+            // here and again for each event below.
+            if (fsm.CurrentTransition != TransitionType.None)
+            {
+                return;
+            }
+            // Re-entrant calls, e.g. a processor raising a new event, only set a flag; the pass is
+            // repeated once the current one ends so newly queued events are not missed.
+            if (isProcessingInProgress)
+            {
+                newProcessingTriggered = true;
+                return;
+            }
+            isProcessingInProgress = true;
+
+            PreprocessQueuedEvents();
+
+            foreach (int i in bucketedProcessors.Keys)
+            {
+                // Snapshot of the queue so handled events can be removed while looping; each
+                // priority bucket sees all events still pending.
+                foreach (AbstractControllerEvent e in processedEvents.ToArray())
+                {
+                    foreach (AbstractControllerEventProcessor p in bucketedProcessors[i])
+                    {
+                        try
+                        {
+                            // Only the first processor in a bucket that can take the event is
+                            // tried; a postponed event stays queued for a later pass.
+                            if (p.CanProcess(e) && !p.IsProcessingPostponed(e) && fsm.CurrentTransition == TransitionType.None)
+                            {
+                                // An earlier processor in this pass may already have consumed the
+                                // event, so it is checked before removal to avoid handling it
+                                // twice.
+                                if (processedEvents.Contains(e))
+                                {
+                                    // The event is removed and reported to the router before
+                                    // ProcessEvent runs, so a nested call to this method will not
+                                    // see it again.
+                                    processedEvents.Remove(e);
+                                    router.SetEventProcessed(e);
+                                    p.ProcessEvent(e);
+                                }
+                                break;
+                            }
+                        }
+                        catch (System.Exception exc)
+                        {
+                            Logger.WriteError(exc, "DeferringStateCtrl.ProcessQueuedEvents", "Trying to replace null object.");
+                        }
+                    }
+                }
+            }
+            isProcessingInProgress = false;
+            if (newProcessingTriggered)
+            {
+                newProcessingTriggered = false;
+                ProcessQueuedEvents();
+            }
+        }
+
+        protected void PreprocessQueuedEvents()
+        {
+            foreach (AbstractControllerEventPreprocessor o in eventPreprocessors)
+            {
+                try
+                {
+                    // Events the preprocessor returns are discarded without reaching any
+                    // processor. An exception in one preprocessor is logged and the rest still
+                    // run.
+                    List<AbstractControllerEvent> l = o.PreprocessEventList(processedEvents);
+                    foreach (AbstractControllerEvent m in l)
+                    {
+                        processedEvents.Remove(m);
+                        router.SetEventProcessed(m);
+                    }
+                }
+                catch (System.Exception exc)
+                {
+                    Logger.WriteError(exc, "DeferringStateCtrl.ProcessQueuedEvents", "Trying to replace null object.");
+                }
+            }
+        }
+    }
+}

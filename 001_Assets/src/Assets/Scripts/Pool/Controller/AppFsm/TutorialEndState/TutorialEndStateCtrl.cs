@@ -1,0 +1,98 @@
+using System;
+using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
+using Assets.Scripts.Pool.Controller.ServerEventInterpret;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.User;
+using Assets.Scripts.Pool.Controller.ServerEventProcessors.User.Owner;
+using Assets.Scripts.Pool.Events;
+using Assets.Scripts.Pool.Events.Platform;
+using Assets.Scripts.Pool.Events.TutorialEnd;
+using Assets.Scripts.Pool.Events.UI;
+using Assets.Scripts.Pool.Events.User;
+using Assets.Scripts.Pool.Model;
+using Assets.Scripts.Pool.Service;
+using Assets.Scripts.Pool.Service.Platform;
+using Assets.Scripts.Pool.View.Screen;
+using Facebook.Unity;
+using Drarorel.Diagnostics;
+using Drarorel.RestSDK.Services.Core.Managers.Resource;
+
+namespace Assets.Scripts.Pool.Controller.AppFsm.TutorialEndState
+{
+	/// <summary>
+	/// Post-tutorial screen offering a Facebook login or guest play; both lead to the club.
+	/// </summary>
+	internal class TutorialEndStateCtrl : AbstractStateCtrl<TutoralEndScreen>
+	{
+		public TutorialEndStateCtrl()
+		{
+			
+		}
+
+		public override void TransitionIn()
+		{
+			screen.In();
+			
+			// Listeners are added on entry and removed on exit, so events raised after leaving are
+			// ignored.
+			Observer.AddListener<LoginButtonPressedEvent>(HandleLogin);
+			Observer.AddListener<GuestButtonPressedEvent>(HandleGuestLogin);
+			Observer.AddListener<FbLogInFailedEvent>(HandleLogInFailed);
+			Observer.AddListener<OwnerLoggedInEvent>(HandleLogInFinished);
+			TransitionInFinished();
+		}
+
+		public override void TransitionOut()
+		{
+			Observer.RemoveListener<LoginButtonPressedEvent>(HandleLogin);
+			Observer.RemoveListener<GuestButtonPressedEvent>(HandleGuestLogin);
+			Observer.RemoveListener<FbLogInFailedEvent>(HandleLogInFailed);
+			Observer.RemoveListener<OwnerLoggedInEvent>(HandleLogInFinished);
+			screen.Out();
+			TransitionOutFinished();
+		}
+
+		protected override void InitProcessors()
+		{
+			base.InitProcessors();
+			eventProcessors.Add(new BaseUserLoggedInEventProcessor());
+		}
+		
+		private void HandleGuestLogin(GuestButtonPressedEvent e)
+		{
+			// Milliseconds since the tutorial started, sent with the analytics event.
+			long time = (long)(DateTime.Now - MatchAnaliticsData.TutorialStartTime).TotalMilliseconds;
+			PoolAnalytics.LogGameAction("login-guest", "tutorial", "step-3", null, time);
+			fsm.SwitchState(new ClubStateCtrl());
+		}
+		
+		private void HandleLogin(LoginButtonPressedEvent e)
+		{
+			screen.SocialLogin();
+			long time = (long)(DateTime.Now - MatchAnaliticsData.TutorialStartTime).TotalMilliseconds;
+			PoolAnalytics.LogGameAction("login-facebook", "tutorial", "step-3", null, time);
+			
+			// When already logged in to Facebook, the login step is skipped; passing null is fine
+			// because the handler does not use its argument.
+			if (Service.Platform.LoginManager.IsFacebook)
+			{
+				HandleLogInFinished(null);
+			}
+			else
+			{
+				Service.Platform.LoginManager.LoginFacebook();
+			}
+		}
+
+		private void HandleLogInFailed(FbLogInFailedEvent obj)
+		{
+			// On a failed Facebook login the screen stays up and only the loading indicator is
+			// hidden, so the player can choose again.
+			screen.HideLoading();
+		}
+
+		private void HandleLogInFinished(OwnerLoggedInEvent obj)
+		{
+			fsm.SwitchState(new ClubStateCtrl());
+		}
+	}
+}

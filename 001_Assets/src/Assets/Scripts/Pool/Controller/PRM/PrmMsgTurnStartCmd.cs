@@ -1,0 +1,23 @@
+using Assets.Scripts.Common.Controller.Commands;
+using Drarorel;
+using Assets.Scripts.Pool.Service.Platform;
+using Drarorel.Multiplayer.Rooms.Messages;
+
+namespace Assets.Scripts.Pool.Controller.PRM
+    {
+    public class PrmMsgTurnStartCmd : AbstractContinuousCmd
+        {
+
+        public PrmMsgTurnStartCmd(Identifier roomId) : base(roomId)
+            {
+            }
+
+        /// <summary>
+        /// Completes at once; starting the turn itself takes no action here.
+        /// </summary>
+        protected override void Execute()
+            {
+            OnCompleted(this);
+            }
+        }
+    }

@@ -1,0 +1,46 @@
+using UnityEngine;
+using Assets.Scripts.Common.Controller.Commands;
+using Drarorel;
+using Drarorel.Multiplayer.Rooms.Events;
+using Assets.Scripts.Pool.Service.Platform;
+using Assets.Scripts.Utils;
+
+
+
+namespace Assets.Scripts.Pool.Controller.PRM
+    {
+    public class PrmRoomUserDcdCmd : AbstractContinuousCmd
+        {
+
+        private DisconnectEventData data;
+
+        public PrmRoomUserDcdCmd(DisconnectEventData data, Identifier roomId) : base(roomId)
+            {
+            this.data = data;
+            }
+
+        /// <summary>
+        /// Queues a match disconnect only when the disconnected user is the match owner; other
+        /// disconnects are just logged.
+        /// </summary>
+        protected override void Execute()
+            {
+            Debug.Log("----------------===>>> DISCONNECT: Execute");
+            Debug.Log("----------------===>>> DISCONNECT: USERID: " + data.UserID);
+            Debug.Log("DISCONNECTED USER: " + data.UserID);
+            if(Model.Opponent != null)
+                {
+                Debug.Log("OPPONENT USER: " + Model.Opponent.UserID);
+                }
+            Debug.Log("PLAYER USER: " + Context.User.UserID);
+
+            // Model.Match must be set here, unlike Model.Opponent, which is null-checked above.
+            if(data.UserID == Model.Match.GetOwner().UserID)
+                {
+                CmdQueue.Add(new MatchDisconnectCmd());
+                }
+
+            OnCompleted(this);
+            }
+        }
+    }

@@ -1,0 +1,23 @@
+using Pool.Defs;
+
+namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.User
+{
+    using Events.User;
+    using Model;
+
+    public class AttractivityChangeEventProcessor: Pool.Controller.ServerEventProcessors.SingleEventProcessor<Events.User.AttractivityChangedServerEvent>
+    {
+        public AttractivityChangeEventProcessor()
+        {
+        }
+		
+        /// <summary>
+        /// The owner value is updated before the event so listeners read the new value.
+        /// </summary>
+        public override void ProcessEvent(AttractivityChangedServerEvent e)
+        {
+            Owner.Attractivity = e.Data.Attractivity;
+            PoolObserver.FireEvent(new AttractivityChangedEvent(Owner.Attractivity));
+        }
+    }
+}

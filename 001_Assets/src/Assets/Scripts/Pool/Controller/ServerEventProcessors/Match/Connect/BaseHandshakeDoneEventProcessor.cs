@@ -1,0 +1,25 @@
+using Assets.Scripts.Pool.Events.Match;
+using Assets.Scripts.Pool.Events.PreMatch;
+using Assets.Scripts.Pool.Model;
+using Assets.Scripts.Utils;
+
+namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
+{
+    class BaseHandshakeDoneEventProcessor : AbstractRoomEventProcessor<HandshakeDoneServerEvent>
+    {
+        public BaseHandshakeDoneEventProcessor()
+        {}
+
+        protected override void ProcessRoomEvent(HandshakeDoneServerEvent e)
+        {
+            // A fresh turn model per handshake, so no turn data carries over from an earlier
+            // match.
+            Model.TurnModel = new MatchTurnModel();
+            if (Model.Match.IsOpponentBot())
+            {
+                Model.MatchAnaliticsData.OpponentType = MatchAnaliticsData.PlayerType.AI;
+            }
+            Observer.FireEvent(new HandshakeDoneEvent());
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using Assets.Scripts.Pool.Balls;
+using Assets.Scripts.Pool.Events.Match;
+using Assets.Scripts.Utils;
+using Drarorel.Multiplayer.Matches;
+using Drarorel.Multiplayer.Maths;
+
+namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
+{
+    internal class ReturnBallEventProcessor : SingleEventProcessor<ReturnBallServerEvent>
+    {
+        public ReturnBallEventProcessor()
+        {
+            postponeCondition = null;
+        }
+
+        /// <summary>
+        /// Replaces the ball at its ID index and rebuilds physics from the full ball list.
+        /// </summary>
+        public override void ProcessEvent(ReturnBallServerEvent e)
+        {
+            Model.Match.Balls[e.Data.ID] = e.Data;
+            this.Model.Physics.ReInit(this.Model.Match.Balls);
+        }
+    }
+}

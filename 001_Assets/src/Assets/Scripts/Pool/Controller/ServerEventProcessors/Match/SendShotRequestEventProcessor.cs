@@ -1,0 +1,133 @@
+using System;
+using Assets.Scripts.Common.Event;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
+using Assets.Scripts.Pool.Events.Match;
+using Assets.Scripts.Pool.Events.Platform.Room;
+using Assets.Scripts.Pool.Physics;
+using Drarorel.Multiplayer.Users;
+using Drarorel.Multiplayer.Rooms.Messages;
+using Drarorel.Physics.Framework;
+using Drarorel.Threading;
+using Drarorel.Multiplayer.Maths;
+using Drarorel.Core;
+using Assets.Scripts.Utils;
+using ShotData = Drarorel.Physics.Framework.ShotData;
+
+namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
+{
+    /// <summary>
+    /// Handles the local request to shoot: announces the shot start, computes physics on a worker,
+    /// then sends the result back on the main thread.
+    /// </summary>
+    class SendShotRequestEventProcessor : SingleEventProcessor<SendShotRequestCtrlEvent>
+    {
+        private MatchSyncController syncController;
+        private MatchFsm fsm;
+
+        public SendShotRequestEventProcessor(MatchFsm fsm, MatchSyncController syncController)
+        {
+            this.syncController = syncController;
+            this.fsm = fsm;
+        }
+
+        public override void ProcessEvent(SendShotRequestCtrlEvent e)
+        {
+            // The shot start is announced and the state changed before the physics runs, so
+            // ProcessShot can tell from the state whether the shot still belongs to this turn.
+            ProcessShotStart(e.Data);
+
+            ComputeShot(e.Data, ProcessShot);
+        }
+
+        private void ProcessShotStart(ShotStartData ssd)
+        {
+            Model.MatchAnaliticsData.ShotStart = DateTime.Now;
+            Service.Platform.Context.RoomManager.SendShotStart(ssd);
+
+            if (Model.Match.GetUserOnTurn().UserID == Model.Owner.UserID)
+            {
+                fsm.ChangeState(MatchState.PlayerShotStarted, MatchImpulse.ShotSend);
+            }
+            else
+            {
+                fsm.ChangeState(MatchState.OpponentShotStarted, MatchImpulse.ShotSend);
+            }
+
+            Model.TurnModel.StopTime();
+        }
+
+        private void ComputeShot(ShotStartData ssd, Action<ShotData> onComputationFinished)
+        {
+            // Physics runs off the main thread; the callback is queued back to the main thread
+            // because it touches the model, the fsm and the network.
+            WorkerFactory.Enqueue("shoot", new Action<ShotStartData>((data) => {
+                var psd = Model.Physics.Shoot(data);
+                ApplicationFrameworkCore.DispatcherX.MainThreadEnqueue(() =>
+                {
+                    onComputationFinished(psd);
+                });
+            }), ssd);
+        }
+			
+        private void ProcessShot(ShotData psd)
+        {
+            Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
+
+            // If the turn or state changed while physics was computing, the result is stale and is
+            // dropped without sending anything.
+            if (Model.Match.GetUserOnTurn().UserID == Model.Owner.UserID && fsm.State != MatchState.PlayerShotStarted)
+            {
+                // ai is answering stopturn request
+                return;
+            }
+
+            if (AIPlayer.IsAI(Model.Match.GetUserOnTurn().UserID) && fsm.State != MatchState.OpponentShotStarted )
+            {
+                // owner is sending shot with a delay and an ai has also shot somehow
+                return;
+            }
+
+            // simData holds every ball's frames back to back, frameCounts[i] frames per ball. The
+            // running total minus one is the index of ball i's last frame, e.g. counts 3,5 give
+            // indices 2 and 7.
+            var finalPositions = new Vector2i[psd.frameCounts.Length];
+            var totalShotFrames = 0;
+            var maxFrames = 0;
+
+            for (int i = 0; i < finalPositions.Length; i++)
+            {
+                totalShotFrames += psd.frameCounts[i];
+                // The longest ball track sets the animation length, e.g. counts 3,5 give 5 frames.
+                maxFrames = Math.Max(maxFrames, psd.frameCounts[i]);
+
+                var ball = psd.simData[totalShotFrames - 1];
+                finalPositions[i] = ball.Transform.Position;
+            }
+
+            var data = new Drarorel.Multiplayer.Rooms.Messages.ShotData
+            {
+                EventData = psd.eventData,
+                FinalPositions = finalPositions,
+                AnimationFrameCount = maxFrames,
+                DeviceFrameRate = Model.Physics.FramesPerSecond
+            };
+
+            Service.Platform.Context.RoomManager.SendShot(data);
+
+            // During a sync the shot is sent but not played back.
+            if (!syncController.IsSyncInProgress)
+            {
+				Observer.FireEvent(new PlayShotEvent(psd));
+            }
+
+            if (Model.Match.GetUserOnTurn().UserID == Model.Owner.UserID)
+            {
+                fsm.ChangeState(MatchState.PlayerShot, MatchImpulse.PhxComputed);
+            }
+            else
+            {
+                fsm.ChangeState(MatchState.OpponentShot, MatchImpulse.PhxComputed);
+            }
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Assets.Scripts.Pool.Service.DrarorelPlatform;
+using Assets.Scripts.Pool.Events.PreMatch;
+using Pool.Model;
+using Pool.Service.Platform;
+using PoolIoCController = Pool.Controller.IoCController;
+using PoolEventRouter = Pool.Controller.EventRouter;
+using Pool.Defs;
+
+namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
+{
+    /// <summary>
+    /// Handles the player's own request to leave the match lobby, logging how long they waited
+    /// before the server is told to leave.
+    /// </summary>
+    class LeaveLobbyRequestEventProcessor: SingleEventProcessor<LeaveLobbyRequestCtrlEvent>
+    {
+        public override void ProcessEvent(LeaveLobbyRequestCtrlEvent e)
+		{
+			// Elapsed time runs from EnterMatchLobby, set when the search started, so a wait of
+			// 4.2 s logs 4200.
+			PoolAnalytics.LogGameAction("delay-start-cancel", "match",
+				MatchAnaliticsData.OpponentType.ToString().ToLower(), null,
+				(long)(DateTime.Now - MatchAnaliticsData.EnterMatchLobby).TotalMilliseconds, 0L, null, null, null, 0);
+
+			GameMsgProvider.LeaveLobby();
+
+            // Dispatched locally without waiting for a server reply, so the pre-match state moves
+            // on at once.
+            PoolEventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Drarorel.Gameplay;
+using Drarorel.Gameplay.Events;
+
+namespace Assets.Scripts.Pool.Events.AfterMatch
+{
+    public class AfterMatchResultAnimationFinishedEvent : AbstractEvent
+    {
+        public AfterMatchResultAnimationFinishedEvent()
+        {
+        }
+    }
+
+    class AfterMatchCueRepairedEvent : AbstractEvent
+    {
+        public AfterMatchCueRepairedEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Drarorel.Gameplay;
+using Drarorel.Gameplay.Events;
+
+namespace Assets.Scripts.Pool.Events.Cards
+{
+    public class CardsMinigameLeftEvent : AbstractEvent
+    {
+        public CardsMinigameLeftEvent()
+        {
+        }
+    }
+
+    class CardsShuffledEvent : AbstractEvent
+    {
+        public CardsShuffledEvent()
+        {
+        }
+    }
+}

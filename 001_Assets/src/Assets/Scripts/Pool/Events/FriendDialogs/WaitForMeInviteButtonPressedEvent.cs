@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Pool.Events.FriendDialogs
+{
+	/// <summary>
+	/// Carries no data; the event type alone is the signal.
+	/// </summary>
+	class WaitForMeInviteButtonPressedEvent : AbstractEvent
+	{
+		public WaitForMeInviteButtonPressedEvent()
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Pool.Events.Match
+{
+    public class AfterMatchOkButtonPressedEvent : AbstractEvent
+    {
+        public AfterMatchOkButtonPressedEvent()
+        {
+        }
+    }
+}

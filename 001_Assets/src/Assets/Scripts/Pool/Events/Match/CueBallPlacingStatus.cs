@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Pool.Events.Match
+{
+	/// <summary>
+	/// Started is zero, so an unset placing status reads as Started.
+	/// </summary>
+	public enum CueBallPlacingStatus
+	{
+        Started,
+        Moving,
+        Finished
+	}
+}

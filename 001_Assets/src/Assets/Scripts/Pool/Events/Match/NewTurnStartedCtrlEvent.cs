@@ -1,0 +1,14 @@
+using Assets.Scripts.Common.Events;
+
+namespace Assets.Scripts.Pool.Events.Match
+{
+    /// <summary>
+    /// Carries no data; the event type alone is the signal.
+    /// </summary>
+    class NewTurnStartedCtrlEvent : AbstractControllerEvent
+    {
+        public NewTurnStartedCtrlEvent()
+        {
+        }
+    }
+}

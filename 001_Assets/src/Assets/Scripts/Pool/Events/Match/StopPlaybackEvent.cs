@@ -1,0 +1,14 @@
+using Assets.Scripts.Pool.Events;
+
+namespace Assets.Scripts.Pool.Events.Match
+{
+	/// <summary>
+	/// Carries no data; the event type alone is the signal.
+	/// </summary>
+	public class StopPlaybackEvent : AbstractEvent
+	{
+		public StopPlaybackEvent()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Assets.Scripts.Pool.Events.Room
+{
+    /// <summary>
+    /// Carries no data; marks that the match handshake has finished.
+    /// </summary>
+    public class MatchHandshakeDoneEvent : AbstractEvent
+    {
+    }
+}

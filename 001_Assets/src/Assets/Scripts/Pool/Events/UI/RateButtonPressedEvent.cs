@@ -1,0 +1,11 @@
+using Assets.Scripts.Pool.Controller.AppFsm.RatingState;
+
+namespace Assets.Scripts.Pool.Events.UI
+{
+    /// <summary>
+    /// Sent when the rate button is pressed.
+    /// </summary>
+    internal class RateButtonPressedEvent : AbstractEvent
+    {
+    }
+}

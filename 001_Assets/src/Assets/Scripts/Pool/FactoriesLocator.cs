@@ -1,0 +1,13 @@
+using Assets.Scripts.Common.View;
+using Assets.Scripts.Common.Views.Notifications;
+
+namespace Assets.Scripts.Pool {
+  public class FactoriesLocator {
+    /// <summary>
+    /// Each FactoriesLocator builds its own notification factory on construction.
+    /// </summary>
+    public INotificationFactory Notification = new PoolNotificationFactory();
+    public FactoriesLocator() {
+    }
+  }
+}

@@ -1,0 +1,55 @@
+using Drarorel;
+using Drarorel.Collections;
+using Drarorel.Diagnostics;
+using Drarorel.Multiplayer.Rooms;
+using Drarorel.Multiplayer.Users;
+using Drarorel.Rooms;
+using Drarorel.Rooms.OfflineRooms;
+using Drarorel.Rooms.OnlineRooms;
+using Drarorel.Runtime.Services;
+using Drarorel.Serialization;
+
+namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room {
+    /// <summary>
+    /// Sends room messages one at a time: while a send is in flight, ordered messages are dropped
+    /// rather than queued.
+    /// </summary>
+    public class BaseRoomManager : OnlineRoomManagerModel<PlatformRoomClient, PoolGameUser>, IPlatformRoomEventConsumer {
+        int sendingInProgressCount;
+
+        protected void Send(RoomMessage message, CompletionHandler<NullObject> handler) {
+            // Only messages flagged SendOutOfOrder go out while another send is pending; a dropped
+            // message never invokes its handler.
+            if(!message.Flags.HasFlag(RoomMessageFlags.SendOutOfOrder) && this.sendingInProgressCount != 0 ) {
+                Logger.WriteDebug("BaseRoomManager.Send", "Temporary message discarted.");
+                return;
+            }
+
+            this.sendingInProgressCount++;
+            // The counter is decremented in the completion callback, so a send that never
+            // completes blocks ordered messages for good.
+            base.Send(message, null, (args) => {
+                this.OnMessageSent(args, message, handler);
+            });
+        }
+
+        void OnMessageSent(CompletionArgs<NullObject> result, RoomMessage message, CompletionHandler<NullObject> handler) {
+            this.sendingInProgressCount--;
+            if (result.HasError && this.IsErrorRelevant(message, result)) {
+                Logger.WriteError("BaseRoomManager.OnMessageSent", $"Failed due error: {result.Error}");
+            }
+
+            if (handler != null) {
+                handler(result);
+            }
+        }
+
+        /// <summary>
+        /// Override to suppress logging of expected failures; the handler still receives the error
+        /// either way.
+        /// </summary>
+        protected virtual bool IsErrorRelevant(RoomMessage message, CompletionArgs<NullObject> result) {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using Assets.Scripts.Pool.Events;
+
+/// <summary>
+/// Carries no data; the event type alone is the signal.
+/// </summary>
+public class BallShotEvent : AbstractEvent
+{
+    public BallShotEvent() { }
+}

@@ -1,0 +1,9 @@
+public class CameraToVaultEvent : AbstractEvent 
+{
+    public bool toVault;
+
+    public CameraToVaultEvent(bool toVault) 
+    {
+        this.toVault = toVault;
+    }
+}

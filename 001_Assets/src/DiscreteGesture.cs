@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Base class for discrete gestures
+/// </summary>
+public class DiscreteGesture : Gesture
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// All behaviour is inherited from BaseMediator.
+/// </summary>
+public class LoadingScreenPopUpMediator : BaseMediator
+{
+}

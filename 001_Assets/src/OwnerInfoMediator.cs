@@ -1,0 +1,27 @@
+using UnityEngine;
+using Drarorel.Multiplayer.Stats;
+using Assets.Scripts.Pool;
+
+class OwnerInfoMediator : OwnerInfoBaseMediator
+{
+    int currentAvatarIndex = 0;
+
+    protected override void SetListeners()
+    {
+        // The right button passes false and so calls GetPrevUserAvatar; the left passes true and
+        // calls GetNextUserAvatar.
+        OnClickHandlers.Add("ButtonChangeAvatarRight", () => ChangeAvatar(false));
+        OnClickHandlers.Add("ButtonChangeAvatarLeft", () => ChangeAvatar(true));
+        base.SetListeners();
+    }
+
+    private void ChangeAvatar(bool next)
+    {
+        if(next)
+            Pool.UI.Avatars.GetNextUserAvatar();
+        else
+            Pool.UI.Avatars.GetPrevUserAvatar();
+    }
+
+   
+}

@@ -1,0 +1,16 @@
+using Drarorel.Multiplayer.Simulation;
+
+public class PhxShotData {
+	public SimulationData[] simData;
+	public EventData[] eventData;
+	public int[] frameCounts;
+
+	/// <summary>
+	/// Cue ball's final integer position, kept for the next shot's start state.
+	/// </summary>
+	public Drarorel.Multiplayer.Maths.Vector2i lastCueBallPos;
+	
+	public PhxShotData() {
+
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.Common.View.Mediators;
+using UnityEngine;
+
+/// <summary>
+/// Adds game mediators and severity-ordered modal popup stacking to UIManager.
+/// </summary>
+public class PoolUIManager : UIManager
+{
+    private AvatarsManager avatarManager;
+    private List<IModalPopUp> modalPopUps;
+
+    public PoolUIManager()
+    {
+        modalPopUps = new List<IModalPopUp>();
+    }
+
+    public AvatarsManager Avatars
+    {
+        get
+        {
+            if (avatarManager == null)
+            {
+                avatarManager = new AvatarsManager();
+            }
+
+            return avatarManager;
+        }
+    }
+
+    public GameObject AvatarParent { get; set; }
+
+    public AvatarView OwnerAvatar { get; set; }
+
+    public ClubMediator Club { get; set; }
+
+    public SafeMediator Safe { get; set; }
+
+    public RailsMediator Rails { get; set; }
+
+    public TableMediator Table { get; set; }
+
+    public void Reset()
+    {
+        // Tears down the mediators but keeps the references, so a second call destroys them again.
+        if (Club != null) Club.Destroy();
+        if (Safe != null) Safe.Destroy();
+        if (Rails != null) Rails.Destroy();
+        if (Table != null) Table.Destroy();
+    }
+
+    private void ShowNextModalDialog()
+    {
+        // sort modal popups by severity
+        modalPopUps.Sort((IModalPopUp a, IModalPopUp b) => { return a.Severity.CompareTo(b.Severity); });
+
+        // only enable top most popup.
+        for (int i = 0; i < modalPopUps.Count; ++i)
+        {
+            var isTop = (i == modalPopUps.Count - 1);
+            modalPopUps[i].SetEnable(isTop);
+        }
+    }
+
+    public override T CreatePopUp<T>()
+    {
+        var shownPopUp = base.CreatePopUp<T>();
+        if (shownPopUp is IModalPopUp)
+        {
+            // When a modal popup closes, it removes itself and the next one is enabled.
+            shownPopUp.Closed += (Type type) =>
+            {
+                modalPopUps.Remove(shownPopUp as IModalPopUp);
+                ShowNextModalDialog();
+            };
+            modalPopUps.Add(shownPopUp as IModalPopUp);
+            ShowNextModalDialog();
+        }
+
+        // Raises every modal to the end of its sibling list, so modals draw above any popup that
+        // was just created.
+        foreach (IModalPopUp popUp in modalPopUps)
+        {
+            BaseMediator mediator = popUp as BaseMediator;
+            if (mediator != null)
+            {
+                mediator.UI.transform.SetAsLastSibling();
+            }
+        }
+
+        return shownPopUp;
+    }
+
+    /// <summary>
+    /// Returns if a modal popup is active.
+    /// </summary>
+    public bool IsModalPopUpActive()
+    {
+        return modalPopUps.Count > 0;
+    }
+
+    /// <summary>
+    /// Closes the top modal popup and executes the default action.
+    /// Shows the next modal popup if available.
+    /// </summary>
+    public void CloseTopModalPopUp()
+    {
+        // With no modal open, the call does nothing.
+        if (!IsModalPopUpActive())
+        {
+            return;
+        }
+        modalPopUps[modalPopUps.Count - 1].CloseWithDefaultAction();
+        // This reorders even if the close handler already ran and removed the popup.
+        ShowNextModalDialog();
+    }
+}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Activation only enables the dialog and does nothing else.
+/// </summary>
+class ServerMessagePopUpMediator : DialogPopUpMediator
+{
+
+    public override void OnActivate()
+    {
+        SetEnable(true);
+    }
+
+}

@@ -1,0 +1,124 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+using Drarorel.ClientSDK.Localization;
+using Drarorel.ClientSDK.Core;
+using Drarorel.ClientSDK.Core.Exceptions;
+using Drarorel.ClientSDK.Support;
+using Drarorel.Framework.Client.Serialization;
+using Drarorel.ClientSDK.Localization.Internal;
+using Assets.Scripts.Pool;
+
+public class SettingsPanelMediator : BaseMediator 
+{
+    Toggle _soundButton;
+    GameObject _soundTextOn;
+    GameObject _soundTextOff;
+
+    private Dictionary<string, string> LangToText;
+
+    public SettingsPanelMediator()
+    {
+        // Maps a language code to the flag sprite name shown on the language button; a code
+        // missing here makes UpdateLanguageButton throw KeyNotFoundException.
+        LangToText = new Dictionary<string, string>();
+        LangToText.Add("cs", "GuiFlagCZE");
+        LangToText.Add("en", "GuiFlagENG");
+    }
+
+    protected override void SetListeners()
+    {
+        OnClickHandlers.Add("ButtonFeedback", ShowFeedback);
+        OnClickHandlers.Add("ButtonAbout", ShowAbout);
+        OnClickHandlers.Add("ButtonLogoutFb", LoginOrLogoutFb);
+        OnClickHandlers.Add("ButtonLoginFb", LoginOrLogoutFb);
+        OnClickHandlers.Add("ButtonLanguage", ChangeLanguage);
+
+        // The toggle's own value is ignored; each change flips the stored setting, so toggle and
+        // setting must stay in step through HandleSettingsChanged.
+        ToggleHandlers.Add("ToggleSound", (bool b) => { Pool.Defs.Settings.SoundOn = !Pool.Defs.Settings.SoundOn; });
+        base.SetListeners();
+    }
+
+    private void LoginOrLogoutFb()
+    {
+        var State = Pool.UI.GetCurrentState() as GameMenuState;
+        if(State != null)
+            State.LoginOrLogoutFb();
+
+    }
+
+    private void ChangeLanguage()
+    {
+        var tm = (ITextManagerInternal)Singleton<TextManager>.Instance;
+        var languages = tm.AvailableLanguages;
+        // Cycles to the next available language, wrapping to the first after the last; if the
+        // current code is not in the list, IndexOf gives -1 and the first language is chosen.
+        string language = languages[(languages.IndexOf(tm.CurrentLanguage.Code) + 1) % languages.Count];
+        Singleton<TextManager>.Instance.ChangeLanguage(language);
+
+        // The button shows the language just switched to, so its code must have an entry in
+        // LangToText.
+        UpdateLanguageButton(language);
+    }
+
+    void UpdateLanguageButton(string NextLan)
+    {
+        Image lan = GetComponentFromChildWithName<Image>("LanguageImage");
+        lan.sprite = Pool.Assets.GetSpriteFromCollection("GuiTextures/Textures/GuiDefaultElements", LangToText[NextLan]);
+    }
+
+    protected override void OnInit()
+    {
+        _soundButton = GetComponentFromChildWithName<Toggle>("ToggleSound");
+        _soundTextOn = GetChildGameObject("TextSoundOn");
+        _soundTextOff = GetChildGameObject("TextSoundOff");
+
+        // Called with null to sync the sound controls once before the listener is registered; the
+        // handler does not read its argument.
+        HandleSettingsChanged(null);
+        UpdateLanguageButton(((ITextManagerInternal)Singleton<TextManager>.Instance).CurrentLanguage.Code);
+        UpdateFBStatus(Pool.Service.Platform.LoginManager.IsFacebook);
+
+        // Listeners added here are removed in DoDestroy; the two lists must stay paired.
+        Pool.Observer.AddListener<OwnerLoggedInEvent>(HandleUserLoggedIn);
+        Pool.Observer.AddListener<SettingsChangedEvent>(HandleSettingsChanged);
+
+        base.OnInit();
+    }
+
+    protected override void DoDestroy()
+    {
+        Pool.Observer.RemoveListener<OwnerLoggedInEvent>(HandleUserLoggedIn);
+        Pool.Observer.RemoveListener<SettingsChangedEvent>(HandleSettingsChanged);
+    }    
+
+    void ShowAbout()
+    {
+        Pool.UI.ShowPopUp<AboutPopUpMediator>();
+    }
+
+    void ShowFeedback()
+    {
+        Singleton<SupportManager>.Instance.DefaultProvider.ShowFaq();
+    }
+
+    void HandleUserLoggedIn(OwnerLoggedInEvent e)
+    {
+        UpdateFBStatus(e.isFacebook);
+    }
+
+    void HandleSettingsChanged(SettingsChangedEvent e)
+    {
+        // The toggle is on when sound is off, matching the inverted handler in SetListeners.
+        _soundButton.isOn = !Pool.Defs.Settings.SoundOn;
+        _soundTextOn.SetActive(Pool.Defs.Settings.SoundOn);
+        _soundTextOff.SetActive(!Pool.Defs.Settings.SoundOn);
+    }
+
+    void UpdateFBStatus(bool isFacebook)
+    {
+        GetChildGameObject("ButtonLoginFb").SetActive(!isFacebook);
+        GetChildGameObject("ButtonLogoutFb").SetActive(isFacebook);
+    }
+}

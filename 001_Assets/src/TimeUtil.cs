@@ -1,0 +1,50 @@
+using System;
+using UnityEngine;
+
+public class TimeUtil
+{
+    public TimeUtil()
+    {
+
+    }
+
+    /// <summary>
+    /// Formats seconds as mm:ss, as mm:ss.xx with withMS, or as whole rounded seconds with justS.
+    /// Minutes wrap at an hour, so 3725.5 gives "02:05".
+    /// </summary>
+    public static string GetTimeStamp(float t, bool justS = false, bool withMS = false)
+    {
+        TimeSpan interval = TimeSpan.FromSeconds(t);
+
+        string msStr;
+        // Keeps two digits of the milliseconds: 5 ms gives "05", 123 ms gives "12". A value such
+        // as 50 ms also gives "50".
+        if (interval.Milliseconds.ToString().Length < 2)
+        {
+            msStr = "0" + interval.Milliseconds.ToString();
+        }
+        else if (interval.Milliseconds.ToString().Length > 2)
+        {
+            msStr = interval.Milliseconds.ToString().Substring(0, 2);
+        }
+        else
+        {
+            msStr = interval.Milliseconds.ToString();
+        }
+
+        string formatedTime = String.Format("{0:00}:{1:00}", interval.Minutes, interval.Seconds);
+
+        if (justS)
+        {
+            return Mathf.Round(t).ToString();
+        }
+        else if (withMS)
+        {
+            return formatedTime + "." + msStr;
+        }
+        else
+        {
+            return formatedTime;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Type with no members.
+/// </summary>
+public class ViewStateManager
+{
+	
+}

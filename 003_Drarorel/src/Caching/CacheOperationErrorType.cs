@@ -1,0 +1,14 @@
+namespace Drarorel.Caching
+{
+    /// <summary>
+    /// None means success; the others describe why a storage operation failed.
+    /// </summary>
+    public enum CacheOperationErrorType
+    {
+        None,
+        NotFound,
+        EmptyData,
+        ItemSizeTooBigToCache,
+        Error
+    }
+}

@@ -1,0 +1,29 @@
+using Drarorel.Caching;
+using Drarorel.Runtime;
+
+namespace Drarorel.Caching
+{
+    /// <summary>
+    /// Each operation comes in two forms: the Async form reports through a callback, the other
+    /// returns a RuntimeCompletion. Failures arrive as a CacheOperationErrorType, not as
+    /// exceptions.
+    /// </summary>
+    public interface ICache<TCacheEntry> where TCacheEntry : ICacheEntry
+    {
+        /// <summary>
+        /// Has answers at once, without a completion.
+        /// </summary>
+        bool Has(string key);
+        void GetAsync(string key, RuntimeCompletionHandler<TCacheEntry, CacheOperationErrorType> onCompleted);
+        RuntimeCompletion<TCacheEntry, CacheOperationErrorType> Get(string key);
+        /// <summary>
+        /// Set and Remove complete with VoidResult, so only the error type carries information.
+        /// </summary>
+        void SetAsync(string key, TCacheEntry data, RuntimeCompletionHandler<VoidResult, CacheOperationErrorType> onCompleted);
+        RuntimeCompletion<VoidResult, CacheOperationErrorType> Set(string key, TCacheEntry data);
+        void RemoveAsync(string key, RuntimeCompletionHandler<VoidResult, CacheOperationErrorType> onCompleted);
+        RuntimeCompletion<VoidResult, CacheOperationErrorType> Remove(string key);
+        void ClearAsync(RuntimeCompletionHandler<VoidResult, CacheOperationErrorType> onCompleted);
+        RuntimeCompletion<VoidResult, CacheOperationErrorType> Clear();
+    }
+}

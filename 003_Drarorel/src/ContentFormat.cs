@@ -1,0 +1,20 @@
+namespace Drarorel
+{
+    public enum ContentFormat : byte
+    {
+        /// <summary>
+        /// Used for Invoke&lt;ServiceResponse&gt; when no specific content format is set. Not supported as content format.
+        /// </summary>
+        Unknown,
+        Binary,
+        Json,
+        /// <summary>
+        /// The Javascript format is much smaller than Json format. The Binary is not always smaller.
+        /// </summary>
+        Javascript,
+        /// <summary>
+        /// When using UnsafeBinary the data container will create new, but compatible with existing, objects everytime a request is created to the server. This is achieved by reading the object type and id before reading the data.
+        /// </summary>
+        UnsafeBinary
+    }
+}

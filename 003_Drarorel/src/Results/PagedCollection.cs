@@ -1,0 +1,76 @@
+using Drarorel.Collections;
+using Drarorel.Serialization;
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Drarorel.Results
+{
+    /// <summary>
+    /// One page of items together with a count.
+    /// </summary>
+    public class PagedCollection<T> : Serializable, IEnumerable<T> where T : ISerializable
+    {
+        protected int count;
+        protected Collection<T> items;
+
+        public PagedCollection() { }
+
+        public PagedCollection(int count, Collection<T> items, int pageSize = Int32.MaxValue, int page = 0)
+        {
+            this.count = count;
+            this.items = items;
+
+            // After paging, count is the page's length, not the count passed in.
+            if (items != null)
+            {
+                int take = Math.Min(items.Count, pageSize);
+                lock (items)
+                {
+                    // Start is clamped into the list, so a page past the end returns the last item
+                    // instead of nothing; e.g. 5 items, pageSize 2, page 4 gives start 4 and one
+                    // item.
+                    int start = Math.Max(0, Math.Min(items.Count - 1, page * pageSize));
+                    this.items = new Collection<T>(
+                        items.GetRange(
+                            start,
+                            Math.Min(
+                                take,
+                                Math.Min(pageSize, Math.Max(0, items.Count - start)))));
+                }
+
+                this.count = this.items.Count;
+            }
+        }
+
+        /// <summary>
+        /// A null list enumerates as empty.
+        /// </summary>
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return (this.items ?? new Collection<T>()).GetEnumerator();
+        }
+
+        public int Count { get { return this.count; } }
+
+        public List<T> Items { get { return this.items; } }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return (this.items ?? new List<T>()).GetEnumerator();
+        }
+
+        public override void Serialize(Builder builder)
+        {
+            builder.Write("count", this.count);
+            builder.WriteCollection("items", this.items);
+        }
+
+        public override void Deserialize(Parser parser)
+        {
+            this.count = parser.ReadInt32("count");
+            this.items = parser.Read<Collection<T>>("items");
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+
+using Drarorel.Serialization;
+
+// ReSharper disable once CheckNamespace
+namespace Drarorel.Results
+{
+    /// <summary>
+    /// Keyed result with DefaultErrorTypes; its base takes the three-argument TableResult as
+    /// TResult, so factories create that type, not this one.
+    /// </summary>
+    [Serializable]
+    public class TableResult<TKey, TValue> : Result<TableResult<TKey, TValue, DefaultErrorTypes>, DefaultErrorTypes>
+    {
+        protected Dictionary<TKey, TValue> table;
+
+        public TableResult() { }
+
+        public TableResult(Dictionary<TKey, TValue> entities)
+        {
+            this.table = entities;
+        }
+
+        public Dictionary<TKey, TValue> Table { get { return this.table; } }
+
+        public override void Serialize(Builder builder)
+        {
+            base.Serialize(builder);
+            builder.Write("table", this.table);
+        }
+
+        public override void Deserialize(Parser parser)
+        {
+            base.Deserialize(parser);
+            this.table = parser.ReadTable<TKey, TValue>("table");
+        }
+    }
+}

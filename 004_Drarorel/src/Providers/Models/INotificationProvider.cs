@@ -1,0 +1,7 @@
+namespace Drarorel.Providers.Models {
+
+    public interface INotificationProvider {
+        string LastOpenedMessage { get; set; }
+        string RegistrationToken { get; set; }
+    }
+}

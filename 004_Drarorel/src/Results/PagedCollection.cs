@@ -1,0 +1,86 @@
+using Drarorel.Serialization;
+
+namespace Drarorel.Results
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+
+    using Drarorel.Collections;
+
+    using Drarorel.Serialization;
+
+    #region PagedCollection<T>
+    /// <summary>
+    /// Serializable holder for one page of a collection, exposed both as Items and through
+    /// enumeration.
+    /// </summary>
+    public class PagedCollection<T> : Serializable, IEnumerable<T>
+        where T : ISerializable
+    {
+        protected int count;
+        protected Collection<T> items;
+
+        public PagedCollection() { }
+        public PagedCollection(int count, Collection<T> items, int page = 0, int pageSize = int.MaxValue)
+        {
+            this.count = count;
+            this.items = items;
+
+            if (items != null)
+            {
+                var take = Math.Min(items.Count, pageSize);
+
+                lock (items)
+                {
+                    // Skip is clamped to 0..Count-1, so a page past the end returns the last item
+                    // rather than an empty page; with 5 items, page 3 and pageSize 2 gives skip 4
+                    // and one item.
+                    var skip = Math.Max(0, Math.Min(items.Count - 1, page * pageSize));
+
+                    // The slice copies the page out under the lock, so later changes to the source
+                    // collection do not alter this page.
+                    this.items = new Collection<T>(items.GetRange(skip, Math.Min(take, Math.Min(pageSize, Math.Max(0, items.Count - skip)))));
+                }
+
+                // When items are given, count becomes the page's item count and the passed-in
+                // count is discarded; it survives only when items is null.
+                this.count = this.items.Count;
+            }
+        }
+
+        #region IEnumerable
+        /// <summary>
+        /// Enumerating a collection with null items yields nothing instead of throwing.
+        /// </summary>
+        public IEnumerator<T> GetEnumerator()
+        { return (items ?? new Collection<T>()).GetEnumerator(); }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        { return (items ?? new Collection<T>()).GetEnumerator(); }
+        #endregion
+
+        #region Properties
+        public int Count
+        { get { return count; } }
+
+        public Collection<T> Items
+        { get { return items; } }
+        #endregion
+
+        #region ISerializable
+        public override void Serialize(Builder builder)
+        {
+            builder.Write("count", count);
+            builder.WriteCollection("items", items);
+        }
+
+        public override void Deserialize(Parser parser)
+        {
+            count = parser.ReadInt32("count");
+            items = parser.Read<Collection<T>>("items");
+        }
+        #endregion
+    }
+    #endregion
+}

@@ -1,0 +1,11 @@
+using Drarorel.Content;
+using Drarorel.Serialization;
+using Drarorel.Utilities;
+
+namespace Drarorel.Runtime.Notifications.Messages {
+    /// <summary>
+    /// Marker subclass with nothing added.
+    /// </summary>
+    public class TriggeredNotificationMessage : NotificationMessage {
+    }
+}

@@ -1,0 +1,16 @@
+namespace Drarorel.SDK.Providers.Models {
+    /// <summary>
+    /// The first four values match the other provider error enums; the rest are device-specific.
+    /// </summary>
+    public enum DeviceProviderErrorTypes {
+        None,
+        ProviderNotInitialized,
+        ProviderNotAvailable,
+        Error,
+        ProviderNotSupported,
+        MethodNotImplemented,
+        UnknowDeviceInfoFormat,
+        Exception,
+        NativeError
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using Drarorel.Multiplayer.Channels.Results;
+using Drarorel.Multiplayer.Channels;
+
+namespace Drarorel.Multiplayer.Channels
+{
+    /// <summary>
+    /// Connect settings flags.
+    /// </summary>
+    [Flags]
+    public enum ConnectSettingsFlags : byte
+    {
+        /// <summary>
+        /// None.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Force connect network user account with principal user.
+        /// </summary>
+        AccountForceLink = 1,
+
+        /// <summary>
+        /// Force session update.
+        /// </summary>
+        SessionForceUpdate = 2,
+
+        /// <summary>
+        /// Force account link on NetworkIdentifier.
+        /// <para>
+        /// It is require AccountForceLink flag.</para>
+        /// </summary>
+        AccountNetworkForceLink = 4
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace Drarorel.Multiplayer.Rooms {
+	/// <summary>
+	/// The reason a user left a room, stored in a byte.
+	/// </summary>
+	public enum RoomLeaveMode : byte {
+		None = 0,
+		User = 1,
+		Disconnect = 2,
+		Computer = 3,
+		UserReseat = 4
+	}
+}

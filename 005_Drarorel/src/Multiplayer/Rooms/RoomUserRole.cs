@@ -1,0 +1,13 @@
+namespace Drarorel.Multiplayer.Rooms {
+	using System;
+	/// <summary>
+	/// Room role stored in a byte. The values start at 1, so 0 names no role.
+	/// </summary>
+	[Serializable]
+	public enum RoomUserRole : byte {
+		Spectator = 1,
+		Player = 2,
+		Manager = 3,
+		Computer = 4
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+
+
+
+
+
+
+namespace Drarorel.Multiplayer.Simulation
+
+{
+	/// <summary>
+	/// Byte-backed; None is 0, so a default value means no type.
+	/// </summary>
+	[Serializable]
+
+	public enum BallTypes : byte
+
+	{
+
+		None,
+
+		Cue,
+
+		Solid,
+
+		Stripe,
+
+		Black
+
+	}
+
+}

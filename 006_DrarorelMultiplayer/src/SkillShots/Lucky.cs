@@ -1,0 +1,17 @@
+using Drarorel.Multiplayer.Maths;
+using Drarorel.Multiplayer.Simulation;
+using Drarorel.Multiplayer.Matches;
+
+namespace Drarorel.Multiplayer.SkillShots
+{
+    /// <summary>
+    /// Registered under ID 9 but never scores.
+    /// </summary>
+    public class Lucky : ISkillShot
+    {
+        public bool EvaluateShot(Match match, MatchPlayer player, EventData[] collisions)
+        {
+            return false;
+        }
+    }
+}

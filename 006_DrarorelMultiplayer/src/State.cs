@@ -1,0 +1,16 @@
+/// <summary>
+/// Declared outside any namespace, so it sits in the global namespace.
+/// </summary>
+public enum State
+
+{
+
+	Rolling,
+
+	Sliding,
+
+	Spinning,
+
+	Stationary
+
+}

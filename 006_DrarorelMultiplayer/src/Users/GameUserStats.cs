@@ -1,0 +1,138 @@
+using System;
+using Drarorel.Diagnostics;
+using Drarorel.Serialization;
+
+namespace Drarorel.Multiplayer.Users
+{
+    /// <summary>
+    /// A read-only summary of a player's results. The values are set only by Deserialize or by the
+    /// defaults.
+    /// </summary>
+    [Serializable]
+    public class GameUserStats : Serializable
+    {
+        #region Properties
+
+	//-----------------------------------------------------------------------------
+        private float winPercentage;
+
+
+	//-----------------------------------------------------------------------------
+        public float WinPercentage
+        {
+            // There is no setter. Values arrive only through Deserialize.
+            get
+            { return this.winPercentage; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private float avgBallStreak;
+
+
+	//-----------------------------------------------------------------------------
+        public float AvgBallStreak
+        {
+            get
+            { return this.avgBallStreak; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private float avgScore;
+
+
+	//-----------------------------------------------------------------------------
+        public float AvgScore
+        {
+            get
+            { return this.avgScore; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private BestScore bestScore;
+
+
+	//-----------------------------------------------------------------------------
+        public BestScore BestScore
+        {
+            get
+            { return this.bestScore; }
+        }
+        #endregion
+
+
+	//-----------------------------------------------------------------------------
+        private float avgStars;
+
+
+	//-----------------------------------------------------------------------------
+        public float AvgStars
+        {
+            get
+            { return this.avgStars; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int32 ballsPotted;
+
+
+	//-----------------------------------------------------------------------------
+        public Int32 BallsPotted
+        {
+            get
+            { return this.ballsPotted; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int32 matchesPlayed;
+
+
+	//-----------------------------------------------------------------------------
+        public Int32 MatchesPlayed
+        {
+            get
+            { return this.matchesPlayed; }
+        }
+
+
+        //-----------------------------------------------------------------------------
+        public GameUserStats()
+        {
+			this.winPercentage = 0f;
+			this.avgBallStreak = 0;
+			this.avgScore = 0;
+			// The best score starts as a real object with zero values, so BestScore is not null on
+			// a fresh instance.
+			this.bestScore = new BestScore();
+			this.avgStars = 0;
+			this.ballsPotted = 0;
+			this.matchesPlayed = 0;
+        }
+
+        //-----------------------------------------------------------------------------
+        public override void Serialize( Builder builder )
+        {         
+            // The averages are floats and the counts are ints. Each read call in Deserialize must
+            // match these types.
+            builder.Write("winPercentage", this.winPercentage);
+            builder.Write("avgBallStreak", this.avgBallStreak);
+            builder.Write("avgScore",      this.avgScore);
+            builder.Write("bestScore",     this.bestScore);
+            builder.Write("avgStars",      this.avgStars);
+            builder.Write("ballsPotted",   this.ballsPotted);
+            builder.Write("matchesPlayed", this.matchesPlayed);
+        }
+
+        //-----------------------------------------------------------------------------
+        public override void Deserialize( Parser parser )
+        {     
+			this.winPercentage = parser.ReadSingle( "winPercentage" );
+			this.avgBallStreak = parser.ReadSingle( "avgBallStreak" );
+			this.avgScore      = parser.ReadSingle( "avgScore" );
+			// bestScore is a nested keyed message under "bestScore".
+			this.bestScore     = parser.Read<BestScore>( "bestScore" );
+			this.avgStars      = parser.ReadSingle( "avgStars" );
+			this.ballsPotted   = parser.ReadInt32( "ballsPotted" );
+			this.matchesPlayed = parser.ReadInt32( "matchesPlayed" );
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Drarorel.SDK.Providers.Analytics
+{
+    using Drarorel.Providers;
+
+    public class AnalyticsProviderSettings : ProviderSettings
+    {
+        public bool ResendHockeyAppCrashLogs
+        {
+            get
+            {
+                return this.GetBoolean("resendHockeyAppCrashLogs", false);
+            }
+        }
+    }
+}
