@@ -105,6 +105,21 @@ public class AIEnviromentFactory {
     /// Keeps only Corner90 pockets in list order; side pockets sit outside the corner rectangle (Y
     /// = ±3800 against ±3500) and would distort the bounds.
     /// </summary>
+    /// <summary>
+    /// The smallest and the largest X and Y of the corners: the table's lower-left and upper-right
+    /// corners. No corners give zero for both.
+    /// </summary>
+    public static void MinMaxCorners(List<Vector2Int> corners, out Vector2Int min, out Vector2Int max) {
+        min = Vector2Int.Zero;
+        max = Vector2Int.Zero;
+        for (int i = 0; i < corners.Count; i++) {
+            if (i == 0 || corners[i].X < min.X) min.X = corners[i].X;
+            if (i == 0 || corners[i].Y < min.Y) min.Y = corners[i].Y;
+            if (i == 0 || corners[i].X > max.X) max.X = corners[i].X;
+            if (i == 0 || corners[i].Y > max.Y) max.Y = corners[i].Y;
+        }
+    }
+
     public static List<Vector2Int> GetCornersFromPockets(List<AIPocket> allPockets) {
         List<Vector2Int> corners = new List<Vector2Int>(4);
         for (int i = 0; i < allPockets.Count; i++) {

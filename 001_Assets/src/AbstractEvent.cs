@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Service.DrarorelPlatform.Store;
 using Drarorel.Data;
 
 /// <summary>

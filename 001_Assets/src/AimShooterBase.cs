@@ -12,8 +12,6 @@ using Assets.Scripts.Pool.Controller.AppFsm;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Rooms.Messages;
-using Drarorel.Physics.Framework.I.Objects;
-using Drarorel.Physics.Framework.Math;
 using Drarorel.Physics.Framework.Simulation;
 using Drarorel.DPPE.events;
 using Drarorel.Diagnostics;

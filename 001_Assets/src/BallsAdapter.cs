@@ -5,7 +5,6 @@ using Assets.Scripts.Pool.Events.Platform.Room;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Physics;
 using Assets.Scripts.Utils;
-using Drarorel.Multiplayer.UserApi;
 using Drarorel.Multiplayer.Users;
 
 /// <summary>

@@ -17,6 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using AppScreen = Assets.Scripts.Pool.Events.Application.ScreenTransitionFinishedEvent.ScreenType;
 
 /// <summary>
 /// Builds the club room: owner and opponent avatars, visitors sized by attractivity, collectible

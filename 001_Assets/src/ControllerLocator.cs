@@ -1,7 +1,6 @@
 using Drarorel;
 using Drarorel.DPPE.ai;
 using Drarorel.Net;
-using Drarorel.Services;
 using Assets.Scripts.Pool.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.ServerEventRouter;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Resource;
 using Drarorel.Multiplayer.Games;
 using System;
 using UnityEngine;
@@ -10,7 +9,6 @@ using Path = System.IO.Path;
 using Logger = Drarorel.Diagnostics.Logger;
 using Drarorel;
 using Drarorel.Diagnostics;
-using Drarorel.Multiplayer.GameSettings;
 using Drarorel.Net;
 
 /// <summary>

@@ -22,21 +22,15 @@ using Drarorel.Runtime;
 using Drarorel.Runtime.Models;
 using Drarorel.Runtime.Services;
 using Drarorel.Runtime.StateHandling;
-using Drarorel.Runtime.UI;
 using Drarorel.SDK.Runtime.StateHandling;
 using Drarorel.SDK.Runtime.StateHandling.ErrorHandling;
 using Drarorel.SDK.UI;
-using Drarorel.SDK.UI.Providers;
-using Drarorel.SDK.UI.Presenters;
-using Drarorel.SDK.UI.Views;
 using Assets.DrarorelPlugins;
 using Drarorel.Multiplayer.Lobbies;
 using Drarorel.Multiplayer.Lobbies.Events;
-using Drarorel.Transporter.Channels.Clients;
 using Assets.Scripts.Pool.Service.DrarorelPlatform.ErrorHandlers;
 using Assets.ClientSDK;
 
-using DRAROREL.SDK.TemplateBridge.Providers;
 
 using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;
 

@@ -1,5 +1,5 @@
 using System;
-using Assets.Scripts.Pool.Pool;
+using Pool = Assets.Scripts.Pool.Pool;
 using Assets.Scripts.Pool.Events.Platform;
 using Drarorel.Data.Persisted;
 using Drarorel.Diagnostics;
@@ -81,13 +81,13 @@ public class DrarorelPlatformLoginManager {
     }
 
     private void HandleFbLoginCanceled() {
-        Observer.FireEvent<FbLogInFailedEvent>(new FbLogInFailedEvent(Reason.Canceled));
+        Pool.Observer.FireEvent<FbLogInFailedEvent>(new FbLogInFailedEvent(Reason.Canceled));
     }
 
     /// <summary>
     /// The message is not passed on. Listeners only get Reason.Failed.
     /// </summary>
     private void HandleFbLoginFailed(string msg) {
-        Observer.FireEvent<FbLogInFailedEvent>(new FbLogInFailedEvent(Reason.Failed));
+        Pool.Observer.FireEvent<FbLogInFailedEvent>(new FbLogInFailedEvent(Reason.Failed));
     }
 }

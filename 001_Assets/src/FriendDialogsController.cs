@@ -5,8 +5,6 @@ using Assets.Scripts.Pool.Events.FriendDialogs;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Utils;
-using Drarorel.ClientSDK.Definitions;
-using Drarorel.Environment.ContentSystem.Definitions;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Friends;
 using Drarorel.Multiplayer.Game;

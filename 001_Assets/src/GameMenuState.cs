@@ -4,7 +4,6 @@ using Assets.Scripts.Pool;
 using UnityEngine;
 using Drarorel.Multiplayer.Users;
 using System.Collections.Generic;
-using Drarorel.Multiplayer.GameLibrary.Client.Models;
 using System;
 
 public class GameMenuState : AbstractViewState

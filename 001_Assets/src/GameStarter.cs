@@ -1,9 +1,6 @@
 using Assets.Scripts.Pool.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm;
-using Assets.Scripts.Pool.Controller.AppFsm.LoadingState;
 using Drarorel.Context;
-using Drarorel.Math;
-using Drarorel.Multiplayer.Events.Drarorel;
 using UnityEngine;
 using Assets.Scripts.Pool.Controller.ServerEventRouter;
 using Pool = Assets.Scripts.Pool;

@@ -1,12 +1,10 @@
 using Drarorel.Multiplayer.Users;
 using UnityEngine;
 using System.Collections.Generic;
-using Assets.Scripts.Pool.GUIs.MatchGui;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Utils.Time;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events;
-using Assets.Scripts.Pool.Events.Match.Force;
 
 /// <summary>
 /// Cue ball placer for the opening shot, limited to part of the table by a raised minimum x.

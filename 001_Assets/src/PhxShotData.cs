@@ -1,6 +1,9 @@
 using Drarorel.Multiplayer.Simulation;
+using Drarorel.Physics.Framework.Simulation;
 
-public class PhxShotData {
+namespace Drarorel.Physics.Framework
+{
+public class ShotData : ISimulationData {
 	public SimulationData[] simData;
 	public EventData[] eventData;
 	public int[] frameCounts;
@@ -10,7 +13,8 @@ public class PhxShotData {
 	/// </summary>
 	public Drarorel.Multiplayer.Maths.Vector2i lastCueBallPos;
 	
-	public PhxShotData() {
+	public ShotData() {
 
 	}
+}
 }

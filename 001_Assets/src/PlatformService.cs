@@ -1,7 +1,7 @@
 using System;
 using Assets.ClientSDK;
 using Assets.Scripts.Pool.Events.Application;
-using Assets.Scripts.Pool.Pool.Controller;
+using Assets.Scripts.Pool.Controller;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;
 using Assets.Scripts.Utils;

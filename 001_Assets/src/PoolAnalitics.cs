@@ -1,14 +1,11 @@
-using Assets.Scripts.Pool.BaseCore;
 using Drarorel.ClientSDK.Core;
 using Drarorel.ClientSDK.Localization.Internal;
 using Drarorel.ClientSDK.Localization;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Assets.Scripts.Pool.Pool.Service.Platform;
-using Assets.Scripts.Pool.Pool;
+using static Assets.Scripts.Pool.Pool;
 using Assets.Scripts.Utils;
-using Drarorel.ClientSDK.Context;
 
 /// <summary>
 /// Maps screen button taps to analytics values, keyed by mediator type and button object name.
@@ -226,7 +223,7 @@ public class PoolAnalitics
             if (name == "ButtonLoginFb")
             {
                 // Reads login state at the moment the tap is logged.
-                return LoginManager.IsFacebook ? Login : Logout;
+                return Service.Platform.LoginManager.IsFacebook ? Login : Logout;
             }
             else if (name == "ToggleSound")
             {

@@ -2,7 +2,6 @@ using Drarorel;
 using Drarorel.Context;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Client;
-using Drarorel.Gameplay;
 using Drarorel.Collections;
 
 using Drarorel.Multiplayer.Client.Definitions;
@@ -12,7 +11,6 @@ using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Providers;
 using Drarorel.Multiplayer.Providers.Store;
 using Drarorel.Multiplayer.Games;
-using Assets.Scripts.Pool.Data.Minigames;
 using Assets.Scripts.Pool.Defs;
 using Assets.Scripts.Pool.View.Avatar;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
 using Drarorel.Multiplayer;
-using Drarorel.ORM;
-using Drarorel.P31;
 
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events;

@@ -10,10 +10,27 @@ public class PoolUIManager : UIManager
 {
     private AvatarsManager avatarManager;
     private List<IModalPopUp> modalPopUps;
+    private List<IPopUpMediator> popUps;
 
     public PoolUIManager()
     {
         modalPopUps = new List<IModalPopUp>();
+        popUps = new List<IPopUpMediator>();
+        // Subscribed before any other listener, so a closed popup has left the list when the
+        // others ask for TopPopUp.
+        Closed += (Type type) =>
+        {
+            int index = popUps.FindLastIndex(p => p.GetType() == type);
+            if (index >= 0) popUps.RemoveAt(index);
+        };
+    }
+
+    /// <summary>
+    /// The latest opened menu popup that is still open, or null.
+    /// </summary>
+    public IPopUpMediator TopPopUp
+    {
+        get { return popUps.Count > 0 ? popUps[popUps.Count - 1] : null; }
     }
 
     public AvatarsManager Avatars
@@ -66,6 +83,10 @@ public class PoolUIManager : UIManager
     public override T CreatePopUp<T>()
     {
         var shownPopUp = base.CreatePopUp<T>();
+        if (shownPopUp is IPopUpMediator)
+        {
+            popUps.Add(shownPopUp as IPopUpMediator);
+        }
         if (shownPopUp is IModalPopUp)
         {
             // When a modal popup closes, it removes itself and the next one is enabled.

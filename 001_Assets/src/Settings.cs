@@ -6,9 +6,7 @@ using Drarorel.Diagnostics;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Content;
 using Drarorel.Multiplayer.Client;
-using Drarorel.Services;
 using Drarorel.Net;
-using Drarorel.IO;
 using Drarorel.Multiplayer.Client.Definitions;
 using Drarorel.Multiplayer.Products;
 

@@ -6,19 +6,14 @@ using Drarorel.Runtime.Services;
 using Drarorel.Runtime;
 using Drarorel.Collections;
 using Drarorel.Multiplayer;
-using Drarorel.Multiplayer.Messages;
 using Drarorel.Context;
 using Drarorel.Context.Game;
 using Drarorel.Multiplayer.Friends;
 using Drarorel.Diagnostics;
-using Drarorel.Types;
 using Drarorel.Serialization;
 using Drarorel.Multiplayer.Users.Events;
 using Drarorel.Multiplayer.Users;
-using Assets.Scripts.Events;
-using Assets.Scripts.Pool.Pool;
-using Drarorel.Multiplayer.Users.AI;
-using Assets.Scripts.Pool.Pool.Views;
+using Pool = Assets.Scripts.Pool.Pool;
 
 public class SocialAITester : MonoBehaviour
 {
@@ -30,7 +25,7 @@ public class SocialAITester : MonoBehaviour
 	{
 		// Paired with RemoveListener in OnDestroy, so the observer keeps no handler for a
 		// destroyed component.
-		Observer.AddListener<ChatMessageEvent>(PerceiveChatMessage);
+		Pool.Observer.AddListener<ChatMessageEvent>(PerceiveChatMessage);
 	}
 
 	// Update is called once per frame
@@ -59,6 +54,6 @@ public class SocialAITester : MonoBehaviour
 
 	void OnDestroy()
 	{
-		Observer.RemoveListener<ChatMessageEvent>(PerceiveChatMessage);
+		Pool.Observer.RemoveListener<ChatMessageEvent>(PerceiveChatMessage);
 	}
 }

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Drarorel.Gameplay;
-using Drarorel.Gameplay.Events;
 
 public class TableCamZoomInEvent : AbstractEvent
 {

@@ -1,5 +1,4 @@
 using Assets.Scripts.Pool;
-using Assets.Scripts.Pool.Service.Platform.Adapter;
 using Drarorel.ClientSDK.Core;
 using Drarorel.ClientSDK.Localization;
 using UnityEngine;

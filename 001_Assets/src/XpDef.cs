@@ -7,7 +7,6 @@ using Drarorel.Context;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Content;
 using Drarorel.Multiplayer.Client;
-using Drarorel.Services;
 using Drarorel.Net;
 using Drarorel.Multiplayer.Client.Definitions;
 using Drarorel.Multiplayer.Products;

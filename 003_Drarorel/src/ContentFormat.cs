@@ -15,6 +15,13 @@ namespace Drarorel
         /// <summary>
         /// When using UnsafeBinary the data container will create new, but compatible with existing, objects everytime a request is created to the server. This is achieved by reading the object type and id before reading the data.
         /// </summary>
-        UnsafeBinary
+        UnsafeBinary,
+        /// <summary>
+        /// Other names of Json: the text form that tables and lists parse and print, and the format
+        /// of a request that sets none (the configuration's default is json).
+        /// </summary>
+        JSON = Json,
+        Serialized = Json,
+        Default = Json
     }
 }

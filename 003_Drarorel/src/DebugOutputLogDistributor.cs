@@ -5,8 +5,9 @@ namespace Drarorel
 {
 	namespace Diagnostics.LogDistributor
 	{
+		using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 		using Drarorel.Utilities;
-		using Runtime.Model;
+		using Runtime;
 
 		internal class DebugOutputLogDistributor : LogDistributorT<ClientLogMessage>
 		{

@@ -41,7 +41,7 @@ namespace Drarorel
 				return true;
 			}
 
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, Serialization.ISerializable value)
+			public void Add(ProviderTypes providerType, string section, string key, Serialization.ISerializable value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 				// Each serializable value is stored with a companion "PV" + key entry holding the
@@ -49,40 +49,40 @@ namespace Drarorel
 				// version it was written under.
 				this.AddToProvider(providerType, section, "PV" + key, Context.ContextContainer.CommunicatorSettings.ProtocolVersion);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, Enum value)
+			public void Add(ProviderTypes providerType, string section, string key, Enum value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, byte value)
+			public void Add(ProviderTypes providerType, string section, string key, byte value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, short value)
+			public void Add(ProviderTypes providerType, string section, string key, short value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, int value)
+			public void Add(ProviderTypes providerType, string section, string key, int value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, long value)
+			public void Add(ProviderTypes providerType, string section, string key, long value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, string value)
+			public void Add(ProviderTypes providerType, string section, string key, string value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Add(Drarorel.ProviderTypes providerType, string section, string key, bool value)
+			public void Add(ProviderTypes providerType, string section, string key, bool value)
 			{
 				this.AddToProvider(providerType, section, key, value);
 			}
-			public void Remove(Drarorel.ProviderTypes providerType, string section, string key)
+			public void Remove(ProviderTypes providerType, string section, string key)
 			{
 				this.RemoveFromProvider(providerType, section, key);
 			}
 
-			public bool HasValue(Drarorel.ProviderTypes providerType, string section, string key)
+			public bool HasValue(ProviderTypes providerType, string section, string key)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -97,7 +97,7 @@ namespace Drarorel
 				return false;
 			}
 
-			public T GetValue<T>(Drarorel.ProviderTypes providerType, string section, string key, T defaultValue) where T : Serialization.ISerializable, new()
+			public T GetValue<T>(ProviderTypes providerType, string section, string key, T defaultValue) where T : Serialization.ISerializable, new()
 			{
 				// When no "PV" entry exists, the current protocol version is assumed, so values
 				// written without one are read as current.
@@ -116,7 +116,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public T GetEnum<T>(Drarorel.ProviderTypes providerType, string section, string key, T defaultValue)
+			public T GetEnum<T>(ProviderTypes providerType, string section, string key, T defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -130,7 +130,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public byte GetByte(Drarorel.ProviderTypes providerType, string section, string key, byte defaultValue)
+			public byte GetByte(ProviderTypes providerType, string section, string key, byte defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -144,7 +144,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public short GetInt16(Drarorel.ProviderTypes providerType, string section, string key, short defaultValue)
+			public short GetInt16(ProviderTypes providerType, string section, string key, short defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -158,7 +158,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public int GetInt32(Drarorel.ProviderTypes providerType, string section, string key, int defaultValue)
+			public int GetInt32(ProviderTypes providerType, string section, string key, int defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -172,7 +172,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public long GetInt64(Drarorel.ProviderTypes providerType, string section, string key, long defaultValue)
+			public long GetInt64(ProviderTypes providerType, string section, string key, long defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -186,7 +186,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public string GetString(Drarorel.ProviderTypes providerType, string section, string key, string defaultValue)
+			public string GetString(ProviderTypes providerType, string section, string key, string defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -200,7 +200,7 @@ namespace Drarorel
 
 				return defaultValue;
 			}
-			public bool GetBoolean(Drarorel.ProviderTypes providerType, string section, string key, bool defaultValue)
+			public bool GetBoolean(ProviderTypes providerType, string section, string key, bool defaultValue)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -230,7 +230,7 @@ namespace Drarorel
 			{
 			}
 
-			public void RegisterProvider(Drarorel.ProviderTypes providerType, ISettingsProvider provider)
+			public void RegisterProvider(ProviderTypes providerType, ISettingsProvider provider)
 			{
 				List<ISettingsProvider> list;
 
@@ -244,7 +244,7 @@ namespace Drarorel
 				list.Add(provider);
 			}
 
-			public void Clear(Drarorel.ProviderTypes providerType)
+			public void Clear(ProviderTypes providerType)
 			{
 				List<ISettingsProvider> list = this.GetProviders((byte)providerType);
 
@@ -263,7 +263,7 @@ namespace Drarorel
 				return list;
 			}
 
-			private void AddToProvider(Drarorel.ProviderTypes providerType, string section, string key, object value)
+			private void AddToProvider(ProviderTypes providerType, string section, string key, object value)
 			{
 				var providers = this.GetProviders((byte)providerType, false);
 
@@ -272,7 +272,7 @@ namespace Drarorel
 					provider.Add(section, key, value);
 				}
 			}
-			private void RemoveFromProvider(Drarorel.ProviderTypes providerType, string section, string key)
+			private void RemoveFromProvider(ProviderTypes providerType, string section, string key)
 			{
 				var providers = this.GetProviders((byte)providerType);
 

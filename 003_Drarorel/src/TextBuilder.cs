@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Text;
 using Drarorel.Runtime;
+using Drarorel.Utilities;
 
 namespace Drarorel
 {

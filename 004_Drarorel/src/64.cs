@@ -71,6 +71,68 @@ namespace Drarorel
   }
   #endregion
 
+  #region public sealed class Item32 : Serializable
+  /// <summary>
+  /// Serializable name/int entry, e.g. a rank position or a coin placed on a position.
+  /// </summary>
+  [Serializable]
+  public sealed class Item32 : Serializable
+  {
+    private string name;
+    private int value;
+
+    public Item32() { }
+    public Item32( string name, int value )
+    {
+      this.name = name;
+      this.value = value;
+    }
+
+    public string Name { get { return this.name; } }
+    public int Value
+    {
+      get { return this.value; }
+      set { this.value = value; }
+    }
+
+    public override void Serialize( Builder builder )
+    {
+      builder.Write( "name", this.name );
+      builder.Write( "value", this.value );
+    }
+    public override void Deserialize( Parser parser )
+    {
+      this.name = parser.ReadString( "name" );
+      this.value = parser.ReadInt32( "value" );
+    }
+  }
+  #endregion
+
+  #region public sealed class Integer64 : Serializable
+  /// <summary>
+  /// A single long returned by a service, e.g. a new guest id.
+  /// </summary>
+  [Serializable]
+  public sealed class Integer64 : Serializable
+  {
+    private long value;
+
+    public Integer64() { }
+    public Integer64( long value ) { this.value = value; }
+
+    public long Value { get { return this.value; } }
+
+    public override void Serialize( Builder builder )
+    {
+      builder.Write( "value", this.value );
+    }
+    public override void Deserialize( Parser parser )
+    {
+      this.value = parser.ReadInt64( "value" );
+    }
+  }
+  #endregion
+
   #region public sealed class Item : Serializable, IComparable<Item>
   /// <summary>
   /// Name/string entry. Values are compared ordinally, so "B" sorts before "a".

@@ -57,12 +57,20 @@ namespace Drarorel
 		/// wrapped in quotes for Trim, and a null key becomes "''", which Trim turns back into
 		/// null.
 		/// </summary>
-		public static void Load( ApplicationMain appInstance, string name, int id = 0, string key = null, string[] listeningUris = null )
+		public static void Load( ApplicationMain appInstance, string name = null, int id = 0, string key = null, string[] listeningUris = null )
 		{
 			main = appInstance;
 			ApplicationLoader.Open( "'" + name + "' '" + id + "' '" + key + "'" );
 			// Several listening URIs are joined with ";"; a null or empty list passes null.
 			ApplicationLoader.Start( CollectionUtil.IsNullOrEmpty( listeningUris ) ? null : string.Join( ";", listeningUris ) );
+		}
+		/// <summary>
+		/// Loads an application of a concrete type; the same steps as Load.
+		/// </summary>
+		public static void Load<T>( T appInstance, string name = null, int id = 0, string key = null, string[] listeningUris = null )
+			where T : ApplicationMain
+		{
+			Load( (ApplicationMain)appInstance, name, id, key, listeningUris );
 		}
 		public static void Unload()
 		{

@@ -1,6 +1,4 @@
 using Drarorel.Serialization;
-using Drarorel.Core.RPC;
-using Drarorel.Security;
 using Drarorel.Net.Services;
 
 
@@ -9,7 +7,6 @@ using Drarorel.Context.Game;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Diagnostics.Configuration;
-using Drarorel.Multiplayer.Configuration;
 
 using Drarorel.Data.Lobby;
 using Drarorel.Rooms;
@@ -25,7 +22,6 @@ using Drarorel.Multiplayer.Rooms.Runtime;
 using Drarorel.Multiplayer.Users.Services;
 using Drarorel.Tracing.Services;
 using Drarorel.Multiplayer.Lobbies;
-using Drarorel.Multiplayer.Core;
 
 namespace Drarorel
 {

@@ -2,8 +2,6 @@ using System.Xml.Serialization;
 using Drarorel.Collections;
 using Drarorel.Context;
 using Drarorel.Data.Persisted;
-using Drarorel.Data.Settings;
-using Drarorel.Exceptions;
 using Drarorel.Runtime;
 using Drarorel.Utilities;
 

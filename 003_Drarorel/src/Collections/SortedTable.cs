@@ -4,8 +4,6 @@ namespace Drarorel.Collections
     using System.Collections;
     using System.Collections.Generic;
 
-    using Drarorel.Text;
-
     public class SortedTable<TSortKey, TKeyRef, TValue> : IEnumerable<TValue> where TSortKey : IComparable where TValue : class, IEquatable<TValue>
     {
         private readonly Object syncRoot;

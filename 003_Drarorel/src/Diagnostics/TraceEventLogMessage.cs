@@ -11,12 +11,13 @@ namespace Drarorel.Diagnostics
   {
     protected CustomList values;
 
-    public TraceEventLogMessage(DateTime createTime, string action, int version, CustomList values)
+    public TraceEventLogMessage(DateTime createTime, string action, int version, CustomList values, int delay = 0)
     {
       this.createTime = createTime;
       this.action = action;
       this.version = version;
       this.values = values;
+      this.delay = delay;
     }
 
     public CustomList Values
@@ -29,7 +30,7 @@ namespace Drarorel.Diagnostics
       // When there are no values it falls back to the generic log format.
       if (CustomList.IsNotNullOrEmpty(this.values))
       {
-        return new Drarorel.Tracing.ClientTraceEvent(this.createTime, this.action, this.version, this.values);
+        return new Drarorel.Tracing.ClientTraceEvent(this.createTime, this.action, this.version, this.values, this.delay);
       }
       return base.ToTraceEvent();
     }

@@ -84,7 +84,24 @@ namespace Drarorel.Threading
             JobFactory.queue.Insert(entry);
         }
 
+        /// <summary>
+        /// One-shot entry with a typed state, run once after dueTime.
+        /// </summary>
+        public static void Register<T>(TimeSpan dueTime, Action<T> handler, T state, JobFlags flags = JobFlags.Undefined)
+        {
+            JobFactory.Register((long)dueTime.TotalMilliseconds, o => handler((T)o), state);
+        }
+
         /*----------------------------------------------------------------------*/
+        /// <summary>
+        /// Recurring named job whose first run is one interval after creation; Synchronized in
+        /// flags runs it on the main thread.
+        /// </summary>
+        public static void Create(string name, TimeSpan interval, Action<object> handler, JobFlags flags)
+        {
+            JobFactory.Create(name, handler, interval, interval, flags.Has(JobFlags.Synchronized));
+        }
+
         public static void Create(string name, Action<object> handler, TimeSpan interval, bool synchronized = false, bool throwIfExists = true, object state = null)
         {
             // Default first run is two seconds after creation.
@@ -106,7 +123,7 @@ namespace Drarorel.Threading
                 // With throwIfExists false, an existing job is kept as is and the new handler is
                 // silently ignored.
                 if (!JobFactory.jobs.ContainsKey(name))
-                    JobFactory.jobs.Add(name, new Job(name, handler, state, dueInterval, interval, synchronized));
+                    JobFactory.jobs.Add(name, new Job<object>(name, handler, state, dueInterval, interval, synchronized ? JobFlags.Synchronized : JobFlags.Undefined));
             }
         }
 

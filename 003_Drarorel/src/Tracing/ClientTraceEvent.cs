@@ -26,8 +26,8 @@ namespace Drarorel.Tracing
         }
 
 
-        public ClientTraceEvent(DateTime createTime, string action, int version, CustomList values)
-            : base(TraceServerTypes.Unknown, null, createTime, 0, DateTime.MinValue, null, action, version, values)
+        public ClientTraceEvent(DateTime createTime, string action, int version, CustomList values, int sendDelay = 0)
+            : base(TraceServerTypes.Unknown, null, createTime, sendDelay, DateTime.MinValue, null, action, version, values)
         {
            
         }

@@ -330,7 +330,7 @@ namespace Drarorel.Utilities
 
         public static Message Invoke(IServer server, HeaderTable headers, byte[] inputBytes = null)
         {
-            return ServiceUtil.provider.Invoke(server, headers, inputBytes);
+            return ServiceUtil.provider.Invoke(server, headers, inputBytes, null);
         }
     }
 }

@@ -122,7 +122,8 @@ namespace Drarorel.Collections
     public enum HeapPriorityTypes : byte
     {
         Milliseconds = 0,
-        Seconds = 1
+        Seconds = 1,
+        TickInMilliseconds = Milliseconds
     }
 }
 namespace Drarorel.Compression.Core
@@ -437,7 +438,10 @@ namespace Drarorel.Collections
     {
         None = 0,
         Empty = 1,
-        New = 2
+        New = 2,
+        Implicit = 3,
+        GuessTypes = 4,
+        OnlyDeserialize = 5
     }
 }
 namespace Drarorel.Diagnostics

@@ -18,6 +18,7 @@ using Drarorel.Utilities;
 
 namespace Drarorel.Context
 {
+	using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 	/// <summary>
 	/// Application contexts and settings are defined here.
 	/// Contexts are game specific classes that extend the <see cref="IContext"/>
@@ -58,6 +59,14 @@ namespace Drarorel.Context
         public static IPersistedStorageAccessProvider LocalSettings
         {
             get { return ContainerProvider.Providers.TryGet<IPersistedStorageAccessProvider>(); }
+        }
+
+        /// <summary>
+        /// The settings manager that routes to the settings providers registered by type.
+        /// </summary>
+        public static Data.Persisted.ISettingsManager SettingsManager
+        {
+            get { return InstanceProvider.Get<Data.Persisted.ISettingsManager>(); }
         }
 
 

@@ -30,6 +30,9 @@ using System.Net;
 
 namespace Drarorel.Core
 {
+	using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
+	using ResetFlags = Drarorel.Runtime.ResetFlags;
+	using ServiceLocator = Drarorel.Runtime.Services.ServiceLocator;
 	/// <summary>
 	/// Base for the app's lifecycle: Create, Start, OnPrepare, Started, then Suspend/Resume and
 	/// Stop. Subclasses supply dispatcher, settings, configuration and callbacks.
@@ -70,7 +73,7 @@ namespace Drarorel.Core
 			AppDomain.CurrentDomain.UnhandledException += Logger.OnAppDomainUnhandledException;
 			base.Create();
 			ContainerProvider.Register<INotificationLocator>(new NotificationLocator());
-			// Per-request lifetime means the factory is called on each resolution, not cached.
+			// Per-request lifetime keeps the instance the factory made on the first resolution.
 			ContainerProvider.Instance.Register<Drarorel.Threading.IDispatcher>(LocatorMode.PerRequestLifeTime, new Func<Drarorel.Threading.IDispatcher>(this.CreateDispatcher), null);
 			try
 			{
@@ -200,8 +203,8 @@ namespace Drarorel.Core
 				{
 					throw new ApplicationException(string.Format("Service registered type '{0}' ({1}) must provide instance!", serviceContext.Interface.FullName, serviceContext.Name));
 				}
-				serviceLocator.Register(serviceContext.Interface, serviceContext);
-				serviceLocator.Register(serviceContext.Instance, serviceContext);
+				serviceLocator.RegisterInternal(serviceContext.Interface, serviceContext);
+				serviceLocator.RegisterInternal(serviceContext.Instance, serviceContext);
 			}
 			foreach (KeyValuePair<string, Drarorel.Data.Persisted.IPersistedStorageAccess> keyValuePair in context.settingsProviders)
 			{

@@ -17,6 +17,7 @@ using Drarorel.Utilities;
 
 namespace Drarorel.Diagnostics
 {
+    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
     /// <summary>
     /// Sends each message to remote tracing, local files and debug output as the current trace
     /// descriptor allows.
@@ -29,7 +30,7 @@ namespace Drarorel.Diagnostics
         private DebugOutputLogDistributor debug;
         private LocalStorageLogDistributor localStorage;
         private TracingLogDistributor tracing;
-        private TraceDescriptorEx descriptor;
+        internal TraceDescriptorEx descriptor;
 
         static ClientLogWriter()
         {

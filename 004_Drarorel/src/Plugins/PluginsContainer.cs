@@ -10,6 +10,7 @@ using Drarorel.Threading;
 using Drarorel.Utilities;
 
 namespace Drarorel.Plugins {
+    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
     public class PluginsContainer {
         #region PluginContainer
         /// <summary>
@@ -45,7 +46,7 @@ namespace Drarorel.Plugins {
             } finally {
                 // Rescheduling sits in finally so a plugin that throws is logged and still called
                 // next time; moving it into the try would stop that plugin's timer for good.
-                JobFactory.Register(TimeSpan.FromMilliseconds(Math.Max(100, pluginIntervalMilis)), OnScheduledPluginTimer, plugin);
+                JobFactory.Register(TimeSpan.FromMilliseconds(Math.Max(100, pluginIntervalMilis)), OnScheduledPluginTimer, (object)plugin);
             }
         }
 
@@ -76,7 +77,7 @@ namespace Drarorel.Plugins {
             // The name is the lookup key used by GetPlugin.
             plugins.Add(plugin.Name, plugin);
 
-			JobFactory.Register(TimeSpan.FromMilliseconds(Math.Max(100, pluginIntervalMilis + Math.Max(0, timerHandlerOffsetMilis))), OnScheduledPluginTimer, plugin);
+			JobFactory.Register(TimeSpan.FromMilliseconds(Math.Max(100, pluginIntervalMilis + Math.Max(0, timerHandlerOffsetMilis))), OnScheduledPluginTimer, (object)plugin);
 		}
 
 		/// <summary>

@@ -8,7 +8,8 @@ namespace Drarorel.Results {
     [Serializable]
     public enum DefaultErrorTypes : byte {
         None,
-        Error
+        Error,
+        Default = Error
     }
 
     /// <summary>

@@ -11,6 +11,7 @@ namespace Drarorel.Runtime
     using Drarorel.Runtime.Models;
     using Drarorel.Runtime.Services;
     using Drarorel.Serialization;
+    using Drarorel.Utilities;
 
     #region CapactitySettings
     /// <summary>
@@ -53,7 +54,7 @@ namespace Drarorel.Runtime
             // The instance and event locators come from ContainerProvider, so Create must have
             // registered them before this context is built; an unregistered event locator leaves
             // eventLocator null.
-            this.instanceLocator = ContainerProvider.Get<Instances.IInstanceLocator>() as Instances.InstanceLocator;
+            this.instanceLocator = ContainerProvider.Get<IInstanceLocator>() as Instances.InstanceLocator;
             this.eventLocator = ContainerProvider.Get<IEventLocator>(false) as EventLocator;
             this.CapacitySettings = new Collection<CapactitySettings>(10);
             // Defaults are 100 ms for the scheduler and one minute for the app timer.
@@ -129,26 +130,46 @@ namespace Drarorel.Runtime
         #endregion
 
         #region Instance
-        public LocatorContext<T> RegisterInstance<T>()
+        public Models.LocatorContext<T> RegisterInstance<T>()
             where T : class, IPoolable, new()
         { return instanceLocator.Register<T>(); }
 
-        public LocatorContext<T> RegisterInstance<T, TInstance>()
+        public Models.LocatorContext<T> RegisterInstance<T, TInstance>()
             where T : class, IPoolable
             where TInstance : class, T, new()
         { return instanceLocator.Register<T, TInstance>(); }
 
-        public LocatorContext<T> RegisterInstance<T>(LocatorMode mode, Func<T> creator = null, Action<T> resetter = null)
+        public Models.LocatorContext<T> RegisterInstance<T>(LocatorMode mode, Func<T> creator = null, Action<T> resetter = null)
            where T : class
         { return instanceLocator.Register<T>(mode, creator, resetter); }
 
-        public LocatorContext<T> RegisterInstance<T, TInstance>(LocatorMode mode, Action<T> resetter = null)
+        public Models.LocatorContext<T> RegisterInstance<T, TInstance>(LocatorMode mode, Action<T> resetter = null)
            where T : class
            where TInstance : class, T, new()
         { return instanceLocator.Register<T, TInstance>(mode, () => new TInstance(), resetter); }
 
+        /// <summary>
+        /// Adds a settings provider under the given provider type; the settings manager that
+        /// routes to the providers is registered with the first one.
+        /// </summary>
+        public void RegisterSettingsProvider<TProvider>(byte providerType)
+            where TProvider : Data.Persisted.ISettingsProvider, new()
+        {
+            var manager = instanceLocator.TryGet<Data.Persisted.ISettingsManager>();
+            if (manager == null)
+            {
+                instanceLocator.Register<Data.Persisted.ISettingsManager>(LocatorMode.Singleton, () => new Data.Persisted.SettingsManager());
+                manager = instanceLocator.Get<Data.Persisted.ISettingsManager>();
+            }
+
+            manager.RegisterProvider((Data.Persisted.ProviderTypes)providerType, new TProvider());
+        }
+
         #region internals
         internal T GetInstance<T>()
+        { return instanceLocator.Get<T>(); }
+
+        internal T ResolveInstance<T>()
         { return instanceLocator.Get<T>(); }
 
         internal T TryGetInstance<T>()

@@ -6,15 +6,11 @@ namespace Drarorel.Runtime
     using Drarorel.Collections;
     using Drarorel.Context;
     using Drarorel.Context.Game;
-    using Drarorel.CS;
-    using Drarorel.CS.Diagnostics;
     using Drarorel.Diagnostics;
     using Drarorel.Net;
     using Drarorel.Principal;
-    using Drarorel.Principal.Events;
     using Drarorel.Runtime.Instances;
     using Drarorel.Runtime.Events;
-    using Drarorel.Runtime.Messages;
     using Drarorel.Runtime.Models;
     using Drarorel.Runtime.Services;
     using Drarorel.Serialization;
@@ -37,7 +33,7 @@ namespace Drarorel.Runtime
         /// </summary>
         internal virtual void Create()
         {
-            var instanceLocator = new InstanceLocator();
+            var instanceLocator = new Instances.InstanceLocator();
 
             ContainerProvider.Register<IInstanceLocator>(instanceLocator);
 

@@ -13,5 +13,17 @@ namespace Drarorel.Runtime {
         Suspended,
         Resuming,
         Quitting,
+        Opening,
+        Opened,
+        Resumed,
+
+        // Other names callers use for the stages above.
+        Launching = Initializing,
+        Preloaded = UserConnecting,
+        WAIT_TO_CONNECT_USER = UserConnecting,
+        CONNECTED_USER = UserConnected,
+        StartSessionCompleted = Running,
+        Background = Suspended,
+        Terminating = Quitting,
     }
 }

@@ -18,7 +18,7 @@ namespace Drarorel.Runtime
 
         #region Properties
         public static Instances.InstanceLocator Instance
-        { get { return Get<Instances.IInstanceLocator>() as Instances.InstanceLocator; } }
+        { get { return Get<IInstanceLocator>() as Instances.InstanceLocator; } }
 
         public static ServiceLocator Service
         { get { return Get<IServiceLocator>() as ServiceLocator; } }

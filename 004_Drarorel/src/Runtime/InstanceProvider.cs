@@ -19,11 +19,11 @@ namespace Drarorel.Runtime
         /// registering the locator.
         /// </summary>
         internal static void Reset()
-        { locator = ContainerProvider.Get<IInstanceLocator>(false) ?? new InstanceLocator(); }
+        { locator = ContainerProvider.Get<IInstanceLocator>(false) as ILocator ?? new Instances.InstanceLocator(); }
 
         internal static Collection<UnknownItem> GetState()
         {
-            var instance = locator as InstanceLocator;
+            var instance = locator as Instances.InstanceLocator;
             // Assumes the locator is the concrete InstanceLocator; any other type gives null and
             // then throws.
             return instance.GetState();

@@ -1,6 +1,4 @@
 using System;
-using Drarorel.Content;
-using Drarorel.Framework.Utilities.Net;
 using Drarorel.Runtime.Services;
 using Drarorel.Serialization;
 using Drarorel.Utilities;

@@ -1,6 +1,5 @@
 using System;
 using Drarorel.Collections;
-using Drarorel.Modeling;
 using Drarorel.Runtime;
 using Drarorel.Serialization.Binary;
 using Drarorel.Serialization.Json;

@@ -4,10 +4,8 @@ using System.Timers;
 using Drarorel.Collections;
 using Drarorel.Utilities;
 using Drarorel.Diagnostics;
-using Drarorel.Utility;
 using Drarorel.Runtime;
 using Drarorel.SDK.Providers.Models;
-using Drarorel.Logging;
 using Drarorel.Runtime.Providers;
 
 namespace Drarorel.Statistics {

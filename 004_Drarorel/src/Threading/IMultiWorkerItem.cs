@@ -11,12 +11,16 @@ namespace Drarorel.Threading {
     }
 
     /// <summary>
-    /// Flags: Synchronized | AsyncProcessing = 0x03.
+    /// Flags: Synchronized | AsyncProcessing = 0x03. Empty is the same as Undefined.
     /// </summary>
     [Flags]
     public enum JobFlags : byte {
         Undefined               = 0x00,
         Synchronized            = 0x01, //Execute in main thread
-        AsyncProcessing         = 0x02
+        AsyncProcessing         = 0x02,
+        AutoReset               = 0x04, //Runs again after each interval
+        Loop                    = 0x08,
+        ParentOwned             = 0x10,
+        Empty                   = Undefined
     }
 }

@@ -15,7 +15,7 @@ namespace Drarorel.Threading
     /// Recurring job driven by its own System.Threading.Timer rather than the shared heap queue, so
     /// Process and Processed are never called for it.
     /// </summary>
-    public sealed class Job<T> : JobModel
+    public sealed class Job<T> : JobModel, IJobEntry
     {
         private readonly string name;
         private Timer timer;

@@ -1,6 +1,7 @@
 namespace Drarorel.Data {
 	using Drarorel.Collections;
 	using Drarorel.Core;
+	using Drarorel.Multiplayer;
 	using Drarorel.Multiplayer.Games;
 	using Drarorel.Multiplayer.Payments;
 	using Drarorel.Multiplayer.Payments.Results;

@@ -16,7 +16,13 @@ namespace Drarorel.Multiplayer
         /// </summary>
         [Description("data:{messageID:0}")]
         Remove = 3,
-        Notification = 4
+        Notification = 4,
+        /// <summary>
+        /// A request between two users (friend invites and the replies to them). The sender
+        /// names it Command, the receiver checks for Request: both are this one value.
+        /// </summary>
+        Request = 5,
+        Command = Request
     }
 
 }

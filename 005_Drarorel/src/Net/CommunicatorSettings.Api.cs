@@ -1,6 +1,5 @@
 using Drarorel.Framework.Net;
 using Drarorel.Principal;
-using Drarorel.WebKit;
 
 namespace Drarorel.Net
 {

@@ -31,6 +31,18 @@ namespace Drarorel.Rooms
 
         }
 
+        /// <summary>
+        /// Adds the message to the room's message queue and returns the queue length.
+        /// </summary>
+        protected override int Enqueue(RoomMessage message)
+        {
+            lock (this.messages)
+            {
+                this.messages.Add(message);
+                return this.messages.Count;
+            }
+        }
+
     }
 
 }

@@ -9,7 +9,6 @@ using Drarorel.Multiplayer;
 using Drarorel.Net;
 using Drarorel.Rooms;
 using Drarorel.Principal;
-using Drarorel.Rooms.Services;
 using Drarorel.Context;
 using Drarorel.Core;
 using Drarorel.Multiplayer.Context;

@@ -18,6 +18,11 @@ namespace Drarorel.Multiplayer.Client
             return Invoke("Friends.GetFriends", completionHandler);
         }
 
+        public Collection<GameFriend> GetFriends()
+        {
+            return GetFriends<GameFriend>();
+        }
+
         /// <summary>
         /// Adds the given user as a friend on the server.
         /// </summary>

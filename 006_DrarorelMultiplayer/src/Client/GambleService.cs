@@ -62,6 +62,46 @@ namespace Drarorel.Multiplayer.Client
 
 		}
 
+
+
+		public FreeCoinsState CollectFreeCoin(CompletionHandler<FreeCoinsState> completionHandler) 
+
+		{
+
+			return base.Invoke<FreeCoinsState>("Gamble.CollectFreeCoins", completionHandler, new object[0]);
+
+		}
+
+
+
+		public Drarorel.Collections.CustomTable PlayMinigame(System.Int16 minigameID, CompletionHandler<Drarorel.Collections.CustomTable> completionHandler = null) 
+
+		{
+
+			return base.Invoke<Drarorel.Collections.CustomTable>("Gamble.PlayMinigame", completionHandler, new object[] { minigameID });
+
+		}
+
+
+
+		public NullObject RequestFreeCoinsUpdate(CompletionHandler<NullObject> completionHandler = null) 
+
+		{
+
+			return base.Invoke<NullObject>("Gamble.RequestFreeCoinsUpdate", completionHandler, new object[0]);
+
+		}
+
+
+
+		public NullObject RequestDailyChallengeUpdate(CompletionHandler<NullObject> completionHandler = null) 
+
+		{
+
+			return base.Invoke<NullObject>("Gamble.RequestDailyChallengeUpdate", completionHandler, new object[0]);
+
+		}
+
 	}
 
 }

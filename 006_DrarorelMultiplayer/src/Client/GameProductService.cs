@@ -71,6 +71,19 @@ namespace Drarorel.Multiplayer.Client
 
 
 		/// <summary>
+		/// Sends a batch of changes to owned products in one call.
+		/// </summary>
+		public void SetChanges<T>(Drarorel.Collections.Collection<T> changes, Drarorel.Collections.CustomTable props, Drarorel.Runtime.Services.CompletionHandler<Drarorel.NullObject> completionHandler = null) where T : Drarorel.Multiplayer.Users.UserProductChange, new()
+
+		{
+
+			base.Invoke<Drarorel.NullObject>("Product.SetChanges", completionHandler, new object[] { changes, props });
+
+		}
+
+
+
+		/// <summary>
 		/// Only props is sent; the server call carries no type information from TProduct.
 		/// </summary>
 		public Drarorel.Collections.Collection<TProduct> GetProducts<TProduct>(Drarorel.Collections.CustomTable props, CompletionHandler<Drarorel.Collections.Collection<TProduct>> completionHandler = null) where TProduct : UserProduct, new()

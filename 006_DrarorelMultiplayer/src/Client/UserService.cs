@@ -119,6 +119,29 @@ namespace Drarorel.Multiplayer.Client
 
 
 		/// <summary>
+		/// Arguments go in this order: old identifier, new identifier, flags.
+		/// </summary>
+		public Drarorel.Multiplayer.Channels.Results.ConnectState SetAccount(Drarorel.Multiplayer.Users.NetworkIdentifier nid, Drarorel.Multiplayer.Users.NetworkIdentifier newNid, Drarorel.Multiplayer.Channels.ConnectSettingsFlags flags, Drarorel.Runtime.Services.CompletionHandler<Drarorel.Multiplayer.Channels.Results.ConnectState> completionHandler = null) 
+
+		{
+
+			return base.Invoke<Drarorel.Multiplayer.Channels.Results.ConnectState>("User.SetAccount", completionHandler, new object[] { nid, newNid, flags });
+
+		}
+
+
+
+		public void SetProperties(Drarorel.Collections.CustomTable props, Drarorel.Runtime.Services.CompletionHandler<Drarorel.NullObject> completionHandler = null) 
+
+		{
+
+			base.Invoke<Drarorel.NullObject>("User.SetProperties", completionHandler, new object[] { props });
+
+		}
+
+
+
+		/// <summary>
 		/// The cue is named by its user product id, the same kind of id CombineCues takes.
 		/// </summary>
 		public void SetActiveCueID(System.Int64 cueUPID, Drarorel.Runtime.Services.CompletionHandler<Drarorel.NullObject> completionHandler = null) 

@@ -1,5 +1,4 @@
 using System;
-using Drarorel.Motion;
 using Drarorel.Serialization;
 
 namespace Drarorel.Multiplayer.DailyChallenges

@@ -1,6 +1,4 @@
 using System;
-using Drarorel.Motion;
-using Drarorel.Client;
 using Drarorel.Serialization;
 using Drarorel.Principal;
 using Drarorel.Multiplayer.Users;

@@ -27,6 +27,26 @@ namespace Drarorel.Multiplayer.Gambling
 
 		FreeCoinsClaimResult CollectFreeCoin(System.String positionName, CompletionHandler<FreeCoinsClaimResult> completionHandler = null);
 
+		/// <summary>
+		/// Collects every free coin lying in the club; the reply is the new free-coins state.
+		/// </summary>
+		FreeCoinsState CollectFreeCoin(CompletionHandler<FreeCoinsState> completionHandler);
+
+		/// <summary>
+		/// Plays the minigame; the reply table holds its outcome.
+		/// </summary>
+		Drarorel.Collections.CustomTable PlayMinigame(System.Int16 minigameID, CompletionHandler<Drarorel.Collections.CustomTable> completionHandler = null);
+
+		/// <summary>
+		/// Asks the server to push the current free-coins state (free-coins event).
+		/// </summary>
+		NullObject RequestFreeCoinsUpdate(CompletionHandler<NullObject> completionHandler = null);
+
+		/// <summary>
+		/// Asks the server to push the current daily challenge progress (daily challenge event).
+		/// </summary>
+		NullObject RequestDailyChallengeUpdate(CompletionHandler<NullObject> completionHandler = null);
+
 	}
 
 }

@@ -19,6 +19,19 @@ namespace Drarorel.Multiplayer.Game
 
         PvP, //بازی در برابر حریف انسانی
 
+        /// <summary>
+        /// The regular stages of the stage selection are the PvP ones; adventure stages are PvE.
+        /// </summary>
+        REGULAR = PvP,
+
+        ADVENTURE_PVE = PvE,
+
+        FFA,
+
+        Collection,
+
+        PackagesARS,
+
     }
 
 
@@ -32,7 +45,23 @@ namespace Drarorel.Multiplayer.Game
 
     {
 
-        Pool8BallSi
+        Pool8BallSi,
+
+        EightBall = Pool8BallSi,
+
+        EightBallPool = Pool8BallSi,
+
+        Type8Ball = Pool8BallSi,
+
+        Pool9Ball,
+
+        NineBall = Pool9Ball,
+
+        NineBallPool = Pool9Ball,
+
+        Carom,
+
+        DrunkenCarom
 
     }
 

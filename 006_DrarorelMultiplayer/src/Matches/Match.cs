@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Game;
+using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Multiplayer.Tables;
 using Drarorel.Serialization;
@@ -23,6 +24,8 @@ namespace Drarorel.Multiplayer.Matches
 		private long startingPlayerID;
 		private bool hasEnded;
         private Ball[] balls;
+        private Table table;
+        private Ball[] previousBallsState;
         public MatchPlayer Winner;
 
 	    public Rules.RulesResult TurnResult;
@@ -56,7 +59,8 @@ namespace Drarorel.Multiplayer.Matches
 			players = new Collection<MatchPlayer>(2);
 			acceptedStarts = new Collection<long>();
 		    requiredPlayers = 2;
-            balls = new Table().Balls;
+            table = new Table();
+            balls = table.Balls;
 		    HasEnded = false;
 		}
 
@@ -125,9 +129,48 @@ namespace Drarorel.Multiplayer.Matches
             }
         }
 
+        /// <summary>
+        /// The table the balls were racked on; its size bounds where a returned ball may be placed.
+        /// </summary>
+        public Table Table
+        {
+            get { return table; }
+        }
+
+        /// <summary>
+        /// The balls as they stood before the last evaluated shot (see BackupBalls).
+        /// </summary>
+        public Ball[] PreviousBallsState
+        {
+            get { return previousBallsState; }
+        }
+
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// Keeps a copy of every ball (position, type, state and pocket) before the rules change
+        /// them, so a rule can put a ball back where it stood.
+        /// </summary>
+        public void BackupBalls()
+        {
+            if (balls == null)
+            {
+                previousBallsState = null;
+                return;
+            }
+
+            previousBallsState = new Ball[balls.Length];
+            for (int i = 0; i < balls.Length; i++)
+            {
+                Ball ball = balls[i];
+                Ball copy = new Ball(ball.ID, new Vector2i(ball.Position.X, ball.Position.Y), ball.Type);
+                if (ball.State == BallState.Pocketed)
+                    copy.Pocket(ball.PocketID);
+                previousBallsState[i] = copy;
+            }
+        }
 
         /// <summary>
         /// Throws InvalidOperationException when no player has this ID, since First is used rather

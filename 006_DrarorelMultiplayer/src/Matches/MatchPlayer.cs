@@ -29,6 +29,11 @@ namespace Drarorel.Multiplayer.Matches
 		
 	    // per-user/frame stats
         public BallTypes BallType;
+        /// <summary>
+        /// The group the player was on when the current shot started (set by ShotStart); BallType
+        /// may change during the shot.
+        /// </summary>
+        public BallTypes PlayedBallType;
         public int CurrentGamePhase;
 
         public int BallSunkCount;

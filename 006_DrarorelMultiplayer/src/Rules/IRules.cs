@@ -1,3 +1,5 @@
+using Drarorel.Collections;
+
 using Drarorel.Multiplayer.Matches;
 
 using Drarorel.Multiplayer.Simulation;
@@ -15,6 +17,12 @@ namespace Drarorel.Multiplayer.Rules
 	{
 
 		RulesResult Evaluate(Match match, long playerUserID, EventData[] collisions);
+
+		/// <summary>
+		/// Puts back on the table the balls the last evaluated shot requires back, and returns
+		/// them.
+		/// </summary>
+		Collection<Ball> ReturnBalls(Match match);
 
 	}
 

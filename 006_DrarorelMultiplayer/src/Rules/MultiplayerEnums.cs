@@ -20,6 +20,7 @@ namespace Drarorel.Multiplayer.Rules
         C_PocketBlackBall,
         C_PocketNineBall,
         C_Won = 10,
+        S_Win,
         F_TimeOut = 30,
         F_HitNothing,
         F_HitBlackBall,
@@ -57,7 +58,9 @@ namespace Drarorel.Multiplayer.OfferScreens
         GoTo = 1,
         GoToAndFind,
         Buy,
-        BuyPayable
+        BuyPayable,
+        BuyProduct = Buy,
+        BuyCurrencyPackage = BuyPayable
     }
 }
 namespace Drarorel.Multiplayer.Matches.Adapters

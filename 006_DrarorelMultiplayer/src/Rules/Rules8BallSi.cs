@@ -1,3 +1,4 @@
+using Drarorel.Collections;
 using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Simulation;
 
@@ -57,6 +58,23 @@ namespace Drarorel.Multiplayer.Rules
 			}
 
 			return ShotEnd (match);
+		}
+
+		/// <summary>
+		/// After a foul a pocketed cue ball goes back to (0, 0) for the opponent's ball in hand;
+		/// object balls stay down. The list is empty when nothing comes back.
+		/// </summary>
+		public Collection<Ball> ReturnBalls (Match match)
+		{
+			Collection<Ball> returnedBalls = new Collection<Ball> ();
+
+			if (match.TurnResult.State == ShotResultState.Foul && match.Balls [0].State == BallState.Pocketed) {
+				match.Balls [0].Set (0, 0);
+				match.Balls [0].Return ();
+				returnedBalls.Add (match.Balls [0]);
+			}
+
+			return returnedBalls;
 		}
 
 		public ShotResultStatus Collision (Match match, EventData ballRecord)

@@ -22,6 +22,7 @@ namespace Drarorel.Multiplayer.Rules
 			match.CueCushionCollisionCount = 0;
 			match.TurnResult = new RulesResult ();
 			match.Players [match.OnTurn].BallSunkCount = 0;
+			match.Players [match.OnTurn].PlayedBallType = match.Players [match.OnTurn].BallType;
 	
 			// Turn count only rises on a fresh visit; while the player keeps pocketing in a row
 			// the same turn continues.
@@ -102,7 +103,7 @@ namespace Drarorel.Multiplayer.Rules
 		public static bool AllPlayersBallsPocketed_8Ball (this Match match, int playerIndex)
 		{
 			for (int j = 0; j < match.Balls.Length; j++) {				
-				if (match.Balls [j].Type == match.Players [playerIndex].BallType && match.Balls [j].State == BallStates.OnTable) {
+				if (match.Balls [j].Type == match.Players [playerIndex].BallType && match.Balls [j].State == BallState.Live) {
 					return false;
 				}
 			}

@@ -11,6 +11,11 @@ namespace Drarorel.Multiplayer.Rules
 		{
 		}
 
+		public RulesResult (ShotResultStatus status)
+		{
+			Status = status;
+		}
+
 		public ShotResultState State {
 			get { return state; }
 		}

@@ -25,7 +25,24 @@ namespace Drarorel.Multiplayer.Simulation
 
 		Stripe,
 
-		Black
+		Black,
+
+		/// <summary>
+		/// Every object ball, as a query of the AI.
+		/// </summary>
+		Active,
+
+		Fake,
+
+		Unknown = None,
+
+		White = Cue,
+
+		Red = Solid,
+
+		Brown = Stripe,
+
+		BT_BALL_EIGHT = Black
 
 	}
 

@@ -35,6 +35,12 @@ namespace Drarorel.Multiplayer.Simulation
 
 		Pocketed,
 
+		Normal = Live,
+
+		OnTable = Live,
+
+		Potted = Pocketed,
+
 	}
 
 
@@ -261,6 +267,28 @@ namespace Drarorel.Multiplayer.Simulation
 		/// </summary>
 
 		CushionCollision,
+
+		BallPocketed = PocketCollision,
+
+		Pocketed = PocketCollision,
+
+		PocketCollisionOccured = PocketCollision,
+
+		BALL_POCKETED = PocketCollision,
+
+		POCKET = PocketCollision,
+
+		BallHit = BallCollision,
+
+		BallCollisionOccured = BallCollision,
+
+		COLLISION = BallCollision,
+
+		BallCushionHit = CushionCollision,
+
+		CussionCollisionOccured = CushionCollision,
+
+		LIMITCOL = CushionCollision,
 
 	}
 

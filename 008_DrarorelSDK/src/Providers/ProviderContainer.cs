@@ -7,7 +7,7 @@ using Drarorel.Runtime;
 using Drarorel.Runtime.Models;
 using Drarorel.Runtime.Providers;
 using Drarorel.Providers.Models;
-using Models = Drarorel.Multiplayer.Providers.Models;
+using MpModels = Drarorel.Multiplayer.Providers.Models;
 using MultiplayerUsers = Drarorel.Multiplayer.Users;
 
 #endregion
@@ -122,19 +122,19 @@ namespace Drarorel.SDK.Providers
         /// </summary>
         /// <param name="t">The store provider type.</param>
         /// <returns>The store provider instance, or <see langword="null"/> if no provider of the specified type was found.</returns>
-        public static Models.IStoreProvider GetStore(Models.StoreProviderImplementationTypes t = Models.StoreProviderImplementationTypes.Native)
+        public static MpModels.IStoreProvider GetStore(MpModels.StoreProviderImplementationTypes t = MpModels.StoreProviderImplementationTypes.Native)
         {
-            Models.IStoreProvider provider = null;
+            MpModels.IStoreProvider provider = null;
             // Every enum value other than the two handled here returns null.
             switch (t)
             {
-                case Models.StoreProviderImplementationTypes.Native:
+                case MpModels.StoreProviderImplementationTypes.Native:
                     // Native looks up the general store interface, while Prime31 asks only for its
                     // own derived interface.
-                    provider = ContainerProvider.Providers.TryGet<Models.IStoreProvider>();
+                    provider = ContainerProvider.Providers.TryGet<MpModels.IStoreProvider>();
                     break;
-                case Models.StoreProviderImplementationTypes.Prime31:
-                    provider = ContainerProvider.Providers.TryGet<Models.IPrime31StoreProvider>();
+                case MpModels.StoreProviderImplementationTypes.Prime31:
+                    provider = ContainerProvider.Providers.TryGet<MpModels.IPrime31StoreProvider>();
                     break;
             }
             return provider;
@@ -144,9 +144,9 @@ namespace Drarorel.SDK.Providers
         /// Gets the text provider instance.
         /// </summary>
         /// <returns>The text provider instance.</returns>
-        public static Models.ITextProvider GetText()
+        public static MpModels.ITextProvider GetText()
         {
-            Models.ITextProvider provider = ContainerProvider.Providers.TryGet<Models.ITextProvider>();
+            MpModels.ITextProvider provider = ContainerProvider.Providers.TryGet<MpModels.ITextProvider>();
             return provider;
         }
 
@@ -154,9 +154,9 @@ namespace Drarorel.SDK.Providers
         /// Gets the resources provider instance.
         /// </summary>
         /// <returns>The resources provider instance.</returns>
-        public static Models.IResourcesProvider GetResources()
+        public static MpModels.IResourcesProvider GetResources()
         {
-            Models.IResourcesProvider provider = ContainerProvider.Providers.TryGet<Models.IResourcesProvider>();
+            MpModels.IResourcesProvider provider = ContainerProvider.Providers.TryGet<MpModels.IResourcesProvider>();
             return provider;
         }
 
@@ -165,17 +165,17 @@ namespace Drarorel.SDK.Providers
         /// </summary>
         /// <param name="network">The social network of the provider to create.</param>
         /// <returns>Gets a social provider instance of the specified <see cref="MultiplayerUsers.NetworkType"/>.</returns>
-        public static Models.ISocialProvider GetSocial(MultiplayerUsers.NetworkType network = MultiplayerUsers.NetworkType.Facebook)
+        public static MpModels.ISocialProvider GetSocial(MultiplayerUsers.NetworkType network = MultiplayerUsers.NetworkType.Facebook)
         {
-            Models.ISocialProvider provider = null;
+            MpModels.ISocialProvider provider = null;
             // Only Facebook and Google are mapped; any other network type returns null.
             switch (network)
             {
                 case MultiplayerUsers.NetworkType.Facebook:
-                    provider = ContainerProvider.Providers.TryGet<Models.IFacebookSocialProvider>();
+                    provider = ContainerProvider.Providers.TryGet<MpModels.IFacebookSocialProvider>();
                     break;
                 case MultiplayerUsers.NetworkType.Google:
-                    provider = ContainerProvider.Providers.TryGet<Models.IGoogleSocialProvider>();
+                    provider = ContainerProvider.Providers.TryGet<MpModels.IGoogleSocialProvider>();
                     break;
             }
             return provider;
@@ -196,17 +196,17 @@ namespace Drarorel.SDK.Providers
         /// </summary>
         /// <param name="t">The ads provider type.</param>
         /// <returns>The ads provider instance, or <see langword="null"/> if no provider of the specified type was found.</returns>
-        public static Models.IAdsProvider GetAds(Models.AdsProviderImplementationTypes t)
+        public static MpModels.IAdsProvider GetAds(MpModels.AdsProviderImplementationTypes t)
         {
-            Models.IAdsProvider provider = null;
+            MpModels.IAdsProvider provider = null;
             // Both ad types resolve through their own interfaces; an unlisted type returns null.
             switch (t)
             {
-                case Models.AdsProviderImplementationTypes.Fyber:
-                    provider = ContainerProvider.Providers.TryGet<Models.IFyberAdsProvider>();
+                case MpModels.AdsProviderImplementationTypes.Fyber:
+                    provider = ContainerProvider.Providers.TryGet<MpModels.IFyberAdsProvider>();
                     break;
-                case Models.AdsProviderImplementationTypes.Trialpay:
-                    provider = ContainerProvider.Providers.TryGet<Models.ITrialpayAdsProvider>();
+                case MpModels.AdsProviderImplementationTypes.Trialpay:
+                    provider = ContainerProvider.Providers.TryGet<MpModels.ITrialpayAdsProvider>();
                     break;
             }
             return provider;

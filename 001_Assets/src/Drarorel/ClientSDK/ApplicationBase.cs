@@ -44,6 +44,7 @@ namespace Drarorel.ClientSDK
     using UnityEngine.Events;
     using UnityEngine.UI;
     using Drarorel.ClientSDK.SocialNetworking;
+    using Drarorel.SDK.UI;
 
     #endregion
 

@@ -1,4 +1,5 @@
 namespace Drarorel.Context.Game {
+    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
     using Drarorel.Collections;
     using Drarorel.Diagnostics;
     using Drarorel.Principal;
@@ -41,6 +42,11 @@ namespace Drarorel.Context.Game {
             
             // The event consumer's timer starts 1000 ms later than its own interval.
             ContextContainer.Register(this.eventConsumer, 1000);
+        }
+
+        public bool TimerEnabled
+        {
+            get { return true; }
         }
 
         public abstract int TimerIntervalMilis { get; }

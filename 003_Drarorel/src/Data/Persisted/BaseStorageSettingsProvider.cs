@@ -29,6 +29,10 @@ namespace Drarorel.Data.Persisted {
             get { return "StorageSettingsProvider"; }
         }
 
+        public bool TimerEnabled {
+            get { return true; }
+        }
+
         public int TimerIntervalMilis {
             get { return 1000; }
         }

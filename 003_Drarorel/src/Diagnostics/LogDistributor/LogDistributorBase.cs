@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Drarorel.Diagnostics.LogDistributor
 {
+  using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
   /// <summary>
   /// Every instance registers itself in a static list so that application lifecycle events reach
   /// all distributors. Instances are never removed.

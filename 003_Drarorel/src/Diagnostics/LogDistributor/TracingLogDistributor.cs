@@ -18,6 +18,7 @@ using Drarorel.Net.Handlers;
 
 namespace Drarorel.Diagnostics.LogDistributor
 {
+  using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
   /// <summary>
   /// Sends queued trace events to the tracing service in batches of up to 5. It only runs while a
   /// game context exists, the application is Running and the service is Connected.
@@ -50,7 +51,7 @@ namespace Drarorel.Diagnostics.LogDistributor
           }
           using (ITraceService traceService = ServiceProvider.Get<ITraceService>(null))
           {
-            traceService.SetExecutionMode(useLastGood: true);
+            traceService.SetExecutionMode(true);
 
             // The loop leaves after any failed send, so the service and its connection state are
             // fetched again after the 2 s wait.

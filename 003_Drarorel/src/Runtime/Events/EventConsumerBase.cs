@@ -39,6 +39,11 @@ namespace Drarorel.Runtime.Events
 			get { return "EventConsumer"; }
 		}
 
+		public bool TimerEnabled
+		{
+			get { return true; }
+		}
+
 		public int TimerIntervalMilis
 		{
 			get { return 500; }

@@ -27,7 +27,7 @@ namespace Drarorel.Runtime.Model
 			var instanceLocator = new InstanceLocator();
 			ContainerProvider.Register<IInstanceLocator>(instanceLocator);
 			ContainerProvider.Register<IEventLocator>(new EventLocator());
-			ContainerProvider.Register<IServiceLocator>(new ServiceLocator());
+			ContainerProvider.Register<IServiceLocator>(new Services.ServiceLocator());
 
 			instanceLocator.Register<TextBuilder>(LocatorMode.Pooling, () => new TextBuilder(), s => s.Reset());
 			instanceLocator.Register<IVersionInfo>(LocatorMode.Default, () => new DefaultVersionInfo(), null);

@@ -25,6 +25,9 @@ namespace Drarorel.Runtime.Services
         /// <summary>
         /// Instances of a registered service are pooled by default.
         /// </summary>
+        public ServiceLocatorContext(string name) : this(name, 0) {
+        }
+
         public ServiceLocatorContext(string name, short code) : base(LocatorMode.Pooling, null, null) {
             this.genericArguments = new SyncTable<string, Type>();
             this.name = name;

@@ -190,7 +190,7 @@ namespace Drarorel.Serialization.Json
 			}
 		}
 
-		public override void WriteCollectionString(string name, Collection<string> values)
+		public override void WriteCollectionString(string name, ReadOnlyCollection<string> values)
 		{
 			if (this.includeNull || values != null)
 			{
@@ -199,7 +199,7 @@ namespace Drarorel.Serialization.Json
 			}
 		}
 
-		public override void WriteCollection<T>(string name, Collection<T> values)
+		public override void WriteCollection<T>(string name, ReadOnlyCollection<T> values)
 		{
 			if (this.includeNull || values != null)
 			{
@@ -208,7 +208,7 @@ namespace Drarorel.Serialization.Json
 			}
 		}
 
-		public override void WriteCollectionInt16(string name, Collection<Int16> values)
+		public override void WriteCollectionInt16(string name, ReadOnlyCollection<Int16> values)
 		{
 			if (this.includeNull || values != null)
 			{
@@ -217,7 +217,7 @@ namespace Drarorel.Serialization.Json
 			}
 		}
 
-		public override void WriteCollectionInt32(string name, Collection<Int32> values)
+		public override void WriteCollectionInt32(string name, ReadOnlyCollection<Int32> values)
 		{
 			if (this.includeNull || values != null)
 			{
@@ -226,7 +226,7 @@ namespace Drarorel.Serialization.Json
 			}
 		}
 
-		public override void WriteCollectionInt64(string name, Collection<Int64> values)
+		public override void WriteCollectionInt64(string name, ReadOnlyCollection<Int64> values)
 		{
 			if (this.includeNull || values != null)
 			{
@@ -366,7 +366,7 @@ namespace Drarorel.Serialization.Json
 			// A zero enum value counts as null. With "enumAsString" the name is written with a "~"
 			// prefix, for example "~Red". Otherwise the enum's type code sends it to the writer
 			// for its underlying integer type.
-			if (this.includeNull || value.ToInt32(NumberFormatInfo.InvariantInfo) != 0)
+			if (this.includeNull || ((IConvertible)value).ToInt32(NumberFormatInfo.InvariantInfo) != 0)
 			{
 				this.WriteProperty(name);
 				if (this.Param_Contains("enumAsString"))

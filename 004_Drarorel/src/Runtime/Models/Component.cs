@@ -1,7 +1,6 @@
 using System;
 
 using Drarorel.Collections;
-using Drarorel.Synchronization;
 
 namespace Drarorel.Runtime.Models
 {

@@ -1,6 +1,5 @@
 using Drarorel.Diagnostics;
 using Drarorel.Collections;
-using Drarorel.Synchronization;
 using System;
 using System.Collections.Generic;
 using Drarorel.Runtime;

@@ -1,11 +1,9 @@
 using System;
 using Drarorel.Collections;
-using Drarorel.Content;
 using Drarorel.Diagnostics;
 using Drarorel.Net;
 using Drarorel.Principal;
 using Drarorel.Providers;
-using Drarorel.Runtime.Installations;
 using Drarorel.Utilities;
 
 namespace Drarorel.Runtime.Models {
@@ -13,7 +11,7 @@ namespace Drarorel.Runtime.Models {
     /// Locator entry for one provider, holding the lookup types it is filed under and the settings
     /// passed to Init.
     /// </summary>
-    public class ProviderLocatorContext : LocatorContext<IProvider>, IProviderLocatorContext {
+    public class ProviderLocatorContext : LocatorContext<IProvider> {
         public Type providerType = null;
 		public CustomTable localSettings = null;
         public string section = null;       //name of provider settings section which can be find in main configuration sections

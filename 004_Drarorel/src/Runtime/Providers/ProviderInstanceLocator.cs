@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Drarorel.Collections;
-using Drarorel.Content;
 using Drarorel.Diagnostics;
 using Drarorel.Net;
 using Drarorel.Principal;

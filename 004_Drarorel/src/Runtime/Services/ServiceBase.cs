@@ -117,6 +117,27 @@ public abstract class ServiceBase : Poolable, IService {
 	/// <summary>
 	/// Service specific server selector.
 	/// </summary>
+	/// <summary>
+	/// The asynchronous-call slots of IService are not supported by this base; any access throws.
+	/// </summary>
+	public AsyncCallback AsyncCallback
+	{
+		get { throw ExceptionUtil.CreateNotSupported(this); }
+		set { throw ExceptionUtil.CreateNotSupported(this); }
+	}
+
+	public AsyncState AsyncState
+	{
+		get { throw ExceptionUtil.CreateNotSupported(this); }
+		set { throw ExceptionUtil.CreateNotSupported(this); }
+	}
+
+	public Func<IAsyncResult, Object> AsyncEndCallback
+	{
+		get { throw ExceptionUtil.CreateNotSupported(this); }
+		set { throw ExceptionUtil.CreateNotSupported(this); }
+	}
+
 	public Func<IService, IServer> ServerSelector {
 		get { return serverSelector; }
 		set { serverSelector = value; }

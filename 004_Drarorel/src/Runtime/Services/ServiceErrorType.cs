@@ -38,6 +38,31 @@ namespace Drarorel.Runtime.Services {
         Deserialize                             = 0x82,
         RequestFail                             = 0x83,
 
+        // Further client-side and session error kinds, numbered from the next free value.
+        Unknown                                 = 0x84,
+        GenericError                            = 0x85,
+        Timeout                                 = 0x86,
+        ConnectionLost                          = 0x87,
+        InvalidState                            = 0x88,
+        MissingEndPoint                         = 0x89,
+        ResponseParseError                      = 0x8A,
+        Assertion                               = 0x8B,
+        ErrorCommunication                      = 0x8C,
+        ErrorTimeout                            = 0x8D,
+        ApiObsolete                             = 0x8E,
+        OperationFailure                        = 0x8F,
+        SessionReleased                         = 0x90,
+        ServerError                             = 0x91,
+        ServerFatalError                        = 0x92,
+        ClientFatalEror                         = 0x93,
+        LoggedOut                               = 0x94,
+        RemoteOffline                           = 0x95,
+        RestoreAttempt                          = 0x96,
+        ResetStateError                         = 0x97,
+        TokenExpired                            = 0x98,
+        UnexpectedError                         = 0x99,
+        Cancelled                               = 0x9A,
+
 
     }
 }

@@ -6,7 +6,6 @@ using Drarorel.Collections;
 using Drarorel.Threading;
 using Drarorel.Utilities;
 using Drarorel.Diagnostics;
-using Binder = Drarorel.Serialization.Binder;
 
 namespace Drarorel.Runtime.Tasks {
 #region ASYNCSERVICETASK

@@ -16,7 +16,14 @@ namespace Drarorel.Data.Lobby
         None = 0,
 
         ManagerNotFound = 1,
-        RequestInProgress = 2
+        RequestInProgress = 2,
+
+        /// <summary>
+        /// The names the game reads: Ok is an accepted request, TooManyActiveLobbies a join refused
+        /// because another one is still running.
+        /// </summary>
+        Ok = None,
+        TooManyActiveLobbies = RequestInProgress
     }
 
     public interface ILobbyManager : IContext

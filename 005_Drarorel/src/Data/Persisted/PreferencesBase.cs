@@ -1,6 +1,5 @@
 using Drarorel.Collections;
 using Drarorel.Context;
-using Drarorel.Data.Settings;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Net;
 using Drarorel.Utilities;

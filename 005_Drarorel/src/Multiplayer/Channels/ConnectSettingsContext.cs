@@ -3,6 +3,7 @@ using Drarorel.Serialization;
 using Drarorel.Principal;
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Users;
+using PlatformType = Drarorel.Multiplayer.Users.PlatformType;
 
 namespace Drarorel.Multiplayer.Channels
 {

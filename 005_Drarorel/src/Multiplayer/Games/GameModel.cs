@@ -4,7 +4,6 @@ using Drarorel.Principal;
 using Drarorel.Multiplayer.Servers;
 using Drarorel.Data;
 using System;
-using Drarorel.Entities;
 using Drarorel.Tracing;
 using Drarorel.Utilities;
 

@@ -14,7 +14,12 @@ namespace Drarorel.Multiplayer.Lobbies
 
         Expired = 2,
 
-        Moved = 3
+        Moved = 3,
+
+        /// <summary>
+        /// The join found a room server: the same event as Joined, under the name the game reads.
+        /// </summary>
+        FoundServer = Joined
     }
 
 }

@@ -15,6 +15,7 @@ using Drarorel.Utilities;
 using Drarorel.SDK.Providers;
 using Drarorel.Providers;
 using Drarorel.Principal;
+using PlatformType = Drarorel.Principal.PlatformType;
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Multiplayer.Users.Events;

@@ -10,6 +10,14 @@ namespace Drarorel.Multiplayer.Rooms {
 		Persistent = 1,
 		RestorePoint = 2,
 		ReplayStep = 4,
-		Invite = 8
+		Invite = 8,
+		/// <summary>
+		/// A reliable message is kept by the room (Persistent); an unreliable one is not (Temporary).
+		/// SendOutOfOrder lets a message go while another send is in flight.
+		/// </summary>
+		None = Temporary,
+		Reliable = Persistent,
+		Unreliable = Temporary,
+		SendOutOfOrder = 16
 	}
 }

@@ -1,6 +1,5 @@
 using Drarorel.Collections;
 using Drarorel.Diagnostics;
-using Drarorel.Multiplayer.Public.Rooms;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Net;
 using Drarorel.Runtime;

@@ -1,9 +1,7 @@
 using Drarorel.Collections;
-using Drarorel.Multiplayer.IEntities;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Principal;
 using Drarorel.Serialization;
-using Drarorel.Serialization.Converters;
 using System;
 
 namespace Drarorel.Multiplayer.Rooms

@@ -8,6 +8,11 @@ namespace Drarorel.Multiplayer.Rooms {
 		Spectator = 1,
 		Player = 2,
 		Manager = 3,
-		Computer = 4
+		Computer = 4,
+		/// <summary>
+		/// A player joining normally plays; Disconnecter is the role of a user who left.
+		/// </summary>
+		Normal = Player,
+		Disconnecter = 5
 	}
 }

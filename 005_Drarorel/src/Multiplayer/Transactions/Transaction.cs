@@ -1,7 +1,5 @@
 using Drarorel.Collections;
-using Drarorel.Multiplayer.IEntities;
 using Drarorel.Serialization;
-using Drarorel.Serialization.Converters;
 using Drarorel.Utilities;
 using System;
 

@@ -1,9 +1,7 @@
 using Drarorel.Collections;
-using Drarorel.Events;
 using Drarorel.Net;
 using Drarorel.Runtime;
 using Drarorel.Serialization;
-using Drarorel.Services;
 using Drarorel.Utilities;
 using System;
 

@@ -9,6 +9,9 @@ namespace Drarorel.Multiplayer.Users {
 		Email,
 		Custom,
 		Facebook = 6,
-		Apple, Google
+		Apple, Google,
+		None = Unknown,
+		FACEBOOK = Facebook,
+		GooglePlus = Google
 	}
 }

@@ -7,7 +7,6 @@ using Drarorel.Collections;
 using Drarorel.Data;
 using Drarorel.Diagnostics;
 using Drarorel.Principal;
-using Drarorel.Interaction;
 using Drarorel.Multiplayer;
 using Drarorel.Serialization;
 

@@ -1,5 +1,4 @@
 using Drarorel;
-using Drarorel.Resources;
 
 using Drarorel.Multiplayer;
 

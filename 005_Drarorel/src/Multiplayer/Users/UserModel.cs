@@ -2,11 +2,8 @@ using System;
 using System.Xml.Serialization;
 using Drarorel.Context;
 using Drarorel.Context.Game;
-using Drarorel.Exceptions;
-using Drarorel.Framework.Context.Game;
 using Drarorel.Multiplayer.Channels.Services;
 using Drarorel.Multiplayer.Rooms;
-using Drarorel.Multiplayer.UI.AchievementList;
 using Drarorel.Rooms;
 using Drarorel.Runtime;
 using Drarorel.Runtime.Services;
@@ -158,7 +155,7 @@ namespace Drarorel.Multiplayer.Users
 		#region Platforms
 
 
-		public UserPlatform GetPlatform(Principal.PlatformType platform) {
+		public UserPlatform GetPlatform(PlatformType platform) {
 			if (this.platforms == null)
 				return null;
 

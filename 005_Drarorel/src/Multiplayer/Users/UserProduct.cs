@@ -1,9 +1,7 @@
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Games;
-using Drarorel.Multiplayer.IEntities;
 using Drarorel.Runtime;
 using Drarorel.Serialization;
-using Drarorel.Serialization.Converters;
 using Drarorel.Utilities;
 using System;
 

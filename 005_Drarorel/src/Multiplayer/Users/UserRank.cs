@@ -1,7 +1,6 @@
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Games;
 using Drarorel.Serialization;
-using Drarorel.Services.Client;
 using System;
 
 namespace Drarorel.Multiplayer.Users

@@ -1,10 +1,7 @@
 using Drarorel.Collections;
-using Drarorel.Configuration;
 using Drarorel.Principal;
 using Drarorel.Runtime;
-using Drarorel.Security;
 using Drarorel.Serialization;
-using Drarorel.Services;
 using Drarorel.Utilities;
 using System;
 using System.Diagnostics.CodeAnalysis;

@@ -1,5 +1,4 @@
 using Drarorel.Collections;
-using Drarorel.Multiplayer.IEntities;
 using Drarorel.Serialization;
 using System;
 

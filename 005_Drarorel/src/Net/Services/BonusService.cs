@@ -1,7 +1,7 @@
+using Drarorel.Collections;
 using Drarorel.Multiplayer.Bonus;
 using Drarorel.Multiplayer.Bonus.Results;
 using Drarorel.Multiplayer.Bonus.Services;
-using Drarorel.Options;
 using Drarorel.Runtime.Services;
 
 namespace Drarorel.Net.Services

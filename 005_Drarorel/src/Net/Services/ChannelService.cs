@@ -4,11 +4,14 @@ using Drarorel.Multiplayer.Channels;
 using Drarorel.Multiplayer.Channels.Results;
 using Drarorel.Multiplayer.Channels.Services;
 using Drarorel.Multiplayer.Users;
+using PlatformType = Drarorel.Multiplayer.Users.PlatformType;
 using Drarorel.Principal;
 using Drarorel.Runtime.Services;
 
 namespace Drarorel.Net.Services
 {
+    // The global State enum (ball motion) would hide the user state.
+    using State = Drarorel.Multiplayer.Users.State;
 	/// <summary>
 	/// Client wrapper for the "Channel" calls; the argument order in each call must match what the
 	/// server expects.

@@ -1,7 +1,6 @@
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Friends;
 using Drarorel.Multiplayer.Friends.Services;
-using Drarorel.Options;
 using Drarorel.Principal;
 using Drarorel.Runtime.Services;
 

@@ -1,7 +1,6 @@
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Lobbies;
 using Drarorel.Multiplayer.Lobbies.Services;
-using Drarorel.Options;
 using Drarorel.Runtime.Services;
 
 namespace Drarorel.Net.Services

@@ -2,7 +2,6 @@ using Drarorel.Collections;
 using Drarorel.Multiplayer.Products.Results;
 using Drarorel.Multiplayer.Products.Services;
 using Drarorel.Multiplayer.Users;
-using Drarorel.Options;
 using Drarorel.Runtime.Services;
 
 namespace Drarorel.Net.Services
@@ -63,6 +62,18 @@ namespace Drarorel.Net.Services
             // Nothing comes back on success; completion is reported only through the handler, if
             // one is given.
             Invoke<NullObject>("Product.Sell", completionHandler, id, deal, props);
+        }
+
+        /// <summary>
+        /// Sends a batch of changes to owned products in one call.
+        /// </summary>
+        /// <param name="changes">Product changes</param>
+        /// <param name="props">Properties</param>
+        /// <param name="completionHandler">Asynchronous completion handler</param>
+        public void SetChanges<T>(Collection<T> changes, CustomTable props, CompletionHandler<NullObject> completionHandler = null)
+            where T : UserProductChange, new()
+        {
+            Invoke<NullObject>("Product.SetChanges", completionHandler, changes, props);
         }
 
         /// <summary>

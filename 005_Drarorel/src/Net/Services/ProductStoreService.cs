@@ -2,7 +2,6 @@ using Drarorel.Collections;
 using Drarorel.Multiplayer.Payments;
 using Drarorel.Multiplayer.Payments.Results;
 using Drarorel.Multiplayer.Payments.Services;
-using Drarorel.Options;
 using Drarorel.Runtime.Services;
 
 namespace Drarorel.Net.Services

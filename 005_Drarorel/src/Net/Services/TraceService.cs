@@ -1,5 +1,4 @@
 using Drarorel.Collections;
-using Drarorel.Options;
 using Drarorel.Principal;
 using Drarorel.Runtime.Services;
 using Drarorel.Tracing;

@@ -3,7 +3,6 @@ using Drarorel.Multiplayer.Rooms;
 using Drarorel.Multiplayer.Rooms.Services;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Net.Services;
-using Drarorel.Options;
 using Drarorel.Principal;
 using Drarorel.Results;
 using Drarorel.Runtime.Services;

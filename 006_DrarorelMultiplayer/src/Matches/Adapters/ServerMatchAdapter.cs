@@ -1,15 +1,11 @@
 using System;
-using Drarorel.Client;
 using Drarorel.Multiplayer.Rooms;
 using Drarorel.Multiplayer.Rooms.Messages;
-using Drarorel.Multiplayer.RuleObjects;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Multiplayer.Matches;
-using Drarorel.Geometry.Client;
 using Drarorel.Collections;
 using Drarorel.Multiplayer;
 using Drarorel.Physics;
-using Drarorel.Debug;
 
 namespace Drarorel.Multiplayer.Matches.Adapters
 {

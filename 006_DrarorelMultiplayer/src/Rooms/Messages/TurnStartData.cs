@@ -1,6 +1,5 @@
 using System;
 using Drarorel.Serialization;
-using Drarorel.Multiplayer.Scoring;
 
 namespace Drarorel.Multiplayer.Rooms.Messages
 {

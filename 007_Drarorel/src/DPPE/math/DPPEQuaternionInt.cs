@@ -15,7 +15,7 @@ namespace Drarorel.DPPE.math
         /// <summary>
         /// Creates a new quaternion associated with a rotation about an axis.
         /// </summary>
-        /// <param name="angle">Angle in degrees.</param>
+        /// <param name="angle">Angle in thousandths of a degree.</param>
         public static DPPEQuaternionInt AngleAxis(int angle, Vector3Int axis)
         {
             var result = new DPPEQuaternionInt();
@@ -156,9 +156,9 @@ namespace Drarorel.DPPE.math
         }
         
         /// <summary>
-        /// Expects the axis at scale 1000 and the angle in degrees. The half-angle drops the
-        /// remainder for odd angles. For example, angle 90 with axis (0, 0, 1000) gives z =
-        /// sin45·1000 and w = cos45·1000, each about 707.
+        /// Expects the axis at scale 1000 and the angle in thousandths of a degree. The half-angle
+        /// drops the remainder for odd angles. For example, angle 90000 with axis (0, 0, 1000)
+        /// gives z = sin45·1000 and w = cos45·1000, each about 707.
         /// </summary>
         public void FromEuler(int ax, int ay, int az, int angle)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Drarorel.DPPE.actors;
 using Drarorel.DPPE.scene;
 using Drarorel.DPPE.math;
 using Drarorel.DPPE.collisions;
@@ -12,8 +11,8 @@ using Drarorel.Physics.Framework.World;
 using Drarorel.Physics.Framework.Simulation;
 using GPhysics.Abs.Scene;
 using Drarorel.Multiplayer.Rooms.Messages;
-using Drarorel.Game.Sports.Eight.Logic;
 using Drarorel.Physics.Framework.Impl;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 
 namespace Drarorel.Physics.DPPE
 {

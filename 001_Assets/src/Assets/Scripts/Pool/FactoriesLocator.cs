@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.View;
-using Assets.Scripts.Common.Views.Notifications;
 
 namespace Assets.Scripts.Pool {
   public class FactoriesLocator {

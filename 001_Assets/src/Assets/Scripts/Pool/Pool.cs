@@ -1,10 +1,4 @@
-using Assets.Scripts.Common.Services;
-using Assets.Scripts.Pool.GameModes;
 using System;
-using Assets.Scripts.Common.Services.AssetManaging;
-using Assets.Scripts.Common.Views.Notifications;
-using Assets.Scripts.Common.Events.Observer;
-using Assets.Scripts.Pool.Views.Notifications;
 
 namespace Assets.Scripts.Pool {
   /// <summary>
@@ -20,6 +14,10 @@ namespace Assets.Scripts.Pool {
     public static PoolDefs Defs = new PoolDefs();
     public static PoolUIManager UI = new PoolUIManager();
     public static SfxManager Sfx;
+    /// <summary>
+    /// Runs the game's commands one at a time, in the order they are added.
+    /// </summary>
+    public static CommandQueue CmdQueue = new CommandQueue();
     /// <summary>
     /// Assets and Observer are not stored here but forwarded to CommonLocator on every read.
     /// </summary>

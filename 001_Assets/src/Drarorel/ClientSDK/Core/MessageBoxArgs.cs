@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Drarorel.ClientSDK.Core
+namespace Drarorel.SDK.UI
 {
     /// <summary>
     /// Describes a message box: severity, a text key with replacement tokens, buttons and a hint
@@ -12,7 +12,7 @@ namespace Drarorel.ClientSDK.Core
         /// <summary>
         /// The caller's array is stored as is, so later changes to it show here.
         /// </summary>
-        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint)
+        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint = false)
         {
             Severity = severity;
             MessageKey = messageKey;
@@ -24,16 +24,17 @@ namespace Drarorel.ClientSDK.Core
         /// <summary>
         /// A null button still yields a one-element array holding null.
         /// </summary>
-        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button button, bool supportHint)
+        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens = null, Button confirmButton = null, bool supportHint = false, bool isPreventive = false)
         {
             Severity = severity;
             MessageKey = messageKey;
             MessageLocalTokens = messageLocalTokens;
-            Buttons = new Button[] {button};
+            Buttons = new Button[] {confirmButton};
             SupportHint = supportHint;
+            IsPreventive = isPreventive;
         }
 
-        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button button1, Button button2, bool supportHint)
+        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button button1, Button button2, bool supportHint = false)
         {
             Severity = severity;
             MessageKey = messageKey;
@@ -46,7 +47,9 @@ namespace Drarorel.ClientSDK.Core
         {
             Information,
             Warning,
-            Error
+            Error,
+            None,
+            Info
         }
 
         /// <summary>
@@ -54,7 +57,7 @@ namespace Drarorel.ClientSDK.Core
         /// </summary>
         public class Button
         {
-            public Button(string textKey, Action done)
+            public Button(string textKey, Action done = null)
             {
                 TextKey = textKey;
                 Done = done;
@@ -72,5 +75,6 @@ namespace Drarorel.ClientSDK.Core
         /// </summary>
         public Button[] Buttons;
         public bool SupportHint { get; private set; }
+        public bool IsPreventive { get; private set; }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Pool.Controller.AI.Social;
-using Assets.Scripts.Pool.Pool.Model;
+using Assets.Scripts.Pool;
 using Drarorel.DPPE.colliders;
 using Drarorel.DPPE.scene;
 using Drarorel.Multiplayer.Simulation;
@@ -56,7 +56,7 @@ namespace Drarorel.DPPE.ai
 		        }
 		    }
 		
-		    allPockets = AIEnviromentFactory.PoketsFor(Match.GameType);
+		    allPockets = AIEnviromentFactory.PoketsFor(Pool.Model.Match.GameType);
 		
 		    selector = new AIShotSelector(profile);
 			

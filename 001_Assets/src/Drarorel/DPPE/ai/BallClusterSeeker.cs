@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Pool.Pool.Model;
 using Drarorel.DPPE.colliders;
 using Drarorel.DPPE.math;
 using Drarorel.DPPE.scene;

@@ -6,18 +6,14 @@ using System.Threading;
 using Drarorel.Collections;
 
 using Drarorel.Context;
-using Drarorel.Context.Core;
 using Drarorel.Context.Game;
 
 using Drarorel.Diagnostics;
 using Drarorel.Diagnostics.Configuration;
 
-using Drarorel.ExtensionMethods;
 
 using Drarorel.Net;
 using Drarorel.Net.Http;
-using Drarorel.Net.Security;
-using Drarorel.Net.Security.Filters;
 
 using Drarorel.Utilities;
 
@@ -30,8 +26,6 @@ using Drarorel.Threading;
 
 using Drarorel.Runtime.Services;
 
-using Drarorel.Framework.Core.Events;
-using Drarorel.Framework.Core.SubSystems.Net.Http;
 
 using Poolable = Drarorel.Runtime.Poolable;
 

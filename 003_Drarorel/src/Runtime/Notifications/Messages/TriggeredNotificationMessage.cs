@@ -1,4 +1,3 @@
-using Drarorel.Runtime.Messages;
 using Drarorel.Serialization;
 
 namespace Drarorel.Runtime.Notifications.Messages

@@ -1,7 +1,6 @@
 using System;
 using Drarorel.Serialization;
 using Drarorel.Providers.Models;
-using Drarorel.Utility;
 using Drarorel.Runtime;
 using Drarorel.Runtime.Providers;
 using Drarorel.Runtime.Tasks;
@@ -12,6 +11,7 @@ using Drarorel.Context;
 
 namespace Drarorel.Core.Runtime.Tasks
 {
+	using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 	internal class ReportOpenedPushNotificationTask : AsyncServiceTask
 	{
 		private int noProviderCtr;

@@ -1,6 +1,5 @@
 using Drarorel;
 using Drarorel.Net;
-using Drarorel.Multiplayer.Results;
 using Drarorel.Serialization;
 using Drarorel.Collections;
 

@@ -4,11 +4,14 @@ using Drarorel.Runtime.Services;
 using Drarorel.Serialization;
 using System;
 using Drarorel.Multiplayer.Users;
+using PlatformType = Drarorel.Multiplayer.Users.PlatformType;
 using Drarorel.Multiplayer.Channels.Results;
 using Drarorel.Principal;
 
 namespace Drarorel.Multiplayer.Channels.Services
 {
+    // The global State enum (ball motion) would hide the user state.
+    using State = Drarorel.Multiplayer.Users.State;
     /// <summary>
     /// Channel operations: connecting, presence state, listeners, messages, notifications and push
     /// tokens.

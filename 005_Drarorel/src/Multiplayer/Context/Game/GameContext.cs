@@ -30,6 +30,7 @@ using Drarorel.Multiplayer.Runtime.Events.Notifications;
 using Drarorel.Multiplayer.Servers.Events;
 using Drarorel.Multiplayer.Tracing.Events;
 using Drarorel.Multiplayer.Users;
+using PlatformType = Drarorel.Multiplayer.Users.PlatformType;
 using Drarorel.Multiplayer.Users.Events;
 using Drarorel.Net;
 using Drarorel.Net.Servers;

@@ -2,7 +2,6 @@ using System;
 
 using Drarorel;
 using Drarorel.Principal;
-using Drarorel.Reporting;
 using Drarorel.Serialization;
 
 using Drarorel.Multiplayer;

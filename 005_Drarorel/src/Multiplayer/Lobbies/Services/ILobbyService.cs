@@ -57,7 +57,12 @@ namespace Drarorel.Multiplayer.Lobbies.Services
         /// Send a RoomInviteEvent if found opponent. Request must contains a 'roomID'.
         /// </summary>
         [Description("Send a RoomInviteEvent if found opponent. Request must contains a 'roomID'.")]
-        IamManager = 128
+        IamManager = 128,
+
+        /// <summary>
+        /// Join for a room on a dedicated (server-hosted) room.
+        /// </summary>
+        Dedicated = 16
     }
 
 }

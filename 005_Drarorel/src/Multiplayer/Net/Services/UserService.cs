@@ -2,8 +2,6 @@ using System;
 using Drarorel.Multiplayer.Channels;
 using Drarorel.Multiplayer.Channels.Results;
 using Drarorel.Multiplayer.Locations;
-using Drarorel.Multiplayer.Platform;
-using Drarorel.Multiplayer.Platform.Services;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Multiplayer.Users.Services;
 using Drarorel.Net.Services;

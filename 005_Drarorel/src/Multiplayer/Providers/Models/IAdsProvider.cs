@@ -27,6 +27,7 @@ namespace Drarorel.Multiplayer.Providers.Models {
 	public enum AdsProviderImplementationTypes {
 		Fyber = 1,
 		Trialpay = 2,
+		Unity = 3,
 	}
 	public enum AdsResult {
 		None, Completed, Skipped, Failed, Blocked

@@ -8,7 +8,14 @@ namespace Drarorel.Multiplayer.Providers.Models {
 	/// </summary>
 	public enum StoreProviderImplementationTypes {
 		Default,
-		Prime31
+		Prime31,
+		/// <summary>
+		/// The store of the platform the game was built for: the default provider, whether asked
+		/// for as native, build or custom store.
+		/// </summary>
+		Native = Default,
+		Build = Default,
+		Custom = Default
 	}
 
 	/// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Drarorel.Collections;
+using Drarorel.Principal;
 using Drarorel.Runtime.Models;
 using Drarorel.Serialization;
 

@@ -1,5 +1,6 @@
 using System;
 using Drarorel.Collections;
+using Drarorel.Principal;
 using Drarorel.Multiplayer.Runtime.Events.Notifications;
 using Drarorel.Multiplayer.Users.Events;
 using Drarorel.Runtime.Models;

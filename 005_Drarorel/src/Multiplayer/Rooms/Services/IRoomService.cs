@@ -4,7 +4,6 @@ namespace Drarorel.Multiplayer.Rooms.Services {
 	using Drarorel.Multiplayer.Rooms.Events;
 	using Drarorel.Multiplayer.Users;
 	using Drarorel.Multiplayer.Users.Events;
-	using Drarorel.Multiplayer.Users.Models;
 	using Drarorel.Results;
 	using Drarorel.Runtime.Services;
 	

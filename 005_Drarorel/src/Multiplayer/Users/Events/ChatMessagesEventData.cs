@@ -2,7 +2,6 @@ namespace Drarorel.Multiplayer.Users.Events
 {
     using Drarorel.Collections;
     using Drarorel.Multiplayer.Chatting;
-    using Drarorel.Multiplayer.Principal;
     using Drarorel.Principal;
     using Drarorel.Serialization;
     using Drarorel.Utilities;

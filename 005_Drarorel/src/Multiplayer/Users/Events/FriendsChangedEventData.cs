@@ -2,7 +2,6 @@ namespace Drarorel.Multiplayer.Users.Events
 {
     using Drarorel.Principal;
     using Drarorel.Serialization;
-    using Drarorel.Multiplayer.Principal;
 
     using System;
 

@@ -2,7 +2,6 @@ namespace Drarorel.Multiplayer.Users.Events
 {
     using Drarorel.Serialization;
     using Drarorel.Utilities;
-    using Drarorel.Multiplayer.Principal;
     using Drarorel.Principal;
     using Drarorel.Collections;
     using Drarorel.Multiplayer.Rooms.Runtime;

@@ -1,7 +1,6 @@
 namespace Drarorel.Multiplayer.Users.Events
 {
     using Drarorel.Serialization;
-    using Drarorel.Multiplayer.Principal;
     using Drarorel.Principal;
 
     using System;

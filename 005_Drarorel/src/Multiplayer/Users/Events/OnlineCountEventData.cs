@@ -6,7 +6,6 @@ namespace Drarorel.Multiplayer.Users.Events
 
     using System;
 
-    using Drarorel.Multiplayer.Principal;
 
     /// <summary>
     /// Represents an event data of online count in the form of dictionary structure

@@ -68,7 +68,7 @@ namespace Drarorel.Multiplayer.Users.Events
         /// <summary>
         /// Получает/установливает тип платформы.
         /// </summary>
-        public Drarorel.Principal.PlatformType Platform
+        public PlatformType Platform
         {   
             get
             {   

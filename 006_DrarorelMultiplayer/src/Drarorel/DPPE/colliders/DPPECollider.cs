@@ -1,6 +1,8 @@
+using GPhysics.Abs.Colliders;
+
 namespace Drarorel.DPPE.colliders
 {
-    public class DPPECollider
+    public class DPPECollider : ICollider
     {
         public ColliderType type;
 
@@ -9,10 +11,15 @@ namespace Drarorel.DPPE.colliders
             this.type = type;
         }
 
+        public ColliderType Type
+        {
+            get { return this.type; }
+        }
+
         /// <summary>
         /// Copies only type, returning a base collider; subclasses must override to keep theirs.
         /// </summary>
-        public virtual DPPECollider Clone()
+        public virtual ICollider Clone()
         {
             return new DPPECollider(this.type);
         }

@@ -1,7 +1,6 @@
 using Assets.Scripts.Pool.Physics;
 using GPhysics.Abs.Colliders;
 using GPhysics.Abs.Scene;
-using Drarorel.Framework.Core.Log;
 using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Physics.Framework.Simulation;

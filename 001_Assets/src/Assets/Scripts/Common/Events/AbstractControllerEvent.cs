@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Utils;
 
 namespace Assets.Scripts.Common.Events
 {

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Utils;
-using Drarorel.Multiplayer.Context.Time;
 using Drarorel.Multiplayer.Gambling;
 
 namespace Assets.Scripts.Pool.Model

@@ -9,6 +9,7 @@ using Drarorel.Physics.Framework;
 using Drarorel.Physics.Framework.Simulation;
 using Drarorel.Physics.Framework.World;
 using GPhysics.Abs.Actors;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 
 namespace Assets.Scripts.Pool.Physics
 {

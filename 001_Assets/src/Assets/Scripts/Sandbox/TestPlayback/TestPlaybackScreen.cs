@@ -1,9 +1,7 @@
 using System;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Model.PoolPhysics;
 using Assets.Scripts.Pool.Physics;
 using Assets.Scripts.Pool.View.Camera;
-using Assets.Scripts.Pool.View.Camera.ZoomPointProviders;
 using Assets.Scripts.Pool.View.Screen;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Matches;
@@ -14,7 +12,6 @@ using Assets.Scripts.Pool.View.GUIs.MatchGui;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Application;
 using Assets.Scripts.Pool.Events.Platform.Room;
-using BallUtil = Assets.Scripts.Sandbox.TestPlayback.BallsAdapter;
 namespace Assets.Scripts.Sandbox.TestPlayback
 {
     using Pool = Assets.Scripts.Pool.Pool;
@@ -92,7 +89,7 @@ namespace Assets.Scripts.Sandbox.TestPlayback
             {
                 // Stopping playback kills the coroutine, leaving balls where they were; the reset
                 // then repositions them.
-                Drarorel.SDK.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.KillCoroutine(playbackCoroutine);
+                Drarorel.ClientSDK.Core.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.KillCoroutine(playbackCoroutine);
                 playbackCoroutine = null;
             }
         }
@@ -133,7 +130,7 @@ namespace Assets.Scripts.Sandbox.TestPlayback
                 playbackCoroutine = null;
             };
 
-            playbackCoroutine = Drarorel.SDK.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.RunCoroutine(playback.Play());
+            playbackCoroutine = Drarorel.ClientSDK.Core.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.RunCoroutine(playback.Play());
             lastPlayShotEvent = null;
         }
 

@@ -1,9 +1,6 @@
-using Assets.Scripts.Pool.Manager;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Drarorel.Collections;
-using Drarorel.Multiplayer.Client.Managers;
 using Drarorel.Multiplayer.Providers.Store;
-using Drarorel.Multiplayer.UI;
 namespace Drarorel.Multiplayer.Client.Definitions
 {
   public class BundlePackagesDef : ProductDefBase

@@ -2,7 +2,6 @@ using Drarorel;
 using Drarorel.Context;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Client;
-using Drarorel.Gameplay;
 using Drarorel.Collections;
 
 using Drarorel.Multiplayer.Client.Definitions;

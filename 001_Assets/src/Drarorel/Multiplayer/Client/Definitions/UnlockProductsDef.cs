@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Manager;
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Games;
 namespace Drarorel.Multiplayer.Client.Definitions

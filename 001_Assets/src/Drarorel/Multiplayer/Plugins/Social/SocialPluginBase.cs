@@ -284,6 +284,20 @@ namespace Drarorel.Multiplayer.Plugins.Social
 
 		#region ISocialPlugin Impl
 
+		/// <summary>
+		/// A sorted copy of the platform friends; "plt2.lobby.v1" picks the lobby order, any other
+		/// name the default order.
+		/// </summary>
+		public List<TUserFriend> GetFriends(string sortOrder)
+		{
+			List<TUserFriend> result = new List<TUserFriend>(platformFriends.Friends);
+			IComparer<TUserFriend> comparer = sortOrder == "plt2.lobby.v1"
+				? (IComparer<TUserFriend>)new Plt2LobbyV1Comparer<TUserFriend>()
+				: new DefaultFriendComparer<TUserFriend>();
+			result.Sort(comparer);
+			return result;
+		}
+
 		public void InsertFriend(long userID)
 		{
 		}

@@ -1,22 +1,14 @@
 namespace Assets.Scripts.Common.Controller.Commands
 {
     using Assets.Scripts;
-    using Assets.Scripts.Common.Manager;
     using Assets.Scripts.Pool.Service.DrarorelPlatform;
     using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;
     using Drarorel;
-    using Drarorel.Authentification;
     using Drarorel.Diagnostics;
-    using Drarorel.Framework.Client;
     using Drarorel.Net.Handlers;
     using Drarorel.ClientSDK.Core;
     using Drarorel.Rooms;
     using Drarorel.Runtime;
-    using Drarorel.User;
-    using MonoMessage = Drarorel.Communication.Message;
-    using Drarorel.Multiplayer.Client.Messages;
-    using Drarorel.Communication.Messages;
-    using Drarorel.ClientSDK.Context;
 
     /// <summary>
     /// Command that finishes later through OnCompleted or OnFailed and runs only while the client

@@ -37,15 +37,8 @@ using Drarorel.Multiplayer.Providers.Store;
 using Drarorel.Multiplayer.Users;
 using Drarorel.SDK.Providers;
 using UnityEngine;
-using GameState = Drarorel.Multiplayer.Client.Controller.AppFsm.GameState;
-using Drarorel.Platform.Multiplayer;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
-using Assets.Scripts.Pool.Controller.Platform.MultiplayerProviders;
-using Drarorel.Providers.Multiplayer;
 using Drarorel.Multiplayer.Context.Game;
-using Drarorel.Providers.Multiplayer.Payments;
-using Drarorel.Broker;
-using Drarorel.Multiplayer.Client.Providers;
 using Drarorel.Diagnostics;
 using Drarorel.Net;
 

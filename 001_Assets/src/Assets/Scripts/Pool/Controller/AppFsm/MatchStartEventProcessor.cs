@@ -6,7 +6,6 @@ using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Match;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.PreMatch;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Utils;
 using Drarorel.DPPE.ai;
 

@@ -11,7 +11,7 @@ namespace Assets.Scripts.Pool.Controller.Commands
         }
         protected override void Execute()
         {
-            Pool.Service.Platform.LoginManager.UndoLogin();
+            Pool.Service.Platform.LoginManager.Logout();
         }
     }
 }

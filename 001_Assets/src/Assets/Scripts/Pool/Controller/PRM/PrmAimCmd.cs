@@ -4,7 +4,6 @@ using Assets.Scripts.Common.Controller.Commands;
 using Drarorel;
 using UnityEngine;
 using Drarorel.ClientSDK.Core;
-using Assets.Scripts.Pool.Service.Platform;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Platform.Room;

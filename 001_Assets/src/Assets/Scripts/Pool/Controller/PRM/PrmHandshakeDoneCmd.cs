@@ -3,7 +3,6 @@ using Drarorel;
 using Assets.Scripts.Pool.Events;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Service.Platform;
 using UnityEngine;
 using Assets.Scripts.Pool.Events.Room;
 using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Common.Controller.Commands;
 using Drarorel;
-using Assets.Scripts.Pool.UI;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Matches;
@@ -60,7 +59,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
 			if (disconnected || !Model.IsPhysxAnimPlaying)
 			{
 				Observer.FireEvent<StopPhysxPlaybackEvent>(new StopPhysxPlaybackEvent());
-				CmdQueue.Add(new MatchEndCmd());
+				Pool.CmdQueue.Add(new MatchEndCmd());
 			}
 			
             OnCompleted(this);

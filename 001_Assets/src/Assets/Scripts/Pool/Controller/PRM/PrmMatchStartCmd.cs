@@ -2,7 +2,6 @@ using Assets.Scripts.Common.Controller.Commands;
 using Drarorel;
 using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Rooms.Messages;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;
 using Assets.Scripts.Pool.Model;
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.Common.Controller.Commands;
 using Drarorel;
-using Assets.Scripts.Pool.Service.Platform;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Assets.Scripts.Pool.Events.Platform.Room;
 

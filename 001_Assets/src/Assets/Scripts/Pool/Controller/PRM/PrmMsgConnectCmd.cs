@@ -3,7 +3,6 @@ using Drarorel;
 using Assets.Scripts.Pool.Controller.Commands.Platform.Room;
 using Drarorel.Multiplayer.Rooms.Events;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
-using Assets.Scripts.Pool.Serializable;
 
 namespace Assets.Scripts.Pool.Controller.PRM
     {
@@ -24,7 +23,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
         {
             if (data.User.UserID != Model.Owner.UserID)
             {
-                CmdQueue.Add(new AssignOpponentCmd(data.User.User));
+                Pool.CmdQueue.Add(new AssignOpponentCmd(data.User.User));
             }
 
 			OnCompleted(this);

@@ -2,7 +2,6 @@ using UnityEngine;
 using Assets.Scripts.Common.Controller.Commands;
 using Drarorel;
 using Drarorel.Multiplayer.Rooms.Events;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Utils;
 
 
@@ -37,7 +36,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
             // Model.Match must be set here, unlike Model.Opponent, which is null-checked above.
             if(data.UserID == Model.Match.GetOwner().UserID)
                 {
-                CmdQueue.Add(new MatchDisconnectCmd());
+                Pool.CmdQueue.Add(new MatchDisconnectCmd());
                 }
 
             OnCompleted(this);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Extensions;
 using Assets.Scripts.Pool.Events.User;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventPreProcessor

@@ -1,6 +1,5 @@
 using Drarorel.Diagnostics;
 using System;
-using Pool.Controller.ServerEventInterpret;
 using PoolEvents = Assets.Scripts.Pool.Events;
 using Assets.Scripts.Common.Events;
 using Assets.Scripts.Pool.Controller.ServerEventInterpret;

@@ -4,7 +4,6 @@ using Drarorel;
 using Drarorel.Runtime;
 using Assets.Scripts.Common.Events;
 using Assets.Scripts.Pool.Controller.AppFsm;
-using Assets.Scripts.Common.Utils.Logger;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventRouter
 {
@@ -31,7 +30,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventRouter
 
         public void EmitAllEvents()
         {
-            if (fsm.CurrentTransition == Fsm.Transition.None)
+            if (fsm.CurrentTransition == TransitionType.None)
             {
                 // Iterates over a copy because processing may remove events from the list.
                 foreach (var e in eventList.ToArray())
@@ -63,7 +62,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventRouter
                 Drarorel.Diagnostics.Logger.WriteDebug("EventRouter.DispatchEvent", "Router received event: " + e.GetType().ToString() + "   " + e.GetHashCode());
                 // Added before processing so a handler can remove it with SetEventProcessed.
                 eventList.Add(e);
-                if (fsm.CurrentTransition == Fsm.Transition.None && fsm.CurrentState != null)
+                if (fsm.CurrentTransition == TransitionType.None && fsm.CurrentState != null)
                 {
                     try
                     {

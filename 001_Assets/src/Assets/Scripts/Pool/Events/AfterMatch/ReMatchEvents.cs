@@ -1,7 +1,5 @@
 using System;
 using Drarorel;
-using Drarorel.Gameplay;
-using Drarorel.Gameplay.Events;
 using Assets.Scripts.Pool.Events.Match;
 using Drarorel.Multiplayer.Rooms;
 

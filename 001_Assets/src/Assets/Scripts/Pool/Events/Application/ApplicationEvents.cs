@@ -1,10 +1,7 @@
 using System;
 
-using Drarorel.Gameplay;
-using Drarorel.Gameplay.Events;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Common.Events;
-using Drarorel.Controllers;
 
 namespace Assets.Scripts.Pool.Events.Application
 {

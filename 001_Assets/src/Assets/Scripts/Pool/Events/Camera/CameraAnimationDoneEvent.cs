@@ -1,7 +1,5 @@
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.ServerEventRouter;
-using Drarorel.Controllers;
-using Drarorel.Gameplay.Events;
 
 namespace Assets.Scripts.Pool.Events.Camera
 {

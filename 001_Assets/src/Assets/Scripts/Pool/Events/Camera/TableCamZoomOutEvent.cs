@@ -1,5 +1,3 @@
-using Drarorel.Gameplay;
-using Drarorel.Gameplay.Events;
 
 namespace Assets.Scripts.Pool.Events.Camera
 {

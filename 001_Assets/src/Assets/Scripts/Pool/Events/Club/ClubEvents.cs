@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 
-using Drarorel.Gameplay;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Events;
-using Drarorel.Gameplay.Events;
 using Assets.Scripts.Pool.Controller.AppFsm;
+using ClubState = Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Common.Events;
 
 namespace Assets.Scripts.Pool.Events.Club

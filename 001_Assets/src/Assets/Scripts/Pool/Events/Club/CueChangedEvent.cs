@@ -1,5 +1,3 @@
-using Drarorel.Gameplay;
-using Drarorel.Gameplay.Events;
 using Drarorel.Multiplayer.Products;
 
 namespace Assets.Scripts.Pool.Events.Club

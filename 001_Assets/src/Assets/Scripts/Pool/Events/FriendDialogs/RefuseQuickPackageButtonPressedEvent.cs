@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Controller.AppFsm.FriendDialogState;
 
 namespace Assets.Scripts.Pool.Events.FriendDialogs
 {

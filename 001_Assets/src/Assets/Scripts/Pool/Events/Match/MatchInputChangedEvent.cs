@@ -1,4 +1,4 @@
-using static Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 
 namespace Assets.Scripts.Pool.Events.Match
 {

@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Controller.AppFsm.RatingState;
 
 namespace Assets.Scripts.Pool.Events.UI
 {

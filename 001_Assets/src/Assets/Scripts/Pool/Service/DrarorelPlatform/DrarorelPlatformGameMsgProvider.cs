@@ -6,7 +6,6 @@ using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.Platform.Room;
 using Assets.Scripts.Pool.Events.User;
 using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;
-using Assets.Scripts.Pool.Service.Platform;
 using Drarorel;
 using Drarorel.Collections;
 using Drarorel.Context;
@@ -19,7 +18,6 @@ using Drarorel.Multiplayer.Context.Game;
 using Drarorel.Multiplayer.Gambling;
 using Drarorel.Multiplayer.Game;
 using Drarorel.Multiplayer.Games;
-using Drarorel.Multiplayer.GenericMessages;
 using Drarorel.Multiplayer.Leaderboards;
 using Drarorel.Multiplayer.Lobbies;
 using Drarorel.Multiplayer.Lobbies.Events;
@@ -30,7 +28,6 @@ using Drarorel.Multiplayer.Products.Results;
 using Drarorel.Multiplayer.Providers.Models;
 using Drarorel.Multiplayer.Providers.Store;
 using Drarorel.Multiplayer.Rooms;
-using Drarorel.Multiplayer.Store;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Runtime;
 using Drarorel.SDK;
@@ -74,7 +71,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
             }
         }
 
-        public void BuyCurrencyPackage(StoreProduct p, TransactionOrigin origin) {
+        public void BuyCurrencyPackage(StoreProduct p, TransactionOrigin origin = TransactionOrigin.None) {
             Logger.WriteDebug("DrarorelPlatformGameMsgProvider.BuyCurrencyPackage", "Product " + p.ProductId);
             ProviderContainer.GetStore(StoreProviderImplementationTypes.Custom).PurchaseProduct(p.ProductId, (args) => {
                 OnBuyCurrencyPackage(p, origin, args);
@@ -281,6 +278,24 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
             }
         }
 
+        /// <summary>
+        /// Collects the coin lying at the given position; the reply carries the new free-coins
+        /// state.
+        /// </summary>
+        public void CollectFreeCoins(string positionId) {
+            using (IGambleService service = ServiceProvider.Get<IGambleService>()) {
+                service.CollectFreeCoin(positionId, (data) => {
+                    if (!data.HasError) {
+                        EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data.Result.State));
+                    } else {
+                        Logger.WriteError(
+                            "DrarorelPlatformGameMsgProvider.CollectFreeCoins",
+                            string.Format("Error during collect free coin: {0}", data.Error.FormatToError().ToString()));
+                    }
+                });
+            }
+        }
+
         public void UpdateFreeCoins() {
             using (IGambleService service = ServiceProvider.Get<IGambleService>()) {
                 service.RequestFreeCoinsUpdate();
@@ -321,6 +336,81 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleGetPlayersRankPositionResult", 
                     string.Format("Error during get players rank: {0}", args.Error.FormatToError().ToString()));        
+            }
+        }
+
+        /// <summary>
+        /// Sells a cue the user owns (by its user product id); the cue leaves the inventory views
+        /// once the server confirms.
+        /// </summary>
+        public void SellCue(long cueUserProductID) {
+            using (IGameProductService service = ServiceProvider.Get<IGameProductService>()) {
+                service.Sell(cueUserProductID, "sell", CustomTable.Empty, (args) => {
+                    if (!args.HasError) {
+                        Pool.Observer.FireEvent(new CueRemovedEvent(cueUserProductID));
+                    } else {
+                        Logger.WriteError(
+                            "DrarorelPlatformGameMsgProvider.SellCue",
+                            string.Format("Error during selling cue: {0}", args.Error.ToString()));
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// Combines the source cue into the destination cue; the result is the improved cue.
+        /// </summary>
+        public void CombineCues(long sourceCueID, long destinationCueID) {
+            using (IGameProductService service = ServiceProvider.Get<IGameProductService>()) {
+                service.CombineCues(sourceCueID, destinationCueID, (args) => {
+                    if (!args.HasError) {
+                        Cue cue = new Cue(args.Result);
+                        Model.Inv.UpdateCue(cue);
+                        Pool.Observer.FireEvent(new CombineCuesCompletedEvent(cue, sourceCueID));
+                    } else {
+                        Logger.WriteError(
+                            "DrarorelPlatformGameMsgProvider.CombineCues",
+                            string.Format("Error during combining cues: {0}", args.Error.ToString()));
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// A cue package is a catalogue product, bought like any other.
+        /// </summary>
+        public void BuyCuePackage(short packageID) {
+            BuyProduct(packageID);
+        }
+
+        public void GetProducts() {
+            using (IGameProductService service = ServiceProvider.Get<IGameProductService>()) {
+                service.GetProducts<UserProduct>(CustomTable.Empty, (args) => {
+                    if (!args.HasError) {
+                        Pool.Observer.FireEvent(new UserProductsReceivedEvent());
+                    } else {
+                        Logger.WriteError(
+                            "DrarorelPlatformGameMsgProvider.GetProducts",
+                            string.Format("Error during getting products: {0}", args.Error.ToString()));
+                    }
+                });
+            }
+        }
+
+        /// <summary>
+        /// Claims the wheel-of-fortune prize; the server answers with the money won.
+        /// </summary>
+        public void SendWofRewardClaimed() {
+            using (IGambleService service = ServiceProvider.Get<IGambleService>()) {
+                service.ClaimReward((args) => {
+                    if (!args.HasError) {
+                        Pool.Observer.FireEvent(new WheelOfFortuneRewardClaimedEvent(args.Result));
+                    } else {
+                        Logger.WriteError(
+                            "DrarorelPlatformGameMsgProvider.SendWofRewardClaimed",
+                            string.Format("Error during claiming reward: {0}", args.Error.ToString()));
+                    }
+                });
             }
         }
 

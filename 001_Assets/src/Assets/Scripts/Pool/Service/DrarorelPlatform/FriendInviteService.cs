@@ -11,9 +11,7 @@ using Drarorel.Multiplayer.Plugins.Social;
 using Drarorel.Plugins;
 using Assets.DrarorelPlugins;
 using UnityEngine;
-using Assets.Scripts.Pool.Service.DrarorelPlatform.Friends;
 
-using Drarorel.Multiplayer.Plugins.Social.Exceptions;
 
 namespace Assets.Scripts.Pool.Service.DrarorelPlatform
 {

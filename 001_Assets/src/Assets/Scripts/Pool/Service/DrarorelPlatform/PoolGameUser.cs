@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LobbyCore.Inventory;
 using Drarorel;
 using Drarorel.Collections;
 using Drarorel.Data;
@@ -17,7 +16,6 @@ using Drarorel.Runtime.Services;
 using Drarorel.Serialization;
 using Assets.Scripts.Pool.Defs;
 using Assets.Scripts.Pool.Events.Friends;
-using Assets.Scripts.Pool.Consumables;
 using Assets.DrarorelPlugins;
 
 namespace Assets.Scripts.Pool.Service.DrarorelPlatform {

@@ -2,7 +2,6 @@
 
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.AI;
-using Assets.Scripts.Pool.Events.GByrd;
 using Assets.Scripts.Pool.Events.Match;
 using Drarorel.ClientSDK.Core;
 using Drarorel.Multiplayer.Content;
@@ -170,7 +169,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
         public void HandleMatchInputChanged(MatchInputChangedEvent e)
         {
             // Only the Opponent input counts as the AI's turn; any other input clears the flag.
-            IsAITurn = (e.Input == MatchAppState.MatchInput.Opponent);
+            IsAITurn = (e.Input == MatchInput.Opponent);
         }
 
         #endregion
@@ -193,7 +192,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
         /// Only chat from the owner is recorded and answered here; messages the character sends
         /// itself are fired with FromOwner false and fall through.
         /// </summary>
-        public void PerceiveChatMessage(Events.GByrd.ChatMessageEvent chatEvent)
+        public void PerceiveChatMessage(ChatMessageEvent chatEvent)
         {
             // messages from server
             if (chatEvent.Message.Type == ChatMessageTypes.Server){
@@ -216,7 +215,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
 
         #region PerceiveShotResult
 
-        public void PerceiveShotResult(Pool.Events.AI.ShotResultEvent shotResultEvent)
+        public void PerceiveShotResult(Events.AI.ShotResultEvent shotResultEvent)
         {
             // The reaction is chosen before the last shot fields are updated, so the Great case
             // compares against the player's previous shot, not this one.

@@ -20,7 +20,19 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.ClubState
         TrialPayShop,
         PlayerProgress,
         LoginInProgress,
-        BuyingInProgress
+        BuyingInProgress,
+        UserProfile,
+        Settings,
+        StageSelectionPvP,
+        ItemDetail,
+        NewCueCase,
+        UnlockedCues,
+        UnlockedCollectibles,
+        RateMyApp,
+        LikeDislike,
+        Feedback,
+        Offer,
+        Challenge
     }
 
     public enum ClubMenuStateGroup

@@ -10,20 +10,14 @@ using Assets.Scripts.Pool.Controller.ServerEventProcessors.Match;
 using Assets.Scripts.Pool.Controller.ServerEventInterpret.Match;
 using Assets.Scripts.Pool.Events.Application;
 using Assets.Scripts.Pool.Events.Platform.Room;
-using Assets.Scripts.Pool.Events.Platform.Chat;
-using Assets.Scripts.Pool.Events.Platform.Lobby;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Events.HUD;
 using Assets.Scripts.Pool.Events.UI;
-using Drarorel.Framework.Client.Core;
 using Assets.Scripts.Pool.Controller.ServerEventPreProcessor;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends;
 using Assets.Scripts.Pool.Events.Friends;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform.Events;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.User;
-using Assets.Scripts.Pool.Service.Platform;
 
 namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 {

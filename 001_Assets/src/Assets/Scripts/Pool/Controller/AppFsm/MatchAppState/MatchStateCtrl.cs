@@ -1,5 +1,3 @@
-using Assets.Scripts.Pool.Controller.AppFsm.ConnUtilsAppState;
-using Assets.Scripts.Pool.Events.Platform.Events.Debug;
 namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System.Collections;
 using  UnityEngine;
 using Drarorel.ClientSDK.Core;
-using Assets.Scripts.Pool.Service.Platform;
 
 namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 {

@@ -5,15 +5,12 @@ using Assets.Scripts.Pool.Controller.ServerEventInterpret;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Match;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Sandbox;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.Utilities;
-using Assets.Scripts.Pool.Controller.ServerEventSender;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.Platform.Room;
 using Assets.Scripts.Sandbox.TestPlayback;
 using Assets.Scripts.Utils;
 using Drarorel.Collections;
-using Drarorel.Core.Crypto;
 using Drarorel.Multiplayer.Client.Definitions;
 using Drarorel.Multiplayer.Game;
 using Drarorel.Multiplayer.Matches;
@@ -21,7 +18,6 @@ using Drarorel.Multiplayer.Maths;
 using Drarorel.Utilities;
 using UnityEngine;
 using Random = Drarorel.Utilities.RandomUtil;
-using BallUtil = Assets.Scripts.Sandbox.TestPlayback.BallsAdapter;
 
 namespace Assets.Scripts.Pool.Controller.AppFsm.TestPlaybackState
 {

@@ -2,7 +2,6 @@ using System;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Controller.ServerEventInterpret;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.User;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.User.Owner;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.TutorialEnd;
@@ -10,11 +9,9 @@ using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.Events.User;
 using Assets.Scripts.Pool.Model;
 using Assets.Scripts.Pool.Service;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Pool.View.Screen;
 using Facebook.Unity;
 using Drarorel.Diagnostics;
-using Drarorel.RestSDK.Services.Core.Managers.Resource;
 
 namespace Assets.Scripts.Pool.Controller.AppFsm.TutorialEndState
 {

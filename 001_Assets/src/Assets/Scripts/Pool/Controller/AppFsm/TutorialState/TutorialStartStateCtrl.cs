@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.Inventory;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Match;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform;
 using Assets.Scripts.Pool.Events;

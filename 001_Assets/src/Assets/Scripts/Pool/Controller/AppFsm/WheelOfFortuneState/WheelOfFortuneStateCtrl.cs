@@ -1,17 +1,11 @@
 using Assets.Scripts.Common.Events;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
-using Assets.Scripts.Pool.Controller.AppFsm.User;
 using Assets.Scripts.Pool.Controller.ServerEventInterpret;
 using Assets.Scripts.Pool.Controller.ServerEventInterpret.User;
 using Assets.Scripts.Pool.Controller.ServerEventPreProcessor;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.ActivelyConfigurable;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Application;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.Events;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Minigame;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.MinigameHandshake;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.Online;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform;
-using Assets.Scripts.Pool.Controller.ServerEventProcessors.Quest;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.User;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors.WheelOfFortune;
 using Assets.Scripts.Pool.Events;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Pool;
-using Assets.Scripts.Pool.Service.Platform.Adapter;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Users;
 

@@ -1,11 +1,11 @@
-using Pool.Defs;
+using Assets.Scripts.Pool.Defs;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.User
 {
     using Events.User;
     using Model;
 
-    public class AttractivityChangeEventProcessor: Pool.Controller.ServerEventProcessors.SingleEventProcessor<Events.User.AttractivityChangedServerEvent>
+    public class AttractivityChangeEventProcessor: ServerEventProcessors.SingleEventProcessor<Events.User.AttractivityChangedServerEvent>
     {
         public AttractivityChangeEventProcessor()
         {

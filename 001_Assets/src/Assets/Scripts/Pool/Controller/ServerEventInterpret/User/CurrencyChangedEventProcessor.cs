@@ -1,8 +1,8 @@
 using Assets.Scripts.Pool.Controller.ServerEventProcessors;
 using Assets.Scripts.Pool.Events.FreeCoin;
 using System.Collections.Generic;
-using Pool.Events.User;
-using Pool.Model;
+using Assets.Scripts.Pool.Events.User;
+using Assets.Scripts.Pool.Model;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.User
 {

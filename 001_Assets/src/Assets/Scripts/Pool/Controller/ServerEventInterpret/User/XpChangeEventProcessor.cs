@@ -7,7 +7,6 @@ using Assets.Scripts.Common.Events;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors;
 using Assets.Scripts.Pool.Events.AfterMatch;
-using Assets.Scripts.Pool.Events.Analytics;
 using Assets.Scripts.Pool.Events.User;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Model;

@@ -6,7 +6,6 @@ using Assets.Scripts.Pool.Utils.Time;
 using Drarorel.Multiplayer.OfferScreens;
 using Drarorel.Multiplayer.Providers.Store;
 using Drarorel.Multiplayer.Events;
-using Drarorel.Missions;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
 {

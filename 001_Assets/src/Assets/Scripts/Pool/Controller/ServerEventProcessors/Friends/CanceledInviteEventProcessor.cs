@@ -1,8 +1,6 @@
-using Assets.Scripts.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
-using Drarorel.Multiplayer.Providers.Profile;
 using Drarorel.Multiplayer.Users;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends

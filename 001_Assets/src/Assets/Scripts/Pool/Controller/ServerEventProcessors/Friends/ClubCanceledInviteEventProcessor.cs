@@ -1,11 +1,9 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
 using Assets.Scripts.Pool.Events.Match;
-using Drarorel.Multiplayer.Providers.Profile;
 using Drarorel.Multiplayer.Users;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends

@@ -1,12 +1,9 @@
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller;
-using Assets.Scripts.Controller.AppFSM.FriendDialogsFsm;
-using Assets.Scripts.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
 using Drarorel.Multiplayer.Users;
-using Drarorel.Multiplayer.Providers.Profile;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
 {

@@ -1,4 +1,3 @@
-using Assets.Scripts.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;

@@ -1,16 +1,10 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller;
-using Assets.Scripts.Controller.AppFsm.FriendDialogsFsm;
-using Assets.Scripts.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
-using Assets.Scripts.Pool.Service.Platform;
 using Drarorel.Multiplayer.Users;
-using Drarorel.Multiplayer.Providers.Profile;
 using Drarorel.Multiplayer.Client;
 using Drarorel.Multiplayer.Game;
-using Drarorel.SDK.Unity;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
 {

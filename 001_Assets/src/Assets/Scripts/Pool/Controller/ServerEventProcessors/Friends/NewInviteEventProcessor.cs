@@ -1,12 +1,8 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller;
-using Assets.Scripts.Networking;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
-using Assets.Scripts.Pool.Model.Owner;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Utils;
 using Drarorel.Runtime;
 

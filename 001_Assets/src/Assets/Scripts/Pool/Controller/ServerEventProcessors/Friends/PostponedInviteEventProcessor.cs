@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Events.Friends;
 

@@ -1,7 +1,5 @@
-using Assets.Scripts.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
-using Drarorel.Multiplayer.Providers.Profile;
 using Drarorel.Multiplayer.Users;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends

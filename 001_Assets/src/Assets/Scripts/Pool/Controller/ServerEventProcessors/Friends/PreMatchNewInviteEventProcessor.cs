@@ -1,13 +1,11 @@
+using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller.AppFsm.ClubState;
-using Assets.Scripts.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
 using Assets.Scripts.Pool.Events.PreMatch;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Utils;
-using Drarorel.Multiplayer.Providers.Profile;
 using Drarorel.Multiplayer.Users;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Assets.Scripts.Common.Events;
 using Assets.Scripts.Common.Events.Exceptions;
-using Assets.Scripts.Common.Utils.Logger;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Controller.AppFsm.TutorialState;
@@ -135,7 +134,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.LoadingApp
             }
         }
 
-        protected override void HandleMinigamesObtained(CompletionArgs<Collection<Minigame>> respond)
+        protected override void HandleMinigamesObtained(CompletionArgs<Collection<Drarorel.Multiplayer.Content.Minigame>> respond)
         {
             if (!respond.HasError)
             {

@@ -1,11 +1,8 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Controller;
-using Assets.Scripts.Controller.AppFSM.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.Platform.Room;
 using Drarorel.ClientSDK.Core;
-using Drarorel.SDK.Unity;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 {

@@ -3,7 +3,6 @@ using Drarorel.Multiplayer.Content;
 using Assets.Scripts.Pool.Utils;
 using Assets.Scripts.Pool.Model;
 using Assets.Scripts.Utils;
-using Drarorel.Multiplayer.Content.Definitions;
 using Drarorel.Multiplayer.Users;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match

@@ -1,15 +1,11 @@
 using System.Collections.Generic;
-using Assets.Scripts.Pool.Balls;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events;
-using Assets.Scripts.Pool.Events.Analytics;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Events.Player;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Client.Definitions;
 using Drarorel.Multiplayer.Game;
 using Drarorel.Multiplayer.Matches;
-using Drarorel.Multiplayer.Rewards;
 using Drarorel.Multiplayer.Users;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.SkillShots;

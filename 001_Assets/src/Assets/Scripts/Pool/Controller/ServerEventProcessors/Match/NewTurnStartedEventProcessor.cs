@@ -2,7 +2,6 @@ using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Utils;
 using System;
 using Drarorel.Collections;
-using Assets.Scripts.Pool.Events.Analytics;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 {

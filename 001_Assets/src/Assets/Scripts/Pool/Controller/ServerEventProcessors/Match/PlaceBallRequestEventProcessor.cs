@@ -1,16 +1,11 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Pool.Balls;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Configs;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.Platform.Room;
-using Assets.Scripts.Pool.Service.Platform;
-using Assets.Scripts.Pool.Events.Player;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer;
-using Drarorel.Framework.Client.Core;
 using Drarorel.Multiplayer.Game;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Multiplayer.Maths;

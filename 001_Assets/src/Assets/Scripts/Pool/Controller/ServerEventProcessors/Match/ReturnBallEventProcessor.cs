@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Balls;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Matches;

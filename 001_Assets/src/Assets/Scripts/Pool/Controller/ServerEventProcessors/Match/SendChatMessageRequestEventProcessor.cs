@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Event;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.Room;
 

@@ -1,3 +1,4 @@
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.Match;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Common.Event;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.Match;
 using Drarorel.Multiplayer.Users;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.Events;
-using Assets.Scripts.Pool.Controller.AppFsm.DailyChallangeState;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortune;
 using Assets.Scripts.Pool.Events.DailyChallange;

@@ -7,7 +7,6 @@ using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.Platform;
 using Drarorel.Multiplayer.Products;
-using Drarorel.Multiplayer.Players;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform
 {

@@ -1,20 +1,14 @@
 using System.Collections;
 using UnityEngine;
-using Pool.Defs;
-using Pool.Controller.AppFsm;
-using Pool.Observer;
-using Pool.Model;
-using Pool.Controller.AppFsm.PreMatchState;
+using Assets.Scripts.Pool.Defs;
+using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Model;
+using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using PoolEvents = Assets.Scripts.Pool.Events;
-using Pool.Service.Platform;
-using PoolPlatformObserver = Pool.Observer.PlatformObserver;
-using PoolIoCController = Pool.Controller.IoCController;
-using PoolObserver = Pool.Observer.Observer;
 using Assets.Scripts.Pool.Events.Friends;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using System;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Pool.AppServices.Friends.Interface;
 using Assets.Scripts.Pool.Events.Platform.Room;
 using Drarorel.SDK;
 using Drarorel.ClientSDK.Core;
@@ -95,7 +89,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 			{
 				// Friend matches also tell the UI that the invited opponent is starting the match.
 				preMatchFsm.ChangeState(PreMatchState.LobbyWithFriendEntered, PreMatchImpulse.SearchOpponentRequestEvent);
-				PoolObserver.FireEvent(new InviteStatusChangedEvent(FriendInviteMessageType.StartMatch, e.Invitation.GetOpponent()));
+				Pool.Observer.FireEvent(new InviteStatusChangedEvent(FriendInviteMessageType.StartMatch, e.Invitation.GetOpponent()));
 			}
         }
 

@@ -1,11 +1,8 @@
 using System;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Pool.Events.PreMatch;
-using Pool.Model;
-using Pool.Service.Platform;
-using PoolIoCController = Pool.Controller.IoCController;
-using PoolEventRouter = Pool.Controller.EventRouter;
-using Pool.Defs;
+using Assets.Scripts.Pool.Model;
+using Assets.Scripts.Pool.Defs;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 {
@@ -27,7 +24,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 
             // Dispatched locally without waiting for a server reply, so the pre-match state moves
             // on at once.
-            PoolEventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
+            Pool.Controller.EventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
         }
     }
 }

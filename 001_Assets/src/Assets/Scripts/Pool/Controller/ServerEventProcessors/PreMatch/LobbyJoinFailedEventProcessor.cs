@@ -1,15 +1,7 @@
-using Pool.Controller.AppFsm.PreMatchState;
-using Pool.Defs;
-using Pool.Events.Platform.Room;
-using Pool.Observer;
-using Pool.Service.Platform;
+using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
+using Assets.Scripts.Pool.Defs;
 using UnityEngine;
-using PoolEvent = Assets.Scripts.Common.Events.AbstractEvent;
-using PoolIoCController = Pool.Controller.IoCController;
-using PoolPlatformObserver = Pool.Observer.PlatformObserver;
-using PoolObserver = Pool.Observer.Observer;
-using PoolEventRouter = Pool.Controller.EventRouter;
-using Pool.Service.DrarorelPlatform;
+using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Pool.Events.Platform.Room;
 using Assets.Scripts.Common.Events.Exceptions;
 
@@ -45,7 +37,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 			}
 			else
 			{
-				PoolEventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
+				Pool.Controller.EventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
 				// Any other state, such as a friend lobby, gets the opponent-left popup with one
 				// OK button.
 				var platformException = new PlatformConnectionErrorException(new PoolMessageBoxArgs(
@@ -53,8 +45,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 					"PopUps/DialogPopUp/OpponentLeftLobby/Header",
 					null, // messageKeySubstitutions
 					new Drarorel.SDK.UI.MessageBoxArgs.Button(Loc.ButtonOk)));
-				PoolObserver.ThrowException(platformException);
-				PoolEventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
+				Pool.Observer.ThrowException(platformException);
+				Pool.Controller.EventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
 			}
         }
     }

@@ -1,13 +1,7 @@
-using Pool.Defs;
-using Pool.Controller.AppFsm;
-using Pool.Events.Platform.Room;
-using Pool.Observer;
+using Assets.Scripts.Pool.Defs;
+using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Events.Platform.Room;
 using PoolEvents = Assets.Scripts.Pool.Events;
-using PoolEvent = Assets.Scripts.Common.Events.AbstractEvent;
-using PoolIoCController = Pool.Controller.IoCController;
-using PoolPlatformObserver = Pool.Observer.PlatformObserver;
-using PoolObserver = Pool.Observer.Observer;
-using PoolEventRouter = Pool.Controller.EventRouter;
 using UnityEngine;
 using Assets.Scripts.Pool.Events.PreMatch;
 
@@ -21,7 +15,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
         public override void ProcessEvent(LobbyJoinedServerEvent e)
         {
             // A TimeSpan of 1.5 minutes becomes 90.0 seconds here.
-            PoolObserver.FireEvent(new LobbyTimeoutUpdatedEvent((float)e.Data.Timeout.TotalSeconds));
+            Pool.Observer.FireEvent(new LobbyTimeoutUpdatedEvent((float)e.Data.Timeout.TotalSeconds));
         }
     }
 }

@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 
-using Pool.Controller.AppFsm.PreMatchState;
-using Pool.Observer;
-using Pool.Controller.EventInterpret.Objects;
+using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 {

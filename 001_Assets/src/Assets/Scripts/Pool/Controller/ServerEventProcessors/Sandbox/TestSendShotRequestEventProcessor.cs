@@ -1,5 +1,6 @@
 using Assets.Scripts.Pool.Events.Match;
-using Drarorel.Core.ApplicationFrameworkCore;
+using static Drarorel.Core.ApplicationFrameworkCore;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Physics.Framework;
 using Drarorel.Threading;

@@ -1,5 +1,5 @@
 using System;
-using Pool.Controller.AppFsm.TutorialState;
+using Assets.Scripts.Pool.Controller.AppFsm.TutorialState;
 using Assets.Scripts.Common.Events;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial

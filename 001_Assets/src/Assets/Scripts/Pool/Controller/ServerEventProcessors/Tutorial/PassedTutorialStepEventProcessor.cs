@@ -1,5 +1,5 @@
-using Pool.Controller.AppFsm.TutorialState;
-using Pool.Model;
+using Assets.Scripts.Pool.Controller.AppFsm.TutorialState;
+using Assets.Scripts.Pool.Model;
 using System;
 using Assets.Scripts.Common.Events;
 

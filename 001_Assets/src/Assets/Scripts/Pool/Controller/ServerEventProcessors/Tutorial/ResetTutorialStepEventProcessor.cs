@@ -1,4 +1,4 @@
-using Pool.Events.Match;
+using Assets.Scripts.Pool.Events.Match;
 using UnityEngine;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Pool.Controller.AppFsm.TutorialState;
-using Pool.Events.Platform.Room;
-using Pool.Events.Match;
-using Pool.Defs;
+using Assets.Scripts.Pool.Controller.AppFsm.TutorialState;
+using Assets.Scripts.Pool.Events.Platform.Room;
+using Assets.Scripts.Pool.Events.Match;
+using Assets.Scripts.Pool.Defs;
 using Drarorel.Threading;
-using Drarorel.Core.ApplicationFrameworkCore;
+using static Drarorel.Core.ApplicationFrameworkCore;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 using Drarorel.Physics.Framework;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Multiplayer.Rooms.Messages;
@@ -64,7 +65,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
 
         private void ProcessShot(ShotData psd)
         {
-            PoolObserver.FireEvent(new PlayShotEvent(psd));
+            Pool.Observer.FireEvent(new PlayShotEvent(psd));
             CheckRules(psd);
         }
 
@@ -100,12 +101,12 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
             }
 
             if (pocketedBalls.Count > 0)
-                PoolObserver.FireEvent(new AssignedRailToPocketedBall(pocketedBalls));
+                Pool.Observer.FireEvent(new AssignedRailToPocketedBall(pocketedBalls));
 
             // The listener waits for the visual pocketing so the message appears during playback.
             if (someColouredBallPocketed && !pocketedRedBall)
             {
-                PoolObserver.AddListener<BallPocketedEvent>(HandleBallPocketed);
+                Pool.Observer.AddListener<BallPocketedEvent>(HandleBallPocketed);
                 PoolEventRouter.DispatchEvent(new PassedTutorialStepCtrlEvent());
                 if(onSuccessfulShot != null)
                     onSuccessfulShot();
@@ -115,7 +116,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
                 PoolEventRouter.DispatchEvent(new FailedTutorialStepCtrlEvent());
 
                 // A failed shot stops playback after 3 seconds.
-                DelayedActions.WaitFor(3f, () => PoolObserver.FireEvent(new StopPlaybackEvent()));
+                DelayedActions.WaitFor(3f, () => Pool.Observer.FireEvent(new StopPlaybackEvent()));
             }
         }
 
@@ -127,7 +128,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
                 return;
 
             // Removed after the first matching ball so the message is shown once per shot.
-            PoolObserver.RemoveListener<BallPocketedEvent>(HandleBallPocketed);
+            Pool.Observer.RemoveListener<BallPocketedEvent>(HandleBallPocketed);
 
             // After a passed first shot the state has already moved on, so only ShotPlayback still
             // selects the first message.
@@ -140,7 +141,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
                 InfoType = infoType
             });
 
-            DelayedActions.WaitFor(2f, () => PoolObserver.FireEvent(new StopPlaybackEvent()));
+            DelayedActions.WaitFor(2f, () => Pool.Observer.FireEvent(new StopPlaybackEvent()));
         }
     }
 }

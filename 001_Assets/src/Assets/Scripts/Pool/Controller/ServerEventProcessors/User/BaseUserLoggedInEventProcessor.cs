@@ -7,7 +7,6 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
     using Events.Platform;
     using Events.Platform.Room;
     using Defs;
-    using Service.Platform;
 
     /// <summary>
     /// On login, refreshes the daily challenge, reloads minigames and notifies the UI.

@@ -1,13 +1,10 @@
-using Pool.Controller.AppFsm.ClubState;
-using Pool.Events.Platform.Room;
-using Pool.Observer;
+using Assets.Scripts.Pool.Events.Platform;
+using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
+using Assets.Scripts.Pool.Events.Platform.Room;
 using UnityEngine;
-using PoolEvent = Assets.Scripts.Common.Events.AbstractEvent;
-using PoolObserver = Pool.Observer.Observer;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
 {
-    using Events.Platform.Notification;
     using Events.User;
 
     class ClubUserLoggedInEventProcessor: BaseUserLoggedInEventProcessor

@@ -1,5 +1,5 @@
-using Pool.Events.User;
-using Pool.Events.FreeCoin;
+using Assets.Scripts.Pool.Events.User;
+using Assets.Scripts.Pool.Events.FreeCoin;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
 {

@@ -2,8 +2,6 @@ using System;
 using Drarorel.Runtime;
 using Drarorel.Runtime.Services;
 using Drarorel.Net;
-using Drarorel.Multiplayer.Client.Player;
-using Drarorel.Multiplayer.Commands;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Content;
 using Assets.Scripts.Common.Events;

@@ -2,14 +2,11 @@ using System;
 using Drarorel.Runtime;
 using Drarorel.Runtime.Services;
 using Drarorel.Net;
-using Drarorel.Multiplayer.Client.Player;
-using Drarorel.Multiplayer.Commands;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Content;
 using Assets.Scripts.Common.Events;
 using Assets.Scripts.Pool.Events.User;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors;
-using Assets.Scripts.Pool.Events.Application.CommonExceptions;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
 {

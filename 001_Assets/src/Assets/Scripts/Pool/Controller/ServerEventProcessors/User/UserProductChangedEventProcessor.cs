@@ -1,9 +1,6 @@
 using Drarorel.Net;
-using Drarorel.Multiplayer.Client.Player;
-using Drarorel.Multiplayer.Commands;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Content;
-using Drarorel.UI.Gfx;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Common.Events;
 using Assets.Scripts.Pool.Controller.ServerEventProcessors;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.Events.Exceptions;
-using Assets.Scripts.Common.Services;
 using Assets.Scripts.Pool.Events;
 using Drarorel;
 using Drarorel.Context;

@@ -4,8 +4,6 @@ using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Rooms;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Rooms;
-using Drarorel.Rooms.OfflineRooms;
-using Drarorel.Rooms.OnlineRooms;
 using Drarorel.Runtime.Services;
 using Drarorel.Serialization;
 

@@ -3,6 +3,7 @@ using Drarorel.Context;
 using Drarorel.Net;
 using System;
 using Drarorel.Multiplayer.Maths;
+using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 
 namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
 {
@@ -18,6 +19,11 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public string Name
         {
             get { throw new NotImplementedException(); }
+        }
+
+        public bool TimerEnabled
+        {
+            get { return true; }
         }
 
         public int TimerIntervalMilis

@@ -3,7 +3,6 @@ using Drarorel.Multiplayer.Games;
 using Drarorel.Multiplayer.Rooms;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Rooms;
-using Drarorel.Rooms.OfflineRooms;
 using Drarorel.Runtime.Services;
 using Drarorel.Serialization;
 

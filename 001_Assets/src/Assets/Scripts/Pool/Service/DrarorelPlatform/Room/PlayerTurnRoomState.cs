@@ -1,6 +1,4 @@
-using Drarorel.Attributes;
 using Drarorel.Multiplayer.Rooms;
-using Drarorel.Multiplayer.Rooms.Rounds;
 
 namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
 {

@@ -1,9 +1,7 @@
 using Assets.Scripts.Utils;
-using Drarorel.Attributes;
 using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Rooms;
 using Drarorel.Multiplayer.Rooms.Messages;
-using Drarorel.Multiplayer.Rooms.Rounds;
 using UnityEngine;
 
 namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room

@@ -3,11 +3,9 @@ using UnityEngine;
 using Drarorel.Multiplayer.Users;
 using Drarorel.ClientSDK.Core;
 using Drarorel.SDK;
-using Assets.Scripts.Controller;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Events.Friends;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
-using Assets.Scripts.Pool.Service.Platform;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends.MatchInvite
 {

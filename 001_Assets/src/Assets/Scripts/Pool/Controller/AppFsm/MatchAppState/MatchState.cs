@@ -1,0 +1,22 @@
+namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
+{
+	/// <summary>
+	/// States of the match sub-machine (MatchFsm). A match starts in TurnEnded.
+	/// </summary>
+	public enum MatchState
+	{
+		TurnEnded,
+		TurnStartInited,
+		PlayerTurnStarted,
+		PlayerTurnTimeOuted,
+		PlayerShotStarted,
+		PlayerShot,
+		OpponentTurnStarted,
+		OpponentShotStarted,
+		OpponentShot,
+		GaveUp,
+		MatchEnd,
+		PlayerTurn,
+		Playing
+	}
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Receives the answer to TrialpayEvent.IsAvailable.
+/// </summary>
+public interface IEventDelegate
+{
+    void IsAvailable(TrialpayEvent tpEvent, bool isAvailable);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Player gender as the native state keeps it; crosses the bridge as its int value, and no value is
+/// named in managed code.
+/// </summary>
+public enum TPGender
+{
+}

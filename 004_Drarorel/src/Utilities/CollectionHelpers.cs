@@ -1,0 +1,95 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Drarorel.SDK.Utilities
+{
+    /// <summary>
+    /// List helpers for code that runs without LINQ.
+    /// </summary>
+    public static class CollectionHelpers
+    {
+        /// <summary>
+        /// Nested tables become one level of "a.b.c" keys with the leaf values as text. A key
+        /// that holds a dot is written in brackets, so { "x.y": { "z": 1 } } gives "[x.y].z" = "1".
+        /// </summary>
+        public static Dictionary<string, string> Flatten(IDictionary<string, object> source)
+        {
+            var result = new Dictionary<string, string>();
+            if (source != null) Flatten(source, null, result);
+            return result;
+        }
+
+        private static void Flatten(IDictionary<string, object> source, string prefix, Dictionary<string, string> result)
+        {
+            foreach (KeyValuePair<string, object> entry in source)
+            {
+                string key = entry.Key.IndexOf('.') >= 0 ? "[" + entry.Key + "]" : entry.Key;
+                if (prefix != null) key = prefix + "." + key;
+                var table = entry.Value as IDictionary<string, object>;
+                if (table != null) Flatten(table, key, result);
+                else result[key] = entry.Value == null ? null : entry.Value.ToString();
+            }
+        }
+
+        public static void ForEach(IEnumerable items, Action<object> action)
+        {
+            foreach (object item in items) action(item);
+        }
+
+        public static List<TResult> Select<T, TResult>(IEnumerable<T> items, Func<T, TResult> selector)
+        {
+            var result = new List<TResult>();
+            foreach (T item in items) result.Add(selector(item));
+            return result;
+        }
+
+        /// <summary>The first item that matches, else the default.</summary>
+        public static T Find<T>(IEnumerable<T> items, Func<T, bool> match)
+        {
+            foreach (T item in items)
+            {
+                if (match(item)) return item;
+            }
+            return default(T);
+        }
+
+        public static string Join(IEnumerable<string> items, char separator)
+        {
+            var builder = new StringBuilder();
+            foreach (string item in items)
+            {
+                if (builder.Length > 0) builder.Append(separator);
+                builder.Append(item);
+            }
+            return builder.ToString();
+        }
+
+        public static List<T> SubArray<T>(IList<T> items, int start, int count)
+        {
+            var result = new List<T>(Math.Max(0, count));
+            for (int i = start; i < start + count; i++) result.Add(items[i]);
+            return result;
+        }
+
+        public static T Last<T>(IList<T> items)
+        {
+            return items[items.Count - 1];
+        }
+
+        /// <summary>Adds to target the items of source it does not hold yet.</summary>
+        public static void UniqueConcat<T>(List<T> target, IEnumerable<T> source)
+        {
+            foreach (T item in source)
+            {
+                if (!target.Contains(item)) target.Add(item);
+            }
+        }
+
+        public static T[] ToArray<T>(IEnumerable<T> items)
+        {
+            return new List<T>(items).ToArray();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace GPhysics.Abs.Colliders
+{
+	/// <summary>
+	/// The shape of an actor.
+	/// </summary>
+	public interface ICollider
+	{
+		ICollider Clone();
+	}
+}

@@ -1,0 +1,205 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using Drarorel;
+using Drarorel.Collections;
+using Drarorel.Net.Sockets;
+using Drarorel.Runtime;
+using Drarorel.Serialization.Json;
+using Drarorel.Utilities;
+using Xunit;
+
+namespace Pool.Tests
+{
+    public class CoreUtilitiesTests
+    {
+        private static readonly object registerLock = new object();
+
+        // CompressionUtil takes its coders from InstanceProvider, as the framework registers them
+        // at start; here they are registered once in the provider's locator.
+        private static void RegisterCoders()
+        {
+            lock (registerLock)
+            {
+                object locator = typeof(InstanceProvider).GetField("locator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                MethodInfo register = locator.GetType().GetMethods().First(m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+                foreach (string name in new[] { "DeflateEncoder", "GZipEncoder", "DeflateDecoder", "GZipDecoder", "ZLibDecoder" })
+                {
+                    Type type = typeof(CompressionUtil).Assembly.GetType("Drarorel.Compression." + name, true);
+                    if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
+                }
+            }
+        }
+
+        private static byte[] Sample()
+        {
+            return Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("{\"result\":[1,2,3],\"name\":\"pool\"}", 200)));
+        }
+
+        [Fact]
+        public void StringUtil_DecodesHttpLineBytesByMode()
+        {
+            byte[] line = Encoding.Latin1.GetBytes("X-Name: Caf\u00e9\r\n");
+            Assert.Equal("Caf\u00e9", StringUtil.ToString(line, EncodingMode.Ansi, 8, 4));
+            Assert.Equal("X-Name", StringUtil.ToString(line, EncodingMode.Ansi, 0, 6));
+            Assert.Equal("Caf\u00e9\r\n", line.ToString(EncodingMode.Ansi, 8, -1));
+            Assert.Equal("582D", line.ToString(EncodingMode.Hex, 0, 2));
+            Assert.Equal(line, StringUtil.ToBytes(StringUtil.ToString(line, EncodingMode.Base64), EncodingMode.Base64));
+            Assert.Equal("h\u00e9", StringUtil.ToString(Encoding.UTF8.GetBytes("h\u00e9")));
+            Assert.Null(StringUtil.ToString(null, EncodingMode.Utf8, 0, -1));
+        }
+
+        [Fact]
+        public void BinaryStream_FramesTcpHeaderAndReadsHeaderLine()
+        {
+            var stream = new BinaryStream();
+            byte[] payload = Encoding.UTF8.GetBytes("RQ7|CE2\r\n{}");
+            stream.WriteHeader(payload.Length, OpCodes.Events);
+            stream.Write(payload, 0, -1);
+
+            byte[] frame = stream.ToArray();
+            OpCodes code;
+            Assert.Equal(4 + payload.Length, frame.Length);
+            Assert.Equal(payload.Length, TcpHelper.ParseHeader(frame, out code));
+            Assert.Equal(OpCodes.Events, code);
+
+            stream.Position32 = 4;
+            bool notFound;
+            Assert.Equal("RQ7|CE2", stream.ReadString(NetUtil.HEADER_DELIMITER, false, out notFound));
+            Assert.False(notFound);
+            Assert.Equal("{}", Encoding.UTF8.GetString(stream.GetBuffer(), stream.Position32, stream.Length32 - stream.Position32));
+
+            Assert.Equal(string.Empty, stream.ReadString(NetUtil.HEADER_DELIMITER, false, out notFound));
+            Assert.True(notFound);
+            Assert.Equal(frame.Length - 2, stream.Position32);
+        }
+
+        [Fact]
+        public void BinaryStream_KeepsBytesFilledIntoItsBufferAndComesBackEmptyFromThePool()
+        {
+            var stream = BinaryStream.GetFactory();
+            stream.EnsureCapacity(3);
+            stream.GetBuffer()[0] = 7;
+            stream.GetBuffer()[1] = 8;
+            stream.Length32 += 2;
+            Assert.Equal(new byte[] { 7, 8 }, stream.ToArray());
+
+            var copy = BinaryStream.GetFactory();
+            copy.WriteFrom(stream, -1);
+            Assert.Equal(2, copy.Position32);
+            Assert.Equal(new byte[] { 7, 8 }, copy.ToArray(0, 0));
+
+            stream.Dispose();
+            stream.Dispose();
+            var reused = BinaryStream.GetFactory();
+            var other = BinaryStream.GetFactory();
+            Assert.NotSame(reused, other);
+            Assert.True(BinaryStream.IsNullOrEmpty(reused));
+        }
+
+        [Fact]
+        public void CompressionUtil_GzipRoundTripMatchesTheStandardFormat()
+        {
+            RegisterCoders();
+            byte[] input = Sample();
+
+            byte[] packed = CompressionUtil.Compress(input);
+            Assert.True(CompressionUtil.IsGzip(packed));
+            Assert.True(packed.Length < input.Length);
+            Assert.Equal(input, CompressionUtil.Decompress(packed));
+
+            using (var gzip = new GZipStream(new MemoryStream(packed), CompressionMode.Decompress))
+            using (var plain = new MemoryStream())
+            {
+                gzip.CopyTo(plain);
+                Assert.Equal(input, plain.ToArray());
+            }
+        }
+
+        [Fact]
+        public void CompressionUtil_DeflateAndZlibRoundTrip()
+        {
+            RegisterCoders();
+            byte[] input = Sample();
+
+            Assert.Equal(input, CompressionUtil.Decompress(CompressionUtil.Compress(input, true), true));
+
+            var zlib = new MemoryStream();
+            using (var z = new ZLibStream(zlib, CompressionLevel.Optimal, true)) z.Write(input, 0, input.Length);
+            var output = BinaryStream.GetFactory();
+            CompressionUtil.DecompressZ(new BinaryStream(zlib.ToArray()), output);
+            Assert.Equal(input, output.ToArray());
+        }
+
+        [Fact]
+        public void CryptoUtil_HashesAndDecodesTheCryptoKeyBody()
+        {
+            Assert.Equal(0xCBF43926u, CryptoUtil.ComputeCrc32("123456789"));
+            Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", CryptoUtil.ComputeMd5(""));
+
+            byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            byte[] iv = Enumerable.Range(100, 16).Select(i => (byte)i).ToArray();
+            byte[] cipher;
+            using (Aes aes = Aes.Create())
+            {
+                aes.Key = key;
+                cipher = aes.EncryptCbc(Encoding.UTF8.GetBytes("{\"result\":1}"), iv);
+            }
+            var stream = new BinaryStream(Encoding.UTF8.GetBytes("CK1\r\n").Concat(iv).Concat(cipher).ToArray());
+            stream.Position32 = 5;
+            string error;
+
+            Assert.False(CryptoUtil.Decode(Convert.ToBase64String(new byte[16]), stream, out error));
+            Assert.NotNull(error);
+            Assert.Equal(5 + 16 + cipher.Length, stream.Length32);
+
+            Assert.True(CryptoUtil.Decode(Convert.ToBase64String(key), stream, out error));
+            Assert.Equal(5, stream.Position32);
+            Assert.Equal("CK1\r\n{\"result\":1}", stream.ToString());
+        }
+
+        [Fact]
+        public void Identifier_ParsesDecimalTextAndTreatsUndefinedAsNull()
+        {
+            Assert.Equal(42L, Identifier.Parse("42", true).Index);
+            Assert.Equal("42", Identifier.Parse(" 42", true).ToString());
+            Assert.True(Identifier.Parse("room", false).IsNull);
+            Assert.True(default(Identifier).IsNull);
+            Assert.Throws<FormatException>(() => Identifier.Parse("room", true));
+        }
+
+        [Fact]
+        public void SyncTable_ValuesAreASnapshotAndMissingKeysGiveDefault()
+        {
+            var table = new SyncTable<string, Item32>(4, StringComparer.OrdinalIgnoreCase);
+            table.Add("a", new Item32("a", 1));
+            Collection<Item32> values = table.Values;
+            table.Add("b", new Item32("b", 2));
+
+            Assert.Single(values);
+            Assert.Equal(2, table.Values.Count);
+            Assert.Equal(1, table.GetValue("A").Value);
+            Assert.Null(table.GetValue("c"));
+            Assert.True(new Collection<int>().IsNullOrEmpty());
+        }
+
+        [Fact]
+        public void JsonSerializer_RoundTripsAnItem()
+        {
+            var builder = new JsonBuilder();
+            builder.Serialize(0, new Item32("tsid", 12), null);
+            string json = builder.ToString();
+
+            var parser = new JsonParser();
+            parser.Deserialize(0, json);
+            Item32 item = parser.To<Item32>();
+
+            Assert.Equal("tsid", item.Name);
+            Assert.Equal(12, item.Value);
+        }
+    }
+}

@@ -1,0 +1,192 @@
+using Drarorel.Collections;
+using Drarorel.Multiplayer;
+using Drarorel.Multiplayer.Game;
+using Drarorel.Multiplayer.Matches;
+using Drarorel.Multiplayer.Maths;
+using Drarorel.Multiplayer.Payments;
+using Drarorel.Multiplayer.Rules;
+using Drarorel.Multiplayer.Simulation;
+using Drarorel.Serialization;
+using Xunit;
+using ShotResultState = Drarorel.Multiplayer.Rules.ShotResultState;
+using ShotResultStatus = Drarorel.Multiplayer.Rules.ShotResultStatus;
+
+namespace Pool.Tests
+{
+    public class RulesTests
+    {
+        private const int Cue = 0, Solid3 = 3, Solid5 = 5, Black = 8, Stripe10 = 10;
+
+        /// <summary>
+        /// An 8-ball match with a plain rack: 0 cue, 1-7 solids, 8 black, 9-15 stripes; player 0 on turn.
+        /// </summary>
+        private static Match NewMatch()
+        {
+            var match = new Match(GameType.EightBall, "m1");
+            var balls = new Ball[16];
+            for (int i = 0; i < balls.Length; i++)
+            {
+                BallTypes type = i == 0 ? BallTypes.Cue : i == 8 ? BallTypes.Black : i < 8 ? BallTypes.Solid : BallTypes.Stripe;
+                balls[i] = new Ball(i, new Vector2i(i * 200 - 1500, 0), type);
+            }
+            match.Balls = balls;
+            match.Players.Add(new MatchPlayer { UserID = 1 });
+            match.Players.Add(new MatchPlayer { UserID = 2 });
+            match.OnTurn = 0;
+            match.OnWait = 1;
+            return match;
+        }
+
+        private static EventData Hit(int a, int b) { return new EventData { EventType = ShotEventType.BallCollision, BallId = (byte)a, PairId = (byte)b }; }
+        private static EventData Cushion(int ball) { return new EventData { EventType = ShotEventType.CushionCollision, BallId = (byte)ball, PairId = 1 }; }
+        private static EventData Pocket(int ball) { return new EventData { EventType = ShotEventType.PocketCollision, BallId = (byte)ball, PairId = 2 }; }
+
+        private static RulesResult Shoot(Match match, params EventData[] events)
+        {
+            return RulesEvaluator.Instance.Evaluate(match, match.Players[match.OnTurn].UserID, events);
+        }
+
+        /// <summary>
+        /// Puts the given player on the black: groups set, all of the player's own balls down.
+        /// </summary>
+        private static void OnTheBlack(Match match, int player)
+        {
+            match.Players[player].BallType = BallTypes.Black;
+            match.Players[1 - player].BallType = BallTypes.Stripe;
+            for (int i = 1; i < 8; i++) match.Balls[i].Pocket(0);
+            match.Players[player].CurrentGamePhase = 2;
+            match.Players[1 - player].CurrentGamePhase = 1;
+        }
+
+        [Fact]
+        public void OpenTable_FirstPocketedBallAssignsGroups_AndKeepsTheTurn()
+        {
+            var match = NewMatch();
+
+            RulesResult result = Shoot(match, Hit(Cue, Stripe10), Pocket(Stripe10));
+
+            Assert.Equal(ShotResultState.Correct, result.State);
+            Assert.Equal(ShotResultStatus.C_PocketBall, result.Status);
+            Assert.Equal(BallTypes.Stripe, match.Players[0].BallType);
+            Assert.Equal(BallTypes.Solid, match.Players[1].BallType);
+            Assert.Equal(0, match.OnTurn);
+            Assert.Equal(1, match.Players[0].CurrentGamePhase);
+            Assert.Equal(BallState.Pocketed, match.Balls[Stripe10].State);
+        }
+
+        [Fact]
+        public void OpenTable_NoPocketAndNoObjectBallCushion_IsFoulAndPassesTurn()
+        {
+            var match = NewMatch();
+
+            RulesResult result = Shoot(match, Hit(Cue, Solid3));
+
+            Assert.Equal(ShotResultState.Foul, result.State);
+            Assert.Equal(ShotResultStatus.F_ObjectBallDidntHitCushion, result.Status);
+            Assert.Equal(1, match.OnTurn);
+            Assert.Equal(BallTypes.None, match.Players[0].BallType);
+        }
+
+        [Fact]
+        public void OpenTable_ObjectBallToCushion_EndsTurnWithoutFoul()
+        {
+            var match = NewMatch();
+
+            RulesResult result = Shoot(match, Hit(Cue, Solid3), Cushion(Solid3));
+
+            Assert.Equal(ShotResultState.CorrectTerminateTurn, result.State);
+            Assert.Equal(1, match.OnTurn);
+        }
+
+        [Fact]
+        public void PocketedCueBall_IsFoul_AndReturnBallsPutsItBack()
+        {
+            var match = NewMatch();
+
+            RulesResult result = Shoot(match, Hit(Cue, Solid3), Cushion(Solid3), Pocket(Cue));
+            match.Balls[Cue].Pocket(2);   // the shot's final positions have the cue ball down
+            Collection<Ball> returned = RulesEvaluator.Instance.ReturnBalls(match);
+
+            Assert.Equal(ShotResultStatus.F_PocketCueBall, result.Status);
+            Assert.Equal(1, match.OnTurn);
+            Assert.Single(returned);
+            Assert.Equal(BallState.Live, match.Balls[Cue].State);
+        }
+
+        [Fact]
+        public void GroupsSet_HittingOpponentsBallFirst_IsFoul()
+        {
+            var match = NewMatch();
+            Shoot(match, Hit(Cue, Solid3), Pocket(Solid3));   // player 0 takes the solids
+
+            RulesResult result = Shoot(match, Hit(Cue, Stripe10), Pocket(Solid5));
+
+            Assert.Equal(ShotResultState.Foul, result.State);
+            Assert.Equal(ShotResultStatus.F_HitOppBall, result.Status);
+            Assert.Equal(1, match.OnTurn);
+        }
+
+        [Fact]
+        public void BlackPocketedOnOpenTable_LosesTheMatch()
+        {
+            var match = NewMatch();
+
+            RulesResult result = Shoot(match, Hit(Cue, Black), Pocket(Black));
+
+            Assert.Equal(ShotResultState.Lost, result.State);
+            Assert.Same(match.Players[1], match.Winner);
+        }
+
+        [Fact]
+        public void BlackPocketedLegallyOnTheBlack_WinsTheMatch()
+        {
+            var match = NewMatch();
+            OnTheBlack(match, 0);
+
+            RulesResult result = Shoot(match, Hit(Cue, Black), Pocket(Black));
+
+            Assert.Equal(ShotResultState.Won, result.State);
+            Assert.Equal(ShotResultStatus.C_PocketBlackBall, result.Status);
+            Assert.Same(match.Players[0], match.Winner);
+        }
+
+        [Fact]
+        public void BlackPocketedWithTheCueBall_LosesTheMatch()
+        {
+            var match = NewMatch();
+            OnTheBlack(match, 0);
+
+            RulesResult result = Shoot(match, Hit(Cue, Black), Pocket(Cue), Pocket(Black));
+
+            Assert.Equal(ShotResultState.Lost, result.State);
+            Assert.Same(match.Players[1], match.Winner);
+        }
+
+        [Fact]
+        public void PayableProduct_RoundTripsThroughJson()
+        {
+            var product = new PayableProduct
+            {
+                Key = "coins_1",
+                Group = "coins",
+                Priority = 3,
+                Purchase = new Money(5000, CurrencyType.Coins),
+                Prices = new Collection<PayableProductPrice> { new PayableProductPrice { Country = "CZE", Value = new RealMoney(1.99f, RealCurrencyType.EUR) } },
+                Profile = new CustomTable { { "name", "Bag of coins" } }
+            };
+
+            byte[] json = product.ToJson();
+            PayableProduct back = Serializer.FromJson<PayableProduct>(json);
+
+            Assert.Equal("coins_1", back.Key);
+            Assert.Equal("coins", back.Group);
+            Assert.Equal(3, back.Priority);
+            Assert.Equal(5000, back.Purchase.Amount);
+            Assert.Equal(CurrencyType.Coins, back.Purchase.Currency);
+            Assert.Equal("CZE", back.Prices[0].Country);
+            Assert.Equal(1.99f, back.Prices[0].Value.Amount);
+            Assert.Equal(RealCurrencyType.EUR, back.Prices[0].Value.Currency);
+            Assert.Equal("Bag of coins", back.Profile.GetString("name"));
+        }
+    }
+}
