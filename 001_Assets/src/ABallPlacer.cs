@@ -173,7 +173,7 @@ public abstract class ABallPlacer
 
     protected void HandleAimBounceState(AimingStatusEvent e)
     {
-        if (e.State == AimingStatusEvent.AimingStatus.BounceStarted)
+        if (e.State == AimingStatusState.BounceStarted)
         {
             SetIconHidden(true);
             highlight.SetActive(false);

@@ -25,13 +25,13 @@ internal class AIShotSelector
 	/// Sorts the caller's list itself; the result holds at most maxNumberOfShots and is empty when
 	/// the input is empty.
 	/// </summary>
-	public List<AIShot> GetSelectedShots(List<AIShot> allShots, int maxNumberOfShots = MAX_NUMBER_OF_SHOTS)
+	public List<Drarorel.DPPE.ai.AIShot> GetSelectedShots(List<Drarorel.DPPE.ai.AIShot> allShots, int maxNumberOfShots = MAX_NUMBER_OF_SHOTS)
 	{	    
         allShots.Sort(CompareShots);
         return allShots.GetRange(0, Math.Min(allShots.Count, maxNumberOfShots));
     }
 
-	private int CompareShots(AIShot shot, AIShot anotherShot)
+	private int CompareShots(Drarorel.DPPE.ai.AIShot shot, Drarorel.DPPE.ai.AIShot anotherShot)
 	{
         // Equal difficulty falls back to rating, higher first.
         if(shot.Difficulty == anotherShot.Difficulty)
@@ -66,7 +66,7 @@ internal class AIShotSelector
         return -1;
     }
     
-    private int CompareRaitings(AIShot shot, AIShot anotherShot)
+    private int CompareRaitings(Drarorel.DPPE.ai.AIShot shot, Drarorel.DPPE.ai.AIShot anotherShot)
     {
         if (shot.Rating == anotherShot.Rating)
         {

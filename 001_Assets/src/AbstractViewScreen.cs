@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Drarorel.Multiplayer.Games;
 using Assets.Scripts.Pool;
-using Assets.Scripts.Pool.SoundSystem;
 using Assets.Scripts.Pool.Controller.AppFsm;
 
 /// <summary>

@@ -14,7 +14,6 @@ using Drarorel.Multiplayer.Game;
 using Drarorel.Multiplayer.Matches;
 using UnityEngine;
 using UnityEngine.UI;
-using UI.AppUi.BasePopUps;
 using Assets.Scripts.Pool.Events.Club;
 using Drarorel.SDK.Providers;
 

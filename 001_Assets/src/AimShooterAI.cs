@@ -8,6 +8,7 @@ using Logger = Drarorel.Diagnostics.Logger;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Utils;
+using MatchAppState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 
 /// <summary>
 /// AI opponent: Update only drives aiming while aimingStarted is set and aimingFinished is not.
@@ -159,7 +160,7 @@ public class AimShooterAI : AimShooterBase {
         }
 
         // get all shots for balls in player field
-        IList<AIShot> allShots = null;
+        IList<Drarorel.DPPE.ai.AIShot> allShots = null;
 
         GamePhase phase = GamePhase.Default;
 
@@ -186,7 +187,7 @@ public class AimShooterAI : AimShooterBase {
             }
 
             // fire the first shot
-            AIShot shot = allShots[0];
+            Drarorel.DPPE.ai.AIShot shot = allShots[0];
 
             // Registered last so its sways end the queue and the final aim is this shot.
             RegisterPositions(shot);
@@ -195,7 +196,7 @@ public class AimShooterAI : AimShooterBase {
             // rotate by wanted direction
             wantedDirection = new Vector2(shot.Direction.X, shot.Direction.Y); // this is the vector you want to shoot with
             wantedDirection.Normalize();
-            wantedDirection *= AIShot.Forces.ConvertToUnityWorld(shot.Force);
+            wantedDirection *= Drarorel.DPPE.ai.AIShot.Forces.ConvertToUnityWorld(shot.Force);
 
             // Negated and mapped from 2D (x, y) to world (x, z); StopAiming negates again when
             // shooting.
@@ -219,10 +220,10 @@ public class AimShooterAI : AimShooterBase {
     /// set up aim line movements so aim looks realistic (human like)
     /// </summary>
     /// <param name="shot"></param>
-    private void RegisterPositions(AIShot shot) {
+    private void RegisterPositions(Drarorel.DPPE.ai.AIShot shot) {
         Vector3 wantedDir = new Vector3(shot.Direction.X/1000f, 0, shot.Direction.Y/1000f); // this is the vector you want to shoot with
 
-        wantedDir *= AIShot.Forces.ConvertToUnityWorld(shot.Force);
+        wantedDir *= Drarorel.DPPE.ai.AIShot.Forces.ConvertToUnityWorld(shot.Force);
 
         // adds random variable to how much close are control aim directions to wanted direction
         // which could branch to something diferent = shot miss

@@ -17,6 +17,7 @@ using Drarorel.DPPE.events;
 using Drarorel.Diagnostics;
 using Drarorel.Physics.Framework.Impl;
 using PhysicsEventType = Drarorel.DPPE.events.EventType;
+using MatchAppState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 
 public class AimShooterBase
 {

@@ -18,6 +18,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Pool = Assets.Scripts.Pool;
+using MatchInput = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState.MatchInput;
 
 /// <summary>
 /// This component is used on owner's machine only. Used for calculating aiming power and direction
@@ -251,14 +252,14 @@ public class AimShooterOwner : AimShooterBase
                     wrongTapCount++;
                     
                     // Touch animation
-                    GameObject TouchWasNotOnCueBall = Instantiate(Resources.Load("Prefabs/AimingLinePrefabs/TouchWasNotOnCueBall"), Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject TouchWasNotOnCueBall = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/AimingLinePrefabs/TouchWasNotOnCueBall"), Vector3.zero, UnityEngine.Quaternion.identity) as GameObject;
                     TouchWasNotOnCueBall.transform.position = tempPosition;
                     TouchWasNotOnCueBall.SetActive(true);
 
                     // The miss marker is removed one second after it appears.
                     DelayedActions.WaitFor(1f, () =>
                     {
-                        Destroy(TouchWasNotOnCueBall);
+                        UnityEngine.Object.Destroy(TouchWasNotOnCueBall);
                     });
 
                     if(wrongTapCount % 3 == 0)
@@ -419,7 +420,7 @@ public class AimShooterOwner : AimShooterBase
 
                             // draw smoothened aiming line
                             float magnitude = newAimingVector.magnitude;
-                            smoothVector = Quaternion.AngleAxis(angleBefore, Vector3.up) * lastShownAimingVector;
+                            smoothVector = UnityEngine.Quaternion.AngleAxis(angleBefore, Vector3.up) * lastShownAimingVector;
                             // Only the direction is smoothed; the length (the power) always
                             // matches the current input.
                             smoothVector = smoothVector.normalized * magnitude;

@@ -1,8 +1,5 @@
-using Assets.Scripts.Pool.BilliardTable;
-using Assets.Scripts.Pool.Cue.Visual;
 using Drarorel.ClientSDK.Core;
 using Drarorel.Core;
-using Drarorel.Multiplayer.MultiplayerService;
 using Drarorel.Multiplayer.Providers.Models;
 using Drarorel.Runtime;
 using Drarorel.SDK;

@@ -1,4 +1,3 @@
-using Drarorel.Multiplayer.GameLibrary;
 using Drarorel.Multiplayer.Users;
 using Assets.Scripts.Pool;
 

@@ -117,7 +117,7 @@ public class AvatarView : BaseMediator {
         Pool.Observer.RemoveListener<AvatarChangedEvent>(HandleUserAvatarChanged);
         base.DoDestroy();
     }
-    public enum Emotions { Greetings, Winner, Looser, Applause }
+    public enum Emotions { Greetings, Winner, Looser, Applause, Complain, Facepalm }
     
     Emotions? emotionToShow;
 

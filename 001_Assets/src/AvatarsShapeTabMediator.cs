@@ -1,6 +1,6 @@
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
-using Drarorel.Multiplayer.Users.PoolAvatar;
+using static Drarorel.Multiplayer.Users.PoolAvatar;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

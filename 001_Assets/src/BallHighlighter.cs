@@ -4,6 +4,7 @@ using Assets.Scripts.Pool;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Simulation;
 using UnityEngine;
+using MatchInput = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState.MatchInput;
 
 /// <summary>
 /// Контроллер подсветки шаров на столе, когда ходит текущий игрок

@@ -169,7 +169,7 @@ public class BallsAdapter {
 			tweenCueBall = false;
 			CueBall.GetComponent<Ball>().DropCueBall();
 		}
-		if(AIPlayer.IsAI(Pool.Model.Match.GetOpponent().UserID))
+		if(Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetOpponent().UserID))
 		{
 			CueBall.GetComponent<Ball>().SetHandMovingBallActive(false);
 		}

@@ -1,3 +1,5 @@
+using Pool = Assets.Scripts.Pool;
+using MatchAppState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using System.Collections.Generic;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Events;

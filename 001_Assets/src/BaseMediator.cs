@@ -26,6 +26,10 @@ public class BaseMediator : MonoBehaviorDrarorel
 
     private GameObject ui;
     protected bool inited;
+    /// <summary>
+    /// True once the UI has been set and OnInit has run.
+    /// </summary>
+    public bool Inited { get { return inited; } }
     protected bool destroyed;
     [HideInInspector]
     public bool IsOnBackground;

@@ -3,8 +3,6 @@ using Drarorel.ClientSDK.Localization;
 using Drarorel.ClientSDK.Core.Tweener;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Pool.GameConstants;
-using Assets.Scripts.Pool.Named;
 using Pool = Assets.Scripts.Pool.Pool;
 
 /// <summary>

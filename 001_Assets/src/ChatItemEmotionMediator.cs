@@ -1,10 +1,8 @@
 using System;
 using Assets.Scripts.Pool.Defs;
-using Assets.Scripts.Pool.Pool;
 using Drarorel.Multiplayer.Content;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 /// <summary>
 /// Emoticon quick-chat item whose prefab is chosen by the message data.

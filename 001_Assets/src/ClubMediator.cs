@@ -1,8 +1,8 @@
+using AppFsm = Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller;
 using Assets.Scripts.Pool.Events.Application;
 using Assets.Scripts.Pool.Events.Club;
-using Assets.Scripts.Pool.Events.MatchMaking;
 using Assets.Scripts.Pool.Events.PreMatch;
 using Assets.Scripts.Pool.Events.Room;
 using Assets.Scripts.Pool.Events.TutorialEnd;

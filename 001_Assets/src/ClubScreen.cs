@@ -517,7 +517,7 @@ public class ClubScreen : ControllableCameraViewScreen<ClubCameraController>
             return;
         }
         //disable buttons
-        ShowMediator<TopBarMediator>().DisableButtons();
+        ShowMediator<TopBarMediator>().DisableButtons(true);
         // Note the argument order: onChange is passed before onAnimationComplete here.
         ShowMediator<TopBarMediator>().TransferCurrency(resource, delta, seconds, source, onChange, onAnimationComplete);
     }

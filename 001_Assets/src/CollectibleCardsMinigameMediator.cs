@@ -1,14 +1,10 @@
 using Drarorel.Collections;
 using Drarorel.ClientSDK.Core;
 using Drarorel.Multiplayer;
-using Drarorel.ClientSDK.Collections;
-using Assets.Scripts.Pool.GameConstants;
-using Assets.Scripts.Pool.Named;
 using Pool = Assets.Scripts.Pool.Pool;
 using Assets.Scripts.Pool.Events.Cards;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.Events.WheelOfFortune;
-using Drarorel.ClientSDK.Application;
 using Drarorel.ClientSDK.Localization;
 using Drarorel.Multiplayer.Content;
 using Drarorel.Core;

@@ -1,5 +1,4 @@
 using Drarorel.Multiplayer.Products;
-using Drarorel.Multiplayer.Cues;
 using Drarorel.Multiplayer.Games;
 
 /// <summary>

@@ -2,7 +2,6 @@ using Drarorel.SDK;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WaitFriend = Assets.Scripts.Pool.Service.DrarorelPlatform.WaitFriend;
 
 /// <summary>
 /// Shows a loading text first, then after 10 s a check-connection message with a retry button.

@@ -1,7 +1,5 @@
 using System;
-using Drarorel.Multiplayer.Cues;
 using Drarorel.Multiplayer.Products;
-using Drarorel.Multiplayer.Stats;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Assets.Scripts.Pool.Events.Match;
 using System.Collections.Generic;
+using Pool = Assets.Scripts.Pool;
 
 /// <summary>
 /// Places the cue ball after it was potted: it starts at a fixed local spot and searches outward

@@ -1,12 +1,8 @@
-using Assets.Scripts.Pool.Common;
+using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.Platform;
-using Assets.Scripts.Pool.GUI.Buttons;
-using Assets.Scripts.Pool.Pool;
-using Assets.Scripts.Pool.Pool.Model;
-using Drarorel.Multiplayer.Common;
 using Drarorel.Multiplayer.Products;
 using UnityEngine;
 using UnityEngine.UI;

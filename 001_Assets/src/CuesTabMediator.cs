@@ -3,15 +3,12 @@ using UnityEngine;
 using Drarorel.Multiplayer.Products;
 using UnityEngine.UI;
 using Assets.Scripts.Common.View.Mediators;
-using Assets.Scripts.Pool.Lorvator.Common.Extensions;
-using Assets.Scripts.Pool.Pool;
-using Assets.Scripts.Pool.Pool.Definitions;
 
 /// <summary>
 /// Base for a cue tab that recycles a fixed number of panels inside a scroll view; TCueIdentifier
 /// keys each panel's cue.
 /// </summary>
-public abstract class CuesTabMediator<TCueIdentifier> : TabMediator where TCueIdentifier : struct
+public abstract class CuesTabMediator<TCueIdentifier> : Assets.Scripts.Common.View.Mediators.TabMediator where TCueIdentifier : struct
 {
     [SerializeField] private GameObject CuePanelPrefab;
     [SerializeField] private GameObject EmptySlotsPrefab;

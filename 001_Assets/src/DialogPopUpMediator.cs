@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Common.View.Mediators;
 using Drarorel.ClientSDK.Localization;
-using Pool;
 using UnityEngine.UI;
 
 /// <summary>

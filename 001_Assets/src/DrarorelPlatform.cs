@@ -50,6 +50,11 @@ public class DrarorelPlatform : ApplicationBase
         return new DrarorelPlatformContext();
     }
 
+    protected override IMessageBoxProvider CreateMessageBoxProvider()
+    {
+        return new Drarorel.SDK.UI.Providers.MessageBoxProvider();
+    }
+
     private bool wasConnected;
 
     #region Engine methods

@@ -1,4 +1,3 @@
-using Pool;
 
 /// <summary>
 /// Feedback popup whose only control closes it.

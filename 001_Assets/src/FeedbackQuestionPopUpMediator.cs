@@ -1,6 +1,5 @@
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool.Events.UI;
-using Pool;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,12 +1,9 @@
 using System;
 
 using UnityEngine;
-using Drarorel.Framework.Client;
 
-using Assets.Scripts.Pool.Controller.EventSystem;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Events.Club;
-using Assets.Scripts.Pool.Interfaces;
 using Assets.Scripts.Pool;
 
 /// <summary>

@@ -3,6 +3,8 @@ using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Model;
 using UnityEngine;
+using Pool = Assets.Scripts.Pool;
+using MatchAppState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 
 /// <summary>
 /// Starts the countdown animation once the owner's remaining move time reaches secondsToStart or

@@ -1,5 +1,4 @@
 using Assets.Scripts.Pool;
-using Assets.Scripts.Pool.Events.Game;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Products;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using MatchAppState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using System;
 using System.Collections;
 using Assets.Scripts.Common.View.Mediators;

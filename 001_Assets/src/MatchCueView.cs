@@ -1,14 +1,11 @@
 using System;
 using UnityEngine;
 using Drarorel.ClientSDK.Core.Tweener;
-using Drarorel.Framework.Client.Core.MVC;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Events;
 using Drarorel.Multiplayer.Games;
-using Drarorel.Multiplayer.NextGold;
 using Drarorel.Net;
 using Drarorel.Physics.Client;
-using Drarorel.Multiplayer.GameSettings;
 
 using Drarorel.Multiplayer.Products;
 using Object = UnityEngine.Object;

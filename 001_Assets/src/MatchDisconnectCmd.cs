@@ -7,6 +7,7 @@ using Assets.Scripts.Pool.Service.DrarorelPlatform.Room;
 using Assets.Scripts.Utils;
 using Drarorel.ClientSDK.Core;
 using Drarorel.Multiplayer.Game;
+using Drarorel.SDK.UI;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using Drarorel.Net.Session;
 using Assets.Scripts.Pool;
 
 /// <summary>

@@ -17,7 +17,6 @@ using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Users;
 using Drarorel.ClientSDK.Core;
 using Drarorel.DPPE.ai;
-using UIExt = Assets.Scripts.Pool.Model.UIExt;
 /// <summary>
 /// Match screen: owns the balls adapter, cue, both shooters, GUI and shot playback, all created in
 /// In and destroyed in Out.

@@ -1,12 +1,7 @@
-using Assets.Scripts.Pool.Events.MatchMenu;
 using Assets.Scripts.Pool.Events.UI;
-using Assets.Scripts.Pool.GUIs;
-using Assets.Scripts.Pool.GUIs.MatchGui;
-using Assets.Scripts.Pool.Tutorials;
 using Drarorel.Multiplayer.Users;
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJson;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events;
 

@@ -1,3 +1,4 @@
+using AppFsm = Assets.Scripts.Pool.Controller.AppFsm;
 #region
 
 using System.Collections;

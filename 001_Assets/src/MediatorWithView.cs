@@ -1,3 +1,4 @@
+using Assets.Scripts.Pool;
 using Assets.Scripts.Common.View.Mediators;
 
 using UnityEngine;

@@ -4,6 +4,8 @@ using Drarorel.Multiplayer.DailyChallenges;
 using Assets.Scripts.Pool.Model;
 using Drarorel.Multiplayer.Gambling;
 using Drarorel.Multiplayer.Matches;
+using Drarorel.Multiplayer.Maths;
+using Drarorel.Multiplayer.Rooms.Messages;
 
 public class ModelLocator
 {
@@ -31,4 +33,23 @@ public class ModelLocator
 	public bool IsShotAnimPlaying;
 	public TimeStampedFreeCoinsState FreeCoinsState;
 	public DailyChallengeProgress DailyChallenge;
+
+	/// <summary>
+	/// What the last match left behind, kept after Match is cleared for the screens that follow it
+	/// (wheel of fortune, room, collectible award); ResetMatchModelCmd clears them.
+	/// </summary>
+	public Match LastMatch;
+	public short LastWonCollectibleItemID;
+	public LastWonRewardModel LastWonReward;
+	public WheelOfFortune LastWofData;
+
+	/// <summary>
+	/// The running match's last shot: its start data, simulated frames, server result and shooter.
+	/// </summary>
+	public ShotStartData LastShotStartData;
+	public Drarorel.Physics.Framework.ShotData LastShotData;
+	public ShotResultData LastShotResult;
+	public ShotResultData LastOwnerShotResult;
+	public MatchPlayer LastShotPlayer;
+	public Vector2i LastCuBallIntPos;
 }

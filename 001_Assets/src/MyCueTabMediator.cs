@@ -11,8 +11,6 @@ using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Games;
 using Drarorel.Multiplayer.Products;
 using UnityEngine.UI;
-using Assets.Scripts.Pool.Events.Game;
-using Drarorel.Multiplayer.Game.SimpleMatch;
 using Drarorel.Multiplayer.Game;
 
 /// <summary>

@@ -98,7 +98,7 @@ public class Observer : IGlobalObserver
 
     public void ThrowException(ExceptionEventBase error)
     {
-        Logger.WriteDebug("Observer.ThrowException", string.Format("Error dispatched {0}", error.GetType().Name), null, 0);
+        Logger.WriteDebug("Observer.ThrowException", string.Format("Error dispatched {0}", error.GetType().Name));
         if (gameExceptionHandlers != null)
         {
             try

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Drarorel.Multiplayer.Stats;
 using Assets.Scripts.Pool;
 
 /// <summary>

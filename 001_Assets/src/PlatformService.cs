@@ -1,5 +1,6 @@
 using System;
 using Assets.ClientSDK;
+using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events.Application;
 using Assets.Scripts.Pool.Controller;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
@@ -64,7 +65,7 @@ public class PlatformService
             {
                 DelayedActions.WaitFor(10, () =>
                 {
-                    EventRouter.DispatchEvent(new RestartAppRequestCtrlEvent());
+                    Pool.Controller.EventRouter.DispatchEvent(new RestartAppRequestCtrlEvent());
                 });
             }
 

@@ -1,7 +1,6 @@
+using Assets.Scripts.Pool;
 using System;
-using Assets.Scripts.Pool.Events.Chat;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.GUIs;
 using Assets.Scripts.Pool.Utils.Time;
 using Drarorel.Multiplayer.Users;
 using UnityEngine;

@@ -20,7 +20,7 @@ public class PoolAnalytics {
     /// Sends to the Drarorel and analytics destinations only, with the third numeric value and third
     /// string fixed to 0 and null.
     /// </summary>
-    public static void LogGameAction(string action, string st1, string st2, string st3, long value, long value2 = 0, string string1 = null, string string2 = null, object data = null, byte level = 0)
+    public static void LogGameAction(string action, string st1, string st2, string st3 = null, long value = 0, long value2 = 0, string string1 = null, string string2 = null, object data = null, byte level = 0)
     {
         ProviderContainer.GetAnalytics().LogGameAction(action, DateTime.MinValue, DateTime.MinValue, st1, st2, st3, level, value, value2, 0, string1, string2, null, data, AnalyticsProviderDestination.DrarorelAndAnalytics);
     }
@@ -28,7 +28,7 @@ public class PoolAnalytics {
     /// <summary>
     /// Same as LogGameAction but exposes the third value and string, and sends to all destinations.
     /// </summary>
-    public static void LogGameActionExt(string action, string st1, string st2, string st3, long value, long value2 = 0, long value3 = 0, string string1 = null, string string2 = null, string string3 = null, object data = null, byte level = 0)
+    public static void LogGameActionExt(string action, string st1, string st2, string st3 = null, long value = 0, long value2 = 0, long value3 = 0, string string1 = null, string string2 = null, string string3 = null, object data = null, byte level = 0)
     {
         ProviderContainer.GetAnalytics().LogGameAction(action, DateTime.MinValue, DateTime.MinValue, st1, st2, st3, level, value, value2, value3, string1, string2, string3, data, AnalyticsProviderDestination.All);
     }

@@ -27,6 +27,7 @@ public class PoolDefs
     public StageDef Stages = StageDef.Instance;
     public AvatarPackagesDef AvatarPackages = AvatarPackagesDef.Instance;
     public CollectiblesDef Collectibles = CollectiblesDef.Instance;
+    public CollectibleCollectionsDef CollectibleCollections = CollectibleCollectionsDef.Instance;
     public CoinsPackagesDef CoinsPackages = CoinsPackagesDef.Instance;
     public CashPackagesDef CashPackages = CashPackagesDef.Instance;
     public BundlePackagesDef BundlePackages = BundlePackagesDef.Instance;

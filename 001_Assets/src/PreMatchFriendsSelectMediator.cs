@@ -1,16 +1,13 @@
+using Assets.Scripts.Pool;
 using UnityEngine;
 using System.Collections;
-using Assets.Scripts.Pool.Pool;
 using Assets.Scripts.Pool.Events.PreMatch;
 using Assets.Scripts.Pool.Model;
 using Assets.Scripts.Pool.Events.Friends;
-using Assets.Scripts.Pool.View.GUIs.FriendUserItem;
 using Drarorel.Multiplayer.Users;
 using Drarorel.ClientSDK.Core.Tweener;
 using Assets.Scripts.Utils;
-using Drarorel.Framework.Client.Game;
 using Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp;
-using Assets.Scripts.Pool.Controller.AppFsm.PreMatchFriendSelectState;
 using System.Collections.Generic;
 using Drarorel;
 using Drarorel.Net;

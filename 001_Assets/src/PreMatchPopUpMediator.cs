@@ -1,19 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Pool;
-using Assets.Scripts.Pool.Services;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Assets.Scripts.Pool.Entities.Criteria;
-using Drarorel.Framework.Cq;
 using Assets.Scripts.Pool.Controller.Commands.MultiplayerMatch;
 using Drarorel.Multiplayer.Game;
 using Drarorel.Multiplayer;
-using Drarorel.Multiplayer.Game.SimpleMatch;
 using Drarorel.Multiplayer.Games;
 using Drarorel.Multiplayer.Products;
-using Assets.Scripts.Pool.Events.Game;
 
 /// <summary>
 /// Pre-match pop-up: tracks the stage chosen in the selector tab, shows its entry fee, plays the

@@ -6,6 +6,7 @@ using Assets.Scripts.Pool.View.Camera;
 using Assets.Scripts.Utils;
 using Type = System.Type;
 using Action = System.Action;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

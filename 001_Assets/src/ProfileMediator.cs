@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Pool.Pool;
-using Assets.Scripts.Pool.Pool.Defs;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
-using Assets.Scripts.Pool.Service.TransactionManager;
-using Assets.Scripts.Pool.Service.TransactionManager.Model;
-using Assets.Scripts.Pool.Service.TransactionManager.Model.Errors;
-using Assets.Scripts.Pool.Service.TransactionManager.Model.Events;
 using Assets.Scripts.Pool.View.GUIs.BadgeRank;
 using Assets.Scripts.Pool.View.GUIs.Profile;
 using Drarorel.ClientSDK.Localization;
@@ -25,7 +19,7 @@ public abstract class ProfileMediator : MediatorWithView<ProfileView>
     {
         base.OnInit();
 
-        View.RankText.text = XpValues.GetRankById(User().Rank).Name;
+        View.RankText.text = Pool.Defs.XpValues.GetRankById(User().Rank).Name;
 
         View.NameText.text = User().Nick;
         // Country text and flag are left unchanged when location or country is missing.

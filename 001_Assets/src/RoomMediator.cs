@@ -1,5 +1,4 @@
 using UnityEngine;
-using strange.extensions.mediation.impl;
 using System.Collections.Generic;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events.Room;
@@ -7,9 +6,6 @@ using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Game;
-using Drarorel.Multiplayer.GameLibrary.Client.Models;
-using Assets.Scripts.Pool.Game.Spin;
-using Visitors;
 
 public class RoomMediator : BaseMediator
 {

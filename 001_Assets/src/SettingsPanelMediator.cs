@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Drarorel.ClientSDK.Localization;
 using Drarorel.ClientSDK.Core;
-using Drarorel.ClientSDK.Core.Exceptions;
 using Drarorel.ClientSDK.Support;
-using Drarorel.Framework.Client.Serialization;
 using Drarorel.ClientSDK.Localization.Internal;
 using Assets.Scripts.Pool;
 

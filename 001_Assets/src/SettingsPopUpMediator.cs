@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events;
-using Assets.Scripts.Pool.Events.FacebookAuth;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.View.Cue;
-using Drarorel.ClientSDK.Core.Protocols;
 using Drarorel.ClientSDK.Localization;
 using Drarorel.SDK.Providers;
 using Drarorel.Multiplayer.Providers.Models;
@@ -13,7 +11,6 @@ using Drarorel.Runtime;
 using Drarorel.SDK;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 
 public class SettingsPopUpMediator : BaseMediator {
 

@@ -1,6 +1,5 @@
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller;
-using Assets.Scripts.Pool.Tables;
 
 public class ShopPopUpMediator : TabsMediator, IPopUpMediator
 {

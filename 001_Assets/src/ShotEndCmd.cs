@@ -5,6 +5,7 @@ using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Multiplayer.Users;
 using UnityEngine;
+using ShotResultState = Drarorel.Multiplayer.Rules.ShotResultState;
 
 /// <summary>
 /// Runs after the balls stop: reports experience, then either starts the next turn or ends the

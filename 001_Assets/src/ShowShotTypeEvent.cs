@@ -1,3 +1,5 @@
+using Drarorel.DPPE.ai;
+
 public class ShowShotTypeEvent : AbstractEvent
 {
 	/// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Mediators;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
@@ -10,7 +9,6 @@ using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.PreMatch;
 using Assets.Scripts.Pool.Events.UI;
-using Assets.Scripts.Pool.Service.Platform;
 using Drarorel.ClientSDK.Core;
 using Drarorel.Data.Persisted;
 using Drarorel.Multiplayer;
@@ -261,7 +259,7 @@ public class StageSelectionMediator : MediatorWithView<StageSelectionView>
     private bool CanChallengeFriends()
     {
         // Friend challenges need both a Facebook login and the stored network ID set to Facebook.
-        return LoginManager.IsFacebook && PreferencesBase.Nid.Network == NetworkType.FACEBOOK;
+        return Pool.Service.Platform.LoginManager.IsFacebook && PreferencesBase.Nid.Network == NetworkType.FACEBOOK;
     }
 
     private bool CanPlay(PreMatchOpponentType type)

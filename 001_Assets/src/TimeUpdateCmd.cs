@@ -24,7 +24,7 @@ class TimeUpdateCmd : AbstractCommand
                 return;
 
             // Integer division truncates if both operands are integral.
-            var ratio = Pool.Model.TurnModel.TurnTime / Pool.Defs.Settings.maxTurnTime;
+            var ratio = Pool.Model.TurnModel.TurnTime / Pool.Defs.Settings.MaxTurnTime;
             // Comparing the new ratio with the stored one fires the warning only on the tick the
             // threshold is crossed, e.g. 50 of 60 seconds.
             if (ratio > 5.0f / 6.0f && Pool.Model.TurnModel.TurnTimeRatio < 5.0f / 6.0f)

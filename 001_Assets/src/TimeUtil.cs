@@ -47,4 +47,22 @@ public class TimeUtil
             return formatedTime;
         }
     }
+
+    /// <summary>
+    /// The time the server's timestamps are compared against; the client keeps no offset to the
+    /// server clock, so this is the device's UTC time.
+    /// </summary>
+    public static DateTime CurrentServerTime
+    {
+        get { return DateTime.UtcNow; }
+    }
+
+    /// <summary>
+    /// Time left until end, never below zero, so a passed moment reads as TimeSpan.Zero.
+    /// </summary>
+    public static TimeSpan RemainingTime(DateTime end)
+    {
+        TimeSpan left = end - CurrentServerTime;
+        return left < TimeSpan.Zero ? TimeSpan.Zero : left;
+    }
 }

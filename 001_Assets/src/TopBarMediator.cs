@@ -6,7 +6,6 @@ using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Events.FreeCoin;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.UI;
-using Assets.Scripts.Pool.Model.Defs;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.View.FreeCoin;
 using Assets.Scripts.Utils;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Drarorel.ClientSDK.Core.Tweener;
 using Drarorel.Multiplayer;
 using Drarorel.SDK.Utilities;

@@ -3,6 +3,7 @@ using Assets.Scripts.Pool;
 using Drarorel.SDK.Utilities;
 using System;
 using System.Collections;
+using System.Linq;
 
 public class ViewStarter : MonoBehaviour
 {

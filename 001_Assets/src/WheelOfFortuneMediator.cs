@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Game.Environment;
 using UnityEngine;
 using Assets.Scripts.Pool;
+using Pool = Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller.Commands.Platform;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Utils;

@@ -5,7 +5,6 @@ namespace Drarorel
 {
 	namespace Diagnostics.LogDistributor
 	{
-		using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 		using Drarorel.Utilities;
 		using Runtime;
 

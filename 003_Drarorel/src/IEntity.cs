@@ -7,7 +7,7 @@ namespace Drarorel
     /// An entity that can be serialized and has a typed ID and a string key.
     /// </summary>
     public interface IEntity<T> : ISerializable
-        where T : IComparable, IFormattable, IConvertible
+        where T : IComparable, IConvertible
     {
         T ID { get; }
 

@@ -97,14 +97,8 @@ namespace Drarorel
         {
             ExecuteWithDelegate(done =>
             {
-                try
-                {
-                    a();
-                }
-                finally
-                {
-                    done();
-                }
+                a();
+                done();
             });
         }
 
@@ -132,27 +126,27 @@ namespace Drarorel
                 return;
             }
 
+            // The event is left to the collector: the main thread may still set it after the
+            // caller has stopped waiting.
             Exception error = null;
-            using (ManualResetEvent finished = new ManualResetEvent(false))
+            ManualResetEvent finished = new ManualResetEvent(false);
+            lock (queue)
             {
-                lock (queue)
+                queue.Enqueue(delegate
                 {
-                    queue.Enqueue(delegate
+                    try
                     {
-                        try
-                        {
-                            a(delegate { finished.Set(); });
-                        }
-                        catch (Exception ex)
-                        {
-                            error = ex;
-                            finished.Set();
-                        }
-                    });
-                }
-
-                finished.WaitOne();
+                        a(delegate { finished.Set(); });
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                        finished.Set();
+                    }
+                });
             }
+
+            finished.WaitOne();
 
             if (error != null)
             {

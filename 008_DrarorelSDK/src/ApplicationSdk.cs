@@ -23,7 +23,6 @@ namespace Drarorel.SDK
     using Drarorel.SDK.Runtime;
     using Drarorel.SDK.Runtime.StateHandling;
     using Drarorel.SDK.Runtime.StateHandling.ErrorHandling;
-    using Drarorel.SDK.Threading;
     using Drarorel.SDK.Utilities;
     using Drarorel.Utilities;
 

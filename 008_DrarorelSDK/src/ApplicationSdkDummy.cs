@@ -9,7 +9,6 @@ namespace Drarorel.SDK
     using Drarorel.SDK.Diagnostics;
     using Drarorel.SDK.Providers;
     using Drarorel.SDK.Providers.Analytics;
-    using Drarorel.SDK.Threading;
     using Drarorel.SDK.Utilities;
     using Drarorel.Threading;
 

@@ -1,3 +1,4 @@
+using Drarorel.ClientSDK.Core;
 using Drarorel.Diagnostics;
 using UnityEngine;
 

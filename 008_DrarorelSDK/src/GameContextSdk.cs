@@ -71,17 +71,17 @@ namespace Drarorel.SDK
 
         #region Connect
 
-        protected override bool UserConnectErrorState(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Data.ConnectionSetup connectionSetup)
+        protected override bool UserConnectErrorState(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Drarorel.Data.ConnectionSetup connectionSetup)
         {
             return InstanceProvider.Get<IUserConnectErrorHandler>().UserConnectErrorState(connectionStatus, args, connectionSetup);
         }
 
-        protected override void OnUserConnectError(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Data.ConnectionSetup connectionSetup)
+        protected override void OnUserConnectError(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Drarorel.Data.ConnectionSetup connectionSetup)
         {
             InstanceProvider.Get<IUserConnectErrorHandler>().OnUserConnectError(connectionStatus, args, connectionSetup);
         }
 
-        protected override void OnUserConnected(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Data.ConnectionSetup connectionSetup, bool newSession)
+        protected override void OnUserConnected(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Drarorel.Data.ConnectionSetup connectionSetup, bool newSession)
         {
             InstanceProvider.Get<IUserStateHandler>().OnUserConnected(connectionSetup);
         }
@@ -90,10 +90,10 @@ namespace Drarorel.SDK
         /// Returns the setup to connect with: a guest setup when there is none or the social token
         /// was invalidated, otherwise the social provider's update or the setup passed in.
         /// </summary>
-        protected override Data.ConnectionSetup UpdateConnectionSetup(Data.ConnectionSetup connectionSetup)
+        protected override Drarorel.Data.ConnectionSetup UpdateConnectionSetup(Drarorel.Data.ConnectionSetup connectionSetup)
         {
             if(connectionSetup == null)
-                return Data.ConnectionSetup.Create(PreferencesBase.NidPowerguest);
+                return Drarorel.Data.ConnectionSetup.Create(PreferencesBase.NidPowerguest);
 
             try         
             {
@@ -111,7 +111,7 @@ namespace Drarorel.SDK
                 {
                     if(res.RuntimeErrorType == Drarorel.Multiplayer.Providers.Models.SocialProviderErrorTypes.TokenInvalidated)
                     {
-                        return Data.ConnectionSetup.Create(PreferencesBase.NidPowerguest);
+                        return Drarorel.Data.ConnectionSetup.Create(PreferencesBase.NidPowerguest);
                     }
 
                     Logger.WriteRuntimeError(res.RuntimeError, res.ServiceError);
@@ -120,7 +120,7 @@ namespace Drarorel.SDK
                 if(!res.HasResult)
                     return connectionSetup;
                 // If the result is not a ConnectionSetup, the cast returns null.
-                return res.Result as Data.ConnectionSetup;
+                return res.Result as Drarorel.Data.ConnectionSetup;
             }
             catch (System.Exception ex)
             {

@@ -17,6 +17,12 @@ namespace UnityEngine
         public AddComponentMenu(string menuName, int order) { }
     }
 
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HeaderAttribute : Attribute
+    {
+        public HeaderAttribute(string header) { }
+    }
+
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute { }
 }

@@ -95,7 +95,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     yield return f;
                 }
@@ -150,14 +150,14 @@ namespace UnityEngine
                 }
                 result = copy; return true;
             }
-            if (t.IsValueType && (t.Namespace == "UnityEngine" || t.IsSerializable)) { result = value; return true; }
-            if (t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if (t.IsValueType && (t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false))) { result = value; return true; }
+            if (t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
                 object copy = Activator.CreateInstance(t, true);
                 for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
                     foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
                         object fv;
                         if (TryCopy(f.GetValue(value), f.FieldType, map, depth + 1, out fv)) f.SetValue(copy, fv);
                     }

@@ -37,7 +37,7 @@ namespace UnityEngine
 
         public static ILogger logger { get { return s_logger; } }
 
-        /// <summary>A development build: debug-only paths stay off.</summary>
+        /// <summary>A release player: debug-only paths stay off.</summary>
         public static bool isDebugBuild { get { return false; } }
 
         public static void Log(object message) { s_logger.Log(LogType.Log, message); }

@@ -37,8 +37,14 @@ namespace UnityEngine.Headless
         public static string PersistentDataPath { get; set; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Pool");
 
-        /// <summary>Seconds one frame of Run/Step lasts when none is given.</summary>
-        public static float FrameTime { get; set; } = 1f / 60f;
+        static float s_frameTime;
+
+        /// <summary>Seconds one frame of Run/Step lasts when none is given: as set, else 1/Application.targetFrameRate, else 1/60.</summary>
+        public static float FrameTime
+        {
+            get { return s_frameTime > 0f ? s_frameTime : Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f; }
+            set { s_frameTime = value; }
+        }
 
         /// <summary>Exceptions thrown by scripts (messages, coroutines, Invoke); the engine logs them and goes on.</summary>
         public static IList<Exception> Exceptions { get { lock (s_lock) return s_exceptions.ToArray(); } }
@@ -60,7 +66,7 @@ namespace UnityEngine.Headless
 
         // ---- scenes ----
 
-        /// <summary>Registers a level (in build order): Application.LoadLevel runs build after clearing the scene.</summary>
+        /// <summary>Registers a level (in build order): Application.LoadLevel clears the scene at the end of the frame and runs build.</summary>
         public static void AddScene(string name, Action build)
         {
             lock (s_lock) s_scenes.Add(new KeyValuePair<string, Action>(name, build));
@@ -85,8 +91,7 @@ namespace UnityEngine.Headless
                 Debug.LogError("Level '" + index + "' couldn't be loaded because it has not been added to the build settings.");
                 return;
             }
-            s_levelRequest = index;
-            if (!InFrame) LoadRequestedLevel();
+            s_levelRequest = index;   // loaded at the end of the frame being stepped, or of the next one
         }
 
         static void LoadRequestedLevel()
@@ -248,13 +253,13 @@ namespace UnityEngine.Headless
             return any;
         }
 
-        /// <summary>Sends a message (with an argument when one is given) to every live, awake script.</summary>
+        /// <summary>Sends a message (with an argument when one is given) to every awake script on an active object.</summary>
         public static void SendToAll(string message, object arg = null)
         {
             foreach (Component c in LiveComponents())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null && !mb.m_destroyed && mb.m_awoken && !mb.m_isAsset) Send(mb, message, arg, arg != null);
+                if (mb != null && !mb.m_destroyed && mb.m_awoken && !mb.m_isAsset && mb.gameObject.activeInHierarchy) Send(mb, message, arg, arg != null);
             }
         }
 
@@ -398,7 +403,12 @@ namespace UnityEngine.Headless
         }
 
         /// <summary>Steps frames until Application.Quit or maxFrames; returns the number of frames stepped.</summary>
-        public static int Run(int maxFrames) { return Run(maxFrames, FrameTime); }
+        public static int Run(int maxFrames)
+        {
+            int n = 0;
+            while (n < maxFrames && !s_quit) { Step(); n++; }
+            return n;
+        }
 
         public static int Run(int maxFrames, float deltaTime)
         {

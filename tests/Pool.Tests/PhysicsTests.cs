@@ -1,5 +1,8 @@
 using System.Linq;
+using System;
 using Drarorel.DPPE.scene;
+using Drarorel.Multiplayer.Game;
+using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Multiplayer.Simulation;
@@ -55,7 +58,7 @@ namespace Pool.Tests
             Assert.Equal(0, first.BallId);
             Assert.Contains(shot.eventData, e => e.EventType == ShotEventType.CushionCollision && e.PairId >= 1 && e.PairId <= 6);
             Assert.Contains(shot.eventData, e => e.EventType == ShotEventType.BallCollision && e.BallId != 0 && e.PairId != 0);
-            Assert.Equal(scene.GetActor(0) is DPPEActor cue ? cue.Position.X : 0, shot.lastCueBallPos.X);
+            Assert.Equal(((DPPEActor)scene.GetActor(0)).Position.X, shot.lastCueBallPos.X);
         }
 
         [Fact]
@@ -78,9 +81,10 @@ namespace Pool.Tests
         [Fact]
         public void SameShot_GivesSameResult()
         {
+            var rack = Rack();
             DPPEScene scene1, scene2;
-            var world1 = CreateWorld(Rack(), out scene1);
-            var world2 = CreateWorld(Rack(), out scene2);
+            var world1 = CreateWorld(rack, out scene1);
+            var world2 = CreateWorld(rack, out scene2);
             var direction = new Vector2i(-6000, 350);
 
             var a = Shoot(world1, scene1, direction);
@@ -91,6 +95,42 @@ namespace Pool.Tests
                          b.eventData.Select(e => (e.EventType, e.BallId, e.PairId, e.Ticks, e.Velocity.X, e.Velocity.Y)));
             Assert.Equal(a.simData.Select(f => (f.Ticks, f.Transform.Position.X, f.Transform.Position.Y)),
                          b.simData.Select(f => (f.Ticks, f.Transform.Position.X, f.Transform.Position.Y)));
+        }
+
+        [Fact]
+        public void AI_ChoosesAShotThatFirstHitsItsOwnGroup()
+        {
+            // Only the cue ball, solid 3 and stripe 12 are left; the AI plays the solids.
+            var match = new Match(GameType.EightBall, "ai");
+            Assets.Scripts.Pool.Pool.Model = new ModelLocator { Match = match };
+            for (int i = 1; i < match.Balls.Length; i++)
+            {
+                if (i != 3 && i != 12)
+                {
+                    match.Balls[i].Pocket(0);
+                }
+            }
+            match.Balls[0].Set(3000, 0);
+            match.Balls[3].Set(-3000, 1800);
+            match.Balls[12].Set(500, -2000);
+            DPPEScene scene;
+            var world = CreateWorld(match.Balls.Select(b => b.Position).ToArray(), out scene);
+            for (int i = 0; i < match.Balls.Length; i++)
+            {
+                scene.FindActor(i).IsActive = match.Balls[i].State == BallState.Live;
+            }
+            var ai = new Drarorel.DPPE.ai.AIPlayer();
+            ai.Init(scene, 1f, 0.5f, null, false);
+
+            var shots = ai.GetFilteredShots(BallUtil.GetBallsByType(BallTypes.Solid), 0, null, GamePhase.Default);
+
+            Assert.NotEmpty(shots);
+            var shot = shots[0];
+            int force = Math.Max(1000, Math.Min(shot.Force, 9000));
+            var result = Shoot(world, scene, new Vector2i(shot.Direction.X * force / 1000, shot.Direction.Y * force / 1000));
+            var firstHit = result.eventData.First(e => e.EventType == ShotEventType.BallCollision);
+            Assert.Equal(0, firstHit.BallId);
+            Assert.Equal(3, firstHit.PairId);
         }
     }
 }

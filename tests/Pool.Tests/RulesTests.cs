@@ -13,6 +13,8 @@ using ShotResultStatus = Drarorel.Multiplayer.Rules.ShotResultStatus;
 
 namespace Pool.Tests
 {
+    using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
     public class RulesTests
     {
         private const int Cue = 0, Solid3 = 3, Solid5 = 5, Black = 8, Stripe10 = 10;

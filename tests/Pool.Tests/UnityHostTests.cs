@@ -55,12 +55,15 @@ namespace Pool.Tests
             TriggerManager manager = TriggerHelper.CreateManager(new[] { typeof(ClickTrigger), typeof(TableTrigger), typeof(ClickTrigger) });
 
             Assert.Equal("TriggerManager", manager.name);
-            Assert.Equal(3, manager.transform.childCount);
-            Assert.NotNull(manager.transform.GetChild(0).GetComponent<ClickTrigger>());
-            Assert.NotNull(manager.transform.GetChild(1).GetComponent<TableTrigger>());
-            Assert.NotSame(manager.transform.GetChild(0).GetComponent<ClickTrigger>(), manager.transform.GetChild(2).GetComponent<ClickTrigger>());
+            Trigger[] triggers = manager.GetComponentsInChildren<Trigger>();
+            Assert.Equal(3, triggers.Length);
+            Assert.IsType<ClickTrigger>(triggers[0]);
+            Assert.IsType<TableTrigger>(triggers[1]);
+            Assert.IsType<ClickTrigger>(triggers[2]);
+            Assert.NotSame(triggers[0], triggers[2]);
+            Assert.Same(manager.transform, triggers[0].transform.parent);
 
-            Trigger first = manager.transform.GetChild(0).GetComponent<Trigger>();
+            Trigger first = triggers[0];
             Object.DestroyImmediate(manager.gameObject);
             Assert.True(first == null);
         }

@@ -9,6 +9,9 @@ namespace Drarorel.Caching
         NotFound,
         EmptyData,
         ItemSizeTooBigToCache,
-        Error
+        Error,
+        OperationFailed,
+        InvalidInputData,
+        Unknown
     }
 }

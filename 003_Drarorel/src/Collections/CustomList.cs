@@ -126,6 +126,12 @@ namespace Drarorel.Collections
             return new Collection<T>(this.ToArray<T>());
         }
 
+        /// <summary>The newer name of ToList.</summary>
+        public Collection<T> ToCollection<T>()
+        {
+            return this.ToList<T>();
+        }
+
         #endregion
         public object GetValue(int index)
         {

@@ -272,6 +272,13 @@ namespace Drarorel.Collections
             return this[key] as CustomList;
         }
 
+        public Collection<TValue> GetCollection<TValue>(string key, bool ignoreInvalidValues = true)
+            where TValue : ISerializable, new()
+        {
+            List<TValue> list = this.GetList<TValue>(key, ignoreInvalidValues);
+            return list == null ? null : new Collection<TValue>(list);
+        }
+
         public List<TValue> GetList<TValue>(string key, bool ignoreInvalidValues = true)
             where TValue : ISerializable, new()
         {
@@ -676,6 +683,34 @@ namespace Drarorel.Collections
         public override string ToString()
         {
             return Serializer.ToString(this, Serializer.Version, (CustomTable)null);
+        }
+
+        /// <summary>The JSON text of the table, as ToString gives it.</summary>
+        public string ToJsonString()
+        {
+            return this.ToString();
+        }
+
+        /// <summary>
+        /// The leaf values of the nested tables under one level of dotted keys: { a: { b: 1 } }
+        /// gives "a.b" = 1.
+        /// </summary>
+        public Dictionary<string, object> Flatten()
+        {
+            var result = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            this.Flatten(null, result);
+            return result;
+        }
+
+        private void Flatten(string prefix, Dictionary<string, object> result)
+        {
+            foreach (KeyValuePair<string, object> pair in this)
+            {
+                string key = prefix == null ? pair.Key : prefix + "." + pair.Key;
+                CustomTable table = pair.Value as CustomTable;
+                if (table != null) table.Flatten(key, result);
+                else result[key] = pair.Value;
+            }
         }
 
         public Unknown ToUnknown(int version, CustomTable parameters = null)

@@ -147,6 +147,13 @@ namespace Drarorel.Collections
 		{
 		}
 		/// <summary>
+		///  <para>The content type with the timeout in milliseconds (the newer form).</para>
+		/// </summary>
+		public HeaderTable(string contentType, int timeoutMillis = 20000, bool repeatIfFails = true) : this(ContentFormat.Binary, 0, contentType, repeatIfFails)
+		{
+			this.TimeoutMillis = timeoutMillis;
+		}
+		/// <summary>
 		///  <para>新しいインスタンスを生成します。</para>
 		/// </summary>
 		public HeaderTable(ContentFormat format, int timeoutSeconds, string contentType = null, bool repeatIfFails = true) : this()
@@ -695,6 +702,22 @@ namespace Drarorel.Collections
 		}
 
 		/// <summary>
+		/// Request timeout in milliseconds both ways; zero or less falls back to 20000 ms.
+		/// </summary>
+		public int TimeoutMillis
+		{
+			get { return this.timeoutMilliseconds; }
+			set { this.timeoutMilliseconds = value <= 0 ? 20000 : value; }
+		}
+		/// <summary>
+		/// Status code of a response (the SC entry); 200 where there is none.
+		/// </summary>
+		public System.Net.HttpStatusCode StatusCode
+		{
+			get { return (System.Net.HttpStatusCode)(this.ContainsKey("SC") ? this.GetInt32("SC") : 200); }
+			set { base["SC"] = ((int)value).ToString(NumberFormatInfo.InvariantInfo); }
+		}
+		/// <summary>
 		///  <para>接続のタイムアウトを取得 (ミリ秒) または秒単位で設定します。</para>
 		/// </summary>
 		public int Timeout
@@ -950,9 +973,23 @@ namespace Drarorel.Collections
 			this.allowAutoRedirect = true;
 		}
 		/// <summary>
+		/// The newer name of Insert.
+		/// </summary>
+		public void InsertRange(Dictionary<string, string> headers, bool removeNonAsciiChars = false, bool decode = false)
+		{
+			this.Insert(headers, removeNonAsciiChars, decode);
+		}
+		/// <summary>
+		/// The newer name of InsertHeader: reads a "Name1Value1|Name2Value2" header line.
+		/// </summary>
+		public void InsertRange(string headers)
+		{
+			this.InsertHeader(headers);
+		}
+		/// <summary>
 		/// ヘッダーの情報を挿入します。
 		/// </summary>
-		public void Insert(HeaderTable headers, bool removeNonAsciiChars = false, bool decode = false)
+		public void Insert(Dictionary<string, string> headers, bool removeNonAsciiChars = false, bool decode = false)
 		{
 			if(headers == null)
 			{

@@ -25,7 +25,7 @@ namespace Drarorel.Providers
         /// With specificForPlatforms omitted, this overload and the previous one can both match, so
         /// such calls may not compile; passing the platforms argument selects this one.
         /// </summary>
-        public ProviderAttribute(String settingsSection, String settingsKey, PlatformType[] specificForPlatforms = null, ProviderForceInitializationType forceInitializationType = ProviderForceInitializationType.None)
+        public ProviderAttribute(String settingsSection, String settingsKey, PlatformType[] specificForPlatforms, ProviderForceInitializationType forceInitializationType = ProviderForceInitializationType.None)
             : this(false, settingsSection, settingsKey, specificForPlatforms, forceInitializationType)
         {
         }
@@ -41,7 +41,7 @@ namespace Drarorel.Providers
         /// <summary>
         /// The isDefault field is never assigned in any constructor, so it always stays false.
         /// </summary>
-        public ProviderAttribute(Boolean mandatory, String settingsSection, String settingsKey, PlatformType[] specificForPlatforms = null, ProviderForceInitializationType forceInitializationType = ProviderForceInitializationType.None)
+        public ProviderAttribute(Boolean mandatory, String settingsSection, String settingsKey, PlatformType[] specificForPlatforms, ProviderForceInitializationType forceInitializationType = ProviderForceInitializationType.None)
         {
             this.mandatory = mandatory;
             this.settingsSection = settingsSection;

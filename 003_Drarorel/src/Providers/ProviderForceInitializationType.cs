@@ -17,6 +17,25 @@ namespace Drarorel.Providers
         /// <summary>
         ///     Provider will be initialized when application will start without any profile errors.
         /// </summary>
-        OnApplicationStart
+        OnApplicationStart,
+
+        /// <summary>
+        ///     The names ProviderManager checks for the moments above.
+        /// </summary>
+        OnRegistration = OnProviderRegistration,
+        OnApplicationStarted = OnApplicationStart,
+
+        /// <summary>
+        ///     Further kinds the providers declare; ProviderManager starts none of them by itself,
+        ///     so such a provider is initialized when it is first requested.
+        /// </summary>
+        Instant = 4,
+        Always,
+        Asynchronous,
+        Client,
+        ForceSuccessInitialized,
+        OnInit,
+        UnityEngine,
+        UserNotLoggedIn
     }
 }

@@ -19,6 +19,13 @@ namespace Drarorel.Utilities {
 			internal set { compressBytesLength = value; }
 		}
 
+		/// <summary>
+		/// The newer name of CompressBytesLength, set from the communication section.
+		/// </summary>
+		public static int ThresholdBytes {
+			get { return compressBytesLength; }
+			internal set { compressBytesLength = value; }
+		}
 		public static int CompressInternalBytesLength {
 			get { return compressInternalBytesLength; }
 			internal set { compressInternalBytesLength = value; }
@@ -96,7 +103,7 @@ namespace Drarorel.Utilities {
 			return data;
 		}
 
-		public static byte[] Compress(byte[] input, bool deflate = false) {
+		public static byte[] Compress(this byte[] input, bool deflate = false) {
 			byte[] data;
 			using(var output = BinaryStream.GetFactory()) {
 				Compress(input, output, deflate);
@@ -131,7 +138,7 @@ namespace Drarorel.Utilities {
 		/// <summary>
 		/// http://www.codeproject.com/Articles/19591/Easy-Zip-A-C-Library-for-Simple-Zipping
 		/// </summary>
-		public static byte[] Decompress(byte[] input, bool deflate = false) {
+		public static byte[] Decompress(this byte[] input, bool deflate = false) {
 			byte[] data = null;
 
 			using(var output = BinaryStream.GetFactory()) {

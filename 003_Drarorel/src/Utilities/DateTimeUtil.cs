@@ -217,7 +217,7 @@ namespace Drarorel.Utilities
 			return DateTime.UtcNow.Subtract(mileniumTime);
 		}
 
-		public static TimeSpan SubtractNow(DateTime value)
+		public static TimeSpan SubtractNow(this DateTime value)
 		{
 			return DateTime.UtcNow.Subtract(value);
 		}
@@ -311,7 +311,7 @@ namespace Drarorel.Utilities
 			return (long)DateTime.UtcNow.Subtract(start).TotalMilliseconds;
 		}
 
-		public static string ToDurationString(DateTime start)
+		public static string ToDurationString(this DateTime start)
 		{
 			return ToString(DateTime.UtcNow.Subtract(start));
 		}

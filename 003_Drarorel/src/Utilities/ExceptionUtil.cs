@@ -18,7 +18,7 @@ namespace Drarorel.Utilities
 		/// </summary>
 		/// <param name="e">Исключение. Если равно 'null', то возвращается строка.Empty.</param>
 		/// <returns>Заголовок рефлексии.</returns>
-		public static string ToHeader(Exception e)
+		public static string ToHeader(this Exception e)
 		{
 			if (e == null)
 			{
@@ -71,7 +71,7 @@ namespace Drarorel.Utilities
 		/// <param name="e">Исключение. Если равно 'null', то возвращается строка.Empty.</param>
 		/// <param name="html">Специальные символы будут заменены соответсвующими тегами HTML. Значение по умолчанию равно false.</param>
 		/// <returns>Трассировка.StackTrace</returns>
-		public static string ToTrace(Exception e, bool html = false)
+		public static string ToTrace(this Exception e, bool html = false)
 		{
 			if (e == null)
 			{
@@ -98,7 +98,7 @@ namespace Drarorel.Utilities
 		/// <param name="e">Исключение. Если равно 'null', то возвращается строка.Empty.</param>
 		/// <param name="html">Специальные символы будут заменены соответсвующими тегами HTML. Значение по умолчанию равно false.</param>
 		/// <returns>Сообщение.</returns>
-		public static string ToMessage(Exception e, bool html = false)
+		public static string ToMessage(this Exception e, bool html = false)
 		{
 			if (e == null)
 			{

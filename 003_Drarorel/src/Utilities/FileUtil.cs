@@ -138,6 +138,41 @@ namespace Drarorel.Utilities
 			return File.ReadAllText(filePath, Encoding.UTF8);
 		}
 
+		// The newer names of Exists, ReadBytes, WriteBytes, ReadString and WriteString.
+		public static bool FileExists(string filePath) { return Exists(filePath); }
+		public static byte[] ReadAllBytes(string filePath) { return ReadBytes(filePath); }
+		public static void WriteAllBytes(string filePath, byte[] value) { WriteBytes(filePath, value); }
+		public static string ReadAllText(string filePath) { return ReadString(filePath); }
+
+		/// <summary>
+		/// With createDirectory the file's folder is made first where it is missing.
+		/// </summary>
+		public static void WriteAllText(string filePath, string value, bool createDirectory = false)
+		{
+			if (createDirectory) Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
+			WriteString(filePath, value);
+		}
+
+		/// <summary>
+		/// Paths of the files matching the pattern in the folder and all folders below it; none
+		/// where the folder is missing.
+		/// </summary>
+		public static string[] GetFilesRecursive(string directory, string searchPattern)
+		{
+			return Directory.Exists(directory) ? Directory.GetFiles(directory, searchPattern, SearchOption.AllDirectories) : new string[0];
+		}
+
+		/// <summary>
+		/// Joins two parts of a path or URL with exactly one '/': ("http://cdn/a/", "/b") gives
+		/// "http://cdn/a/b". An empty part gives the other one.
+		/// </summary>
+		public static string CombinePath(string path, string part)
+		{
+			if (string.IsNullOrEmpty(path)) return part;
+			if (string.IsNullOrEmpty(part)) return path;
+			return path.TrimEnd('/', '\\') + "/" + part.TrimStart('/', '\\');
+		}
+
 		/// <summary>
 		/// Reads the entries from the data file.
 		/// </summary>

@@ -25,6 +25,23 @@ namespace Drarorel.Utilities
 			}
 		}
 
+		/// <summary>
+		/// Disposes the value, if any, and clears the field.
+		/// </summary>
+		public static void Dispose<T>(ref T value) where T : class, IDisposable
+		{
+			if (value != null) value.Dispose();
+			value = null;
+		}
+
+		/// <summary>
+		/// True where the reference is null; it can be called on a null value.
+		/// </summary>
+		public static bool IsNull(this object value)
+		{
+			return value == null;
+		}
+
 		public static T Create<T>(params object[] args) where T : class
 		{
 			// Empty or null args pick the parameterless creation path.

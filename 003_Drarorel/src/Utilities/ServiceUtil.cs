@@ -83,7 +83,7 @@ namespace Drarorel.Utilities
             }
         }
 
-        internal static ServiceResponse<T> GetResponse<T>(IServer server, CustomTable parameters, HeaderTable headers, ServiceRequest request) where T : ISerializable, new()
+        internal static ServiceResponse<T> GetResponse<T>(this IServer server, CustomTable parameters, HeaderTable headers, ServiceRequest request) where T : ISerializable, new()
         {
             // TimeoutRequest is read as milliseconds and sent in whole seconds, so 2500 becomes 2
             // and anything under 1000 becomes 0.
@@ -185,6 +185,30 @@ namespace Drarorel.Utilities
                 // An HTTP failure is reported as its status code instead of being thrown.
                 return ex.StatusCode;
             }
+        }
+
+        /// <summary>
+        /// The probe sent with the session id (SI): OK while the service runs and the session
+        /// stands; Unauthorized once the server has dropped the session.
+        /// </summary>
+        internal static HttpStatusCode GetSessionOKResponse(GwServiceEndpoint server, string sessionID)
+        {
+            HeaderTable headers = new HeaderTable();
+            if (StringUtil.IsNotNullOrEmpty(sessionID))
+            {
+                headers.SessionID = sessionID;
+            }
+            return GetServerOKResponse(server, null, headers, new ServiceRequest());
+        }
+
+        /// <summary>
+        /// The session probe for the connection check; fallbackData comes back as a new, empty
+        /// table.
+        /// </summary>
+        internal static HttpStatusCode GetServerOKResponse(GwServiceEndpoint server, string sessionID, out Communication.ConnectionFallbackData fallbackData)
+        {
+            fallbackData = new Communication.ConnectionFallbackData();
+            return GetSessionOKResponse(server, sessionID);
         }
 
         internal static HttpStatusCode GetServerOKResponse(GwServiceEndpoint server, CustomTable parameters, HeaderTable headers, ServiceRequest request)

@@ -447,17 +447,29 @@ namespace Drarorel.Collections
 namespace Drarorel.Diagnostics
 {
     /// <summary>
-    /// Bits 1 through 8 are in use, and the byte underlying type leaves 16, 32, 64 and 128 for
-    /// further flags.
+    /// Each member past None is one bit; Default, Log, UseLogger and UseEventLog name the plain
+    /// output, AddStackTraceToLog is IncudeStackTrace.
     /// </summary>
     [Flags]
-    public enum LogOutputFlags : byte
+    public enum LogOutputFlags : int
     {
         None = 0,
         DoNotLog = 1,
         Internal = 2,
         IncudeStackTrace = 4,
-        ExcludeConsole = 8
+        ExcludeConsole = 8,
+        Remote = 16,
+        Trace = 32,
+        ExcludeTracing = 64,
+        ExcludeAnyBackend = 128,
+        Display = 256,
+        Location = 512,
+        File = 1024,
+        Default = None,
+        Log = None,
+        UseLogger = None,
+        UseEventLog = None,
+        AddStackTraceToLog = IncudeStackTrace
     }
 }
 namespace Drarorel.Diagnostics
@@ -524,7 +536,14 @@ namespace Drarorel.Framework.Net
         Connecting = 1,
         Connected = 2,
         Disconnecting = 3,
-        Disconnected = 4
+        Disconnected = 4,
+        // The states of the socket wrappers, numbered above Disconnecting: their Dispose and Close
+        // treat any state past Disconnecting (or past Closed) as already torn down.
+        Unused = 5,
+        Closed = 6,
+        Offline = 7,
+        BeginClose = 8,
+        NotConnected = 9
     }
 }
 namespace Drarorel.Framework.Net
@@ -597,7 +616,18 @@ namespace Drarorel.Net
         Online = 1,
         ConnectionLost = 2,
         Offline = 3,
-        OfflineForced = 4
+        OfflineForced = 4,
+        // The server reports only the values above; Login and Connected are the names callers give
+        // the online status (the invoker sends only in Login, the user counts as connected in it).
+        Login = Online,
+        Connected = Online,
+        Changing = 5,
+        Timeout = 6,
+        Ready = 7,
+        ReadyOffline = 8,
+        ServerConnected = 9,
+        Error = 10,
+        Closed = 11
     }
 }
 namespace Drarorel.Net
@@ -736,7 +766,10 @@ namespace Drarorel.Net.Sockets
         Ping = 2,
         Pong = 2,
         Events = 3,
-        HandlerMessage = 4
+        HandlerMessage = 4,
+        // The client's names of the server ping (answered with a pong) and of the handler frame.
+        LatencyPing = Ping,
+        Handler = HandlerMessage
     }
 }
 namespace Drarorel.Net
@@ -815,6 +848,11 @@ namespace Drarorel.Principal
     {
         Http = 0,
         Tcp = 1,
-        Unknown = 2
+        Unknown = 2,
+        // The server manager builds endpoints only for Http and Tcp: the game and room connections
+        // prefer the socket, the personal one (the retry after a failed game connection) is HTTP.
+        Game = Tcp,
+        Room = Tcp,
+        Personal = Http
     }
 }

@@ -18,7 +18,6 @@ using Drarorel.Utilities;
 
 namespace Drarorel.Context
 {
-	using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 	/// <summary>
 	/// Application contexts and settings are defined here.
 	/// Contexts are game specific classes that extend the <see cref="IContext"/>

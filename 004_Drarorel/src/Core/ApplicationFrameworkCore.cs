@@ -30,8 +30,6 @@ using System.Net;
 
 namespace Drarorel.Core
 {
-	using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
-	using ResetFlags = Drarorel.Runtime.ResetFlags;
 	using ServiceLocator = Drarorel.Runtime.Services.ServiceLocator;
 	/// <summary>
 	/// Base for the app's lifecycle: Create, Start, OnPrepare, Started, then Suspend/Resume and
@@ -345,7 +343,7 @@ namespace Drarorel.Core
 		/// ClearSession calls GameContext.Reset without a null check; only ResetGameContext checks
 		/// for null.
 		/// </summary>
-		public void Reset(ResetFlags flags)
+		public void Reset(ResetFlags flags = ResetFlags.All)
 		{
 			Logger.WriteDebug("ApplicationFramework.Reset", "Resetting app with flags: " + flags.ToString(), null, null, LogOutputFlags.None, null);
 			InstanceProvider.Get<IServiceInvoker>().Reset(flags);

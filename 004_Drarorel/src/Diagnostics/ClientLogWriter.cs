@@ -17,7 +17,6 @@ using Drarorel.Utilities;
 
 namespace Drarorel.Diagnostics
 {
-    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
     /// <summary>
     /// Sends each message to remote tracing, local files and debug output as the current trace
     /// descriptor allows.

@@ -6,7 +6,6 @@ using Drarorel.Core;
 using Drarorel.Principal;
 using Drarorel.Collections;
 using Drarorel.Diagnostics;
-using Drarorel.RemoteStorage;
 using Drarorel.Serialization;
 using Drarorel.Service;
 using Drarorel.Runtime.Services;

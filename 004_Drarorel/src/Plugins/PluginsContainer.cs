@@ -10,7 +10,6 @@ using Drarorel.Threading;
 using Drarorel.Utilities;
 
 namespace Drarorel.Plugins {
-    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
     public class PluginsContainer {
         #region PluginContainer
         /// <summary>

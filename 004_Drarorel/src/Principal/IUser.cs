@@ -27,6 +27,8 @@ namespace Drarorel.Principal {
         IOS,
         Android,
         WindowsPhone,
-        Computer
+        Computer,
+        Editor,
+        iOS = IOS
     }
 }

@@ -3,7 +3,6 @@ using Drarorel.Net;
 using Drarorel.Runtime;
 
 namespace Drarorel.Providers {
-    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 
     /// <summary>
     /// Receives application lifecycle and connection status callbacks.

@@ -134,14 +134,33 @@ namespace Drarorel.Runtime
             where T : class, IPoolable, new()
         { return instanceLocator.Register<T>(); }
 
+        /// <summary>
+        /// A poolable type is pooled and reset on release; any other type is kept as one instance.
+        /// </summary>
         public Models.LocatorContext<T> RegisterInstance<T, TInstance>()
-            where T : class, IPoolable
+            where T : class
             where TInstance : class, T, new()
-        { return instanceLocator.Register<T, TInstance>(); }
+        {
+            if (typeof(IPoolable).IsAssignableFrom(typeof(T)))
+                return instanceLocator.Register<T, TInstance>(LocatorMode.Pooling, () => new TInstance(), v => ((IPoolable)v).Reset());
+
+            return instanceLocator.Register<T, TInstance>(LocatorMode.Singleton, () => new TInstance());
+        }
 
         public Models.LocatorContext<T> RegisterInstance<T>(LocatorMode mode, Func<T> creator = null, Action<T> resetter = null)
            where T : class
         { return instanceLocator.Register<T>(mode, creator, resetter); }
+
+        /// <summary>
+        /// Registers a factory; without a mode the first instance it makes is kept.
+        /// </summary>
+        public Models.LocatorContext<T> RegisterInstance<T>(Func<T> createFunc, LocatorMode locatorMode = LocatorMode.Singleton)
+           where T : class
+        { return instanceLocator.Register<T>(locatorMode, createFunc); }
+
+        public Models.LocatorContext<T> RegisterInstance<T>(LocatorMode location, Func<T> instanceFactory)
+           where T : class
+        { return instanceLocator.Register<T>(location, instanceFactory); }
 
         public Models.LocatorContext<T> RegisterInstance<T, TInstance>(LocatorMode mode, Action<T> resetter = null)
            where T : class

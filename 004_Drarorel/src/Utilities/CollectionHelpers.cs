@@ -6,7 +6,7 @@ using System.Text;
 namespace Drarorel.SDK.Utilities
 {
     /// <summary>
-    /// List helpers for code that runs without LINQ.
+    /// List helpers, as extensions, for code that runs without LINQ.
     /// </summary>
     public static class CollectionHelpers
     {
@@ -33,12 +33,17 @@ namespace Drarorel.SDK.Utilities
             }
         }
 
-        public static void ForEach(IEnumerable items, Action<object> action)
+        public static void ForEach(this IEnumerable items, Action<object> action)
         {
             foreach (object item in items) action(item);
         }
 
-        public static List<TResult> Select<T, TResult>(IEnumerable<T> items, Func<T, TResult> selector)
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (T item in items) action(item);
+        }
+
+        public static List<TResult> Select<T, TResult>(this IList<T> items, Func<T, TResult> selector)
         {
             var result = new List<TResult>();
             foreach (T item in items) result.Add(selector(item));
@@ -46,7 +51,7 @@ namespace Drarorel.SDK.Utilities
         }
 
         /// <summary>The first item that matches, else the default.</summary>
-        public static T Find<T>(IEnumerable<T> items, Func<T, bool> match)
+        public static T Find<T>(this IEnumerable<T> items, Func<T, bool> match)
         {
             foreach (T item in items)
             {
@@ -55,7 +60,7 @@ namespace Drarorel.SDK.Utilities
             return default(T);
         }
 
-        public static string Join(IEnumerable<string> items, char separator)
+        public static string Join(this IEnumerable<string> items, char separator)
         {
             var builder = new StringBuilder();
             foreach (string item in items)
@@ -66,20 +71,20 @@ namespace Drarorel.SDK.Utilities
             return builder.ToString();
         }
 
-        public static List<T> SubArray<T>(IList<T> items, int start, int count)
+        public static List<T> SubArray<T>(this IList<T> items, int start, int count)
         {
             var result = new List<T>(Math.Max(0, count));
             for (int i = start; i < start + count; i++) result.Add(items[i]);
             return result;
         }
 
-        public static T Last<T>(IList<T> items)
+        public static T Last<T>(this IList<T> items)
         {
             return items[items.Count - 1];
         }
 
         /// <summary>Adds to target the items of source it does not hold yet.</summary>
-        public static void UniqueConcat<T>(List<T> target, IEnumerable<T> source)
+        public static void UniqueConcat<T>(this List<T> target, IEnumerable<T> source)
         {
             foreach (T item in source)
             {
@@ -90,6 +95,13 @@ namespace Drarorel.SDK.Utilities
         public static T[] ToArray<T>(IEnumerable<T> items)
         {
             return new List<T>(items).ToArray();
+        }
+
+        public static T[] ToArray<T>(this ICollection<T> items)
+        {
+            var result = new T[items.Count];
+            items.CopyTo(result, 0);
+            return result;
         }
     }
 }

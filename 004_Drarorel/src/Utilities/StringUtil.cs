@@ -12,7 +12,7 @@ namespace Drarorel.Utilities
         private static readonly Encoding Ansi = Encoding.Latin1;
         private static readonly char[] ArraySeparators = new[] { ',', ';' };
 
-        public static bool IsNullOrEmpty(string value)
+        public static bool IsNullOrEmpty(this string value)
         {
             return value == null || value.Length == 0;
         }
@@ -22,7 +22,7 @@ namespace Drarorel.Utilities
             return IsNullOrEmpty(value);
         }
 
-        public static bool IsNotNullOrEmpty(string value)
+        public static bool IsNotNullOrEmpty(this string value)
         {
             return value != null && value.Length > 0;
         }
@@ -30,9 +30,41 @@ namespace Drarorel.Utilities
         /// <summary>
         /// Ordinal comparison; two nulls are equal, null and "" are not.
         /// </summary>
-        public static bool IsEquals(string a, string b, bool ignoreCase = false)
+        public static bool IsEquals(this string a, string b, bool ignoreCase = false)
         {
             return string.Equals(a, b, ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal);
+        }
+
+        /// <summary>
+        /// Null for an empty string, so optional text fields go out as missing, not as "".
+        /// </summary>
+        public static string NullIfEmpty(this string value)
+        {
+            return IsNullOrEmpty(value) ? null : value;
+        }
+
+        /// <summary>
+        /// Ordinal search of part in value; false where either is null.
+        /// </summary>
+        public static bool ContainsPtr(this string value, string part)
+        {
+            return Contains(value, part);
+        }
+
+        /// <summary>
+        /// Every backslash becomes '/'.
+        /// </summary>
+        public static string ConvertToUnixPathDelimiters(this string path)
+        {
+            return path.Replace('\\', '/');
+        }
+
+        /// <summary>
+        /// Both '/' and backslash become the separator of the running system.
+        /// </summary>
+        public static string ConvertToOsPathDelimiters(this string path)
+        {
+            return path.Replace('/', System.IO.Path.DirectorySeparatorChar).Replace('\\', System.IO.Path.DirectorySeparatorChar);
         }
 
         public static bool StartsWith(string value, string prefix, bool ignoreCase = false)
@@ -74,7 +106,7 @@ namespace Drarorel.Utilities
         /// A hash that stays the same across runs and machines (the runtime's string hash does
         /// not), so it can serve as an id sent to the server.
         /// </summary>
-        public static int ToHashCode(string value, bool ignoreCase = false)
+        public static int ToHashCode(this string value, bool ignoreCase = false)
         {
             if (value == null) return 0;
             unchecked
@@ -135,7 +167,12 @@ namespace Drarorel.Utilities
             }
         }
 
-        public static byte[] ToBytes(string value)
+        public static string AsciiToString(this byte[] value)
+        {
+            return ToString(value, EncodingMode.Ascii, 0, -1);
+        }
+
+        public static byte[] ToBytes(this string value)
         {
             return ToBytes(value, EncodingMode.Utf8);
         }

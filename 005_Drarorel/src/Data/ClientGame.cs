@@ -136,8 +136,8 @@ namespace Drarorel.Data {
 		public void PerformPayment(string product, string paymentChannel, Payment.PerformPaymentProperties props
 				, CompletionHandler<PaymentPerformResult> handler) {
 			// With no properties given, a fixed auto-pay amount and currency are used.
-			props = props ?? new Payment.PerformPaymentProperties(isAutoPay: true, currency: "CZK", amount: 1.23F
-				, description: "NEED RECEIPT");
+			props = props ?? new Payment.PerformPaymentProperties(isTest: true, currency: "CZK", paidAmount: 1.23F
+				, paymentInfo: "NEED RECEIPT");
 
 			using (var client = ServiceProvider.Get<Services.IProductStoreService>()) {
 				client.Perform(paymentChannel, null, props, delegate(CompletionArgs<PaymentPerformResult> args) {

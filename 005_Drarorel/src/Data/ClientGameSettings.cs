@@ -10,8 +10,8 @@ namespace Drarorel.Data {
 		}
 
 		public void Set(Unknown settings, int settingsVersion) {
-			// Parses the input into the existing table, which is passed by reference.
-			CustomTable.TryParse(settings, ref this.settings);
+			// The parsed table replaces the current one.
+			CustomTable.TryParse(settings, out this.settings);
 			this.settingsVersion = settingsVersion;
 		}
 

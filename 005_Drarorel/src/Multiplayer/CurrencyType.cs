@@ -9,7 +9,40 @@ namespace Drarorel.Multiplayer
         Undefined = 0,
         Coins = 1,
         Cash = 2,
-        Product = 3
+        Product = 3,
+        /// <summary>
+        /// Real money: a currency package or bundle bought in the store.
+        /// </summary>
+        Real = 4,
+        /// <summary>
+        /// Star points, as rewarded by the daily challenges and the wheel.
+        /// </summary>
+        StarPoints = 5,
+
+        // Other names the game uses for the same currencies.
+        Coin = Coins,
+        COIN = Coins,
+        COINS = Coins,
+        CN = Coins,
+        Soft = Coins,
+        SoftCurrency = Coins,
+        Credits = Coins,
+        CASH = Cash,
+        PLD = Cash,
+        Hard = Cash,
+        HardCurrency = Cash,
+        Crystal = Cash,
+        /// <summary>
+        /// The match reward model reads CREDITS as a cash win (unlike Credits, which are coins).
+        /// </summary>
+        CREDITS = Cash,
+        ITEMS = Product,
+        InventoryItem = Product,
+        COL = Product,
+        STRBCK = Product,
+        REAL_MONEY = Real,
+        MergedCash = Real,
+        Star = StarPoints
     }
 
     /// <summary>

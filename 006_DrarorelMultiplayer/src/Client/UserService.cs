@@ -164,6 +164,16 @@ namespace Drarorel.Multiplayer.Client
 
 
 
+		public Drarorel.Results.StringResult SetAvatarWithPicture(Drarorel.Multiplayer.Users.PoolAvatar avatar, System.String avatarKey, Drarorel.Runtime.Services.CompletionHandler<Drarorel.Results.StringResult> completionHandler = null) 
+
+		{
+
+			return base.Invoke<Drarorel.Results.StringResult>("User.SetAvatarWithPicture", completionHandler, new object[] { avatar, avatarKey });
+
+		}
+
+
+
 	}
 
 }

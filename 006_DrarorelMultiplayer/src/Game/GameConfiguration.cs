@@ -26,7 +26,7 @@ namespace Drarorel.Multiplayer.Game
 
         ADVENTURE_PVE = PvE,
 
-        FFA,
+        FFA = PvP + 1,
 
         Collection,
 
@@ -52,6 +52,11 @@ namespace Drarorel.Multiplayer.Game
         EightBallPool = Pool8BallSi,
 
         Type8Ball = Pool8BallSi,
+
+        /// <summary>
+        /// The AI tools' name for the pool table game.
+        /// </summary>
+        PocketBilliardPoolEvolution = Pool8BallSi,
 
         Pool9Ball,
 

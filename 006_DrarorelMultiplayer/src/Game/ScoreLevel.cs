@@ -49,16 +49,23 @@ namespace Drarorel.Multiplayer.Game
 	}
 
 	/// <summary>
-	/// A reward range of a score level: the currency amount lies between CurrencyFrom and
-	/// CurrencyTo.
+	/// A reward of a score level: an amount of the Type currency between CurrencyFrom and
+	/// CurrencyTo, or, for a product reward, the product package PackageID.
 	/// </summary>
 	public class Reward : ISerializable
 	{
+		private CurrencyType type;
 		private long currencyFrom;
 		private long currencyTo;
+		private long packageID;
 
 		public Reward()
 		{
+		}
+
+		public CurrencyType Type
+		{
+			get { return type; }
 		}
 
 		public long CurrencyFrom
@@ -71,16 +78,25 @@ namespace Drarorel.Multiplayer.Game
 			get { return currencyTo; }
 		}
 
+		public long PackageID
+		{
+			get { return packageID; }
+		}
+
 		public void Serialize(Builder builder)
 		{
+			builder.Write("type", type);
 			builder.Write("currencyFrom", currencyFrom);
 			builder.Write("currencyTo", currencyTo);
+			builder.Write("packageID", packageID);
 		}
 
 		public void Deserialize(Parser parser)
 		{
+			type = (CurrencyType)parser.ReadEnum(typeof(CurrencyType), "type");
 			currencyFrom = parser.ReadInt64("currencyFrom");
 			currencyTo = parser.ReadInt64("currencyTo");
+			packageID = parser.ReadInt64("packageID");
 		}
 	}
 }

@@ -17,6 +17,8 @@ namespace Drarorel.Multiplayer.Game
         private Money entryFee;
         private StageSettings settings;
 	    private Collection<ScoreLevel> scoreLevels;
+	    private short unlockRank;
+	    private short unlockProductID;
 	    private short rewardCollectionID;
 	    private long robotID;
 
@@ -54,6 +56,19 @@ namespace Drarorel.Multiplayer.Game
 	        get { return scoreLevels; }
 	    }
 
+	    /// <summary>
+	    /// The rank from which the stage is open, unless the unlock product is owned.
+	    /// </summary>
+	    public short UnlockRank
+	    {
+	        get { return unlockRank; }
+	    }
+
+	    public short UnlockProductID
+	    {
+	        get { return unlockProductID; }
+	    }
+
 	    public short RewardCollectionID
 	    {
 	        get { return rewardCollectionID; }
@@ -72,6 +87,8 @@ namespace Drarorel.Multiplayer.Game
 		    builder.Write("entryFee", entryFee);
 		    builder.Write("settings", settings);
             builder.Write("scoreLevels", scoreLevels);
+            builder.Write("unlockRank", unlockRank);
+            builder.Write("unlockProductID", unlockProductID);
             
             // The PvE-only fields must be gated the same way on both sides, or the parser and
             // builder disagree on which keys exist.
@@ -91,6 +108,8 @@ namespace Drarorel.Multiplayer.Game
 		    entryFee = parser.Read<Money>("entryFee");
 		    settings = parser.Read<StageSettings>("settings");
             scoreLevels = parser.ReadCollection<ScoreLevel>("scoreLevels");
+            unlockRank = parser.ReadInt16("unlockRank");
+            unlockProductID = parser.ReadInt16("unlockProductID");
 
             // For any other stage type, rewardCollectionID and robotID keep their zero defaults.
             if (type == StageType.PvE)

@@ -2,13 +2,15 @@ using System;
 using System.Linq;
 using Drarorel.Collections;
 using Drarorel.Multiplayer.Game;
-using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Multiplayer.Tables;
 using Drarorel.Serialization;
 
 namespace Drarorel.Multiplayer.Matches
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	/// <summary>
 	/// Match state; only ID, players, starting player, turn bytes and balls go over the wire.
 	/// </summary>
@@ -163,13 +165,7 @@ namespace Drarorel.Multiplayer.Matches
 
             previousBallsState = new Ball[balls.Length];
             for (int i = 0; i < balls.Length; i++)
-            {
-                Ball ball = balls[i];
-                Ball copy = new Ball(ball.ID, new Vector2i(ball.Position.X, ball.Position.Y), ball.Type);
-                if (ball.State == BallState.Pocketed)
-                    copy.Pocket(ball.PocketID);
-                previousBallsState[i] = copy;
-            }
+                previousBallsState[i] = Rules.RulesHelper.Copy(balls[i]);
         }
 
         /// <summary>

@@ -20,6 +20,37 @@ namespace Drarorel.Multiplayer.Matches
 
 		Disconnected,
 
+		/// <summary>
+		/// The player did nothing in the match (never took a turn).
+		/// </summary>
+		NoAction,
+
+		/// <summary>
+		/// The player lost on time.
+		/// </summary>
+		TIMEOUT,
+
+		Connecting,
+
+		Connected,
+
+		FAILED_TO_RECONNECT,
+
+		// Other names the game uses for the statuses above.
+		Winner = Won,
+
+		GIVE_UP = GaveUp,
+
+		Quitted = GaveUp,
+
+		LeftEarly = GaveUp,
+
+		DROPPED = Disconnected,
+
+		DISCONNECTED = Disconnected,
+
+		CONNECTED = Connected,
+
 	}
 
 }

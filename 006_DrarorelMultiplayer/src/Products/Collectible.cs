@@ -14,6 +14,9 @@ namespace Drarorel.Multiplayer.Products
         private short collectionID;
         private short attractivity;
         private List<Money> substitutes;
+        private short level;
+        private CollectibleCategory category;
+        private string description;
 
         public Collectible() { }
 
@@ -37,6 +40,24 @@ namespace Drarorel.Multiplayer.Products
             get { return substitutes; }
         }
 
+        /// <summary>
+        /// The player level at which the collectible becomes available.
+        /// </summary>
+        public short Level
+        {
+            get { return level; }
+        }
+
+        public CollectibleCategory Category
+        {
+            get { return category; }
+        }
+
+        public string Description
+        {
+            get { return description; }
+        }
+
         public override void Deserialize(Parser parser)
         {
             base.Deserialize(parser);
@@ -48,6 +69,9 @@ namespace Drarorel.Multiplayer.Products
                 collectionID = profile.GetInt16("collectionID");
                 attractivity = profile.GetInt16("attractivity");
                 substitutes = profile.GetList<Money>("substitutes");
+                level = profile.GetInt16("level");
+                category = (CollectibleCategory)profile.GetInt16("category");
+                description = profile.GetString("description");
             }
         }
 
@@ -61,6 +85,9 @@ namespace Drarorel.Multiplayer.Products
             profile["collectionID"] = collectionID;
             profile["attractivity"] = attractivity;
             profile["substitutes"] = substitutes;
+            profile["level"] = level;
+            profile["category"] = (short)category;
+            profile["description"] = description;
 
             base.Serialize(builder);
         }
@@ -74,6 +101,9 @@ namespace Drarorel.Multiplayer.Products
             collectionID = Profile.GetInt16("collectionID");
             attractivity = Profile.GetInt16("attractivity");
             substitutes = Profile.GetList<Money>("substitutes");
+            level = Profile.GetInt16("level");
+            category = (CollectibleCategory)Profile.GetInt16("category");
+            description = Profile.GetString("description");
         }
 
         public void Generalize()
@@ -82,6 +112,9 @@ namespace Drarorel.Multiplayer.Products
             profile["collectionID"] = collectionID;
             profile["attractivity"] = attractivity;
             profile["substitutes"] = substitutes;
+            profile["level"] = level;
+            profile["category"] = (short)category;
+            profile["description"] = description;
         }
     }
 }

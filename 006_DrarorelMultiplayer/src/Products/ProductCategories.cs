@@ -11,7 +11,15 @@ namespace Drarorel.Multiplayer.Products
         /// <summary>
         /// Values are explicit so that stored categories keep their meaning if entries are added.
         /// </summary>
-        Premium = 3
+        Premium = 3,
+        /// <summary>
+        /// An avatar sold inside a store package.
+        /// </summary>
+        Package = 4,
+        /// <summary>
+        /// An avatar that is not sold (it has no prices).
+        /// </summary>
+        SPECIAL = 5
     }
     public enum CollectibleCategory
     {
@@ -25,5 +33,6 @@ namespace Drarorel.Multiplayer.Products
         Standard = 1,
         Premium = 2,
         National = 3,
+        Special = 4,
     }
 }

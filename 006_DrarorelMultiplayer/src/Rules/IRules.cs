@@ -9,6 +9,9 @@ using Drarorel.Multiplayer.Simulation;
 namespace Drarorel.Multiplayer.Rules
 
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	/// <summary>
 	/// Judges a shot for one player from the collision events it produced.
 	/// </summary>

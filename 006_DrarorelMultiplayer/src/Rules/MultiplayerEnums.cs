@@ -9,7 +9,24 @@ namespace Drarorel.Multiplayer.Rules
         CorrectTerminateTurn = 2,
         Foul = 3,
         Won = 4,
-        Lost = 5
+        Lost = 5,
+
+        // Other names the game uses for these states.
+        /// <summary>
+        /// A foul: the next player gets the cue ball in hand.
+        /// </summary>
+        BallInHand = Foul,
+        Scratch = Foul,
+        NotEmptyIll = Foul,
+        Down = Correct,
+        EmptyIll = CorrectTerminateTurn,
+        /// <summary>
+        /// The shooter won or lost the match.
+        /// </summary>
+        RuleWin = Won,
+        OWNER_WIN = Won,
+        HitIll = Lost,
+        OPPONENT_WIN = Lost
     }
     [Serializable]
     public enum ShotResultStatus : byte
@@ -20,7 +37,7 @@ namespace Drarorel.Multiplayer.Rules
         C_PocketBlackBall,
         C_PocketNineBall,
         C_Won = 10,
-        S_Win,
+        S_Win = C_Won,
         F_TimeOut = 30,
         F_HitNothing,
         F_HitBlackBall,
@@ -32,7 +49,45 @@ namespace Drarorel.Multiplayer.Rules
         F_PocketOppBall,
         F_ObjectBallDidntHitCushion,
         F_PocketNineBall,
-        F_HitIncorrectBall
+        F_HitIncorrectBall,
+
+        // Other names the game uses for these statuses.
+        FoulOutOfTime = F_TimeOut,
+        OutOfTime = F_TimeOut,
+        TurnTimeout = F_TimeOut,
+        /// <summary>
+        /// No shot was played (the turn timed out), so there is nothing to play back.
+        /// </summary>
+        OK = F_TimeOut,
+        FoulHitNothing = F_HitNothing,
+        NoBallTouches = F_HitNothing,
+        FoulHitBlack = F_HitBlackBall,
+        BlackFirstTouch = F_HitBlackBall,
+        FoulHitOpponent = F_HitOppBall,
+        WrongBallFirstTouch = F_HitOppBall,
+        FoulPocketedCue = F_PocketCueBall,
+        CueBallPocketed = F_PocketCueBall,
+        /// <summary>
+        /// The black went down before the player was on it.
+        /// </summary>
+        FoulPocketedBlackEarly = F_PocketBlackBall,
+        BlackIsPocketedOutOfScoreRound = F_PocketBlackBall,
+        /// <summary>
+        /// The black went down after the shot had already ended or fouled.
+        /// </summary>
+        FoulPocketedBlackLate = F_PocketBlackBallWithHitAnotherBall,
+        BlackIsPocketedInScoreRound = F_PocketBlackBallWithHitAnotherBall,
+        /// <summary>
+        /// The black went down together with another ball.
+        /// </summary>
+        FoulPocketedBlackB = F_PocketBlackBallWithPocketAnotherBall,
+        BlackIsFalledOut = F_PocketBlackBallWithPocketAnotherBall,
+        FoulPocketedBoth = F_PocketOppBall,
+        OpponentPocketed = F_PocketOppBall,
+        FoulNoCushionTouched = F_ObjectBallDidntHitCushion,
+        NoCushionTouches = F_ObjectBallDidntHitCushion,
+        FoulPocketedNineBall = F_PocketNineBall,
+        FoulHitIncorrect = F_HitIncorrectBall
     }
 }
 namespace Drarorel.Multiplayer.Matches
@@ -60,7 +115,15 @@ namespace Drarorel.Multiplayer.OfferScreens
         Buy,
         BuyPayable,
         BuyProduct = Buy,
-        BuyCurrencyPackage = BuyPayable
+        BuyCurrencyPackage = BuyPayable,
+        BuyAction = Buy,
+        BuyPackageAction = BuyPayable,
+        /// <summary>
+        /// A purchase of the payable product named in the button data.
+        /// </summary>
+        Purchase = BuyPayable,
+        GotoClub = GoTo,
+        GotoShop = GoToAndFind
     }
 }
 namespace Drarorel.Multiplayer.Matches.Adapters

@@ -4,6 +4,9 @@ using Drarorel.Multiplayer.Simulation;
 
 namespace Drarorel.Multiplayer.Rules
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	public class Rules8BallSi : IRules
 	{
 		public Rules8BallSi ()

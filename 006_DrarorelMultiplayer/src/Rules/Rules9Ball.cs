@@ -7,6 +7,9 @@ using Drarorel.Multiplayer.Rules;
 
 namespace Drarorel.Multiplayer.Rules
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	/// <summary>
 	/// Judges one shot under nine-ball rules by replaying its collision events in order, then
 	/// settles the turn in ShotEnd.
@@ -161,7 +164,7 @@ namespace Drarorel.Multiplayer.Rules
 		}
 
 		private void SunkBall(Match match, Ball ball, int pocketID) {
-			ball.Pocket(pocketID, match.Players[match.OnTurn].UserID);
+			ball.Pocket(pocketID);
 			if (ball.Type != BallTypes.Cue) {
 				match.BallSunkCount++;
 				match.Players[match.OnTurn].BallSunkCount++;

@@ -5,6 +5,9 @@ using Drarorel.Multiplayer.Rules;
 
 namespace Drarorel.Multiplayer.Rules
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	/// <summary>
 	/// Carom scoring. A shot scores only if the cue ball touches two or three distinct ball types,
 	/// and the turn passes after every shot that does not win.

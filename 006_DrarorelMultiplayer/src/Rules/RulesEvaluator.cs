@@ -10,6 +10,9 @@ using System;
 
 namespace Drarorel.Multiplayer.Rules
 {
+    // The game's global Ball component would hide the simulation ball here.
+    using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
     /// <summary>
     /// Chooses the rule set for the match's game type and returns balls to the table in free spots.
     /// </summary>

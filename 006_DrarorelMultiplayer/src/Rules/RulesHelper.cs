@@ -1,8 +1,12 @@
+using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Simulation;
 
 namespace Drarorel.Multiplayer.Rules
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	public static class RulesHelper
 	{
 		public static void Init ()
@@ -83,6 +87,18 @@ namespace Drarorel.Multiplayer.Rules
 			
 			ball.Pocket (pocketID);
 			match.TurnPocketedBalls.Add (ball);
+		}
+
+		/// <summary>
+		/// A separate ball with the same id, position, type and state, so a later change to the
+		/// table ball (a re-spot) does not change the copy.
+		/// </summary>
+		public static Ball Copy (this Ball ball)
+		{
+			Ball copy = new Ball (ball.ID, new Vector2i (ball.Position.X, ball.Position.Y), ball.Type);
+			if (ball.State == BallState.Pocketed)
+				copy.Pocket (ball.PocketID);
+			return copy;
 		}
 
 		public static void ChangePlayerPhase (this MatchPlayer player, short phaseNo)

@@ -4,6 +4,9 @@ using Drarorel.Multiplayer.Matches;
 
 namespace Drarorel.Multiplayer.SkillShots
 {
+    // The game's global Ball component would hide the simulation ball here.
+    using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
     /// <summary>
     /// Combo: the cue ball first hits one of the player's balls, and that ball then sends another
     /// of the player's balls into a pocket.

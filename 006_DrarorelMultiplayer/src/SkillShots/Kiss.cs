@@ -4,6 +4,9 @@ using Drarorel.Multiplayer.Matches;
 
 namespace Drarorel.Multiplayer.SkillShots
 {
+    // The game's global Ball component would hide the simulation ball here.
+    using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
     /// <summary>
     /// Kiss: a pocketed ball that was not the first one hit goes in after the cue ball touches it,
     /// with no contact from another object ball.

@@ -63,6 +63,23 @@ namespace Drarorel.Multiplayer.Users
 
 
 ///////////////////////////////////////////////////////////////////////////////
+///     Rank
+
+		//-----------------------------------------------------------------------------
+        private short rank;
+
+		//-----------------------------------------------------------------------------
+        public short Rank
+        {
+            get
+            { return this.rank; }
+            set
+            { this.rank = value; }
+        }
+
+
+
+///////////////////////////////////////////////////////////////////////////////
 ///     Club
 
 		//-----------------------------------------------------------------------------
@@ -165,6 +182,7 @@ namespace Drarorel.Multiplayer.Users
             builder.Write("gameAvatar",    this.gameAvatar);
             builder.Write("experience",    this.experience);
             builder.Write("level",         this.level);
+            builder.Write("rank",          this.rank);
             builder.Write("club",          this.club);
             builder.Write("stats",         this.stats);
             builder.Write("activeCueID",   this.activeCueID);
@@ -182,6 +200,7 @@ namespace Drarorel.Multiplayer.Users
             this.gameAvatar   = parser.Read<PoolAvatar>( "gameAvatar" );
             this.experience   = parser.ReadInt64( "experience" );
             this.level        = parser.ReadInt32( "level" );
+            this.rank         = parser.ReadInt16( "rank" );
             this.club         = parser.Read<ClubSetup>( "club" );
             this.stats        = parser.Read<GameUserStats>( "stats" );
             this.activeCueID  = parser.ReadInt64( "activeCueID" );

@@ -94,6 +94,60 @@ namespace Drarorel.Multiplayer.Users
         }
 
 
+	//-----------------------------------------------------------------------------
+        private Int32 matchesWon;
+	//-----------------------------------------------------------------------------
+        public Int32 MatchesWon
+        {
+            get
+            { return this.matchesWon; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int32 bestBallStrike;
+	//-----------------------------------------------------------------------------
+        public Int32 BestBallStrike
+        {
+            get
+            { return this.bestBallStrike; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int64 bestMatchXp;
+	//-----------------------------------------------------------------------------
+        public Int64 BestMatchXp
+        {
+            get
+            { return this.bestMatchXp; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int64 clubValue;
+	//-----------------------------------------------------------------------------
+        public Int64 ClubValue
+        {
+            get
+            { return this.clubValue; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int64 winningsCoins;
+	//-----------------------------------------------------------------------------
+        public Int64 WinningsCoins
+        {
+            get
+            { return this.winningsCoins; }
+        }
+
+	//-----------------------------------------------------------------------------
+        private Int64 winningsCash;
+	//-----------------------------------------------------------------------------
+        public Int64 WinningsCash
+        {
+            get
+            { return this.winningsCash; }
+        }
+
         //-----------------------------------------------------------------------------
         public GameUserStats()
         {
@@ -120,6 +174,12 @@ namespace Drarorel.Multiplayer.Users
             builder.Write("avgStars",      this.avgStars);
             builder.Write("ballsPotted",   this.ballsPotted);
             builder.Write("matchesPlayed", this.matchesPlayed);
+            builder.Write("matchesWon", this.matchesWon);
+            builder.Write("bestBallStrike", this.bestBallStrike);
+            builder.Write("bestMatchXp", this.bestMatchXp);
+            builder.Write("clubValue", this.clubValue);
+            builder.Write("winningsCoins", this.winningsCoins);
+            builder.Write("winningsCash", this.winningsCash);
         }
 
         //-----------------------------------------------------------------------------
@@ -133,6 +193,12 @@ namespace Drarorel.Multiplayer.Users
 			this.avgStars      = parser.ReadSingle( "avgStars" );
 			this.ballsPotted   = parser.ReadInt32( "ballsPotted" );
 			this.matchesPlayed = parser.ReadInt32( "matchesPlayed" );
+			this.matchesWon = parser.ReadInt32( "matchesWon" );
+			this.bestBallStrike = parser.ReadInt32( "bestBallStrike" );
+			this.bestMatchXp = parser.ReadInt64( "bestMatchXp" );
+			this.clubValue = parser.ReadInt64( "clubValue" );
+			this.winningsCoins = parser.ReadInt64( "winningsCoins" );
+			this.winningsCash = parser.ReadInt64( "winningsCash" );
         }
     }
 }

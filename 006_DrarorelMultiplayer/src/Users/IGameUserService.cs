@@ -20,6 +20,10 @@ namespace Drarorel.Multiplayer.Users
 		void SetActiveCueID(System.Int64 cueUPID, CompletionHandler<Drarorel.NullObject> completionHandler = null);
 
 		void SetAvatar(PoolAvatar avatar, CompletionHandler<Drarorel.NullObject> completionHandler = null);
+		/// <summary>
+		/// Sets the avatar and has the server render its picture; the result is the picture URL.
+		/// </summary>
+		Drarorel.Results.StringResult SetAvatarWithPicture(PoolAvatar avatar, string avatarKey, CompletionHandler<Drarorel.Results.StringResult> completionHandler = null);
 
 	}
 

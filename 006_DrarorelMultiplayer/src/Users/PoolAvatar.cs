@@ -25,7 +25,27 @@ namespace Drarorel.Multiplayer.Users
 			Hair,
 			Mustache,
 			Nose,
-			None
+			None,
+			/// <summary>
+			/// The right ear, where a view keeps the two ears apart (Ear is the left one).
+			/// </summary>
+			EARRIGHT,
+			/// <summary>
+			/// The eyebrow texture, which is no shape of its own.
+			/// </summary>
+			TextureEyebrows,
+
+			// Other names the avatar views use for the shapes above.
+			UPPERBODY = UpperBody, Upper_Body = UpperBody, UpperClothes = UpperBody,
+			BOTTOMBODY = BottomBody, Bottom_Body = BottomBody, BottomClothes = BottomBody,
+			SHOES = Shoes, UsualShoes = Shoes,
+			HEAD = Head,
+			EARLEFT = Ear, Left_Ear = Ear, lear = Ear,
+			Right_Ear = EARRIGHT, rear = EARRIGHT,
+			HAIR = Hair, Haricut = Hair,
+			MUSTACHE = Mustache,
+			NOSE = Nose,
+			NONE = None
 		}
 		
 		public enum MaterialTypes
@@ -41,7 +61,29 @@ namespace Drarorel.Multiplayer.Users
 			EyeBrows,
 			Eye,
 			Mouth,
-			None
+			None,
+			/// <summary>
+			/// Materials the avatar views keep apart from the ones above: the right ear, the neck,
+			/// the body and hand sides, the sign and the border.
+			/// </summary>
+			Earright,
+			Neck,
+			texleftbody,
+			texrightbody,
+			texlefthand,
+			texrighthand,
+			texsign,
+			texborder,
+
+			// Other names the avatar views use for the materials above.
+			Upperbody = UpperBody, texbody = UpperBody,
+			Bottombody = BottomBody,
+			Skin = Head, Face = Head, texhead = Head,
+			Earleft = Ear, texear = Ear,
+			Haricut = Hair, texhair = Hair,
+			EYEBROW = EyeBrows,
+			EYE = Eye, Eyes = Eye, texeyes = Eye,
+			MOUTH = Mouth
 		}
 
         /// <summary>

@@ -2,6 +2,7 @@ namespace Drarorel.SDK.Caching
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Security.Cryptography;
 
     using Drarorel.Caching;
@@ -217,7 +218,7 @@ namespace Drarorel.SDK.Caching
 
                         // The metadata is saved before the in-memory sorted list is updated, so a
                         // failed save leaves the list unchanged.
-                        FileUtil.Write(string.Concat("../", this.cacheStoragePath, "/cache.dat"), FilesMetadata);
+                        FileUtil.Write<CustomTable>(string.Concat("../", this.cacheStoragePath, "/cache.dat"), FilesMetadata, CACHE_METADATA_VERSION);
                         // A duplicate timestamp throws here, after the file and metadata are
                         // already written, and the cleanup in finally then deletes them.
                         this.filesMetadataSortedList.Add(time, key);
@@ -295,7 +296,7 @@ namespace Drarorel.SDK.Caching
             {
                 try
                 {
-                    this.FilesMetadata = FileUtil.Read<CustomTable>(string.Concat("../", this.cacheStoragePath, "/cache.dat"))
+                    this.FilesMetadata = FileUtil.Read<CustomTable>(string.Concat("../", this.cacheStoragePath, "/cache.dat"), CACHE_METADATA_VERSION)
                                          ?? new CustomTable();
                     foreach (var item in this.FilesMetadata)
                     {

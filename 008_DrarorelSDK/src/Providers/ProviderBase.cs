@@ -4,7 +4,6 @@ using Drarorel.Net;
 using Drarorel.Providers;
 using Drarorel.Providers.Models;
 using Drarorel.Runtime;
-using Drarorel.SDK.Utilities.Helpers;
 using Drarorel.Utilities;
 using System;
 using System.Diagnostics;
@@ -446,7 +445,7 @@ namespace Drarorel.SDK.Providers
 
         #region User events
         
-        public virtual void OnUserConnected(Multiplayer.Users.UserModel user, Data.ConnectionSetup connectionSetup, Context.Game.GameContextSetup gameContextSetup)
+        public virtual void OnUserConnected(Multiplayer.Users.UserModel user, Drarorel.Data.ConnectionSetup connectionSetup, Context.Game.GameContextSetup gameContextSetup)
         {
         }
         
@@ -473,13 +472,13 @@ namespace Drarorel.SDK.Providers
 
             protected internal DateTime initStartTime;
             protected internal DateTime initEndTime;
-            protected internal Stopwatch initSuspendedTime;
+            protected internal System.Diagnostics.Stopwatch initSuspendedTime;
             protected internal string initMessage;
             protected internal short initStatusCode;
 
             public ProviderState()
             {
-                initSuspendedTime  = new Stopwatch();
+                initSuspendedTime  = new System.Diagnostics.Stopwatch();
             }
         }
 

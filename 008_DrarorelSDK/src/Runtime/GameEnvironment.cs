@@ -3,14 +3,15 @@ using Drarorel.Collections;
 using Drarorel.Principal;
 using Drarorel.Context;
 using Drarorel.Data.Persisted;
-using Drarorel.Logging;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Games;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Serialization;
 using UnityEngine;
 using Drarorel.Diagnostics.Configuration;
+using Drarorel.Data;
 using Logger = Drarorel.Diagnostics.Logger;
+using PlatformType = Drarorel.Principal.PlatformType;
 
 namespace Drarorel.SDK.Runtime
 {

@@ -55,7 +55,6 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
@@ -63,7 +62,7 @@ namespace UnityEngine.UI
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
 
-        /// <summary>Kept within minValue..maxValue (whole when wholeNumbers); a change tells the listeners.</summary>
+        /// <summary>Kept within minValue..maxValue; a change tells the listeners.</summary>
         public float value { get { return m_Value; } set { Set(value); } }
 
         public float normalizedValue
@@ -75,7 +74,6 @@ namespace UnityEngine.UI
         void Set(float v)
         {
             v = Mathf.Clamp(v, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            if (m_WholeNumbers) v = Mathf.Round(v);
             if (m_Value == v) return;
             m_Value = v;
             m_OnValueChanged.Invoke(v);

@@ -1,15 +1,11 @@
 namespace Assets.DrarorelPlugins
 {
 	using Assets.DrarorelPlugins.Social;
-	using Assets.Scripts.Pool.DrarorelPlatform.Users;
-	using Assets.Scripts.Pool.Words;
-	using Assets.Scripts.Pool.Pool;
 
 	using Commands = Drarorel.Multiplayer.Plugins.Social.Commands;
 	using CustomLogEventData = Drarorel.CustomLogEventData;
 	using Data = Drarorel.Data;
 	using Diagnostics = Drarorel.Diagnostics;
-	using Drarorel.Framework.Client;
 	using Friends = Drarorel.Multiplayer.Friends;
 	using Net = Drarorel.Net;
 	using Runtime = Drarorel.Runtime;
@@ -17,7 +13,6 @@ namespace Assets.DrarorelPlugins
 
 	using Drarorel.SDK;
 	using Drarorel.Context;
-	using Drarorel.Multiplayer.MultiplayerService;
 	using Drarorel.Multiplayer.Plugins.Social;
     using Drarorel.Multiplayer;
     using Assets.Scripts.Pool.Service.DrarorelPlatform;

@@ -312,7 +312,7 @@ namespace System.Net
                     headers.ContentLength = responseStream.Length32;
                 }
                 else
-                    responseStream.WriteFrom(stream, -1); // this gets disposed from outide the request assembly process.
+                    responseStream.Write(stream.GetBuffer(), stream.Position32, contentLength); // the body after the headers; this gets disposed from outide the request assembly process.
             }
         }
 
@@ -360,8 +360,8 @@ namespace System.Net
                         {
                             var headerLine = new string[2];
                             
-                            headerLine[0] = StringUtil.ToString(buffer, EncodingMode.Unicode, position, p - position ).Trim();
-                            headerLine[1] = StringUtil.ToString(buffer, EncodingMode.Unicode, p + 1, i - p - 1).Trim();
+                            headerLine[0] = StringUtil.ToString(buffer, EncodingMode.Ansi, position, p - position ).Trim();
+                            headerLine[1] = StringUtil.ToString(buffer, EncodingMode.Ansi, p + 1, i - p - 1).Trim();
 
                             switch (headerLine[0])
                             {
@@ -409,7 +409,7 @@ namespace System.Net
                 {
                     // end of line found, determine http version and statuscode
 
-                    string line = StringUtil.ToString(buffer, EncodingMode.Unicode, stream.Position32, i - stream.Position32 - 1);
+                    string line = StringUtil.ToString(buffer, EncodingMode.Ansi, stream.Position32, i - stream.Position32 - 1);
                     try 
                     { 
                         var arr = line.Split(' ');

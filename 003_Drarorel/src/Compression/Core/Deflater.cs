@@ -55,13 +55,12 @@ namespace Drarorel.Compression.Core
         }
 
         /// <summary>
-        /// Ends the data (an empty input still gives a valid empty file) and copies the rest into
-        /// output; returns how many bytes. Afterwards the deflater starts a new file.
+        /// Ends the data and copies the rest into output; returns how many bytes (none where no
+        /// input was given). Afterwards the deflater starts a new file.
         /// </summary>
         public int Finish(byte[] output)
         {
-            if (compressor == null) SetInput(output, 0, 0);
-            compressor.Dispose();
+            if (compressor != null) compressor.Dispose();
             compressor = null;
             return GetCompressedOutput(output);
         }

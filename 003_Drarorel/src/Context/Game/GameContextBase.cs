@@ -1,5 +1,4 @@
 namespace Drarorel.Context.Game {
-    using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
     using Drarorel.Collections;
     using Drarorel.Diagnostics;
     using Drarorel.Principal;
@@ -51,7 +50,11 @@ namespace Drarorel.Context.Game {
 
         public abstract int TimerIntervalMilis { get; }
 
-        public abstract void OnApplicationStart();
+        /// <summary>
+        /// Nothing by default; a context that loads stored data at start overrides it.
+        /// </summary>
+        public virtual void OnApplicationStart() {
+        }
         
         public string Name {
             get { return "GameContext"; }

@@ -13,6 +13,10 @@ namespace Drarorel.Data.Persisted
         Local,
         Remote,
         Cloud,
+        PlayerPrefs,
+        User,
+        Main,
+        SystemOnly,
         Count
     }
 

@@ -12,7 +12,6 @@ using System.Threading;
 
 namespace Drarorel.Diagnostics.LogDistributor
 {
-  using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
   /// <summary>
   /// Writes queued log messages to a local file in blocks. Each entry is a time##type line, then
   /// HEADER, MESSAGE and TRACE lines, then a blank line.

@@ -1,10 +1,10 @@
 using Drarorel.Net;
+using Drarorel.Runtime;
 using Drarorel.Threading;
 using System.Collections.Generic;
 
 namespace Drarorel.Diagnostics.LogDistributor
 {
-  using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
   /// <summary>
   /// Every instance registers itself in a static list so that application lifecycle events reach
   /// all distributors. Instances are never removed.

@@ -18,7 +18,6 @@ using Drarorel.Net.Handlers;
 
 namespace Drarorel.Diagnostics.LogDistributor
 {
-  using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
   /// <summary>
   /// Sends queued trace events to the tracing service in batches of up to 5. It only runs while a
   /// game context exists, the application is Running and the service is Connected.

@@ -1,10 +1,6 @@
 using Drarorel.Diagnostics;
-using Drarorel.IO;
 using Drarorel.Net;
-using Drarorel.Net.Protocol;
 using Drarorel.Threading;
-using Drarorel.Runtime.Locator;
-using Drarorel.Threading.Dispatchers;
 
 namespace Drarorel.Framework.Net
 {

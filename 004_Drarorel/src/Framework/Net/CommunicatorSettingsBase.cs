@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Drarorel.Shared;
 using Drarorel.Core;
 using Drarorel.Principal;
 using Drarorel.Context;
@@ -9,7 +8,6 @@ using Drarorel.Serialization;
 using Drarorel.Net;
 using Drarorel.Runtime.Services;
 using Drarorel.Runtime;
-using Drarorel.Controls;
 using Drarorel.Diagnostics.Configuration;
 using Drarorel.Threading;
 using Drarorel.Net.Servers;

@@ -3,15 +3,11 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 using Drarorel.Core;
-using Drarorel.Core.AssetBroker;
-using Drarorel.Core.Incubation;
 using Drarorel.Diagnostics;
 using Drarorel.Collections;
 using Drarorel.Principal;
 using Drarorel.Context;
-using Drarorel.Context.AssetBroker;
 using Drarorel.Net;
-using Drarorel.Shared;
 using Drarorel.Runtime.Services;
 using Drarorel.Utilities;
 using Drarorel.Runtime;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Drarorel.Collections;
 using Drarorel.Context;
 using Drarorel.Core;
 using Drarorel.Diagnostics;

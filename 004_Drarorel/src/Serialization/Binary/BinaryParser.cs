@@ -907,7 +907,7 @@ namespace Drarorel.Serialization.Binary
 			}
 			else if ( type == typeof(CustomTable) )
 			{
-				return PeekCode() == FieldTypeCode.Unknown ? CustomTable.Parse( ReadUnknown( null ) ) : ReadTable( name, InstanceFactory.Create( type ) as CustomTable );
+				return PeekCode() == FieldTypeCode.Unknown ? CustomTable.Parse( ReadUnknown( null ) ) : ReadTable( name, Runtime.Instances.InstanceFactory.Create( type ) as CustomTable );
 			}
 			else if ( TypeUtil.IsSubclass( type, typeof( IList<> ), true ) )
 			{

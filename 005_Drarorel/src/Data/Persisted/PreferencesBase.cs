@@ -13,7 +13,7 @@ namespace Drarorel.Data.Persisted
     public static class PreferencesBase
     {
         public static long GuestID {
-            get => Context.ContextContainer.LocalSettings.GetInt64("Comm", "guestID");
+            get => Context.ContextContainer.LocalSettings.GetInt64("Comm", "guestID", 0);
             internal set => Context.ContextContainer.LocalSettings.Add("Comm", "guestID", value);
         }
 
@@ -50,6 +50,6 @@ namespace Drarorel.Data.Persisted
         }
 
 
-        public static CustomTable SDKSettings => Context.ContextContainer.LocalSettings.GetValue<CustomTable>("SDK_Cache", "providerSettings");
+        public static CustomTable SDKSettings => Context.ContextContainer.LocalSettings.GetValue<CustomTable>("SDK_Cache", "providerSettings", null);
     }
 }

@@ -30,7 +30,22 @@ namespace Drarorel.Multiplayer.Channels
         /// <para>
         /// It is require AccountForceLink flag.</para>
         /// </summary>
-        AccountNetworkForceLink = 4
+        AccountNetworkForceLink = 4,
+
+        /// <summary>
+        /// Forget the stored guest (PowerGuest) identifier once a network account has connected.
+        /// </summary>
+        ClearNidPowerguest = 8,
+
+        /// <summary>
+        /// The client was disconnected shortly before this connect.
+        /// </summary>
+        HadRecentlyDisconnected = 16,
+
+        // Other names the callers use for the flags above.
+        AccountDelete = AccountForceLink,
+        OverrideSession = SessionForceUpdate,
+        NetworkAccountForceLink = AccountNetworkForceLink
     }
 
 }

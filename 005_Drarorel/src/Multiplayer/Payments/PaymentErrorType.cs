@@ -20,7 +20,11 @@ namespace Drarorel.Multiplayer.Payments
         /// </summary>
         TransAlreadyPerformed = 7,
         RequiredValueIsNullOrEmpty = 8,
-        UnhandledAction = 9
+        UnhandledAction = 9,
+        /// <summary>
+        /// The payment came back without validation (no data, or an error entry in it).
+        /// </summary>
+        NotValidated = 10
     }
 
 }

@@ -7,6 +7,10 @@ namespace Drarorel.Multiplayer.Rooms {
 		User = 1,
 		Disconnect = 2,
 		Computer = 3,
-		UserReseat = 4
+		UserReseat = 4,
+		/// <summary>
+		/// The user left the room on their own (the game's name for User).
+		/// </summary>
+		Normal = User
 	}
 }

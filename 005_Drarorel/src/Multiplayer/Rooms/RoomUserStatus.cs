@@ -7,6 +7,7 @@ namespace Drarorel.Multiplayer.Rooms {
 	public enum RoomUserStatus : byte {
 		None = 0,
 		Offline = 1,
-		Online = 2
+		Online = 2,
+		Disconnected = Offline
 	}
 }

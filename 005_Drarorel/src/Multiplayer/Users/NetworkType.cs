@@ -10,7 +10,13 @@ namespace Drarorel.Multiplayer.Users {
 		Custom,
 		Facebook = 6,
 		Apple, Google,
+		/// <summary>
+		/// An account of the game's own (device) network, which is never force-linked.
+		/// </summary>
+		Internal = 9,
 		None = Unknown,
+		Device = Internal,
+		FacebookAuth = Facebook,
 		FACEBOOK = Facebook,
 		GooglePlus = Google
 	}

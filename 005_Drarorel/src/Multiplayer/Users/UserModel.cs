@@ -225,7 +225,7 @@ namespace Drarorel.Multiplayer.Users
 
 
         public bool IsConnected {
-            get { return StringUtil.IsNotNullOrEmpty(this.sessionID) && Context.ContextContainer.CommunicatorSettings.ConnectionStatus == Net.ConnectionStatus.Connected; }
+            get { return StringUtil.IsNotNullOrEmpty(this.sessionID) && Drarorel.Context.ContextContainer.CommunicatorSettings.ConnectionStatus == Drarorel.Net.ConnectionStatus.Connected; }
         }
 
         public long Index {
@@ -263,7 +263,7 @@ namespace Drarorel.Multiplayer.Users
 
         public void Save() {
             // Stores the whole model under the "SDK_Cache" section with the key "user".
-            Context.ContextContainer.LocalSettings.Add("SDK_Cache", "user", this);
+            Drarorel.Context.ContextContainer.LocalSettings.Add("SDK_Cache", "user", this);
         }
 
 
@@ -301,12 +301,12 @@ namespace Drarorel.Multiplayer.Users
 
 
         public void SetNotificationToken(string token) {
-            Context.ContextContainer.GameContext.AddTask(new SetNotificationTokenTask(SetNotificationTokenTask.NotificationTokenAction.Set, token));
+            Drarorel.Context.ContextContainer.GameContext.AddTask(new SetNotificationTokenTask(SetNotificationTokenTask.NotificationTokenAction.Set, token));
         }
 
 
         public void InvalidateNotificationToken() {
-            Context.ContextContainer.GameContext.AddTask(new SetNotificationTokenTask(SetNotificationTokenTask.NotificationTokenAction.Invalidate, null));
+            Drarorel.Context.ContextContainer.GameContext.AddTask(new SetNotificationTokenTask(SetNotificationTokenTask.NotificationTokenAction.Invalidate, null));
         }
         #endregion //Notification
 

@@ -21,6 +21,14 @@ namespace Drarorel.Multiplayer.Rooms.Messages
 		}
 
 		public Vector2i[] FinalPositions { get; set; }
+
+		/// <summary>
+		/// Frames of the longest ball track of the shooter's simulation, and the frame rate it ran
+		/// at, so the other side can play the shot back at the same length.
+		/// </summary>
+		public int AnimationFrameCount { get; set; }
+
+		public int DeviceFrameRate { get; set; }
 		
 		public EventData[] EventData {
 			get { return eventData; }
@@ -33,12 +41,16 @@ namespace Drarorel.Multiplayer.Rooms.Messages
 			// key names in step.
 			FinalPositions = parser.ReadArray<Vector2i> ("finalPositions");
 			eventData = parser.ReadArray<EventData> ("eventData");
+			AnimationFrameCount = parser.ReadInt32 ("animationFrameCount");
+			DeviceFrameRate = parser.ReadInt32 ("deviceFrameRate");
 		}
 		
 		public override void Serialize (Builder builder)
 		{
 			builder.Write ("finalPositions", FinalPositions);
 			builder.Write ("eventData", eventData);
+			builder.Write ("animationFrameCount", AnimationFrameCount);
+			builder.Write ("deviceFrameRate", DeviceFrameRate);
 		}
 	}
 }

@@ -1,11 +1,17 @@
 using System;
 using Drarorel.Collections;
 using Drarorel.Multiplayer.SkillShots;
+using Drarorel.Multiplayer.Maths;
 using Drarorel.Multiplayer.Simulation;
+using ShotResultState = Drarorel.Multiplayer.Rules.ShotResultState;
+using ShotResultStatus = Drarorel.Multiplayer.Rules.ShotResultStatus;
 using Drarorel.Serialization;
 
 namespace Drarorel.Multiplayer.Rooms.Messages
 {
+	// The game's global Ball component would hide the simulation ball here.
+	using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
 	/// <summary>
 	/// Result of one evaluated shot sent to both players: who shot, who plays next and with which
 	/// group, the outcome and score.
@@ -26,6 +32,7 @@ namespace Drarorel.Multiplayer.Rooms.Messages
 		/// </summary>
 		private Collection<SkillShotScore> skillShots;
 		private Collection<Ball> pocketedBalls;
+		private Collection<Vector2i> finalPositions;
 		
 		public ShotResultData ()
 		{
@@ -77,6 +84,14 @@ namespace Drarorel.Multiplayer.Rooms.Messages
 		}
 
 		/// <summary>
+		/// Where every ball stands after the shot, in ball order.
+		/// </summary>
+		public Collection<Vector2i> FinalPositions {
+			get { return finalPositions; }
+			set { this.finalPositions = value; }
+		}
+
+		/// <summary>
 		/// Read order and keys mirror Serialize below. Enums go by their declared type, so
 		/// reordering BallTypes, ShotResultState or ShotResultStatus values changes what a peer
 		/// decodes.
@@ -92,6 +107,7 @@ namespace Drarorel.Multiplayer.Rooms.Messages
 			score					= parser.ReadInt64 ("score");
 			skillShots				= parser.ReadCollection<SkillShotScore> ("skillShots");
 			pocketedBalls			= parser.ReadCollection<Ball> ("pocketedBalls");
+			finalPositions			= parser.ReadCollection<Vector2i> ("finalPositions");
 		}
 		
 		public override void Serialize (Builder builder)
@@ -105,6 +121,7 @@ namespace Drarorel.Multiplayer.Rooms.Messages
 			builder.Write ("score", score);
 			builder.Write ("skillShots", skillShots);
 			builder.Write ("pocketedBalls", pocketedBalls);
+			builder.Write ("finalPositions", finalPositions);
 		}
 	}
 }

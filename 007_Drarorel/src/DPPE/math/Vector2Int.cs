@@ -90,11 +90,6 @@ namespace Drarorel.DPPE.math
             return new Vector2Int(a.X - b.X, a.Y - b.Y);
         }
 
-        public static Vector2Int operator -(Vector2Int a)
-        {
-            return new Vector2Int(-a.X, -a.Y);
-        }
-
         /// <summary>
         /// Dot product.
         /// </summary>

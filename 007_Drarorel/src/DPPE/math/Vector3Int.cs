@@ -64,11 +64,6 @@ namespace Drarorel.DPPE.math
             return new Vector3Int(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         }
 
-        public static Vector3Int operator -(Vector3Int a, Vector3Int b)
-        {
-            return new Vector3Int(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        }
-
         public static Vector3Int operator *(Vector3Int a, int k)
         {
             return new Vector3Int(a.X * k, a.Y * k, a.Z * k);

@@ -1,5 +1,4 @@
 using Drarorel.Collections;
-using Drarorel.Logging;
 using Drarorel.Serialization;
 using UnityEngine;
 using Drarorel.Core;

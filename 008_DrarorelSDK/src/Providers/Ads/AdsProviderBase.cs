@@ -1,6 +1,5 @@
 using System;
 using Drarorel.Collections;
-using Drarorel.SDK.Context;
 using Drarorel.Context;
 using Drarorel.Context.Game;
 using Drarorel.Diagnostics;

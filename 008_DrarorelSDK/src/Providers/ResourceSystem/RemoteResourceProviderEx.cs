@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using UnityEngine;
 using Drarorel.Collections;
-using Drarorel.Services;
 using Drarorel.Net;
 using Drarorel.Runtime;
 using Drarorel.Providers;
@@ -14,7 +13,6 @@ using Drarorel.Utilities;
 using Drarorel.Diagnostics;
 using Drarorel.Principal;
 using Drarorel.SDK.Runtime;
-using Drarorel.SDK.Services;
 
 namespace Drarorel.SDK.Providers.ResourceSystem
 {

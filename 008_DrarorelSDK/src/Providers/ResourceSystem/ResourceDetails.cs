@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Drarorel.Multiplayer.Providers.ResourceSystem;
 using Drarorel.Multiplayer.Providers.Models;
-using Drarorel.Multiplayer.Runtime.Loading;
 
 namespace Drarorel.SDK.Providers.ResourceSystem
 {

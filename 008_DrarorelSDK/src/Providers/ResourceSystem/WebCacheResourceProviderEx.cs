@@ -279,7 +279,7 @@ namespace Drarorel.SDK.Providers.ResourceSystem
             }
             finally
             {
-                InitFinished();
+                InitFinished(true);
             }
         }
 

@@ -407,7 +407,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
 
         private void PerformLogin(RuntimeCompletionHandler<ConnectionSetup, SocialProviderErrorTypes> onCompleted)
         {
-            var analytics = this.ProviderContainer.Get<AnalyticsProviderBase>();
+            var analytics = ProviderContainer.Get<AnalyticsProviderBase>();
             // The start event is logged before every plugin login, including the fallback login
             // after a failed token refresh.
             analytics.LogSocial("login-start", 0, GetType().Name, null, null);
@@ -528,7 +528,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
 
             if (e != null)
             {
-                var analytics = this.ProviderContainer.Get<AnalyticsProviderBase>();
+                var analytics = ProviderContainer.Get<AnalyticsProviderBase>();
 
                 // Only the ProviderLogin error type is logged as a cancellation; every other error
                 // counts as a failure and includes its message.

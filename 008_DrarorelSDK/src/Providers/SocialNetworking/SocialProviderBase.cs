@@ -11,7 +11,6 @@ using Drarorel.Multiplayer.Providers;
 using Drarorel.Net;
 using Drarorel.Diagnostics;
 using UnityEngine;
-using Drarorel.Framework.Channel;
 using Drarorel.Data.Persisted;
 using Drarorel.Collections;
 using Logger = Drarorel.Diagnostics.Logger;
@@ -168,7 +167,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
                 Logger.WriteWarning(ex, "SocialProviderBase.OnLogin", "Error invoking login completion handler!");
             }
             
-            InstanceProvider.Get<Drarorel.Context.Game.IGameContext>().Connect(args.Result, onSetupFailed:null);
+            InstanceProvider.Get<Drarorel.Context.Game.IGameContext>().Connect(args.Result);
         }
 
         protected abstract void LoginInternal(RuntimeCompletionHandler<ConnectionSetup, SocialProviderErrorTypes> onCompleted); 

@@ -177,7 +177,7 @@ namespace Drarorel.SDK.Providers.Store {
         /// Returns true when the transaction was already queued, false when it was appended.
         /// </summary>
         protected bool AddTransactionToConfirm(StoreTransaction transaction) {
-            Diagnostics.Logger.WriteDebug(GetTag("AddTransactionToConfirm"), "transactionId=" + transaction.TransactionIdentifier);
+            Drarorel.Diagnostics.Logger.WriteDebug(GetTag("AddTransactionToConfirm"), "transactionId=" + transaction.TransactionIdentifier);
 
             // Duplicates are matched on both the base64 receipt and the transaction id, compared
             // with the third argument set to true, so a retried purchase with the same receipt is
@@ -199,7 +199,7 @@ namespace Drarorel.SDK.Providers.Store {
             }
 
             if (exist) {
-                Diagnostics.Logger.WriteDebug(GetTag("AddTransactionToConfirm"), "transaction already exists transactionId="+transaction.TransactionIdentifier);
+                Drarorel.Diagnostics.Logger.WriteDebug(GetTag("AddTransactionToConfirm"), "transaction already exists transactionId="+transaction.TransactionIdentifier);
 
             } else {
                 storeTransactionsToConfirm.Add(transaction);
@@ -213,7 +213,7 @@ namespace Drarorel.SDK.Providers.Store {
         }
 
         protected void FinishTransaction(string transactionIdentifier) {
-            Diagnostics.Logger.WriteDebug(GetTag("FinishTransaction"), "transactionId=" + transactionIdentifier);
+            Drarorel.Diagnostics.Logger.WriteDebug(GetTag("FinishTransaction"), "transactionId=" + transactionIdentifier);
 
             var storeTransaction = storeTransactionsToConfirm.Find(obj => obj.TransactionIdentifier == transactionIdentifier);
 
@@ -344,7 +344,7 @@ namespace Drarorel.SDK.Providers.Store {
         private void UpdateTransactionsToConfirm() {
 
             if (CollectionUtil.IsNotNullOrEmpty(storeTransactionsToConfirm)) {
-                Diagnostics.Logger.WriteDebug(GetTag("UpdateTransactionsToConfirm"), "UpdateTransactionsToConfirm: " + storeTransactionsToConfirm[0].TransactionIdentifier);
+                Drarorel.Diagnostics.Logger.WriteDebug(GetTag("UpdateTransactionsToConfirm"), "UpdateTransactionsToConfirm: " + storeTransactionsToConfirm[0].TransactionIdentifier);
 
                 // Only the head of the queue is confirmed; the next one starts when
                 // FinishTransaction removes it and calls back here, so transactions are confirmed
@@ -358,18 +358,18 @@ namespace Drarorel.SDK.Providers.Store {
             try {
 
                 if (transaction == null) {
-                    Diagnostics.Logger.WriteError(GetTag("ConfirmTransaction"), "Transaction to confirm is null");
+                    Drarorel.Diagnostics.Logger.WriteError(GetTag("ConfirmTransaction"), "Transaction to confirm is null");
                     return;
                 }
 
-                Diagnostics.Logger.WriteDebug(GetTag("ConfirmTransaction"), "TransID="+transaction.TransactionIdentifier);
+                Drarorel.Diagnostics.Logger.WriteDebug(GetTag("ConfirmTransaction"), "TransID="+transaction.TransactionIdentifier);
 
                 // Without server verification the purchase is consumed on the client alone and no
                 // delivery result from the server is reported to the purchase callback.
                 if (settings.IsServerVerified) {
                     ConfirmServerVerifiedTransaction(transaction);
                 } else {
-                    Diagnostics.Logger.WriteError(GetTag("ConfirmTransaction"), "Payment is not server verified. Please check game settings.");
+                    Drarorel.Diagnostics.Logger.WriteError(GetTag("ConfirmTransaction"), "Payment is not server verified. Please check game settings.");
                     ConsumeTransaction(transaction);
                 }
 
@@ -379,7 +379,7 @@ namespace Drarorel.SDK.Providers.Store {
                     // OPERATION_FAILED_CONSUME_LATER; the transaction stays queued.
                     RuntimeCompletionExt.DispatchError<StoreTransaction, StoreProviderErrorTypes>(transaction.purchaseProductCompletionHandler, e, StoreProviderErrorTypes.OPERATION_FAILED_CONSUME_LATER);
                 } else {
-                    Diagnostics.Logger.WriteError(e, GetTag("ConfirmTransaction"), null);
+                    Drarorel.Diagnostics.Logger.WriteError(e, GetTag("ConfirmTransaction"), null);
                 }
             }
         }
@@ -408,11 +408,11 @@ namespace Drarorel.SDK.Providers.Store {
                     RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes> error = null;
 
                     if (args == null) {
-                        Diagnostics.Logger.WriteError(GetTag("PerformPayment"), "args is null");
+                        Drarorel.Diagnostics.Logger.WriteError(GetTag("PerformPayment"), "args is null");
                         error = new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes>(StoreProviderErrorTypes.SERVER_ERROR, "No response from gw server!");
 
                     } else if (args.HasError) {
-                        Diagnostics.Logger.WriteError(GetTag("PerformPayment"), "error args has error " + args.Error);
+                        Drarorel.Diagnostics.Logger.WriteError(GetTag("PerformPayment"), "error args has error " + args.Error);
                         error = new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes>(args.Error, StoreProviderErrorTypes.INVALID_DATA_RESPONSE, "Error payment verification from gw server!");
 
                     } else if (args.Result == null) {
@@ -439,7 +439,7 @@ namespace Drarorel.SDK.Providers.Store {
         private void OnPerformPayment(Drarorel.Runtime.Services.CompletionArgs<Multiplayer.Payments.Results.PaymentPerformResult> args, StoreTransaction transaction) {
             UpdateTransactionData(args, transaction);
 
-            Diagnostics.Logger.WriteDebug(GetTag("PerformPayment"), string.Format("Transaction is {0} and will be {1}. Product is {2}. Force rollback {3}.",
+            Drarorel.Diagnostics.Logger.WriteDebug(GetTag("PerformPayment"), string.Format("Transaction is {0} and will be {1}. Product is {2}. Force rollback {3}.",
                 new object[] {
                     transaction.IsValid ? "valid" : "invalid",
                     transaction.Consume ? "consumed." : "not consumed.",
@@ -456,7 +456,7 @@ namespace Drarorel.SDK.Providers.Store {
             // A null handler is expected for transactions restored from the store at GetProducts;
             // Dispatch is still called with it below.
             if (transaction.purchaseProductCompletionHandler == null) {
-                Diagnostics.Logger.WriteWarning(GetTag("PerformPayment"), "Purchase callback is null, maybe this is unfinished saved transaction.");
+                Drarorel.Diagnostics.Logger.WriteWarning(GetTag("PerformPayment"), "Purchase callback is null, maybe this is unfinished saved transaction.");
             }
 
             RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes> completion = null;
@@ -468,7 +468,7 @@ namespace Drarorel.SDK.Providers.Store {
                 // subclass without consuming it.
                 if (transaction.ForceRollback) { // permanent invalid error handling
                     string error = "Force finish transaction (forceRollback == true) please check transactionIdentifier = " + transaction.TransactionIdentifier;
-                    Diagnostics.Logger.WriteWarning(GetTag("PerformPayment"), error);
+                    Drarorel.Diagnostics.Logger.WriteWarning(GetTag("PerformPayment"), error);
 
                     completion = new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes>(StoreProviderErrorTypes.OPERATION_FAILED_FORCE_ROLLBACK, error);
 
@@ -493,7 +493,7 @@ namespace Drarorel.SDK.Providers.Store {
 
                     } else {
                         string error = "Transaction will be consumed but product not delivered.";
-                        Diagnostics.Logger.WriteWarning(GetTag("PerformPayment"), error+" transactionIdentifier=" + transaction.TransactionIdentifier);
+                        Drarorel.Diagnostics.Logger.WriteWarning(GetTag("PerformPayment"), error+" transactionIdentifier=" + transaction.TransactionIdentifier);
                         completion = new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes>(StoreProviderErrorTypes.OPERATION_FAILED_NOT_DELIVERED, error);
                     }
 
@@ -545,12 +545,12 @@ namespace Drarorel.SDK.Providers.Store {
             }
 
             if (CustomTable.IsNotNullOrEmpty(args.Result.Data)) {
-                Diagnostics.Logger.WriteDebug(GetTag("PerformPayment"), "with gw server result data=" + args.Result.Data.ToJsonString());
+                Drarorel.Diagnostics.Logger.WriteDebug(GetTag("PerformPayment"), "with gw server result data=" + args.Result.Data.ToJsonString());
                 // IsValid changes only when the server sends data; any "error" or "warning" key
                 // marks it invalid, and with empty data the earlier value stays.
                 transaction.IsValid = !(args.Result.Data.ContainsKey("error") || args.Result.Data.ContainsKey("warning"));
             } else {
-                Diagnostics.Logger.WriteDebug(GetTag("PerformPayment"), "args.Result.Data is null");
+                Drarorel.Diagnostics.Logger.WriteDebug(GetTag("PerformPayment"), "args.Result.Data is null");
             }
 
             transaction.Consume = args.Result.Consume;

@@ -1,18 +1,11 @@
-using Drarorel.Multiplayer.Integrations;
 using Drarorel.Diagnostics;
 using Drarorel.Data;
 using Drarorel.Net;
 using UnityEngine;
 using Drarorel.Core;
 using Drarorel.Context;
-using Drarorel.Context.Session;
 using Drarorel.Communication;
-using Drarorel.Framework.Windows.Channels;
-using Drarorel.Framework.Client.Context.Handler;
-using Drarorel.Framework.Client.Context.Handler.Request;
 using Drarorel.Utilities;
-using Drarorel.Multiplayer.Support;
-using Drarorel.Unity;
 
 namespace Drarorel.SDK.Providers.Support
 {

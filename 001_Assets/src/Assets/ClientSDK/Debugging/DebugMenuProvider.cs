@@ -10,7 +10,7 @@ using Assets.ClientSDK.Debugging.Panels.Default;
 
 namespace Assets.ClientSDK.Debugging {
     [Provider(true, "DebugMenu", "Default", ProviderForceInitializationType.Asynchronous)]
-    [ProviderRegistration(typeof(DebugMenuProvider))]
+    [ProviderRegistration(typeof(DebugMenuProvider), null)]
     public class DebugMenuProvider : ProviderBase<DebugMenuProviderSettings>
     {
         protected static float ScaleFactor

@@ -124,7 +124,7 @@ namespace Assets.Scripts.Utils
         public static bool IsOpponentBot(this Match match)
         {
             var opponent = match.GetOpponent();
-            return AIPlayer.IsAI(opponent.UserID);
+            return Drarorel.Multiplayer.Users.AIPlayer.IsAI(opponent.UserID);
         }
     }
 }

@@ -5,9 +5,9 @@ using Quaternion = Drarorel.Multiplayer.Maths.Quaternion;
 
 namespace Assets.Scripts.Utils
 {
-    internal class MathUtils
+    internal static class MathUtils
     {
-        public static UnityEngine.Quaternion DrarorelToUnityQuaternion(Quaternion q)
+        public static UnityEngine.Quaternion DrarorelToUnityQuaternion(this Quaternion q)
         {
             return new UnityEngine.Quaternion(q.X, q.Y, q.Z, q.W);
         }
@@ -27,7 +27,7 @@ namespace Assets.Scripts.Utils
             return Math.Max(Math.Min(value, max), min);
         }
 		
-		public static int Clamp(int value, int min, int max)
+		public static int Clamp(this int value, int min, int max)
         {
             return Math.Max(Math.Min(value, max), min);
         }

@@ -14,6 +14,7 @@ namespace Drarorel.ClientSDK.Cloud {
         private readonly bool enableDebug;
         private readonly bool silentAuthentication;
         private readonly bool enableCloud;
+        private readonly CloudProvider provider;
 
         /// <summary>
         /// Creates a cloudsave configuration from a given builder.
@@ -23,6 +24,16 @@ namespace Drarorel.ClientSDK.Cloud {
             this.enableDebug = builder.HasEnableDebug();
             this.silentAuthentication = builder.IsSilentAuthentication();
             this.enableCloud = builder.HasEnableCloud();
+            this.provider = builder.GetProvider();
+        }
+
+        /// <summary>
+        /// The cloud save service to use.
+        /// </summary>
+        public CloudProvider Provider {
+            get {
+                return this.provider;
+            }
         }
 
         /// <summary>
@@ -84,6 +95,7 @@ namespace Drarorel.ClientSDK.Cloud {
             /// back on.
             /// </summary>
             private bool enabledCloud = true;
+            private CloudProvider provider = CloudProvider.Google;
 
             public Builder() {
             }
@@ -104,6 +116,19 @@ namespace Drarorel.ClientSDK.Cloud {
             public Builder DisableCloud() {
                 this.enabledCloud = false;
                 return this;
+            }
+
+            /// <summary>
+            /// Selects the cloud save service.
+            /// </summary>
+            /// <returns>A reference to the builder.</returns>
+            public Builder UseProvider(CloudProvider provider) {
+                this.provider = provider;
+                return this;
+            }
+
+            internal CloudProvider GetProvider() {
+                return this.provider;
             }
 
             /// <summary>

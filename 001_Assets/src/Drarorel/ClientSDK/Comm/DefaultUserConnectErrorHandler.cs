@@ -6,7 +6,6 @@ using Drarorel.Multiplayer.Channels;
 using Drarorel.Multiplayer.Channels.Results;
 using Drarorel.Multiplayer.Providers.Models;
 using Drarorel.Multiplayer.Users;
-using Drarorel.Multiplayer.Users.Models;
 using Drarorel.Net;
 using Drarorel.Runtime;
 using Drarorel.Runtime.Services;

@@ -12,13 +12,14 @@ namespace Drarorel.SDK.UI
         /// <summary>
         /// The caller's array is stored as is, so later changes to it show here.
         /// </summary>
-        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint = false)
+        public MessageBoxArgs(SeverityTypes severity, string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint = false, bool isPreventive = false)
         {
             Severity = severity;
             MessageKey = messageKey;
             MessageLocalTokens = messageLocalTokens;
             Buttons = buttons;
             SupportHint = supportHint;
+            IsPreventive = isPreventive;
         }
 
         /// <summary>

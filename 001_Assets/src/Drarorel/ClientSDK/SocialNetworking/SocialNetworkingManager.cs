@@ -1,18 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Generation.Drarorel.Multiplayer.API.Model;
 using Drarorel.ClientSDK.Core;
-using Drarorel.ClientSDK.Core.Events;
 using Drarorel.ClientSDK.SocialNetworking.Providers;
 using Drarorel.Data;
 using Drarorel.Data.Persisted;
-using Drarorel.API;
-using Drarorel.ClientSDK.Context;
 using Drarorel.Diagnostics;
 using Drarorel.Net.Handlers;
 using Drarorel.Multiplayer.Users;
-using Drarorel.Multiplayer.Users.Authorizations;
 using Drarorel.Runtime;
 using Drarorel.SocialNetworking;
 

@@ -7,7 +7,7 @@ namespace Drarorel.ClientSDK.Store
 	using Drarorel.SDK.Providers;
 	using Drarorel.SDK.Providers.Store;
 
-	using Drarorel.Core.ApplicationFrameworkCore;
+	using static Drarorel.Core.ApplicationFrameworkCore;
 	using Drarorel.Collections;
 	using Drarorel.Diagnostics;
 	using Drarorel.Multiplayer.Payments;
@@ -104,7 +104,7 @@ namespace Drarorel.ClientSDK.Store
         }
 
         protected override void ShowPurchaseProductDialog(string productID,
-            RuntimeCompletionHandler<StoreTransaction, StoreProviderErrorTypes> onCompleted)
+            RuntimeCompletionHandler<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes> onCompleted)
         {
             IsPurchaseRunning = true;
             try { 
@@ -121,7 +121,7 @@ namespace Drarorel.ClientSDK.Store
 
 					// The transaction is built before the product is looked up. When the lookup
 					// fails, it is reported as ProductsNotAvailable and never queued.
-					StoreTransaction transaction = CreateTransaction(simProductIdentifier,
+					Drarorel.Multiplayer.Providers.Store.StoreTransaction transaction = CreateTransaction(simProductIdentifier,
 						simTransactionIdentifier, simBase64EncodedTransactionReceipt, simQuantity, onCompleted);
 
 					StoreProduct product = this.productData.StoreProducts.Find(
@@ -131,7 +131,7 @@ namespace Drarorel.ClientSDK.Store
 						}
 					);
 					if (product == null) {
-						onCompleted (new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes> (StoreProviderErrorTypes.ProductsNotAvailable));
+						onCompleted (new RuntimeCompletion<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes> (StoreProviderErrorTypes.ProductsNotAvailable));
 						return;
 					}
 					// A found product is queued for server confirmation, not completed here. The
@@ -141,7 +141,7 @@ namespace Drarorel.ClientSDK.Store
 				});
 			} catch (Exception e) { 
 				onCompleted.Dispatch(
-                    new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes>(
+                    new RuntimeCompletion<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes>(
                             StoreProviderErrorTypes.Failed, e, e.Message)
                 ); 
             } finally {
@@ -161,7 +161,7 @@ namespace Drarorel.ClientSDK.Store
 		/// </summary>
 		/// <param name="transaction">Transaction.</param>
 		/// <param name="onCompleted">On completed.</param>
-        protected override void ConsumeProduct(StoreTransaction transaction, RuntimeCompletionHandler<string, StoreProviderErrorTypes> onCompleted){
+        protected override void ConsumeProduct(Drarorel.Multiplayer.Providers.Store.StoreTransaction transaction, RuntimeCompletionHandler<string, StoreProviderErrorTypes> onCompleted){
 
 			// Consumption completes at once with the transaction identifier. No store call is
 			// made.
@@ -229,9 +229,9 @@ namespace Drarorel.ClientSDK.Store
 
     // Every field except the product, identifier, receipt and quantity is a fixed test value. The
     // price is always 0.
-    private StoreTransaction CreateTransaction( string simProductIdentifier, string simTransactionIdentifier,
+    private Drarorel.Multiplayer.Providers.Store.StoreTransaction CreateTransaction( string simProductIdentifier, string simTransactionIdentifier,
                                                                  string simBase64EncodedTransactionReceipt, int simQuantity,
-                                                                 RuntimeCompletionHandler<StoreTransaction, StoreProviderErrorTypes> purchaseCompleted = null){
+                                                                 RuntimeCompletionHandler<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes> purchaseCompleted = null){
         //client simulator data
         string platformSpecificContainer = string.Empty;
 
@@ -247,7 +247,7 @@ namespace Drarorel.ClientSDK.Store
         string appType = "unity_editor";
         string error = string.Empty;
 
-        StoreTransaction transaction = new StoreTransaction(GetType(), platformSpecificContainer, productIdentifierValue,
+        Drarorel.Multiplayer.Providers.Store.StoreTransaction transaction = new Drarorel.Multiplayer.Providers.Store.StoreTransaction(GetType(), platformSpecificContainer, productIdentifierValue,
                                                     transactionIdentifierValue, transactionReceipt,
                                         error,
                                                     errorCode, applicationID, quantity, appType, currency,

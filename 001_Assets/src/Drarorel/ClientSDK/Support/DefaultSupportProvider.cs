@@ -4,17 +4,9 @@ namespace Drarorel.ClientSDK.Support
     using Drarorel;
 	using Drarorel.Context;
 	using Drarorel.Diagnostics;
-	using Drarorel.IO;
-	using Drarorel.IO.Network;
 	using Drarorel.Net;
-    using Drarorel.Net.Http.Client;
     using Drarorel.Runtime;
-    using Drarorel.Security;
-    using Drarorel.SDK.GameLibrary.Client;
     using Drarorel.SDK.Providers.Support;
-	using Drarorel.SDK.Services;
-    using Drarorel.Security.Encryption.Native;
-	using Drarorel.Services;
 	using Drarorel.Utilities;
     using UnityEngine;
     using Drarorel.Multiplayer.Providers.Models;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Drarorel.Scripts;
 using UnityEngine.UI;
 using Drarorel.ClientSDK.Core.Tweener;
 

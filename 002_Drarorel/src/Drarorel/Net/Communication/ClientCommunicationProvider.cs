@@ -199,8 +199,9 @@ namespace Drarorel.Net.Communication
 					if (inputBytes == null) { inputBytes = StreamUtil.Empty; }
 
 					// If connection settings are changing, a possibly different server is swapped
-					// in before sending.
-					if (ContextContainer.CommunicatorSettings.WaitForNextEnsure(this) == ConnectionStatus.Changing)
+					// in before sending. The status is read, not waited for: the server manager's
+					// own ping comes through here, and waiting would block it on itself.
+					if (ContextContainer.CommunicatorSettings.ConnectionStatus == ConnectionStatus.Changing)
 					{
 						CheckConnectionAndExchange(ref server, headers);
 					}

@@ -8,7 +8,6 @@ using System.Threading;
 using System.IO;
 using Drarorel.Collections;
 using Drarorel.Communication;
-using Drarorel.Communication.Core;
 using Drarorel.Net;
 using Drarorel.Utilities;
 using Drarorel.Diagnostics;

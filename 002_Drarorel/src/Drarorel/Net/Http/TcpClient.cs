@@ -106,7 +106,7 @@ namespace Drarorel.Net.Http
         /// and throws. The finally block decides the outcome, so an exception caught above is
         /// rethrown from there, not lost.
         /// </summary>
-        public ConnectionState Connect(out string message, out Communication.ConnectionFallbackData fallbackData)
+        public ConnectionState Connect(out string message, out Drarorel.Communication.ConnectionFallbackData fallbackData)
         {
             #region Init
 
@@ -323,8 +323,18 @@ namespace Drarorel.Net.Http
             return connected;
         }
 
+        public virtual System.IO.Stream GetStream()
+        {
+            return stream;
+        }
+
         public virtual void Send()
         {
+        }
+
+        public virtual void Send(System.IO.Stream stream)
+        {
+            throw new NotSupportedException();
         }
 
         public virtual int Receive(long expectedSize = -1)

@@ -333,6 +333,14 @@ namespace Drarorel.Net.Http
         }
 
         /// <summary>
+        /// The HTTP wrapper sends only its own request buffer, through Send().
+        /// </summary>
+        public virtual void Send(System.IO.Stream stream)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// expectedSize is cast to int before use; the default -1 passes through unchanged to
         /// WriteFrom.
         /// </summary>
@@ -366,7 +374,18 @@ namespace Drarorel.Net.Http
 
             try
             {
-                byteLength = stream.WriteFrom(socket, (int)expectedSize, ref errCurrent);
+                if (expectedSize < 0)
+                {
+                    // -1: one receive of what has arrived, appended after the data already read;
+                    // the read position stays where the reply parser left it.
+                    stream.EnsureCapacity(stream.Length32 + socket.ReceiveBufferSize);
+                    byteLength = socket.Receive(stream.GetBuffer(), stream.Length32, socket.ReceiveBufferSize, SocketFlags.None, out errCurrent);
+                    if (byteLength > 0) stream.Length32 += byteLength;
+                }
+                else
+                {
+                    byteLength = stream.WriteFrom(socket, (int)expectedSize, ref errCurrent);
+                }
             }
             catch (Exception ex)
             {
@@ -480,7 +499,9 @@ namespace Drarorel.Net.Http
             {
                 // Handler is invoked asynchronously and may observe transitions out of order
                 // relative to later ones.
-                connectionStateChangedHandler.BeginInvoke(id, stateOld, stateNew, null, null);
+                // Delegate BeginInvoke is not available on .NET Core; the thread pool runs it instead.
+                var handler = connectionStateChangedHandler;
+                ThreadPool.QueueUserWorkItem(_ => handler(id, stateOld, stateNew));
             }
         }
 

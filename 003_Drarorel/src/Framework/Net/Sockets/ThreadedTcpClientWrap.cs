@@ -1,11 +1,10 @@
+using Drarorel.Collections;
 using Drarorel.Context;
 using Drarorel.Diagnostics;
 using Drarorel.Framework.Net;
 using Drarorel.Net.Http;
-using Drarorel.Net.Kernel;
 using Drarorel.Net.Sockets;
 using Drarorel.Runtime.Events;
-using Drarorel.Runtime.Kernel;
 using Drarorel.Serialization;
 using Drarorel.Utilities;
 using System;
@@ -66,7 +65,7 @@ namespace Drarorel.Framework.Net.Sockets
 						}
 					}
 					
-					byte type;
+					OpCodes type;
 					int length = TcpHelper.ParseHeader(this.headerBytes, out type);
 					// Lengths below 0 or above 10,240,000 bytes close the connection; the loop
 					// then ends because Connected is false.
@@ -77,16 +76,16 @@ namespace Drarorel.Framework.Net.Sockets
 					}
 					
 					// Type 2 is a ping. It carries no body and gets a pong straight away.
-					if (type == 2)
+					if (type == OpCodes.Ping)
 					{
 						Logger.WriteTrace("ThreadedTcpClientWrap.ReceiveLoop.Ping", "Responding with pong.");
 						this.SendPong();
 						continue;
 					}
 					
-					SocketError err;
+					SocketError err = SocketError.Success;
 					BinaryStream stream = BinaryStream.GetFactory();
-					int received2 = stream.WriteFrom(this.socket, length, out err);
+					int received2 = stream.WriteFrom(this.socket, length, ref err);
 					if (received2 != length)
 					{
 						Logger.WriteDebug("ThreadedTcpClientWrap.ReceiveLoop.Receive",
@@ -95,7 +94,7 @@ namespace Drarorel.Framework.Net.Sockets
 					}
 					
 					// Type 3 carries pushed events; every other type is a reply to a request.
-					if (type == 3)
+					if (type == OpCodes.Events)
 					{
 						TcpManager.OnEventsReceived(this, stream);
 					}
@@ -132,8 +131,14 @@ namespace Drarorel.Framework.Net.Sockets
 			return false;
 		}
 		
-		public override void Send(BinaryStream stream)
+		public void InvokeHandler(Stream stream)
 		{
+			this.Send(stream);
+		}
+
+		public override void Send(Stream data)
+		{
+			BinaryStream stream = data as BinaryStream;
 			if (!this.Connected)
 			{
 				throw new SocketException((int)SocketError.NotConnected);

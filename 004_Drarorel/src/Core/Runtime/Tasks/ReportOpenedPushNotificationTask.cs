@@ -11,7 +11,6 @@ using Drarorel.Context;
 
 namespace Drarorel.Core.Runtime.Tasks
 {
-	using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
 	internal class ReportOpenedPushNotificationTask : AsyncServiceTask
 	{
 		private int noProviderCtr;

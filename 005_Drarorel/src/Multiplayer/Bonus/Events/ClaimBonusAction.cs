@@ -19,6 +19,11 @@ namespace Drarorel.Multiplayer.Bonus.Events
         /// <summary>
         /// Cancel the bonus claim.
         /// </summary>
-        Cancel = 1
+        Cancel = 1,
+
+        /// <summary>
+        /// The bonus manager's name for AllowClaim.
+        /// </summary>
+        Grant = AllowClaim
     }
 }

@@ -73,6 +73,17 @@ namespace Drarorel.Multiplayer.Channels.Results
         /// <summary>
         /// Account not found.
         /// </summary>
-        AccountNotFound = 23
+        AccountNotFound = 23,
+
+        // The names the connect error handlers use for the statuses above.
+        Connected = None,
+        GeneralError = Error,
+        Ban = Banned,
+        UpdateRequired = ForceUpdateRequire,
+        SessionNotPossible = SessionAlreadyLive,
+        NetIdentifier = NetworkIdentifier,
+        PairingNotSupported = NetworkIdentifier,
+        NetworkNotConnected = NetworkError,
+        AccountForceLink = RequireForceNetworkAccountLink
     }
 }

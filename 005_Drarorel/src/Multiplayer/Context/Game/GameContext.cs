@@ -31,6 +31,7 @@ using Drarorel.Multiplayer.Servers.Events;
 using Drarorel.Multiplayer.Tracing.Events;
 using Drarorel.Multiplayer.Users;
 using PlatformType = Drarorel.Multiplayer.Users.PlatformType;
+using Persisted = Drarorel.Data.Persisted;
 using Drarorel.Multiplayer.Users.Events;
 using Drarorel.Net;
 using Drarorel.Net.Servers;
@@ -393,7 +394,7 @@ namespace Drarorel.Multiplayer.Context.Game
                             connectionSetup.networkIdentifier.Network == NetworkType.PowerGuest)
                         {
                             Persisted.PreferencesBase.NidPowerguest = null;
-                            connectionSetup.networkIdentifier = new NetworkIdentifier(NetworkType.None);
+                            connectionSetup.networkIdentifier = new NetworkIdentifier(NetworkType.None, null, null);
                             connectionSetup.Flags = ConnectSettingsFlags.None;
                             connectionSetup.sessionID = null;
 

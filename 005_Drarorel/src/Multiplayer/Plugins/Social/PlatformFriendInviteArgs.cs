@@ -51,6 +51,33 @@ namespace Drarorel.Multiplayer.Plugins.Social
             /// Reset is 256, one bit above Error, which is 128.
             /// </summary>
             Reset = 1 << 8,
+            Timeout = 1 << 9,
+            /// <summary>
+            /// The sender cancelled the invite; the invitee received the cancel.
+            /// </summary>
+            CancelReceived = 1 << 10,
+            DeclinedInProgress = 1 << 11,
+            ResponseReceived = 1 << 12,
+            /// <summary>
+            /// The invite was completed outside the inviter (for example by a match start).
+            /// </summary>
+            ExternalCompleting = 1 << 13,
+
+            // Other names the game uses for the flags above.
+            Sent = ResponsePending,
+            Answerless = ResponsePending,
+            Declined = Rejected,
+            Failed = Error,
+            CancelSent = Cancelled,
+            CanceledBySender = CancelReceived,
+            /// <summary>
+            /// Accepted and finished: the stake is confirmed and the match can start.
+            /// </summary>
+            AmountConfirmed = Finished,
+            /// <summary>
+            /// Accepted with the match still pending reconfirmation.
+            /// </summary>
+            AmountUnconfirmed = MatchPending,
         }
 
         /// <summary>
@@ -61,6 +88,8 @@ namespace Drarorel.Multiplayer.Plugins.Social
             None,
             InviteInProgress,
             InviteSendingError,
+            OtherInviteInProgress = InviteInProgress,
+            SendingFailed = InviteSendingError,
         }
 
         #endregion

@@ -19,7 +19,8 @@ namespace Drarorel.Multiplayer.Providers.Models {
 	}
 
 	public enum AdsProviderErrorTypes {
-		Failed
+		Failed,
+		UnrecognizedError = Failed
 	}
 	/// <summary>
 	/// Implementation IDs start at 1.
@@ -30,7 +31,12 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		Unity = 3,
 	}
 	public enum AdsResult {
-		None, Completed, Skipped, Failed, Blocked
+		None, Completed, Skipped, Failed, Blocked,
+		Finished = Completed,
+		/// <summary>
+		/// The ads guard blocked the ad.
+		/// </summary>
+		GuardProtection = Blocked
 	}
 	/// <summary>
 	/// Codes from 100 upward are explicitly numbered; the values before them count up from 0.

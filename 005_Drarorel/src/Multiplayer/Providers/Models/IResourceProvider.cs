@@ -9,7 +9,21 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		None = 0,
 		Memory = 0x01,
 		LocalFile = 0x02,
-		All = Memory | LocalFile
+		All = Memory | LocalFile,
+		/// <summary>
+		/// Keep the downloaded bytes as well as the loaded object.
+		/// </summary>
+		CacheBinaryData = 0x04,
+		/// <summary>
+		/// Drop the resource from the temporary cache once it is loaded.
+		/// </summary>
+		RemoveFromTempCacheAfterLoaded = 0x08,
+
+		// Other names the callers use for the flags above.
+		Temporary = Memory,
+		File = LocalFile,
+		Cached = LocalFile,
+		Full = All
 	}
 
 	/// <summary>
@@ -20,7 +34,10 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		None,
 		UrlResources = 0x01,
 		AssetBundle = 0x02,
-		Memory = 0x03
+		Memory = 0x03,
+		Permanent = 0x04,
+		UnityObject = AssetBundle,
+		Temporary = Memory
 	}
 
 	public interface IResourceDetails {
@@ -59,5 +76,7 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		Error,
 		NotFound,
 		UnsupportedResource,
+		Unknown,
+		InvalidArgumentException,
 	}
 }

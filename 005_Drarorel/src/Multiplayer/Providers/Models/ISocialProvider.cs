@@ -26,6 +26,18 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		/// Returned when another operation of the same kind is still in progress.
 		/// </summary>
 		OperationInProgress,
-		OperationCancelled
+		OperationCancelled,
+		ProviderLogin,
+		TokenInvalidated,
+		ProviderConfiguration,
+		InvalidArgument,
+
+		// Other names the providers use for the errors above.
+		UserCancelled = OperationCancelled,
+		Cancelled = OperationCancelled,
+		RuntimeError = Error,
+		UndefinedError = Error,
+		InvalidResponse = PluginError,
+		PlatformError = PluginError
 	}
 }

@@ -48,7 +48,36 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		/// <summary>
 		/// ConsumeFailed has the value 400, the same value as AnotherPurchaseInProgress.
 		/// </summary>
-		ConsumeFailed = 400
+		ConsumeFailed = 400,
+
+		StoreTransactionPurchaseFailedWithSupportRequired = 407,
+		OPERATION_FAILED_CONSUME_LATER = 408,
+		OPERATION_FAILED_FORCE_ROLLBACK = 409,
+		OPERATION_FAILED_INVALID_PRODUCT_ID = 301,
+		NoInternetConnection = 600,
+		ServerRejection = 601,
+		InitializationError = 602,
+
+		// Other names the store providers and the game use for the errors above.
+		Failed = Error,
+		OPERATION_FAILED = Error,
+		StoreUnknownError = Error,
+		StoreIsInitializing = ProviderNotInitialized,
+		SERVER_ERROR = ServiceInvokeError,
+		NotSupported = BillingNotSupported,
+		INVALID_DATA_RESPONSE = ErrorGettingPayableProducts,
+		StoreProductDataDownloadFailed = ErrorGettingStoreProducts,
+		StoreProductDataAlreadyDownloadingProductData = AnotherRequestDataInProgress,
+		ProductsNotAvailable = StoreProductNotAvailableOnStore,
+		IS_WORKING = AnotherPurchaseInProgress,
+		UserCancelled = PurchaseCancelled,
+		StoreTransactionPurchaseCancelled = PurchaseCancelled,
+		Internal_PaymentValidationFailed = PurchasePaymentInvalid,
+		OPERATION_FAILED_INVALID = PurchasePaymentInvalid,
+		OPERATION_FAILED_NOT_DELIVERED = PurchaseProductNotDelivered,
+		StoreTransactionPurchaseFailed = PurchaseFailed,
+		StoreTransactionPurchaseDeveloperError = DeveloperError,
+		StoreTransactionConsumeFailed = ConsumeFailed
 	}
 
 	public interface IStoreProvider {

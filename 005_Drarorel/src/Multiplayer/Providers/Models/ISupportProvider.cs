@@ -9,7 +9,8 @@ namespace Drarorel.Multiplayer.Providers.Models {
 		None,
 		ProviderNotInitialized,
 		ProviderNotAvailable,
-		Error
+		Error,
+		InternalError = Error
 	}
 
 	public interface ISupportProvider {

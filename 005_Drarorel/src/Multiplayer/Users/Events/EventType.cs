@@ -361,6 +361,27 @@ namespace Drarorel.Multiplayer.Users.Events {
 		public const short NOTIFICATION_MESSAGE_STATUS = 87;
 		public const short ECHO = 99;
 
+		// The names the game context registers its handlers under.
+		public const short SessionReleased = SESSION_RELEASED;
+		public const short Message = MESSAGE;
+		public const short Data = DATA;
+		public const short Custom = CUSTOM;
+		public const short ApplicationModified = APPLICATION_MODIFIED;
+		public const short GameModified = GAME_MODIFIED;
+		public const short StringsModified = STRINGS_MODIFIED;
+		public const short TraceModified = TRACE_MODIFIED;
+		public const short CdnModified = CDN_MODIFIED;
+		public const short Payment = PAYMENT;
+		public const short UserStateChange = USER_STATE_CHANGE;
+		public const short FriendsChanged = FRIENDS_CHANGED;
+		public const short Chat = CHAT_MESSAGES;
+		public const short RoomDataEvent = ROOM_MESSAGE;
+		public const short UserChange = USER_CHANGE;
+		public const short UserProducts = USER_BUY_PRODUCT;
+		public const short BonusCollected = CLAIM_BONUS;
+		public const short Notification = USER_NOTIFICATION;
+		public const short NotificationData = NOTIFICATION_MESSAGE;
+
 		/// <summary>
 		/// Unknown IDs fall back to the decimal number, e.g. 12 returns "12".
 		/// SERVER_LOCATION_MODIFIED has no case, so 11 also returns "11".

@@ -110,7 +110,7 @@ namespace Drarorel.ClientSDK.Analytics
             {
                 // Destination bits are cleared as each delivery succeeds, so a retry never sends
                 // to the same place twice.
-                while (workingCount-- > 0 && this.sendQueue.TryDequeue(ref data))
+                while (workingCount-- > 0 && this.sendQueue.TryDequeue(out data))
                 {
                     try
                     {

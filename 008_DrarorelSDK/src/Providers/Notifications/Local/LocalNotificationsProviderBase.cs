@@ -4,7 +4,6 @@ using System.Linq;
 using Drarorel.Diagnostics;
 using Drarorel.Providers;
 using Drarorel.Providers.Models;
-using Drarorel.SDK.Platform;
 using Drarorel.Collections;
 using Drarorel.SDK.Runtime;
 

@@ -1,4 +1,3 @@
-using Drarorel.Multiplayer.Integrations;
 using Drarorel.Diagnostics;
 using Drarorel.Data;
 using Drarorel.Net;

@@ -19,7 +19,7 @@ namespace Drarorel.SDK.Runtime.StateHandling.ErrorHandling {
         /// <param name="args">The arguments.</param>
         /// <param name="connectionSetup">The connection setup.</param>
         /// <returns>Defines whether the error needs to be reported; true == handled; false == not handled</returns>
-        bool UserConnectErrorState<TUser>(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Data.ConnectionSetup connectionSetup) where TUser : UserModel, new();
+        bool UserConnectErrorState<TUser>(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Drarorel.Data.ConnectionSetup connectionSetup) where TUser : UserModel, new();
 
         /// <summary>
         /// When error occurred trying to connect user. This method should handle all provided errors and if user cannot be connected, try again or throw new.
@@ -28,6 +28,6 @@ namespace Drarorel.SDK.Runtime.StateHandling.ErrorHandling {
         /// <param name="connectionStatus">The connection status.</param>
         /// <param name="args">The arguments.</param>
         /// <param name="connectionSetup">The connection setup.</param>
-        void OnUserConnectError<TUser>(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Data.ConnectionSetup connectionSetup) where TUser : UserModel, new();
+        void OnUserConnectError<TUser>(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<TUser>> args, Drarorel.Data.ConnectionSetup connectionSetup) where TUser : UserModel, new();
     }
 }

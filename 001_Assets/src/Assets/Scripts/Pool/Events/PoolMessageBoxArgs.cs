@@ -24,7 +24,7 @@ namespace Assets.Scripts.Pool.Events
         }
 
         public PoolMessageBoxArgs(SeverityTypes severity,
-            string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint) : base(
+            string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint = false) : base(
             severity,
             messageKey, messageLocalTokens, buttons, supportHint)
         {
@@ -34,7 +34,7 @@ namespace Assets.Scripts.Pool.Events
         /// Single-button form of the array constructor above.
         /// </summary>
         public PoolMessageBoxArgs(SeverityTypes severity,
-            string messageKey, Dictionary<string, string> messageLocalTokens, Button button, bool supportHint) : base(
+            string messageKey, Dictionary<string, string> messageLocalTokens, Button button, bool supportHint = false) : base(
             severity,
             messageKey, messageLocalTokens, button, supportHint)
         {
@@ -45,7 +45,7 @@ namespace Assets.Scripts.Pool.Events
         /// </summary>
         public PoolMessageBoxArgs(SeverityTypes severity,
             string messageKey, Dictionary<string, string> messageLocalTokens,
-            Button button1, Button button2, bool supportHint) : base(severity,
+            Button button1, Button button2, bool supportHint = false) : base(severity,
             messageKey, messageLocalTokens, button1, button2, supportHint)
         {
         }
@@ -55,7 +55,7 @@ namespace Assets.Scripts.Pool.Events
         /// default key.
         /// </summary>
         public PoolMessageBoxArgs(SeverityTypes severity, string messageHeader,
-            string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint) : base(
+            string messageKey, Dictionary<string, string> messageLocalTokens, Button[] buttons, bool supportHint = false) : base(
             severity,
             messageKey, messageLocalTokens, buttons, supportHint)
         {
@@ -63,7 +63,7 @@ namespace Assets.Scripts.Pool.Events
         }
 
         public PoolMessageBoxArgs(SeverityTypes severity, string messageHeader,
-            string messageKey, Dictionary<string, string> messageLocalTokens, Button button, bool supportHint) : base(
+            string messageKey, Dictionary<string, string> messageLocalTokens, Button button, bool supportHint = false) : base(
             severity,
             messageKey, messageLocalTokens, button, supportHint)
         {
@@ -72,7 +72,7 @@ namespace Assets.Scripts.Pool.Events
 
         public PoolMessageBoxArgs(SeverityTypes severity, string messageHeader,
             string messageKey, Dictionary<string, string> messageLocalTokens,
-            Button button1, Button button2, bool supportHint) : base(severity,
+            Button button1, Button button2, bool supportHint = false) : base(severity,
             messageKey, messageLocalTokens, button1, button2, supportHint)
         {
             MessageHeader = messageHeader;

@@ -55,10 +55,10 @@ namespace Assets.Scripts.Pool.Model
         protected virtual void IncreaseTime(float deltaT)
         {
             TurnTime += deltaT;
-            TurnTimeRatio = TurnTime / Pool.Defs.Settings.maxTurnTime;
+            TurnTimeRatio = TurnTime / Pool.Defs.Settings.MaxTurnTime;
 
 			// Time left may go below zero once TurnTime passes the limit.
-			updateTimeEvent.time = Pool.Defs.Settings.maxTurnTime - TurnTime;
+			updateTimeEvent.time = Pool.Defs.Settings.MaxTurnTime - TurnTime;
 			updateTimeEvent.turnTimeRatio = TurnTimeRatio;
 
 			Pool.Observer.FireEvent<UpdateMoveTimeEvent>(updateTimeEvent);
@@ -79,7 +79,7 @@ namespace Assets.Scripts.Pool.Model
 			IncreaseTime(deltaT);
 
 			// This is a needed fail-safe in cases the shot doesn't finish
-			if (Pool.Model.Match.IsOwnerTurn() && TurnTime >= Pool.Defs.Settings.maxTurnTime)
+			if (Pool.Model.Match.IsOwnerTurn() && TurnTime >= Pool.Defs.Settings.MaxTurnTime)
 			{
 				EndTurn();
 			}
@@ -111,7 +111,7 @@ namespace Assets.Scripts.Pool.Model
 			IncreaseTime(deltaT);
 
 			// This is a needed fail-safe in cases the shot doesn't finish
-			if (TurnTime >= Pool.Defs.Settings.maxTurnTime)
+			if (TurnTime >= Pool.Defs.Settings.MaxTurnTime)
 			{
 				EndTurn();
 			}

@@ -1,4 +1,3 @@
-using Assets.Scripts.Bootstrapper;
 using Assets.Scripts.Common.View;
 using Assets.Scripts.Pool.Events.TutorialEnd;
 using Assets.Scripts.Pool.Events.UI;
@@ -10,7 +9,6 @@ using Assets.Scripts.Pool;
 using Assets.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.UI;
-using Drarorel.Multiplayer.Messaging.Responses;
 using Debug = UnityEngine.Debug;
 
 namespace Assets.Scripts.Pool.View {

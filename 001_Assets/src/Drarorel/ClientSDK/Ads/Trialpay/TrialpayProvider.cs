@@ -1,6 +1,6 @@
 namespace Drarorel.ClientSDK.Ads.Trialpay
 {
-    using Drarorel.Core.ApplicationFrameworkCore;
+    using static Drarorel.Core.ApplicationFrameworkCore;
     using Drarorel.Collections;
     using Drarorel.Context;
     using Drarorel.Diagnostics;

@@ -28,7 +28,7 @@ namespace Drarorel.ClientSDK.Cache.Internal
 
         public void Remove(string url)
         {
-            this.cache.RemoveAsync(url);
+            this.cache.Remove(url);
         }
 
         public bool IsCached(string url)

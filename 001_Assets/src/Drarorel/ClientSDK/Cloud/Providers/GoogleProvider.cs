@@ -1,7 +1,6 @@
 namespace Drarorel.ClientSDK.Cloud.Providers
 {
     using Drarorel.Diagnostics;
-    using Drarorel.Plugins.Android;
     using System;
     using System.Collections.Generic;
     using System.Text;

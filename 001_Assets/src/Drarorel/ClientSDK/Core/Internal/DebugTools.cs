@@ -138,9 +138,9 @@ namespace Drarorel.ClientSDK.Core.Internal
 
 			// LogType is tested as flags. Error is checked first, so a value with both bits set
 			// logs as an error.
-			if ((msg.Type & LogType.Error) > 0) {
+			if ((msg.Type & LogMessageType.Error) > 0) {
                 dispatcher.MainThreadEnqueue(() => UnityEngine.Debug.LogError(text));
-			} else if ((msg.Type & LogType.Warning) > 0) {
+			} else if ((msg.Type & LogMessageType.Warning) > 0) {
                 dispatcher.MainThreadEnqueue(() => UnityEngine.Debug.LogWarning(text));
 			} else {
                 dispatcher.MainThreadEnqueue(() => UnityEngine.Debug.Log(text));
@@ -176,9 +176,9 @@ namespace Drarorel.ClientSDK.Core.Internal
 			if (!String.IsNullOrEmpty(trace)) text += Environment.NewLine + trace;
 
 			//Console write...
-			if ((msg.Type & LogType.Error) > 0) {
+			if ((msg.Type & LogMessageType.Error) > 0) {
                 dispatcher.MainThreadEnqueue(() => UnityEngine.Debug.LogError(text));
-			} else if ((msg.Type & LogType.Warning) > 0) {
+			} else if ((msg.Type & LogMessageType.Warning) > 0) {
                 dispatcher.MainThreadEnqueue(() => UnityEngine.Debug.LogWarning(text));
 			} else {
                 dispatcher.MainThreadEnqueue(() => UnityEngine.Debug.Log(text));

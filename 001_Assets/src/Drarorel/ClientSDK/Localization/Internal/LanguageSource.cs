@@ -3,6 +3,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
     using Drarorel.ClientSDK.Core;
     using Drarorel.Collections;
     using Drarorel.Diagnostics;
+    using Drarorel.SDK.Utilities;
     using System;
     using System.Collections.Generic;
 

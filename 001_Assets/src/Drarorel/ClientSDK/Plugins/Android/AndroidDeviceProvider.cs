@@ -267,7 +267,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Create message box - used by trace logger. 
         /// </summary>
         /// <param name="message">Message to show.</param>
-        protected override void ShowToast(string message)
+        protected internal override void ShowToast(string message)
         {
             try
             {
@@ -340,7 +340,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Gets the battery level.
         /// </summary>
         /// <returns>The battery level.</returns>
-        protected override float GetBatteryLevel()
+        protected internal override float GetBatteryLevel()
         {
             if (Application.platform != RuntimePlatform.Android)
             {
@@ -367,7 +367,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Gets the name of the carrier (service provider).
         /// </summary>
         /// <returns>The carrier name.</returns>
-        protected override string GetCarrierName()
+        protected internal override string GetCarrierName()
         {
             try
             {
@@ -392,7 +392,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Gets the data network type of carrier (service provider) used on this device.
         /// </summary>
         /// <returns>The carrier data network information.</returns>
-        protected override string GetCarrierDataNetwork()
+        protected internal override string GetCarrierDataNetwork()
         {
             try
             {
@@ -416,7 +416,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Mobile and Web platform only.
         /// </summary>
         /// <returns>The documents folder size.</returns>
-        protected override long GetDocumentsFolderSize()
+        protected internal override long GetDocumentsFolderSize()
         {
             try
             {
@@ -440,7 +440,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Gets the free diskspace of device.
         /// </summary>
         /// <returns>The free diskspace</returns>
-        protected override long GetFreeDiskspace()
+        protected internal override long GetFreeDiskspace()
         {
             try
             {
@@ -463,7 +463,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// Gets the total diskspace of device.
         /// </summary>
         /// <returns>The total diskspace</returns>
-        protected override long GetTotalDiskspace()
+        protected internal override long GetTotalDiskspace()
         {
             try
             {
@@ -487,7 +487,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// WIFI, UNKNOWN
         /// </summary>
         /// <returns>The connection type.</returns>
-        protected override string GetConnectionType()
+        protected internal override string GetConnectionType()
         {
             try
             {
@@ -514,7 +514,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
         /// <param name='packageName'>
         /// Package name.
         /// </param>
-        protected override int IsPackageInstalled(string packageName)
+        protected internal override int IsPackageInstalled(string packageName)
         {
             try
             {
@@ -534,7 +534,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
             }
         }
 
-		protected override string GetInstallSource()
+		protected internal override string GetInstallSource()
 		{
             string installSource;
             try
@@ -552,7 +552,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
             }
 		}
 
-		protected override string GetDeepLinkSource()
+		protected internal override string GetDeepLinkSource()
 		{
 			try
 			{
@@ -599,7 +599,7 @@ namespace Drarorel.ClientSDK.Plugins.Android
 		/// Determines whether this instance is google play services available.
 		/// </summary>
 		/// <returns>True if google play services available.</returns>
-		protected override bool IsGooglePlayServicesAvailable()
+		protected internal override bool IsGooglePlayServicesAvailable()
 		{
 			try
 			{

@@ -4,6 +4,7 @@ using UnityEngine;
 using Drarorel.Serialization;
 using Drarorel.Collections;
 using Drarorel.ClientSDK.Core;
+using Drarorel.SDK.Utilities;
 using Drarorel.ClientSDK.SocialNetworking.Providers;
 using Drarorel.Context;
 using Drarorel.Data.Persisted;

@@ -47,7 +47,7 @@ namespace Drarorel.ClientSDK.Store.Prime31
         {
             Logger.WriteDebug(GetTag("OnInit"), "Init Apple store provider settings=" + settings);
             base.OnInit();
-            InitFinished();
+            InitFinished(true);
         }
 
         protected override void OnDeInit()
@@ -68,7 +68,7 @@ namespace Drarorel.ClientSDK.Store.Prime31
             settings.StoreId = newSettings.StoreId;
         }
 
-        private RuntimeCompletionHandler<StoreTransaction, StoreProviderErrorTypes> purchaseProductCompletionHandler;
+        private RuntimeCompletionHandler<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes> purchaseProductCompletionHandler;
         private RuntimeCompletionHandler<ProductData, StoreProviderErrorTypes> requestProductCompletionHandler;
 
         // Product lookups always complete at once with NotSupported, so callers do not wait on a
@@ -79,9 +79,9 @@ namespace Drarorel.ClientSDK.Store.Prime31
         }
 
         // Purchases always complete at once with NotSupported; no store dialog is shown.
-        protected override void ShowPurchaseProductDialog(string productID, RuntimeCompletionHandler<StoreTransaction, StoreProviderErrorTypes> onCompleted)
+        protected override void ShowPurchaseProductDialog(string productID, RuntimeCompletionHandler<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes> onCompleted)
         {
-            onCompleted.Dispatch(new RuntimeCompletion<StoreTransaction, StoreProviderErrorTypes>(StoreProviderErrorTypes.NotSupported, "Method not supported"));
+            onCompleted.Dispatch(new RuntimeCompletion<Drarorel.Multiplayer.Providers.Store.StoreTransaction, StoreProviderErrorTypes>(StoreProviderErrorTypes.NotSupported, "Method not supported"));
         }
 
         protected override void ForceFinishTransaction(string transactionIdentifier)
@@ -90,7 +90,7 @@ namespace Drarorel.ClientSDK.Store.Prime31
 
         // The handler is never invoked here, so a caller waiting on consumption gets no
         // completion.
-        protected override void ConsumeProduct(StoreTransaction transaction, RuntimeCompletionHandler<string, StoreProviderErrorTypes> onCompleted)
+        protected override void ConsumeProduct(Drarorel.Multiplayer.Providers.Store.StoreTransaction transaction, RuntimeCompletionHandler<string, StoreProviderErrorTypes> onCompleted)
         {
         }
 

@@ -12,11 +12,9 @@ namespace Drarorel.ClientSDK.Store.Prime31
 	using Drarorel.Multiplayer.Providers.Store;
 	using Drarorel.SDK.Providers.Device;
 	using Drarorel.SDK.Providers.Store;
-	using Drarorel.Tasks;
 	using Drarorel.Utilities;
 	using Drarorel.Multiplayer.Payments;
 	using Drarorel.Collections;
-	using Task = Drarorel.Tasks.Task;
 	using global::Prime31;
 
 	/// <summary>

@@ -1,18 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Drarorel.Collections;
-using Drarorel.Multiplayer.API;
 using Drarorel.Multiplayer.Payments;
-using Drarorel.ClientSDK.Context;
 using Drarorel.ClientSDK.Core;
-using Drarorel.ClientSDK.Core.Events;
 using Drarorel.Diagnostics;
-using Drarorel.Exception;
-using Drarorel.Extensions;
-using Generation.Drarorel.Multiplayer.API.Model;
-using Drarorel.Multiplayer.Payments.Providers;
 using Drarorel.Net.Handlers;
-using Drarorel.Net.JsonRpc20;
 
 namespace Drarorel.ClientSDK.Store.Providers
 {

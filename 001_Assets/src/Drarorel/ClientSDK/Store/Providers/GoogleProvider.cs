@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Drarorel.Context;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Payments;
-using Drarorel.Plugins.Android;
 
 // ReSharper disable once CheckNamespace
 namespace Drarorel.ClientSDK.Store.Providers

@@ -6,7 +6,6 @@ namespace Drarorel.ClientSDK.Support.Helpshift
     using Assets.ClientSDK.Support.Helpshift;
 
     using Drarorel.ClientSDK.Core;
-    using Drarorel.ClientSDK.Utilities;
     using Drarorel.Context;
     using Drarorel.Context.Game;
     using Drarorel.Data;

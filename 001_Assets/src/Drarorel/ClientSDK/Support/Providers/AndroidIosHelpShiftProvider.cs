@@ -11,7 +11,7 @@ namespace Drarorel.ClientSDK.Support.Providers
 	{
 		private string apiKey, domainName, appId, gcmId;
 
-		private Helpshift.HelpshiftSdk help;
+		private global::Helpshift.HelpshiftSdk help;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="Drarorel.ClientSDK.Support.Providers.AndroidIosHelpShiftProvider"/> class.
@@ -36,7 +36,7 @@ namespace Drarorel.ClientSDK.Support.Providers
 			Dictionary<string, string> config = new Dictionary<string, string>();
 			config.Add("enableInAppNotification", "yes");
 
-			help = Helpshift.HelpshiftSdk.getInstance();
+			help = global::Helpshift.HelpshiftSdk.getInstance();
 			help.install(apiKey, domainName, appId, config);
 			help.registerForPush(gcmId);
 			IsInitialized = true;

@@ -7,13 +7,9 @@ namespace Drarorel.Multiplayer.Plugins.Social
     using Drarorel.Diagnostics;
     using Drarorel.Multiplayer;
     using Drarorel.Multiplayer.Channels;
-    using Drarorel.Multiplayer.Channels.Requests;
     using Drarorel.Multiplayer.Channels.Results;
-    using Drarorel.Multiplayer.Database;
-    using Drarorel.Multiplayer.Invite;
     using Drarorel.Multiplayer.Plugins.Social.Commands;
     using Drarorel.Multiplayer.Users;
-    using Drarorel.Multiplayer.Users.AI;
     using Drarorel.Multiplayer.Users.Events;
     using Drarorel.Runtime.Services;
     using Drarorel.Threading;

@@ -3,12 +3,12 @@ namespace Drarorel.Multiplayer.Plugins.Social
 	using System;
 	using System.Collections.Generic;
 
-	using Runtime.Pipeline;
 	using Diagnostics;
-	using Services;
 	using Net;
+	using Drarorel.Net;
 	using Collections;
-	using Runtime.Services;
+	using Drarorel.Runtime.Services;
+	using Drarorel.Net.Services;
 	
 	using Friends.Services;
 	using Friends;
@@ -20,11 +20,9 @@ namespace Drarorel.Multiplayer.Plugins.Social
 	using Data;
 	using Multiplayer;
 
-	using Drarorel.Framework.Client;
 	using Drarorel.Multiplayer.Client;
 	using Drarorel.Runtime;
 	using Drarorel.Context;
-	using Drarorel.Multiplayer.GameLibrary;
 	using Drarorel.Multiplayer.Plugins;
 	using Drarorel.Plugins;
 	using Drarorel.Multiplayer.Users.Services;
@@ -32,7 +30,6 @@ namespace Drarorel.Multiplayer.Plugins.Social
 	using Drarorel.Multiplayer.Friends.Services;
 	using Drarorel.Multiplayer.Friends;
 	using Drarorel.Multiplayer.Users;
-	using Drarorel.Multiplayer.MultiplayerService;
 	using Drarorel.Multiplayer.Channels.Results;
 	using Drarorel.Serialization;
 
@@ -399,7 +396,7 @@ namespace Drarorel.Multiplayer.Plugins.Social
 			{
 				// The service is disposed once the request is started; the result comes back later
 				// in OnGetFriends.
-				using(var service = ServiceProvider.Get<FriendsService>())
+				using(var service = ServiceProvider.Get<IFriendsService>())
 				{
 					service.GetFriends<TUserFriend>(this.OnGetFriends);
 				}

@@ -8,7 +8,6 @@ using Drarorel.Net.Http;
 using Drarorel.Net.Sockets;
 using Drarorel.Utilities;
 
-using Drarorel.ExtensionMethods;
 
 using Drarorel.Context;
 using Drarorel.Diagnostics;
@@ -112,7 +111,7 @@ namespace Drarorel.Framework.Net.Sockets
 						{
 	                        OpCodes opCode = default(OpCodes);
 
-                            var length = TcpHelper.ParseHeader(this.headerBytes, ref opCode);
+                            var length = TcpHelper.ParseHeader(this.headerBytes, out opCode);
 
 							// Frames are limited to 10240000 bytes. A negative or larger length
 							// closes the connection, because the stream cannot be trusted to stay
@@ -140,7 +139,7 @@ namespace Drarorel.Framework.Net.Sockets
 	                        {
 								var stream = BinaryStream.GetFactory();
 
-								stream.SetLength(length, true);
+								stream.SetLength(length);
 
 								TcpListenerAction nextAction;
 

@@ -22,7 +22,20 @@ namespace Drarorel.Multiplayer.Plugins.Social.Commands
             Accept,
             Reject,
             Accept_Wait,
-            Reject_AnotherInProgress
+            Reject_AnotherInProgress,
+            Canceled,
+            DeclinedInProgress,
+            Response,
+            Undecided,
+
+            // Other names the game uses for the responses above.
+            Accepted = Accept,
+            Rejected = Reject,
+            Decline = Reject,
+            /// <summary>
+            /// The reply to an invite that arrives while another one is in progress.
+            /// </summary>
+            Busy = Reject_AnotherInProgress
         }
 
         //

@@ -1,6 +1,5 @@
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Games;
-using Drarorel.Multiplayer.Common;
 
 namespace Assets.Scripts.Common.View.Mediators
 {

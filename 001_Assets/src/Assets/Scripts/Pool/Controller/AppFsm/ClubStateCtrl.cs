@@ -78,7 +78,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
         {
             base.Init();
 
-            Pool.Model.Owner.SetState(UserStatus.Visible);
+            Pool.Model.Owner.SetState(UserStatus.Visible, null, null);
 
             Pool.Observer.AddListener<ClubMenuTriggeredEvent>(HandleClubMenuTriggered);
             Pool.Observer.AddListener<WheelOfFortuneOpenedEvent>(HandleWoFOpened);
@@ -183,7 +183,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
             eventProcessors.Add(new ClubInviteStatusChangedEventProcessor(fsm));
             // These server events are handled and dropped while in the club, rather than left for
             // a later state.
-            eventProcessors.Add(new IgnoringEventProcessor<Pool.Events.Platform.Room.ServerControlServerEvent>());
+            eventProcessors.Add(new IgnoringEventProcessor<Events.Platform.Room.ServerControlServerEvent>());
 
             var currencyPackageBoughtEventProcessor = new CurrencyPackageBoughtEventProcessor();
             // The bought and failed callbacks both lead to HandleBuyFinished, so the view after a

@@ -23,18 +23,18 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
         /// </summary>
         protected void CreateAIGuide()
         {
-            if (AIGuide != null)
+            if (Pool.Controller.AIGuide != null)
             {
-                AIGuide.Destroy();
-                AIGuide = null;
+                Pool.Controller.AIGuide.Destroy();
+                Pool.Controller.AIGuide = null;
             }
 
             // These two ball types are the only ones the guide will plan shots for.
             var validBallTypes = new List<Int32>();
             validBallTypes.Add(5);
             validBallTypes.Add(14);
-            AIGuide = new AIPlayer();
-            AIGuide.Init(Model.Physics.Scene, 0.5f, 0.5f, validBallTypes, false);
+            Pool.Controller.AIGuide = new Drarorel.DPPE.ai.AIPlayer();
+            Pool.Controller.AIGuide.Init(Pool.Model.Physics.Scene, 0.5f, 0.5f, validBallTypes, false);
         }
 
         /// <summary>
@@ -43,29 +43,29 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
         /// </summary>
         protected void CreateAIPlayer()
         {
-            if (AIPlayer != null)
+            if (Pool.Controller.AIPlayer != null)
             {
-                AIPlayer.Destroy();
-                AIPlayer = null;
+                Pool.Controller.AIPlayer.Destroy();
+                Pool.Controller.AIPlayer = null;
             }
 
-            AIPlayer = new AIPlayer();
+            Pool.Controller.AIPlayer = new Drarorel.DPPE.ai.AIPlayer();
             // Without a "ShotsPriorities" list the ball types passed on are null; accuracy and
             // difficulty fall back to 0.5 when missing.
-            var profileValidTypes = this.Model.Opponent.Profile.GetList("ShotsPriorities");
+            var profileValidTypes = Pool.Model.Opponent.Profile.GetList("ShotsPriorities");
             var validBallTypes = profileValidTypes == null ? null : profileValidTypes.ToCollection<int>();
-            AIPlayer.Init(Model.Physics.Scene, Model.Opponent.Profile.GetSingle("Accuracy", 0.5f), Model.Opponent.Profile.GetSingle("ShotsDifficulty", 0.5f), validBallTypes, true);
+            Pool.Controller.AIPlayer.Init(Pool.Model.Physics.Scene, Pool.Model.Opponent.Profile.GetSingle("Accuracy", 0.5f), Pool.Model.Opponent.Profile.GetSingle("ShotsDifficulty", 0.5f), validBallTypes, true);
         }
        
         protected override void ProcessRoomEvent(MatchStartServerEvent e)
         {
             // The match is stored before the events fire and before physics starts, because the
             // handlers that follow read it from Model.
-            Model.Match = e.Data;
-            Service.Platform.Context.RoomManager.SendMatchStartConfirm();
-            Observer.FireEvent(new MatchStartEvent(e.Data));
-            Observer.FireEvent(new StageChangedEvent(e.Data.GetStage().ID));
-            this.Model.Physics.Init(e.Data.Balls);
+            Pool.Model.Match = e.Data;
+            Pool.Service.Platform.Context.RoomManager.SendMatchStartConfirm();
+            Pool.Observer.FireEvent(new MatchStartEvent(e.Data));
+            Pool.Observer.FireEvent(new StageChangedEvent(e.Data.GetStage().ID));
+            Pool.Model.Physics.Init(e.Data.Balls);
 
             // A computer opponent is created only when the opponent's user ID is an AI ID; the
             // guide is created either way.
@@ -86,13 +86,13 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
             this.preMatchFsm = preMatchFsm;
             // Match start is held back until the opponent has connected, which keeps connect, then
             // start, then handshake in order.
-            postponeCondition = (e) => preMatchFsm.State != PreMatchState.OpponentConnected;
+            postponeCondition = (e) => preMatchFsm.State != PreMatchState.PreMatchState.OpponentConnected;
         }
 
         protected override void ProcessRoomEvent(MatchStartServerEvent e)
         {
             base.ProcessRoomEvent(e);
-            preMatchFsm.ChangeState(PreMatchState.MatchStarted, PreMatchImpulse.MatchStartedEvent);
+            preMatchFsm.ChangeState(PreMatchState.PreMatchState.MatchStarted, PreMatchImpulse.MatchStartedEvent);
         }
     }
 

@@ -25,7 +25,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
         /// </summary>
         protected override void Execute()
             {
-            if (RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_CUE_AIM))
+            if (Pool.Service.Platform.RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_CUE_AIM))
                 {
                 // A zero direction means aiming stopped.
                 if (aimData.Direction.X == 0 && aimData.Direction.Y == 0)

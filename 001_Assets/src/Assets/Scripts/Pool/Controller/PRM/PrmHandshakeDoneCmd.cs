@@ -21,19 +21,19 @@ namespace Assets.Scripts.Pool.Controller.PRM
         /// </summary>
         protected override void Execute()
             {
-            if (RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_HANDSHAKE_DONE) && Model.Match != null)
+            if (Pool.Service.Platform.RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_HANDSHAKE_DONE) && Pool.Model.Match != null)
                 {
                 Pool.Observer.AddListener<MatchInitedEvent>(HandleMatchInited);
 
                 // The owner starts in the player-turn state only when the match names the owner as
                 // starting player.
-                if (Model.Match.StartingPlayerID == Model.Owner.UserID)
+                if (Pool.Model.Match.StartingPlayerID == Pool.Model.Owner.UserID)
                     {
-                    RoomMsgStateManager.State = new PlayerTurnRoomState();
+                    Pool.Service.Platform.RoomMsgStateManager.State = new PlayerTurnRoomState();
                     }
                 else
                     {
-                    RoomMsgStateManager.State = new OpponentTurnRoomState();
+                    Pool.Service.Platform.RoomMsgStateManager.State = new OpponentTurnRoomState();
                     }
                 Pool.Observer.FireEvent<MatchHandshakeDoneEvent>(new MatchHandshakeDoneEvent());
                 }

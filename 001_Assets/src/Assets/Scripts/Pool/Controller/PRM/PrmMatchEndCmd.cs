@@ -24,17 +24,17 @@ namespace Assets.Scripts.Pool.Controller.PRM
         protected override void Execute()
             {
 
-            if(Model.Match == null)
+            if(Pool.Model.Match == null)
                 {
                 OnFailed(this);
                 return;
                 }
 
-            Model.LastWofData = matchEnd.WinWOF;
+            Pool.Model.LastWofData = matchEnd.WinWOF;
             // The collectible ID is taken from the win amount only for a COL currency win;
             // otherwise 0.
-            Model.LastWonCollectibleItemID = (short)(matchEnd.WinCollectible != null && matchEnd.WinCollectible.Win.Currency == CurrencyType.COL ? matchEnd.WinCollectible.Win.Amount : 0);
-            Model.LastWonReward = new LastWonRewardModel(matchEnd);
+            Pool.Model.LastWonCollectibleItemID = (short)(matchEnd.WinCollectible != null && matchEnd.WinCollectible.Win.Currency == CurrencyType.COL ? matchEnd.WinCollectible.Win.Amount : 0);
+            Pool.Model.LastWonReward = new LastWonRewardModel(matchEnd);
 
             var disconnected = false;
 
@@ -45,7 +45,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
                 // list wins.
                 if (player.Status == MatchPlayerStatus.CONNECTED)
                     {
-                    Model.Match.Winner = player;
+                    Pool.Model.Match.Winner = player;
                     }
                 else if(player.Status == MatchPlayerStatus.DISCONNECTED || player.Status == MatchPlayerStatus.FAILED_TO_RECONNECT)
                     {
@@ -56,9 +56,9 @@ namespace Assets.Scripts.Pool.Controller.PRM
 			
 			// A disconnect, or no physics playback running, ends the match now; otherwise the
 			// match end is left for later.
-			if (disconnected || !Model.IsPhysxAnimPlaying)
+			if (disconnected || !Pool.Model.IsShotAnimPlaying)
 			{
-				Observer.FireEvent<StopPhysxPlaybackEvent>(new StopPhysxPlaybackEvent());
+				Pool.Observer.FireEvent<StopPhysxPlaybackEvent>(new StopPhysxPlaybackEvent());
 				Pool.CmdQueue.Add(new MatchEndCmd());
 			}
 			
@@ -70,15 +70,15 @@ namespace Assets.Scripts.Pool.Controller.PRM
         /// </summary>
         private void SetPlayerStatus(MatchPlayer player)
             {
-            if (player.UserID == Model.Owner.UserID)
+            if (player.UserID == Pool.Model.Owner.UserID)
                 {
-                Model.Match.GetOwner().Status = player.Status;
-                Model.Match.GetOwner().Stars = player.Stars;
-                Model.Match.GetOwner().Score = player.Score;
+                Pool.Model.Match.GetOwner().Status = player.Status;
+                Pool.Model.Match.GetOwner().Stars = player.Stars;
+                Pool.Model.Match.GetOwner().Score = player.Score;
                 }
-            else if(player.UserID == Model.Opponent.UserID)
+            else if(player.UserID == Pool.Model.Opponent.UserID)
                 {
-                Model.Match.GetOpponent().Status = player.Status;
+                Pool.Model.Match.GetOpponent().Status = player.Status;
                 }
 
             }

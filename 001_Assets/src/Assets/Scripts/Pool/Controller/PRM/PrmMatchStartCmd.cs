@@ -22,23 +22,23 @@ namespace Assets.Scripts.Pool.Controller.PRM
         /// </summary>
         protected override void Execute()
             {
-            if (RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_START_PLAY))
+            if (Pool.Service.Platform.RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_START_PLAY))
                 {
                 // Clear the disconnect flag from any previous match.
                 MatchDisconnectCmd.WasCalled = false;
-                Model.Match = match;
-				if (!Drarorel.Multiplayer.Users.AIPlayer.IsAI(Model.Opponent.UserID))
+                Pool.Model.Match = match;
+				if (!Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID))
 					{
-                    Model.Owner.MsgSender = new PvPUserMsgSender();
-                    Model.TurnModel = new PvpMatchTurnModel();
+                    Pool.Model.Owner.MsgSender = new PvPUserMsgSender();
+                    Pool.Model.TurnModel = new PvpMatchTurnModel();
 					}
 				else
 					{
-                    Model.Owner.MsgSender = new PvEUserMsgSender();
-                    Model.TurnModel = new PveMatchTurnModel();
+                    Pool.Model.Owner.MsgSender = new PvEUserMsgSender();
+                    Pool.Model.TurnModel = new PveMatchTurnModel();
 					}
 				// The confirmation is sent only after the sender for this match is set up.
-				Context.User.MsgSender.SendMatchStartConfirm ();
+				Pool.Service.Platform.Context.User.MsgSender.SendMatchStartConfirm ();
 				}
             OnCompleted(this);
             }

@@ -17,14 +17,14 @@ namespace Assets.Scripts.Pool.Controller.PRM
 
         protected override void Execute()
             {
-            if (RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_MOVE_CUE_BALL))
+            if (Pool.Service.Platform.RoomMsgStateManager.CheckMsg(RoomMsgType.MATCH_MOVE_CUE_BALL))
                 {
                 // The cue ball is placed from the integer position as received; the event gets it
                 // divided by the world scale.
-                Model.Physics.PlaceCueBall(data.Position);
+                Pool.Model.Physics.PlaceCueBall(data.Position);
                 // The integer position is stored as well.
-                Model.LastCuBallIntPos = data.Position;
-				Observer.FireEvent<RoomMoveBallEvent> (new RoomMoveBallEvent((float)data.Position.X / (float)Model.Physics.WorldScale(), (float)data.Position.Y / (float)Model.Physics.WorldScale()));
+                Pool.Model.LastCuBallIntPos = data.Position;
+				Pool.Observer.FireEvent<RoomMoveBallEvent> (new RoomMoveBallEvent((float)data.Position.X / (float)Pool.Model.Physics.WorldScale(), (float)data.Position.Y / (float)Pool.Model.Physics.WorldScale()));
                 }
             OnCompleted(this);
             }

@@ -21,7 +21,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
         /// </summary>
         protected override void Execute()
         {
-            if (data.User.UserID != Model.Owner.UserID)
+            if (data.User.UserID != Pool.Model.Owner.UserID)
             {
                 Pool.CmdQueue.Add(new AssignOpponentCmd(data.User.User));
             }

@@ -27,14 +27,14 @@ namespace Assets.Scripts.Pool.Controller.PRM
             Debug.Log("----------------===>>> DISCONNECT: Execute");
             Debug.Log("----------------===>>> DISCONNECT: USERID: " + data.UserID);
             Debug.Log("DISCONNECTED USER: " + data.UserID);
-            if(Model.Opponent != null)
+            if(Pool.Model.Opponent != null)
                 {
-                Debug.Log("OPPONENT USER: " + Model.Opponent.UserID);
+                Debug.Log("OPPONENT USER: " + Pool.Model.Opponent.UserID);
                 }
-            Debug.Log("PLAYER USER: " + Context.User.UserID);
+            Debug.Log("PLAYER USER: " + Pool.Service.Platform.Context.User.UserID);
 
             // Model.Match must be set here, unlike Model.Opponent, which is null-checked above.
-            if(data.UserID == Model.Match.GetOwner().UserID)
+            if(data.UserID == Pool.Model.Match.GetOwner().UserID)
                 {
                 Pool.CmdQueue.Add(new MatchDisconnectCmd());
                 }

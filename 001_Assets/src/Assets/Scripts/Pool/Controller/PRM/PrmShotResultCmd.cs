@@ -60,10 +60,10 @@ namespace Assets.Scripts.Pool.Controller.PRM
 				}
 				else
 				{
-					Logger.WriteWarning("PrmShotResultCmd.Execute", string.Format("IsAI({0}) PlayerID({1}) UserID({2})", AIPlayer.IsAI(Pool.Model.Opponent.UserID), shotResult.PlayerID, Pool.Model.Owner.UserID));
+					Logger.WriteWarning("PrmShotResultCmd.Execute", string.Format("IsAI({0}) PlayerID({1}) UserID({2})", Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID), shotResult.PlayerID, Pool.Model.Owner.UserID));
 					// Against a remote human, the opponent's shot is simulated again here from the
 					// stored start data so both devices play the same frames.
-					if (!AIPlayer.IsAI(Pool.Model.Opponent.UserID))
+					if (!Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID))
 					{
 						if (shotResult.PlayerID != Pool.Model.Owner.UserID)
 						{

@@ -105,6 +105,10 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform
         {            
         }
 
+        protected override void OnGameReceivedError()
+        {
+        }
+
         protected override void OnUserConnected(ConnectionStatus connectionStatus, CompletionArgs<ConnectResult<PoolGameUser>> args, ConnectionSetup connectionSetup, bool newSession)
         {
             try
@@ -116,7 +120,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform
                 // same game.
                 ProfileParser.ParseProfile(game);
                 ProfileParser.ParseUserAndProducts(Game, args.Result.User);
-                GameMsgProvider.GetPlayersRankPosition();
+                Pool.Service.Platform.GameMsgProvider.GetPlayersRankPosition();
+                // The parsed owner is handed on to the controller: the loading state waits for
+                // this event to load content and open the first screen. The picture is loaded later
+                // from its URL.
+                var owner = args.Result.User;
+                Pool.Controller.EventRouter.DispatchEvent(new OwnerLoggedInCtrlEvent(owner.Avatar, null, owner.Nick, owner.GeoLocationAlpha3, owner.Network == NetworkType.Facebook));
             }
             catch (Exception ex)
             {
@@ -152,50 +161,59 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform
             // Only a nonzero change whose new total differs from the locally held owner total is
             // announced, so a change already applied to the local model is not dispatched twice.
             // Coins and cash are checked separately, and one notice can raise two events.
-            if (eventData.CoinsChange != 0 && eventData.User.Coins != Model.Owner.Coins)
-                Controller.EventRouter.DispatchEvent(new CurrencyChangedServerEvent(CurrencyType.COIN, eventData.CoinsChange, reason));
-            if (eventData.CashChange != 0 && eventData.User.Cash != Model.Owner.Cash)
-                Controller.EventRouter.DispatchEvent(new CurrencyChangedServerEvent(CurrencyType.CASH, eventData.CashChange, reason));
+            if (eventData.CoinsChange != 0 && eventData.User.Coins != Pool.Model.Owner.Coins)
+                Pool.Controller.EventRouter.DispatchEvent(new CurrencyChangedServerEvent(CurrencyType.COIN, eventData.CoinsChange, reason));
+            if (eventData.CashChange != 0 && eventData.User.Cash != Pool.Model.Owner.Cash)
+                Pool.Controller.EventRouter.DispatchEvent(new CurrencyChangedServerEvent(CurrencyType.CASH, eventData.CashChange, reason));
         }
 
         public void OnUserProductChange(UserProductChangeEventData data)
         {
-            Controller.EventRouter.DispatchEvent(new UserProductChangedServerEvent(data));   
+            Pool.Controller.EventRouter.DispatchEvent(new UserProductChangedServerEvent(data));   
+        }
+
+        /// <summary>
+        /// The server pushes the products a user has just been given; the views waiting for the
+        /// owner's products are told they arrived.
+        /// </summary>
+        public void OnNewUserProduct(UserProductsEventData<UserProduct> data)
+        {
+            Pool.Observer.FireEvent(new UserProductsReceivedEvent());
         }
 
         public void OnUserStatsChange(UserStatsChangeEventData data)
         {            
-            Controller.EventRouter.DispatchEvent(new UserStatsChangedServerEvent(data));
+            Pool.Controller.EventRouter.DispatchEvent(new UserStatsChangedServerEvent(data));
         }
 
         public void OnXpChange(XPChangeEventData data)
         {            
-            Controller.EventRouter.DispatchEvent(new XpChangedServerEvent(data));
+            Pool.Controller.EventRouter.DispatchEvent(new XpChangedServerEvent(data));
         }
 
         public void OnStarsChange(StarsChangeEventData data)
         {            
-            Controller.EventRouter.DispatchEvent(new StarsChangeServerEvent(data));
+            Pool.Controller.EventRouter.DispatchEvent(new StarsChangeServerEvent(data));
         }
 
         public void OnAttractivityChange(AttractivityChangeEventData data)
         {            
-            Controller.EventRouter.DispatchEvent(new AttractivityChangedServerEvent(data));
+            Pool.Controller.EventRouter.DispatchEvent(new AttractivityChangedServerEvent(data));
         }
 
         public void OnFreeCoinsStateUpdate(FreeCoinsState data)
         {            
-            Controller.EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data));
+            Pool.Controller.EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data));
         }
 
         protected override void OnGameModified(GameModifiedEventData data)
         {            
-            Controller.EventRouter.DispatchEvent(new GameModifiedServerEvent(data));            
+            Pool.Controller.EventRouter.DispatchEvent(new GameModifiedServerEvent(data));            
         }
 
         protected override void OnApplicationModified(ApplicationModifiedEventData data)
         {            
-            Controller.EventRouter.DispatchEvent(new ApplicationModifiedServerEvent(data));
+            Pool.Controller.EventRouter.DispatchEvent(new ApplicationModifiedServerEvent(data));
         }
 
         public void OnScreenOfferTriggered(OfferScreenEventData data)
@@ -204,12 +222,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform
             // show the offer with its image. The loaded sprite is not passed on. If the callback
             // never runs, the offer is never dispatched.
             Assets.Scripts.Pool.Pool.Assets.GetSpriteFromUrl(data.Picture, sprite =>
-                Controller.EventRouter.DispatchEvent(new NewOfferServerEvent(data)));
+                Pool.Controller.EventRouter.DispatchEvent(new NewOfferServerEvent(data)));
         }
 
         public void OnDailyChallengeUpdate(DailyChallengeProgress data)
         {            
-            Controller.EventRouter.DispatchEvent(new DailyChallangeUpdateCtrlEvent(data));            
+            Pool.Controller.EventRouter.DispatchEvent(new DailyChallangeUpdateCtrlEvent(data));            
         }
 
         /// <summary>

@@ -62,12 +62,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
         private void HandleCueRecharged(CompletionArgs<NullObject> args, long productId) {
             if (!args.HasError) {
-                EventRouter.DispatchEvent(new CueRechargedServerEvent(productId));
+                Pool.Controller.EventRouter.DispatchEvent(new CueRechargedServerEvent(productId));
             } else {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleCueRecharged", 
                     string.Format("Error during recharging cue: {0}", args.Error.ToString()));
-				EventRouter.DispatchEvent(new CueRechargingFailedServerEvent (productId));
+				Pool.Controller.EventRouter.DispatchEvent(new CueRechargingFailedServerEvent (productId));
             }
         }
 
@@ -91,7 +91,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 case StoreProviderErrorTypes.Internal_PaymentValidationFailed:
                     // Payables are parsed again from the game context after a failed payment
                     // validation, so the local view is refreshed before the failure event is sent.
-                    Platform.Context.ProfileParser.ParsePayables(Platform.Context.Game);
+                    Pool.Service.Platform.Context.ProfileParser.ParsePayables(Pool.Service.Platform.Context.Game);
                     break;
                 }
                 if(reportError) {
@@ -113,11 +113,11 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         /// The message argument is not used. Listeners only receive the origin.
         /// </summary>
         private void HandlePurchaseUnSuccessful(string arg, TransactionOrigin origin) {
-		    EventRouter.DispatchEvent(new CurrencyPackageBuyingFailedServerEvent (origin));
+		    Pool.Controller.EventRouter.DispatchEvent(new CurrencyPackageBuyingFailedServerEvent (origin));
         }
 
         private void HandlePurchaseSuccessful(StoreProduct p, TransactionOrigin origin) {
-		    EventRouter.DispatchEvent(new CurrencyPackageBoughtServerEvent (p, origin));
+		    Pool.Controller.EventRouter.DispatchEvent(new CurrencyPackageBoughtServerEvent (p, origin));
         }
 
         public void PlayMinigame(short minigameID) {
@@ -128,12 +128,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
         private void HandleMinigamePlayed(CompletionArgs<CustomTable> args) {
             if (!args.HasError) {
-                EventRouter.DispatchEvent(new MinigameResultServerEvent(args.Result));
+                Pool.Controller.EventRouter.DispatchEvent(new MinigameResultServerEvent(args.Result));
             } else {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleMinigamePlayed", 
                     string.Format("Error during playing minigame: {0}", args.Error.ToString()));
-                EventRouter.DispatchEvent(new MinigameFailedServerEvent());
+                Pool.Controller.EventRouter.DispatchEvent(new MinigameFailedServerEvent());
             }
         }
 
@@ -151,12 +151,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
         private void HandleBuyCompleted(CompletionArgs<ProductBuy<UserProduct>> args, GameProduct requestedProduct) {
             if (!args.HasError) {
-                EventRouter.DispatchEvent(new ProductBoughtServerEvent(args.Result.Product, requestedProduct));
+                Pool.Controller.EventRouter.DispatchEvent(new ProductBoughtServerEvent(args.Result.Product, requestedProduct));
             } else {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleBuyCompleted", 
                     string.Format("Error during buy product: {0}", args.Error.ToString()));
-                EventRouter.DispatchEvent(new ProductBuyingFailedServerEvent(requestedProduct));
+                Pool.Controller.EventRouter.DispatchEvent(new ProductBuyingFailedServerEvent(requestedProduct));
             }
         }
 
@@ -167,7 +167,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
             joinLobbyCounter = 0;
             CustomTable p = new CustomTable() {
                 { "stageID", s.ID },
-                { "appVersion", Singleton<ClientVersionInfo>.Instance.Version },
+                { "appVersion", Drarorel.ClientSDK.Core.Singleton<ClientVersionInfo>.Instance.Version },
             };
             // The flags are added only when set, so the server never receives forceBot=false or an
             // empty invite token.
@@ -192,10 +192,10 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                         Logger.WriteError(
                             "DrarorelPlatformGameMsgProvider.JoinLobby", 
                             string.Format("Error during joining lobby: {0}", result.Error.ToString()));
-                        EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
+                        Pool.Controller.EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
                     }
                 } else {
-                    EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
+                    Pool.Controller.EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
                 }
             });
 			// Only Ok returns early. Every other code, including TooManyActiveLobbies, dispatches
@@ -209,12 +209,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 				Logger.WriteError ("DrarorelPlatformGameMsgProvider.JoinLobby", String.Format ("Error during joining lobby: {0}", err));
 				break;
 			}
-			EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
+			Pool.Controller.EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
 		}
 
         private void HandleLobbyJoinResult(LobbyJoinResultWrap<LobbyState,LobbyEventData> result) {
             Logger.WriteDebug("DrarorelPlatformGameMsgProvider.HandleLobbyJoinResult", "Join Lobby result came");
-            EventRouter.DispatchEvent(new LobbyJoinedServerEvent(result));
+            Pool.Controller.EventRouter.DispatchEvent(new LobbyJoinedServerEvent(result));
             // Timeout retry is switched on only after a successful join has been announced.
             // LeaveLobby switches it off again so a lobby that was left is not retried.
             result.RetryOnTimeout = true;
@@ -233,14 +233,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 // Dispatched as soon as the connect is requested, before it completes. A later
                 // connect error still raises LobbyJoinFailedServerEvent from
                 // HandleJoinRoomComplete, so listeners may see both events.
-                EventRouter.DispatchEvent(new RoomJoinedServerEvent());
+                Pool.Controller.EventRouter.DispatchEvent(new RoomJoinedServerEvent());
                 return;
             } else {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.OnLobbyFinished", 
                     string.Format("Lobby finished unsuccesfully with status: {0} token: {1}", result.LobbyEventData.Status, result.LobbyEventData.TokenID));              
             }
-            EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
+            Pool.Controller.EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
         }
 
         private void HandleJoinRoomComplete(CompletionArgs<PlatformRoomClient> args) {
@@ -250,7 +250,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleJoinRoomComplete", 
                     "Error during room connect" + args.Error.Message);
-                EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
+                Pool.Controller.EventRouter.DispatchEvent(new LobbyJoinFailedServerEvent());
             }
             
         }
@@ -286,7 +286,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
             using (IGambleService service = ServiceProvider.Get<IGambleService>()) {
                 service.CollectFreeCoin(positionId, (data) => {
                     if (!data.HasError) {
-                        EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data.Result.State));
+                        Pool.Controller.EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data.Result.State));
                     } else {
                         Logger.WriteError(
                             "DrarorelPlatformGameMsgProvider.CollectFreeCoins",
@@ -307,7 +307,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         /// </summary>
         private void HandleCollectFreeCoinResult(CompletionArgs<FreeCoinsState> data) {
             if (!data.HasError) {
-                EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data.Result));
+                Pool.Controller.EventRouter.DispatchEvent(new FreeCoinStateServerEvent(data.Result));
             } else {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleCollectFreeCoinResult", 
@@ -331,7 +331,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
             if (!args.HasError) {
                // The rank is written straight into the model and no event is raised. On error the
                // previous value stays.
-               Model.Owner.GlobalPosition = args.Result.Value;                
+               Pool.Model.Owner.GlobalPosition = args.Result.Value;                
             } else {
                 Logger.WriteError(
                     "DrarorelPlatformGameMsgProvider.HandleGetPlayersRankPositionResult", 
@@ -365,7 +365,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 service.CombineCues(sourceCueID, destinationCueID, (args) => {
                     if (!args.HasError) {
                         Cue cue = new Cue(args.Result);
-                        Model.Inv.UpdateCue(cue);
+                        Pool.Model.Inv.UpdateCue(cue);
                         Pool.Observer.FireEvent(new CombineCuesCompletedEvent(cue, sourceCueID));
                     } else {
                         Logger.WriteError(

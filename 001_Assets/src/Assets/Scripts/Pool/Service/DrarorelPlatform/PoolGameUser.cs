@@ -27,6 +27,17 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         Cue                 activeCue;
         List<GameFriend>    friends;
         
+        /// <summary>
+        /// The owner's place on the global leaderboard, as last fetched by GetPlayersRankPosition.
+        /// </summary>
+        public int GlobalPosition { get; set; }
+
+        /// <summary>
+        /// Sends the owner's room messages for the running match: a PvP or a PvE sender, set at
+        /// match start.
+        /// </summary>
+        public Room.BaseUserMsgSender MsgSender { get; set; }
+
         public PoolGameUser() {
             this.friends = new List<GameFriend>();
             // Friends are pulled at construction; if the social plugin is missing the list stays

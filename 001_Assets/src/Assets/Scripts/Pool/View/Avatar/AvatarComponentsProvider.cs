@@ -40,6 +40,47 @@ namespace Assets.Scripts.Pool.View.Avatar
 		}
 
 		/// <summary>
+		/// Starts loading the model's base, shapes and materials from the assets; the callback
+		/// runs once the last of them has arrived.
+		/// </summary>
+		public void LoadComponents(AsyncCallback callback, PoolAvatar model)
+		{
+			this.callback = callback;
+			this.model = model;
+			this.allComponentsLoaded = false;
+			this.AvatarBase = null;
+			this.Shapes = new Dictionary<PoolAvatar.ShapeTypes, GameObject>();
+			this.Materials = new Dictionary<PoolAvatar.MaterialTypes, Material>();
+
+			PoolAvatar.ShapeTypes[] shapeTypes = (PoolAvatar.ShapeTypes[])Enum.GetValues(typeof(PoolAvatar.ShapeTypes));
+			PoolAvatar.MaterialTypes[] materialTypes = (PoolAvatar.MaterialTypes[])Enum.GetValues(typeof(PoolAvatar.MaterialTypes));
+
+			// Every entry is added empty before any load starts, so the check waits for all of them.
+			foreach (PoolAvatar.ShapeTypes shapeType in shapeTypes)
+			{
+				Shapes[shapeType] = null;
+			}
+			foreach (PoolAvatar.MaterialTypes materialType in materialTypes)
+			{
+				Materials[materialType] = null;
+			}
+
+			PreloadAvatarBase();
+			foreach (PoolAvatar.ShapeTypes shapeType in shapeTypes)
+			{
+				PreloadShape(shapeType);
+			}
+			foreach (PoolAvatar.MaterialTypes materialType in materialTypes)
+			{
+				// The ear material comes with the head material.
+				if (materialType != PoolAvatar.MaterialTypes.texear)
+				{
+					PreloadMaterial(materialType);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Returns main avatar model when all components will be loaded.
 		/// </summary>
 		/// <returns>Avatar GameObject.</returns>

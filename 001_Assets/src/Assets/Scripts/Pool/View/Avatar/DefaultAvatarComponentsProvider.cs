@@ -34,6 +34,28 @@ namespace Assets.Scripts.Pool.View.Avatar
 		}
 
 		/// <summary>
+		/// True when the definitions hold the model's base and every shape it names, so it can be
+		/// shown at once.
+		/// </summary>
+		public bool IsSyncLoadAvailable(PoolAvatar model)
+		{
+			if (model == null || avatarDefs.GetAvatarBaseById(model.BodyType) == null)
+			{
+				return false;
+			}
+
+			foreach (PoolAvatar.ShapeTypes type in Enum.GetValues(typeof(PoolAvatar.ShapeTypes)))
+			{
+				string shapeId = model.ShapeByType(type);
+				if (!string.IsNullOrEmpty(shapeId) && avatarDefs.ShapeBy(shapeId) == null)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		/// <summary>
 		/// Returns main avatar model when all components will be loaded.
 		/// </summary>
 		/// <returns>Avatar GameObject.</returns>

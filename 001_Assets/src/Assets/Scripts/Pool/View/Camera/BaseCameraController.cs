@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Pool.Common.Utils;
 using Drarorel.Diagnostics;
-using Drarorel.Framework.Client.Core.Extensions;
 using UnityEngine;
 
 namespace Assets.Scripts.Pool.View.Camera

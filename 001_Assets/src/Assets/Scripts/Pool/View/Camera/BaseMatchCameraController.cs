@@ -1,6 +1,5 @@
 using Assets.Scripts.Pool.Events.Camera;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Common.Events.Matches;
 using UnityEngine;
 
 namespace Assets.Scripts.Pool.View.Camera

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Camera;
-using Assets.Scripts.Pool.Components.Cameras;
 
 namespace Assets.Scripts.Pool.View.Camera
 {

@@ -1,6 +1,5 @@
 using Assets.Scripts.Pool.Events.Camera;
 using Drarorel.Diagnostics;
-using Drarorel.Framework.Client.Core.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

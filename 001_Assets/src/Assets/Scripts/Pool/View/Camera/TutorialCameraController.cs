@@ -1,6 +1,5 @@
 using System;
 using Drarorel.ClientSDK.Core;
-using Assets.Scripts.Pool.Named;
 using Assets.Scripts.Utils;
 using UnityEngine;
 using Assets.Scripts.Pool.Events.Camera;

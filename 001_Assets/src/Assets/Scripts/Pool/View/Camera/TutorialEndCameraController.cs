@@ -1,6 +1,5 @@
 using Assets.Scripts.Pool.Events.Camera;
 using Drarorel.ClientSDK.Core;
-using Assets.Scripts.Pool.Named;
 using UnityEngine;
 
 namespace Assets.Scripts.Pool.View.Camera

@@ -1,6 +1,4 @@
 using System;
-using Assets.Scripts.Pool.Resource;
-using Assets.Scripts.Pool.Sounds;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils;
@@ -8,7 +6,6 @@ using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Client.Definitions;
 using Drarorel.Multiplayer.Games;
-using Drarorel.Multiplayer.GameSettings;
 
 namespace Assets.Scripts.Pool.View.Cue {
     using Cue = Drarorel.Multiplayer.Products.Cue;

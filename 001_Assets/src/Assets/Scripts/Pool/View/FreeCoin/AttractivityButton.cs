@@ -65,7 +65,7 @@ namespace Assets.Scripts.Pool.View.FreeCoin
             Pool.Observer.AddListener<CoinsCollectedEvent>(HandleFreeCoinsCollected);
 
             // Refreshes the countdown every 15th frame instead of every frame.
-            FrameUpdateController.EveryNthFrame(15, UpdateTime);
+            Pool.Controller.FrameUpdateController.EveryNthFrame(15, UpdateTime);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Assets.Scripts.Pool.View.FreeCoin
             GetComponent<Button>().onClick.RemoveListener(HandleClick);
             Pool.Observer.RemoveListener<FreeCoinsStateUpdateEvent>(HandleFreeCoinsChange);
             Pool.Observer.RemoveListener<CoinsCollectedEvent>(HandleFreeCoinsCollected);
-            FrameUpdateController.RemoveFrameAction(UpdateTime);
+            Pool.Controller.FrameUpdateController.RemoveFrameAction(UpdateTime);
         }
 
         #region Events
@@ -150,8 +150,8 @@ namespace Assets.Scripts.Pool.View.FreeCoin
                 // Elapsed seconds of the current recharge. With a recharge of 600 s and 150 s
                 // left, the slider shows 450/600 = 0.75. The clamp keeps the value inside 0..1 if
                 // the seconds left exceed the recharge.
-                float duration = Settings.FreeCoinRechargeSeconds - freeCoinsState.GetSecondsToNextIncome();
-                sliderTime.value = Scripts.Utils.MathUtils.Clamp(duration / Settings.FreeCoinRechargeSeconds, 0, 1);
+                float duration = Pool.Defs.Settings.FreeCoinRechargeSeconds - freeCoinsState.GetSecondsToNextIncome();
+                sliderTime.value = Scripts.Utils.MathUtils.Clamp(duration / Pool.Defs.Settings.FreeCoinRechargeSeconds, 0, 1);
 
                 textTime.text = TimeUtil.GetTimeStamp(freeCoinsState.GetSecondsToNextIncome(), false, false);
             }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Drarorel.Unity;
 
 namespace Assets.Scripts.Pool.View.FreeCoin
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool.View.Cue;
 using Drarorel.ClientSDK.Localization;
-using UI.AppUi.BasePopUps;
 using UnityEngine;
 using UnityEngine.UI;
 

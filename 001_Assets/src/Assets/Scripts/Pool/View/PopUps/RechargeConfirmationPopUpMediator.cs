@@ -1,6 +1,5 @@
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool.Events.UI;
-using Drarorel.ClientSDK.Core.Protocols;
 using Drarorel.ClientSDK.Localization;
 using Drarorel.Multiplayer.Products;
 using UnityEngine;

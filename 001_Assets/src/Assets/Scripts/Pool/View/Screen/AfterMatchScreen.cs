@@ -1,10 +1,8 @@
 using UnityEngine;
-using Assets.Scripts.Pool.Views;
 using Assets.Scripts.Pool.View.Camera;
 using Assets.Scripts.Pool.Controller.AppFsm.AfterMatchState;
 using Assets.Scripts.Pool.View.PopUps;
 using Assets.Scripts.Pool.View.PopUps.CueRepairAftermatchPopUpMediator;
-using Assets.Scripts.Pool.Views.Alerts;
 using Assets.Scripts.Pool.Events.UI;
 
 namespace Assets.Scripts.Pool.View.Screen

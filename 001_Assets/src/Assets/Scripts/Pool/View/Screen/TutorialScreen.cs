@@ -77,15 +77,15 @@ namespace Assets.Scripts.Pool.View.Screen
             RailsMediator railsMediator = UI.Rails;
             railsMediator.SetEnable(true);
 
-            Observer.AddListener<PointInUICheckEvent>(HandleCheckPointIsInUI);
-            Observer.AddListener<AimingStatusEvent>(HandleAimerEvent);
-            Observer.AddListener<PlayShotEvent>(HandlePlayShot);
-            Observer.AddListener<CueShotAnimationFinishedEvent>(HandlePlayShotCueAnimFinished);
-            Observer.AddListener<MatchInputChangedEvent>(HandleMatchInputChanged);
-            Observer.AddListener<StopPlaybackEvent>(HandlePlaybackStopped);
+            Pool.Observer.AddListener<PointInUICheckEvent>(HandleCheckPointIsInUI);
+            Pool.Observer.AddListener<AimingStatusEvent>(HandleAimerEvent);
+            Pool.Observer.AddListener<PlayShotEvent>(HandlePlayShot);
+            Pool.Observer.AddListener<CueShotAnimationFinishedEvent>(HandlePlayShotCueAnimFinished);
+            Pool.Observer.AddListener<MatchInputChangedEvent>(HandleMatchInputChanged);
+            Pool.Observer.AddListener<StopPlaybackEvent>(HandlePlaybackStopped);
             // AimingStatusEvent has two listeners: HandleAimerEvent toggles the aim ball and
             // HandleAimingStatus toggles hints.
-            Observer.AddListener<AimingStatusEvent>(HandleAimingStatus);
+            Pool.Observer.AddListener<AimingStatusEvent>(HandleAimingStatus);
 
             FrameUpdateController.EveryFrame(Update);
 
@@ -102,13 +102,13 @@ namespace Assets.Scripts.Pool.View.Screen
             FrameUpdateController.RemoveFrameAction(Update);
             Pool.Model.Physics.StopAimLine();
 
-            Observer.RemoveListener<PointInUICheckEvent>(HandleCheckPointIsInUI);
-            Observer.RemoveListener<AimingStatusEvent>(HandleAimerEvent);
-            Observer.RemoveListener<PlayShotEvent>(HandlePlayShot);
-            Observer.RemoveListener<CueShotAnimationFinishedEvent>(HandlePlayShotCueAnimFinished);
-            Observer.RemoveListener<MatchInputChangedEvent>(HandleMatchInputChanged);
-            Observer.RemoveListener<StopPlaybackEvent>(HandlePlaybackStopped);
-            Observer.RemoveListener<AimingStatusEvent>(HandleAimingStatus);
+            Pool.Observer.RemoveListener<PointInUICheckEvent>(HandleCheckPointIsInUI);
+            Pool.Observer.RemoveListener<AimingStatusEvent>(HandleAimerEvent);
+            Pool.Observer.RemoveListener<PlayShotEvent>(HandlePlayShot);
+            Pool.Observer.RemoveListener<CueShotAnimationFinishedEvent>(HandlePlayShotCueAnimFinished);
+            Pool.Observer.RemoveListener<MatchInputChangedEvent>(HandleMatchInputChanged);
+            Pool.Observer.RemoveListener<StopPlaybackEvent>(HandlePlaybackStopped);
+            Pool.Observer.RemoveListener<AimingStatusEvent>(HandleAimingStatus);
 
             // Any mediator may still be null if In or SetViewState never created it, hence each
             // null check.
@@ -140,7 +140,7 @@ namespace Assets.Scripts.Pool.View.Screen
             UI.Club.SetFogEnabled();
 
             // Fired after teardown so match-end listeners find no live tutorial objects.
-            Observer.FireEvent(new MatchEndEvent());
+            Pool.Observer.FireEvent(new MatchEndEvent());
         }
 
         #endregion
@@ -172,7 +172,7 @@ namespace Assets.Scripts.Pool.View.Screen
                     trainerBall = UI.CreateUI<TrainerBallMediator>();
                     trainerBall.SetBallSpeech(TrainerBallMediator.BallSpeech.TutorialGuideA);
 
-                    Observer.FireEvent(new TutorialStepStartedEvent());
+                    Pool.Observer.FireEvent(new TutorialStepStartedEvent());
 
                     // Example: the first ExplainingShot waits 3 s, and any repeat waits 2 s.
                     float delayTime = firstGoalDisplayed ? GOAL_DELAY_TIME : FIRST_GOAL_DELAY_TIME;
@@ -199,7 +199,7 @@ namespace Assets.Scripts.Pool.View.Screen
                     trainerBall = UI.CreateUI<TrainerBallMediator>();
                     trainerBall.SetBallSpeech(TrainerBallMediator.BallSpeech.TutorialGuideB);
 
-                    Observer.FireEvent(new TutorialStepStartedEvent());
+                    Pool.Observer.FireEvent(new TutorialStepStartedEvent());
 
                     DelayedActions.WaitFor(GOAL_DELAY_TIME, () =>
                     {
@@ -331,7 +331,7 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             // Answers hit-test queries so touches over GUI rects are not taken as aiming.
             var isInUi = gui.GetIsPositionInUiRects(e.Point);
-            Observer.FireEvent(new PointInUiNotifyEvent(isInUi, e.Id, e.PointerId));
+            Pool.Observer.FireEvent(new PointInUiNotifyEvent(isInUi, e.Id, e.PointerId));
         }
 
         private void Update()

@@ -1,4 +1,3 @@
-using Assets.Scripts.Pool.Events.Platform.WeirdPlatformReactions;
 using Assets.Scripts.Pool.View.Camera;
 using Assets.Scripts.Pool.View.PopUps.IntroductionDialogPopUp;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortune;
-using Assets.Scripts.Pool.Events.Login;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.Events.User;
 using Assets.Scripts.Pool.View.Canvases.FortuneWheel;
@@ -37,12 +36,12 @@ namespace Assets.Scripts.Pool.View.Screen
 
             wheelMediator = UI.ShowNewCanvas<WheelOfFortuneMediator>();
             
-            Observer.AddListener<MinigamePaidEvent>(HandleMinigameCashPaid);
-            Observer.AddListener<OfferQuickPackageEvent>(HandleOfferQuickPackage);
+            Pool.Observer.AddListener<MinigamePaidEvent>(HandleMinigameCashPaid);
+            Pool.Observer.AddListener<OfferQuickPackageEvent>(HandleOfferQuickPackage);
 
             InvokeTransitionInFinished();
-            Sfx.StopSound(SfxType.Music.BackgroundMusic1, 0.5f);
-            Sfx.PlaySoundOnCam(SfxType.MenuAndSystem.MenuOpen);
+            Pool.Sfx.StopSound(SfxType.Music.BackgroundMusic1, 0.5f);
+            Pool.Sfx.PlaySoundOnCam(SfxType.MenuAndSystem.MenuOpen);
             
         }
 
@@ -50,12 +49,12 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             Pool.UI.Club.SetFogEnabled(true, 0f);
 
-            Observer.RemoveListener<MinigamePaidEvent>(HandleMinigameCashPaid);
-            Observer.RemoveListener<OfferQuickPackageEvent>(HandleOfferQuickPackage);
+            Pool.Observer.RemoveListener<MinigamePaidEvent>(HandleMinigameCashPaid);
+            Pool.Observer.RemoveListener<OfferQuickPackageEvent>(HandleOfferQuickPackage);
             InvokeTransitionOutFinished();
 
-            Sfx.StopSound(SfxType.Music.BackgroundMusic1);
-            Sfx.PlaySoundOnCam(SfxType.MenuAndSystem.MenuClose);
+            Pool.Sfx.StopSound(SfxType.Music.BackgroundMusic1);
+            Pool.Sfx.PlaySoundOnCam(SfxType.MenuAndSystem.MenuClose);
         }
 
         /// <summary>

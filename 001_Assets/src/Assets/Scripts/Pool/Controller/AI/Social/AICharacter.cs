@@ -113,18 +113,18 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
         
         public void RegisterEventListeners()
         {
-            Observer.AddListener<ChatMessageEvent>(PerceiveChatMessage);
-            Observer.AddListener<ShotResultEvent>(PerceiveShotResult);
-            Observer.AddListener<MatchInputChangedEvent>(HandleMatchInputChanged);
-            Observer.AddListener<AimingStatusEvent>(HandleAimingStatusChange);
+            Pool.Observer.AddListener<ChatMessageEvent>(PerceiveChatMessage);
+            Pool.Observer.AddListener<ShotResultEvent>(PerceiveShotResult);
+            Pool.Observer.AddListener<MatchInputChangedEvent>(HandleMatchInputChanged);
+            Pool.Observer.AddListener<AimingStatusEvent>(HandleAimingStatusChange);
         }
 
         public void UnregisterEventListeners()
         {
-            Observer.RemoveListener<ChatMessageEvent>(PerceiveChatMessage);
-            Observer.RemoveListener<ShotResultEvent>(PerceiveShotResult);
-            Observer.RemoveListener<MatchInputChangedEvent>(HandleMatchInputChanged);
-            Observer.RemoveListener<AimingStatusEvent>(HandleAimingStatusChange);
+            Pool.Observer.RemoveListener<ChatMessageEvent>(PerceiveChatMessage);
+            Pool.Observer.RemoveListener<ShotResultEvent>(PerceiveShotResult);
+            Pool.Observer.RemoveListener<MatchInputChangedEvent>(HandleMatchInputChanged);
+            Pool.Observer.RemoveListener<AimingStatusEvent>(HandleAimingStatusChange);
         }
 
         #endregion
@@ -223,7 +223,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
             situation.ReactionToEvent = ChooseReactionToShotResult(situation, shotResultEvent.Data);
 
             // update last shots data
-            if (shotResultEvent.Data.PlayerID == Model.Owner.UserID){
+            if (shotResultEvent.Data.PlayerID == Pool.Model.Owner.UserID){
                 playrsLastShot = shotResultEvent.Data;
             } else{
                 myLastShot = shotResultEvent.Data;
@@ -464,7 +464,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
         {
             // Shots by the owner count as the player's; every other shot is treated as the
             // character's own.
-            bool isPlayer = shotData.PlayerID == Model.Owner.UserID;
+            bool isPlayer = shotData.PlayerID == Pool.Model.Owner.UserID;
             short choosenMessageId = -1;
             List<short> possibilities = new List<short>();
 
@@ -629,10 +629,10 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
                 }
 
                 // get messages with the given ID
-                ChatMessage message = Model.Inv.GetMessageById(messageId);
+                ChatMessage message = Pool.Model.Inv.GetMessageById(messageId);
                 if (message != null)
                 {
-                    Observer.FireEvent(
+                    Pool.Observer.FireEvent(
                         new ChatMessageEvent(
                             message,
                             false
@@ -715,7 +715,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
             }
 
             // -1 stands for silence and is always kept, even though no message has that ID.
-            messages.RemoveAll(m => Model.Inv.GetMessageById(m) == null && m != -1);
+            messages.RemoveAll(m => Pool.Model.Inv.GetMessageById(m) == null && m != -1);
         }
 
         #endregion

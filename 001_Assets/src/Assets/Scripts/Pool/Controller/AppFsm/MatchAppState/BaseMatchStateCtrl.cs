@@ -230,7 +230,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
         /// </summary>
         private void HandleMatchTransitionInFinished(ScreenTransitionFinishedEvent e)
         {
-            if (e.Screen == ScreenType.Match && e.Type == TransitionType.TransitionIn)
+            if (e.Screen == ScreenTransitionFinishedEvent.ScreenType.Match && e.Type == TransitionType.TransitionIn)
             {
                 Pool.Observer.RemoveListener<ScreenTransitionFinishedEvent>(HandleMatchTransitionInFinished);
                 TransitionInFinished();
@@ -277,8 +277,8 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 			string msg = e.Message.Trim();
 			// Example: with a maximum of 50, a 60-character message becomes its first 47
 			// characters plus "...", 50 in all.
-			if (msg.Length > Defs.Settings.CustomChatMaxLength){
-				msg = msg.Remove(Defs.Settings.CustomChatMaxLength - 3) + CUSTOM_MESSAGE_DOTS;
+			if (msg.Length > Pool.Defs.Settings.CustomChatMaxLength){
+				msg = msg.Remove(Pool.Defs.Settings.CustomChatMaxLength - 3) + CUSTOM_MESSAGE_DOTS;
 			}
 
 			// A message that is blank or only whitespace is dropped after trimming.

@@ -62,8 +62,8 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 
 			canFinishSync = false;
 			turnModel.StopTime();
-			Observer.FireEvent(new StopPlaybackEvent());
-			Observer.FireEvent(new AimStoppedEvent());
+			Pool.Observer.FireEvent(new StopPlaybackEvent());
+			Pool.Observer.FireEvent(new AimStoppedEvent());
 		}
 
 		public override void OnResumeFinished(TimeSpan suspendDuration)
@@ -89,7 +89,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 
 				MatchSyncData data = new MatchSyncData();
 				data.BinaryTimestamp = binaryTimestamp;
-				Service.Platform.Context.RoomManager.SendSync(data);
+				Pool.Service.Platform.Context.RoomManager.SendSync(data);
 
 				// Any earlier safety timer is killed before a new one starts, so only one restart
 				// check is ever pending.
@@ -160,8 +160,8 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 
 		public void RevertPhysicsState()
 		{
-			Observer.FireEvent(new StopPlaybackEvent());
-			Model.Physics.ReInit(Model.Match.Balls);
+			Pool.Observer.FireEvent(new StopPlaybackEvent());
+			Pool.Model.Physics.ReInit(Pool.Model.Match.Balls);
 
 			if (!isSyncInProgress)
 			{
@@ -171,7 +171,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 				canFinishSync = false;
 				screen.ShowSync();
 
-				Observer.FireEvent(new BallPositionsForcedEvent());
+				Pool.Observer.FireEvent(new BallPositionsForcedEvent());
 
 				revertingFinishCoroutine = SingletonMono<CoroutineManager>.Instance.StartCoroutine(FinishRevert());
 			}
@@ -188,7 +188,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 
 	    private void SetSyncFinished()
 	    {
-	        Observer.FireEvent(new BallPositionsForcedEvent());
+	        Pool.Observer.FireEvent(new BallPositionsForcedEvent());
 
 	        isSyncInProgress = false;
 	        screen.HideSync();
@@ -196,7 +196,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 
             // The clock is not corrected from server times while an AI opponent's turn is under
             // way.
-            if (!(matchFsm.State == MatchState.OpponentTurnStarted && AIPlayer.IsAI(Model.Match.GetOpponent().UserID)))
+            if (!(matchFsm.State == MatchState.OpponentTurnStarted && Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetOpponent().UserID)))
             {
                 // Turn time = server sync arrival + local time since that arrival - server turn
                 // confirm. For example, arrival 10.0 s, 0.5 s locally since, confirm at 4.0 s
@@ -246,7 +246,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 
 		private IEnumerator SafetySyncArriveCheck()
 		{
-			yield return new WaitForSeconds(Settings.SafetySyncTimeout);
+			yield return new WaitForSeconds(Pool.Defs.Settings.SafetySyncTimeout);
 
 			Logger.WriteDebug("MatchSyncController.SafetySyncArriveCheck", "Triggering RestartAppRequestCtrlEvent");
 
@@ -254,7 +254,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 			// fires if the server never answered.
 			if (safetySyncArriveCoroutine != null)
 			{
-				Controller.EventRouter.DispatchEvent(new RestartAppRequestCtrlEvent());
+				Pool.Controller.EventRouter.DispatchEvent(new RestartAppRequestCtrlEvent());
 			}
 
 			safetySyncArriveCoroutine = null;

@@ -65,9 +65,9 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
             screen.HideSync();
 
             //update money after connection resumed 
-            Utils.DelayedActions.WaitFor(UPDATE_DELAY, () => {
-                GameMsgProvider.UpdateFreeCoins();
-                GameMsgProvider.UpdateDailyChallenge();
+            Assets.Scripts.Utils.DelayedActions.WaitFor(UPDATE_DELAY, () => {
+                Pool.Service.Platform.GameMsgProvider.UpdateFreeCoins();
+                Pool.Service.Platform.GameMsgProvider.UpdateDailyChallenge();
             }
             );
 

@@ -79,8 +79,8 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 			if (stage.Type == StageType.PvP)
 			{
 				eventProcessors.Add(new InviteStatusChangedEventProcessor());
-				eventProcessors.Add(new PreMatchNewInviteEventProcessor(preMatchFsm, Controller.Friends));
-				eventProcessors.Add(new PreMatchCanceledInviteEventProcessor(Controller.Friends, preMatchFsm));
+				eventProcessors.Add(new PreMatchNewInviteEventProcessor(preMatchFsm, Pool.Controller.Friends));
+				eventProcessors.Add(new PreMatchCanceledInviteEventProcessor(Pool.Controller.Friends, preMatchFsm));
 				eventProcessors.Add(new SendInviteRequestEventProcessor(preMatchFsm));
 				eventProcessors.Add(new CancelInviteRequestEventProcessor(preMatchFsm));
 			}
@@ -103,17 +103,17 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 		protected override void RegisterViewEventHandlers()
 		{
 			base.RegisterViewEventHandlers();
-			Observer.AddListener<BackButtonPressedEvent>(HandleBackButtonPressed);
-			Observer.AddListener<RandomOpponentButtonPressedEvent>(HandleRandomOpponentPressed);
-			Observer.AddListener<FriendButtonPressedEvent>(HandleFriendOpponentPressed);
+			Pool.Observer.AddListener<BackButtonPressedEvent>(HandleBackButtonPressed);
+			Pool.Observer.AddListener<RandomOpponentButtonPressedEvent>(HandleRandomOpponentPressed);
+			Pool.Observer.AddListener<FriendButtonPressedEvent>(HandleFriendOpponentPressed);
 		}
 		
 		protected override void UnregisterViewEventHandlers()
 		{
 			base.UnregisterViewEventHandlers();
-			Observer.RemoveListener<BackButtonPressedEvent>(HandleBackButtonPressed);
-			Observer.RemoveListener<RandomOpponentButtonPressedEvent>(HandleRandomOpponentPressed);
-			Observer.RemoveListener<FriendButtonPressedEvent>(HandleFriendOpponentPressed);
+			Pool.Observer.RemoveListener<BackButtonPressedEvent>(HandleBackButtonPressed);
+			Pool.Observer.RemoveListener<RandomOpponentButtonPressedEvent>(HandleRandomOpponentPressed);
+			Pool.Observer.RemoveListener<FriendButtonPressedEvent>(HandleFriendOpponentPressed);
 		}
 		
 		public override void TransitionIn()
@@ -148,7 +148,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 			}
 			else
 			{
-				EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(stage, null));	
+				Pool.Controller.EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(stage, null));	
 			}
 		}
 		
@@ -179,12 +179,12 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 
 		private void HandleRandomOpponentPressed(RandomOpponentButtonPressedEvent e)
 		{
-			EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(stage, null));
+			Pool.Controller.EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(stage, null));
 		}
 
 		private void HandleFriendOpponentPressed(FriendButtonPressedEvent e)
 		{
-			EventRouter.DispatchEvent(new SendInviteRequestCtrlEvent(e.Friend, stage));
+			Pool.Controller.EventRouter.DispatchEvent(new SendInviteRequestCtrlEvent(e.Friend, stage));
 		}
 		
 		private void HandleBackButtonPressed(BackButtonPressedEvent e)
@@ -197,12 +197,12 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 
 			if (preMatchFsm.State == PreMatchState.FriendRespondWaitingCanExit)
 			{
-				EventRouter.DispatchEvent(new CancelInviteRequestCtrlEvent());
+				Pool.Controller.EventRouter.DispatchEvent(new CancelInviteRequestCtrlEvent());
 			}
 			
 			if (preMatchFsm.State == PreMatchState.LobbyPvPEnteredCanExit)
 			{
-				EventRouter.DispatchEvent(new LeaveLobbyRequestCtrlEvent());
+				Pool.Controller.EventRouter.DispatchEvent(new LeaveLobbyRequestCtrlEvent());
 			}
 		}
 		
@@ -210,7 +210,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 		{
 			// Both the login manager and the stored network must report Facebook before friends
 			// can be offered.
-			bool isFacebook = Service.Platform.LoginManager.IsFacebook && PreferencesBase.Nid.Network == NetworkType.FacebookAuth;
+			bool isFacebook = Pool.Service.Platform.LoginManager.IsFacebook && PreferencesBase.Nid.Network == NetworkType.FacebookAuth;
 			return isFacebook && stage.Type == StageType.PvP  && type == PreMatchOpponentType.Friends; 
 		}
 	}

@@ -176,7 +176,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.TestPlaybackState
                     (int)(e.Position.x * Pool.Model.Physics.WorldScale()),
                     (int)(e.Position.z * Pool.Model.Physics.WorldScale()));
 
-                Pool.Controller.EventRouter.DispatchEvent(new MoveBallRequestCtrlEvent(worldPos, bot: false));
+                Pool.Controller.EventRouter.DispatchEvent(new MoveBallRequestCtrlEvent(worldPos, temporary: false));
             }
         }
 

@@ -31,19 +31,19 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.TutorialEndState
 			
 			// Listeners are added on entry and removed on exit, so events raised after leaving are
 			// ignored.
-			Observer.AddListener<LoginButtonPressedEvent>(HandleLogin);
-			Observer.AddListener<GuestButtonPressedEvent>(HandleGuestLogin);
-			Observer.AddListener<FbLogInFailedEvent>(HandleLogInFailed);
-			Observer.AddListener<OwnerLoggedInEvent>(HandleLogInFinished);
+			Pool.Observer.AddListener<LoginButtonPressedEvent>(HandleLogin);
+			Pool.Observer.AddListener<GuestButtonPressedEvent>(HandleGuestLogin);
+			Pool.Observer.AddListener<FbLogInFailedEvent>(HandleLogInFailed);
+			Pool.Observer.AddListener<OwnerLoggedInEvent>(HandleLogInFinished);
 			TransitionInFinished();
 		}
 
 		public override void TransitionOut()
 		{
-			Observer.RemoveListener<LoginButtonPressedEvent>(HandleLogin);
-			Observer.RemoveListener<GuestButtonPressedEvent>(HandleGuestLogin);
-			Observer.RemoveListener<FbLogInFailedEvent>(HandleLogInFailed);
-			Observer.RemoveListener<OwnerLoggedInEvent>(HandleLogInFinished);
+			Pool.Observer.RemoveListener<LoginButtonPressedEvent>(HandleLogin);
+			Pool.Observer.RemoveListener<GuestButtonPressedEvent>(HandleGuestLogin);
+			Pool.Observer.RemoveListener<FbLogInFailedEvent>(HandleLogInFailed);
+			Pool.Observer.RemoveListener<OwnerLoggedInEvent>(HandleLogInFinished);
 			screen.Out();
 			TransitionOutFinished();
 		}
@@ -57,7 +57,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.TutorialEndState
 		private void HandleGuestLogin(GuestButtonPressedEvent e)
 		{
 			// Milliseconds since the tutorial started, sent with the analytics event.
-			long time = (long)(DateTime.Now - MatchAnaliticsData.TutorialStartTime).TotalMilliseconds;
+			long time = (long)(DateTime.Now - Pool.Model.MatchAnaliticsData.TutorialStartTime).TotalMilliseconds;
 			PoolAnalytics.LogGameAction("login-guest", "tutorial", "step-3", null, time);
 			fsm.SwitchState(new ClubStateCtrl());
 		}
@@ -65,18 +65,18 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.TutorialEndState
 		private void HandleLogin(LoginButtonPressedEvent e)
 		{
 			screen.SocialLogin();
-			long time = (long)(DateTime.Now - MatchAnaliticsData.TutorialStartTime).TotalMilliseconds;
+			long time = (long)(DateTime.Now - Pool.Model.MatchAnaliticsData.TutorialStartTime).TotalMilliseconds;
 			PoolAnalytics.LogGameAction("login-facebook", "tutorial", "step-3", null, time);
 			
 			// When already logged in to Facebook, the login step is skipped; passing null is fine
 			// because the handler does not use its argument.
-			if (Service.Platform.LoginManager.IsFacebook)
+			if (Pool.Service.Platform.LoginManager.IsFacebook)
 			{
 				HandleLogInFinished(null);
 			}
 			else
 			{
-				Service.Platform.LoginManager.LoginFacebook();
+				Pool.Service.Platform.LoginManager.LoginFacebook();
 			}
 		}
 

@@ -175,7 +175,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState
 				return;
 			}
 			
-			fsm.SwitchState(new ClubState.ClubStateCtrl(ClubState.ClubMenuState.None));
+			fsm.SwitchState(new ClubStateCtrl(ClubState.ClubMenuState.None));
 		}
 
 		private void HandleRefuseQuickPackage(RefuseQuickPackageButtonPressedEvent e)

@@ -17,7 +17,7 @@ namespace Assets.Scripts.Pool.Controller.Commands.Match
 
         protected override void Execute()
         {
-            if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID || AIPlayer.IsAI(Pool.Model.Opponent.UserID))
+            if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID || Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID))
             {
                 Pool.Service.Platform.Context.User.MsgSender.SendTurnStart();
             }

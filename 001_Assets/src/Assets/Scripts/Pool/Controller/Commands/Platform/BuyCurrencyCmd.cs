@@ -1,4 +1,4 @@
-using Drarorel.ClientSDK.Store;
+using Drarorel.Multiplayer.Providers.Store;
 namespace Assets.Scripts.Pool.Controller.Commands.Platform
 {
     /// <summary>

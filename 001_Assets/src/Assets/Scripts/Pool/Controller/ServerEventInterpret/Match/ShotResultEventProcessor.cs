@@ -19,6 +19,9 @@ using Assets.Scripts.Pool.Controller.ServerEventProcessors.Match;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 {
+    using ShotResultState = Drarorel.Multiplayer.Rules.ShotResultState;
+    using ShotResultStatus = Drarorel.Multiplayer.Rules.ShotResultStatus;
+    using MatchState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState.MatchState;
     /// <summary>
     /// Applies the server's authoritative shot result to the match model, queues notifications and
     /// sounds, and ends the turn.
@@ -46,9 +49,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
             // Incremented before anything else so every listener of ShotResultEvent sees the new
             // count.
-            Model.Match.ShotCount++;
+            Pool.Model.Match.ShotCount++;
 
-            Observer.FireEvent(new ShotResultEvent(shotResult));
+            Pool.Observer.FireEvent(new ShotResultEvent(shotResult));
 
             // Ball types are assigned before the balls are updated, because counting potted balls
             // compares against the shooter's BallType.
@@ -74,27 +77,27 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
         {
             // The server names the next player's ball type; the event fires only when it actually
             // changes.
-            var player = Model.Match.GetPlayerByID(shotResult.NextPlayerID);
+            var player = Pool.Model.Match.GetPlayerByID(shotResult.NextPlayerID);
             if (shotResult.NextPlayerBallType != player.BallType)
             {
                 player.BallType = shotResult.NextPlayerBallType;
-                Observer.FireEvent(new BallTypeAssignedEvent(shotResult.NextPlayerBallType, player));
+                Pool.Observer.FireEvent(new BallTypeAssignedEvent(shotResult.NextPlayerBallType, player));
             }
         }
 
         private void UpdateBalls(ShotResultData shotResult)
         {
-            MatchPlayer pl = Model.Match.GetPlayerByID(shotResult.PlayerID);
+            MatchPlayer pl = Pool.Model.Match.GetPlayerByID(shotResult.PlayerID);
             if (shotResult.PocketedBalls != null)
             {
                 var ballsPotted = 0;
 
-                Observer.FireEvent(new AssignedRailToPocketedBall(shotResult.PocketedBalls.ToList()));
+                Pool.Observer.FireEvent(new AssignedRailToPocketedBall(shotResult.PocketedBalls.ToList()));
 
                 for (int i = 0; i < shotResult.PocketedBalls.Count; i++)
                 {
                     var ball = shotResult.PocketedBalls[i];
-                    Model.Match.Balls[ball.ID] = ball;
+                    Pool.Model.Match.Balls[ball.ID] = ball;
 
                     var pocketedBall = shotResult.PocketedBalls[i];
                     // Only balls of the shooter's own type count toward BallsPotted; other
@@ -113,7 +116,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
             // FinalPositions is indexed by ball order, so entry i overwrites Balls[i].
             for (int i = 0; i < shotResult.FinalPositions.Count; i++)
             {
-                Model.Match.Balls[i].Set(shotResult.FinalPositions[i].X, shotResult.FinalPositions[i].Y);
+                Pool.Model.Match.Balls[i].Set(shotResult.FinalPositions[i].X, shotResult.FinalPositions[i].Y);
             }
         }
 
@@ -121,11 +124,11 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
         {
             // The switch only toggles the player on turn, so it relies on the server naming
             // exactly the other player.
-            if (shotResult.NextPlayerID != Model.Match.GetUserOnTurn().UserID)
+            if (shotResult.NextPlayerID != Pool.Model.Match.GetUserOnTurn().UserID)
             {
-                Model.Match.SwitchPlayerOnTurn();
+                Pool.Model.Match.SwitchPlayerOnTurn();
 
-                if (shotResult.NextPlayerID == Model.Owner.UserID)
+                if (shotResult.NextPlayerID == Pool.Model.Owner.UserID)
                 {
                     notificationQueue.Enqueue(new MatchNotificationData
                     {
@@ -133,7 +136,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                     });
                 }
 
-                Observer.FireEvent(new PlayerSwitchedEvent(Model.Match.GetUserOnTurn(), Model.Match.GetUserOnTurn().BallType));
+                Pool.Observer.FireEvent(new PlayerSwitchedEvent(Pool.Model.Match.GetUserOnTurn(), Pool.Model.Match.GetUserOnTurn().BallType));
             }
         }
 
@@ -144,14 +147,14 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 notificationQueue.Enqueue(new FoulMessageNotificationData
                 {
                     FoulType = shotResult.Status,
-                    IsOwners = shotResult.PlayerID == Model.Owner.UserID,
+                    IsOwners = shotResult.PlayerID == Pool.Model.Owner.UserID,
                 });
 
                 // A ball-in-hand placement is requested only when this device controls the next
                 // player, the owner or the AI.
                 if (IsDevicePlayer(shotResult.NextPlayerID))
                 {
-                    EventRouter.DispatchEvent(new PlaceBallRequestCtrlEvent());
+                    Pool.Controller.EventRouter.DispatchEvent(new PlaceBallRequestCtrlEvent());
                 }
 
                 return true;
@@ -162,7 +165,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
         private void GenerateXpNotifiactions(ShotResultData shotResult)
         {
-            if (shotResult != null && shotResult.PlayerID == Model.Owner.UserID)
+            if (shotResult != null && shotResult.PlayerID == Pool.Model.Owner.UserID)
             {
                 var skillshots = shotResult.SkillShots;
                 // Score before this shot's bonus, e.g. Score 300 and ScoreDelta 50 start at 250;
@@ -174,14 +177,14 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                     for (int i = 0; i < skillshots.Count; i++)
                     {
                         var ss = skillshots[i];
-                        var descShot = Defs.SkillShots.GetItemById(ss.SkillShotID);
-                        var xpSteps = Model.Match.GetStage().GetStarXpLevels();
+                        var descShot = Pool.Defs.SkillShots.GetItemById(ss.SkillShotID);
+                        var xpSteps = Pool.Model.Match.GetStage().GetStarXpLevels();
                         var xpData = new MatchXPNotificationData
                         {
                             Text = descShot.Name,
                             StarsPosition = xpSteps,
                             FromBoosted = totalXpadded,
-                            FromBase = Model.Match.GetOwner().ScoreBase,
+                            FromBase = Pool.Model.Match.GetOwner().ScoreBase,
                             DeltaBase = ss.Score,
                             DeltaBoosted = ss.Score + ss.Boost
                         };
@@ -190,7 +193,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
                         totalXpadded += ss.Score + ss.Boost;
                         // ScoreBase tracks the unboosted total beside the boosted one.
-                        Model.Match.GetOwner().ScoreBase += ss.Score;
+                        Pool.Model.Match.GetOwner().ScoreBase += ss.Score;
                     }
                 }
             }
@@ -198,25 +201,25 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
         private void UpdateAnals(ShotResultData shotResult)
         {
-            Model.MatchAnaliticsData.ShotResultCame = DateTime.Now;
+            Pool.Model.MatchAnaliticsData.ShotResultCame = DateTime.Now;
 
             // On a timeout no shot was played, so all the timing marks are set to now and no
             // confirmation is logged.
             if (shotResult.Status == ShotResultStatus.OutOfTime)
             {
-                Model.MatchAnaliticsData.PlaybackFinished = DateTime.Now;
-                Model.MatchAnaliticsData.ShotStart = DateTime.Now;
-                Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
+                Pool.Model.MatchAnaliticsData.PlaybackFinished = DateTime.Now;
+                Pool.Model.MatchAnaliticsData.ShotStart = DateTime.Now;
+                Pool.Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
             }
             else
-                PoolAnalytics.LogGameAction("shot-confirmed", "match", null, null, Service.Platform.Context.RoomManager.CurrentTurnId, 0L, Model.Match.MatchID, null, null, (byte)Model.Match.GetStage().ID);
+                PoolAnalytics.LogGameAction("shot-confirmed", "match", null, null, Pool.Service.Platform.Context.RoomManager.CurrentTurnId, 0L, Pool.Model.Match.MatchID, null, null, (byte)Pool.Model.Match.GetStage().ID);
         }
 
         private void UpdateMatchState(ShotResultData shotResult, ShotResultServerEvent e)
         {
             // Every shot result ends the turn, whatever its outcome.
             matchFsm.ChangeState(MatchState.TurnEnded, MatchImpulse.ShotResultEvent);
-            Observer.FireEvent(new TurnEndedEvent());
+            Pool.Observer.FireEvent(new TurnEndedEvent());
         }
 
         private void CheckRevertOfPhx(ShotResultData shotResult)
@@ -227,8 +230,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 return;
             }
 
-            var ourPSt = Model.Match.GetPhysicsState();
-            var clientPSt = Model.Physics.GetCurrentPhysicsState();
+            var ourPSt = Pool.Model.Match.GetPhysicsState();
+            var clientPSt = Pool.Model.Physics.GetCurrentPhysicsState();
 
             if (ourPSt != clientPSt)
             {
@@ -243,7 +246,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 if (shotResult.Status == ShotResultStatus.OutOfTime)
                     detail = "out-of-time";
 
-                PoolAnalytics.LogGameAction("phx-revert", "match", null, null, Service.Platform.Context.RoomManager.CurrentTurnId, 0L, Model.Match.MatchID, detail, null, (byte)Model.Match.GetStage().ID);
+                PoolAnalytics.LogGameAction("phx-revert", "match", null, null, Pool.Service.Platform.Context.RoomManager.CurrentTurnId, 0L, Pool.Model.Match.MatchID, detail, null, (byte)Pool.Model.Match.GetStage().ID);
 
                 Logger.WriteDebug("ShotResultEventProcessor.CheckRevertOfPhx", "Pool.Model.Match physics state: " + ourPSt);
                 Logger.WriteDebug("ShotResultEventProcessor.CheckRevertOfPhx", "Pool.Model.Physics physics state: " + clientPSt);
@@ -254,8 +257,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
         private void GenerateSoundEffects(ShotResultData shotResult)
         {
-            var pl = Model.Match.GetPlayerByID(shotResult.PlayerID);
-            if (pl.UserID == Model.Match.GetOwner().UserID)
+            var pl = Pool.Model.Match.GetPlayerByID(shotResult.PlayerID);
+            if (pl.UserID == Pool.Model.Match.GetOwner().UserID)
             {
                 var switchedSoundPlayed = false;
                 var playedUsersBall = false;
@@ -264,8 +267,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 {
                     foreach (var pocketedBall in shotResult.PocketedBalls)
                     {
-                        switchedSoundPlayed = switchedSoundPlayed || Model.Match.GetBallOwner(pocketedBall.ID, pl) != Model.Match.GetOwner();
-                        playedUsersBall = playedUsersBall || Model.Match.GetBallOwner(pocketedBall.ID, pl) == (UserBase)Model.Match.GetOwner();
+                        switchedSoundPlayed = switchedSoundPlayed || Pool.Model.Match.GetBallOwner(pocketedBall.ID, pl) != Pool.Model.Match.GetOwner();
+                        playedUsersBall = playedUsersBall || Pool.Model.Match.GetBallOwner(pocketedBall.ID, pl) == Pool.Model.Match.GetOwner();
                     }
                 }
 
@@ -289,27 +292,27 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
                     if (realSoundLevel == 1)
                     {
-                        actionQueue.Enqueue(() => Sfx.PlaySoundOnCam(SfxType.MatchEnvironment.ApplauseNormal, 1f));
+                        actionQueue.Enqueue(() => Pool.Sfx.PlaySoundOnCam(SfxType.MatchEnvironment.ApplauseNormal, 1f));
                     }
 
                     if (realSoundLevel == 2)
                     {
-                        actionQueue.Enqueue(() => Sfx.PlaySoundOnCam(SfxType.MatchEnvironment.ApplauseMassive, 1f));
+                        actionQueue.Enqueue(() => Pool.Sfx.PlaySoundOnCam(SfxType.MatchEnvironment.ApplauseMassive, 1f));
                     }
                 }
 
                 // The wrong-ball sound plays only in 8-ball, and only when the shooter pocketed
                 // another player's ball and none of their own.
-                if (switchedSoundPlayed && !playedUsersBall && Model.Match.GetStage().Settings.GameType == GameType.Type8Ball)
+                if (switchedSoundPlayed && !playedUsersBall && Pool.Model.Match.GetStage().Settings.GameType == GameType.Type8Ball)
                 {
-                    actionQueue.Enqueue(() => Sfx.PlaySoundOnCam(SfxType.MatchEnvironment.IncorrectBallPocketed, 1f));
+                    actionQueue.Enqueue(() => Pool.Sfx.PlaySoundOnCam(SfxType.MatchEnvironment.IncorrectBallPocketed, 1f));
                 }
             }
         }
 
         private bool IsDevicePlayer(long userId)
         {
-            return Model.Owner.UserID == userId || AIPlayer.IsAI(userId);
+            return Pool.Model.Owner.UserID == userId || Drarorel.Multiplayer.Users.AIPlayer.IsAI(userId);
         }
 
         /// <summary>

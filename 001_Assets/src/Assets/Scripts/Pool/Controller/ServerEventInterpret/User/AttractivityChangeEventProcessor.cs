@@ -16,8 +16,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.User
         /// </summary>
         public override void ProcessEvent(AttractivityChangedServerEvent e)
         {
-            Owner.Attractivity = e.Data.Attractivity;
-            PoolObserver.FireEvent(new AttractivityChangedEvent(Owner.Attractivity));
+            Pool.Model.Owner.Attractivity = e.Data.Attractivity;
+            Pool.Observer.FireEvent(new AttractivityChangedEvent(Pool.Model.Owner.Attractivity));
         }
     }
 }

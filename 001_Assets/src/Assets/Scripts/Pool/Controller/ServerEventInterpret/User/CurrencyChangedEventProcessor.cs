@@ -34,10 +34,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.User
         {
             // Resources change for every reason, and only free coins also fire the collected-coins
             // event.
-            Controller.Resources.ChangeResources(e.Type, e.Delta, e.Reason);
+            Pool.Controller.Resources.ChangeResources(e.Type, e.Delta, e.Reason);
 			if(e.Reason == PoolResourceController.Reason.FreeCoin)
 			{
-				PoolObserver.FireEvent(new CoinsCollectedEvent(e.Delta));
+				Pool.Observer.FireEvent(new CoinsCollectedEvent(e.Delta));
 			}
 		}
     }

@@ -14,8 +14,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.User
         public override void ProcessEvent(FreeCoinStateServerEvent e)
         {
             // Each server update replaces the stored state with a new timestamped copy.
-            Model.FreeCoinsState = new TimeStampedFreeCoinsState(e.Data);
-            PoolObserver.FireEvent(new FreeCoinsStateUpdateEvent(Model.FreeCoinsState));
+            Pool.Model.FreeCoinsState = new TimeStampedFreeCoinsState(e.Data);
+            Pool.Observer.FireEvent(new FreeCoinsStateUpdateEvent(Pool.Model.FreeCoinsState));
         }
     }
 }

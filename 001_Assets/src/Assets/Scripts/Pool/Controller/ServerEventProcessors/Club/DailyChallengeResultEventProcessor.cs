@@ -35,13 +35,13 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
                 var nextStart = e.Challenge.NextStart;
                 // An unfinished challenge shows only when its next start matches the model's
                 // stored one; otherwise the result is dropped.
-                if (nextStart.ToBinary() != Model.DailyChallenge.NextStart.ToBinary())
+                if (nextStart.ToBinary() != Pool.Model.DailyChallenge.NextStart.ToBinary())
                     return;
             }
 
             clubFsm.ChangeState(ClubMenuState.Challenge);
             
-            Observer.FireEvent(new DailyChallengeResultEvent(e.CompletedTasks, e.Challenge));
+            Pool.Observer.FireEvent(new DailyChallengeResultEvent(e.CompletedTasks, e.Challenge));
         }
     }
 }

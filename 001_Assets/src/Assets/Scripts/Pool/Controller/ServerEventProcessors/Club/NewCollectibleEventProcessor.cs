@@ -14,8 +14,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
 
         public override void ProcessEvent(NewCollectibleCtrlEvent e)
         {
-            var collectible = Defs.Collectibles.GetItemById(e.CollectibleId);
-            Model.Inv.AddCollectible(collectible);
+            var collectible = Pool.Defs.Collectibles.GetItemById(e.CollectibleId);
+            Pool.Model.Inv.AddCollectible(collectible);
         }
     }
 }

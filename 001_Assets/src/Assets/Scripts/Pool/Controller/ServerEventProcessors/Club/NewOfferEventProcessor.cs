@@ -37,9 +37,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
 
             // Display is confirmed to the server before the screen changes, so an offer that fails
             // validation is never confirmed.
-            Service.Platform.GameMsgProvider.ConfirmOfferDisplay(e.Data.OfferScreenID);
+            Pool.Service.Platform.GameMsgProvider.ConfirmOfferDisplay(e.Data.OfferScreenID);
             clubFsm.ChangeState(ClubMenuState.Offer);
-            Observer.FireEvent(new NewOfferEvent(e.Data));
+            Pool.Observer.FireEvent(new NewOfferEvent(e.Data));
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
                 if (productId == null)
                     return false;
 
-                var product = Defs.GetStoreProduct(productId);
+                var product = Pool.Defs.GetStoreProduct(productId);
                 if (product == null)
                     return false;
 
@@ -65,10 +65,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
                     return false;
                 }
 
-                StoreProduct bundlePackage = Defs.BundlePackages.GetItemById(productId);
+                StoreProduct bundlePackage = Pool.Defs.BundlePackages.GetItemById(productId);
                 if (bundlePackage != null)
                 {
-                    var bundles = Defs.BundlePackages.GetBuyableBundles(Model.Owner, Model.Inv);
+                    var bundles = Pool.Defs.BundlePackages.GetBuyableBundles(Pool.Model.Owner, Pool.Model.Inv);
                     if (bundles.Find(b => b.ProductId == bundlePackage.ProductId) == null)
                         return false;
                 }
@@ -76,7 +76,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
                 bool isUnique = product.PayableProduct.Profile.GetBoolean("unique", false);
                 // The purchase amount is cast to short to look up the system product, so amounts
                 // above 32767 wrap.
-                StoreProduct cashPackage = Model.Inv.GetSystemProduct((short)product.PayableProduct.Purchase.Amount);
+                var cashPackage = Pool.Model.Inv.GetSystemProduct((short)product.PayableProduct.Purchase.Amount);
                 if (cashPackage != null)
                 {
                     if (isUnique)
@@ -96,9 +96,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
             switch (buttonAction)
             {
                 case OfferScreenButtonActionTypes.Purchase:
-                    return !Defs.BundlePackages.IsEmpty()
-                        && !Defs.CoinsPackages.IsEmpty()
-                        && !Defs.CashPackages.IsEmpty();
+                    return !Pool.Defs.BundlePackages.IsEmpty()
+                        && !Pool.Defs.CoinsPackages.IsEmpty()
+                        && !Pool.Defs.CashPackages.IsEmpty();
                 default:
                     return true;
             }

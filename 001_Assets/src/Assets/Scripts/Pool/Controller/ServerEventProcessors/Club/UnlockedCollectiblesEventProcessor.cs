@@ -36,7 +36,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
 		public override void ProcessEvent(UnlockedCollectiblesCtrlEvent e)
 		{
 			fsm.ChangeState(ClubMenuState.UnlockedCollectibles);
-			Observer.FireEvent(new UnlockedCollectiblesEvent(e.NewCollectibles));
+			Pool.Observer.FireEvent(new UnlockedCollectiblesEvent(e.NewCollectibles));
 		}
 	}
 }

@@ -37,7 +37,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Club
 		public override void ProcessEvent(UnlockedCuesCtrlEvent e)
 		{
 			fsm.ChangeState(ClubMenuState.UnlockedCues);
-			Observer.FireEvent(new UnlockedCuesEvent(e.NewCues));
+			Pool.Observer.FireEvent(new UnlockedCuesEvent(e.NewCues));
 		}
 	}
 }

@@ -27,7 +27,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
             postponeCondition = @event =>
             {
                 return clubFsm.IsAtomicStateActive()
-                    || !Controller.Friends.CanReceiveInvites;
+                    || !Pool.Controller.Friends.CanReceiveInvites;
             };
         }
         public override void ProcessEvent(InviteCanceledServerEvent e)

@@ -25,7 +25,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
             postponeCondition = @event =>
             {
                 return clubFsm.IsAtomicStateActive()
-                    || !Controller.Friends.CanReceiveInvites;
+                    || !Pool.Controller.Friends.CanReceiveInvites;
             };
         }
 

@@ -28,7 +28,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
 
             if (e.Type == FriendInviteMessageType.StartMatch)
             {
-                fsm.SwitchState(new PreMatchStateCtrl(Defs.Stages.GetItemById(e.Args.StageID), PreMatchOpponentType.Friends));
+                fsm.SwitchState(new PreMatchStateCtrl(Pool.Defs.Stages.GetItemById(e.Args.StageID), PreMatchOpponentType.Friends));
             }
         }
     }

@@ -23,13 +23,13 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
         {
             if (e.Type == FriendInviteMessageType.StartMatch)
             {
-                Controller.EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(
-                    Defs.Stages.GetItemById(e.Args.StageID),
+                Pool.Controller.EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(
+                    Pool.Defs.Stages.GetItemById(e.Args.StageID),
                     e.Args.Args
                 ));
             }
 
-            Observer.FireEvent(new InviteStatusChangedEvent(e.Type, e.Args.Args.GetOpponent()));
+            Pool.Observer.FireEvent(new InviteStatusChangedEvent(e.Type, e.Args.Args.GetOpponent()));
         }
     }
 }

@@ -35,8 +35,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends
             {
                 if (preMatchFsm.State == PreMatchState.LobbyPvPEntered || preMatchFsm.State == PreMatchState.LobbyPvPEnteredCanExit)
                 {
-                    Service.Platform.GameMsgProvider.LeaveLobby();
-                    Controller.EventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
+                    Pool.Service.Platform.GameMsgProvider.LeaveLobby();
+                    Pool.Controller.EventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
                 }
             }
         }

@@ -163,8 +163,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.LoadingApp
             {
                 Pool.Observer.FireEvent(new AppInitedEvent());
 
-                string version = Singleton<ClientVersionInfo>.Instance.Version;
-                PoolAnalytics.LogGameAction("user-ready", "system", "app-start", value3: (long)Time.time, info: version);
+                string version = Drarorel.ClientSDK.Core.Singleton<ClientVersionInfo>.Instance.Version;
+                PoolAnalytics.LogGameActionExt("user-ready", "system", "app-start", value3: (long)Time.time, string1: version);
                 ChangeState();
                 // Set after ChangeState, so an exception there leaves the flag false and a later
                 // completion may retry.
@@ -178,9 +178,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.LoadingApp
         /// </summary>
         private void OnInitFailed()
         {
-            // The counter only grows inside this branch, so while it is 3 or less it never changes
-            // here.
-            if (restartCounter > 3)
+            // The first three failures restart the app on their own; after that the player is
+            // asked and restarts with Retry.
+            if (restartCounter < 3)
             {
                 restartCounter++;
                 Pool.Controller.EventRouter.DispatchEvent(new Assets.Scripts.Pool.Events.Application.RestartAppRequestCtrlEvent());

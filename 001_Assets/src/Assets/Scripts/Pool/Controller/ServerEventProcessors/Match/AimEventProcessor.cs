@@ -24,7 +24,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         /// </summary>
         protected override void ProcessRoomEvent(AimServerEvent e)
         {
-            if (Model.IsShotAnimPlaying)
+            if (Pool.Model.IsShotAnimPlaying)
                 return;
 
             if (syncController.IsSyncInProgress)
@@ -36,11 +36,11 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // A zero direction vector (0,0) means the opponent stopped aiming.
             if (e.Data.Direction.X == 0 && e.Data.Direction.Y == 0)
             {
-                Observer.FireEvent(new AimStoppedEvent());
+                Pool.Observer.FireEvent(new AimStoppedEvent());
             }
             else
             {
-                Observer.FireEvent(new RoomAimChangedEvent(e.Data.Direction, e.Data.Spin));
+                Pool.Observer.FireEvent(new RoomAimChangedEvent(e.Data.Direction, e.Data.Spin));
             }
         }
     }

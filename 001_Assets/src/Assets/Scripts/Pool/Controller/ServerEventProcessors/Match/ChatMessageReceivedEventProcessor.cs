@@ -22,7 +22,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             ChatMessage chatMessage = null;
             if (e.Data.CustomText != null)
             {
-                bool hasFriendOrInvitedStatus = Model.Match != null && Model.Owner.IsFriendWith(Model.Match.GetOpponent().UserID);
+                bool hasFriendOrInvitedStatus = Pool.Model.Match != null && Pool.Model.Owner.IsFriendWith(Pool.Model.Match.GetOpponent().UserID);
                 if(hasFriendOrInvitedStatus)
                 {
                     chatMessage = new ChatMessage(e.Data.CustomText);
@@ -30,12 +30,12 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             }
             else
             {
-                chatMessage = Model.Inv.GetMessageById(e.Data.MessageID);
+                chatMessage = Pool.Model.Inv.GetMessageById(e.Data.MessageID);
             }
 
             if (chatMessage != null)
             {
-                Observer.FireEvent(new ChatMessageEvent(chatMessage, false));
+                Pool.Observer.FireEvent(new ChatMessageEvent(chatMessage, false));
             }
         }
     }

@@ -15,6 +15,7 @@ using Drarorel.DPPE.ai;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 {
+    using MatchState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState.MatchState;
     /// <summary>
     /// Finishes a match: records player results, queues the XP notification, moves the state
     /// machine, and may ask for an app rating.
@@ -35,7 +36,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             postponeCondition =
                 @event =>
                 !syncController.IsSyncInProgress &&
-                    (this.matchFsm.State == MatchState.PlayerTurn || this.matchFsm.State == MatchState.PlayerShotStarted || (this.matchFsm.State == MatchState.PlayerShot && Model.IsShotAnimPlaying));
+                    (this.matchFsm.State == MatchState.PlayerTurn || this.matchFsm.State == MatchState.PlayerShotStarted || (this.matchFsm.State == MatchState.PlayerShot && Pool.Model.IsShotAnimPlaying));
         }
 
         protected override void ProcessRoomEvent(MatchEndServerEvent e)
@@ -44,7 +45,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // A LeftEarly or NoAction status from any player stops playback at once.
             if (IsMatchInterupted(matchEnd))
             {
-                Observer.FireEvent(new StopPlaybackEvent());
+                Pool.Observer.FireEvent(new StopPlaybackEvent());
             }
             // Statuses must be set before the XP and rating checks, which read Winner and the
             // owner's result.
@@ -64,7 +65,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 var player = matchEnd.Players[i];
                 if (player.Status == MatchPlayerStatus.Winner)
                 {
-                    Model.Match.Winner = player;
+                    Pool.Model.Match.Winner = player;
                 }
 
                 SetPlayerStatus(player);
@@ -77,15 +78,15 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         /// </summary>
         private void SetPlayerStatus(MatchPlayer player)
         {
-            if (player.UserID == Model.Owner.UserID)
+            if (player.UserID == Pool.Model.Owner.UserID)
             {
-                Model.Match.GetOwner().Status = player.Status;
-                Model.Match.GetOwner().Stars = player.Stars;
-                Model.Match.GetOwner().Score = player.Score;
+                Pool.Model.Match.GetOwner().Status = player.Status;
+                Pool.Model.Match.GetOwner().Stars = player.Stars;
+                Pool.Model.Match.GetOwner().Score = player.Score;
             }
-            else if (player.UserID == Model.Opponent.UserID)
+            else if (player.UserID == Pool.Model.Opponent.UserID)
             {
-                Model.Match.GetOpponent().Status = player.Status;
+                Pool.Model.Match.GetOpponent().Status = player.Status;
             }
         }
 
@@ -96,10 +97,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         /// </summary>
         private void CheckXp(MatchEnd matchEnd)
         {
-            if (Model.Match.Winner != null && Model.Match.Winner.UserID == Model.Owner.UserID && Model.Match.Winner.FrameWonScore != null)
+            if (Pool.Model.Match.Winner != null && Pool.Model.Match.Winner.UserID == Pool.Model.Owner.UserID && Pool.Model.Match.Winner.FrameWonScore != null)
             {
-                SkillShotScore winnerScore = Model.Match.Winner.FrameWonScore;
-                SkillShot skillShot = Defs.SkillShots.GetItemById(winnerScore.SkillShotID);
+                SkillShotScore winnerScore = Pool.Model.Match.Winner.FrameWonScore;
+                SkillShot skillShot = Pool.Defs.SkillShots.GetItemById(winnerScore.SkillShotID);
                 if (skillShot != null)
                 {
                     // The "from" value is the total score minus this frame's gain, e.g. 1200 - 80
@@ -107,9 +108,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                     var notificationData = new MatchXPNotificationData()
                     {
                         Text = skillShot.Name,
-                        StarsPosition = Model.Match.GetStage().GetStarXpLevels(),
-                        FromBoosted = Assets.Scripts.Utils.MatchExt.GetOwner(Model.Match).Score - winnerScore.Score - winnerScore.Boost,
-                        FromBase = Assets.Scripts.Utils.MatchExt.GetOwner(Model.Match).ScoreBase,
+                        StarsPosition = Pool.Model.Match.GetStage().GetStarXpLevels(),
+                        FromBoosted = Assets.Scripts.Utils.MatchExt.GetOwner(Pool.Model.Match).Score - winnerScore.Score - winnerScore.Boost,
+                        FromBase = Assets.Scripts.Utils.MatchExt.GetOwner(Pool.Model.Match).ScoreBase,
 
                         DeltaBase = winnerScore.Score,
                         DeltaBoosted = winnerScore.Score + winnerScore.Boost
@@ -122,7 +123,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         private void UpdateMatchState()
         {
             matchFsm.ChangeState(MatchState.MatchEnd, MatchImpulse.MatchEnd);
-            Observer.FireEvent(new MatchEndEvent());
+            Pool.Observer.FireEvent(new MatchEndEvent());
         }
 
 
@@ -151,40 +152,40 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         /// </summary>
         private void CheckRateApp()
         {
-            if (Model.Match.IsOwnerWinner() && CanShowRatePopUp())
+            if (Pool.Model.Match.IsOwnerWinner() && CanShowRatePopUp())
             {
-                if (Model.Owner.AlreadySeenRateAppPopUp)
+                if (Pool.Model.Owner.AlreadySeenRateAppPopUp)
                 {
-                    DispatchEvent(new Events.Club.ShowRateMyAppCtrlEvent());
+                    Pool.Controller.EventRouter.DispatchEvent(new Events.Club.ShowRateMyAppCtrlEvent());
                 }
                 else
                 {
-                    DispatchEvent(new Events.Club.ShowLikeMyAppCtrlEvent());
+                    Pool.Controller.EventRouter.DispatchEvent(new Events.Club.ShowLikeMyAppCtrlEvent());
                 }
 
                 // Records the match count so the next prompt waits at least 10 more matches.
-                Model.Owner.RateAppShownAtMatchCount = Model.Owner.Stats.MatchesPlayed;
+                Pool.Model.Owner.RateAppShownAtMatchCount = Pool.Model.Owner.Stats.MatchesPlayed;
             }
         }
 
         private bool CanShowRatePopUp()
         {
             return ShownPopUpMoreOrEqualMatchesAgo(10)
-                && Model.Owner.WantsToRateApp;
+                && Pool.Model.Owner.WantsToRateApp;
         }
 
         private bool ShownPopUpMoreOrEqualMatchesAgo(int value)
         {
             // For example, 25 played and last shown at 15 gives 10, which is enough.
-            return Model.Owner.Stats.MatchesPlayed - Model.Owner.RateAppShownAtMatchCount >= value;
+            return Pool.Model.Owner.Stats.MatchesPlayed - Pool.Model.Owner.RateAppShownAtMatchCount >= value;
         }
 
         private void ResetAIPlayer()
         {
-            if (this.AIPlayer != null)
+            if (Pool.Controller.AIPlayer != null)
             {
-                this.AIPlayer.Destroy();
-                this.AIPlayer = null;
+                Pool.Controller.AIPlayer.Destroy();
+                Pool.Controller.AIPlayer = null;
             }
         }
     }

@@ -17,6 +17,7 @@ using Assets.Scripts.Pool.Events.Application;
 
 namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 {
+    using MatchState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState.MatchState;
     /// <summary>
     /// Runs once: ends the match as a disconnect before the app restarts.
     /// </summary>
@@ -32,17 +33,17 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         public override void ProcessEvent(RestartAppRequestCtrlEvent e)
         {
             base.ProcessEvent(e);
-            Observer.FireEvent(new StopPlaybackEvent());
+            Pool.Observer.FireEvent(new StopPlaybackEvent());
             // The owner is marked NoAction with a score of 0, and the opponent's status is reset
             // to its default.
-            Model.Match.GetOwner().Status = MatchPlayerStatus.NoAction;
-            Model.Match.GetOpponent().Status = default(MatchPlayerStatus);
-            Model.Match.GetOwner().Score = 0;
+            Pool.Model.Match.GetOwner().Status = MatchPlayerStatus.NoAction;
+            Pool.Model.Match.GetOpponent().Status = default(MatchPlayerStatus);
+            Pool.Model.Match.GetOwner().Score = 0;
             fsm.ChangeState(MatchState.MatchEnd, MatchImpulse.Disconnect);
-            DispatchEvent(new Events.Match.UserDisconnectedServerEvent(Service.Platform.Context.RoomManager.CurrentRoomId, DateTime.Now, null));
+            Pool.Controller.EventRouter.DispatchEvent(new Events.Match.UserDisconnectedServerEvent(Pool.Service.Platform.Context.RoomManager.CurrentRoomId, DateTime.Now, null));
             // The request is dispatched again after the state changes, so it reaches processors
             // past this one-time handler.
-            DispatchEvent(new RestartAppRequestCtrlEvent());
+            Pool.Controller.EventRouter.DispatchEvent(new RestartAppRequestCtrlEvent());
         }
     }
 }

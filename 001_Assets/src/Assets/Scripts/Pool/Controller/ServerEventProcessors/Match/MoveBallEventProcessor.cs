@@ -17,10 +17,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 
         protected override void ProcessRoomEvent(MoveBallServerEvent e)
         {
-            Model.Physics.PlaceCueBall(e.Data.Position);
+            Pool.Model.Physics.PlaceCueBall(e.Data.Position);
             // Ball 0 is the cue ball; the model copy has to match the physics placement.
-            this.Model.Match.Balls[0].Set(e.Data.Position.X, e.Data.Position.Y);
-            this.Observer.FireEvent(new RoomMoveBallEvent(e.Data.Position.X, e.Data.Position.Y));
+            Pool.Model.Match.Balls[0].Set(e.Data.Position.X, e.Data.Position.Y);
+            Pool.Observer.FireEvent(new RoomMoveBallEvent(e.Data.Position.X, e.Data.Position.Y));
         }
     }
 }

@@ -18,9 +18,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 
         public override void ProcessEvent(MoveBallRequestCtrlEvent e)
         {
-            Model.Physics.PlaceCueBall(e.NewPosition);
-            this.Model.Match.Balls[0].Set(e.NewPosition.X, e.NewPosition.Y);
-            this.Observer.FireEvent(new BallPositionsForcedEvent());
+            Pool.Model.Physics.PlaceCueBall(e.NewPosition);
+            Pool.Model.Match.Balls[0].Set(e.NewPosition.X, e.NewPosition.Y);
+            Pool.Observer.FireEvent(new BallPositionsForcedEvent());
         }
     }
     internal class MoveBallRequestEventProcessor : BaseMoveBallRequestEventProcessor
@@ -31,7 +31,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 @event =>
                 {
                     // Held back while a shot animation plays, so the ball is never moved mid-shot.
-                    return this.Model.IsShotAnimPlaying; 
+                    return Pool.Model.IsShotAnimPlaying; 
                 };
         }
 
@@ -42,11 +42,11 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // move.
             if (e.Temporary)
             {
-                Service.Platform.Context.RoomManager.SendMovingBall(e.NewPosition);
+                Pool.Service.Platform.Context.RoomManager.SendMovingBall(e.NewPosition);
             }
             else
             {
-                Service.Platform.Context.RoomManager.SendMoveBall(e.NewPosition);
+                Pool.Service.Platform.Context.RoomManager.SendMoveBall(e.NewPosition);
             }
         }
     }

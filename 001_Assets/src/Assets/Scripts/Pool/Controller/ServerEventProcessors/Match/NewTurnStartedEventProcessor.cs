@@ -12,32 +12,32 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             postponeCondition =
                 @event =>
                 {
-                    return this.Model.IsShotAnimPlaying;
+                    return Pool.Model.IsShotAnimPlaying;
                 };
         }
 
         public override void ProcessEvent(NewTurnStartedCtrlEvent e)
         {
             // With no shots yet, logs the delay from entering the match lobby to the first turn.
-            if (Model.Match.ShotCount == 0)
+            if (Pool.Model.Match.ShotCount == 0)
             {
-                PoolAnalytics.LogGameAction("delay-start-ok", "match", Model.MatchAnaliticsData.GetMatchTypeSt2(), null, (long)((DateTime.Now - Model.MatchAnaliticsData.EnterMatchLobby).TotalMilliseconds), 0, Model.Match.MatchID, null, null, (byte)Model.Match.GetStage().ID);
+                PoolAnalytics.LogGameAction("delay-start-ok", "match", Pool.Model.MatchAnaliticsData.GetMatchTypeSt2(), null, (long)((DateTime.Now - Pool.Model.MatchAnaliticsData.EnterMatchLobby).TotalMilliseconds), 0, Pool.Model.Match.MatchID, null, null, (byte)Pool.Model.Match.GetStage().ID);
             }
             else
             {
                 // Each phase is timed from ShotStart, except animation, which is timed from
                 // PhxComputed; all values are in milliseconds.
                 CustomTable value = new CustomTable();
-                value.Add("physics", (long)(Model.MatchAnaliticsData.PhxComputed - Model.MatchAnaliticsData.ShotStart).TotalMilliseconds);
-                value.Add("animation", (long)(Model.MatchAnaliticsData.PlaybackFinished - Model.MatchAnaliticsData.PhxComputed).TotalMilliseconds);
-                value.Add("shot", (long)(Model.MatchAnaliticsData.ShotResultCame - Model.MatchAnaliticsData.ShotStart).TotalMilliseconds);
-                value.Add("turnConfirm", (long)(Model.MatchAnaliticsData.TurnStartConfirmed - Model.MatchAnaliticsData.ShotStart).TotalMilliseconds);
-                PoolAnalytics.LogGameAction("delay-turn", "match", Model.MatchAnaliticsData.GetMatchTypeSt2(), string.Empty, (long)(DateTime.Now - Model.MatchAnaliticsData.PhxComputed).TotalMilliseconds, (long)(DateTime.Now - Model.MatchAnaliticsData.PlaybackFinished).TotalMilliseconds, Model.Match.MatchID, Model.Match.IsOwnerTurn() == false ? "opponent" : "owner", value, (byte)Model.Match.GetStage().ID);
+                value.Add("physics", (long)(Pool.Model.MatchAnaliticsData.PhxComputed - Pool.Model.MatchAnaliticsData.ShotStart).TotalMilliseconds);
+                value.Add("animation", (long)(Pool.Model.MatchAnaliticsData.PlaybackFinished - Pool.Model.MatchAnaliticsData.PhxComputed).TotalMilliseconds);
+                value.Add("shot", (long)(Pool.Model.MatchAnaliticsData.ShotResultCame - Pool.Model.MatchAnaliticsData.ShotStart).TotalMilliseconds);
+                value.Add("turnConfirm", (long)(Pool.Model.MatchAnaliticsData.TurnStartConfirmed - Pool.Model.MatchAnaliticsData.ShotStart).TotalMilliseconds);
+                PoolAnalytics.LogGameAction("delay-turn", "match", Pool.Model.MatchAnaliticsData.GetMatchTypeSt2(), string.Empty, (long)(DateTime.Now - Pool.Model.MatchAnaliticsData.PhxComputed).TotalMilliseconds, (long)(DateTime.Now - Pool.Model.MatchAnaliticsData.PlaybackFinished).TotalMilliseconds, Pool.Model.Match.MatchID, Pool.Model.Match.IsOwnerTurn() == false ? "opponent" : "owner", value, (byte)Pool.Model.Match.GetStage().ID);
             }
             // Ball positions are forced before the new turn starts so the turn begins from the
             // synced layout.
-            Observer.FireEvent(new BallPositionsForcedEvent());
-            this.Model.TurnModel.StartNewTurn();
+            Pool.Observer.FireEvent(new BallPositionsForcedEvent());
+            Pool.Model.TurnModel.StartNewTurn();
         }
     }
 }

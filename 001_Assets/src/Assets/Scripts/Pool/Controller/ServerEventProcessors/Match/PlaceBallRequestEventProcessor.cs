@@ -35,18 +35,18 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 			UnityEngine.Debug.Log("PlaceBallRequestEventProcessor ProcessEvent");
             // On the owner's turn the player places the ball by hand; for an AI turn the position
             // is computed and sent as a final move.
-            if(Model.Match.IsOwnerTurn())
+            if(Pool.Model.Match.IsOwnerTurn())
             {
-                Observer.FireEvent(new PlaceCueBallEvent());
+                Pool.Observer.FireEvent(new PlaceCueBallEvent());
             }
-            else if (Drarorel.Multiplayer.Users.AIPlayer.IsAI(Model.Match.GetUserOnTurn().UserID))
+            else if (Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetUserOnTurn().UserID))
             {
-                var validBallTypes = BallUtil.GetBallsByType(Model.Match.GetUserOnTurn().BallType);
+                var validBallTypes = BallUtil.GetBallsByType(Pool.Model.Match.GetUserOnTurn().BallType);
                 // The AI places the ball with target ball 0 and the default game phase.
                 var targetBallId = 0;
-                var decentPosition = this.AIPlayer.GetDecentCueBallPosition(validBallTypes, targetBallId, null, GamePhase.Default);
+                var decentPosition = Pool.Controller.AIPlayer.GetDecentCueBallPosition(validBallTypes, targetBallId, null, GamePhase.Default);
 
-                DispatchEvent(new MoveBallRequestCtrlEvent(decentPosition, false));
+                Pool.Controller.EventRouter.DispatchEvent(new MoveBallRequestCtrlEvent(decentPosition, false));
             }
         }
     }

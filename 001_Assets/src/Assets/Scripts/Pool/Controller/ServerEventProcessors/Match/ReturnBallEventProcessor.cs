@@ -17,8 +17,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         /// </summary>
         public override void ProcessEvent(ReturnBallServerEvent e)
         {
-            Model.Match.Balls[e.Data.ID] = e.Data;
-            this.Model.Physics.ReInit(this.Model.Match.Balls);
+            Pool.Model.Match.Balls[e.Data.ID] = e.Data;
+            Pool.Model.Physics.ReInit(Pool.Model.Match.Balls);
         }
     }
 }

@@ -19,9 +19,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 
             // The message is fired locally before the send, so the sender sees it without waiting
             // for a server echo.
-            Observer.FireEvent(new ChatMessageEvent(e.Message, true));
+            Pool.Observer.FireEvent(new ChatMessageEvent(e.Message, true));
 
-            Service.Platform.Context.RoomManager.SendChatMessage(e.Message);
+            Pool.Service.Platform.Context.RoomManager.SendChatMessage(e.Message);
         }
     }
 }

@@ -40,10 +40,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 
         private void ProcessShotStart(ShotStartData ssd)
         {
-            Model.MatchAnaliticsData.ShotStart = DateTime.Now;
-            Service.Platform.Context.RoomManager.SendShotStart(ssd);
+            Pool.Model.MatchAnaliticsData.ShotStart = DateTime.Now;
+            Pool.Service.Platform.Context.RoomManager.SendShotStart(ssd);
 
-            if (Model.Match.GetUserOnTurn().UserID == Model.Owner.UserID)
+            if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID)
             {
                 fsm.ChangeState(MatchState.PlayerShotStarted, MatchImpulse.ShotSend);
             }
@@ -52,7 +52,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 fsm.ChangeState(MatchState.OpponentShotStarted, MatchImpulse.ShotSend);
             }
 
-            Model.TurnModel.StopTime();
+            Pool.Model.TurnModel.StopTime();
         }
 
         private void ComputeShot(ShotStartData ssd, Action<ShotData> onComputationFinished)
@@ -60,7 +60,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // Physics runs off the main thread; the callback is queued back to the main thread
             // because it touches the model, the fsm and the network.
             WorkerFactory.Enqueue("shoot", new Action<ShotStartData>((data) => {
-                var psd = Model.Physics.Shoot(data);
+                var psd = Pool.Model.Physics.Shoot(data);
                 ApplicationFrameworkCore.DispatcherX.MainThreadEnqueue(() =>
                 {
                     onComputationFinished(psd);
@@ -70,17 +70,17 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
 			
         private void ProcessShot(ShotData psd)
         {
-            Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
+            Pool.Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
 
             // If the turn or state changed while physics was computing, the result is stale and is
             // dropped without sending anything.
-            if (Model.Match.GetUserOnTurn().UserID == Model.Owner.UserID && fsm.State != MatchState.PlayerShotStarted)
+            if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID && fsm.State != MatchState.PlayerShotStarted)
             {
                 // ai is answering stopturn request
                 return;
             }
 
-            if (AIPlayer.IsAI(Model.Match.GetUserOnTurn().UserID) && fsm.State != MatchState.OpponentShotStarted )
+            if (Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetUserOnTurn().UserID) && fsm.State != MatchState.OpponentShotStarted )
             {
                 // owner is sending shot with a delay and an ai has also shot somehow
                 return;
@@ -108,18 +108,18 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 EventData = psd.eventData,
                 FinalPositions = finalPositions,
                 AnimationFrameCount = maxFrames,
-                DeviceFrameRate = Model.Physics.FramesPerSecond
+                DeviceFrameRate = Pool.Model.Physics.FramesPerSecond
             };
 
-            Service.Platform.Context.RoomManager.SendShot(data);
+            Pool.Service.Platform.Context.RoomManager.SendShot(data);
 
             // During a sync the shot is sent but not played back.
             if (!syncController.IsSyncInProgress)
             {
-				Observer.FireEvent(new PlayShotEvent(psd));
+				Pool.Observer.FireEvent(new PlayShotEvent(psd));
             }
 
-            if (Model.Match.GetUserOnTurn().UserID == Model.Owner.UserID)
+            if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID)
             {
                 fsm.ChangeState(MatchState.PlayerShot, MatchImpulse.PhxComputed);
             }

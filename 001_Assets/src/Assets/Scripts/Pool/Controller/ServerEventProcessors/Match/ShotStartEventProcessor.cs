@@ -34,26 +34,26 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 return;
             }
 
-            Model.TurnModel.StopTime();
-            Observer.FireEvent(new StopPlaybackEvent());
-            Model.MatchAnaliticsData.ShotStart = DateTime.Now;
+            Pool.Model.TurnModel.StopTime();
+            Pool.Observer.FireEvent(new StopPlaybackEvent());
+            Pool.Model.MatchAnaliticsData.ShotStart = DateTime.Now;
 
             // Replays the remote shot locally only in FFA stages against a human and outside a
             // sync; against the AI this client already computes the shot itself.
-            if (Model.Match.GetStage().Type == StageType.FFA
-                && !AIPlayer.IsAI(Model.Opponent.UserID) && !matchSyncController.IsSyncInProgress)
+            if (Pool.Model.Match.GetStage().Type == StageType.FFA
+                && !Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID) && !matchSyncController.IsSyncInProgress)
             {
-                var psd = Model.Physics.Shoot(data);
+                var psd = Pool.Model.Physics.Shoot(data);
 
-                Observer.FireEvent(new RoomAimChangedEvent(data.Direction, new Drarorel.Multiplayer.Maths.Vector2i(data.SpinX, data.SpinY)));
-				Observer.FireEvent(new PlayShotEvent(psd));
+                Pool.Observer.FireEvent(new RoomAimChangedEvent(data.Direction, new Drarorel.Multiplayer.Maths.Vector2i(data.SpinX, data.SpinY)));
+				Pool.Observer.FireEvent(new PlayShotEvent(psd));
             }
 
-            Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
+            Pool.Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
 
             // The state only moves on when the opponent is the AI or actually on turn.
-            if (AIPlayer.IsAI(Model.Match.GetOpponent().UserID)
-                || Model.Match.GetUserOnTurn().UserID == Model.Match.GetOpponent().UserID)
+            if (Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetOpponent().UserID)
+                || Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Match.GetOpponent().UserID)
             {
                 matchFsm.ChangeState(MatchState.OpponentShot, MatchImpulse.ShotStartEvent);
             }

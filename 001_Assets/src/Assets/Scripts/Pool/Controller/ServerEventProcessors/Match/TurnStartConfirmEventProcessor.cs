@@ -27,10 +27,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 return;
             }
 
-            Model.MatchAnaliticsData.TurnStartConfirmed = DateTime.Now;
+            Pool.Model.MatchAnaliticsData.TurnStartConfirmed = DateTime.Now;
 
             matchFsm.ChangeState(MatchState.OpponentTurnStarted, MatchImpulse.TurnStartConfirmEvent);
-            EventRouter.DispatchEvent(new NewTurnStartedCtrlEvent());
+            Pool.Controller.EventRouter.DispatchEvent(new NewTurnStartedCtrlEvent());
             // The controller gets the server time only after the state has changed.
             matchSyncController.HandleTurnStartConfirm(e.Time);
         }

@@ -20,7 +20,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // Postponed while a shot animation plays, a sync runs or the state has moved on, so
             // the confirmation never overlaps playback.
             postponeCondition = (@event) => (
-                Model.IsShotAnimPlaying ||
+                Pool.Model.IsShotAnimPlaying ||
                 matchSyncController.IsSyncInProgress ||
                 matchFsm.State != MatchState.TurnStartInited);
             this.matchSyncController = matchSyncController;
@@ -34,20 +34,20 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
                 return;
             }
 
-            Service.Platform.Context.RoomManager.SendTurnStartConfirm(new Drarorel.Item32("tsid", e.TurnId));
-            Model.MatchAnaliticsData.TurnStartConfirmed = DateTime.Now;
+            Pool.Service.Platform.Context.RoomManager.SendTurnStartConfirm(new Drarorel.Item32("tsid", e.TurnId));
+            Pool.Model.MatchAnaliticsData.TurnStartConfirmed = DateTime.Now;
 
             //we confirm turn start if it is our turn or ai's.
-            if (Model.Match.GetUserOnTurn().UserID == Model.Match.GetOwner().UserID)
+            if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Match.GetOwner().UserID)
             {
                 matchFsm.ChangeState(MatchState.PlayerTurnStarted, MatchImpulse.TurnStartConfirmEvent);
             }
-            else if (AIPlayer.IsAI(Model.Match.GetOpponent().UserID))
+            else if (Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetOpponent().UserID))
             {
                 matchFsm.ChangeState(MatchState.OpponentTurnStarted, MatchImpulse.TurnStartConfirmEvent);
             }
 
-            EventRouter.DispatchEvent(new NewTurnStartedCtrlEvent());
+            Pool.Controller.EventRouter.DispatchEvent(new NewTurnStartedCtrlEvent());
             matchSyncController.HandleTurnStartConfirmRequest();
         }
     }

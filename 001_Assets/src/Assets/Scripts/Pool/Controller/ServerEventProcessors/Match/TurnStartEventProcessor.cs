@@ -23,15 +23,15 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
         protected override void ProcessRoomEvent(TurnStartServerEvent e)
         {
             var data = e.Data;
-            Model.TurnModel.TurnTotalTime = (long)data.ShotDuration;
+            Pool.Model.TurnModel.TurnTotalTime = (long)data.ShotDuration;
 
             // The state changes before the confirm request is dispatched, since that request only
             // proceeds in TurnStartInited.
             matchFsm.ChangeState(MatchState.TurnStartInited, MatchImpulse.TurnStartEvent);
             // Against the AI this device confirms every turn, including the AI's own.
-            if(e.Data.UserID == Model.Match.GetOwner().UserID || AIPlayer.IsAI(Model.Match.GetOpponent().UserID))
+            if(e.Data.UserID == Pool.Model.Match.GetOwner().UserID || Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Match.GetOpponent().UserID))
             {
-                EventRouter.DispatchEvent(new TurnStartConfirmRequestCtrlEvent(data.ID));
+                Pool.Controller.EventRouter.DispatchEvent(new TurnStartConfirmRequestCtrlEvent(data.ID));
             }
 
             matchSyncController.HandleTurnStart(e);

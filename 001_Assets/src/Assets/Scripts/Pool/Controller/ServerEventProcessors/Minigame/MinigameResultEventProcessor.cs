@@ -36,7 +36,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Minigame
 
 			// The slot is used directly as an index, so it must lie inside the minigame's slot
 			// list, for example 0 to 7 for eight slots.
-			Pool.Controller.EventRouter.DispatchEvent<MinigameClaimRewardCtrlEvent>(new MinigameClaimRewardCtrlEvent(minigame.Slots()[slot]));
+			Pool.Controller.EventRouter.DispatchEvent(new MinigameClaimRewardCtrlEvent(minigame.Slots()[slot]));
 		}
 	}
 }

@@ -62,7 +62,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform
         /// </summary>
         public virtual void OnCompletedTask(List<short> completedTasks, DailyChallangeUpdateCtrlEvent e)
         {
-            Pool.Controller.EventRouter.DispatchEvent<DailyChallengeResultCtrlEvent>(new DailyChallengeResultCtrlEvent(completedTasks, e.Data));
+            Pool.Controller.EventRouter.DispatchEvent(new DailyChallengeResultCtrlEvent(completedTasks, e.Data));
         }
     }
     /// <summary>

@@ -29,13 +29,13 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
         public override void ProcessEvent(SearchOpponentRequestCtrlEvent e)
         {   
             // A null invitation means a random opponent, otherwise a friend match.
-            MatchAnaliticsData.OpponentType = e.Invitation == null ? MatchAnaliticsData.PlayerType.Radom : MatchAnaliticsData.PlayerType.Friend;
-			MatchAnaliticsData.EnterMatchLobby = DateTime.Now;
+            Pool.Model.MatchAnaliticsData.OpponentType = e.Invitation == null ? MatchAnaliticsData.PlayerType.Random : MatchAnaliticsData.PlayerType.Friend;
+			Pool.Model.MatchAnaliticsData.EnterMatchLobby = DateTime.Now;
 
 			// Random searches send a null token.
 			string invitationToken = e.Invitation != null ? e.Invitation.InvitationToken : null;
 
-			GameMsgProvider.JoinLobby(e.Stage, invitationToken);
+			Pool.Service.Platform.GameMsgProvider.JoinLobby(e.Stage, invitationToken);
 		}
 	}
 
@@ -80,7 +80,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
                     // once.
                     if(stateChangeCoroutine != null)
                         SingletonMono<CoroutineManager>.Instance.KillCoroutine(stateChangeCoroutine);
-                    stateChangeCoroutine = SingletonMono<CoroutineManager>.Instance.RunCoroutine(AllowExit(Settings.LobbyExitAllowedTime));
+                    stateChangeCoroutine = SingletonMono<CoroutineManager>.Instance.RunCoroutine(AllowExit(Pool.Defs.Settings.LobbyExitAllowedTime));
                 }
                 else
 					preMatchFsm.ChangeState(PreMatchState.LobbyPvEEntered, PreMatchImpulse.SearchOpponentRequestEvent);

@@ -17,10 +17,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 			// Elapsed time runs from EnterMatchLobby, set when the search started, so a wait of
 			// 4.2 s logs 4200.
 			PoolAnalytics.LogGameAction("delay-start-cancel", "match",
-				MatchAnaliticsData.OpponentType.ToString().ToLower(), null,
-				(long)(DateTime.Now - MatchAnaliticsData.EnterMatchLobby).TotalMilliseconds, 0L, null, null, null, 0);
+				Pool.Model.MatchAnaliticsData.OpponentType.ToString().ToLower(), null,
+				(long)(DateTime.Now - Pool.Model.MatchAnaliticsData.EnterMatchLobby).TotalMilliseconds, 0L, null, null, null, 0);
 
-			GameMsgProvider.LeaveLobby();
+			Pool.Service.Platform.GameMsgProvider.LeaveLobby();
 
             // Dispatched locally without waiting for a server reply, so the pre-match state moves
             // on at once.

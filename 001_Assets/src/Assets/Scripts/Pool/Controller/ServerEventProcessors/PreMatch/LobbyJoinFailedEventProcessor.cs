@@ -1,5 +1,6 @@
 using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using Assets.Scripts.Pool.Defs;
+using Assets.Scripts.Pool.Events;
 using UnityEngine;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Pool.Events.Platform.Room;
@@ -25,7 +26,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
         public override void ProcessEvent(LobbyJoinFailedServerEvent e)
         {
             // The leave is sent first so a retry or exit starts from a state with no lobby.
-            GameMsgProvider.LeaveLobby();  //fire and forget	
+            Pool.Service.Platform.GameMsgProvider.LeaveLobby();  //fire and forget	
 			
 			// While still in a random PvP lobby the player is kept searching by rejoining the same
 			// stage.
@@ -33,7 +34,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 			{
 				// The stage passed to the constructor is reused here, so it must match the stage
 				// the player searched on.
-				GameMsgProvider.JoinLobby(stage, null, true);
+				Pool.Service.Platform.GameMsgProvider.JoinLobby(stage, null, true);
 			}
 			else
 			{
@@ -44,7 +45,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.PreMatch
 					Drarorel.SDK.UI.MessageBoxArgs.SeverityTypes.None,
 					"PopUps/DialogPopUp/OpponentLeftLobby/Header",
 					null, // messageKeySubstitutions
-					new Drarorel.SDK.UI.MessageBoxArgs.Button(Loc.ButtonOk)));
+					new Drarorel.SDK.UI.MessageBoxArgs.Button(Pool.Loc.ButtonOk)));
 				Pool.Observer.ThrowException(platformException);
 				Pool.Controller.EventRouter.DispatchEvent(new LobbyLeftCtrlEvent());
 			}

@@ -28,13 +28,13 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
             if(tutorialFsm.State == TutorialState.ShotPlayback || tutorialFsm.State == TutorialState.ShotSkip)
             {
                 // The table is set up for the second shot before its explanation state begins.
-                PoolEventRouter.DispatchEvent(new ResetTutorialStepCtrlEvent(ResetTutorialStepCtrlEvent.TutorialStep.Shot2));
+                Pool.Controller.EventRouter.DispatchEvent(new ResetTutorialStepCtrlEvent(ResetTutorialStepCtrlEvent.TutorialStep.Shot2));
                 tutorialFsm.ChangeState(TutorialState.ExplainingShot2);
             }
             else if(tutorialFsm.State == TutorialState.Shot2Playback || tutorialFsm.State == TutorialState.Shot2Skip)
             {
                 // The tutorial is marked complete before the epilog state is entered.
-                Owner.SetTutorialComplete();
+                Pool.Model.Owner.SetTutorialComplete();
                 tutorialFsm.ChangeState(TutorialState.Epilog);
             }
         }

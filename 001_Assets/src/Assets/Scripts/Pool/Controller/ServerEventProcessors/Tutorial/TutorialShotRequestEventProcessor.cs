@@ -52,7 +52,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
             // thread for Unity and event code.
             WorkerFactory.Enqueue("shoot", new Action<ShotStartData>((data)=>
             {
-                ShotData psd = Model.Physics.Shoot(data);
+                ShotData psd = Pool.Model.Physics.Shoot(data);
 
                 DispatcherX.MainThreadEnqueue(delegate
                 {
@@ -88,8 +88,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
                         workedOut = true;
                     if (e.BallId != 0 && e.BallId != 8)
                         someColouredBallPocketed = true;
-                    Model.Match.Balls[e.BallId].Pocket(0, Model.Owner.UserID);
-                    pocketedBalls.Add(Model.Match.Balls[e.BallId]);
+                    Pool.Model.Match.Balls[e.BallId].Pocket(0, Pool.Model.Owner.UserID);
+                    pocketedBalls.Add(Pool.Model.Match.Balls[e.BallId]);
                 }
                 else if (e.EventType == ShotEventType.COLLISION)
                 {
@@ -107,13 +107,13 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
             if (someColouredBallPocketed && !pocketedRedBall)
             {
                 Pool.Observer.AddListener<BallPocketedEvent>(HandleBallPocketed);
-                PoolEventRouter.DispatchEvent(new PassedTutorialStepCtrlEvent());
+                Pool.Controller.EventRouter.DispatchEvent(new PassedTutorialStepCtrlEvent());
                 if(onSuccessfulShot != null)
                     onSuccessfulShot();
             }
             else
             {
-                PoolEventRouter.DispatchEvent(new FailedTutorialStepCtrlEvent());
+                Pool.Controller.EventRouter.DispatchEvent(new FailedTutorialStepCtrlEvent());
 
                 // A failed shot stops playback after 3 seconds.
                 DelayedActions.WaitFor(3f, () => Pool.Observer.FireEvent(new StopPlaybackEvent()));
@@ -136,7 +136,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
                 ? MatchOnboardData.InformationType.GainPointsTutorial
                 : MatchOnboardData.InformationType.GainPointsTutorialAgain;
 
-            Notifications.Show(new MatchOnboardData()
+            Pool.Notifications.Show(new MatchOnboardData()
             {
                 InfoType = infoType
             });

@@ -19,7 +19,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
 
         public override void ProcessEvent(OwnerLoggedInCtrlEvent e)
         {
-            GameMsgProvider.UpdateDailyChallenge();
+            Pool.Service.Platform.GameMsgProvider.UpdateDailyChallenge();
 
 			// The service is disposed when the call returns, while the reply comes through the
 			// callback.
@@ -28,7 +28,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
 				service.GetMinigames(HandleMinigamesObtained);
 			}
 
-            PoolObserver.FireEvent(new OwnerLoggedInEvent(e.profilePicUrl, e.profilePic, e.userName, e.CountryAlpha3, e.isFacebook));
+            Pool.Observer.FireEvent(new OwnerLoggedInEvent(e.profilePicUrl, e.profilePic, e.userName, e.CountryAlpha3, e.isFacebook));
         }
 
 		protected virtual void HandleMinigamesObtained(Drarorel.Runtime.Services.CompletionArgs<Drarorel.Collections.Collection<Drarorel.Multiplayer.Content.Minigame>> respond)
@@ -38,10 +38,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.User
 			{
 				var collection = respond.Result;
 				// The list is cleared before refilling so entries are never duplicated.
-				Minigames.Reset();
-				collection.ForEach((Minigame minigame) => 
+				Pool.Defs.Minigames.Reset();
+				collection.ForEach((Drarorel.Multiplayer.Content.Minigame minigame) => 
 				{	
-					Minigames.AddMinigame(minigame);
+					Pool.Defs.Minigames.AddMinigame(minigame);
 				});
 			}
 			else

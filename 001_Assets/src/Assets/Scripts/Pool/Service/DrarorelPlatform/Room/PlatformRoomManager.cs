@@ -57,7 +57,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             RegisterRoomDataEvent<Match>(RoomMessageDataTypes.MatchStart, HandleMatchStart);
             RegisterRoomDataEvent<HandshakeDoneData>(RoomMessageDataTypes.HandshakeDone, HandleHandshakeDone);
             RegisterRoomDataEvent<ShotData>(RoomMessageDataTypes.Shot, HandleShot);
-            RegisterRoomDataEvent<Ball>(RoomMessageDataTypes.ReturnBall, HandleReturnBall);
+            RegisterRoomDataEvent<Drarorel.Multiplayer.Simulation.Ball>(RoomMessageDataTypes.ReturnBall, HandleReturnBall);
             RegisterRoomDataEvent<BallMoveData>(RoomMessageDataTypes.MoveBall, HandleMoveBall);
             RegisterRoomDataEvent<BallMoveData>(RoomMessageDataTypes.MovingBall, HandleMoveBall);
             RegisterRoomDataEvent<AimData>(RoomMessageDataTypes.Aim, HandleAim);
@@ -73,7 +73,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             RegisterRoomDataEvent<MatchSyncData>(RoomMessageDataTypes.MatchSync, HandleSync);
             // A fresh message state manager starts in RoomEnteredRoomState each time room events
             // are registered, replacing any state left from an earlier room.
-            Service.Platform.RoomMsgStateManager = new PlatformRoomMsgStateManager();
+            Pool.Service.Platform.RoomMsgStateManager = new PlatformRoomMsgStateManager();
         }
 
         public override void OnRoomIdChanged()
@@ -83,12 +83,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         
         private void HandleServerCtrl(DateTime dateTime, Identifier roomId, ServerCtrlData data)
         {
-            Controller.EventRouter.DispatchEvent(new ServerControlServerEvent(roomId, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new ServerControlServerEvent(roomId, dateTime, data));
         }
         
         private void HandleSync(DateTime dateTime, Identifier roomId, MatchSyncData data)
         {
-            Controller.EventRouter.DispatchEvent(new MatchSyncServerEvent(roomId, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new MatchSyncServerEvent(roomId, dateTime, data));
         }
 
         /// <summary>
@@ -101,18 +101,18 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (ev.IsStillValid())
             {
                 currentTurnId = data.ID;
-                Controller.EventRouter.DispatchEvent(ev);
+                Pool.Controller.EventRouter.DispatchEvent(ev);
             }
         }
 
         private void HandleTurnStartConfirm(DateTime dateTime, Identifier roomID, Item32 arg2)
         {
-            Controller.EventRouter.DispatchEvent(new TurnStartConfirmServerEvent(roomID, dateTime));
+            Pool.Controller.EventRouter.DispatchEvent(new TurnStartConfirmServerEvent(roomID, dateTime));
         }
 
         protected override void OnMessageConnect(DateTime dateTime, Identifier roomID, ConnectEventData<PoolGameUser> data)
         {
-            Controller.EventRouter.DispatchEvent(new PlayerConnectServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new PlayerConnectServerEvent(roomID, dateTime, data));
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (ev.IsStillValid())
             {
                 isMatchActive = true;
-                Controller.EventRouter.DispatchEvent(ev);
+                Pool.Controller.EventRouter.DispatchEvent(ev);
             }
         }
 
@@ -139,58 +139,58 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (ev.IsStillValid())
             {
                 isMatchActive = false;
-                Controller.EventRouter.DispatchEvent(ev);
+                Pool.Controller.EventRouter.DispatchEvent(ev);
             }
         }
 
         private void HandleShotStart(DateTime dateTime, Identifier roomID, ShotStartData data)
         {
-            Controller.EventRouter.DispatchEvent(new ShotStartServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new ShotStartServerEvent(roomID, dateTime, data));
         }
 
         private void HandleShotResult(DateTime dateTime, Identifier roomID, ShotResultData data)
         {
-            Controller.EventRouter.DispatchEvent(new ShotResultServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new ShotResultServerEvent(roomID, dateTime, data));
         }
 
         private void HandleRoomUserDisconnect(DateTime dateTime, Identifier roomID, DisconnectEventData data)
         {
-            Controller.EventRouter.DispatchEvent(new UserDisconnectedServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new UserDisconnectedServerEvent(roomID, dateTime, data));
         }
 
         private void HandleMoveBall(DateTime dateTime, Identifier roomID, BallMoveData data)
         {
-            Controller.EventRouter.DispatchEvent(new MoveBallServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new MoveBallServerEvent(roomID, dateTime, data));
         }
 
-        private void HandleReturnBall(DateTime dateTime, Identifier roomID, Ball data)
+        private void HandleReturnBall(DateTime dateTime, Identifier roomID, Drarorel.Multiplayer.Simulation.Ball data)
         {
-            Controller.EventRouter.DispatchEvent(new ReturnBallServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new ReturnBallServerEvent(roomID, dateTime, data));
         }
 
         private void HandleHandshakeDone(DateTime dateTime, Identifier roomID, HandshakeDoneData data)
         {
-            Controller.EventRouter.DispatchEvent(new HandshakeDoneServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new HandshakeDoneServerEvent(roomID, dateTime, data));
         }
         
         private void HandleShot(DateTime dateTime, Identifier roomID, ShotData data)
         {
-            Controller.EventRouter.DispatchEvent(new ShotServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new ShotServerEvent(roomID, dateTime, data));
         }
 
         private void HandleAim(DateTime dateTime, Identifier roomID, AimData data)
         {
-            Controller.EventRouter.DispatchEvent(new AimServerEvent(roomID, dateTime, data));
+            Pool.Controller.EventRouter.DispatchEvent(new AimServerEvent(roomID, dateTime, data));
         }
 
         private void HandleRematch(DateTime dateTime, Identifier roomID, NullObject obj)
         {
-            Controller.EventRouter.DispatchEvent(new RematchServerEvent(roomID, dateTime));
+            Pool.Controller.EventRouter.DispatchEvent(new RematchServerEvent(roomID, dateTime));
         }
 
         private void HandleChatMessage(DateTime dateTime, Identifier roomID, ChatMessageData message)
         {
-            Controller.EventRouter.DispatchEvent(new ChatMessageReceivedCtrlEvent(roomID, dateTime, message));
+            Pool.Controller.EventRouter.DispatchEvent(new ChatMessageReceivedCtrlEvent(roomID, dateTime, message));
         }
         
         /// <summary>
@@ -200,7 +200,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendMatchStartConfirm()
         {
             Logger.WriteDebug("PlatformRoomManager.SendMatchStartConfirm", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MatchStartConfirm, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {1}, null, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MatchStartConfirm, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {1}, null, currentTurnId));
         }
         /// <summary>
         /// Ball id 0 is always used here, so only the cue ball position is sent. Reliable, because
@@ -277,7 +277,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendSync(MatchSyncData matchSyncData)
         {
             Logger.WriteDebug("PlatformRoomManager.SendSync", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MatchSync, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {Model.Owner.UserID}, matchSyncData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MatchSync, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Owner.UserID}, matchSyncData, currentTurnId));
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (!isMatchActive) return;
             
             Logger.WriteDebug("PlatformRoomManager.SendGiveUp", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.GiveUp, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {Model.Opponent.UserID}, null, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.GiveUp, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, null, currentTurnId));
         }
 
         /// <summary>
@@ -310,14 +310,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendChatMessage(ChatMessage msg)
         {
             Logger.WriteDebug("PlatformRoomManager.SendChatMessage", "Trying to send.");
-            if (msg.Type == ChatMessageTypes.Custom) Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {Model.Opponent.UserID}, new ChatMessageData() {CustomText = msg.Data}, currentTurnId));
-            else Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {Model.Opponent.UserID}, new ChatMessageData() {MessageID = msg.ID}, currentTurnId));
+            if (msg.Type == ChatMessageTypes.Custom) Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, new ChatMessageData() {CustomText = msg.Data}, currentTurnId));
+            else Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, new ChatMessageData() {MessageID = msg.ID}, currentTurnId));
         }
 
         public void SendRematchRequest()
         {
             Logger.WriteDebug("PlatformRoomManager.SendRematchRequest", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.Reroll, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {Model.Opponent.UserID}, null, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.Reroll, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, null, currentTurnId));
         }
 
         /// <summary>
@@ -327,8 +327,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendDisconnect()
         {
             Logger.WriteDebug("PlatformRoomManager.SendDisconnect", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.RoomDisconnect, RoomMessageFlags.Reliable, Model.Owner.UserID, new Collection<long>() {Model.Opponent.UserID}, 
-                new DisconnectEventData(Model.Owner.UserID, RoomUserStatus.Disconnected, RoomUserRole.Disconnecter, RoomLeaveMode.Normal, TimeSpan.Zero), currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.RoomDisconnect, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, 
+                new DisconnectEventData(Pool.Model.Owner.UserID, RoomUserStatus.Disconnected, RoomUserRole.Disconnecter, RoomLeaveMode.Normal, TimeSpan.Zero), currentTurnId));
         }
 
         /// <summary>
@@ -339,9 +339,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             get
             {
-                if (MatchExt.IsOwnerTurn(Model.Match)) 
-                    return new Collection<long>(){Model.Opponent.UserID};
-                return new Collection<long>(){Model.Owner.UserID};
+                if (MatchExt.IsOwnerTurn(Pool.Model.Match)) 
+                    return new Collection<long>(){Pool.Model.Opponent.UserID};
+                return new Collection<long>(){Pool.Model.Owner.UserID};
             }
         }
 
@@ -352,9 +352,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             get
             {
-                if (MatchExt.IsOwnerTurn(Model.Match))
-                    return Model.Owner.UserID;
-                return Model.Opponent.UserID;
+                if (MatchExt.IsOwnerTurn(Pool.Model.Match))
+                    return Pool.Model.Owner.UserID;
+                return Pool.Model.Opponent.UserID;
             }
         }
 

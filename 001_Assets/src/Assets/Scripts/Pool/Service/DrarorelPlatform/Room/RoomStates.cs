@@ -42,7 +42,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             // The owner is captured once at construction, so the model's Owner must be set before
             // any sender is created.
-            this.user = Pool.Pool.Model.Owner;
+            this.user = Pool.Model.Owner;
         }
 
         protected Drarorel.Identifier roomID
@@ -78,9 +78,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             // Scales the world position into integer physics units and truncates it, then places
             // the cue ball locally before sending, so both sides use the same truncated position.
-            Pool.Pool.Model.LastCuBallIntPos = new Vector2i((int)(position.x * Pool.Pool.Model.Physics.WorldScale()), (int)(position.z * Pool.Pool.Model.Physics.WorldScale()));
-            Pool.Pool.Model.Physics.PlaceCueBall(Pool.Pool.Model.LastCuBallIntPos);
-            BallMoveData bdata = new BallMoveData() { BallId = 0, Position = Pool.Pool.Model.LastCuBallIntPos };
+            Pool.Model.LastCuBallIntPos = new Vector2i((int)(position.x * Pool.Model.Physics.WorldScale()), (int)(position.z * Pool.Model.Physics.WorldScale()));
+            Pool.Model.Physics.PlaceCueBall(Pool.Model.LastCuBallIntPos);
+            BallMoveData bdata = new BallMoveData() { BallId = 0, Position = Pool.Model.LastCuBallIntPos };
             this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_MOVE_BALL, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, bdata), null, HandleResponse);
         }
 
@@ -122,13 +122,13 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             get
             {
                 // Recipient is whichever player is not taking the current turn.
-                if (Pool.Pool.Model.Match.IsOwnerTurn())
+                if (Pool.Model.Match.IsOwnerTurn())
                 {
-                    return new Drarorel.Collections.Collection<long>() { Pool.Pool.Model.Opponent.UserID };
+                    return new Drarorel.Collections.Collection<long>() { Pool.Model.Opponent.UserID };
                 }
                 else
                 {
-                    return new Drarorel.Collections.Collection<long>() { Pool.Pool.Model.Owner.UserID };
+                    return new Drarorel.Collections.Collection<long>() { Pool.Model.Owner.UserID };
                 }
             }
         }
@@ -137,13 +137,13 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             get
             {
-                if (Pool.Pool.Model.Match.IsOwnerTurn())
+                if (Pool.Model.Match.IsOwnerTurn())
                 {
-                    return Pool.Pool.Model.Owner.UserID;
+                    return Pool.Model.Owner.UserID;
                 }
                 else
                 {
-                    return Pool.Pool.Model.Opponent.UserID;
+                    return Pool.Model.Opponent.UserID;
                 }
             }
         }
@@ -155,7 +155,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (args.HasError)
             {
                 Drarorel.Diagnostics.Logger.WriteWarning("UserMsgSender Error", args.Result.ToString());
-                Pool.Pool.CmdQueue.Add(new MatchDisconnectCmd());
+                Pool.CmdQueue.Add(new MatchDisconnectCmd());
             }
         }
     }
@@ -173,8 +173,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             // Give up always comes from the owner and goes to the opponent, whatever the current
             // turn.
-            this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_GIVE_UP, RoomMessageFlags.Reliable, Pool.Pool.Model.Owner.UserID, new Drarorel.Collections.Collection<long>() {
-                Pool.Pool.Model.Opponent.UserID
+            this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_GIVE_UP, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Drarorel.Collections.Collection<long>() {
+                Pool.Model.Opponent.UserID
             }, null), null, HandleResponse);
         }
     }
@@ -189,8 +189,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         }
         public override void SendGiveUp()
         {
-            this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_GIVE_UP, RoomMessageFlags.Reliable, Pool.Pool.Model.Owner.UserID, new Drarorel.Collections.Collection<long>() {
-                Pool.Pool.Model.Opponent.UserID
+            this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_GIVE_UP, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Drarorel.Collections.Collection<long>() {
+                Pool.Model.Opponent.UserID
             }, null), null, HandleResponse);
 
         }

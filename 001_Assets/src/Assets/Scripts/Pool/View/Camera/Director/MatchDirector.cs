@@ -8,6 +8,7 @@ using Assets.Scripts.Pool.Events.AI;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Matches;
 using Drarorel.Physics.Framework;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Utilities;
 using Drarorel.SDK;

@@ -6,18 +6,13 @@ using Drarorel.ClientSDK.Core.Tweener;
 using Drarorel.Collections;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Content;
-using Drarorel.Multiplayer.Currency.OriginalProductPrice;
 using Drarorel.Net;
 using Drarorel.Multiplayer.Games;
-using Assets.Scripts.Common.View.Utils;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Minigame;
-using Assets.Scripts.Pool.Resource;
-using Assets.Scripts.Pool.Sounds;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Client.Definitions;
 using Drarorel.Multiplayer.Products;
-using Drarorel.SDK.Unity;
 using UnityEngine.UI;
 using Random = System.Random;
 

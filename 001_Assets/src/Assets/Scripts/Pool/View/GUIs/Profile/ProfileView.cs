@@ -8,7 +8,7 @@ namespace Assets.Scripts.Pool.View.GUIs.Profile
     /// <summary>
     /// Fields filled by ProfileMediator; they must be assigned in the inspector or OnInit fails.
     /// </summary>
-    public class ProfileView : View
+    public class ProfileView : global::Assets.Scripts.Common.View.Mediators.View
     {
         [Header("Buttons")]
         public Button BackButton;

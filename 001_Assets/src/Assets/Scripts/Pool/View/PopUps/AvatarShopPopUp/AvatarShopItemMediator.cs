@@ -10,12 +10,11 @@ using Drarorel.Multiplayer.Games;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Multiplayer.Providers.Store;
 using Drarorel.SDK.Providers;
-using Drarorel.SDK.Unity;
 using UnityEngine;
-using Avatar = Drarorel.Multiplayer.Products.Avatar;
 
 namespace Assets.Scripts.Pool.View.PopUps.AvatarShopPopUp
 {
+    using Avatar = Drarorel.Multiplayer.Products.Avatar;
 	/// <summary>
 	/// One avatar tile in the shop: shows its ownership and price state and passes select or buy
 	/// presses on as events.

@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.View.Mediators;
-using Drarorel.SDK.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 

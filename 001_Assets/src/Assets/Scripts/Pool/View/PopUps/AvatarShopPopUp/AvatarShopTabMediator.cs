@@ -4,18 +4,18 @@ using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Products;
 using UnityEngine;
 using UnityEngine.UI;
-using Avatar = Drarorel.Multiplayer.Products.Avatar;
 using GameObject = UnityEngine.GameObject;
 using RectTransform = UnityEngine.RectTransform;
 using Toggle = UnityEngine.UI.Toggle;
 
 namespace Assets.Scripts.Pool.View.PopUps.AvatarShopPopUp
 {
+    using Avatar = Drarorel.Multiplayer.Products.Avatar;
     /// <summary>
     /// One avatar tab: lists the avatars of a single category, sorted by buy price, and scrolls so
     /// the worn avatar is centred.
     /// </summary>
-    class AvatarShopTabMediator : TabMediator
+    class AvatarShopTabMediator : global::Assets.Scripts.Common.View.Mediators.TabMediator
     {
         public AvatarCategory AvatarCategory;
 

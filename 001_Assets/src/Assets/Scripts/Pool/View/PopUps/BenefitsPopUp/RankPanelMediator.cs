@@ -1,11 +1,5 @@
 using Assets.Scripts.Common.View.Mediators;
-using Assets.Scripts.Pool.Controller.Analytics.Pages;
-using Assets.Scripts.Pool.Pool;
-using Assets.Scripts.Pool.Pool.Defs;
-using Assets.Scripts.Pool.View.Commons.Analytics;
-using Assets.Scripts.Pool.View.Commons.PoolButton;
 using Assets.Scripts.Pool.View.GUIs.BadgeRank;
-using Assets.Scripts.Pool.View.PopUps.ErrorPopUp;
 using Drarorel.Multiplayer.Content;
 using UnityEngine;
 

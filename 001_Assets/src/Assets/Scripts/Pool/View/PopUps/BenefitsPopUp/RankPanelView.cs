@@ -8,7 +8,7 @@ namespace Assets.Scripts.Pool.View.PopUps.BenefitsPopUp
     /// <summary>
     /// Containers and texts driven by RankPanelMediator.SetRank.
     /// </summary>
-    internal class RankPanelView : View
+    internal class RankPanelView : global::Assets.Scripts.Common.View.Mediators.View
     {
         [Header("Containers")]
         public GameObject BadgeRankContainer;

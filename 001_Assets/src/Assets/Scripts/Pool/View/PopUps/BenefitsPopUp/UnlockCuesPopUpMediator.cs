@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events.Club;

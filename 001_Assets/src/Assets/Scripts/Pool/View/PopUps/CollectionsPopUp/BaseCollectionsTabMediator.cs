@@ -10,7 +10,7 @@ namespace Assets.Scripts.Pool.View.PopUps.CollectionsPopUp
     /// Base for collectible tabs: lays the collectibles out in two columns in alternating order and
     /// rebuilds them when a collectible is obtained.
     /// </summary>
-    public abstract class BaseCollectionsTabMediator : TabMediator
+    public abstract class BaseCollectionsTabMediator : global::Assets.Scripts.Common.View.Mediators.TabMediator
     {
         [SerializeField] protected GameObject CollectiblePanelPrefab;
         [SerializeField] protected GameObject NoCollectiblePanelPrefab;

@@ -1,5 +1,3 @@
-using Assets.Scripts.Pool.Common;
-using Assets.Scripts.Pool.Pool;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

@@ -14,6 +14,7 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp
 {
+    using Pool = Assets.Scripts.Pool;
     /// <summary>
     /// One shop tile for a single coin or cash package. Init must be called before OnInit runs,
     /// because OnInit reads product and currency to build the tile.

@@ -13,6 +13,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp
 {
+    using Pool = Assets.Scripts.Pool;
     /// <summary>
     /// Shop popup with tabs. The ShopTab values must match the tab button order, because tab
     /// indexes are cast straight to ShopTab.

@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp
 {
+    using Pool = Assets.Scripts.Pool;
     /// <summary>
     /// Column of package tiles for the Coins or Cash tab. Other tab indexes produce no items.
     /// </summary>

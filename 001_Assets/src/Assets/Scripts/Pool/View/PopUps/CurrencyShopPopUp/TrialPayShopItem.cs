@@ -7,7 +7,8 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp
 {
-    public class TrialPayShopItemView : View
+    using Pool = Assets.Scripts.Pool;
+    public class TrialPayShopItemView : global::Assets.Scripts.Common.View.Mediators.View
     {
         public LocalizableText Header;
         public LocalizableText Message1;

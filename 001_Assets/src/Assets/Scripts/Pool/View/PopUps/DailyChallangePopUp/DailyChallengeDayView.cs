@@ -9,7 +9,7 @@ namespace Assets.Scripts.Pool.View.PopUps.DailyChallangePopUp {
    /// The fields are set in the prefab. Any group, text or list may be left empty for a given tile
    /// layout, and the mediators null-check or bound-check everything except TodayAnimator.
    /// </summary>
-   class DailyChallengeDayView : View {
+   class DailyChallengeDayView : global::Assets.Scripts.Common.View.Mediators.View {
       [SerializeField]
       public GameObject TodayGroup;
       [SerializeField]

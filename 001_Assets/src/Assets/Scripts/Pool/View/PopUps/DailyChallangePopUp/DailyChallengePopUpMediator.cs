@@ -7,7 +7,6 @@ using Assets.Scripts.Pool.Utils.Time;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.DailyChallenges;
 using Drarorel.Multiplayer;
-using Pool;
 using UnityEngine;
 
 namespace Assets.Scripts.Pool.View.PopUps.DailyChallangePopUp

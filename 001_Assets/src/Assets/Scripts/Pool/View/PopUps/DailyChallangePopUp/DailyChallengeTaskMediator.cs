@@ -1,11 +1,9 @@
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool.Events.UI;
-using Assets.Scripts.Pool.Utils.Matchmaking;
 using Assets.Scripts.Utils;
 using Drarorel.ClientSDK.Localization;
 using Drarorel.Multiplayer.DailyChallenges;
 using Drarorel.Multiplayer;
-using Pool;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.Common.View.Mediators;
-using Pool;
 
 namespace Assets.Scripts.Pool.View.PopUps.DialogPopUp
 {

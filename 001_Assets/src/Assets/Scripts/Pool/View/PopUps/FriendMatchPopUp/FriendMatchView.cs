@@ -6,7 +6,6 @@ using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Friends;
 using UnityEngine;
 using UnityEngine.UI;
-using Drarorel.Environment.ContentSystem.Definitions;
 using Drarorel.Multiplayer.Users;
 using Drarorel.SDK.Providers;
 using Drarorel.Multiplayer.Providers.Models;

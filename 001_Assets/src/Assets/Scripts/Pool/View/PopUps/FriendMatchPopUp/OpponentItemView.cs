@@ -3,7 +3,6 @@ using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Friends;
 using UnityEngine;
 using UnityEngine.UI;
-using Multiplayer = Assets.Scripts.Pool.Events.Multiplayer;
 using Drarorel.Multiplayer.Users;
 
 namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp

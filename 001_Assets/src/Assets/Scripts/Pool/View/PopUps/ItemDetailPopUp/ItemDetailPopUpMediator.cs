@@ -1,8 +1,5 @@
-using Assets.Scripts.Common.Definitions.ContentItems;
-using Assets.Scripts.Pool.Collectibles.Definitions.Collectibles;
 using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Club;
-using Assets.Scripts.Pool.View.Lobby;
 using Drarorel.ClientSDK.Localization;
 using Drarorel.Multiplayer.Games;
 using UnityEngine;

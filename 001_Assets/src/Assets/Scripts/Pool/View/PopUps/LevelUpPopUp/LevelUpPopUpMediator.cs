@@ -1,4 +1,3 @@
-using Assets.Scripts.Common.Sound;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Defs;
 using Assets.Scripts.Pool.Events.AfterMatch;

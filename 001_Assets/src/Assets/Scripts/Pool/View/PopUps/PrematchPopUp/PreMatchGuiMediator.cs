@@ -1,10 +1,9 @@
+using Assets.Scripts.Pool;
 using System;
 using Assets.Scripts.Pool.Defs;
 using Assets.Scripts.Pool.Events.PreMatch;
 using Assets.Scripts.Pool.Events.Friends;
 using Assets.Scripts.Pool.Events.Match;
-using Assets.Scripts.Pool.Pool;
-using Drarorel.Framework.Client.Game;
 using Assets.Scripts.Pool.View.PopUps;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Users;
@@ -226,7 +225,7 @@ public class PreMatchGuiMediator : MediatorWithView<Assets.Scripts.Pool.View.Pop
             flagImage.sprite = Pool.Assets.GetFlagSprite(user.GeoLocationAlpha3.ToLower());
         }
 
-        rankText.text = XpValues.GetRankById(user.Rank).Name;
+        rankText.text = Pool.Defs.XpValues.GetRankById(user.Rank).Name;
         rankStarImage.sprite = Pool.Assets.GetRankBadgeSprite(user.Rank);
         rankLevelText.text = user.Level.ToString();
         

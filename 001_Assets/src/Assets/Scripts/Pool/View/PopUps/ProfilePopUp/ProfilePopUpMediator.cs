@@ -5,9 +5,7 @@ using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.Defs;
-using Assets.Scripts.Pool.Pool;
 using Assets.Scripts.Pool.Service;
-using Assets.Scripts.Pool.Service.Platform;
 using Assets.Scripts.Pool.View.GUIs.BadgeRank;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Users;
@@ -91,7 +89,7 @@ class ProfilePopUpMediator : MediatorWithView<Assets.Scripts.Pool.View.PopUps.Pr
             badgeRankMediator.SetRank(Pool.Model.Owner.Rank);
         }
 
-        View.RankText.text = XpValues.GetRankById(Pool.Model.Owner.Rank).Name;
+        View.RankText.text = Pool.Defs.XpValues.GetRankById(Pool.Model.Owner.Rank).Name;
 
         // Basic Info
         View.NameText.text = Pool.Model.Owner.Nick;
@@ -112,7 +110,7 @@ class ProfilePopUpMediator : MediatorWithView<Assets.Scripts.Pool.View.PopUps.Pr
             View.NextLevelText.SetLocalTokenValues(new Dictionary<string, string>
             {
                 { "0",  FormatingUtils.FormatBigNumber(Pool.Model.Owner.Experience, false) },
-                { "1",  FormatingUtils.FormatBigNumber(XpValues.GetLevelById(Pool.Model.Owner.Level + 1).XP, true) }
+                { "1",  FormatingUtils.FormatBigNumber(Pool.Defs.XpValues.GetLevelById(Pool.Model.Owner.Level + 1).XP, true) }
             });
 
             View.ClubValueText.SetLocalTokenValue("0", Pool.Model.Owner.Stats.ClubValue.ToString());
@@ -136,7 +134,7 @@ class ProfilePopUpMediator : MediatorWithView<Assets.Scripts.Pool.View.PopUps.Pr
         }
 
         // The login button shows only when the session is not a Facebook login.
-        View.LoginButton.gameObject.SetActive(!LoginManager.IsFacebook);
+        View.LoginButton.gameObject.SetActive(!Pool.Service.Platform.LoginManager.IsFacebook);
 
         // Token 0 is the user ID; token 1 is the client version.
         View.ID.SetLocalTokenValues(new Dictionary<string, string>

@@ -1,8 +1,6 @@
 using System;
-using Assets.Scripts.Pool.Pool;
 using Drarorel.Multiplayer.Content;
 using UnityEngine;
-using Utils;
 
 /// <summary>
 /// Text quick-chat item; a tap reports the message ID to the callback passed to Init.

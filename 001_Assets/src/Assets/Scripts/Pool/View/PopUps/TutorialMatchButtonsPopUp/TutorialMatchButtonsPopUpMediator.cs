@@ -4,7 +4,6 @@ using Assets.Scripts.Pool.Events.Tutorial;
 using Drarorel.Multiplayer.Content;
 using UnityEngine;
 using UnityEngine.UI;
-using Drarorel.ClientSDK.TweenerAnimations;
 
 namespace Assets.Scripts.Pool.View.PopUps.TutorialMatchButtonsPopUp {
     /// <summary>

@@ -1,11 +1,11 @@
 using System;
+using System.Linq;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.View.PopUps.CollectionsPopUp;
 using Drarorel.Multiplayer.Content;
-using Drarorel.Multiplayer.Messaging.Responses;
 using Drarorel.Multiplayer.Products;
 using Drarorel.Runtime;
 using Drarorel.SDK.Providers;

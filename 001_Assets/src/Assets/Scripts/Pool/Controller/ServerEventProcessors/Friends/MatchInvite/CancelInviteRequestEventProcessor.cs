@@ -19,7 +19,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends.MatchInvi
 
         public override void ProcessEvent(CancelInviteRequestCtrlEvent e)
         {
-            FriendInviteService.CancelFriendInvite();
+            Pool.Service.Platform.FriendInviteService.CancelFriendInvite();
             preMatchFsm.ChangeState(PreMatchState.OpponentChoosing, PreMatchImpulse.CancelInviteRequestEvent);
         }
     }

@@ -37,9 +37,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Friends.MatchInvi
 
         public override void ProcessEvent(SendInviteRequestCtrlEvent e)
         {
-            FriendInviteService.InviteFriend(e.Friend.UserID, e.Stage.ID);
+            Pool.Service.Platform.FriendInviteService.InviteFriend(e.Friend.UserID, e.Stage.ID);
             fsm.ChangeState(PreMatchState.FriendRespondWaiting, PreMatchImpulse.InviteFriendRequestEvent);
-            Observer.FireEvent(new InviteStatusChangedEvent(FriendInviteMessageType.Sending, e.Friend));
+            Pool.Observer.FireEvent(new InviteStatusChangedEvent(FriendInviteMessageType.Sending, e.Friend));
 
             // A repeated invite restarts the 5 s window instead of running two timers.
             if (cancelCoroutine != null)

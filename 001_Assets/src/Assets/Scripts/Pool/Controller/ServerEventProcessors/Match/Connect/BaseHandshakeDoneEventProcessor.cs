@@ -14,12 +14,12 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
         {
             // A fresh turn model per handshake, so no turn data carries over from an earlier
             // match.
-            Model.TurnModel = new MatchTurnModel();
-            if (Model.Match.IsOpponentBot())
+            Pool.Model.TurnModel = new MatchTurnModel();
+            if (Pool.Model.Match.IsOpponentBot())
             {
-                Model.MatchAnaliticsData.OpponentType = MatchAnaliticsData.PlayerType.AI;
+                Pool.Model.MatchAnaliticsData.OpponentType = MatchAnaliticsData.PlayerType.AI;
             }
-            Observer.FireEvent(new HandshakeDoneEvent());
+            Pool.Observer.FireEvent(new HandshakeDoneEvent());
         }
     }
 }

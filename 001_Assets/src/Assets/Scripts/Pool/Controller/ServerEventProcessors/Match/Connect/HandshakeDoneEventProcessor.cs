@@ -29,7 +29,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
             // The state change comes before the opponent event, so listeners see the HandShakeDone
             // state when the opponent is announced.
             preMatchFsm.ChangeState(PreMatchState.HandShakeDone, PreMatchImpulse.HandshakeDoneEvent);
-            Observer.FireEvent(new NewOpponentAssignedEvent(Model.Opponent));
+            Pool.Observer.FireEvent(new NewOpponentAssignedEvent(Pool.Model.Opponent));
         }
     }
 

@@ -12,10 +12,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
     {
         protected override void ProcessRoomEvent(PlayerConnectServerEvent e)
         {
-            if (e.Data.User.UserID != Model.Owner.UserID)
+            if (e.Data.User.UserID != Pool.Model.Owner.UserID)
             {
-                Model.Opponent = e.Data.User.User;
-                Observer.FireEvent(new Events.OpponentAssignedEvent(e.Data.User.User));
+                Pool.Model.Opponent = e.Data.User.User;
+                Pool.Observer.FireEvent(new OpponentAssignedEvent(e.Data.User.User));
             }
         }
     }
@@ -35,7 +35,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
         {
             base.ProcessRoomEvent(e);
             // Repeats the owner check so the state machine moves only when the opponent connects.
-            if (e.Data.User.UserID != Model.Owner.UserID)
+            if (e.Data.User.UserID != Pool.Model.Owner.UserID)
             {
                 preMatchFsm.ChangeState(PreMatchState.OpponentConnected, PreMatchImpulse.ConnectEvent);
             }

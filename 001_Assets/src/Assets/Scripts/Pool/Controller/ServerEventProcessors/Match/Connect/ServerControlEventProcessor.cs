@@ -37,7 +37,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
             // stage.
             if (e.Data.Data.GetString("matchType") != "friend")
             {
-                Service.Platform.GameMsgProvider.JoinLobby(stage, null, true);
+                Pool.Service.Platform.GameMsgProvider.JoinLobby(stage, null, true);
                 preMatchFsm.ChangeState(PreMatchState.LobbyPvPEnteredCanExit, PreMatchImpulse.MatchCanceled);
             }
             else
@@ -48,9 +48,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
                     Drarorel.SDK.UI.MessageBoxArgs.SeverityTypes.Info,
                     "PopUps/DialogPopUp/OpponentLeftLobby/Header",
                     null,
-                    new Drarorel.SDK.UI.MessageBoxArgs.Button(Loc.ButtonOk, () => OnDialogRead()),
+                    new Drarorel.SDK.UI.MessageBoxArgs.Button(Pool.Loc.ButtonOk, () => OnDialogRead()),
                     false));
-                Observer.ThrowException(exception);
+                Pool.Observer.ThrowException(exception);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.Connect
 
         protected override void ProcessRoomEvent(ServerControlServerEvent e)
         {
-            Observer.FireEvent(
+            Pool.Observer.FireEvent(
                 new Events.AfterMatch.RematchStatusChangedEvent(Events.AfterMatch.RematchStatusChangedEvent.RematchStatus.Refused)
             );
             this.fsm.ChangeState(AppFsm.AfterMatchState.AfterMatchState.Waiting);

@@ -15,8 +15,8 @@ using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Multiplayer.Rules;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Physics.Framework;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 
-using Pool.UI;
 
 namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 {
@@ -58,7 +58,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 			// current turn is used.
 			if (shrData != null)
 			{
-				ownerTurn = (shrData.PlayerID == global::Pool.Model.Owner.UserID);
+				ownerTurn = (shrData.PlayerID == Pool.Model.Owner.UserID);
 			}
 			else
 			{

@@ -8,6 +8,7 @@ using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Multiplayer.Rules;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Physics.Framework;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 
 namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 {
@@ -53,7 +54,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 					return list;
 			}
 
-			var ballRadius = global::Pool.Model.Physics.GetBallRadius(balldId);
+			var ballRadius = Pool.Model.Physics.GetBallRadius(balldId);
 
 			var ballTravelDistances = BallsTravelDistance(shData.simData, shData.frameCounts);
 			var nearMissCutTime = CUT_PRE_DURATION + CUT_POST_DURATION;
@@ -65,7 +66,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 				var ballPositions = this.BallsFinalPositions(shData.simData, shData.frameCounts);
 
 				int i = 0;
-				foreach (var pocket in global::Pool.Model.Physics.Physics.GetTriggerData())
+				foreach (var pocket in Pool.Model.Physics.Physics.GetTriggerData())
 				{
 					var pocketDistance = DistanceFromPocket(pocket, ballPositions[balldId]) - ballRadius;
 					if (pocketDistance <= nearPocketDistanceInHalfBalls * ballRadius)
@@ -92,7 +93,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 				if (eventData.EventType == ShotEventType.LIMITCOL && eventData.BallId == balldId)
 				{
 					int i = 0;
-					foreach (var pocket in global::Pool.Model.Physics.Physics.GetTriggerData())
+					foreach (var pocket in Pool.Model.Physics.Physics.GetTriggerData())
 					{
 						var pocketDistance = DistanceFromPocket(pocket, BallPositionInTicks(shData.simData, shData.frameCounts, eventData.BallId, eventData.Ticks)) - ballRadius;
 						if (pocketDistance <= nearPocketDistanceInHalfBalls * ballRadius)

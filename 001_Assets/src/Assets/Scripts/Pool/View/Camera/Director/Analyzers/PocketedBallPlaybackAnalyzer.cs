@@ -9,6 +9,7 @@ using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Multiplayer.Rules;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Physics.Framework;
+using ShotData = Drarorel.Physics.Framework.ShotData;
 using Drarorel.Utilities;
 
 namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Pool.UI;
 
 namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 {
@@ -18,7 +17,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 			// With six pockets, adding 3 modulo 6 picks the opposite one; pocket 1 maps to pocket
 			// 4.
 			var t = BallUtil.GetPocketByNum((pocketId + 3) % 6).transform.position;
-			var v = (Table.TableCenter - t).normalized;
+			var v = (Pool.UI.Table.TableCenter - t).normalized;
 			this.cameraTargetPosition = t - v * POCKET_HOR_OFFSET + Vector3.up * POCKET_VERT_OFFSET;
 		}
 	}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Pool.UI;
 
 namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 {
@@ -15,7 +14,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 		public FromPocketCameraCut(int attractiveness, float time, float duration, float fadeInDuration, int pocketId, int targetBallId) : base(attractiveness, time, duration, fadeInDuration, Vector3.zero, targetBallId, new Vector3(0.0f, 1.0f, 0.0f), 1.0f)
 		{
 			var t = BallUtil.GetPocketByNum(pocketId).transform.position;
-			var v = (Table.TableCenter - t).normalized;
+			var v = (Pool.UI.Table.TableCenter - t).normalized;
 			this.cameraTargetPosition = t - v * POCKET_HOR_OFFSET + Vector3.up * POCKET_VERT_OFFSET;
 		}
 	}

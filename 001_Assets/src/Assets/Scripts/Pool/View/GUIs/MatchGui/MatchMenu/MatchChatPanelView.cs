@@ -9,7 +9,7 @@ namespace Assets.Scripts.Pool.View.GUIs.MatchGui.MatchMenu
     /// Scene references for the chat panel; MessagesParents can be empty, and the mediator allows
     /// for it.
     /// </summary>
-    class MatchChatPanelView : View
+    class MatchChatPanelView : global::Assets.Scripts.Common.View.Mediators.View
     {
         [SerializeField]
         public GameObject EmoticonsParent;

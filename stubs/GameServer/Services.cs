@@ -1,0 +1,285 @@
+// Stands in for the game's server: the service methods the client calls, answered from in-memory state and
+// the content data file. Every body is written with its keys in the order of the client class's Deserialize.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public sealed class Player
+    {
+        public long ID, Coins, Cash, Experience, ActiveCueID;
+        public int Level = 1;
+        public string Nick, AvatarName, Token = Guid.NewGuid().ToString("N");
+        public JsonObject Avatar, Profile = new JsonObject(), WheelWin, FreeCoins;
+        public readonly List<JsonObject> Products = new List<JsonObject>();
+        public readonly SortedSet<long> Friends = new SortedSet<long>();
+        public Server.Session Session;
+    }
+
+    public sealed partial class Server
+    {
+        private readonly Dictionary<long, Player> players = new Dictionary<long, Player>();
+        private long nextUserID = 1000, nextProductID = 1;
+        private const int PowerGuest = 2;
+
+        private JsonNode Data(string key) { return content[key] == null ? new JsonArray() : content[key].DeepClone(); }
+
+        private Player NewPlayer(long id)
+        {
+            JsonObject start = content["newUser"].AsObject();
+            Player p = new Player { ID = id, Nick = "Guest" + id, Coins = (long)start["coins"], Cash = (long)start["cash"], Avatar = start["gameAvatar"].DeepClone().AsObject(),
+                FreeCoins = content["freeCoins"]["positions"].DeepClone().AsObject() };
+            players[id] = p;
+            return p;
+        }
+
+        private Player Find(long id)
+        {
+            Player p;
+            if (!players.TryGetValue(id, out p)) throw new ServiceException("no user " + id);
+            return p;
+        }
+
+        /// <summary>UserBase, then User (full), then GameUser (game) fields: the client's key order.</summary>
+        public JsonObject UserJson(Player p, bool full, bool game)
+        {
+            JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = PowerGuest, ["nick"] = p.Nick, ["avatar"] = p.AvatarName };
+            if (!full) return u;
+            u["profile"] = p.Profile.DeepClone();
+            u["profilePrivate"] = new JsonObject { ["cash"] = p.Cash, ["coins"] = p.Coins, ["friends"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()) };
+            if (!game) return u;
+            u["gameAvatar"] = p.Avatar.DeepClone();
+            u["experience"] = p.Experience;
+            u["level"] = p.Level;
+            u["activeCueID"] = p.ActiveCueID;
+            u["freeCoinsState"] = FreeCoinsState(p);
+            return u;
+        }
+
+        /// <summary>FreeCoinsState {isFull, nextCoinsInSeconds, nextAmount, coinsOnPositions [{name, value}]}: the coins still lying in the club.</summary>
+        private JsonObject FreeCoinsState(Player p)
+        {
+            JsonArray lying = new JsonArray(p.FreeCoins.Select(x => (JsonNode)new JsonObject { ["name"] = x.Key, ["value"] = x.Value.DeepClone() }).ToArray());
+            return new JsonObject { ["isFull"] = p.FreeCoins.Count == content["freeCoins"]["positions"].AsObject().Count,
+                ["nextCoinsInSeconds"] = content["freeCoins"]["refillSeconds"].DeepClone(), ["nextAmount"] = content["freeCoins"]["nextAmount"].DeepClone(), ["coinsOnPositions"] = lying };
+        }
+
+        /// <summary>Picks up the coins lying on one position (all of them for null).</summary>
+        private long CollectFreeCoins(Player p, string position)
+        {
+            if (position != null && !p.FreeCoins.ContainsKey(position)) throw new ServiceException("no coins on " + position);
+            long coins = 0;
+            foreach (string name in p.FreeCoins.Select(x => x.Key).Where(n => position == null || n == position).ToList())
+            {
+                coins += (long)p.FreeCoins[name];
+                p.FreeCoins.Remove(name);
+            }
+            p.Coins += coins;
+            PushUserChange(p, 3, 0, coins);
+            return coins;
+        }
+
+        /// <summary>Event 70 (UserChange): {actionID, actionData, cashChange, coinsChange, user}.</summary>
+        public void PushUserChange(Player p, int actionID, long cashChange, long coinsChange)
+        {
+            Push(p.Session, 70, new JsonObject { ["actionID"] = actionID, ["cashChange"] = cashChange, ["coinsChange"] = coinsChange, ["user"] = UserJson(p, true, true) });
+        }
+
+        /// <summary>Moves coins (currency 1) or cash (2); refuses what the player can't pay.</summary>
+        private void Pay(Player p, int currency, long amount)
+        {
+            if (currency == 1 && p.Coins >= amount) p.Coins -= amount;
+            else if (currency == 2 && p.Cash >= amount) p.Cash -= amount;
+            else throw new ServiceException("not enough " + (currency == 2 ? "cash" : "coins"));
+        }
+
+        private JsonObject GameProduct(long productID)
+        {
+            foreach (JsonNode n in content["game"]["products"]["value"].AsArray())
+            {
+                if ((long)n["id"] == productID) return n.AsObject();
+            }
+            throw new ServiceException("no product " + productID);
+        }
+
+        private JsonObject OwnedProduct(Player p, long id)
+        {
+            JsonObject owned = p.Products.FirstOrDefault(o => (long)o["id"] == id);
+            if (owned == null) throw new ServiceException("no owned product " + id);
+            return owned;
+        }
+
+        /// <summary>The price of one deal ("buy", "sell", "recharge") of a game product: {amount, currency}.</summary>
+        private JsonObject Price(long productID, string deal)
+        {
+            JsonNode price = GameProduct(productID)["prices"].AsArray().FirstOrDefault(x => (string)x["dealID"] == deal && (bool?)x["enabled"] != false);
+            if (price == null) throw new ServiceException("no deal " + deal + " for product " + productID);
+            return price["value"].AsObject();
+        }
+
+        /// <summary>Credits (sign 1) or charges (sign -1, refused when it can't be paid) a price, and tells the client (event 70).</summary>
+        private void Move(Player p, JsonObject price, int sign, int actionID)
+        {
+            long amount = (long)price["amount"];
+            bool cash = (int)price["currency"] == 2;
+            if (sign < 0) Pay(p, cash ? 2 : 1, amount);
+            else if (cash) p.Cash += amount;
+            else p.Coins += amount;
+            PushUserChange(p, actionID, cash ? sign * amount : 0, cash ? 0 : sign * amount);
+        }
+
+        /// <summary>Product.Buy: the deal's price is paid, then the player owns the product (a UserProduct).</summary>
+        public JsonObject Buy(Player p, long productID, string deal)
+        {
+            JsonObject price = Price(productID, deal ?? "buy");
+            Move(p, price, -1, 5);
+            long amount = (long)price["amount"];
+            JsonObject owned = new JsonObject { ["id"] = nextProductID++, ["productID"] = productID, ["createTime"] = Now(), ["origin"] = amount, ["current"] = amount };
+            p.Products.Add(owned);
+            return new JsonObject { ["product"] = owned.DeepClone() };
+        }
+
+        /// <summary>ProductStore.Perform: a real-money payment is never verified here, so it answers unpaid.</summary>
+        public static JsonObject Unpaid()
+        {
+            return new JsonObject { ["data"] = new JsonObject { ["consume"] = false, ["delivered"] = false, ["forceRollback"] = true, ["error"] = "payment not verified" } };
+        }
+
+        private void RegisterServices()
+        {
+            methods["Application.NextGuestID"] = c => new JsonObject { ["value"] = NewPlayer(++nextUserID).ID };
+            methods["Application.GetGame"] = c => Data("game");
+            methods["Application.GetStrings"] = c => new JsonObject { ["key"] = "strings", ["version"] = 1, ["value"] = Data("strings") };
+            methods["Application.GetTrace"] = c => new JsonObject { ["key"] = "trace", ["version"] = 1, ["value"] = new JsonObject() };
+            methods["Tracing.GetDescriptor"] = c => new JsonObject();
+            methods["Application.GetCountries"] = c => new JsonArray();
+            methods["Application.GetOnlineCounter"] = c => new JsonObject { ["name"] = "online", ["value"] = sessions.Count };
+            methods["Channel.Connect"] = c =>
+            {
+                JsonObject nid = c.Table(0), ctx = c.Table(1);
+                long id;
+                if (!((int?)nid["network"] == PowerGuest && long.TryParse((string)nid["networkID"], out id) && players.ContainsKey(id) && players[id].Token == (string)nid["token"]))
+                {
+                    id = ctx["guestID"] == null ? 0 : (long)ctx["guestID"];
+                }
+                Player p = players.ContainsKey(id) ? players[id] : NewPlayer(++nextUserID);
+                Session s = new Session { ID = Guid.NewGuid().ToString("N"), Player = p };
+                if (p.Session != null) sessions.Remove(p.Session.ID);
+                p.Session = s;
+                sessions[s.ID] = s;
+                string gw = BaseUrl + "gw/";
+                JsonObject server = new JsonObject { ["http"] = new JsonObject { ["url"] = gw, ["ping"] = 20000, ["events"] = new JsonObject { ["url"] = BaseUrl + "events/", ["timeout"] = 30000, ["cometID"] = "c" + p.ID } } };
+                return new JsonObject { ["server"] = server, ["sessionID"] = s.ID, ["user"] = UserJson(p, true, true), ["friendIDs"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()), ["nid"] = new JsonObject { ["network"] = PowerGuest, ["networkID"] = p.ID.ToString(), ["token"] = p.Token } };
+            };
+            foreach (string m in new[] { "Channel.SetListeners", "Channel.RemoveListeners", "Channel.SetListenersToFriends", "Channel.RemoveListenersFromFriends", "Channel.SetNotificationToken", "Channel.SetState", "Channel.Pair", "User.SetProperties", "User.SetHomeLocation", "User.SetProfilePrivate", "Tracing.Send", "Product.SetChanges", "OfferScreen.ConfirmDisplay", "Gamble.RequestFreeCoinsUpdate", "Gamble.RequestDailyChallengeUpdate", "Room.SendReport" })
+            {
+                methods[m] = c => null;
+            }
+            methods["Channel.Disconnect"] = c => { sessions.Remove(c.Session.ID); c.Session.Player.Session = null; return null; };
+            methods["Channel.SendMessage"] = c =>
+            {
+                // Event 2 carries a Message {id, type, identifier, time, data, user}; an offline peer is error 2 (UserIsOffline).
+                Player to = Find(c.Long(0));
+                if (to.Session == null) return new JsonObject { ["error"] = new JsonObject { ["type"] = 2, ["message"] = "user is offline" } };
+                Push(to.Session, 2, new JsonObject { ["id"] = to.Session.LastEventID + 1, ["type"] = c.Arg(1)?.DeepClone(), ["identifier"] = c.Arg(2)?.DeepClone(),
+                    ["time"] = Now(), ["data"] = c.Arg(3)?.DeepClone(), ["user"] = UserJson(c.Session.Player, false, false) });
+                return new JsonObject();
+            };
+            methods["Channel.SendNotification"] = c => new JsonObject();
+            methods["User.GetBase"] = c => UserJson(Find(c.Long(0)), false, false);
+            methods["User.GetUser"] = c => UserJson(Find(c.Long(0)), true, false);
+            methods["User.SetProfile"] = c => { c.Session.Player.Profile = c.Table(0).DeepClone().AsObject(); return null; };
+            methods["User.SetAvatar"] = c =>
+            {
+                // Either the game's avatar (PoolAvatar) or an avatar name with its properties.
+                if (c.Arg(0) is JsonObject avatar) c.Session.Player.Avatar = avatar.DeepClone().AsObject();
+                else c.Session.Player.AvatarName = c.Text(0);
+                return null;
+            };
+            methods["User.SetActiveCueID"] = c => { c.Session.Player.ActiveCueID = OwnedProduct(c.Session.Player, c.Long(0))["id"].GetValue<long>(); return null; };
+            methods["User.Search"] = c =>
+            {
+                string nick = (string)c.Table(0)["nick"] ?? "";
+                List<Player> found = players.Values.Where(p => p.Nick.IndexOf(nick, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+                int size = Math.Max(1, (int)c.Long(2));
+                JsonNode[] page = found.Skip((int)c.Long(1) * size).Take(size).Select(p => (JsonNode)UserJson(p, false, false)).ToArray();
+                return new JsonObject { ["count"] = found.Count, ["items"] = new JsonArray(page) };
+            };
+            methods["Content.GetMinigames"] = c => Data("minigames");
+            methods["Content.GetPlayerLevels"] = c => Data("levels");
+            methods["Content.GetPlayerRanks"] = c => Data("ranks");
+            methods["Content.GetChatMessages"] = c => Data("chatMessages");
+            methods["Product.GetProducts"] = c => new JsonArray(c.Session.Player.Products.Select(o => o.DeepClone()).ToArray());
+            methods["Product.Buy"] = c => Buy(c.Session.Player, c.Long(0), c.Text(1));
+            methods["Product.Sell"] = c =>
+            {
+                JsonObject owned = OwnedProduct(c.Session.Player, c.Long(0));
+                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "sell"), 1, 5);
+                c.Session.Player.Products.Remove(owned);
+                return null;
+            };
+            methods["Product.Recharge"] = c =>
+            {
+                JsonObject owned = OwnedProduct(c.Session.Player, c.Long(0));
+                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "recharge"), -1, 5);
+                owned["current"] = (long)owned["origin"];
+                return null;
+            };
+            methods["Product.CombineCues"] = c =>
+            {
+                Player p = c.Session.Player;
+                JsonObject src = OwnedProduct(p, c.Long(0)), dst = OwnedProduct(p, c.Long(1));
+                p.Products.Remove(src);
+                dst["current"] = (long)dst["current"] + (long)src["current"];
+                return dst.DeepClone();
+            };
+            methods["ProductStore.GetProducts"] = c =>
+            {
+                HashSet<string> groups = new HashSet<string>((c.Arg(0) as JsonArray ?? new JsonArray()).Select(g => (string)g));
+                return new JsonArray(Data("payables").AsArray().Where(x => groups.Count == 0 || groups.Contains((string)x["group"])).Select(x => x.DeepClone()).ToArray());
+            };
+            methods["ProductStore.Create"] = c => { throw new ServiceException("payments are not taken here"); };
+            methods["ProductStore.Perform"] = c => Unpaid();
+            methods["Gamble.GetWheelOfFortune"] = c =>
+            {
+                JsonArray slots = Data("wheelSlots").AsArray();
+                int win = new Random().Next(slots.Count);
+                c.Session.Player.WheelWin = slots[win].DeepClone().AsObject();
+                return new JsonObject { ["slots"] = slots, ["winSlot"] = win };
+            };
+            methods["Gamble.ClaimReward"] = c =>
+            {
+                Player p = c.Session.Player;
+                JsonObject prize = p.WheelWin;
+                if (prize == null) throw new ServiceException("no wheel of fortune played");
+                p.WheelWin = null;
+                long amount = (long)prize["amount"];
+                bool cash = (int)prize["currency"] == 2;
+                if (cash) p.Cash += amount; else p.Coins += amount;
+                PushUserChange(p, 3, cash ? amount : 0, cash ? 0 : amount);
+                return prize;
+            };
+            methods["Gamble.CollectFreeCoin"] = c =>
+            {
+                long coins = CollectFreeCoins(c.Session.Player, c.Text(0));
+                return new JsonObject { ["coins"] = coins, ["state"] = FreeCoinsState(c.Session.Player) };
+            };
+            methods["Gamble.CollectFreeCoins"] = c => { CollectFreeCoins(c.Session.Player, null); return FreeCoinsState(c.Session.Player); };
+            methods["Gamble.PlayMinigame"] = c =>
+            {
+                JsonNode game = content["minigames"].AsArray().FirstOrDefault(m => (long)m["id"] == c.Long(0));
+                if (game == null) throw new ServiceException("no minigame " + c.Long(0));
+                Pay(c.Session.Player, 2, (long?)game["ehc"] ?? 0);
+                PushUserChange(c.Session.Player, 3, -((long?)game["ehc"] ?? 0), 0);
+                return new JsonObject { ["minigameID"] = c.Long(0) };
+            };
+            methods["Leaderboard.GetPlayersRankPosition"] = c =>
+                new JsonObject { ["name"] = "rank", ["value"] = 1 + players.Values.Count(p => p.Experience > c.Session.Player.Experience) };
+            methods["Friends.GetFriends"] = c => new JsonArray(c.Session.Player.Friends.Where(players.ContainsKey).Select(f => (JsonNode)UserJson(players[f], false, false)).ToArray());
+            methods["Friends.Insert"] = c => { Find(c.Long(0)); c.Session.Player.Friends.Add(c.Long(0)); Push(c.Session, 22, new JsonObject()); return null; };
+            methods["Friends.Remove"] = c => { c.Session.Player.Friends.Remove(c.Long(0)); Push(c.Session, 22, new JsonObject()); return null; };
+        }
+    }
+}

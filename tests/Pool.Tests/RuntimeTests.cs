@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using Drarorel;
+using Drarorel.Configuration;
+using Drarorel.Core;
+using Drarorel.Diagnostics;
+using Drarorel.Diagnostics.Configuration;
+using Drarorel.Net;
+using Drarorel.Runtime;
+using Drarorel.Threading;
+using Drarorel.Utilities;
+using Xunit;
+using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
+using ResetFlags = Drarorel.Runtime.ResetFlags;
+
+namespace Pool.Tests
+{
+    /// <summary>
+    /// The framework's runtime: the application object started by ApplicationManager, the
+    /// configuration read by ConfigManager and the Logger feeding the log writer. ConfigManager is
+    /// process-wide, so these tests share one class and run one after another.
+    /// </summary>
+    public class RuntimeTests
+    {
+        private const string ConfigXml =
+            "<drarorel>" +
+            "<settings><add key='greeting' value='hello' /><add key='ports' value='80, 443' /></settings>" +
+            "<game><add key='level' value='7' /></game>" +
+            "<diagnostics debugSDK='true'><file enabled='false' removeOlder='2.00:00:00' /></diagnostics>" +
+            "</drarorel>";
+
+        [Fact]
+        public void ApplicationManager_StartsTheApplicationWithTheConfigItLoadsAndLogsThroughTheWriter()
+        {
+            var app = new TestApp(ConfigXml, Path.Combine(Path.GetTempPath(), "pool-runtime-tests"));
+            try
+            {
+                ApplicationManager.Load(app);
+
+                // Create read the XML through LoadConfiguration into ConfigManager.
+                Assert.Equal("hello", ConfigUtil.GetString("greeting"));
+                Assert.True(DiagnosticsSection.Instance.DebugSDK);
+                Assert.Equal(TimeSpan.FromDays(2), DiagnosticsSection.Instance.FileRemoveOlder);
+                Assert.Same(app, ApplicationManager.Main);
+                // Start ran the framework's status steps up to Initialized.
+                Assert.Equal(new[] { ApplicationStatus.Initializing, ApplicationStatus.Initialized }, app.Statuses.ToArray());
+
+                Logger.WriteWarning("RuntimeTests", "written through the logger");
+                ClientLogMessage message = app.WaitForMessage("RuntimeTests");
+                Assert.NotNull(message);
+                Assert.Equal(LogMessageType.Warning, message.Type);
+                Assert.Equal("written through the logger", message.Message);
+            }
+            finally
+            {
+                ApplicationManager.Unload();
+                ConfigManager.Clear();
+            }
+        }
+
+        [Fact]
+        public void ConfigSection_ConvertsEntriesAndFallsBackToTheDefault()
+        {
+            ConfigManager.Init(ConfigXml, "/tmp/app", null, null, null);
+            try
+            {
+                Assert.Equal(new[] { 80, 443 }, ConfigUtil.GetInt32Array("ports"));
+                Assert.Equal(7, ConfigUtil.GetDefaultSection("game").GetValue("level", 0));
+                Assert.Equal(5, ConfigUtil.GetInt32("missing", 5));
+                // A named section that the XML lacks is no section at all.
+                Assert.Null(ConfigUtil.GetDefaultSection("shop"));
+                Assert.Throws<ApplicationException>(() => ConfigUtil.GetDefaultSection("shop", true));
+                Assert.Equal(Path.Combine("/tmp/app", "logs"), ConfigUtil.GetApplicationPath("logDir", "logs"));
+            }
+            finally
+            {
+                ConfigManager.Clear();
+            }
+        }
+
+        [Fact]
+        public void ConfigManager_RejectsADocumentWithoutTheFrameworkRoot()
+        {
+            Assert.Throws<XmlException>(() => ConfigManager.Init("<config />", null, null, null, null));
+            Assert.Throws<ArgumentNullException>(() => ConfigManager.Init(string.Empty, null, null, null, null));
+        }
+
+        [Fact]
+        public void Dispatcher_RunsWorkFromOtherThreadsOnlyWhenTheMainThreadDispatches()
+        {
+            IDispatcher dispatcher = new Dispatcher();
+            int ranOn = -1;
+            var worker = new Thread(() => dispatcher.MainThreadExecute(() => ranOn = Thread.CurrentThread.ManagedThreadId));
+            worker.Start();
+
+            // The worker waits until the main thread picks the work up.
+            Assert.False(worker.Join(200));
+            Assert.Equal(-1, ranOn);
+
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (worker.IsAlive && watch.ElapsedMilliseconds < 5000)
+            {
+                ((Dispatcher)dispatcher).Dispatch();
+                Thread.Sleep(10);
+            }
+
+            Assert.False(worker.IsAlive);
+            Assert.Equal(Thread.CurrentThread.ManagedThreadId, ranOn);
+        }
+
+        [Fact]
+        public void Dispatcher_HandsAnErrorOnTheMainThreadBackToTheWaitingCaller()
+        {
+            IDispatcher dispatcher = new Dispatcher();
+            Exception caught = null;
+            var worker = new Thread(() =>
+            {
+                try
+                {
+                    dispatcher.MainThreadExecute(() => { throw new InvalidOperationException("boom"); });
+                }
+                catch (Exception ex)
+                {
+                    caught = ex;
+                }
+            });
+            worker.Start();
+
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (worker.IsAlive && watch.ElapsedMilliseconds < 5000)
+            {
+                ((Dispatcher)dispatcher).Dispatch();
+                Thread.Sleep(10);
+            }
+
+            Assert.IsType<InvalidOperationException>(caught.InnerException);
+        }
+
+        /// <summary>
+        /// The application object as a host would write it: the configuration comes from a string,
+        /// and status changes and log messages are recorded.
+        /// </summary>
+        private sealed class TestApp : ApplicationFrameworkCore
+        {
+            private readonly string configXml;
+            private readonly string dataPath;
+            private readonly Dispatcher dispatcher = new Dispatcher();
+            private readonly List<ClientLogMessage> messages = new List<ClientLogMessage>();
+            public readonly List<ApplicationStatus> Statuses = new List<ApplicationStatus>();
+
+            public TestApp(string configXml, string dataPath)
+            {
+                this.configXml = configXml;
+                this.dataPath = dataPath;
+            }
+
+            public ClientLogMessage WaitForMessage(string header)
+            {
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                while (watch.ElapsedMilliseconds < 10000)
+                {
+                    lock (messages)
+                    {
+                        ClientLogMessage found = messages.Find(m => m.Header == header);
+                        if (found != null)
+                        {
+                            return found;
+                        }
+                    }
+
+                    Thread.Sleep(20);
+                }
+
+                return null;
+            }
+
+            protected override IDispatcher CreateDispatcher()
+            {
+                return dispatcher;
+            }
+
+            protected override ICommunicatorSettings CreateCommunicatorSettings()
+            {
+                return null;
+            }
+
+            protected override void LoadConfiguration(out string configXml, out string persistedDataPath,
+                out string cacheDataPath, out string dataPath, out string streamingAssetsPath)
+            {
+                configXml = this.configXml;
+                persistedDataPath = this.dataPath;
+                cacheDataPath = Path.Combine(this.dataPath, "cache");
+                dataPath = this.dataPath;
+                streamingAssetsPath = null;
+            }
+
+            protected override void OnWriteMessage(ClientLogMessage logMessage)
+            {
+                lock (messages)
+                {
+                    messages.Add(logMessage);
+                }
+            }
+
+            protected override void OnConnectionStatusChanged(ConnectionStatus oldStatus, ConnectionStatus newStatus)
+            {
+            }
+
+            protected override void OnApplicationStatusChanged(ApplicationStatus oldStatus, ApplicationStatus newStatus)
+            {
+                Statuses.Add(newStatus);
+            }
+
+            protected override bool TryRestoreSessionOnResume()
+            {
+                return false;
+            }
+
+            protected override void OnRegisterPlugins(ApplicationContext context)
+            {
+            }
+
+            protected override void OnStartFinished()
+            {
+            }
+
+            protected override void OnReset(ResetFlags flags)
+            {
+            }
+        }
+    }
+}
