@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Drarorel.ClientSDK.Core;
 using Drarorel.Collections;
+using Drarorel.SDK.Utilities;
 using Drarorel.Multiplayer.Users;
 using UnityEngine;
 

@@ -115,7 +115,7 @@ public static class BallUtil
     public static List<int> GetBallsByType(BallTypes type)
     {
         List<int> result = new List<int>();
-        Ball[] matchBalls = Assets.Scripts.Pool.Pool.Model.Match.Balls;
+        Drarorel.Multiplayer.Simulation.Ball[] matchBalls = Assets.Scripts.Pool.Pool.Model.Match.Balls;
         for (int i = 0; i < matchBalls.Length; i++)
         {
             if (matchBalls[i].State != BallState.Live)

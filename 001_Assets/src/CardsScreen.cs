@@ -106,7 +106,7 @@ public class CardsScreen : AbstractViewScreen
 	private void HandleMinigameCashPaid(MinigamePaidEvent e)
 	{
 		// Shows the paid amount leaving the cash balance by transferring its negative.
-		topBarMed.TransferCurrency(CurrencyType.Cash, -e.Amount);
+		topBarMed.TransferCurrency(CurrencyType.Cash, -e.Amount, 1f, null);
 	}	
 	
 	private void HandleOfferQuickPackage(OfferQuickPackageEvent e)

@@ -1,4 +1,5 @@
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.View.Camera;
@@ -78,7 +79,7 @@ public class ClubScreen : ControllableCameraViewScreen<ClubCameraController>
         Application.targetFrameRate = 30;
 
         //create triggers
-        triggerManager = TriggerHelper.CreateManager(typeof(TableTrigger), typeof(SafeTrigger), typeof(PlayerTrigger));
+        triggerManager = TriggerHelper.CreateManager(new[] { typeof(TableTrigger), typeof(SafeTrigger), typeof(PlayerTrigger) });
 
         // Cached after base.In, which has already attached the camera controller to this same main
         // camera.

@@ -58,10 +58,10 @@ public class FortuneWheelItemGenerator
 
         switch (m.Currency)
         {
-            case CurrencyType.SoftCurrency:
+            case CurrencyType.Cash:
                 res.Id = WFItems.CASH1;
                 res.Amount = m.Amount;
-                res.Type = CurrencyType.SoftCurrency;
+                res.Type = CurrencyType.Cash;
                 break;
             case CurrencyType.Coin:
                 // Coin icons cycle through the icon list by index, so the list must hold four

@@ -22,7 +22,7 @@ public interface IAssetManager
     GameObject GetCollectibleItem(string name);
     Sprite GetFlagSprite(string alpha3Code);
     Sprite GetRankBadgeSprite(short rankID);
-    void GetSpriteFromUrl(string url, Action<Sprite> OnComplete);
+    void GetSpriteFromUrl(string url, Action<Sprite> OnComplete = null);
     AudioClip GetSfxByName(string name);
     void GetCueTexture(string cueKey, Action<Texture> OnComplete);
     void PreloadCriticalAssets();

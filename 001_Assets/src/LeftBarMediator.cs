@@ -236,7 +236,7 @@ public class LeftBarMediator : MediatorWithView<LeftBarView>
         if (View.NextChallenge != null && dailyCountDownTimer == null)
         {
             dailyCountDownTimer = new CountDownTimer(
-                daily.NextStart.TotalSeconds(),
+                Facebook.Unity.Utilities.TotalSeconds(daily.NextStart),
                 View.NextChallenge,
                 3,
                 Time.TimeMode.Numeral,

@@ -1,3 +1,4 @@
+using MatchAppState = Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using UnityEngine;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Utils;
@@ -17,6 +18,7 @@ using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Users;
 using Drarorel.ClientSDK.Core;
 using Drarorel.DPPE.ai;
+using AIPlayer = Drarorel.Multiplayer.Users.AIPlayer;
 /// <summary>
 /// Match screen: owns the balls adapter, cue, both shooters, GUI and shot playback, all created in
 /// In and destroyed in Out.
@@ -83,7 +85,7 @@ public class MatchScreen : Assets.Scripts.Pool.View.Screen.ControllableCameraVie
         Pool.Controller.FrameUpdateController.EveryFrame(Update);
 
 
-        triggerManager = TriggerHelper.CreateManager(typeof(ClickTrigger));
+        triggerManager = TriggerHelper.CreateManager(new[] { typeof(ClickTrigger) });
 
         Pool.Sfx.StopSound(SfxType.Music.BackgroundMusic1, 1f);
 

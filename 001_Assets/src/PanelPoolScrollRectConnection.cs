@@ -183,8 +183,8 @@ public class PanelPoolScrollRectConnection
             },
             value,
             target,
-            upwardSpeed: 100,
-            onComplete: (o) =>
+            duration: 100,
+            onEnd: (o) =>
             {
                 if (autoSnap)
                 {
@@ -210,7 +210,7 @@ public class PanelPoolScrollRectConnection
                 }
                 snappingDone?.Invoke(panel);
             },
-            easeFunction: Easing.Linear
+            easing: Easing.Linear
             );
         }
     }

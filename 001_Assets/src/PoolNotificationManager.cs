@@ -27,7 +27,7 @@ public class PoolNotificationManager : NotificationManager
         {
             foreach(int type in _delayedTypes)
             {
-                Show(TypeToQueue[type].Dequeue());
+                Show(typeToQueue[type].Dequeue());
             }
             _delayedTypes.Clear();
         }
@@ -37,7 +37,7 @@ public class PoolNotificationManager : NotificationManager
     {
         if(!canShowNotification(Pool.UI.State))
         {
-            TypeToQueue[data.Type].Enqueue(data);
+            typeToQueue[data.Type].Enqueue(data);
             // A type is added once per held notification, so duplicates are expected.
             _delayedTypes.Add(data.Type);
             return;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Pool.View.GUIs.BadgeRank;
 using Assets.Scripts.Pool.View.GUIs.Profile;

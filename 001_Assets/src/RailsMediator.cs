@@ -265,7 +265,7 @@ internal class RailMediator
 
         if (e.Immediate == false)
         {
-            Pool.Observer.FireEvent(new RailAnimationStartedEvent(IsOwner ? RailAnimationStartedEvent.Rail.Local : RailAnimationStartedEvent.Rail.Remote, pocketedBalls));
+            Pool.Observer.FireEvent(new RailAnimationStartedEvent(IsOwner ? RailAnimationStartedEvent.Rail.Left : RailAnimationStartedEvent.Rail.Right, pocketedBalls));
         }
     }
 

@@ -5,6 +5,7 @@ using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.View;
 using Assets.Scripts.Pool.View.PopUps.BenefitsPopUp;
 using Assets.Scripts.Pool.View.PopUps.CollectionsPopUp;
+using Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp;
 using Assets.Scripts.Pool.View.PopUps.ProfilePopUp;
 using Assets.Scripts.Utils;
 using Drarorel.ClientSDK.Core.Tweener;
@@ -113,7 +114,7 @@ public class SfxManager : MonoBehaviorDrarorel
         }, source.volume, 1, (int)(time * 1e3), onUnMuteFinished, Easing.Linear);
     }
 
-    public void MuteEffects(SoundEffect effect, float newVolume, float time)
+    public void MuteEffects(SoundEffect effect, float newVolume, float time = 0f)
     {
         // Effects are matched by Id here, so different SoundEffect objects that share an Id are
         // faded together.
@@ -122,7 +123,7 @@ public class SfxManager : MonoBehaviorDrarorel
             MuteSource(src, newVolume, time);
     }
 
-    public void UnMuteEffects(SoundEffect effect, float time)
+    public void UnMuteEffects(SoundEffect effect, float time = 0f)
     {
         var sources = GetSourcesPlayingEffect(effect);
         foreach (var src in sources)
@@ -322,7 +323,7 @@ public class SfxManager : MonoBehaviorDrarorel
         // left rail at slot 0, the offset is 3 − 2.51 = 0.49 s. railPosition must be between 0 and
         // 8.
         var duration = SfxType.MatchCollision.StackRoll.GetAudioClip().length;
-        if (e.rail == Rail.Left)
+        if (e.rail == RailAnimationStartedEvent.Rail.Left)
             duration -= leftStackRollTime[e.railPosition] + stackRollTimeAddition;
         else
             duration -= rightStackRollTime[e.railPosition] + stackRollTimeAddition;

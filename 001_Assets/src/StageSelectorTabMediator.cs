@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Assets.Scripts.Pool;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Game;
+using Assets.Scripts.Common.View.Mediators;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,7 @@
 namespace Drarorel.SDK
 {
     using System;
+    using Drarorel.ClientSDK.Core;
 
     using Drarorel.ClientSDK.Comm;
     using Drarorel.Context.Game;

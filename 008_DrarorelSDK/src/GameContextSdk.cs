@@ -58,7 +58,7 @@ namespace Drarorel.SDK
             try
             {
                 TUser user = GameEnvironment.GetUser<TUser>(GameEnvironment.GetCurrentDrarorelPlatformId());
-                this.user.Update(user);
+                this.user.Update(user, null);
             }
             catch (System.Exception ex)
             {

@@ -28,6 +28,12 @@ namespace UnityEngine
 
         public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
 
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors == null || colors.Length != m_pixels.Length) throw new ArgumentException("Array size must be width * height");
+            Array.Copy(colors, m_pixels, colors.Length);
+        }
+
         public void Apply() { }
 
         /// <summary>Copies a rectangle of the active render target; nothing is drawn headless, so the region is cleared.</summary>

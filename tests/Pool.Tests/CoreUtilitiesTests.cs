@@ -9,6 +9,7 @@ using Drarorel;
 using Drarorel.Collections;
 using Drarorel.Net.Sockets;
 using Drarorel.Runtime;
+using Drarorel.SDK.Utilities;
 using Drarorel.Serialization.Json;
 using Drarorel.Utilities;
 using Xunit;
@@ -51,6 +52,52 @@ namespace Pool.Tests
             Assert.Equal(line, StringUtil.ToBytes(StringUtil.ToString(line, EncodingMode.Base64), EncodingMode.Base64));
             Assert.Equal("h\u00e9", StringUtil.ToString(Encoding.UTF8.GetBytes("h\u00e9")));
             Assert.Null(StringUtil.ToString(null, EncodingMode.Utf8, 0, -1));
+        }
+
+        [Fact]
+        public void StringUtil_ExtensionFormsCapTextAndTurnEmptyIntoNull()
+        {
+            string empty = "";
+            Assert.True(empty.IsNullOrEmpty());
+            Assert.False("x".IsNullOrEmpty());
+            Assert.Null(empty.NullIfEmpty());
+            Assert.True(".LOG".IsEquals(".log", true));
+            Assert.False(".LOG".IsEquals(".log"));
+            Assert.Equal("abc", "abcdef".Trim(3));
+            Assert.Equal("ab", "ab".Trim(3));
+            Assert.Equal("a/b/c.txt", @"a\b/c.txt".ConvertToUnixPathDelimiters());
+            Assert.True("a?b".ContainsPtr("?"));
+        }
+
+        [Fact]
+        public void ExceptionUtil_MessagesInnermostFirstWithoutTheSavedTrace()
+        {
+            var outer = new InvalidOperationException("outer", new ArgumentException("inner"));
+            ExceptionUtil.Create(outer, new Item("code", 7));
+            outer.Data["trace"] = "saved";
+            string nl = Environment.NewLine;
+
+            Assert.Equal("#1 inner" + nl + nl + "#2 outer" + nl + "code: 7" + nl, outer.ToMessage());
+            Assert.Contains("saved", outer.ToTrace());
+            Assert.Equal("?.? [InvalidOperationException]", outer.ToHeader());
+        }
+
+        [Fact]
+        public void CollectionHelpers_CutJoinAndMergeWithoutDuplicates()
+        {
+            string[] dirs = "a/b/file.txt".Split('/');
+            Assert.Equal("a/b", dirs.SubArray(0, dirs.Length - 1).Join('/'));
+            Assert.Equal("file.txt", dirs.Last());
+
+            var target = new System.Collections.Generic.List<int> { 1, 2 };
+            target.UniqueConcat(new[] { 2, 3, 3 });
+            Assert.Equal(new[] { 1, 2, 3 }, target.ToArray());
+
+            var first = new System.Collections.Generic.Dictionary<string, object> { { "a", 1 }, { "b", 2 } };
+            var merged = first.Concat(new System.Collections.Generic.Dictionary<string, object> { { "b", 3 } });
+            Assert.Equal(3, merged["b"]);
+            Assert.Equal(2, first["b"]);
+            Assert.Equal(0d, double.NaN.ToReal());
         }
 
         [Fact]
@@ -140,6 +187,7 @@ namespace Pool.Tests
         {
             Assert.Equal(0xCBF43926u, CryptoUtil.ComputeCrc32("123456789"));
             Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", CryptoUtil.ComputeMd5(""));
+            Assert.Equal("9294727a3638bb1c13f48ef8158bfc9d", CryptoUtil.ComputeHmacMd5(Enumerable.Repeat((byte)0x0b, 16).ToArray(), "Hi There"));
 
             byte[] key = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
             byte[] iv = Enumerable.Range(100, 16).Select(i => (byte)i).ToArray();

@@ -10,6 +10,7 @@ using Drarorel.Serialization;
 using Xunit;
 using ShotResultState = Drarorel.Multiplayer.Rules.ShotResultState;
 using ShotResultStatus = Drarorel.Multiplayer.Rules.ShotResultStatus;
+using OwnedCue = Drarorel.Multiplayer.Products.Cue;
 
 namespace Pool.Tests
 {
@@ -163,10 +164,45 @@ namespace Pool.Tests
             Assert.Equal(ShotResultState.Lost, result.State);
             Assert.Same(match.Players[1], match.Winner);
         }
+    }
+
+    /// <summary>
+    /// Wire types through the project's serializer. The serializer's builders, parsers and version
+    /// are process-wide, and other tests start and stop the framework that owns them, so these run
+    /// on their own after the parallel tests.
+    /// </summary>
+    [CollectionDefinition("Serializer", DisableParallelization = true)]
+    public class SerializerCollection { }
+
+    [Collection("Serializer")]
+    public class ProductWireTests
+    {
+        private static readonly object registerLock = new object();
+
+        // The wire version the multiplayer application runs with.
+        private static readonly int Wire = new Drarorel.Multiplayer.VersionInfo().GetCurrentVersion();
+
+        // The serializer takes its JSON builder and parser from InstanceProvider and its version
+        // from Serializer.VersionInfo, as the framework registers them at start; here they are
+        // registered once.
+        private static void RegisterJson()
+        {
+            lock (registerLock)
+            {
+                if (Serializer.VersionInfo == null) Serializer.VersionInfo = new Drarorel.Multiplayer.VersionInfo();
+                object locator = typeof(Drarorel.Runtime.InstanceProvider).GetField("locator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                System.Reflection.MethodInfo register = System.Linq.Enumerable.First(locator.GetType().GetMethods(), m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+                foreach (System.Type type in new[] { typeof(Drarorel.Serialization.Json.JsonBuilder), typeof(Drarorel.Serialization.Json.JsonParser) })
+                {
+                    if (Drarorel.Runtime.InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
+                }
+            }
+        }
 
         [Fact]
         public void PayableProduct_RoundTripsThroughJson()
         {
+            RegisterJson();
             var product = new PayableProduct
             {
                 Key = "coins_1",
@@ -177,8 +213,8 @@ namespace Pool.Tests
                 Profile = new CustomTable { { "name", "Bag of coins" } }
             };
 
-            byte[] json = product.ToJson();
-            PayableProduct back = Serializer.FromJson<PayableProduct>(json);
+            byte[] json = product.ToJson(Wire);
+            PayableProduct back = Serializer.FromJson<PayableProduct>(json, Wire);
 
             Assert.Equal("coins_1", back.Key);
             Assert.Equal("coins", back.Group);
@@ -189,6 +225,40 @@ namespace Pool.Tests
             Assert.Equal(1.99f, back.Prices[0].Value.Amount);
             Assert.Equal(RealCurrencyType.EUR, back.Prices[0].Value.Currency);
             Assert.Equal("Bag of coins", back.Profile.GetString("name"));
+        }
+
+        [Fact]
+        public void OwnedCue_WearsWithItsLifetimeDownToTheMinimums_AndRepairRestoresIt()
+        {
+            RegisterJson();
+            var product = new Drarorel.Multiplayer.Games.GameProduct
+            {
+                ID = 941, Key = "cue_wear", Group = "cue", Enabled = true, Lifetime = 60,
+                Profile = new CustomTable { { "level", 4 }, { "category", 2 } },
+                Prices = new Collection<Drarorel.Multiplayer.Games.GameProductPrice>()
+            };
+            Drarorel.Multiplayer.Client.Definitions.CuesDef.Instance.Add(Serializer.FromJson<OwnedCue>(Serializer.ToJson(product, Wire), Wire));
+
+            var stats = "{\"specificProfile\":{\"name\":\"Wear\",\"speed\":8,\"spin\":6,\"boost\":5,\"aim\":10,"
+                + "\"minSpeed\":4,\"minSpin\":2,\"minBoost\":1,\"minAim\":6}}";
+            var owned = new Drarorel.Multiplayer.Users.UserProduct(77, 941, System.DateTime.UtcNow, 60, 30, new Drarorel.Unknown(stats));
+            var cue = new OwnedCue(owned);
+
+            Assert.Equal(4, cue.Level);
+            Assert.Equal(Drarorel.Multiplayer.Products.CueCategory.Premium, cue.Category);
+            Assert.Equal(8, cue.Speed);
+            Assert.Equal(6f, cue.CurrentSpeed);
+            Assert.Equal(4f, cue.CurrentSpin);
+            Assert.Equal(3f, cue.CurrentXpBoost);
+            Assert.Equal(8f, cue.CurrentAim);
+
+            cue.Lifetime = 0;
+            Assert.Equal(cue.MinSpeed, cue.CurrentSpeed);
+            Assert.Equal(cue.MinAim, cue.CurrentAim);
+
+            cue.Lifetime = cue.OriginValue;
+            Assert.Equal(cue.Speed, cue.CurrentSpeed);
+            Assert.Equal(cue.XpBoost, cue.CurrentXpBoost);
         }
     }
 }

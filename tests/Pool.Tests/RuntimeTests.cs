@@ -13,8 +13,9 @@ using Drarorel.Runtime;
 using Drarorel.Threading;
 using Drarorel.Utilities;
 using Xunit;
-using ApplicationStatus = Drarorel.Runtime.ApplicationStatus;
-using ResetFlags = Drarorel.Runtime.ResetFlags;
+
+// The framework's application, locators and settings are process-wide: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Pool.Tests
 {
@@ -35,16 +36,18 @@ namespace Pool.Tests
         [Fact]
         public void ApplicationManager_StartsTheApplicationWithTheConfigItLoadsAndLogsThroughTheWriter()
         {
-            var app = new TestApp(ConfigXml, Path.Combine(Path.GetTempPath(), "pool-runtime-tests"));
+            // The client's own platform config, as the host copies it from Resources.
+            string configXml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "platform_local.xml.txt"));
+            var app = new TestApp(configXml, Path.Combine(Path.GetTempPath(), "pool-runtime-tests"));
             try
             {
                 ApplicationManager.Load(app);
 
                 // Create read the XML through LoadConfiguration into ConfigManager.
-                Assert.Equal("hello", ConfigUtil.GetString("greeting"));
-                Assert.True(DiagnosticsSection.Instance.DebugSDK);
-                Assert.Equal(TimeSpan.FromDays(2), DiagnosticsSection.Instance.FileRemoveOlder);
                 Assert.Same(app, ApplicationManager.Main);
+                Assert.Equal("http://127.0.0.1:8090/cdn/", ConfigManager.GetSection<ConfigSection>().GetValue<string>("cdn.uri", null));
+                Assert.Equal("http://127.0.0.1:8090/gw/", CommunicationSection.Instance.HttpUri);
+                Assert.False(DiagnosticsSection.Instance.FileEnabled);
                 // Start ran the framework's status steps up to Initialized.
                 Assert.Equal(new[] { ApplicationStatus.Initializing, ApplicationStatus.Initialized }, app.Statuses.ToArray());
 
@@ -67,13 +70,17 @@ namespace Pool.Tests
             ConfigManager.Init(ConfigXml, "/tmp/app", null, null, null);
             try
             {
-                Assert.Equal(new[] { 80, 443 }, ConfigUtil.GetInt32Array("ports"));
+                ConfigSection settings = ConfigManager.GetSection<ConfigSection>();
+                Assert.Equal("hello", settings.GetValue<string>("greeting", null));
+                Assert.Equal(new[] { 80, 443 }, settings.GetValue<int[]>("ports", null));
+                Assert.Equal(5, settings.GetValue("missing", 5));
                 Assert.Equal(7, ConfigUtil.GetDefaultSection("game").GetValue("level", 0));
-                Assert.Equal(5, ConfigUtil.GetInt32("missing", 5));
+                Assert.True(DiagnosticsSection.Instance.DebugSDK);
+                Assert.Equal(TimeSpan.FromDays(2), DiagnosticsSection.Instance.FileRemoveOlder);
                 // A named section that the XML lacks is no section at all.
                 Assert.Null(ConfigUtil.GetDefaultSection("shop"));
                 Assert.Throws<ApplicationException>(() => ConfigUtil.GetDefaultSection("shop", true));
-                Assert.Equal(Path.Combine("/tmp/app", "logs"), ConfigUtil.GetApplicationPath("logDir", "logs"));
+                Assert.Equal(Path.Combine("/tmp/app", "logs"), settings.GetApplicationPath("logDir", "logs"));
             }
             finally
             {
@@ -184,7 +191,7 @@ namespace Pool.Tests
 
             protected override ICommunicatorSettings CreateCommunicatorSettings()
             {
-                return null;
+                return CommunicatorSettings.Create();
             }
 
             protected override void LoadConfiguration(out string configXml, out string persistedDataPath,

@@ -29,10 +29,15 @@ namespace Pool.Tests
     /// <summary>
     /// The framework's transport: a service proxy's call goes through ServiceBase, the invoker,
     /// ServiceUtil's framing, ClientCommunicationProvider and the HTTP polyfills over a real
-    /// socket to a small HTTP/1.1 listener on 127.0.0.1, and the comet long-poll of the server
-    /// manager brings the listener's event to the event consumer. The application and its server
-    /// manager are process-wide, so everything runs in one test.
+    /// socket to a small HTTP/1.1 listener on 127.0.0.1, the comet long-poll of the server
+    /// manager brings the listener's event to the event consumer, and the same call then goes
+    /// over the TCP transport. The application and its server manager are process-wide, so
+    /// everything runs in one test, on its own after the parallel tests.
     /// </summary>
+    [CollectionDefinition("Transport", DisableParallelization = true)]
+    public class TransportCollection { }
+
+    [Collection("Transport")]
     public class TransportTests
     {
         [Fact]
@@ -66,6 +71,14 @@ namespace Pool.Tests
                     Assert.Equal("40000", call.Headers["PV"]);
                     Assert.Equal("session-1", call.Headers["SI"]);
 
+                    // An error the server reports comes back as the call's ServiceError.
+                    result = null;
+                    room.Ping("fail", args => result = args);
+                    Assert.True(app.PumpUntil(() => result != null, 15000));
+                    Assert.Equal(ServiceErrorType.Application, result.Error.Type);
+                    Assert.Null(result.Result);
+                    Assert.Equal("Room.Ping", app.NetErrors[0].Method);
+
                     // The channel server from a connect result carries the comet endpoint.
                     server.PendingEvent = "{\"eventID\":7,\"time\":1424089534637,\"type\":5,\"data\":{\"text\":\"hi\"}}";
                     var descriptor = new ServerDescriptor(new[] { new ServerEntity(uri, "http://127.0.0.1:" + server.Port + "/events/", TimeSpan.FromSeconds(2), "c1") });
@@ -79,6 +92,21 @@ namespace Pool.Tests
                     HttpListenerStub.Request poll = server.Requests.Find(r => r.Path.Contains("/events/"));
                     Assert.Equal("c1", poll.Headers["CI"]);
                     Assert.Equal("2", poll.Headers["CT"]);
+
+                    // A descriptor with only a tcp:// entry moves the channel to the TCP transport:
+                    // frames of [24-bit length, opcode] around the same header line and JSON.
+                    using (var tcp = new FrameListenerStub())
+                    {
+                        var tcpDescriptor = new ServerDescriptor(new[] { new ServerEntity("tcp://127.0.0.1:" + tcp.Port, TimeSpan.FromSeconds(20)) });
+                        ContextContainer.CommunicatorSettings.Update(tcpDescriptor, true, false, ConnectionType.Tcp);
+                        Assert.True(app.PumpUntil(() => ContextContainer.CommunicatorSettings.CurrentServer.Uri.StartsWith("tcp") && ContextContainer.CommunicatorSettings.ConnectionStatus == ConnectionStatus.Online, 15000));
+
+                        result = null;
+                        room.Ping("frame", args => result = args);
+                        Assert.True(app.PumpUntil(() => result != null, 15000));
+                        Assert.Null(result.Error);
+                        Assert.Equal("pong:frame", result.Result.Value);
+                    }
                 }
                 finally
                 {
@@ -144,7 +172,16 @@ namespace Pool.Tests
                             if (request == null) return;
                             lock (requests) requests.Add(request);
                             byte[] body = Encoding.UTF8.GetBytes(Answer(request));
-                            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/x-json\r\nContent-Length: " + body.Length + "\r\n\r\n");
+                            // The event replies go out gzipped, as the client accepts.
+                            string encoding = string.Empty;
+                            if (request.Path.Contains("/events/") && request.HttpHeaders["Accept-Encoding"] == "gzip")
+                            {
+                                var packed = new MemoryStream();
+                                using (var gzip = new System.IO.Compression.GZipStream(packed, System.IO.Compression.CompressionLevel.Optimal, true)) gzip.Write(body, 0, body.Length);
+                                body = packed.ToArray();
+                                encoding = "Content-Encoding: gzip\r\n";
+                            }
+                            byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/x-json\r\n" + encoding + "Content-Length: " + body.Length + "\r\n\r\n");
                             stream.Write(head, 0, head.Length);
                             stream.Write(body, 0, body.Length);
                         }
@@ -169,7 +206,7 @@ namespace Pool.Tests
                 if (request.Method == "Room.Ping")
                 {
                     string value = Regex.Match(request.Payload, "^\\[\"(.*)\"\\]$").Groups[1].Value;
-                    return line + "{\"result\":{\"value\":\"pong:" + value + "\"}}";
+                    if (value != "fail") return line + "{\"result\":{\"value\":\"pong:" + value + "\"}}";
                 }
                 return line + "{\"error\":{\"type\":50,\"message\":\"unknown method\"}}";
             }
@@ -219,6 +256,77 @@ namespace Pool.Tests
             public void Dispose()
             {
                 stopped = true;
+                listener.Stop();
+            }
+        }
+
+        /// <summary>
+        /// The TCP server side: answers each Message frame with a Message frame carrying the
+        /// request's RQ.
+        /// </summary>
+        private sealed class FrameListenerStub : IDisposable
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+
+            public FrameListenerStub()
+            {
+                listener.Start();
+                new Thread(() =>
+                {
+                    try
+                    {
+                        while (true)
+                        {
+                            Socket socket = listener.AcceptSocket();
+                            new Thread(() => Serve(socket)) { IsBackground = true }.Start();
+                        }
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+            private static void Serve(Socket socket)
+            {
+                using (var stream = new NetworkStream(socket, true))
+                {
+                    try
+                    {
+                        var header = new byte[4];
+                        while (ReadFully(stream, header))
+                        {
+                            var payload = new byte[header[0] | header[1] << 8 | header[2] << 16];
+                            if (!ReadFully(stream, payload)) return;
+                            string text = Encoding.UTF8.GetString(payload);
+                            string rq = Regex.Match(text, "(^|\\|)RQ([0-9]+)").Groups[2].Value;
+                            string json = text.Contains("MNRoom.Ping") ? "{\"result\":{\"value\":\"pong:" + Regex.Match(text, "\\[\"(.*)\"\\]").Groups[1].Value + "\"}}" : "{}";
+                            byte[] body = Encoding.UTF8.GetBytes("RQ" + (rq.Length > 0 ? rq : "0") + "|CE2|PV40000\r\n" + json);
+                            stream.Write(new byte[] { (byte)body.Length, (byte)(body.Length >> 8), (byte)(body.Length >> 16), 0 }, 0, 4);
+                            stream.Write(body, 0, body.Length);
+                        }
+                    }
+                    catch (IOException)
+                    {
+                    }
+                }
+            }
+
+            private static bool ReadFully(Stream stream, byte[] buffer)
+            {
+                for (int read = 0; read < buffer.Length;)
+                {
+                    int n = stream.Read(buffer, read, buffer.Length - read);
+                    if (n <= 0) return false;
+                    read += n;
+                }
+                return true;
+            }
+
+            public void Dispose()
+            {
                 listener.Stop();
             }
         }
@@ -321,6 +429,15 @@ namespace Pool.Tests
             protected override void OnRegisterPlugins(ApplicationContext context) { }
             protected override void OnStartFinished() { }
             protected override void OnReset(ResetFlags flags) { }
+
+            public readonly List<NetErrorArgs> NetErrors = new List<NetErrorArgs>();
+
+            /// <summary>The game's error handling: record the error, no retry.</summary>
+            protected override void OnNetError(NetErrorArgs args)
+            {
+                NetErrors.Add(args);
+                args.Resolve(false);
+            }
         }
     }
 }

@@ -20,6 +20,11 @@ namespace Drarorel.Diagnostics
       this.delay = delay;
     }
 
+    public DateTime CreateTime
+    {
+      get { return this.createTime; }
+    }
+
     public CustomList Values
     {
       get { return this.values; }

@@ -120,7 +120,7 @@ namespace Drarorel.Utilities
 						{
 							// The saved trace entry belongs in ToTrace, not the user message;
 							// entries with null values are skipped.
-							if (StringUtil.IsEquals(entry.Key as string, "TRACE") || entry.Value == null)
+							if (StringUtil.IsEquals(entry.Key as string, "TRACE", true) || entry.Value == null)
 							{
 								continue;
 							}
@@ -143,7 +143,7 @@ namespace Drarorel.Utilities
 
 					foreach (DictionaryEntry entry in e.Data)
 					{
-						if (StringUtil.IsEquals(entry.Key as string, "TRACE") || entry.Value == null)
+						if (StringUtil.IsEquals(entry.Key as string, "TRACE", true) || entry.Value == null)
 						{
 							continue;
 						}

@@ -52,6 +52,16 @@ namespace Drarorel.Utilities
 			return Path.Combine(ConfigUtil.ApplicationPath, "data");
 		}
 
+		public static string GetDataDirectory(bool createIfNotExists)
+		{
+			if (createIfNotExists)
+			{
+				CreateDataDirectory();
+			}
+
+			return GetDataDirectory();
+		}
+
 		public static string GetDataDirectory(string postfixPath, bool createIfNotExists = false)
 		{
 			var path = Path.Combine(GetDataDirectory(), postfixPath);

@@ -409,6 +409,7 @@ namespace Drarorel.Diagnostics
         None = 0,
         ConnectError = 1,
         EstablishForUserConnect = 2,
+        Connection = 3,
         TracingFallback = 50
     }
 }

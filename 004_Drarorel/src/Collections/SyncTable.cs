@@ -5,7 +5,7 @@ namespace Drarorel.Collections
 {
     /// <summary>
     /// Dictionary whose own members take one lock, so threads can share it. Keys and Values are
-    /// copies taken under the lock; GetValue gives the default for a missing key. Calls made
+    /// copies taken under the lock; the indexer and GetValue give the default for a missing key. Calls made
     /// through the dictionary interfaces or the base class bypass the lock.
     /// </summary>
     [Serializable]
@@ -23,7 +23,7 @@ namespace Drarorel.Collections
 
         public new TValue this[TKey key]
         {
-            get { lock (syncRoot) return base[key]; }
+            get { lock (syncRoot) { TValue v; base.TryGetValue(key, out v); return v; } }
             set { lock (syncRoot) base[key] = value; }
         }
 
@@ -32,9 +32,13 @@ namespace Drarorel.Collections
         public new Collection<TKey> Keys { get { lock (syncRoot) return new Collection<TKey>(base.Keys); } }
         public new Collection<TValue> Values { get { lock (syncRoot) return new Collection<TValue>(base.Values); } }
 
+        /// <summary>
+        /// Adds the value, or replaces the one the key already has (a registration made again
+        /// overrides the earlier one).
+        /// </summary>
         public new void Add(TKey key, TValue value)
         {
-            lock (syncRoot) base.Add(key, value);
+            lock (syncRoot) base[key] = value;
         }
 
         public new bool TryAdd(TKey key, TValue value)

@@ -141,7 +141,7 @@ namespace Drarorel.Net
             if (ConnectionMonitor.CommunicatorCreated != null)
             {
                 // Handlers are invoked asynchronously, so the caller does not wait on subscribers.
-                ConnectionMonitor.CommunicatorCreated.BeginInvoke(sc, null, null);
+                { var h = ConnectionMonitor.CommunicatorCreated; var a = sc; System.Threading.Tasks.Task.Run(() => h(a)); }
             }
         }
 
@@ -163,7 +163,7 @@ namespace Drarorel.Net
             if (ConnectionMonitor.CommunicatorDestroyed != null)
             {
                 // serverCon is null when no connection with the client's ID was found.
-                ConnectionMonitor.CommunicatorDestroyed.BeginInvoke(serverCon, null, null);
+                { var h = ConnectionMonitor.CommunicatorDestroyed; var a = serverCon; System.Threading.Tasks.Task.Run(() => h(a)); }
             }
         }
 

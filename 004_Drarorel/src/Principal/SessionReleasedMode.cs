@@ -7,6 +7,9 @@ namespace Drarorel.Principal {
         Expired,
         Overridden,
         Owner,
-        System
+        System,
+        Normal,
+        NewDeviceErrorAppeared,
+        NewDeviceSuccess
     }
 }

@@ -43,6 +43,39 @@ namespace Drarorel.SDK.Utilities
             foreach (T item in items) action(item);
         }
 
+        /// <summary>Runs the action on every value of the table; the keys are not passed.</summary>
+        public static void ForEach<TKey, TValue>(this IDictionary<TKey, TValue> items, Action<TValue> action)
+        {
+            foreach (TValue value in items.Values) action(value);
+        }
+
+        public static List<T> FindAll<T>(this IEnumerable<T> items, Func<T, bool> match)
+        {
+            var result = new List<T>();
+            foreach (T item in items)
+            {
+                if (match(item)) result.Add(item);
+            }
+            return result;
+        }
+
+        /// <summary>A new list with the same items, so the original can change while it is read.</summary>
+        public static List<T> Clone<T>(this List<T> items)
+        {
+            return new List<T>(items);
+        }
+
+        /// <summary>
+        /// A new table with the entries of first and then of second; a key in both takes the
+        /// value from second.
+        /// </summary>
+        public static Dictionary<TKey, TValue> Concat<TKey, TValue>(this IDictionary<TKey, TValue> first, IDictionary<TKey, TValue> second)
+        {
+            var result = new Dictionary<TKey, TValue>(first);
+            foreach (KeyValuePair<TKey, TValue> entry in second) result[entry.Key] = entry.Value;
+            return result;
+        }
+
         public static List<TResult> Select<T, TResult>(this IList<T> items, Func<T, TResult> selector)
         {
             var result = new List<TResult>();

@@ -17,9 +17,9 @@ namespace Drarorel.Utilities
             return ToHex(MD5.HashData(Encoding.UTF8.GetBytes(value ?? string.Empty)));
         }
 
-        public static string ComputeHmacMd5(string key, string value)
+        public static string ComputeHmacMd5(byte[] key, string value)
         {
-            return ToHex(HMACMD5.HashData(Encoding.UTF8.GetBytes(key ?? string.Empty), Encoding.UTF8.GetBytes(value ?? string.Empty)));
+            return ToHex(HMACMD5.HashData(key ?? new byte[0], Encoding.UTF8.GetBytes(value ?? string.Empty)));
         }
 
         /// <summary>CRC-32 (the polynomial of zip and gzip) of the UTF-8 bytes.</summary>

@@ -97,6 +97,14 @@ namespace Drarorel.Utilities
             return IsNullOrEmpty(value) ? defaultValue : value;
         }
 
+        /// <summary>
+        /// Cuts the text to at most maxLength characters; a shorter or null value is returned as is.
+        /// </summary>
+        public static string Trim(this string value, int maxLength)
+        {
+            return value == null || value.Length <= maxLength ? value : value.Substring(0, maxLength);
+        }
+
         public static string Intern(string value)
         {
             return value == null ? null : string.Intern(value);

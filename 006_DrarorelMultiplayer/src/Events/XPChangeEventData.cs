@@ -14,7 +14,7 @@ namespace Drarorel.Multiplayer.Events
 		private long xp;
 		private long xpDelta;
 		private int level;
-		private int rank;
+		private short rank;
 		private int rewardCoins;
 		private int rewardCash;
 
@@ -35,7 +35,7 @@ namespace Drarorel.Multiplayer.Events
 			set { level = value; }
 		}
 
-		public int Rank {
+		public short Rank {
 			get { return rank; }
 			set { rank = value; }
 		}
@@ -54,7 +54,7 @@ namespace Drarorel.Multiplayer.Events
 			xp = parser.ReadInt64("xp");
 			xpDelta = parser.ReadInt64("xpd");
 			level = parser.ReadInt32("l");
-			rank = parser.ReadInt32("r");
+			rank = parser.ReadInt16("r");
 			rewardCoins = parser.ReadInt32("rco");
 			rewardCash = parser.ReadInt32("rca");
 		}

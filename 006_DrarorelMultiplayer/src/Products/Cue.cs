@@ -1,3 +1,4 @@
+using System;
 using Drarorel.Multiplayer.Games;
 using Drarorel.Multiplayer.Users;
 using Drarorel.Serialization;
@@ -19,6 +20,14 @@ namespace Drarorel.Multiplayer.Products
         private short speedMax;
         private short boost;
         private short boostMax;
+        private short aim;
+        private short minSpeed;
+        private short minSpin;
+        private short minBoost;
+        private short minAim;
+        private short level;
+        private CueCategory category;
+        private long originValue;
         private long userProductID;
 
         public Cue() { }
@@ -27,11 +36,17 @@ namespace Drarorel.Multiplayer.Products
         {
             id = userProduct.ProductID;
             userProductID = userProduct.ID;
+            originValue = userProduct.OriginValue;
+            lifetime = userProduct.CurrentValue;
 
             // Specific stats come from the nested specificProfile table of the user product's
             // profile.
             profile = CustomTable.Parse(userProduct.Profile, ParseMode.OnlyDeserialize).GetTable("specificProfile");
-            key = CuesDef.Instance.GetItemById(id).key;
+            Cue definition = CuesDef.Instance.GetItemById(id);
+            key = definition.key;
+            // The unlock level and the shop category belong to the cue's product definition.
+            level = definition.level;
+            category = definition.category;
 
             if (CustomTable.IsNotNullOrEmpty(profile))
                 Specify();
@@ -75,6 +90,97 @@ namespace Drarorel.Multiplayer.Products
         public short BoostMax
         {
             get { return boostMax; }
+        }
+
+        /// <summary>
+        /// The profile's boost stat, under the name the cue panels and the inventory use.
+        /// </summary>
+        public short XpBoost
+        {
+            get { return boost; }
+        }
+
+        public short Aim
+        {
+            get { return aim; }
+        }
+
+        /// <summary>
+        /// The floors the stats wear down to when the cue's lifetime is used up.
+        /// </summary>
+        public short MinSpeed
+        {
+            get { return minSpeed; }
+        }
+
+        public short MinSpin
+        {
+            get { return minSpin; }
+        }
+
+        public short MinXpBoost
+        {
+            get { return minBoost; }
+        }
+
+        public short MinAim
+        {
+            get { return minAim; }
+        }
+
+        /// <summary>
+        /// The player level at which the cue becomes available.
+        /// </summary>
+        public short Level
+        {
+            get { return level; }
+        }
+
+        public CueCategory Category
+        {
+            get { return category; }
+        }
+
+        /// <summary>
+        /// The lifetime the owned cue started with; Lifetime holds what is left of it.
+        /// </summary>
+        public long OriginValue
+        {
+            get { return originValue; }
+        }
+
+        /// <summary>
+        /// Stats as worn by use: each falls linearly from its full value towards its minimum as
+        /// Lifetime runs down from OriginValue to 0. A cue with 30 of 60 left and speed 8, min
+        /// speed 4 has a current speed of 6. A cue without an origin lifetime does not wear.
+        /// </summary>
+        public float CurrentSpeed
+        {
+            get { return Worn(speed, minSpeed); }
+        }
+
+        public float CurrentSpin
+        {
+            get { return Worn(spin, minSpin); }
+        }
+
+        public float CurrentXpBoost
+        {
+            get { return Worn(boost, minBoost); }
+        }
+
+        public float CurrentAim
+        {
+            get { return Worn(aim, minAim); }
+        }
+
+        private float Worn(short full, short min)
+        {
+            if (originValue <= 0)
+                return full;
+
+            float left = Math.Max(0f, Math.Min(1f, (float)lifetime / originValue));
+            return min + (full - min) * left;
         }
 
         public long UserProductID
@@ -135,6 +241,13 @@ namespace Drarorel.Multiplayer.Products
                 speedMax = profile.GetInt16("speedMax");
                 boost = profile.GetInt16("boost");
                 boostMax = profile.GetInt16("boostMax");
+                aim = profile.GetInt16("aim");
+                minSpeed = profile.GetInt16("minSpeed");
+                minSpin = profile.GetInt16("minSpin");
+                minBoost = profile.GetInt16("minBoost");
+                minAim = profile.GetInt16("minAim");
+                level = profile.GetInt16("level");
+                category = (CueCategory)profile.GetInt16("category");
             }
         }
 
@@ -151,6 +264,13 @@ namespace Drarorel.Multiplayer.Products
             profile["speedMax"] = speedMax;
             profile["boost"] = boost;
             profile["boostMax"] = boostMax;
+            profile["aim"] = aim;
+            profile["minSpeed"] = minSpeed;
+            profile["minSpin"] = minSpin;
+            profile["minBoost"] = minBoost;
+            profile["minAim"] = minAim;
+            profile["level"] = level;
+            profile["category"] = (short)category;
 
             base.Serialize(builder);
         }
@@ -165,6 +285,11 @@ namespace Drarorel.Multiplayer.Products
             speedMax = Profile.GetInt16("speedMax");
             boost = Profile.GetInt16("boost");
             boostMax = Profile.GetInt16("boostMax");
+            aim = Profile.GetInt16("aim");
+            minSpeed = Profile.GetInt16("minSpeed");
+            minSpin = Profile.GetInt16("minSpin");
+            minBoost = Profile.GetInt16("minBoost");
+            minAim = Profile.GetInt16("minAim");
         }
 
         public void Generalize()
@@ -177,6 +302,11 @@ namespace Drarorel.Multiplayer.Products
             profile["speedMax"] = speedMax;
             profile["boost"] = boost;
             profile["boostMax"] = boostMax;
+            profile["aim"] = aim;
+            profile["minSpeed"] = minSpeed;
+            profile["minSpin"] = minSpin;
+            profile["minBoost"] = minBoost;
+            profile["minAim"] = minAim;
         }
     }
 }

@@ -22,6 +22,10 @@ namespace Drarorel.Multiplayer.Simulation
         /// Only meaningful while State is Pocketed. Return leaves the last pocket number in place.
         /// </summary>
         private int pocketID;
+        /// <summary>
+        /// The user on whose rail the pocketed ball is shown: the shooter who pocketed it.
+        /// </summary>
+        private long railPlayerID;
 
         //-----------------------------------------------------------------------------
         public Ball()
@@ -79,6 +83,14 @@ namespace Drarorel.Multiplayer.Simulation
         }
 
         //-----------------------------------------------------------------------------
+        public long RailPlayerID
+        {
+            get {
+                return railPlayerID;
+            }
+        }
+
+        //-----------------------------------------------------------------------------
         public void Move(int x, int y)
         {
             // Relative move. The offset is added to the current position, so calling it twice
@@ -94,6 +106,13 @@ namespace Drarorel.Multiplayer.Simulation
             // the ball.
             state = BallState.Pocketed;
             this.pocketID = pocketID;
+        }
+
+        //-----------------------------------------------------------------------------
+        public void Pocket(int pocketID, long railPlayerID)
+        {
+            Pocket(pocketID);
+            this.railPlayerID = railPlayerID;
         }
 
         //-----------------------------------------------------------------------------
@@ -122,6 +141,7 @@ namespace Drarorel.Multiplayer.Simulation
             builder.Write("state", state);
             builder.Write("position",  position);
             builder.Write("pocketID",  pocketID);
+            builder.Write("railPlayerID",  railPlayerID);
         }
 
         //-----------------------------------------------------------------------------
@@ -134,6 +154,7 @@ namespace Drarorel.Multiplayer.Simulation
             state    = (BallState)parser.ReadEnum( typeof(BallState), "state" );
             position = parser.Read<Vector2i>("position");
             pocketID = parser.ReadInt32 ("pocketID");
+            railPlayerID = parser.ReadInt64 ("railPlayerID");
         }
         
    }

@@ -3,11 +3,19 @@ using Drarorel.Multiplayer.Maths;
 
 namespace Drarorel.Multiplayer.Tables
 {
+    // The game's global Ball component would hide the simulation ball here.
+    using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
     /// <summary>
     /// A fixed-size table. It racks its balls as soon as it is built.
     /// </summary>
     public class Table
     {
+        /// <summary>
+        /// Ball positions are ten times the table units.
+        /// </summary>
+        private const int POSITION_SCALE = 10;
+
         #region Vars
 
         protected int tableWidth;
@@ -50,6 +58,38 @@ namespace Drarorel.Multiplayer.Tables
         {
             get
             { return this.ballDiameter; }
+        }
+
+        //-----------------------------------------------------------------------------
+        /// <summary>
+        /// The bounds of a ball centre on the cloth: half the table less a ball radius, in the units
+        /// of the ball positions (ten per table unit, as TableManager.CreateBalls scales them).
+        /// </summary>
+        public int InnerMinX
+        {
+            get
+            { return -this.InnerMaxX; }
+        }
+
+        //-----------------------------------------------------------------------------
+        public int InnerMaxX
+        {
+            get
+            { return (this.tableWidth - this.ballDiameter) * POSITION_SCALE / 2; }
+        }
+
+        //-----------------------------------------------------------------------------
+        public int InnerMinY
+        {
+            get
+            { return -this.InnerMaxY; }
+        }
+
+        //-----------------------------------------------------------------------------
+        public int InnerMaxY
+        {
+            get
+            { return (this.tableHeight - this.ballDiameter) * POSITION_SCALE / 2; }
         }
 
         //-----------------------------------------------------------------------------

@@ -6,6 +6,9 @@ using Drarorel.Multiplayer.Maths;
 
 namespace Drarorel.Multiplayer.Tables
 {
+    // The game's global Ball component would hide the simulation ball here.
+    using Ball = Drarorel.Multiplayer.Simulation.Ball;
+
     /// <summary>
     /// Racks balls in a pseudo-random layout. All random state is static and shared by every table.
     /// </summary>

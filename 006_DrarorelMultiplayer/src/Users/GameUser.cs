@@ -80,6 +80,26 @@ namespace Drarorel.Multiplayer.Users
 
 
 ///////////////////////////////////////////////////////////////////////////////
+///     Stars
+
+		//-----------------------------------------------------------------------------
+        private int stars;
+
+		//-----------------------------------------------------------------------------
+        /// <summary>
+        /// The star points the user holds (the minigames' entry currency).
+        /// </summary>
+        public int Stars
+        {
+            get
+            { return this.stars; }
+            set
+            { this.stars = value; }
+        }
+
+
+
+///////////////////////////////////////////////////////////////////////////////
 ///     Club
 
 		//-----------------------------------------------------------------------------
@@ -183,6 +203,7 @@ namespace Drarorel.Multiplayer.Users
             builder.Write("experience",    this.experience);
             builder.Write("level",         this.level);
             builder.Write("rank",          this.rank);
+            builder.Write("stars",         this.stars);
             builder.Write("club",          this.club);
             builder.Write("stats",         this.stats);
             builder.Write("activeCueID",   this.activeCueID);
@@ -201,6 +222,7 @@ namespace Drarorel.Multiplayer.Users
             this.experience   = parser.ReadInt64( "experience" );
             this.level        = parser.ReadInt32( "level" );
             this.rank         = parser.ReadInt16( "rank" );
+            this.stars        = parser.ReadInt32( "stars" );
             this.club         = parser.Read<ClubSetup>( "club" );
             this.stats        = parser.Read<GameUserStats>( "stats" );
             this.activeCueID  = parser.ReadInt64( "activeCueID" );

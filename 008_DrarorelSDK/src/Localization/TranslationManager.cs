@@ -57,12 +57,12 @@ namespace Drarorel.SDK.Localization
 
             defaultLanguageCode = config.GetString("DefaultLanguage") ?? EN_KEYCODE;
             availableLanguageCodes = new Collection<string>();
-            var codes = config.GetList<string>("AvailableLanguages");
+            var codes = config.GetList("AvailableLanguages");
             if (codes != null)
             {
                 foreach (var code in codes)
                 {
-                    availableLanguageCodes.Add(code);
+                    availableLanguageCodes.Add(code.ToString());
                 }
             }
             if (!availableLanguageCodes.Contains(defaultLanguageCode))

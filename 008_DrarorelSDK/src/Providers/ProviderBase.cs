@@ -83,7 +83,7 @@ namespace Drarorel.SDK.Providers
 
         public bool IsInitialized { get { return state.status == ProviderStatusType.Initialized; } }
 
-        public bool IsInitializationFailed { get { return state.status == ProviderStatusType.InitFailed; } }
+        public bool IsInitializationFailed { get { return state.status == ProviderStatusType.FailedToInitialize; } }
         public bool IsInitializing { get { return state.status == ProviderStatusType.Initializing; } }
        
         public bool IsDestroyed { get { return state.status == ProviderStatusType.Destroyed || state.status == ProviderStatusType.Destroying; } }
@@ -160,12 +160,12 @@ namespace Drarorel.SDK.Providers
             // update settings.
             this.settings.Load(settings);
 
-            // Status is tested as flags; Deinitialized and InitFailed are not in this list, so
-            // both allow Init to run again.
-            if (FlagUtil.Contains(this.state.status, ProviderStatusType.Initialized) ||
-                FlagUtil.Contains(this.state.status, ProviderStatusType.Initializing) ||
-                FlagUtil.Contains(this.state.status, ProviderStatusType.Destroying) ||
-                FlagUtil.Contains(this.state.status, ProviderStatusType.Destroyed))
+            // DeInitialized and FailedToInitialize are not in this list, so both allow Init to run
+            // again.
+            if (this.state.status == ProviderStatusType.Initialized ||
+                this.state.status == ProviderStatusType.Initializing ||
+                this.state.status == ProviderStatusType.Destroying ||
+                this.state.status == ProviderStatusType.Destroyed)
             {
                 Logger.WriteDebug(GetTag("Init"), 
                     string.Format("Init will be skipped. Provider is in {0} state.", state.status), 
@@ -208,7 +208,7 @@ namespace Drarorel.SDK.Providers
         {
             if (this.state.status == ProviderStatusType.Initializing)
             {
-                this.state.status = success ? ProviderStatusType.Initialized : ProviderStatusType.InitFailed;
+                this.state.status = success ? ProviderStatusType.Initialized : ProviderStatusType.FailedToInitialize;
                 this.state.initEndTime = DateTime.UtcNow;
                 this.state.initMessage = data;
                 
@@ -293,7 +293,7 @@ namespace Drarorel.SDK.Providers
                 return;
             }
 
-            this.state.status = ProviderStatusType.Deinitializing;
+            this.state.status = ProviderStatusType.DeInitializing;
             
             try
             {
@@ -315,7 +315,7 @@ namespace Drarorel.SDK.Providers
             {
                 // Reached even when OnDeInit throws, so the provider always ends Deinitialized and
                 // may be initialized again.
-                this.state.status = ProviderStatusType.Deinitialized;
+                this.state.status = ProviderStatusType.DeInitialized;
             }
         }
         

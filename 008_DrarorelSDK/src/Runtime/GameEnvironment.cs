@@ -81,7 +81,7 @@ namespace Drarorel.SDK.Runtime
         }
 
         /// <summary>
-        /// Lower-cased enum name, e.g. Testing gives "testing".
+        /// Lower-cased enum name, e.g. Test gives "test".
         /// </summary>
         public static string CurrentEnvironment
         {
@@ -171,16 +171,16 @@ namespace Drarorel.SDK.Runtime
             if (asset == null)
             {
                 string fileName = null;
-                // Any server type other than Testing and Live reads the development file.
+                // Any server type other than Test and Live reads the development file.
                 switch (gameServerType)
                 {
-                    case GameServerType.Testing:
+                    case GameServerType.Test:
                         fileName = configTest;
                         break;
                     case GameServerType.Live:
                         fileName = configLive;
                         break;
-                    case GameServerType.Development: default:
+                    case GameServerType.Dev: default:
                         fileName = configDev;
                         break;
                 }
@@ -200,13 +200,13 @@ namespace Drarorel.SDK.Runtime
                 string fileName = null;
                 switch (gameServerType)
                 {
-                    case GameServerType.Testing:
+                    case GameServerType.Test:
                         fileName = configTest;
                         break;
                     case GameServerType.Live:
                         fileName = configLive;
                         break;
-                    case GameServerType.Development:
+                    case GameServerType.Dev:
                     default:
                         fileName = configDev;
                         break;
@@ -237,7 +237,7 @@ namespace Drarorel.SDK.Runtime
                 {
                     // A failing cache read is logged as a warning and falls through to the bundled
                     // resources.
-                    game = ContextContainer.LocalSettings.GetValue<TGame>("SDK_Cache", "game");
+                    game = ContextContainer.LocalSettings.GetValue<TGame>("SDK_Cache", "game", null);
                     if (game != null)
                     {
                         return game;
@@ -275,7 +275,7 @@ namespace Drarorel.SDK.Runtime
             // Local cache
             try
             {
-                var user = ContextContainer.LocalSettings.GetValue<TUser>("SDK_Cache", "user");
+                var user = ContextContainer.LocalSettings.GetValue<TUser>("SDK_Cache", "user", null);
                 return user;
             }
             catch (System.Exception ex)
@@ -309,7 +309,7 @@ namespace Drarorel.SDK.Runtime
 
         /// <summary>
         /// Live drops the server-type suffix. For "android", Live gives "GameSettings_android.json"
-        /// and Testing gives "GameSettings_android_Testing.json".
+        /// and Test gives "GameSettings_android_Test.json".
         /// </summary>
         public static string GetGameResourcesPath(string platformKey)
         {

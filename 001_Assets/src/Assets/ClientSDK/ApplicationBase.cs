@@ -18,6 +18,7 @@ using Drarorel.Multiplayer.Providers;
 using Drarorel.Net;
 using Drarorel.Runtime;
 using Drarorel.SDK;
+using ClientVersionInfo = Drarorel.SDK.ClientVersionInfo;
 using Drarorel.SDK.Runtime;
 using Drarorel.SDK.Runtime.StateHandling;
 using Drarorel.SDK.Runtime.StateHandling.ErrorHandling;
@@ -302,7 +303,7 @@ namespace Assets.ClientSDK
                 case LogMessageType.Error:
                     Logger.WriteError(logName, condition, stackTrace, null, LogOutputFlags.Display);
                     break;
-                case LogMessageType.Info:
+                case LogMessageType.Trace:
                     Logger.WriteTrace(logName, condition, stackTrace, null, LogOutputFlags.Display);
                     break;
                 case LogMessageType.Warning:

@@ -32,7 +32,7 @@ namespace Drarorel.Context.Game {
             this.asyncTasks = new Collection<IAsyncTask>();
 
             // create event consumer here to prevent vurtial call chains in constructors
-            Locator loc = (Locator)ContainerProvider.Get<IInstanceLocator>(true);
+            var loc = (Drarorel.Runtime.Models.Locator)ContainerProvider.Get<IInstanceLocator>(true);
             // LocatorMode.AlwaysConstruct with a factory; the consumer is fetched straight after
             // so this instance holds the one it registered.
             loc.Register<EventConsumerBase, TEventConsumer>(LocatorMode.AlwaysConstruct, () => new TEventConsumer(), null).InstanceOf<TEventConsumer>();

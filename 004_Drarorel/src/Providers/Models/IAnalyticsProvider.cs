@@ -12,10 +12,19 @@ namespace Drarorel.Providers.Models {
         AppsFlyer = 0x02,
         Facebook = 0x04,
         Google = 0x08,
+        SdkLocal = 0x10,
+        SdkRemote = 0x20,
+        External = 0x40,
+        Transport = 0x80,
+        Authenticated = 0x100,
+        Persistent = 0x200,
+        SERVER = 0x400,
+        SERVER_AND_CLIENT_LOCAL = SERVER | SdkLocal,
+        DrarorelAndAnalytics = SdkRemote | External,
         /// <summary>
-        /// All = 0x0F is exactly the union of the four destination bits.
+        /// All is exactly the union of the destination bits.
         /// </summary>
-        All = 0x0F,
+        All = 0x7FF,
     }
 
     public interface IAnalyticsProvider {

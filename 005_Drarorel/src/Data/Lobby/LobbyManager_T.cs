@@ -299,7 +299,7 @@ namespace Drarorel.Data.Lobby {
 					Action expireTask = new Action(() => {
 						OnLobbyRequestTimeout(wrap, true);
 					});
-					expireTask.BeginInvoke(null, null);
+					System.Threading.Tasks.Task.Run(expireTask);
 				}
 				break;
 
@@ -340,7 +340,7 @@ namespace Drarorel.Data.Lobby {
 					});
 					// The timer and the event path can both start a timeout for the same wrap; the
 					// lock and the Handled flag let only the first one act.
-					expireTask.BeginInvoke(null, null);
+					System.Threading.Tasks.Task.Run(expireTask);
 				}
 			}
 		}

@@ -10,21 +10,21 @@ namespace Drarorel.Multiplayer.Rooms.Messages
     [Serializable]
     public class AimData : Serializable
     {
-        private Vector2 direction;
-        private Vector2 spin;
+        private Vector2i direction;
+        private Vector2i spin;
 
         public AimData()
         {
 
         }
 
-        public Vector2 Direction
+        public Vector2i Direction
         {
             get { return direction; }
             set { direction = value; }
         }
 
-        public Vector2 Spin
+        public Vector2i Spin
         {
             get { return spin; }
             set { spin = value; }
@@ -33,8 +33,8 @@ namespace Drarorel.Multiplayer.Rooms.Messages
         public override void Deserialize(Parser parser)
         {
             // Read and write use the same keys, so field order does not matter here.
-            direction = parser.Read<Vector2>("direction");
-            spin = parser.Read<Vector2>("spin");
+            direction = parser.Read<Vector2i>("direction");
+            spin = parser.Read<Vector2i>("spin");
         }
 
         public override void Serialize(Builder builder)

@@ -24,8 +24,8 @@ namespace Drarorel.SDK.Data.Persisted
         private string savedData;
 
         /// <summary>
-        /// With the default section, Live gives "LocalSettings.json" and Testing gives
-        /// "LocalSettings_Testing.json".
+        /// With the default section, Live gives "LocalSettings.json" and Test gives
+        /// "LocalSettings_Test.json".
         /// </summary>
         public LocalPersistedStorage(GameServerType serverType, string section = "LocalSettings") : base(section)
         {

@@ -200,7 +200,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
             // returns false.
             section = StringUtil.Empty(section, DEFAULT_SECTION, false);
             IPersistedStorageAccess storage;
-            return (storage = storages[(section)]) != null ? storage.Remove(section, key) : false;
+            return (storage = storages.GetValue(section)) != null ? storage.Remove(section, key) : false;
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
             // whole default section.
             section = StringUtil.Empty(section, DEFAULT_SECTION, false);
             IPersistedStorageAccess storage;
-            return (storage = storages[(section)]) != null ? storage.Remove(section) : false;
+            return (storage = storages.GetValue(section)) != null ? storage.Remove(section) : false;
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
             // Values written before a section had its own storage may still sit in the default
             // storage; they are moved on first read. Example: a key in "LocalSettings" read
             // through section "Audio" is copied to "Audio" and then deleted from "LocalSettings".
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             T value;
             // The identity check skips migration when the section is the default one itself,
             // because otherwise the value would be added and then removed from the same storage.
@@ -255,7 +255,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public TEnum GetEnum<TEnum>(string section, string key)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             TEnum value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -278,7 +278,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public byte GetByte(string section, string key, byte defaultValue)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             byte value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -299,7 +299,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public Int16 GetInt16(string section, string key, Int16 defaultValue)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             Int16 value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -320,7 +320,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public int GetInt32(string section, string key, int defaultValue)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             int value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -341,7 +341,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public long GetInt64(string section, string key, long defaultValue)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             long value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -362,7 +362,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public string GetString(string section, string key, string defaultValue)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             string value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -383,7 +383,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
         /// <returns>The value with the specified key.</returns>
         public bool GetBoolean(string section, string key, bool defaultValue)
         {
-            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages[DEFAULT_SECTION];
+            IPersistedStorageAccess storage = FindStorage(section), defaultStorage = storages.GetValue(DEFAULT_SECTION);
             bool value;
             if (defaultStorage != null && defaultStorage != storage && defaultStorage.HasKey(section, key))
             {
@@ -434,7 +434,7 @@ namespace Drarorel.SDK.Providers.PersistedStorage
             // Unlike the private FindStorage, this looks up the exact section name without the
             // default fallback or creation; it returns null when the section is empty, unknown or
             // of a different type.
-            return string.IsNullOrEmpty(section) ? null : storages[section] as TStorage;
+            return string.IsNullOrEmpty(section) ? null : storages.GetValue(section) as TStorage;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Drarorel.ClientSDK.Core;
 using System.Collections.Generic;
 using System.Net;
 using UnityEngine;

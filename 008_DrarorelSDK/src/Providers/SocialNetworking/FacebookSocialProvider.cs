@@ -169,7 +169,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
             {
                 // App activation is sent only when the provider came up online; an exception here
                 // is logged so it cannot disturb the base initialization that already ran.
-                if (Status == ProviderStatusType.Online)
+                if (Status == ProviderStatusType.Initialized)
                 {
                     fb.PerformActivateApp(result =>
                         {
@@ -189,7 +189,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
                 base.OnApplicationResumed(args);
                 // Activation is sent again on each resume while online; errors are logged and
                 // swallowed.
-                if (Status == ProviderStatusType.Online)
+                if (Status == ProviderStatusType.Initialized)
                 {
                     fb.PerformActivateApp(result =>
                         {

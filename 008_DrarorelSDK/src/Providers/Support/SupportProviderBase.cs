@@ -1,6 +1,7 @@
 namespace Drarorel.SDK.Providers.Support
 {
     using Drarorel.Context;
+    using Drarorel.ClientSDK.Core;
     using Drarorel.Context.Game;
     using Drarorel.Data;
     using Drarorel.Data.Persisted;

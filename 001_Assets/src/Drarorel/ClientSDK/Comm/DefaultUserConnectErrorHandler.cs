@@ -188,7 +188,7 @@ namespace Drarorel.ClientSDK.Comm
                    {
                        ReloginFacebook(FacebookFailed);
                    })
-                   , new MessageBoxArgs.Button("SDK/UserConnectErrorState/DisconnectFacebook", () => { Logger.WriteTrace("UserConnectErrorState", "Done"); ProviderContainer.GetSocial(NetworkType.Facebook).Logout(); })));
+                   , new MessageBoxArgs.Button("SDK/UserConnectErrorState/DisconnectFacebook", () => { Logger.WriteTrace("UserConnectErrorState", "Done"); ProviderContainer.GetSocial(NetworkType.Facebook).Logout(null); })));
         }
         /// <summary>
         /// Login starts only in Logout's completion, so the two never overlap. A successful login

@@ -8,6 +8,7 @@ using System.Linq;
 using UnityEngine;
 
 using Drarorel.Diagnostics;
+using Drarorel.SDK.Utilities;
 
 #endregion
 

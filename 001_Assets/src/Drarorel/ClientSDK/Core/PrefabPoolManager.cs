@@ -164,7 +164,7 @@ namespace Drarorel.ClientSDK.Core
 
 		void OnLevelWasLoaded()
 		{
-			Drarorel.SDK.Utilities.Helpers.Dispatch(OnSceneReloaded);
+			Helpers.Dispatch(OnSceneReloaded);
 		}
 	}
 }

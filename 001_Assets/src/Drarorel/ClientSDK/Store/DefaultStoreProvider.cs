@@ -124,8 +124,8 @@ namespace Drarorel.ClientSDK.Store
 					Drarorel.Multiplayer.Providers.Store.StoreTransaction transaction = CreateTransaction(simProductIdentifier,
 						simTransactionIdentifier, simBase64EncodedTransactionReceipt, simQuantity, onCompleted);
 
-					StoreProduct product = this.productData.StoreProducts.Find(
-						delegate(StoreProduct x)
+					Drarorel.Multiplayer.Providers.Store.StoreProduct product = this.productData.StoreProducts.Find(
+						delegate(Drarorel.Multiplayer.Providers.Store.StoreProduct x)
 						{
 							return x.ProductId == productID;
 						}
@@ -202,9 +202,9 @@ namespace Drarorel.ClientSDK.Store
             }
         }
 
-        private StoreProduct CreateProduct(string prod, PayableProduct payableProduct)
+        private Drarorel.Multiplayer.Providers.Store.StoreProduct CreateProduct(string prod, PayableProduct payableProduct)
         {
-            Logger.WriteDebug(GetTag("CreateProduct"), "StoreProduct CreateProduct payableProduct=" + payableProduct);
+            Logger.WriteDebug(GetTag("CreateProduct"), "Drarorel.Multiplayer.Providers.Store.StoreProduct CreateProduct payableProduct=" + payableProduct);
             
             // Only the first price is used. An empty price list throws here, and
             // RequestProductData catches it.
@@ -221,7 +221,7 @@ namespace Drarorel.ClientSDK.Store
             string simFormattedPrice = string.Format("{0:c}", simPrice);
             string simCountryCode = productPrice.Country;
 
-            StoreProduct product = new StoreProduct(simCurrencyIdentifier, simLocalizedDescription, simLocalizedPrice, simLocalizedTitle, 
+            Drarorel.Multiplayer.Providers.Store.StoreProduct product = new Drarorel.Multiplayer.Providers.Store.StoreProduct(simCurrencyIdentifier, simLocalizedDescription, simLocalizedPrice, simLocalizedTitle, 
             simCurrencyCode, simCurrencySymbol, simFormattedPrice, simCountryCode, simPrice, payableProduct);
 
             return product;

@@ -295,8 +295,11 @@ namespace Drarorel.Net.Http
             this.connectionState = stateNew;
 
             if( this.connectionStateChangedHandler != null ) 
-                this.connectionStateChangedHandler.BeginInvoke(
-                    this.id, connectionStateOld, stateNew, null, null);
+            {
+                var handler = this.connectionStateChangedHandler;
+                var id = this.id;
+                System.Threading.Tasks.Task.Run(() => handler(id, connectionStateOld, stateNew));
+            }
         }
 
         private void Close(string operation, Exception ex = null, bool throwSocketEx = false)

@@ -408,7 +408,7 @@ namespace Drarorel.Net.Http
             {
                 // BeginInvoke runs the handler asynchronously, so listeners may see transitions
                 // after later state changes have already happened.
-                connectionStateChangedHandler.BeginInvoke(id, stateOld, stateNew, null, null);
+                { var h = connectionStateChangedHandler; System.Threading.Tasks.Task.Run(() => h(id, stateOld, stateNew)); }
             }
         }
 

@@ -341,8 +341,8 @@ namespace Drarorel.Net.Http
         }
 
         /// <summary>
-        /// expectedSize is cast to int before use; the default -1 passes through unchanged to
-        /// WriteFrom.
+        /// A positive expectedSize reads that many bytes at the stream position; the default -1
+        /// reads once whatever has arrived and appends it.
         /// </summary>
         public virtual int Receive(long expectedSize = -1)
         {

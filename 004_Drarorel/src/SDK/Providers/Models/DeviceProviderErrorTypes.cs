@@ -11,6 +11,11 @@ namespace Drarorel.SDK.Providers.Models {
         MethodNotImplemented,
         UnknowDeviceInfoFormat,
         Exception,
-        NativeError
+        NativeError,
+        Unknown,
+        NotSupported,
+        NotSupportedException,
+        JavaException,
+        OpenCompleteResultCode
     }
 }

@@ -641,7 +641,7 @@ namespace Drarorel.Multiplayer.Context.Game
                     "Connection setup was not provided! Defaulting to last used network identifier values.");
             }
 
-            new Action(() =>
+            System.Threading.Tasks.Task.Run(() =>
             {
                 try
                 {
@@ -688,7 +688,7 @@ namespace Drarorel.Multiplayer.Context.Game
                     if (onFinished != null)
                         ApplicationManager.Get<ApplicationFrameworkCore>().Dispatcher.MainThreadEnqueue(onFinished);
                 }
-            }).BeginInvoke(null, null);
+            });
         }
 
         /// <summary>

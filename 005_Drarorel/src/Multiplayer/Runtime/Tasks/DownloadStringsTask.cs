@@ -30,7 +30,7 @@ namespace Drarorel.Multiplayer.Runtime.Tasks
 		private string                  languageCode;
 		private int                     getStringsFailedCounter;
 		/// <summary>
-		/// Never assigned here, so it stays false and the language check below is skipped.
+		/// Set only through the delayed constructor; when false the language check below is skipped.
 		/// </summary>
 		private bool                    onlyIfLanguageCodeIsCurrent;
 		private ContentVersion          cv;
@@ -41,6 +41,19 @@ namespace Drarorel.Multiplayer.Runtime.Tasks
 		{
 			this.languageCode = languageCode;
 			this.currentCachedVersion = currentCachedVersion;
+			this.completionHandler = completionHandler;
+		}
+
+		/// <summary>
+		/// Runs first after downloadDelay; with onlyIfLanguageCodeIsCurrent the download is dropped
+		/// when the text provider's language has changed by then.
+		/// </summary>
+		public DownloadStringsTask(string languageCode, int currentCachedVersion, TimeSpan downloadDelay, bool onlyIfLanguageCodeIsCurrent, Action<string, CompletionArgs<VersionedContent<CustomTable>>> completionHandler)
+			: base(DateTime.UtcNow.Add(downloadDelay))
+		{
+			this.languageCode = languageCode;
+			this.currentCachedVersion = currentCachedVersion;
+			this.onlyIfLanguageCodeIsCurrent = onlyIfLanguageCodeIsCurrent;
 			this.completionHandler = completionHandler;
 		}
 

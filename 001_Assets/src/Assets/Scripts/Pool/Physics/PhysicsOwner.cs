@@ -56,7 +56,7 @@ namespace Assets.Scripts.Pool.Physics
 
 		#endregion
 
-		public void StopAimLine (bool quit)
+		public void StopAimLine (bool quit = false)
 		{
 			AimLineJob.Stop(quit);
 		}
@@ -107,12 +107,6 @@ namespace Assets.Scripts.Pool.Physics
 		/// </summary>
 		public void Init (Drarorel.Multiplayer.Simulation.Ball[] balls)
 		{
-			if (inited)
-			{
-				Destroy();
-			}
-
-			ballsCount = balls.Length;
 			Transformation2D[] transforms = new Transformation2D[balls.Length];
 			for (int i = 0; i < balls.Length; i++)
 			{
@@ -120,6 +114,24 @@ namespace Assets.Scripts.Pool.Physics
 				transforms[i] = new Transformation2D(balls[i].Position, GetRandomRotation());
 			}
 
+			Init(transforms);
+			for (int i = 0; i < balls.Length; i++)
+			{
+				scene.FindActor(i).IsActive = !(balls[i].State == BallState.Potted);
+			}
+		}
+
+		/// <summary>
+		/// One actor per transform, in ball order, all on the table.
+		/// </summary>
+		public void Init (Transformation2D[] transforms)
+		{
+			if (inited)
+			{
+				Destroy();
+			}
+
+			ballsCount = transforms.Length;
 			world = Drarorel.Physics.Client.Physics.CreateWorld(new WorldSettings(), new DPPEPhysicsSettings());
 			AimLineJob.Init((sd, sphereId) =>
 			{
@@ -135,10 +147,6 @@ namespace Assets.Scripts.Pool.Physics
 				return result;
 			});
 			scene = Drarorel.Physics.Client.Physics.CreateScene(world, transforms, true) as DPPEScene;
-			for (int i = 0; i < balls.Length; i++)
-			{
-				scene.FindActor(i).IsActive = !(balls[i].State == BallState.Potted);
-			}
 
 			inited = true;
 		}

@@ -2,12 +2,14 @@ namespace Drarorel.ClientSDK.Ads.Trialpay
 {
     using static Drarorel.Core.ApplicationFrameworkCore;
     using Drarorel.Collections;
+    using Drarorel.ClientSDK.Core;
     using Drarorel.Context;
     using Drarorel.Diagnostics;
     using Drarorel.Multiplayer.Providers.Models;
     using Drarorel.Providers;
     using Drarorel.Runtime;
     using Drarorel.SDK;
+    using ClientVersionInfo = Drarorel.SDK.ClientVersionInfo;
     using Drarorel.SDK.Providers.Ads;
     using Drarorel.Utilities;
     using System;

@@ -1,4 +1,5 @@
 using System;
+using Drarorel.ClientSDK.Core;
 using Drarorel.Diagnostics;
 using Drarorel.SDK.Utilities;
 using UnityEngine;

@@ -306,7 +306,7 @@ namespace Drarorel.ClientSDK.Core.Tweener
         }
 
         //generic tween that enables method Callback when change is made in tween
-        public static Tweener CustomUpdate(GameObject mb, System.Action<float> onUpdate, float from, float to, int duration,
+        public static Tweener CustomUpdate(this GameObject mb, System.Action<float> onUpdate, float from, float to, int duration,
             System.Action<object> onEnd = null, Easing easing = Easing.Linear)
         {
             var changes = new List<PropertyChange>();

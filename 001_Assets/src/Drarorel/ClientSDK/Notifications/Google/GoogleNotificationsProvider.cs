@@ -48,7 +48,7 @@ namespace Drarorel.ClientSDK.Notifications.Google
 				Logger.WriteDebug(GetTag("OnInit"), "Google push notification init with senderIDs=" + this.settings.SenderIds);
 				// SenderIds is copied into an array because the bridge joins it into one
 				// comma-separated string for the native side.
-				string[] theArray = this.settings.SenderIds.ToArray();
+				string[] theArray = (string[])this.settings.SenderIds.ToArray(typeof(string));
 				// The bridge constructor registers with the native plugin at once; if it throws,
 				// the catch reports init failure.
 				this.gcmBridge = new GCMRegisterBridge(theArray);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Facebook;
+using Drarorel.Collections;
 using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Users;
 

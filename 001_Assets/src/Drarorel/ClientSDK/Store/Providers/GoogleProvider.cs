@@ -61,8 +61,8 @@ namespace Drarorel.ClientSDK.Store.Providers
             GoogleIABManager.queryInventorySucceededEvent += (purchases, skus) =>
             {
                 Logger.WriteDebug(TAG, string.Format("queryInventorySucceededEvent. total purchases: {0}, total skus: {1}", purchases.Count, skus.Count));
-                Prime31.Utils.logObject(purchases);
-                Prime31.Utils.logObject(skus);
+                global::Prime31.Utils.logObject(purchases);
+                global::Prime31.Utils.logObject(skus);
 
                 // fill store products
                 ProductsOnStore.Clear();

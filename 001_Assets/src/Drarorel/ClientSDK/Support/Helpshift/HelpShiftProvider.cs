@@ -59,7 +59,7 @@ namespace Drarorel.ClientSDK.Support.Helpshift
 
                 this.plugin = new HelpShiftPluginWrap();
                 // With no game context, user id 0 is sent.
-                this.plugin.OnInit(appkey: apikey, domain: domainName, appid: appId, userId: ContextContainer.GameContext == null ? 0 : ContextContainer.GameContext.UserIndex, config: config);
+                this.plugin.OnInit(apiKey: apikey, domainName: domainName, appId: appId, user: ContextContainer.GameContext == null ? 0 : ContextContainer.GameContext.UserIndex, configMap: config);
             }
             catch (Exception e)
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Drarorel.ClientSDK.Core;
+using Drarorel.SDK.Utilities;
 
 
 namespace Drarorel.ClientSDK.Support.Providers

@@ -88,7 +88,7 @@ namespace Drarorel.Multiplayer.Plugins.Social
 
                 // The sender's nick fills the push notification text, with "Friend" when no user
                 // model is available.
-                UserModel userModel = Context.ContextContainer.GetGameContext<IGameContextMultiplayer>().GetUser<UserModel>();
+                UserModel userModel = Drarorel.Context.ContextContainer.GetGameContext<IGameContextMultiplayer>().GetUser<UserModel>();
                 Collection<string> pushString = new Collection<string>();
                 pushString.Add(userModel != null ? userModel.Nick : "Friend");
 

@@ -207,6 +207,8 @@ namespace Drarorel.Framework.Net.Sockets
 
 				if (!this.Connected || !this.socket.SendAsync(e))
 				{
+					// No Completed event follows: confirm first, or OnSend would wait for it forever.
+					e.WaitAndConfirm(0);
 					this.OnSend(null, e);
 				}
 				else
@@ -337,16 +339,21 @@ namespace Drarorel.Framework.Net.Sockets
 
 			e.RemoteEndPoint = new IPEndPoint(address, this.uri.Port);
 
-			// A false result here means the connect finished synchronously and no Completed event
-			// will follow. It is treated as a failure without checking SocketError.
+			// A false result means the connect finished synchronously and no Completed event
+			// will follow, so its outcome is read here.
 			if (!socket.ConnectAsync(e))
 			{
-				Close(e, "Connect", null, false);
+				if (e.SocketError != SocketError.Success)
+				{
+					Close(e, "Connect", null, false);
 
-				return false;
+					return false;
+				}
 			}
-
-			e.WaitAndConfirm(CommunicationSection.Instance.TimeoutConnect);
+			else
+			{
+				e.WaitAndConfirm(CommunicationSection.Instance.TimeoutConnect);
+			}
 
 			// socket is null here if the connect failed while this call was waiting on the event.
 			if (this.socket == null)
@@ -398,13 +405,19 @@ namespace Drarorel.Framework.Net.Sockets
 
             e.SetSettings(this, TcpListenerAction.Send, bstream, bstream.Length32);
 
-            if (!this.Connected || !this.socket.SendAsync(e))
+            if (!this.Connected)
             {
                 Close(e, "Send", null, true);
             }
-            else
+            else if (this.socket.SendAsync(e))
             {
                 e.WaitAndConfirm(0);
+            }
+            else
+            {
+                // Completed at once: no Completed event follows, so the send is finished here.
+                e.WaitAndConfirm(0);
+                this.OnSend(null, e);
             }
 		}
 
@@ -435,13 +448,19 @@ namespace Drarorel.Framework.Net.Sockets
 
                 e.SetSettings(this, TcpListenerAction.SendHandler, bstream, bstream.Length32);
 
-                if (!Connected || !socket.SendAsync(e))
+                if (!Connected)
                 {
                     Close(e, "InvokeHandler", null, true);
                 }
-                else
+                else if (socket.SendAsync(e))
                 {
                     e.WaitAndConfirm(0);
+                }
+                else
+                {
+                    // Completed at once: no Completed event follows, so the send is finished here.
+                    e.WaitAndConfirm(0);
+                    OnSend(null, e);
                 }
 			}
 			catch (Exception ex)

@@ -1,6 +1,9 @@
 using System.Text;
+using Drarorel;
+using Drarorel.ClientSDK.Core;
 using Drarorel.Collections;
 using Drarorel.SDK;
+using ClientVersionInfo = Drarorel.SDK.ClientVersionInfo;
 using Drarorel.SDK.Providers;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,6 +7,7 @@ namespace Assets.Scripts.Pool.Events.Match
 	{
         Started,
         Moving,
-        Finished
+        Finished,
+        NotInPlacementMode
 	}
 }

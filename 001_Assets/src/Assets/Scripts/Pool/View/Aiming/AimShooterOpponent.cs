@@ -1,5 +1,6 @@
 using UnityEngine;
 using Drarorel.Multiplayer.Maths;
+using Vector2 = UnityEngine.Vector2;
 using Drarorel.Multiplayer.Matches;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Assets.Scripts.Pool.Events.Platform.Room;

@@ -123,8 +123,8 @@ namespace Assets.Scripts.Pool.View.Camera
                         var mouseDelta = new Vector3();
                         // The delta is a fraction of screen size, so the drag speed is the same at
                         // any resolution.
-                        mouseDelta.x = (mousePos.x - lastMousePosition.x) / Screen.width;
-                        mouseDelta.y = (mousePos.y - lastMousePosition.y) / Screen.height;
+                        mouseDelta.x = (mousePos.x - lastMousePosition.x) / UnityEngine.Screen.width;
+                        mouseDelta.y = (mousePos.y - lastMousePosition.y) / UnityEngine.Screen.height;
                         LookAround(mouseDelta);
                         break;
                     }
@@ -219,9 +219,9 @@ namespace Assets.Scripts.Pool.View.Camera
         {
 
             // The ray goes through the screen centre to find how far the camera is from the floor.
-            Ray r = camera.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f)); // assuming camera to be fixed
+            Ray r = camera.ScreenPointToRay(new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f)); // assuming camera to be fixed
             RaycastHit hit;
-            if (!Physics.Raycast(r, out hit, 1000f, (1 << LayerMask.NameToLayer("Floor"))))
+            if (!UnityEngine.Physics.Raycast(r, out hit, 1000f, (1 << LayerMask.NameToLayer("Floor"))))
                 return; // in case floor is not sufficiently large
 
             float distance = hit.distance + camera.nearClipPlane;

@@ -38,16 +38,16 @@ namespace Assets.Scripts.Pool.View.FreeCoin
 				return;
             }
 
-            if (Camera.main == null)
+            if (UnityEngine.Camera.main == null)
             {
                 return;
             }
 
             if (Input.GetMouseButtonUp(0))
             {
-                Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+                Ray ray = UnityEngine.Camera.main.ScreenPointToRay(Input.mousePosition);
                 RaycastHit hit;
-                if (Physics.Raycast(ray, out hit) && hit.collider.name == gameObject.name)
+                if (UnityEngine.Physics.Raycast(ray, out hit) && hit.collider.name == gameObject.name)
                 {
                     // On touch devices, a tap that lands on UI over the coin is ignored. Otherwise
                     // the mouse pointer is checked against the UI.

@@ -1,5 +1,6 @@
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.TutorialState;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.Application;
 using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.Platform.Room;
@@ -70,11 +71,11 @@ namespace Assets.Scripts.Pool.View.Screen
             // Keeps the device awake during the match; nothing in Out restores it.
             UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-            currentPlayer = Model.Match.GetOwner();
+            currentPlayer = Pool.Model.Match.GetOwner();
 
-            gui = UI.CreateUI<TutorialMatchGUIMediator>();
+            gui = Pool.UI.CreateUI<TutorialMatchGUIMediator>();
 
-            RailsMediator railsMediator = UI.Rails;
+            RailsMediator railsMediator = Pool.UI.Rails;
             railsMediator.SetEnable(true);
 
             Pool.Observer.AddListener<PointInUICheckEvent>(HandleCheckPointIsInUI);
@@ -87,9 +88,9 @@ namespace Assets.Scripts.Pool.View.Screen
             // HandleAimingStatus toggles hints.
             Pool.Observer.AddListener<AimingStatusEvent>(HandleAimingStatus);
 
-            FrameUpdateController.EveryFrame(Update);
+            Pool.Controller.FrameUpdateController.EveryFrame(Update);
 
-            UI.Club.SetFogEnabled(false);
+            Pool.UI.Club.SetFogEnabled(false);
 
             // Fired last so listeners see a fully built screen.
             Pool.Observer.FireEvent(new ScreenTransitionFinishedEvent(TransitionType.TransitionIn, ScreenTransitionFinishedEvent.ScreenType.Match));
@@ -99,7 +100,7 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             base.Out();
 
-            FrameUpdateController.RemoveFrameAction(Update);
+            Pool.Controller.FrameUpdateController.RemoveFrameAction(Update);
             Pool.Model.Physics.StopAimLine();
 
             Pool.Observer.RemoveListener<PointInUICheckEvent>(HandleCheckPointIsInUI);
@@ -137,7 +138,7 @@ namespace Assets.Scripts.Pool.View.Screen
                 trainerBall.Destroy();
             }
 
-            UI.Club.SetFogEnabled();
+            Pool.UI.Club.SetFogEnabled(true);
 
             // Fired after teardown so match-end listeners find no live tutorial objects.
             Pool.Observer.FireEvent(new MatchEndEvent());
@@ -153,7 +154,7 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             state = newState;
 
-            trainerBall = UI.CreateUI<TrainerBallMediator>();
+            trainerBall = Pool.UI.CreateUI<TrainerBallMediator>();
             
             if (trainerBall != null)
             {
@@ -161,15 +162,15 @@ namespace Assets.Scripts.Pool.View.Screen
             }
 
             if (shotHelperAnimation != null)
-                Destroy(shotHelperAnimation);
+                UnityEngine.Object.Destroy(shotHelperAnimation);
 
             if (shot2HelperAnimation != null)
-                Destroy(shot2HelperAnimation);
+                UnityEngine.Object.Destroy(shot2HelperAnimation);
 
             switch (newState)
             {
                 case TutorialState.ExplainingShot:
-                    trainerBall = UI.CreateUI<TrainerBallMediator>();
+                    trainerBall = Pool.UI.CreateUI<TrainerBallMediator>();
                     trainerBall.SetBallSpeech(TrainerBallMediator.BallSpeech.TutorialGuideA);
 
                     Pool.Observer.FireEvent(new TutorialStepStartedEvent());
@@ -182,12 +183,12 @@ namespace Assets.Scripts.Pool.View.Screen
                         // a stale goal notice is dropped.
                         if (state == TutorialState.ExplainingShot) 
                         {
-                            Notifications.Show(new MatchOnboardData { InfoType = MatchOnboardData.InformationType.TutorialGoalA });
+                            Pool.Notifications.Show(new MatchOnboardData { InfoType = MatchOnboardData.InformationType.TutorialGoalA });
                         }
                     });
                     firstGoalDisplayed = true;
 
-                    shotHelperAnimation = Instantiate(Assets.GetPrefabByPath<GameObject>("Prefabs/UI/Tutorial/OnboardingAimSimple"));
+                    shotHelperAnimation = UnityEngine.Object.Instantiate(Pool.Assets.GetPrefabByPath<GameObject>("Prefabs/UI/Tutorial/OnboardingAimSimple"));
                     // Parented to the cue ball so the hint follows it; NoRotation keeps it from
                     // spinning with the ball.
                     shotHelperAnimation.transform.SetParent(ballsAdapter.CueBall.transform);
@@ -196,7 +197,7 @@ namespace Assets.Scripts.Pool.View.Screen
 
                     break;
                 case TutorialState.ExplainingShot2:
-                    trainerBall = UI.CreateUI<TrainerBallMediator>();
+                    trainerBall = Pool.UI.CreateUI<TrainerBallMediator>();
                     trainerBall.SetBallSpeech(TrainerBallMediator.BallSpeech.TutorialGuideB);
 
                     Pool.Observer.FireEvent(new TutorialStepStartedEvent());
@@ -205,11 +206,11 @@ namespace Assets.Scripts.Pool.View.Screen
                     {
                         if (state == TutorialState.ExplainingShot2)
                         {
-                            Notifications.Show(new MatchOnboardData { InfoType = MatchOnboardData.InformationType.TutorialGoalB });
+                            Pool.Notifications.Show(new MatchOnboardData { InfoType = MatchOnboardData.InformationType.TutorialGoalB });
                         }
                     });
 
-                    shot2HelperAnimation = Instantiate(Assets.GetPrefabByPath<GameObject>("Prefabs/UI/Tutorial/OnboardingAimAndShot"));
+                    shot2HelperAnimation = UnityEngine.Object.Instantiate(Pool.Assets.GetPrefabByPath<GameObject>("Prefabs/UI/Tutorial/OnboardingAimAndShot"));
                     shot2HelperAnimation.transform.SetParent(ballsAdapter.CueBall.transform);
                     shot2HelperAnimation.transform.localPosition = Vector3.zero;
                     shot2HelperAnimation.AddComponent<NoRotation>();
@@ -220,7 +221,7 @@ namespace Assets.Scripts.Pool.View.Screen
             // The skip dialog exists only in the two skip states; every other state destroys it.
             if ((newState == TutorialState.ShotSkip) || (newState == TutorialState.Shot2Skip))
             {
-                skipStepDialog = UI.CreatePopUp<TutorialMatchButtonsPopUpMediator>();
+                skipStepDialog = Pool.UI.CreatePopUp<TutorialMatchButtonsPopUpMediator>();
             }
             else
             {
@@ -266,7 +267,7 @@ namespace Assets.Scripts.Pool.View.Screen
             // already finished.
             if (playbackCoroutine != null)
             {
-                Drarorel.SDK.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.KillCoroutine(playbackCoroutine);
+                Drarorel.ClientSDK.Core.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.KillCoroutine(playbackCoroutine);
                 playbackCoroutine = null;
             }
         }
@@ -293,11 +294,11 @@ namespace Assets.Scripts.Pool.View.Screen
             // Replays the precomputed simulation frames onto the ball transforms at the physics
             // world scale.
             playback = new PoolPhxPlayback(BallUtil.BallTransforms, lastPlayShotEvent.ShotData.frameCounts,
-                                                lastPlayShotEvent.ShotData.simData, lastPlayShotEvent.ShotData.eventData, Model.Physics.WorldScale());
+                                                lastPlayShotEvent.ShotData.simData, lastPlayShotEvent.ShotData.eventData, Pool.Model.Physics.WorldScale());
             // Clears the handle on natural finish so HandlePlaybackStopped does not kill a dead
             // coroutine.
             playback.PlaybackFinishedAction += () => { playbackCoroutine = null; };
-            playbackCoroutine = Drarorel.SDK.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.RunCoroutine(playback.Play());
+            playbackCoroutine = Drarorel.ClientSDK.Core.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.RunCoroutine(playback.Play());
 
             // Cleared so a second cue-finished event without a new shot fails instead of replaying
             // old data.
@@ -310,14 +311,14 @@ namespace Assets.Scripts.Pool.View.Screen
             ballsAdapter.Init();
 
             // Cues
-            cueMediator = UI.CreateUI<MatchCueMediator>();
+            cueMediator = Pool.UI.CreateUI<MatchCueMediator>();
             cueMediator.CueBall = ballsAdapter.CueBall;
             cueMediator.OpponentCueEnabled = false;
 
             // Aiming
             shooter = new AimShooterOwner();
             // The shooter always aims for the match owner; the opponent cue stays off.
-            shooter.Init(ballsAdapter.CueBall, Model.Match.GetOwner());
+            shooter.Init(ballsAdapter.CueBall, Pool.Model.Match.GetOwner());
 
             activeShooter = shooter;
         }

@@ -39,7 +39,7 @@ namespace Assets.Scripts.Pool.View.Screen
                 introDialog.Destroy();
             }
 
-            Destroy(triggerManager);
+            UnityEngine.Object.Destroy(triggerManager);
         }
 
         #endregion
@@ -48,7 +48,7 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             // ClickTrigger accepts every hit, so any scene tap reports ClickedInSceneEvent.
             triggerManager = TriggerHelper.CreateManager(new[] { typeof (ClickTrigger) });
-            introDialog = UI.CreatePopUp<IntroductionDialogPopUpMediator>();
+            introDialog = Pool.UI.CreatePopUp<IntroductionDialogPopUpMediator>();
         }
     }
 }

@@ -12,6 +12,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.Pool.View.Screen
 {
+    using WheelOfFortuneMediator = Assets.Scripts.Pool.View.Canvases.FortuneWheel.WheelOfFortuneMediator;
     /// <summary>
     /// Prize wheel screen. The view state decides which mediators exist and whether the wheel can
     /// be dragged.
@@ -28,13 +29,13 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             Pool.UI.Club.SetFogEnabled(false, 0f);
 
-            topBarMed = UI.CreateUI<TopBarMediator>();
+            topBarMed = Pool.UI.CreateUI<TopBarMediator>();
             topBarMed.SetAppearance(TopBarMediator.Appearance.DisabledButtons | TopBarMediator.Appearance.HiddenAttractivity | TopBarMediator.Appearance.HiddenPortrait, true);
 
-            leftBarMed = UI.CreateUI<LeftBarMinigamesMediator>();
+            leftBarMed = Pool.UI.CreateUI<LeftBarMinigamesMediator>();
             leftBarMed.SetCurrentMinigame(Pool.Defs.Minigames.GetMinigame(MinigameTypes.Standard));
 
-            wheelMediator = UI.ShowNewCanvas<WheelOfFortuneMediator>();
+            wheelMediator = Pool.UI.ShowNewCanvas<WheelOfFortuneMediator>();
             
             Pool.Observer.AddListener<MinigamePaidEvent>(HandleMinigameCashPaid);
             Pool.Observer.AddListener<OfferQuickPackageEvent>(HandleOfferQuickPackage);
@@ -80,7 +81,7 @@ namespace Assets.Scripts.Pool.View.Screen
             {
                 case WheelOfFortuneState.Prepared:
                     DestroyMediators();
-                    wheelUiMediator = UI.CreateUI<WheelOfFortuneUIMediator>();
+                    wheelUiMediator = Pool.UI.CreateUI<WheelOfFortuneUIMediator>();
                     leftBarMed.SetButtonsEnabled(true);
                     break;
                 case WheelOfFortuneState.Rolling:
@@ -89,7 +90,7 @@ namespace Assets.Scripts.Pool.View.Screen
                     break;
                 case WheelOfFortuneState.BuyingInProgress:
                     DestroyMediators();
-                    loadingMed = UI.CreatePopUp<LoadingScreenPopUpMediator>();
+                    loadingMed = Pool.UI.CreatePopUp<LoadingScreenPopUpMediator>();
                     break;
             }
 
@@ -147,7 +148,7 @@ namespace Assets.Scripts.Pool.View.Screen
 
         private void HandleOfferQuickPackage(OfferQuickPackageEvent e)
         {
-            var notEnougthDialog = UI.CreatePopUp<NotEnougthMoneyComplexPopUpMediator>();
+            var notEnougthDialog = Pool.UI.CreatePopUp<NotEnougthMoneyComplexPopUpMediator>();
             notEnougthDialog.Init(e.MissingMoney);
         }
     }

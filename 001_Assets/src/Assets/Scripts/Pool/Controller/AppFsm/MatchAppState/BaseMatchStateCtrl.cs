@@ -199,8 +199,8 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
             Pool.Notifications.Show(new MatchNotificationData
             {
                 NotificationInfoType = Pool.Model.Match.IsOwnerTurn() ?
-                               MatchNotificationData.InformationType.StartMatchMyMove :
-                                MatchNotificationData.InformationType.StartMatchPlayerMove
+                               MatchNotificationData.InformationType.OwnerBreaking :
+                                MatchNotificationData.InformationType.OpponentBreaking
             });
         }
 		

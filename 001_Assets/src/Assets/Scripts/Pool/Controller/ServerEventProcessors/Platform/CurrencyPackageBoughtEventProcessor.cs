@@ -20,7 +20,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform
         {
             tempOrigin = e.origin;
             // Each processed event adds one more handler. It is removed only when a
-            // CurrencyPackageBought notification empties the queue.
+            // currency notification (AddCurrency) empties the queue.
             Pool.Notifications.OnEmptyQueue += HandleNotificationComplete;
         }
 
@@ -30,7 +30,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Platform
         /// </summary>
         private void HandleNotificationComplete(int type)
         {
-            if (type != (int)PoolNotifications.Items.CurrencyPackageBought) return;
+            if (type != (int)PoolNotifications.Type.AddCurrency) return;
 
             Pool.Notifications.OnEmptyQueue -= HandleNotificationComplete;
 

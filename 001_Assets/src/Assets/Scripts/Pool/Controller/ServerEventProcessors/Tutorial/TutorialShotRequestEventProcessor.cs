@@ -133,8 +133,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
             // After a passed first shot the state has already moved on, so only ShotPlayback still
             // selects the first message.
             var infoType = (fsm.State == TutorialState.ShotPlayback)
-                ? MatchOnboardData.InformationType.GainPointsTutorial
-                : MatchOnboardData.InformationType.GainPointsTutorialAgain;
+                ? MatchOnboardData.InformationType.TutorialASuccess
+                : MatchOnboardData.InformationType.TutorialBSuccess;
 
             Pool.Notifications.Show(new MatchOnboardData()
             {

@@ -301,7 +301,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.ErrorHandlers
                 new MessageBoxArgs.Button("SDK/UserConnectErrorState/DisconnectFacebook", () =>
                 {
                     Drarorel.Diagnostics.Logger.WriteTrace("UserConnectErrorState", "Done");
-                    ProviderContainer.GetSocial(NetworkType.Facebook).Logout();
+                    ProviderContainer.GetSocial(NetworkType.Facebook).Logout(null);
                 })));
         }
 

@@ -194,6 +194,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         }
         
         /// <summary>
+        /// The game's room messages carry no product changes.
+        /// </summary>
+        private void Send(RoomMessage message)
+        {
+            Send(message, null);
+        }
+
+        /// <summary>
         /// This send has no IsMatchActive guard. It goes from the owner to the fixed recipient list
         /// {1} rather than to the opponent.
         /// </summary>

@@ -93,7 +93,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendAimEnd()
         {
             // Direction of 0, 0 means: Aim has ended.
-            var aimData = new AimData() { Direction = new Drarorel.Multiplayer.Maths.Vector2(0, 0) };
+            var aimData = new AimData() { Direction = new Vector2i(0, 0) };
             // A zero direction marks the end of aiming rather than an actual aim.
             this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_AIM, RoomMessageFlags.None, CurrentPlayerID, OpponentID, aimData), null, HandleResponse);
         }

@@ -93,10 +93,10 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             // Derived from MaxItems, so any inspector value is overwritten. For example, 12 items
             // gives 30 degrees.
             DegreesPerItem = 360f / MaxItems;
-            this.mainCameraFarClipPlane = Camera.main.farClipPlane;
+            this.mainCameraFarClipPlane = UnityEngine.Camera.main.farClipPlane;
             // Pulls the far plane in to near + 1 so the main camera draws almost nothing behind
             // the wheel. DoDestroy restores the saved value.
-            Camera.main.farClipPlane = Camera.main.nearClipPlane + 1.0f;
+            UnityEngine.Camera.main.farClipPlane = UnityEngine.Camera.main.nearClipPlane + 1.0f;
             this.pointerAnimator = this.GetComponentFromChildWithName<PointerAnimator>("WheelOfFortunePointerAnimated");
             // Uses the same scale as the kick in OnRotationChanged. For example, 3 * 40 / 4 = 30,
             // so kicks of that size are not reset as too large.
@@ -141,7 +141,7 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
         }
 
         protected override void DoDestroy() {
-            Camera.main.farClipPlane = mainCameraFarClipPlane;
+            UnityEngine.Camera.main.farClipPlane = mainCameraFarClipPlane;
             base.DoDestroy();
         }
 
@@ -357,7 +357,7 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             if (direction == 0)
                 direction = -((int)Mathf.Sign(gesture.Move.x));
 
-            this.CalcStartSpeed(gesture.Velocity / Screen.width);
+            this.CalcStartSpeed(gesture.Velocity / UnityEngine.Screen.width);
             canAnim = false;
             this.StartSpinning();
 
@@ -370,7 +370,7 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             move = -move;
 
             // A swipe across the full screen width turns the wheel four slots.
-            this.OnRotationChanged(this.startingDegRotation + move / Screen.width * this.DegreesPerItem * 4f);
+            this.OnRotationChanged(this.startingDegRotation + move / UnityEngine.Screen.width * this.DegreesPerItem * 4f);
         }
 
         private void CalcStartSpeed(float velocity) {

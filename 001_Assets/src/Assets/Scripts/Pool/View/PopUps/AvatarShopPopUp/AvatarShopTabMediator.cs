@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer.Products;

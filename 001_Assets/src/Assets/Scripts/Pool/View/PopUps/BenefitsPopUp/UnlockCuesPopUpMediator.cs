@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.UI;

@@ -66,7 +66,7 @@ namespace Assets.Scripts.Pool.View.PopUps.DailyChallangePopUp
 
             foreach (var coroutine in completeCoroutines)
 		    {
-		        Drarorel.SDK.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.KillCoroutine(coroutine);
+		        Drarorel.ClientSDK.Core.SingletonMono<Drarorel.ClientSDK.Core.CoroutineManager>.Instance.KillCoroutine(coroutine);
 		    }
 		}
 

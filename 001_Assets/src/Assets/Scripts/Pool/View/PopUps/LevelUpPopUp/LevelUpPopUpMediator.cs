@@ -18,6 +18,7 @@ using UnityEngine.UI;
 
 namespace Assets.Scripts.Pool.View.PopUps.LevelUpPopUp
 {
+    using Cue = Drarorel.Multiplayer.Products.Cue;
     /// <summary>
     /// Pop-up that animates the XP bar from old to new XP, then reveals level-up, coin and cash
     /// payouts, rank-up and newly unlocked items, each stage chained off the previous one's

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.Events;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.UI;
 using Assets.Scripts.Pool.View.PopUps.CollectionsPopUp;

@@ -9,6 +9,7 @@ using Drarorel.Multiplayer.Rules;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Physics.Framework;
 using ShotData = Drarorel.Physics.Framework.ShotData;
+using ShotResultState = Drarorel.Multiplayer.Rules.ShotResultState;
 
 using UnityEngine;
 
