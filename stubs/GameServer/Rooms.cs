@@ -129,6 +129,11 @@ namespace GameServer
                 }
                 p.Coins += coins;
                 p.Cash += cash;
+                p.MatchesPlayed++;
+                if (p.ID == winner) p.MatchesWon++;
+                p.BestMatchXp = Math.Max(p.BestMatchXp, (long)stage["xp"]);
+                p.WinningsCoins += coins;
+                p.WinningsCash += cash;
                 PushUserChange(p, 7, cash, coins);
             }
             JsonArray players = new JsonArray(UserIDs(room).Select(id => (JsonNode)new JsonObject { ["userID"] = id, ["stageID"] = room.StageID, ["status"] = id == winner ? 1 : loserStatus }).ToArray());

@@ -9,8 +9,11 @@ namespace GameServer
 {
     public sealed class Player
     {
-        public long ID, Coins, Cash, Experience, ActiveCueID;
-        public int Level = 1;
+        public long ID, Coins, Cash, Experience, ActiveCueID, Attractivity;
+        public int Level = 1, Stars;
+        /// <summary>What the server counts of the player's ended matches (GameUserStats).</summary>
+        public int MatchesPlayed, MatchesWon;
+        public long BestMatchXp, WinningsCoins, WinningsCash;
         public string Nick, AvatarName, Token = Guid.NewGuid().ToString("N");
         public JsonObject Avatar, Profile = new JsonObject(), WheelWin, FreeCoins;
         public readonly List<JsonObject> Products = new List<JsonObject>();
@@ -53,9 +56,30 @@ namespace GameServer
             u["gameAvatar"] = p.Avatar.DeepClone();
             u["experience"] = p.Experience;
             u["level"] = p.Level;
+            u["rank"] = Rank(p);
+            u["stars"] = p.Stars;
+            u["club"] = new JsonObject();
+            u["stats"] = Stats(p);
             u["activeCueID"] = p.ActiveCueID;
+            u["attractivity"] = p.Attractivity;
             u["freeCoinsState"] = FreeCoinsState(p);
             return u;
+        }
+
+        /// <summary>The highest of the content's ranks (PlayerRank {id, .., l}) whose level the player has reached; 0 without ranks.</summary>
+        private short Rank(Player p)
+        {
+            JsonNode rank = Data("ranks").AsArray().Where(r => (int)r["l"] <= p.Level).OrderBy(r => (int)r["l"]).LastOrDefault();
+            return rank == null ? (short)0 : (short)rank["id"];
+        }
+
+        /// <summary>GameUserStats in its Deserialize order; what the server doesn't judge (balls, scores, stars) stays at a new player's zero.</summary>
+        private static JsonObject Stats(Player p)
+        {
+            return new JsonObject { ["winPercentage"] = p.MatchesPlayed == 0 ? 0f : 100f * p.MatchesWon / p.MatchesPlayed, ["avgBallStreak"] = 0f, ["avgScore"] = 0f,
+                ["bestScore"] = new JsonObject { ["cueID"] = 0, ["time"] = 0, ["score"] = 0 }, ["avgStars"] = 0f, ["ballsPotted"] = 0,
+                ["matchesPlayed"] = p.MatchesPlayed, ["matchesWon"] = p.MatchesWon, ["bestBallStrike"] = 0, ["bestMatchXp"] = p.BestMatchXp,
+                ["clubValue"] = 0, ["winningsCoins"] = p.WinningsCoins, ["winningsCash"] = p.WinningsCash };
         }
 
         /// <summary>FreeCoinsState {isFull, nextCoinsInSeconds, nextAmount, coinsOnPositions [{name, value}]}: the coins still lying in the club.</summary>
@@ -130,13 +154,16 @@ namespace GameServer
             PushUserChange(p, actionID, cash ? sign * amount : 0, cash ? 0 : sign * amount);
         }
 
-        /// <summary>Product.Buy: the deal's price is paid, then the player owns the product (a UserProduct).</summary>
+        /// <summary>Product.Buy: the deal's price is paid, then the player owns the product (a UserProduct {id, productID, createTime,
+        /// origin, current, profile}): its origin and current value are the product's lifetime, its profile the product's own stats.</summary>
         public JsonObject Buy(Player p, long productID, string deal)
         {
             JsonObject price = Price(productID, deal ?? "buy");
             Move(p, price, -1, 5);
-            long amount = (long)price["amount"];
-            JsonObject owned = new JsonObject { ["id"] = nextProductID++, ["productID"] = productID, ["createTime"] = Now(), ["origin"] = amount, ["current"] = amount };
+            JsonObject product = GameProduct(productID);
+            long lifetime = (long?)product["lifetime"] ?? 0;
+            JsonObject owned = new JsonObject { ["id"] = nextProductID++, ["productID"] = productID, ["createTime"] = Now(), ["origin"] = lifetime, ["current"] = lifetime,
+                ["profile"] = new JsonObject { ["specificProfile"] = product["profile"]?.DeepClone() ?? new JsonObject() } };
             p.Products.Add(owned);
             return new JsonObject { ["product"] = owned.DeepClone() };
         }
@@ -271,7 +298,10 @@ namespace GameServer
             {
                 JsonNode game = content["minigames"].AsArray().FirstOrDefault(m => (long)m["id"] == c.Long(0));
                 if (game == null) throw new ServiceException("no minigame " + c.Long(0));
+                int stars = (int?)game["est"] ?? 0;
+                if (c.Session.Player.Stars < stars) throw new ServiceException("not enough stars");
                 Pay(c.Session.Player, 2, (long?)game["ehc"] ?? 0);
+                c.Session.Player.Stars -= stars;
                 PushUserChange(c.Session.Player, 3, -((long?)game["ehc"] ?? 0), 0);
                 return new JsonObject { ["minigameID"] = c.Long(0) };
             };

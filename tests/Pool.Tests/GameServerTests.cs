@@ -117,6 +117,12 @@ namespace Pool.Tests
                 JsonObject connect = c.Login();
                 Assert.Equal("http://127.0.0.1:" + port + "/events/", (string)connect["server"]["http"]["events"]["url"]);
                 Assert.Equal(500, (long)connect["user"]["profilePrivate"]["coins"]);
+                // The client's own reader takes the game user whole: rank from the content's ranks, a new player's zero stats.
+                Drarorel.Serialization.Json.JsonParser parser = new Drarorel.Serialization.Json.JsonParser();
+                parser.Deserialize(40000, connect["user"].ToJsonString());
+                Drarorel.Multiplayer.Users.GameUser user = parser.To<Drarorel.Multiplayer.Users.GameUser>();
+                Assert.Equal(1, user.Rank);
+                Assert.Equal(0, user.Stats.MatchesPlayed);
                 Assert.Equal(new[] { "server", "sessionID", "user", "friendIDs", "nid" }, connect.Select(p => p.Key).ToArray());
                 Assert.Equal(21, (int)new Client(port).Call("User.GetBase", "/gw/", "", 1)["error"]["type"]);
             }
@@ -128,7 +134,10 @@ namespace Pool.Tests
             using (Client c = new Client(port))
             {
                 c.Login();
-                Assert.Equal(1, (long)c.Call("Product.Buy", "/gw/", "", 1, "buy", "{}")["result"]["product"]["productID"]);
+                JsonNode bought = c.Call("Product.Buy", "/gw/", "", 1, "buy", "{}")["result"]["product"];
+                Assert.Equal(1, (long)bought["productID"]);
+                Assert.Equal(100, (long)bought["origin"]);
+                Assert.Equal("Basic cue", (string)bought["profile"]["specificProfile"]["name"]);
                 JsonObject change = c.Events().Single(e => (int)e["type"] == 70)["data"].AsObject();
                 Assert.Equal(-200, (long)change["coinsChange"]);
                 Assert.Equal(300, (long)change["user"]["profilePrivate"]["coins"]);
@@ -179,7 +188,9 @@ namespace Pool.Tests
 
                 b.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":40}", "[]");
                 List<JsonObject> events = a.Events();
-                Assert.Equal(100, (long)events.Single(e => (int)e["type"] == 70)["data"]["coinsChange"]);
+                JsonNode won = events.Single(e => (int)e["type"] == 70)["data"];
+                Assert.Equal(100, (long)won["coinsChange"]);
+                Assert.Equal(1, (int)won["user"]["stats"]["matchesWon"]);
                 JsonNode end = events.Single(e => (int)e["type"] == 60)["data"];
                 Assert.Equal(13, (int)end["type"]);
                 Assert.NotNull(a.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":52}", "[]")["error"]);

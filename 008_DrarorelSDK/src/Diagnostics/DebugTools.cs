@@ -54,7 +54,7 @@ namespace Drarorel.SDK.Diagnostics
 
                 // Row 0 and row 1 form the colored first line, and rows from index 2 on go into a
                 // separate description block.
-                string[] rows = data.message.Split('\n');
+                string[] rows = (data.message ?? string.Empty).Split('\n');
 
                 string normal = string.Empty;
                 string desc = string.Empty;
@@ -95,7 +95,7 @@ namespace Drarorel.SDK.Diagnostics
             LogData data = new LogData(msg);
             // The plain form flattens the message to one line; only the trace, when present, goes
             // on a new line.
-            string output = "[" + FormatTime(msg.Time) + "] " + data.header + ": " + data.message.Replace('\r', ' ').Replace('\n', ' ');
+            string output = "[" + FormatTime(msg.Time) + "] " + data.header + ": " + (data.message ?? string.Empty).Replace('\r', ' ').Replace('\n', ' ');
             if (StringUtil.IsNotNullOrEmpty(data.trace))
                 output += Environment.NewLine + data.trace;
             WriteLog(msg.Type, output);

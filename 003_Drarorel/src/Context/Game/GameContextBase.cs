@@ -33,9 +33,8 @@ namespace Drarorel.Context.Game {
 
             // create event consumer here to prevent vurtial call chains in constructors
             var loc = (Drarorel.Runtime.Models.Locator)ContainerProvider.Get<IInstanceLocator>(true);
-            // LocatorMode.AlwaysConstruct with a factory; the consumer is fetched straight after
-            // so this instance holds the one it registered.
-            loc.Register<EventConsumerBase, TEventConsumer>(LocatorMode.AlwaysConstruct, () => new TEventConsumer(), null).InstanceOf<TEventConsumer>();
+            // One consumer, kept as a singleton under IEventConsumer, where the comet looks it up.
+            loc.Register<Drarorel.Framework.Core.Runtime.Events.IEventConsumer, TEventConsumer>(LocatorMode.Singleton, () => new TEventConsumer(), null);
             eventConsumer = InstanceProvider.Get<TEventConsumer>();
             eventConsumer.Locator.RegisterEventUnregisteredPerformHandler(UnregistredEventInternal);
             

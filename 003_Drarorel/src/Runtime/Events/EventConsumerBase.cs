@@ -13,7 +13,7 @@ namespace Drarorel.Runtime.Events
 	/// Queues events pushed by the server on the receive thread and hands them out on the context
 	/// timer every 500 ms.
 	/// </summary>
-	public abstract class EventConsumerBase : IContext
+	public abstract class EventConsumerBase : Drarorel.Framework.Core.Runtime.Events.IEventConsumer, IContext
 	{
         /// <summary>
         /// The highest event ID seen so far; pongs report it back to the server.
@@ -105,6 +105,12 @@ namespace Drarorel.Runtime.Events
 				                  LogOutputFlags.Internal);
 			}
         }
+
+		public int GetLastReceivedEventID(byte serverType) { return lastReadEventID; }
+
+		public void RegisterPlugins(Drarorel.Collections.ReadOnlyCollection<Drarorel.Plugins.IPlugin> values) { }
+
+		public void IncomingEvent(Drarorel.Collections.ReadOnlyCollection<Principal.Event> list, byte serverTypeID) { IncomingEvent(list); }
 
 		internal void IncomingEvent(List<Principal.Event> list)
 		{
