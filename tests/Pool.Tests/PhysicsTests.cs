@@ -87,5 +87,32 @@ namespace Pool.Tests
             Assert.Equal(a.simData.Select(f => (f.Ticks, f.Transform.Position.X, f.Transform.Position.Y)),
                          b.simData.Select(f => (f.Ticks, f.Transform.Position.X, f.Transform.Position.Y)));
         }
+
+        [Fact]
+        public void AI_ChoosesAShotThatFirstHitsItsOwnGroup()
+        {
+            // Only the cue ball, solid 3 and stripe 12 are left; the AI plays the solids.
+            var match = new Drarorel.Multiplayer.Matches.Match(Drarorel.Multiplayer.Game.GameType.EightBall, "ai");
+            Assets.Scripts.Pool.Pool.Model = new ModelLocator { Match = match };
+            for (int i = 1; i < match.Balls.Length; i++)
+            {
+                if (i != 3 && i != 12) match.Balls[i].Pocket(0);
+            }
+            match.Balls[0].Set(3000, 0);
+            match.Balls[3].Set(-3000, 1800);
+            match.Balls[12].Set(500, -2000);
+            var owner = Init(match.Balls);
+            var ai = new Drarorel.DPPE.ai.AIPlayer();
+            ai.Init(owner.Scene, 1f, 0.5f, null, false);
+
+            var shots = ai.GetFilteredShots(BallUtil.GetBallsByType(BallTypes.Solid), 0, null, GamePhase.Default);
+
+            Assert.NotEmpty(shots);
+            int force = System.Math.Max(1000, System.Math.Min(shots[0].Force, 9000));
+            var result = Shoot(owner, shots[0].Direction.X * force / 1000, shots[0].Direction.Y * force / 1000);
+            var firstHit = result.eventData.First(e => e.EventType == ShotEventType.BallCollision);
+            Assert.Equal(0, firstHit.BallId);
+            Assert.Equal(3, firstHit.PairId);
+        }
     }
 }
