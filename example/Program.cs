@@ -58,6 +58,7 @@ namespace Example
             GameObject canvas = new GameObject("MainCanvas", typeof(Canvas));
             GameObject avatarParent = new GameObject("AvatarParent");
             new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 
             // Serialized fields are set before Awake: the object is built inactive and then activated.
             GameObject starter = new GameObject("Starter");
