@@ -1,6 +1,6 @@
 // The host of the game: does what the Unity player does with the game's scene and nothing more. It builds the
-// scene (the UI roots that ViewStarter's serialized fields point at, an EventSystem, and the start components
-// GameStarter and ViewStarter), then steps the engine stand-in's frame loop in real time until the game quits,
+// scene (the UI roots that ViewStarter's serialized fields point at, an EventSystem, the main camera with the
+// sound effects' SfxManager, and the start components GameStarter, ViewStarter and CoroutineRunner), then steps the engine stand-in's frame loop in real time until the game quits,
 // or until the frames or seconds given on the command line have passed.
 // Usage: Example [--frames N] [--seconds S]
 using System;
@@ -30,6 +30,7 @@ namespace Example
                 else { Console.Error.WriteLine("usage: Example [--frames N] [--seconds S]"); return 2; }
             }
 
+            DefineLayers();
             Engine.AddScene(SceneName, BuildScene);
             Application.LoadLevel(SceneName);
 
@@ -52,13 +53,28 @@ namespace Example
             return errors == 0 ? 0 : 1;
         }
 
+        /// <summary>The project's user layers (its layer settings), named as the code looks them up.</summary>
+        public static void DefineLayers()
+        {
+            Engine.DefineLayer(8, "Floor");
+            Engine.DefineLayer(9, "Cue");
+            Engine.DefineLayer(10, "MatchCue");
+            Engine.DefineLayer(11, "SamplerBalls");
+        }
+
         /// <summary>The scene: what Unity creates from it before the first frame.</summary>
         public static void BuildScene()
         {
             GameObject canvas = new GameObject("MainCanvas", typeof(Canvas));
             GameObject avatarParent = new GameObject("AvatarParent");
             new GameObject("EventSystem", typeof(EventSystem));
-            new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            GameObject mainCamera = new GameObject("Main Camera", typeof(Camera));
+            mainCamera.tag = "MainCamera";
+
+            // The sound effects play through the audio sources under the camera.
+            GameObject sfx = new GameObject("SfxManager", typeof(SfxManager));
+            sfx.transform.SetParent(mainCamera.transform, false);
+            for (int i = 1; i <= 8; i++) new GameObject("AudioSource" + i, typeof(AudioSource)).transform.SetParent(sfx.transform, false);
 
             // Serialized fields are set before Awake: the object is built inactive and then activated.
             GameObject starter = new GameObject("Starter");
@@ -73,6 +89,7 @@ namespace Example
             Set(view, "SpecialNotificationParent", UiRoot("SpecialNotificationParent", canvas));
             Set(view, "AvatarDefPrefab", Resources.Load<GameObject>("AvatarViewDef"));
             starter.AddComponent<GameStarter>();
+            starter.AddComponent<CoroutineRunner>();
             starter.SetActive(true);
         }
 

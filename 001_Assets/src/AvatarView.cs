@@ -60,6 +60,7 @@ public class AvatarView : BaseMediator {
     private GameObject mustachePlaceHolder;
     
     private Assets.Scripts.Pool.View.Avatar.IAvatarComponentsProvider componentsLoader;
+    private bool retried;
     
     private bool isOnline = true;
     public bool IsOnline{
@@ -199,6 +200,7 @@ public class AvatarView : BaseMediator {
     public void UpdateAvatar(PoolAvatar model){
 
         this.model = model;
+        retried = false;
         
         if(inited){
             
@@ -230,8 +232,9 @@ public class AvatarView : BaseMediator {
         }
         catch(Exception ex){
             Drarorel.Diagnostics.Logger.WriteError(ex, "AvatarView.OnAllComponentsLoaded", "Error when trying to update avatar view: " + ex.GetType().Name);
-            // On failure it retries with the default provider and no model; if that also throws,
-            // it retries again.
+            // On failure it retries once with the default provider and no model.
+            if(retried) return;
+            retried = true;
             componentsLoader = new Assets.Scripts.Pool.View.Avatar.DefaultAvatarComponentsProvider();
             componentsLoader.LoadComponents(OnAllComponentsLoaded, null);
         }

@@ -26,6 +26,18 @@ public class CameraAnimation : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A camera that has its own Animator (the pre-match camera) plays its opening flight as soon as
+	/// it is switched on, as the Animator's entry state would, and reports its end the same way.
+	/// </summary>
+	void OnEnable()
+	{
+		if (GetComponent<Animator>() != null)
+		{
+			ZoomIn();
+		}
+	}
+
+	/// <summary>
 	/// The room position the camera started in.
 	/// </summary>
 	public Vector3 GetMenuCameraPosition()

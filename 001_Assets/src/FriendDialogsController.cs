@@ -33,10 +33,11 @@ public class FriendDialogsController
         Pool.Observer.AddListener<OkInviteButtonPressedEvent>(OnOkButtonPressed);
 
         // Invites are refused by callers through CanReceiveInvites until this delayed action has
-        // run.
+        // run; the club then processes the invites it held back.
         DelayedActions.WaitFor(1, () =>
         {
             canReceiveInvites = true;
+            Pool.Observer.FireEvent(new CanReceiveInvitesEvent());
         });
     }
 

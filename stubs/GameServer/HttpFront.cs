@@ -54,8 +54,9 @@ namespace GameServer
                     byte[] body;
                     while (ReadRequest(stream, out path, out headers, out body))
                     {
-                        byte[] reply = server.Handle(path, headers, body);
-                        byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/octet-stream\r\nConnection: Keep-Alive\r\nContent-Length: " + reply.Length + "\r\n\r\n");
+                        int status;
+                        byte[] reply = server.Handle(path, headers, body, out status);
+                        byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + (status == 200 ? "200 OK" : status + " Unauthorized") + "\r\nContent-Type: application/octet-stream\r\nConnection: Keep-Alive\r\nContent-Length: " + reply.Length + "\r\n\r\n");
                         byte[] all = new byte[head.Length + reply.Length];
                         Buffer.BlockCopy(head, 0, all, 0, head.Length);
                         Buffer.BlockCopy(reply, 0, all, head.Length, reply.Length);

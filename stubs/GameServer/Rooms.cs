@@ -1,35 +1,41 @@
 // Stands in for the game's server: the lobby (Lobby.Join/Leave, event 50 when a room is found) and the rooms
-// (Room.Connect/Send/Disconnect, room messages as event 60). Two clients waiting for the same stage meet; else a
-// bot (played by the client, per its code) is the opponent. Winner gets the stage's prize in coins, both get XP.
+// (Room.Connect/Send/Disconnect, room messages as event 60). Two clients waiting for the same stage meet; a PvE
+// stage, a forced bot or nobody else waiting gives a bot (played by the client, per its code) as the opponent.
+// The match itself is judged in Matches.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading;
+using Drarorel.Multiplayer.Matches;
+using Drarorel.Multiplayer.Rooms;
 
 namespace GameServer
 {
     public sealed partial class Server
     {
-        public const short UserConnect = 1, RoomDisconnect = 2, MatchStart = 11, MatchEnd = 13, MatchStartConfirm = 20, HandshakeDone = 21,
-            TurnStart = 25, GiveUp = 40;
-        public const long BotID = 1;
-
         public sealed class Room
         {
             public string ID, Key;
-            public long StageID, OnTurn;
+            public short StageID;
+            /// <summary>The humans in the room; the bot, if any, is played by their client.</summary>
             public readonly List<Player> Players = new List<Player>();
+            public Player Bot;
             public readonly List<JsonObject> Messages = new List<JsonObject>();
-            public readonly HashSet<long> Confirmed = new HashSet<long>();
-            public bool Bot, Ended;
-            public int TurnID;
+            public readonly HashSet<long> Confirmed = new HashSet<long>(), Rematch = new HashSet<long>();
+            public Match Match;
+            public int MatchCount;
+            public short TurnID;
+            public bool BallInHand;
+            public Timer Clock;
+            public IEnumerable<Player> Users { get { return Bot == null ? Players : Players.Concat(new[] { Bot }); } }
         }
 
-        private sealed class Waiting { public Player Player; public string Token; public long StageID; public Timer BotTimer; }
+        private sealed class Waiting { public Player Player; public string Token; public short StageID; public Timer BotTimer; }
 
         private readonly Dictionary<string, Waiting> lobby = new Dictionary<string, Waiting>();
         private readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+        private readonly Random random = new Random();
         private int nextRoom;
 
         private JsonObject Stage(long stageID)
@@ -39,40 +45,52 @@ namespace GameServer
             return stage.AsObject();
         }
 
-        /// <summary>What the client's stage doesn't carry: the winner's prize, the XP and the turn's waiting time.</summary>
+        /// <summary>What the client's stage doesn't carry: the winner's prize and the XP of a played match.</summary>
         private JsonObject Play(long stageID) { return content["stagePlay"][stageID.ToString()].AsObject(); }
 
-        private void Fee(Player p, long stageID, int sign) { Move(p, Stage(stageID)["entryFee"].AsObject(), sign, 6); }
+        private void Fee(Player p, long stageID, int sign) { Move(p, Stage(stageID)["entryFee"].AsObject(), sign, ActBet); }
 
-        /// <summary>Lobby.Join(key, token, flags, props{stageID, forceBot}): meets a waiting player of the same key, else waits for one.</summary>
+        /// <summary>The bot of a PvE stage is its robot; else one of the content's bots at random.</summary>
+        private Player BotFor(short stageID)
+        {
+            JsonObject stage = Stage(stageID);
+            long robot = (long?)stage["robotID"] ?? 0;
+            List<Player> bots = players.Values.Where(p => Drarorel.Multiplayer.Users.AIPlayer.IsAI(p.ID)).ToList();
+            return bots.FirstOrDefault(b => b.ID == robot) ?? bots[random.Next(bots.Count)];
+        }
+
+        /// <summary>Lobby.Join(key, token, flags, props{stageID, forceBot}): the entry fee is paid, then a waiting player of
+        /// the same key is met; a PvE stage or forceBot gets the bot at once, else the player waits (the bot comes after a while).</summary>
         public JsonObject Join(Player p, string key, string token, JsonObject props)
         {
-            long stageID = props["stageID"] == null ? 0 : (long)props["stageID"];
+            short stageID = props["stageID"] == null ? (short)0 : (short)props["stageID"];
+            bool pve = (int?)Stage(stageID)["type"] == 1;
             Fee(p, stageID, -1);
-            Waiting other;
-            if (lobby.TryGetValue(key, out other) && other.Player != p && props["forceBot"] == null)
+            Waiting other, me = new Waiting { Player = p, Token = token, StageID = stageID };
+            if (pve || (bool?)props["forceBot"] == true)
+            {
+                Found(new[] { me }, key, BotFor(stageID));
+            }
+            else if (lobby.TryGetValue(key, out other) && other.Player != p)
             {
                 lobby.Remove(key);
-                Found(new[] { other, new Waiting { Player = p, Token = token, StageID = stageID } }, key, false);
-            }
-            else if ((bool?)props["forceBot"] == true)
-            {
-                Found(new[] { new Waiting { Player = p, Token = token, StageID = stageID } }, key, true);
+                other.BotTimer.Dispose();
+                Found(new[] { other, me }, key, null);
             }
             else
             {
-                Waiting me = new Waiting { Player = p, Token = token, StageID = stageID };
                 lobby[key] = me;
-                me.BotTimer = new Timer(_ => { lock (sync) { Waiting w; if (lobby.TryGetValue(key, out w) && w == me) { lobby.Remove(key); Found(new[] { me }, key, true); } } },
+                me.BotTimer = new Timer(_ => { lock (sync) { Waiting w; if (lobby.TryGetValue(key, out w) && w == me) { lobby.Remove(key); Found(new[] { me }, key, BotFor(stageID)); } } },
                     null, (int)content["lobby"]["botAfterMs"], Timeout.Infinite);
             }
             return new JsonObject { ["timeout"] = (long)content["lobby"]["timeoutMs"], ["group"] = key };
         }
 
-        /// <summary>Opens the room and tells each player by event 50 {tokenID, key, status Joined/FoundServer, roomServer, roomID}.</summary>
-        private void Found(Waiting[] who, string key, bool bot)
+        /// <summary>Opens the room and tells each player by event 50 {tokenID, key, status FoundServer, roomServer, roomID}.</summary>
+        private void Found(Waiting[] who, string key, Player bot)
         {
-            Room room = new Room { ID = "r" + (++nextRoom), Key = key, StageID = who[0].StageID, Bot = bot };
+            // A room id is the client's Identifier: a number.
+            Room room = new Room { ID = (++nextRoom).ToString(), Key = key, StageID = who[0].StageID, Bot = bot };
             room.Players.AddRange(who.Select(w => w.Player));
             rooms[room.ID] = room;
             foreach (Waiting w in who)
@@ -82,63 +100,17 @@ namespace GameServer
             }
         }
 
-        private IEnumerable<long> UserIDs(Room room) { return room.Players.Select(p => p.ID).Concat(room.Bot ? new[] { BotID } : new long[0]); }
-
-        /// <summary>A room message {roomID, id, createTime, type, flags, from, to, data}, kept and pushed (event 60) to the players.</summary>
-        private JsonObject Say(Room room, short type, long from, JsonNode data, bool push = true)
+        /// <summary>A room message {roomID, id, createTime, type, flags, from, to, data}, kept and pushed (event 60) to the
+        /// given players (by default every human but the sending connection's).</summary>
+        private JsonObject Say(Room room, short type, long from, JsonNode data, Player except = null, IEnumerable<Player> to = null, bool push = true)
         {
             JsonObject m = new JsonObject { ["roomID"] = room.ID, ["id"] = room.Messages.Count + 1, ["createTime"] = Now(), ["type"] = type, ["from"] = from, ["data"] = data };
             room.Messages.Add(m);
-            foreach (Player p in room.Players.Where(p => push && p.ID != from))
+            foreach (Player p in (to ?? room.Players).Where(p => push && p != except))
             {
                 Push(p.Session, 60, m.DeepClone());
             }
             return m;
-        }
-
-        private JsonObject MatchJson(Room room)
-        {
-            JsonArray players = new JsonArray(UserIDs(room).Select(id => (JsonNode)new JsonObject { ["userID"] = id, ["stageID"] = room.StageID }).ToArray());
-            int onTurn = UserIDs(room).ToList().IndexOf(room.OnTurn);
-            return new JsonObject { ["matchID"] = room.ID, ["players"] = players, ["startingPlayerID"] = room.OnTurn, ["onTurn"] = onTurn, ["onWait"] = 1 - onTurn, ["balls"] = content["rack"].DeepClone() };
-        }
-
-        private void StartTurn(Room room)
-        {
-            long shot = 1000 * (long)Stage(room.StageID)["settings"]["shotTime"];
-            Say(room, TurnStart, 0, new JsonObject { ["id"] = ++room.TurnID, ["u"] = room.OnTurn, ["a"] = 0, ["w"] = (long)Play(room.StageID)["waitMs"], ["s"] = shot });
-        }
-
-        /// <summary>Ends the match once: the winner gets the stage prize in coins, every player the stage XP and any level reached
-        /// its reward (event 70), then MatchEnd.</summary>
-        public void End(Room room, long winner, short loserStatus = 2)
-        {
-            if (room.Ended) return;
-            room.Ended = true;
-            JsonObject stage = Play(room.StageID);
-            foreach (Player p in room.Players)
-            {
-                long coins = p.ID == winner ? (long)stage["prize"] : 0, cash = 0;
-                p.Experience += (long)stage["xp"];
-                JsonNode next;
-                while ((next = content["levels"].AsArray().FirstOrDefault(l => (long)l["id"] == p.Level + 1 && (long)l["xp"] <= p.Experience)) != null)
-                {
-                    p.Level++;
-                    coins += (long?)next["rsc"] ?? 0;
-                    cash += (long?)next["rhc"] ?? 0;
-                }
-                p.Coins += coins;
-                p.Cash += cash;
-                p.MatchesPlayed++;
-                if (p.ID == winner) p.MatchesWon++;
-                p.BestMatchXp = Math.Max(p.BestMatchXp, (long)stage["xp"]);
-                p.WinningsCoins += coins;
-                p.WinningsCash += cash;
-                PushUserChange(p, 7, cash, coins);
-            }
-            JsonArray players = new JsonArray(UserIDs(room).Select(id => (JsonNode)new JsonObject { ["userID"] = id, ["stageID"] = room.StageID, ["status"] = id == winner ? 1 : loserStatus }).ToArray());
-            Say(room, MatchEnd, 0, new JsonObject { ["matchID"] = room.ID, ["players"] = players });
-            rooms.Remove(room.ID);
         }
 
         private Room RoomOf(Call c)
@@ -149,31 +121,104 @@ namespace GameServer
             return room;
         }
 
-        /// <summary>Room.Send: the client's moves go to the other player; confirms start the turns; give-up ends the match.</summary>
+        /// <summary>Room.Send: confirms start the match and the turns, a shot is judged, give-up ends the match, a sync is
+        /// answered to its sender; the rest (aim, ball moves, shot start, chat, turn confirms) goes to the other player.</summary>
         public void Send(Room room, Player from, JsonObject message)
         {
             short type = (short)message["type"];
-            if (type == MatchStartConfirm)
+            JsonNode data = message["data"]?.DeepClone();
+            // The client sends its bot's moves under the bot's id.
+            long sender = room.Bot != null && (long?)message["from"] == room.Bot.ID ? room.Bot.ID : from.ID;
+            bool playing = room.Match != null && !room.Match.HasEnded;
+            if (type == RoomMessageDataTypes.RoomDisconnect)
             {
-                room.Confirmed.Add(from.ID);
-                if (room.Confirmed.Count == room.Players.Count)
-                {
-                    Say(room, HandshakeDone, 0, new JsonObject { ["matchID"] = room.ID });
-                    StartTurn(room);
-                }
+                Say(room, type, from.ID, data, from);
+                Leave(room, from);
+                return;
             }
-            else if (type == GiveUp)
+            if (type == RoomMessageDataTypes.MatchSync)
             {
-                End(room, UserIDs(room).First(id => id != from.ID), 3);
+                Say(room, type, 0, data, to: new[] { from });
+                return;
             }
-            else
+            if (type == RoomMessageDataTypes.Reroll)
             {
-                Say(room, type, from.ID, message["data"]?.DeepClone());
+                AskRematch(room, from, data);
+                return;
             }
+            if (!playing) throw new ServiceException("no match running in room " + room.ID);
+            switch (type)
+            {
+                case RoomMessageDataTypes.MatchStartConfirm:
+                    room.Confirmed.Add(from.ID);
+                    if (room.Confirmed.Count == room.Players.Count)
+                    {
+                        Say(room, RoomMessageDataTypes.HandshakeDone, 0, new JsonObject { ["matchID"] = room.Match.MatchID });
+                        StartTurn(room, 0);
+                    }
+                    break;
+                case RoomMessageDataTypes.TurnStartConfirm:
+                    Arm(room, ShotSeconds(room) + Grace());
+                    Say(room, type, sender, data, from);
+                    break;
+                case RoomMessageDataTypes.ShotStart:
+                    room.Clock?.Dispose();
+                    Say(room, type, sender, data, from);
+                    break;
+                case RoomMessageDataTypes.Shot:
+                    Judge(room, sender, Wire.From<Drarorel.Multiplayer.Rooms.Messages.ShotData>(data ?? new JsonObject()));
+                    break;
+                case RoomMessageDataTypes.MoveBall:
+                    PlaceBall(room, sender, Wire.From<Drarorel.Multiplayer.Rooms.Messages.BallMoveData>(data ?? new JsonObject()));
+                    Say(room, type, sender, data, from);
+                    break;
+                case RoomMessageDataTypes.GiveUp:
+                    End(room, room.Match.Players.First(x => x.UserID != from.ID).UserID, MatchPlayerStatus.GaveUp);
+                    break;
+                default:
+                    Say(room, type, sender, data, from);
+                    break;
+            }
+        }
+
+        /// <summary>A player leaving a running match loses it as disconnected; the room goes once no human is left.</summary>
+        private void Leave(Room room, Player p)
+        {
+            if (room.Match != null && !room.Match.HasEnded) End(room, room.Match.Players.First(x => x.UserID != p.ID).UserID, MatchPlayerStatus.Disconnected);
+            room.Players.Remove(p);
+            if (room.Players.Count == 0)
+            {
+                room.Clock?.Dispose();
+                rooms.Remove(room.ID);
+            }
+        }
+
+        /// <summary>Reroll after a match: passed to the other human; once every human asked, both pay the stage's fee
+        /// again and a new match starts in the same room. A bot never answers (the client refuses for it).</summary>
+        private void AskRematch(Room room, Player from, JsonNode data)
+        {
+            if (room.Match == null || !room.Match.HasEnded) throw new ServiceException("the match in room " + room.ID + " is still running");
+            room.Rematch.Add(from.ID);
+            Say(room, RoomMessageDataTypes.Reroll, from.ID, data, from);
+            if (room.Bot != null || room.Players.Count < 2 || room.Rematch.Count < room.Players.Count) return;
+            foreach (Player p in room.Players) Fee(p, room.StageID, -1);
+            StartMatch(room, true);
         }
 
         private void RegisterRooms()
         {
+            // Stored players without a client: every new player's friend.
+            foreach (JsonNode f in content["friends"].AsArray())
+            {
+                players[(long)f["userID"]] = new Player { ID = (long)f["userID"], Nick = (string)f["nick"], Avatar = content["newUser"]["gameAvatar"].DeepClone().AsObject(),
+                    FreeCoins = new JsonObject() };
+            }
+            // The bots (user ids 901-999, as the client's AIPlayer knows them) with the profile its AI reads.
+            foreach (JsonNode b in content["bots"].AsArray())
+            {
+                players[(long)b["userID"]] = new Player { ID = (long)b["userID"], Nick = (string)b["nick"], Profile = b["profile"].DeepClone().AsObject(), Avatar = content["newUser"]["gameAvatar"].DeepClone().AsObject(),
+                    FreeCoins = new JsonObject() };
+            }
             methods["Lobby.Join"] = c => Join(c.Session.Player, c.Text(0), c.Text(1), c.Table(3));
             methods["Lobby.Leave"] = c =>
             {
@@ -181,6 +226,7 @@ namespace GameServer
                 if (lobby.TryGetValue(c.Text(0), out w) && w.Player == c.Session.Player && w.Token == c.Text(1))
                 {
                     lobby.Remove(c.Text(0));
+                    w.BotTimer.Dispose();
                     Fee(c.Session.Player, w.StageID, 1);
                 }
                 return null;
@@ -188,16 +234,17 @@ namespace GameServer
             methods["Room.Connect"] = c =>
             {
                 Room room = RoomOf(c);
-                if (room.Messages.Count == 0)
+                if (room.Match == null)
                 {
-                    room.OnTurn = UserIDs(room).ElementAt(new Random().Next(2));
-                    foreach (long id in UserIDs(room))
+                    foreach (Player p in room.Users)
                     {
-                        // ConnectEventData {user: RoomUser {accessTime, ..., user}}; the bot is a bare user of its own.
-                        JsonObject user = id == BotID ? new JsonObject { ["userID"] = BotID, ["nick"] = "Bot" } : UserJson(room.Players.First(p => p.ID == id), true, true);
-                        Say(room, UserConnect, id, new JsonObject { ["user"] = new JsonObject { ["accessTime"] = Now(), ["user"] = user } }, false);
+                        // ConnectEventData {user: RoomUser {accessTime, clientVersion, status Online, role (Player, the bot Computer),
+                        // connection Room, latency, user}}.
+                        JsonObject user = new JsonObject { ["accessTime"] = Now(), ["clientVersion"] = "", ["status"] = 2, ["role"] = p == room.Bot ? 4 : 2,
+                            ["connection"] = 1, ["latency"] = 0, ["user"] = UserJson(p, true, true) };
+                        Say(room, RoomMessageDataTypes.UserConnect, p.ID, new JsonObject { ["user"] = user }, push: false);
                     }
-                    Say(room, MatchStart, 0, MatchJson(room), false);
+                    StartMatch(room, false);
                 }
                 return new JsonObject { ["roomID"] = room.ID, ["time"] = Now(), ["key"] = room.Key, ["messages"] = new JsonArray(room.Messages.Select(m => m.DeepClone()).ToArray()) };
             };
@@ -207,9 +254,10 @@ namespace GameServer
             methods["Room.Disconnect"] = c =>
             {
                 Room room;
-                if (!rooms.TryGetValue(c.Headers.ContainsKey("RI") ? c.Headers["RI"] : "", out room) || !room.Players.Contains(c.Session.Player)) return null;
-                Say(room, RoomDisconnect, c.Session.Player.ID, new JsonObject { ["userID"] = c.Session.Player.ID });
-                End(room, UserIDs(room).FirstOrDefault(id => id != c.Session.Player.ID), 3);
+                Player p = c.Session.Player;
+                if (!rooms.TryGetValue(c.Headers.ContainsKey("RI") ? c.Headers["RI"] : "", out room) || !room.Players.Contains(p)) return null;
+                Say(room, RoomMessageDataTypes.RoomDisconnect, p.ID, new JsonObject { ["userID"] = p.ID }, p);
+                Leave(room, p);
                 return null;
             };
         }

@@ -26,6 +26,7 @@ namespace GameServer
             content = JsonNode.Parse(contentJson, null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).AsObject();
             RegisterServices();
             RegisterRooms();
+            RegisterClub();
         }
 
         public string BaseUrl { get; set; }
@@ -34,6 +35,8 @@ namespace GameServer
         {
             public string ID;
             public Player Player;
+            /// <summary>The protocol version the session's client speaks (PV at Channel.Connect).</summary>
+            public int Version;
             public readonly List<JsonObject> Events = new List<JsonObject>();
             public int LastEventID;
         }
@@ -55,15 +58,25 @@ namespace GameServer
             public ServiceException(string message, int type = ErrorApplication) : base(message) { Type = type; }
         }
 
-        /// <summary>Answers one HTTP request body; the ping, the comet and service calls all answer framed.</summary>
-        public byte[] Handle(string path, Dictionary<string, string> httpHeaders, byte[] body)
+        /// <summary>Answers one HTTP request body; the ping, the comet and service calls all answer framed. The status is 200,
+        /// but 401 for a ping naming a session the server doesn't know (the client's resume check reads it as a changed session).</summary>
+        public byte[] Handle(string path, Dictionary<string, string> httpHeaders, byte[] body, out int status)
         {
             Dictionary<string, string> head;
             string payload = Unframe(body, out head);
             Session session;
             lock (sync) sessions.TryGetValue(Get(head, "SI") ?? "", out session);
-            if (httpHeaders.ContainsKey("testOK")) return Frame(head, "{}");
-            if (path.Contains("/events")) return Frame(head, Comet(session, head));
+            status = 200;
+            if (httpHeaders.ContainsKey("testOK"))
+            {
+                if (session == null && !string.IsNullOrEmpty(Get(head, "SI"))) status = 401;
+                return Frame(head, "{}");
+            }
+            if (path.Contains("/events"))
+            {
+                Console.WriteLine("events SI" + Get(head, "SI") + " LE" + Get(head, "LE"));
+                return Frame(head, Comet(session, head));
+            }
             string method = Get(head, "MN");
             JsonObject reply = new JsonObject();
             try

@@ -14,10 +14,19 @@ namespace GameServer
         /// <summary>What the server counts of the player's ended matches (GameUserStats).</summary>
         public int MatchesPlayed, MatchesWon;
         public long BestMatchXp, WinningsCoins, WinningsCash;
-        public string Nick, AvatarName, Token = Guid.NewGuid().ToString("N");
-        public JsonObject Avatar, Profile = new JsonObject(), WheelWin, FreeCoins;
+        public string Nick, AvatarName, NotificationToken, Token = Guid.NewGuid().ToString("N");
+        public JsonObject Avatar, Profile = new JsonObject(), Properties = new JsonObject(), WheelWin, FreeCoins;
+        /// <summary>When the club's coins lie again after a pick-up.</summary>
+        public DateTime FreeCoinsAt;
+        /// <summary>The daily challenge: its day, each task's count, whether its reward was paid, the calendar's day.</summary>
+        public DateTime ChallengeDay;
+        public readonly Dictionary<string, int> ChallengeCounts = new Dictionary<string, int>();
+        public bool ChallengeDone;
+        public int CalendarDay;
         public readonly List<JsonObject> Products = new List<JsonObject>();
         public readonly SortedSet<long> Friends = new SortedSet<long>();
+        /// <summary>The offer screens the client confirmed showing.</summary>
+        public readonly HashSet<long> OffersShown = new HashSet<long>();
         public Server.Session Session;
     }
 
@@ -35,6 +44,10 @@ namespace GameServer
             Player p = new Player { ID = id, Nick = "Guest" + id, Coins = (long)start["coins"], Cash = (long)start["cash"], Avatar = start["gameAvatar"].DeepClone().AsObject(),
                 FreeCoins = content["freeCoins"]["positions"].DeepClone().AsObject() };
             players[id] = p;
+            foreach (JsonNode f in content["friends"].AsArray()) p.Friends.Add((long)f["userID"]);
+            // A new player starts owning the content's starting products, the first of them (a cue) in hand.
+            foreach (JsonNode productID in start["products"].AsArray()) Own(p, (long)productID);
+            p.ActiveCueID = p.Products.Count > 0 ? (long)p.Products[0]["id"] : 0;
             return p;
         }
 
@@ -85,9 +98,11 @@ namespace GameServer
         /// <summary>FreeCoinsState {isFull, nextCoinsInSeconds, nextAmount, coinsOnPositions [{name, value}]}: the coins still lying in the club.</summary>
         private JsonObject FreeCoinsState(Player p)
         {
+            RefillFreeCoins(p);
             JsonArray lying = new JsonArray(p.FreeCoins.Select(x => (JsonNode)new JsonObject { ["name"] = x.Key, ["value"] = x.Value.DeepClone() }).ToArray());
             return new JsonObject { ["isFull"] = p.FreeCoins.Count == content["freeCoins"]["positions"].AsObject().Count,
-                ["nextCoinsInSeconds"] = content["freeCoins"]["refillSeconds"].DeepClone(), ["nextAmount"] = content["freeCoins"]["nextAmount"].DeepClone(), ["coinsOnPositions"] = lying };
+                ["nextCoinsInSeconds"] = (long)Math.Max(0, Math.Ceiling((p.FreeCoinsAt - DateTime.UtcNow).TotalSeconds)),
+                ["nextAmount"] = content["freeCoins"]["positions"].AsObject().Sum(x => (long)x.Value), ["coinsOnPositions"] = lying };
         }
 
         /// <summary>Picks up the coins lying on one position (all of them for null).</summary>
@@ -101,9 +116,14 @@ namespace GameServer
                 p.FreeCoins.Remove(name);
             }
             p.Coins += coins;
-            PushUserChange(p, 3, 0, coins);
+            if (p.FreeCoinsAt <= DateTime.UtcNow) p.FreeCoinsAt = DateTime.UtcNow.AddSeconds((int)content["freeCoins"]["refillSeconds"]);
+            PushUserChange(p, ActFreeCoin, 0, coins);
             return coins;
         }
+
+        /// <summary>Event 70's actionIDs, as the client's ActionToReason reads them.</summary>
+        public const int ActBet = 5, ActBuy = 30, ActSell = 41, ActRecharge = 42, ActWheel = 101, ActCards = 102, ActLevelUp = 103, ActFreeCoin = 104,
+            ActMinigameEntry = 105, ActWin = 106, ActDailyChallenge = 110;
 
         /// <summary>Event 70 (UserChange): {actionID, actionData, cashChange, coinsChange, user}.</summary>
         public void PushUserChange(Player p, int actionID, long cashChange, long coinsChange)
@@ -159,13 +179,18 @@ namespace GameServer
         public JsonObject Buy(Player p, long productID, string deal)
         {
             JsonObject price = Price(productID, deal ?? "buy");
-            Move(p, price, -1, 5);
+            Move(p, price, -1, ActBuy);
+            return new JsonObject { ["product"] = Own(p, productID).DeepClone() };
+        }
+
+        private JsonObject Own(Player p, long productID)
+        {
             JsonObject product = GameProduct(productID);
             long lifetime = (long?)product["lifetime"] ?? 0;
             JsonObject owned = new JsonObject { ["id"] = nextProductID++, ["productID"] = productID, ["createTime"] = Now(), ["origin"] = lifetime, ["current"] = lifetime,
                 ["profile"] = new JsonObject { ["specificProfile"] = product["profile"]?.DeepClone() ?? new JsonObject() } };
             p.Products.Add(owned);
-            return new JsonObject { ["product"] = owned.DeepClone() };
+            return owned;
         }
 
         /// <summary>ProductStore.Perform: a real-money payment is never verified here, so it answers unpaid.</summary>
@@ -192,15 +217,18 @@ namespace GameServer
                     id = ctx["guestID"] == null ? 0 : (long)ctx["guestID"];
                 }
                 Player p = players.ContainsKey(id) ? players[id] : NewPlayer(++nextUserID);
-                Session s = new Session { ID = Guid.NewGuid().ToString("N"), Player = p };
+                int version;
+                int.TryParse(c.Headers.ContainsKey("PV") ? c.Headers["PV"] : null, out version);
+                Session s = new Session { ID = Guid.NewGuid().ToString("N"), Player = p, Version = version };
                 if (p.Session != null) sessions.Remove(p.Session.ID);
                 p.Session = s;
                 sessions[s.ID] = s;
                 string gw = BaseUrl + "gw/";
                 JsonObject server = new JsonObject { ["http"] = new JsonObject { ["url"] = gw, ["ping"] = 20000, ["events"] = new JsonObject { ["url"] = BaseUrl + "events/", ["timeout"] = 30000, ["cometID"] = "c" + p.ID } } };
+                PushOffers(p);
                 return new JsonObject { ["server"] = server, ["sessionID"] = s.ID, ["user"] = UserJson(p, true, true), ["friendIDs"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()), ["nid"] = new JsonObject { ["network"] = PowerGuest, ["networkID"] = p.ID.ToString(), ["token"] = p.Token } };
             };
-            foreach (string m in new[] { "Channel.SetListeners", "Channel.RemoveListeners", "Channel.SetListenersToFriends", "Channel.RemoveListenersFromFriends", "Channel.SetNotificationToken", "Channel.SetState", "Channel.Pair", "User.SetProperties", "User.SetHomeLocation", "User.SetProfilePrivate", "Tracing.Send", "Product.SetChanges", "OfferScreen.ConfirmDisplay", "Gamble.RequestFreeCoinsUpdate", "Gamble.RequestDailyChallengeUpdate", "Room.SendReport" })
+            foreach (string m in new[] { "Channel.SetListeners", "Channel.RemoveListeners", "Channel.SetListenersToFriends", "Channel.RemoveListenersFromFriends", "Channel.SetState", "Channel.Pair", "User.SetHomeLocation", "User.SetProfilePrivate", "Tracing.Send", "Product.SetChanges", "Room.SendReport" })
             {
                 methods[m] = c => null;
             }
@@ -214,9 +242,37 @@ namespace GameServer
                     ["time"] = Now(), ["data"] = c.Arg(3)?.DeepClone(), ["user"] = UserJson(c.Session.Player, false, false) });
                 return new JsonObject();
             };
-            methods["Channel.SendNotification"] = c => new JsonObject();
+            methods["Channel.SetNotificationToken"] = c =>
+            {
+                c.Session.Player.NotificationToken = c.Text(2);
+                Console.WriteLine("Channel.SetNotificationToken " + c.Text(2));
+                return null;
+            };
+            methods["Channel.SendNotification"] = c =>
+            {
+                // Event 86 carries NotificationEventData {id, type 4 (Notification), identifier, time, data, user[, token, userOnline
+                // from protocol 40300]} to an online receiver; an offline one would get a push, which doesn't exist here.
+                Player to = Find(c.Long(0));
+                string token = Guid.NewGuid().ToString("N");
+                if (to.Session != null)
+                {
+                    JsonObject n = new JsonObject { ["id"] = 0, ["type"] = 4, ["identifier"] = c.Arg(1)?.DeepClone(), ["time"] = Now(), ["data"] = c.Arg(3)?.DeepClone(),
+                        ["user"] = UserJson(c.Session.Player, false, false) };
+                    if (to.Session.Version >= 40300) { n["token"] = token; n["userOnline"] = true; }
+                    Push(to.Session, 86, n);
+                }
+                return new JsonObject { ["token"] = token, ["analyticsIdentifier"] = "notification" };
+            };
+            methods["Application.SendEvent"] = c =>
+            {
+                // The client's test hook: one server-pushed event (a coin) reaches it over the comet.
+                c.Session.Player.Coins += 1;
+                PushUserChange(c.Session.Player, 0, 0, 1);
+                return new JsonObject { ["key"] = "event", ["version"] = 1, ["value"] = new JsonObject() };
+            };
             methods["User.GetBase"] = c => UserJson(Find(c.Long(0)), false, false);
             methods["User.GetUser"] = c => UserJson(Find(c.Long(0)), true, false);
+            methods["User.SetProperties"] = c => { foreach (KeyValuePair<string, JsonNode> x in c.Table(0)) c.Session.Player.Properties[x.Key] = x.Value?.DeepClone(); return null; };
             methods["User.SetProfile"] = c => { c.Session.Player.Profile = c.Table(0).DeepClone().AsObject(); return null; };
             methods["User.SetAvatar"] = c =>
             {
@@ -243,14 +299,14 @@ namespace GameServer
             methods["Product.Sell"] = c =>
             {
                 JsonObject owned = OwnedProduct(c.Session.Player, c.Long(0));
-                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "sell"), 1, 5);
+                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "sell"), 1, ActSell);
                 c.Session.Player.Products.Remove(owned);
                 return null;
             };
             methods["Product.Recharge"] = c =>
             {
                 JsonObject owned = OwnedProduct(c.Session.Player, c.Long(0));
-                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "recharge"), -1, 5);
+                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "recharge"), -1, ActRecharge);
                 owned["current"] = (long)owned["origin"];
                 return null;
             };
@@ -267,7 +323,7 @@ namespace GameServer
                 HashSet<string> groups = new HashSet<string>((c.Arg(0) as JsonArray ?? new JsonArray()).Select(g => (string)g));
                 return new JsonArray(Data("payables").AsArray().Where(x => groups.Count == 0 || groups.Contains((string)x["group"])).Select(x => x.DeepClone()).ToArray());
             };
-            methods["ProductStore.Create"] = c => { throw new ServiceException("payments are not taken here"); };
+            methods["ProductStore.Create"] = c => Unpaid();
             methods["ProductStore.Perform"] = c => Unpaid();
             methods["Gamble.GetWheelOfFortune"] = c =>
             {
@@ -276,35 +332,12 @@ namespace GameServer
                 c.Session.Player.WheelWin = slots[win].DeepClone().AsObject();
                 return new JsonObject { ["slots"] = slots, ["winSlot"] = win };
             };
-            methods["Gamble.ClaimReward"] = c =>
-            {
-                Player p = c.Session.Player;
-                JsonObject prize = p.WheelWin;
-                if (prize == null) throw new ServiceException("no wheel of fortune played");
-                p.WheelWin = null;
-                long amount = (long)prize["amount"];
-                bool cash = (int)prize["currency"] == 2;
-                if (cash) p.Cash += amount; else p.Coins += amount;
-                PushUserChange(p, 3, cash ? amount : 0, cash ? 0 : amount);
-                return prize;
-            };
             methods["Gamble.CollectFreeCoin"] = c =>
             {
                 long coins = CollectFreeCoins(c.Session.Player, c.Text(0));
                 return new JsonObject { ["coins"] = coins, ["state"] = FreeCoinsState(c.Session.Player) };
             };
             methods["Gamble.CollectFreeCoins"] = c => { CollectFreeCoins(c.Session.Player, null); return FreeCoinsState(c.Session.Player); };
-            methods["Gamble.PlayMinigame"] = c =>
-            {
-                JsonNode game = content["minigames"].AsArray().FirstOrDefault(m => (long)m["id"] == c.Long(0));
-                if (game == null) throw new ServiceException("no minigame " + c.Long(0));
-                int stars = (int?)game["est"] ?? 0;
-                if (c.Session.Player.Stars < stars) throw new ServiceException("not enough stars");
-                Pay(c.Session.Player, 2, (long?)game["ehc"] ?? 0);
-                c.Session.Player.Stars -= stars;
-                PushUserChange(c.Session.Player, 3, -((long?)game["ehc"] ?? 0), 0);
-                return new JsonObject { ["minigameID"] = c.Long(0) };
-            };
             methods["Leaderboard.GetPlayersRankPosition"] = c =>
                 new JsonObject { ["name"] = "rank", ["value"] = 1 + players.Values.Count(p => p.Experience > c.Session.Player.Experience) };
             methods["Friends.GetFriends"] = c => new JsonArray(c.Session.Player.Friends.Where(players.ContainsKey).Select(f => (JsonNode)UserJson(players[f], false, false)).ToArray());

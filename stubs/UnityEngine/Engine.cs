@@ -52,6 +52,10 @@ namespace UnityEngine.Headless
         /// <summary>True once Application.Quit has been handled.</summary>
         public static bool HasQuit { get { return s_quit; } }
 
+        /// <summary>The touches Input reports, as a test or host sets them; GuiClick: the label of the GUILayout button the next OnGUI pass presses.</summary>
+        public static Touch[] Touches = new Touch[0];
+        public static string GuiClick;
+
         /// <summary>Is this thread inside a frame step (where Destroy, LoadLevel and Quit wait for the frame's end)?</summary>
         static bool InFrame { get { return s_frameThread == Environment.CurrentManagedThreadId; } }
 
@@ -370,6 +374,9 @@ namespace UnityEngine.Headless
         /// <summary>Steps one frame of FrameTime seconds.</summary>
         public static void Step() { Step(FrameTime); }
 
+        /// <summary>Moves the mouse to a screen point (pixels) and holds or releases its left button, as the player would.</summary>
+        public static void SetMouse(Vector3 screenPosition, bool pressed) { Input.SetMouse(screenPosition, pressed); }
+
         /// <summary>Steps one frame of deltaTime seconds.</summary>
         public static void Step(float deltaTime)
         {
@@ -389,6 +396,7 @@ namespace UnityEngine.Headless
                 RunCoroutines(false);
                 RunMessage("LateUpdate");
                 RunCoroutines(true);
+                Input.EndFrame();
                 List<KeyValuePair<Object, float>> due;
                 lock (s_lock)
                 {

@@ -1,5 +1,6 @@
 // Stands in for the Unity engine (UnityEngine.dll), the game's host, which can't be had here.
-// Immediate-mode GUI: OnGUI is never called headless; these keep the styles and answer "nothing pressed".
+// Immediate-mode GUI: OnGUI runs only when a host or test sends it; these keep the styles, windows draw their contents,
+// and a button answers "pressed" once when Engine.GuiClick names it.
 namespace UnityEngine
 {
     public class GUIStyle
@@ -40,14 +41,14 @@ namespace UnityEngine
 
         public static GUISkin skin { get; set; } = new GUISkin();
 
-        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text) { return clientRect; }
+        public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
     }
 
     public static class GUILayout
     {
         public static GUILayoutOption MaxWidth(float maxWidth) { return new GUILayoutOption(); }
         public static GUILayoutOption MinHeight(float minHeight) { return new GUILayoutOption(); }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { if (text != Headless.Engine.GuiClick) return false; Headless.Engine.GuiClick = null; return true; }
         public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
     }
 }

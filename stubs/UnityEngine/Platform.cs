@@ -40,14 +40,19 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static Touch[] touches { get { return new Touch[0]; } }
-        public static int touchCount { get { return 0; } }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static Touch[] touches { get { return Headless.Engine.Touches; } }
+        public static int touchCount { get { return Headless.Engine.Touches.Length; } }
+        // The mouse a host moves and presses (Headless.Engine.SetMouse); a press or release shows for one frame.
+        static bool s_pressed, s_down, s_up;
+        public static Vector3 mousePosition { get; private set; }
+
+        internal static void SetMouse(Vector3 position, bool pressed) { mousePosition = position; s_down |= pressed && !s_pressed; s_up |= !pressed && s_pressed; s_pressed = pressed; }
+        internal static void EndFrame() { s_down = s_up = false; }
 
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-        public static bool GetMouseButton(int button) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
-        public static bool GetMouseButtonUp(int button) { return false; }
+        public static bool GetMouseButton(int button) { return button == 0 && s_pressed; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }
         public static bool GetKeyDown(KeyCode key) { return false; }
     }
 

@@ -234,7 +234,8 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        Vector3[] m_positions = new Vector3[0];
+        // A new line renderer holds two points, as the engine's does.
+        Vector3[] m_positions = new Vector3[2];
 
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;

@@ -3,6 +3,11 @@
 // isn't there comes back as a blank placeholder so screens still open: a prefab named after one of the
 // game's MonoBehaviours is a GameObject holding that component, its serialized references filled with
 // blank objects. Data (TextAsset) that isn't there is null, as the engine gives for any missing asset.
+// A prefab described in a text file (<path>.prefab: one GameObject a line, two spaces of indent a level,
+// `Name: Component, Component @ x,y,z rot x,y,z scale x,y,z layer Name inactive`) is built from its description; its empty serialized
+// fields take the described descendant of the field's name (a list field: that descendant's children; a child of
+// the root named by a GameObject field is a template, an asset of its own, and leaves the hierarchy), else blanks
+// as for placeholders. A described renderer has one blank material.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -123,6 +128,12 @@ namespace UnityEngine
                 else if (type == typeof(Sprite)) o = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             }
             else if (Is(file, s_audioExt) && type.IsAssignableFrom(typeof(AudioClip))) o = new AudioClip { length = WavLength(file) };
+            else if (Path.GetExtension(file).ToLowerInvariant() == ".prefab")
+            {
+                GameObject go = Described(file);
+                if (type.IsAssignableFrom(typeof(GameObject))) return go;
+                return typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
+            }
             if (o != null) o.name = name;
             return o;
         }
@@ -200,15 +211,164 @@ namespace UnityEngine
             finally { Headless.Engine.MakingAssets = was; }
         }
 
-        /// <summary>Gives a placeholder's empty serialized fields blank values: objects for references, empty lists.</summary>
+        // ---- described prefabs ----
+
+        [ThreadStatic] static Transform t_root;   // the root of the prefab being described
+
+        static GameObject Described(string file)
+        {
+            bool was = Headless.Engine.MakingAssets;
+            Headless.Engine.MakingAssets = true;
+            try
+            {
+                GameObject root = null;
+                List<GameObject> levels = new List<GameObject>();
+                List<GameObject> inactive = new List<GameObject>();
+                foreach (string raw in File.ReadAllLines(file))
+                {
+                    string line = raw.TrimEnd();
+                    string body = line.TrimStart(' ');
+                    if (body.Length == 0 || body[0] == '#') continue;
+                    int level = (line.Length - body.Length) / 2;
+                    if (root == null ? level != 0 : level < 1 || level > levels.Count)
+                        throw new FormatException(file + ": bad indent at '" + line + "'");
+                    bool off = body.EndsWith(" inactive");
+                    if (off) body = body.Substring(0, body.Length - 9);
+                    string layer = null;
+                    int l = body.IndexOf(" layer ");
+                    if (l >= 0) { layer = body.Substring(l + 7).Trim(); body = body.Substring(0, l); }
+                    Vector3 pos = Vector3.zero, rot = Vector3.zero, scale = Vector3.one;
+                    int sc = body.IndexOf(" scale ");
+                    if (sc >= 0) { scale = Triple(body.Substring(sc + 7)); body = body.Substring(0, sc); }
+                    int r = body.IndexOf(" rot ");
+                    if (r >= 0) { rot = Triple(body.Substring(r + 5)); body = body.Substring(0, r); }
+                    int at = body.IndexOf(" @ ");
+                    if (at >= 0) { pos = Triple(body.Substring(at + 3)); body = body.Substring(0, at); }
+                    int colon = body.IndexOf(':');
+                    GameObject go = new GameObject(colon < 0 ? body.Trim() : body.Substring(0, colon).Trim());
+                    go.AddComponent<RectTransform>();
+                    if (root == null) root = go;
+                    else go.transform.SetParent(levels[level - 1].transform, false);
+                    go.transform.localPosition = pos;
+                    go.transform.localEulerAngles = rot;
+                    go.transform.localScale = scale;
+                    if (layer != null && (go.layer = LayerMask.NameToLayer(layer)) < 0)
+                        throw new FormatException(file + ": no layer '" + layer + "'");
+                    if (levels.Count > level) levels.RemoveRange(level, levels.Count - level);
+                    levels.Add(go);
+                    if (off) inactive.Add(go);
+                    string[] comps = colon < 0 ? new string[0] : body.Substring(colon + 1).Split(',');
+                    foreach (string c in comps)
+                    {
+                        if (c.Trim().Length == 0) continue;
+                        Type t = ComponentType(c.Trim());
+                        if (t == null) throw new FormatException(file + ": no component type '" + c.Trim() + "'");
+                        if (go.GetComponent(t) != null) continue;
+                        Component added = go.AddComponent(t);
+                        // A renderer comes with its (blank) material, as the art gives it one.
+                        if (added is Renderer) ((Renderer)added).sharedMaterial = new Material((Shader)null) { name = go.name };
+                    }
+                    if (go == root && comps.Length == 0 && ScriptType(go.name) != null) go.AddComponent(ScriptType(go.name));
+                }
+                if (root == null) throw new FormatException(file + ": empty prefab description");
+                t_root = root.transform;
+                foreach (MonoBehaviour m in root.GetComponentsInChildren<MonoBehaviour>(true))
+                    if (m.GetType().Assembly != typeof(Object).Assembly) Fill(m, 0);
+                foreach (GameObject go in inactive) go.SetActive(false);
+                root.name = Path.GetFileNameWithoutExtension(file);
+                return root;
+            }
+            finally { Headless.Engine.MakingAssets = was; }
+        }
+
+        static Vector3 Triple(string s)
+        {
+            string[] p = s.Trim().Split(',');
+            Func<int, float> f = i => float.Parse(p[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+            return new Vector3(f(0), f(1), f(2));
+        }
+
+        /// <summary>A component type by simple name: the game's MonoBehaviour, else a UnityEngine / UnityEngine.UI one.</summary>
+        static Type ComponentType(string name)
+        {
+            Type t = ScriptType(name);
+            if (t != null) return t;
+            foreach (string ns in new[] { "UnityEngine.", "UnityEngine.UI.", "UnityEngine.EventSystems." })
+            {
+                t = typeof(Object).Assembly.GetType(ns + name);
+                if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+            }
+            return null;
+        }
+
+        /// <summary>The first descendant (depth first) of parent with this name.</summary>
+        static Transform Descendant(Transform parent, string name)
+        {
+            for (int i = 0; i < parent.childCount; i++)
+            {
+                Transform c = parent.GetChild(i);
+                if (c.name == name) return c;
+                Transform d = Descendant(c, name);
+                if (d != null) return d;
+            }
+            return null;
+        }
+
+        /// <summary>Gives empty serialized fields the described descendant of their name, else blank values: objects for references, empty lists.</summary>
         static void Fill(Component c, int depth)
         {
             foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
             {
-                if (f.GetValue(c) != null) continue;
-                object v = Blank(f.FieldType, f.Name, c.transform, depth);
+                object now = f.GetValue(c);
+                Transform found = Descendant(c.transform, f.Name);
+                if (now != null && !(found != null && now is System.Collections.IList && ((System.Collections.IList)now).Count == 0)) continue;
+                object v = Described(f.FieldType, found) ?? Blank(f.FieldType, f.Name, c.transform, depth);
                 if (v != null) f.SetValue(c, v);
             }
+        }
+
+        static object Described(Type t, Transform found)
+        {
+            if (found == null) return null;
+            if (t == typeof(GameObject))
+            {
+                // A child of the root that a field names is a prefab of its own (a template the code instantiates): it
+                // leaves the hierarchy. Deeper objects are parts of the view.
+                if (found.parent == t_root) found.SetParent(null, false);
+                return found.gameObject;
+            }
+            Type item = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (item != null)
+            {
+                // A list: the described object's children, each as the element type (an asset: a blank one of the child's name).
+                System.Collections.IList list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+                Transform[] children = new Transform[found.childCount];
+                for (int i = 0; i < children.Length; i++) children[i] = found.GetChild(i);
+                foreach (Transform child in children)
+                {
+                    object v = Described(item, child);
+                    if (v == null && typeof(Object).IsAssignableFrom(item) && !typeof(Component).IsAssignableFrom(item))
+                    {
+                        Object blank = BlankAsset(item);
+                        if (blank != null) blank.name = child.name;
+                        v = blank;
+                    }
+                    if (v != null) list.Add(v);
+                }
+                if (!t.IsArray) return list;
+                Array a = Array.CreateInstance(item, list.Count);
+                list.CopyTo(a, 0);
+                return a;
+            }
+            if (t == typeof(Transform)) return found;
+            if (!typeof(Component).IsAssignableFrom(t)) return null;
+            Component comp = found.GetComponent(t);
+            if (comp != null) return comp;
+            Type concrete = Concrete(t);
+            if (concrete == null) return null;
+            comp = found.gameObject.AddComponent(concrete);
+            if (comp is MonoBehaviour && concrete.Assembly != typeof(Object).Assembly) Fill(comp, 0);
+            return comp;
         }
 
         static object Blank(Type t, string name, Transform parent, int depth)

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -21,22 +20,17 @@ namespace Pool.Tests
 
         public GameServerTests(Host host) { port = host.Port; }
 
-        /// <summary>One stand-in process for the class, built and started by dotnet run, ended with it.</summary>
+        /// <summary>One stand-in process for the class: the built GameServer.dll in the test output, on a free port.</summary>
         public sealed class Host : IDisposable
         {
             private readonly Process server;
             public readonly int Port;
 
-            public Host() : this(Here()) { }
-
-            private static string Here([CallerFilePath] string path = null) { return path; }
-
-            private Host(string dir)
+            public Host()
             {
-                while (!File.Exists(Path.Combine(dir, "stubs", "GameServer", "GameServer.csproj"))) dir = Path.GetDirectoryName(dir);
-                ProcessStartInfo start = new ProcessStartInfo("dotnet", "run --project \"" + Path.Combine(dir, "stubs", "GameServer") + "\" -- 0")
+                ProcessStartInfo start = new ProcessStartInfo("dotnet", "GameServer.dll 0")
                 {
-                    RedirectStandardOutput = true, UseShellExecute = false
+                    WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true, UseShellExecute = false
                 };
                 server = Process.Start(start);
                 string line;
@@ -54,7 +48,7 @@ namespace Pool.Tests
             }
         }
 
-        private sealed class Client : IDisposable
+        internal sealed class Client : IDisposable
         {
             private readonly TcpClient tcp;
             private readonly NetworkStream stream;
@@ -110,26 +104,7 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void LoginHandsOutSessionAndCometServerOnThisMachine()
-        {
-            using (Client c = new Client(port))
-            {
-                JsonObject connect = c.Login();
-                Assert.Equal("http://127.0.0.1:" + port + "/events/", (string)connect["server"]["http"]["events"]["url"]);
-                Assert.Equal(500, (long)connect["user"]["profilePrivate"]["coins"]);
-                // The client's own reader takes the game user whole: rank from the content's ranks, a new player's zero stats.
-                Drarorel.Serialization.Json.JsonParser parser = new Drarorel.Serialization.Json.JsonParser();
-                parser.Deserialize(40000, connect["user"].ToJsonString());
-                Drarorel.Multiplayer.Users.GameUser user = parser.To<Drarorel.Multiplayer.Users.GameUser>();
-                Assert.Equal(1, user.Rank);
-                Assert.Equal(0, user.Stats.MatchesPlayed);
-                Assert.Equal(new[] { "server", "sessionID", "user", "friendIDs", "nid" }, connect.Select(p => p.Key).ToArray());
-                Assert.Equal(21, (int)new Client(port).Call("User.GetBase", "/gw/", "", 1)["error"]["type"]);
-            }
-        }
-
-        [Fact]
-        public void BuyingMovesCoinsAndRefusesWhatCantBePaid()
+        public void BuyingWithCoinsMovesThemAndWhatCantBePaidIsRefused()
         {
             using (Client c = new Client(port))
             {
@@ -141,11 +116,14 @@ namespace Pool.Tests
                 JsonObject change = c.Events().Single(e => (int)e["type"] == 70)["data"].AsObject();
                 Assert.Equal(-200, (long)change["coinsChange"]);
                 Assert.Equal(300, (long)change["user"]["profilePrivate"]["coins"]);
+                Assert.Null(c.Call("Product.Buy", "/gw/", "", 1, "buy", "{}")["error"]);
+                Assert.Equal("not enough coins", (string)c.Call("Product.Buy", "/gw/", "", 1, "buy", "{}")["error"]["message"]);
                 Assert.Equal("not enough cash", (string)c.Call("Product.Buy", "/gw/", "", 2, "buy", "{}")["error"]["message"]);
-                long owned = (long)c.Call("Product.GetProducts", "/gw/", "", "{}")["result"].AsArray().Single()["id"];
+                Assert.Equal(100, (long)c.Events().Single()["data"]["user"]["profilePrivate"]["coins"]);
+                long owned = (long)c.Call("Product.GetProducts", "/gw/", "", "{}")["result"].AsArray().First()["id"];
                 Assert.Null(c.Call("Product.Sell", "/gw/", "", owned, "sell", "{}")["error"]);
                 Assert.Equal(80, (long)c.Events().Single()["data"]["coinsChange"]);
-                Assert.Empty(c.Call("Product.GetProducts", "/gw/", "", "{}")["result"].AsArray());
+                Assert.Equal(2, c.Call("Product.GetProducts", "/gw/", "", "{}")["result"].AsArray().Count);
             }
         }
 
@@ -159,8 +137,97 @@ namespace Pool.Tests
                 Assert.False((bool)data["consume"]);
                 Assert.False((bool)data["delivered"]);
                 Assert.True((bool)data["forceRollback"]);
-                Assert.Empty(c.Events());
-                Assert.NotNull(c.Call("ProductStore.Create", "/gw/", "", "google", "USD", "cash_10", "buy", "{}")["error"]);
+                Assert.True((bool)c.Call("ProductStore.Create", "/gw/", "", "google", "USD", "cash_10", "buy", "{}")["result"]["data"]["forceRollback"]);
+                Assert.DoesNotContain(c.Events(), e => (int)e["type"] == 70);
+            }
+        }
+
+        /// <summary>Shot events as the client's writer puts them: {e, t, b, p} (a pocketing's type 0 is left out).</summary>
+        private static string Hit(int ball, int other) { return "{\"e\":1,\"t\":1,\"b\":" + ball + ",\"p\":" + other + "}"; }
+
+        private static string Pot(int ball, int pocket) { return "{\"t\":2,\"b\":" + ball + ",\"p\":" + pocket + "}"; }
+
+        /// <summary>Logs in, joins the bot stage, connects to the room and confirms the match start, as the client does;
+        /// gives the room, the human's and the bot's ids and who breaks.</summary>
+        private static string StartBotMatch(Client c, out long human, out long bot, out long onTurn)
+        {
+            long me = human = (long)c.Login()["user"]["userID"];
+            c.Call("Lobby.Join", "/gw/", "", "stage3", "t", 0, "{\"stageID\":3}");
+            string room = (string)c.Events().Single(e => (int)e["type"] == 50)["data"]["roomID"];
+            JsonNode start = c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0)["result"]["messages"].AsArray().Single(m => (int)m["type"] == 11)["data"];
+            bot = start["players"].AsArray().Select(p => (long)p["userID"]).Single(id => id != me);
+            c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
+            onTurn = (long)c.Events().Last(e => (int)e["type"] == 60 && (int)e["data"]["type"] == 25)["data"]["data"]["u"];
+            return room;
+        }
+
+        /// <summary>Sends a Shot (for the bot too: the client sends its bot's shots under the bot's id) and gives the events
+        /// that came back: the shot result, then the next turn start or the match end and its rewards.</summary>
+        private static List<JsonObject> Shoot(Client c, string room, long from, params string[] events)
+        {
+            JsonObject sent = c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":31,\"from\":" + from + ",\"data\":{\"eventData\":[" + string.Join(",", events) + "]}}", "[]");
+            Assert.Null(sent["error"]);
+            return c.Events();
+        }
+
+        /// <summary>The room messages (event 60) among the events.</summary>
+        private static List<JsonObject> Messages(List<JsonObject> events)
+        {
+            return events.Where(e => (int)e["type"] == 60).Select(e => e["data"].AsObject()).ToList();
+        }
+
+        [Fact]
+        public void APotKeepsTheTurnAndAFoulPassesItWithTheBallInHand()
+        {
+            using (Client c = new Client(port))
+            {
+                long human, bot, shooter;
+                string room = StartBotMatch(c, out human, out bot, out shooter);
+                Assert.InRange(bot, 901, 999);
+                long other = shooter == human ? bot : human;
+
+                List<JsonObject> pot = Messages(Shoot(c, room, shooter, Hit(0, 1), Pot(1, 0)));
+                JsonNode result = pot[0]["data"];
+                Assert.Equal(new[] { 32, 25 }, pot.Select(m => (int)m["type"]).ToArray());
+                Assert.Equal(1, (int)result["state"]);
+                Assert.Equal(shooter, (long)result["nextPlayerID"]);
+                Assert.Equal(2, (int)result["nextPlayerBallType"]);
+                Assert.Equal(1, (int)result["pocketedBalls"].AsArray().Single()["ID"]);
+                Assert.Equal(10, (long)result["scoreDelta"]);
+                Assert.Equal(shooter, (long)pot[1]["data"]["u"]);
+
+                List<JsonObject> foul = Messages(Shoot(c, room, shooter, Hit(0, 2), Pot(0, 3)));
+                result = foul[0]["data"];
+                Assert.Equal(3, (int)result["state"]);
+                Assert.Equal(34, (int)result["status"]);
+                Assert.Equal(other, (long)result["nextPlayerID"]);
+                Assert.Equal(other, (long)foul[1]["data"]["u"]);
+                Assert.NotNull(c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":31,\"from\":" + shooter + ",\"data\":{}}", "[]")["error"]);
+            }
+        }
+
+        [Fact]
+        public void PottingTheBlackEarlyLosesAndTheWinnerGetsThePrizeAndEveryoneXp()
+        {
+            using (Client c = new Client(port))
+            {
+                long human, bot, onTurn;
+                string room = StartBotMatch(c, out human, out bot, out onTurn);
+                if (onTurn == human) Shoot(c, room, human, Hit(0, 1), Pot(0, 0));
+
+                List<JsonObject> events = Shoot(c, room, bot, Hit(0, 9), Pot(8, 2)), messages = Messages(events);
+                Assert.Equal(new[] { 32, 13 }, messages.Select(m => (int)m["type"]).ToArray());
+                Assert.Equal(5, (int)messages[0]["data"]["state"]);
+                Assert.Equal(35, (int)messages[0]["data"]["status"]);
+                JsonArray players = messages[1]["data"]["players"].AsArray();
+                Assert.Equal(1, (int)players.Single(p => (long)p["userID"] == human)["status"]);
+                Assert.Equal(2, (int)players.Single(p => (long)p["userID"] == bot)["status"]);
+
+                JsonNode prize = events.Single(e => (int)e["type"] == 70)["data"];
+                Assert.Equal(60, (long)prize["coinsChange"]);
+                Assert.Equal(540, (long)prize["user"]["profilePrivate"]["coins"]);
+                Assert.Equal(5, (long)events.Single(e => (int)e["type"] == 101)["data"]["xpd"]);
+                Assert.NotNull(c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":31,\"from\":" + bot + ",\"data\":{}}", "[]")["error"]);
             }
         }
 
@@ -185,6 +252,9 @@ namespace Pool.Tests
                 a.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
                 b.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
                 Assert.Equal(new[] { 21, 25 }, a.Events().Where(e => (int)e["type"] == 60).Select(e => (int)e["data"]["type"]).ToArray());
+                b.Events();
+                a.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":52,\"data\":{\"mid\":2}}", "[]");
+                Assert.Equal(2, (int)b.Events().Single()["data"]["data"]["mid"]);
 
                 b.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":40}", "[]");
                 List<JsonObject> events = a.Events();

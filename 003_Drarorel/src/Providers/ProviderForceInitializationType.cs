@@ -26,8 +26,8 @@ namespace Drarorel.Providers
         OnApplicationStarted = OnApplicationStart,
 
         /// <summary>
-        ///     Further kinds the providers declare; ProviderManager starts none of them by itself,
-        ///     so such a provider is initialized when it is first requested.
+        ///     Further kinds the providers declare; ProviderManager starts Asynchronous ones (the
+        ///     debug menu) with the OnApplicationStart ones, the others when first requested.
         /// </summary>
         Instant = 4,
         Always,

@@ -45,6 +45,23 @@ namespace Drarorel.Threading
         #region Methods
 
         /// <summary>
+        /// A multi worker holds no semaphore of its own: suspending and resuming go to its workers.
+        /// </summary>
+        public override void Suspend()
+        {
+            this.suspend = true;
+            foreach (Worker<TValue> worker in this.workers)
+                worker.Suspend();
+        }
+
+        public override void Resume()
+        {
+            this.suspend = false;
+            foreach (Worker<TValue> worker in this.workers)
+                worker.Resume();
+        }
+
+        /// <summary>
         /// Must be called under syncThreads; OnChanged does so.
         /// </summary>
         internal override void SetThreads(int count)

@@ -131,7 +131,7 @@ namespace Drarorel.Threading {
         /// The early check is made without the lock, so two racing callers may both take it, which
         /// is harmless because both only set the flag.
         /// </summary>
-        public void Suspend() {
+        public virtual void Suspend() {
 
             if (suspend)
                 return;
@@ -141,7 +141,7 @@ namespace Drarorel.Threading {
             }
         }
 
-        public void Resume() {
+        public virtual void Resume() {
 
             if (!suspend)
                 return;

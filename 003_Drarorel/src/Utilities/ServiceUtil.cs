@@ -202,13 +202,14 @@ namespace Drarorel.Utilities
         }
 
         /// <summary>
-        /// The session probe for the connection check; fallbackData comes back as a new, empty
-        /// table.
+        /// The connection check: the plain ping, as the other generation's server sends it, so a
+        /// dropped session does not keep the server offline (the resume asks about the session with
+        /// GetSessionOKResponse). fallbackData comes back as a new, empty table.
         /// </summary>
         internal static HttpStatusCode GetServerOKResponse(GwServiceEndpoint server, string sessionID, out Communication.ConnectionFallbackData fallbackData)
         {
             fallbackData = new Communication.ConnectionFallbackData();
-            return GetSessionOKResponse(server, sessionID);
+            return GetServerOKResponse(server, null, null, new ServiceRequest());
         }
 
         internal static HttpStatusCode GetServerOKResponse(GwServiceEndpoint server, CustomTable parameters, HeaderTable headers, ServiceRequest request)

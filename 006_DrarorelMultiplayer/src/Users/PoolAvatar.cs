@@ -31,9 +31,9 @@ namespace Drarorel.Multiplayer.Users
 			/// </summary>
 			EARRIGHT,
 			/// <summary>
-			/// The eyebrow texture, which is no shape of its own.
+			/// The eyebrow texture, which is no shape of its own (so no shape: the views skip it).
 			/// </summary>
-			TextureEyebrows,
+			TextureEyebrows = None,
 
 			// Other names the avatar views use for the shapes above.
 			UPPERBODY = UpperBody, Upper_Body = UpperBody, UpperClothes = UpperBody,
@@ -95,13 +95,15 @@ namespace Drarorel.Multiplayer.Users
 
 		public String ShapeByType( ShapeTypes type )
 		{
-			// This throws KeyNotFoundException for a type that no setter has filled.
-			return this.shapeByTypes [ type ];
+			// A type that no setter has filled has no shape: null.
+			String id;
+			return this.shapeByTypes.TryGetValue( type, out id ) ? id : null;
 		}
 
 		public String MaterialByType( MaterialTypes type )
 		{
-			return this.materialsByTypes[ type ];
+			String id;
+			return this.materialsByTypes.TryGetValue( type, out id ) ? id : null;
 		}
         #region Properties
 
@@ -300,6 +302,7 @@ namespace Drarorel.Multiplayer.Users
             set
             {
                 this.shapeByTypes [ ShapeTypes.Ear ] = value;
+                this.shapeByTypes [ ShapeTypes.EARRIGHT ] = value;
                 this.ear = value;
             }
         }

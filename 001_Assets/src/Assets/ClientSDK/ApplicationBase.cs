@@ -221,9 +221,9 @@ namespace Assets.ClientSDK
             CustomTable deviceInfo = null;
             try
             {
-                // Device info is optional: a null result, a runtime error or an exception leaves
-                // DeviceInfo null and startup goes on.
-                var result = ProviderContainer.TryGet<DeviceProviderBase>().GetDeviceInfo();
+                // Device info is optional: no device provider, a null result, a runtime error or an
+                // exception leaves DeviceInfo null and startup goes on.
+                var result = ProviderContainer.TryGet<DeviceProviderBase>()?.GetDeviceInfo();
                 if (result != null)
                 {
                     if (result.HasRuntimeError)

@@ -258,7 +258,8 @@ namespace Drarorel.Multiplayer.Providers
                 // Init only force init providers.
                 foreach (var providerI in section.Value)
                 {
-                    if (providerI.forceInitType == ProviderForceInitializationType.OnApplicationStarted)
+                    if (providerI.forceInitType == ProviderForceInitializationType.OnApplicationStarted
+                        || providerI.forceInitType == ProviderForceInitializationType.Asynchronous)
                     {
                         if (providerI.Context.Singleton == null)
                         {

@@ -13,11 +13,12 @@ namespace Drarorel.Multiplayer.Rooms {
 		Invite = 8,
 		/// <summary>
 		/// A reliable message is kept by the room (Persistent); an unreliable one is not (Temporary).
-		/// SendOutOfOrder lets a message go while another send is in flight.
+		/// SendOutOfOrder lets a message go while another send is in flight: a reliable one always
+		/// goes, a temporary one is dropped then.
 		/// </summary>
 		None = Temporary,
 		Reliable = Persistent,
 		Unreliable = Temporary,
-		SendOutOfOrder = 16
+		SendOutOfOrder = Persistent
 	}
 }

@@ -8,6 +8,13 @@ namespace Assets.Scripts.Pool.Events.Cards
         }
     }
 
+    /// <summary>
+    /// The minigames bar's cards button: the cards minigame is chosen.
+    /// </summary>
+    public class CardsMinigameOpenedEvent : AbstractEvent
+    {
+    }
+
     class CardsShuffledEvent : AbstractEvent
     {
         public CardsShuffledEvent()

@@ -119,13 +119,13 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform
                 // The profile is parsed before the user and products, which are parsed against the
                 // same game.
                 ProfileParser.ParseProfile(game);
-                ProfileParser.ParseUserAndProducts(Game, args.Result.User);
-                Pool.Service.Platform.GameMsgProvider.GetPlayersRankPosition();
-                // The parsed owner is handed on to the controller: the loading state waits for
-                // this event to load content and open the first screen. The picture is loaded later
-                // from its URL.
+                // Once the owned products are in the inventory, the parsed owner is handed on to the
+                // controller: the loading state waits for this event to load content and open the
+                // first screen. The picture is loaded later from its URL.
                 var owner = args.Result.User;
-                Pool.Controller.EventRouter.DispatchEvent(new OwnerLoggedInCtrlEvent(owner.Avatar, null, owner.Nick, owner.GeoLocationAlpha3, owner.Network == NetworkType.Facebook));
+                ProfileParser.ParseUserAndProducts(Game, owner, () => Pool.Controller.EventRouter.DispatchEvent(
+                    new OwnerLoggedInCtrlEvent(owner.Avatar, null, owner.Nick, owner.GeoLocationAlpha3, owner.Network == NetworkType.Facebook)));
+                Pool.Service.Platform.GameMsgProvider.GetPlayersRankPosition();
             }
             catch (Exception ex)
             {

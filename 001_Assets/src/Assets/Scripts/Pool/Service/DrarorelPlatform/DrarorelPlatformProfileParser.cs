@@ -148,11 +148,11 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         /// Fetches the products the user owns and adds their definitions, in the same grouping as
         /// ParseProductDefs. The user argument is not read.
         /// </summary>
-        public void ParseUserAndProducts(ClientGame<GameProfile, GameProduct, GameTrophy> game, PoolGameUser user = null) {
+        public void ParseUserAndProducts(ClientGame<GameProfile, GameProduct, GameTrophy> game, PoolGameUser user = null, System.Action onParsed = null) {
             using(var gameProductService = ServiceProvider.Get<IGameProductService>()) {
                 // The callback may run after the using block has disposed the service and returns,
-                // so anything it relies on must outlive that scope.
-                gameProductService.GetProducts<UserProduct>(CustomTable.Empty, (args) => {
+                // so anything it relies on must outlive that scope. onParsed runs once it is done.
+                gameProductService.GetProducts<UserProduct>(CustomTable.Empty, (args) => { try {
                     if (args.HasError) {
                         Logger.WriteError("DrarorelPlatformProfileParser.OnGetUserProducts", $"Failed due error: {args.Error}");
                         return;
@@ -176,20 +176,20 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                         // throws.
                         GameProduct product = gameProducts.Find( (g) => { return g.ID == p.ProductID; } );
                         switch( product.Group ) {
-                            // The product is converted through a JSON round trip into the typed
-                            // definition, so only fields that share names carry over.
-                            case "avatar": Pool.Defs.Avatars.Add(Serializer.FromJson<Avatar>(Serializer.ToJson(product)));
+                            // The owned products go to the owner's inventory (the definitions come
+                            // from ParseProductDefs), as ProductBoughtEventProcessor adds a bought one.
+                            case "avatar": Pool.Model.Inv.AddAvatar(new Avatar(p));
                                 break;
-                            case "cue": Pool.Defs.Cues.Add(Serializer.FromJson<Cue>(Serializer.ToJson(product)));
+                            case "cue": Pool.Model.Inv.AddCue(new Cue(p));
                                 break;
-                            case "collectible": Pool.Defs.Collectibles.Add(Serializer.FromJson<Collectible>(Serializer.ToJson(product)));
+                            case "collectible": Pool.Model.Inv.AddCollectible(Pool.Defs.Collectibles.GetItemById(p.ProductID));
                                 break;
                             case "unlock":
-                                Pool.Defs.UnlockProducts.Add(product);
+                                Pool.Model.Inv.AddSystemProduct(p);
                                 break;
                         }
                     }
-                });
+                } finally { if (onParsed != null) onParsed(); } });
             }
         }
 

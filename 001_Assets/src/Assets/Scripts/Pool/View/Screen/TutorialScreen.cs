@@ -154,8 +154,6 @@ namespace Assets.Scripts.Pool.View.Screen
         {
             state = newState;
 
-            trainerBall = Pool.UI.CreateUI<TrainerBallMediator>();
-            
             if (trainerBall != null)
             {
                 trainerBall.Destroy();

@@ -138,7 +138,7 @@ namespace Assets.Scripts.Pool.View.Screen
             {
                 // A negative amount moves currency out of the bar toward the wheel UI's payment
                 // target. The wheel UI must exist, so payment is expected only in Prepared.
-                topBarMed.TransferCurrency(CurrencyType.Coin, -e.Amount, 1.5f, wheelUiMediator.PaymentTarget);
+                topBarMed.TransferCurrency(CurrencyType.Cash, -e.Amount, 1.5f, wheelUiMediator.PaymentTarget);
             }
             else
             {

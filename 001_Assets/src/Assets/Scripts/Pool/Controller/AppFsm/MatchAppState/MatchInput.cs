@@ -8,10 +8,13 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 		None,
 		Owner,
 		Opponent,
-		Player,
-		EnterInput,
-		Shoot,
-		Shootable,
-		NormalRules
+
+		// Other names the views use for the owner's input: the local player may place the cue
+		// ball, aim and shoot.
+		Player = Owner,
+		EnterInput = Owner,
+		Shoot = Owner,
+		Shootable = Owner,
+		NormalRules = Owner
 	}
 }

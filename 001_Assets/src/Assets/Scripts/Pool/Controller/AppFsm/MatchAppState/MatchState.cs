@@ -16,7 +16,10 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 		OpponentShot,
 		GaveUp,
 		MatchEnd,
-		PlayerTurn,
-		Playing
+		/// <summary>
+		/// The owner's turn, under the name the ball-in-hand and match-end processors read.
+		/// </summary>
+		PlayerTurn = PlayerTurnStarted,
+		Playing = MatchEnd + 1
 	}
 }

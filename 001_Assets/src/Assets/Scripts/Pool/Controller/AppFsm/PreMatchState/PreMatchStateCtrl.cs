@@ -142,7 +142,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 			
 			// The chooser screen is only shown when friends can be picked; in every other case the
 			// search starts at once.
-			if (IsOpponentChoosingPossible() && type == PreMatchOpponentType.Random)
+			if (IsOpponentChoosingPossible())
 			{
 				preMatchFsm.ChangeState(PreMatchState.OpponentChoosing, PreMatchImpulse.EnteringAnimationDone);
 			}

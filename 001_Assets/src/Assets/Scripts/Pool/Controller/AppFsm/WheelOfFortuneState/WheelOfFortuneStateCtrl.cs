@@ -93,6 +93,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState
 			// The back button and the explicit leave event share one handler and its Prepared-only
 			// guard.
 			Pool.Observer.AddListener<BackButtonPressedEvent> (HandleWoFLeft);
+			Pool.Observer.AddListener<Events.Cards.CardsMinigameOpenedEvent> (HandleCardsOpened);
 			TransitionInFinished ();
         }
 
@@ -103,6 +104,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState
 			Pool.Observer.RemoveListener<WheelOfFortuneSpinningStartedEvent> (HandleSpinningStarted);
 			Pool.Observer.RemoveListener<WheelOfFortuneRewardClaimFinishedEvent> (HandleRewardClaimFinished);
 			Pool.Observer.RemoveListener<BackButtonPressedEvent> (HandleWoFLeft);
+			Pool.Observer.RemoveListener<Events.Cards.CardsMinigameOpenedEvent> (HandleCardsOpened);
 
             screen.Out();
 			TransitionOutFinished ();
@@ -176,6 +178,15 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState
 			}
 			
 			fsm.SwitchState(new ClubStateCtrl(ClubState.ClubMenuState.None));
+		}
+
+		private void HandleCardsOpened(Events.Cards.CardsMinigameOpenedEvent e)
+		{
+			// Same guard as leaving: the other minigame is chosen only while the wheel is idle.
+			if (viewStateFsm.State == WheelOfFortune.WheelOfFortuneState.Prepared)
+			{
+				fsm.SwitchState(new CardStateCtrl());
+			}
 		}
 
 		private void HandleRefuseQuickPackage(RefuseQuickPackageButtonPressedEvent e)

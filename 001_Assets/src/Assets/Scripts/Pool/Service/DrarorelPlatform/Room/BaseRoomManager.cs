@@ -9,15 +9,15 @@ using Drarorel.Serialization;
 
 namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room {
     /// <summary>
-    /// Sends room messages one at a time: while a send is in flight, ordered messages are dropped
-    /// rather than queued.
+    /// Sends room messages: while a send is in flight, temporary (unreliable) messages are dropped
+    /// rather than queued; reliable ones still go.
     /// </summary>
     public class BaseRoomManager : OnlineRoomManagerModel<PlatformRoomClient, PoolGameUser>, IPlatformRoomEventConsumer {
         int sendingInProgressCount;
 
         protected void Send(RoomMessage message, CompletionHandler<NullObject> handler) {
-            // Only messages flagged SendOutOfOrder go out while another send is pending; a dropped
-            // message never invokes its handler.
+            // Only messages flagged SendOutOfOrder (the reliable ones) go out while another send is
+            // pending; a dropped message never invokes its handler.
             if(!message.Flags.HasFlag(RoomMessageFlags.SendOutOfOrder) && this.sendingInProgressCount != 0 ) {
                 Logger.WriteDebug("BaseRoomManager.Send", "Temporary message discarted.");
                 return;

@@ -62,6 +62,7 @@ namespace Assets.Scripts.Pool.View.GUIs.LeftBarMinigames
 
             AttachButtonListener("ButtonBack", () => Pool.Observer.FireEvent(new BackButtonPressedEvent()));
 			AttachButtonListener("ButtonRoulette", () => Pool.Observer.FireEvent(new WheelOfFortuneOpenedEvent()));
+			AttachButtonListener("ButtonCards", () => Pool.Observer.FireEvent(new Events.Cards.CardsMinigameOpenedEvent()));
         }
 
 		public void SetCurrentMinigame(Minigame minigame)

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
+using Assets.Scripts.Pool.Events.AI;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+using PoolRoot = Assets.Scripts.Pool.Pool;
+
+namespace Pool.Tests
+{
+    /// <summary>
+    /// A match against the bot (issue 14) in the running program against the game-server stand-in: from the club's
+    /// table through the stage selection, the lobby and the room, turns of the player (the touch on the cue ball) and
+    /// of the bot (the game's own AI), the server's shot results, the give-up button, the after-match screen, the club.
+    /// </summary>
+    [Collection("Game")]
+    public class MatchTests
+    {
+        readonly GameFixture game;
+
+        public MatchTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void BotMatch_FromTheClubThroughBothSidesShotsToTheGiveUpAndBack()
+        {
+            game.ToClub();
+
+            // The player taps the table, then Play in the stage selection.
+            TriggerManagerTap(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+            Assert.True(game.RunUntil(() => Shown("PlayButton") != null, 10), "the table tap opened no stage selection");
+            Shown("PlayButton").onClick.Invoke();
+
+            // Nobody else waits on the stage, so the lobby gives a bot; the pre-match ends in the match.
+            Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started; states: " + Seen());
+            Assert.Contains("PreMatchStateCtrl", Seen());
+            Assert.True(Drarorel.Multiplayer.Users.AIPlayer.IsAI(PoolRoot.Model.Opponent.UserID));
+            long owner = PoolRoot.Model.Owner.UserID, bot = PoolRoot.Model.Opponent.UserID;
+
+            // Every shot goes to the server, which judges it and answers with its result.
+            var judged = new List<long>();
+            Action<ShotResultEvent> listener = e => judged.Add(e.Data.PlayerID);
+            PoolRoot.Observer.AddListener(listener);
+            try
+            {
+                Assert.True(game.RunUntil(() =>
+                {
+                    if (MatchFsmState() == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) Shoot();
+                    return judged.Contains(owner) && judged.Contains(bot) && MatchFsmState() != MatchState.PlayerShot;
+                }, 150), "judged shots: " + string.Join(",", judged));
+            }
+            finally { PoolRoot.Observer.RemoveListener(listener); }
+
+            // The give-up button in the match menu, confirmed in its dialog, ends the match for the bot.
+            Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(game.RunUntil(() => Shown("ButtonGiveUp") != null, 5));
+            Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => Shown("b2b1") != null, 5));
+            Shown("b2b1").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State != null && game.State.GetType().Name == "AfterMatchStateCtrl", 30), "states: " + Seen());
+            Assert.Equal(bot, PoolRoot.Model.Match.Winner.UserID);
+
+            // Exit, once the result has been shown, goes back to the club.
+            Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 20));
+            Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen());
+        }
+
+        string Seen() { return string.Join(",", game.Seen.Select(t => t.Name)); }
+
+        MatchState? MatchFsmState()
+        {
+            object state = game.State;
+            var field = state == null ? null : state.GetType().BaseType.GetField("matchFsm", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            return field == null ? (MatchState?)null : ((MatchFsm)field.GetValue(state)).State;
+        }
+
+        /// <summary>A shown, usable button of that name.</summary>
+        static UnityEngine.UI.Button Shown(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable);
+        }
+
+        static Vector3 ScreenOf(Vector3 world)
+        {
+            Vector3 v = Camera.main.WorldToViewportPoint(world);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
+        }
+
+        /// <summary>A quick tap (press and release) at a point of the scene.</summary>
+        void TriggerManagerTap(Vector3 world)
+        {
+            Vector3 at = ScreenOf(world);
+            Engine.SetMouse(at, true);
+            game.RunUntil(() => false, 0.05);
+            Engine.SetMouse(at, false);
+            game.RunUntil(() => false, 0.1);
+        }
+
+        /// <summary>
+        /// The player's shot as AimShooterOwner takes it: a press on the cue ball, a drag back away from the nearest ball
+        /// on the table (the drag's length sets the power), and a release after more than half a second.
+        /// </summary>
+        void Shoot()
+        {
+            List<GameObject> balls = BallUtil.GetAllBalls();
+            Vector3 cue = balls[0].transform.position;
+            cue.y = 0;
+            GameObject target = balls.Skip(1)
+                .Where(b => PoolRoot.Model.Match.Balls[b.GetComponent<Ball>().BallNum].State == Drarorel.Multiplayer.Simulation.BallState.Live)
+                .OrderBy(b => (b.transform.position - cue).sqrMagnitude).First();
+            Vector3 dir = target.transform.position - cue;
+            dir.y = 0;
+            dir.Normalize();
+            Vector3 from = ScreenOf(cue), to = ScreenOf(cue - dir * 2.4f);
+            Engine.SetMouse(from, true);
+            game.RunUntil(() => false, 0.1);
+            for (int k = 1; k <= 10; k++)
+            {
+                Engine.SetMouse(Vector3.Lerp(from, to, k / 10f), true);
+                game.RunUntil(() => false, 0.07);
+            }
+            Engine.SetMouse(to, false);
+            game.RunUntil(() => false, 0.2);
+        }
+    }
+}

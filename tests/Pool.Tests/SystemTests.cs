@@ -1,0 +1,156 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
+using Assets.ClientSDK.Debugging;
+using Assets.Scripts.Pool.Events.Application;
+using Drarorel.Multiplayer.Channels.Services;
+using Drarorel.Runtime;
+using UnityEngine;
+using UnityEngine.Headless;
+using Xunit;
+using PoolRoot = Assets.Scripts.Pool.Pool;
+
+namespace Pool.Tests
+{
+    /// <summary>
+    /// The system jobs of the running game: server events over the comet, suspend and resume, the restart
+    /// request. Each starts in the club of the shared in-process game.
+    /// </summary>
+    [Collection("Game")]
+    public class SystemTests
+    {
+        readonly GameFixture game;
+
+        public SystemTests(GameFixture game) { this.game = game; }
+
+        /// <summary>The club state's sync controller (the state holds it for its resume processors).</summary>
+        static SyncController Sync(object state)
+        {
+            return (SyncController)typeof(ClubStateCtrl).GetField("syncController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(state);
+        }
+
+        [Fact]
+        public void CometEvent_PushedByTheServer_ReachesTheClubsCurrencyProcessor()
+        {
+            game.ToClub();
+            long coins = PoolRoot.Model.Owner.Coins;
+
+            // The server's test hook queues a UserChange (one coin) for this session; it comes back only
+            // over the comet long-poll, then through the game's event consumer and the club's processor.
+            using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
+
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + 1, 45), "coins stayed " + PoolRoot.Model.Owner.Coins);
+        }
+
+        [Fact]
+        public void SuspendAndResume_InTheClub_HoldsTheSyncUntilTheResumeFinishes()
+        {
+            game.ToClub();
+            SyncController sync = Sync(game.State);
+            game.RunUntil(() => false, 1.5);
+
+            Engine.SetPaused(true);
+            game.RunUntil(() => false, 0.5);
+            Assert.False(sync.IsSyncInProgress);
+            Engine.SetPaused(false);
+
+            Assert.True(game.RunUntil(() => sync.IsSyncInProgress, 5), "the resume did not start");
+            Assert.True(game.RunUntil(() => !sync.IsSyncInProgress, 30), "the resume did not finish");
+            Assert.IsType<ClubStateCtrl>(game.State);
+        }
+
+        [Fact]
+        public void Resume_AfterTheServerDroppedTheSession_LogsInAgainAndGetsItsEvents()
+        {
+            game.ToClub();
+            game.RunUntil(() => false, 1.5);
+
+            // The server restarts while the game sleeps: the session the game holds is gone.
+            Engine.SetPaused(true);
+            game.StopServer();
+            game.StartServer();
+            int mark = game.ServerLines.Count;
+            game.RunUntil(() => false, 0.5);
+            Engine.SetPaused(false);
+
+            Assert.True(game.RunUntil(() => game.ServerLines.Skip(mark).Any(l => l.StartsWith("Channel.Connect")), 40), "the game did not log in again");
+            game.ToClub();
+            long coins = PoolRoot.Model.Owner.Coins;
+            using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + 1, 45), "no event over the new session's comet");
+        }
+
+        [Fact]
+        public void ServerStopped_InTheClub_ShowsTheLostConnectionAndRecoversWhenItIsBack()
+        {
+            game.ToClub();
+            SyncController sync = Sync(game.State);
+
+            game.StopServer();
+            try
+            {
+                Assert.True(game.RunUntil(() => sync.IsSyncInProgress, 30), "the lost connection was not shown");
+            }
+            finally
+            {
+                game.StartServer();
+            }
+            Assert.True(game.RunUntil(() => !sync.IsSyncInProgress, 30), "the connection did not come back");
+
+            // The new server knows no session: the game's own restart request logs in again.
+            var router = PoolRoot.Controller.EventRouter;
+            router.DispatchEvent(new RestartAppRequestCtrlEvent());
+            Assert.True(game.RunUntil(() => PoolRoot.Controller.EventRouter != router, 10), "the scene was not reloaded");
+            game.ToClub();
+        }
+
+        [Fact]
+        public void DebugMenu_GestureOpensThePrompt_AndAWrongPassphraseIsRefused()
+        {
+            game.ToClub();
+            // The SDK starts its mandatory debug-menu provider on its own, after the start.
+            Assert.True(game.RunUntil(() => GameObject.Find("DebugMenuManager") != null, 20), "no debug menu manager");
+
+            // Five fingers held and a sixth lifted in the bottom-left corner.
+            var touches = Enumerable.Range(0, 5).Select(i => new Touch { fingerId = i, position = new Vector2(400 + 50 * i, 300), phase = TouchPhase.Stationary }).ToList();
+            touches.Add(new Touch { fingerId = 5, position = new Vector2(10, 10), phase = TouchPhase.Ended });
+            Engine.Touches = touches.ToArray();
+            try
+            {
+                Assert.True(game.RunUntil(() => DebugMenuProvider.show, 2), "the gesture did not open the passphrase prompt");
+            }
+            finally
+            {
+                Engine.Touches = new Touch[0];
+            }
+
+            DebugMenuProvider.passInput = "not the passphrase";
+            Engine.GuiClick = "OK";
+            Engine.SendToAll("OnGUI");
+
+            Assert.True(DebugMenuProvider.show, "the prompt closed on a wrong passphrase");
+            Assert.Null(GameObject.Find("DebugMenuX"));
+
+            Engine.GuiClick = "Cancel";
+            Engine.SendToAll("OnGUI");
+            Assert.False(DebugMenuProvider.show);
+        }
+
+        [Fact]
+        public void RestartAppRequest_InTheClub_ReloadsTheSceneAndComesBackToTheClub()
+        {
+            game.ToClub();
+            object club = game.State;
+            var router = PoolRoot.Controller.EventRouter;
+
+            router.DispatchEvent(new RestartAppRequestCtrlEvent());
+
+            Assert.True(game.RunUntil(() => PoolRoot.Controller.EventRouter != router, 10), "the scene was not reloaded");
+            game.ToClub();
+            Assert.NotSame(club, game.State);
+            Assert.IsType<ClubStateCtrl>(game.State);
+        }
+    }
+}
