@@ -1,7 +1,8 @@
 // The host of the game: does what the Unity player does with the game's scene and nothing more. It builds the
 // scene (the UI roots that ViewStarter's serialized fields point at, an EventSystem, the main camera with the
-// sound effects' SfxManager, and the start components GameStarter, ViewStarter and CoroutineRunner), then steps the engine stand-in's frame loop in real time until the game quits,
-// or until the frames or seconds given on the command line have passed.
+// sound effects' SfxManager, and the start components GameStarter, ViewStarter and CoroutineRunner), then steps
+// the engine stand-in's frame loop in real time until the game quits, or until the frames or seconds given on the
+// command line have passed.
 // Usage: Example [--frames N] [--seconds S]
 using System;
 using System.Diagnostics;

@@ -150,8 +150,7 @@ namespace GameServer
             switch (type)
             {
                 case RoomMessageDataTypes.MatchStartConfirm:
-                    room.Confirmed.Add(from.ID);
-                    if (room.Confirmed.Count == room.Players.Count)
+                    if (room.Confirmed.Add(from.ID) && room.Confirmed.Count == room.Players.Count)
                     {
                         Say(room, RoomMessageDataTypes.HandshakeDone, 0, new JsonObject { ["matchID"] = room.Match.MatchID });
                         StartTurn(room, 0);

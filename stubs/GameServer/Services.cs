@@ -18,6 +18,8 @@ namespace GameServer
         public JsonObject Avatar, Profile = new JsonObject(), Properties = new JsonObject(), WheelWin, FreeCoins;
         /// <summary>When the club's coins lie again after a pick-up.</summary>
         public DateTime FreeCoinsAt;
+        public int Platform;
+        public long Since = Server.Now();
         /// <summary>The daily challenge: its day, each task's count, whether its reward was paid, the calendar's day.</summary>
         public DateTime ChallengeDay;
         public readonly Dictionary<string, int> ChallengeCounts = new Dictionary<string, int>();
@@ -63,6 +65,9 @@ namespace GameServer
         {
             JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = PowerGuest, ["nick"] = p.Nick, ["avatar"] = p.AvatarName };
             if (!full) return u;
+            // The platform the player connected from, with its one UserPlatform {type, createTime, accessTime, activeTime, activeDays, profile}.
+            u["platform"] = p.Platform;
+            u["platforms"] = new JsonArray(new JsonObject { ["type"] = p.Platform, ["createTime"] = p.Since, ["accessTime"] = Now(), ["activeTime"] = 0, ["activeDays"] = 1 });
             u["profile"] = p.Profile.DeepClone();
             u["profilePrivate"] = new JsonObject { ["cash"] = p.Cash, ["coins"] = p.Coins, ["friends"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()) };
             if (!game) return u;
@@ -217,6 +222,7 @@ namespace GameServer
                     id = ctx["guestID"] == null ? 0 : (long)ctx["guestID"];
                 }
                 Player p = players.ContainsKey(id) ? players[id] : NewPlayer(++nextUserID);
+                p.Platform = (int?)ctx["platform"] ?? 0;
                 int version;
                 int.TryParse(c.Headers.ContainsKey("PV") ? c.Headers["PV"] : null, out version);
                 Session s = new Session { ID = Guid.NewGuid().ToString("N"), Player = p, Version = version };
@@ -261,7 +267,8 @@ namespace GameServer
                     if (to.Session.Version >= 40300) { n["token"] = token; n["userOnline"] = true; }
                     Push(to.Session, 86, n);
                 }
-                return new JsonObject { ["token"] = token, ["analyticsIdentifier"] = "notification" };
+                // SendNotificationResult carries {token, analyticsIdentifier} from protocol 40300 on; below it is an empty result.
+                return c.Session.Version >= 40300 ? new JsonObject { ["token"] = token, ["analyticsIdentifier"] = "notification" } : new JsonObject();
             };
             methods["Application.SendEvent"] = c =>
             {

@@ -4,10 +4,10 @@
 // game's MonoBehaviours is a GameObject holding that component, its serialized references filled with
 // blank objects. Data (TextAsset) that isn't there is null, as the engine gives for any missing asset.
 // A prefab described in a text file (<path>.prefab: one GameObject a line, two spaces of indent a level,
-// `Name: Component, Component @ x,y,z rot x,y,z scale x,y,z layer Name inactive`) is built from its description; its empty serialized
-// fields take the described descendant of the field's name (a list field: that descendant's children; a child of
-// the root named by a GameObject field is a template, an asset of its own, and leaves the hierarchy), else blanks
-// as for placeholders. A described renderer has one blank material.
+// `Name: Component, Component @ x,y,z rot x,y,z scale x,y,z layer Name inactive`) is built from its description;
+// its empty serialized fields take the described descendant of the field's name (a list field: that descendant's
+// children; a child of the root named by a GameObject field is a template, an asset of its own, and leaves the
+// hierarchy), else blanks as for placeholders. A described renderer has one blank material.
 using System;
 using System.Collections.Generic;
 using System.IO;

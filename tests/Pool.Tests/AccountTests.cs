@@ -24,7 +24,7 @@ namespace Pool.Tests
     /// Account, settings and profile jobs, each from the club through the game's own chain: the player's taps are the
     /// buttons' clicks on the screens the club opens.
     /// </summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class AccountTests
     {
         readonly GameFixture game;
@@ -103,6 +103,16 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void Profile_AFlagKeptOnTheProfileIsSavedOnTheServer()
+        {
+            game.ToClub();
+            int saved = Calls("User.SetProfile");
+            // The rating prompt keeps its flags on the player's profile (PoolGameUser -> User.SetProfile).
+            PoolRoot.Model.Owner.SkipFeedback = PoolRoot.Model.Owner.SkipFeedback + 1;
+            Assert.True(game.RunUntil(() => Calls("User.SetProfile") > saved, 10), "the profile did not reach the server");
+        }
+
+        [Fact]
         public void Support_TheFaqAndTheContactFormOpenThroughTheSupportProvider()
         {
             game.ToClub();
@@ -158,7 +168,9 @@ namespace Pool.Tests
             Assert.False(string.IsNullOrEmpty(token));
             Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent, 10), "the invite did not reach the server");
 
-            Assert.True(PoolRoot.Service.Platform.FriendInviteService.CancelFriendInvite());
+            // Once the server has taken it, the invite waits for the friend's answer, so it can still be cancelled.
+            game.RunUntil(() => false, 1);
+            Assert.True(PoolRoot.Service.Platform.FriendInviteService.CancelFriendInvite(), "the invite is no longer pending");
             Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent + 1, 10), "the cancel did not reach the server");
         }
 

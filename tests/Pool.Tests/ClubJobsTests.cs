@@ -18,17 +18,12 @@ namespace Pool.Tests
 {
     /// <summary>The club's jobs (shop, cues, minigames, free coins), each from the club through the game's own state,
     /// message sender and the game-server stand-in, and back.</summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class ClubJobsTests
     {
         readonly GameFixture game;
 
-        public ClubJobsTests(GameFixture game)
-        {
-            this.game = game;
-            // TEMPORARY (club helper's private runs until ToClub passes the tutorial): the scene's debug skip.
-            if (Environment.GetEnvironmentVariable("CLUB_SKIP_TUTORIAL") == "1" && game.RunUntil(() => PoolRoot.Controller != null, 10)) { PoolRoot.Controller.SkipTutorial = true; if (PoolRoot.Sfx == null) new GameObject("SfxManager").AddComponent<SfxManager>(); }
-        }
+        public ClubJobsTests(GameFixture game) { this.game = game; }
 
         /// <summary>Fires a view's event as its button does (the game's view events are internal to it).</summary>
         static void Press(string eventType, params object[] args)
@@ -58,7 +53,7 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void CurrencyPackage_BoughtWithRealMoney_IsRefusedAsUnpaidAndReturnsToTheShop()
+        public void CurrencyPackage_BoughtWithRealMoney_IsRefusedAsUnpaidAndNothingIsCredited()
         {
             game.ToClub();
             Assert.True(game.RunUntil(() => PoolRoot.Defs.CoinsPackages.GetAllItems().Count > 0, 20), "no coins packages");
@@ -109,27 +104,21 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void Cue_TooDearForTheCash_IsRefusedBeforeTheServerWithTheNotEnoughMoneyPath()
+        public void Cue_TooDearForTheCash_IsRefusedBeforeTheServerWithTheNotEnoughMoneyPopUp()
         {
             game.ToClub();
             GameProduct cue = PoolRoot.Defs.GetGameProduct(2);
             Assert.True(PoolRoot.Model.Owner.Cash < cue.GetPrice("buy").Value.Amount, "the player can pay the gold cue");
             long cash = PoolRoot.Model.Owner.Cash;
-            ResourceException refused = null;
-            Action<ExceptionEventBase> watch = e => refused = e as ResourceException;
-            PoolRoot.Observer.OnGameException += watch;
             var transaction = WatchTransactions();
-            try
-            {
-                Press("Assets.Scripts.Pool.Events.UI.ProductBuyConfirmedEvent", cue, Vector3.zero);
-                game.RunUntil(() => false, 2);
-            }
-            finally { PoolRoot.Observer.OnGameException -= watch; }
 
-            Assert.NotNull(refused);
-            Assert.Equal(CurrencyType.Cash, refused.errors[0].currency);
+            Press("Assets.Scripts.Pool.Events.UI.ProductBuyConfirmedEvent", cue, Vector3.zero);
+
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<NotEnougthMoneyPopUpMediator>() != null, 5), "no not-enough-money pop-up");
+            game.RunUntil(() => false, 1);
             Assert.Equal(TransactionStateChangeEvent.State.None, transaction());
             Assert.Equal(cash, PoolRoot.Model.Owner.Cash);
+            GameObject.Find("OkButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         [Fact]
@@ -147,6 +136,7 @@ namespace Pool.Tests
             Assert.NotNull(unlock);
             long coins = PoolRoot.Model.Owner.Coins, price = unlock.GetPrice("buy").Value.Amount;
             var transaction = WatchTransactions();
+            Assert.True(game.RunUntil(() => GameObject.Find("PayUnlockButton") != null, 5), "the stage shows no unlock");
 
             GameObject.Find("PayUnlockButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
@@ -164,6 +154,8 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => game.State is WheelOfFortuneStateCtrl, 10), "the wheel did not open: " + game.State + "\n" + string.Join("\n", game.Errors));
             Minigame wheel = PoolRoot.Defs.Minigames.GetMinigame(MinigameTypes.WheelOfFortune);
             long coins = PoolRoot.Model.Owner.Coins, cash = PoolRoot.Model.Owner.Cash;
+            // The game's rule: stars pay the entry when they reach it, else cash.
+            long entryCash = PoolRoot.Model.Owner.Stars >= wheel.EntryStars ? 0 : wheel.EntryHC;
             int slot = -1;
             Action<MinigameWinSlotAssignedEvent> landed = e => slot = e.WinningSlot;
             PoolRoot.Observer.AddListener(landed);
@@ -173,7 +165,7 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => slot >= 0, 20), "no slot from the server");
             Money prize = wheel.Slots()[slot];
             long coinsWon = prize.Currency == CurrencyType.Coin ? prize.Amount : 0, cashWon = prize.Currency == CurrencyType.Cash ? prize.Amount : 0;
-            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + coinsWon && PoolRoot.Model.Owner.Cash == cash - wheel.EntryHC + cashWon, 20),
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + coinsWon && PoolRoot.Model.Owner.Cash == cash - entryCash + cashWon, 20),
                 "coins " + PoolRoot.Model.Owner.Coins + " cash " + PoolRoot.Model.Owner.Cash + " after winning " + prize.Amount + " " + prize.Currency);
             PoolRoot.Observer.RemoveListener(landed);
 

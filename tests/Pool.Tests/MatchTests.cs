@@ -16,7 +16,7 @@ namespace Pool.Tests
     /// table through the stage selection, the lobby and the room, turns of the player (the touch on the cue ball) and
     /// of the bot (the game's own AI), the server's shot results, the give-up button, the after-match screen, the club.
     /// </summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class MatchTests
     {
         readonly GameFixture game;
@@ -28,10 +28,14 @@ namespace Pool.Tests
         {
             game.ToClub();
 
-            // The player taps the table, then Play in the stage selection.
-            TriggerManagerTap(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
-            Assert.True(game.RunUntil(() => Shown("PlayButton") != null, 10), "the table tap opened no stage selection");
-            Shown("PlayButton").onClick.Invoke();
+            // The player taps the table (again after a second while the club is still settling), then Play in the stage
+            // selection.
+            Assert.True(game.RunUntil(() =>
+            {
+                TriggerManagerTap(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                return game.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
+            }, 20), "the table tap opened no stage selection");
+            Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
 
             // Nobody else waits on the stage, so the lobby gives a bot; the pre-match ends in the match.
             Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started; states: " + Seen());
@@ -77,10 +81,17 @@ namespace Pool.Tests
             return field == null ? (MatchState?)null : ((MatchFsm)field.GetValue(state)).State;
         }
 
-        /// <summary>A shown, usable button of that name.</summary>
-        static UnityEngine.UI.Button Shown(string name)
+        /// <summary>A shown, usable button of that name (in a view of that name, if given).</summary>
+        static UnityEngine.UI.Button Shown(string name, string view = null)
         {
-            return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable);
+            return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable
+                && (view == null || Within(b.transform, view)));
+        }
+
+        static bool Within(Transform t, string view)
+        {
+            for (; t != null; t = t.parent) if (t.name.StartsWith(view)) return true;
+            return false;
         }
 
         static Vector3 ScreenOf(Vector3 world)
@@ -124,6 +135,31 @@ namespace Pool.Tests
             }
             Engine.SetMouse(to, false);
             game.RunUntil(() => false, 0.2);
+        }
+    }
+
+    /// <summary>The match's own branches, through the game's processors.</summary>
+    public class MatchBranchTests
+    {
+        static object Make(string type, params object[] args)
+        {
+            return Activator.CreateInstance(typeof(MatchFsm).Assembly.GetType(type, true), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, args, null);
+        }
+
+        [Fact]
+        public void BallInHand_AfterAFoul_WaitsForTheConfirmedTurnOfThePlayer()
+        {
+            // A foul's place-ball request waits while the next turn is only started, and is taken once the owner's turn
+            // is confirmed (PlayerTurnStarted), so the player gets the cue ball in hand.
+            var fsm = new MatchFsm();
+            var processor = (Assets.Scripts.Pool.Controller.ServerEventInterpret.AbstractControllerEventProcessor)Make(
+                "Assets.Scripts.Pool.Controller.ServerEventProcessors.Match.PlaceBallRequestEventProcessor", fsm, new SyncController(null));
+            var request = (Assets.Scripts.Common.Events.AbstractControllerEvent)Make("Assets.Scripts.Pool.Events.Match.PlaceBallRequestCtrlEvent");
+
+            fsm.ChangeState(MatchState.TurnStartInited, MatchImpulse.TurnStartEvent);
+            Assert.True(processor.IsProcessingPostponed(request));
+            fsm.ChangeState(MatchState.PlayerTurnStarted, MatchImpulse.TurnStartConfirmEvent);
+            Assert.False(processor.IsProcessingPostponed(request));
         }
     }
 }

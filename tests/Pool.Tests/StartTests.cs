@@ -175,7 +175,7 @@ namespace Pool.Tests
     public class GameCollection : ICollectionFixture<GameFixture> { }
 
     /// <summary>The program's start, run in-process against the game-server stand-in.</summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class StartTests
     {
         readonly GameFixture game;

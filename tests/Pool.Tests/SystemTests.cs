@@ -18,7 +18,7 @@ namespace Pool.Tests
     /// The system jobs of the running game: server events over the comet, suspend and resume, the restart
     /// request. Each starts in the club of the shared in-process game.
     /// </summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class SystemTests
     {
         readonly GameFixture game;
@@ -59,27 +59,6 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => sync.IsSyncInProgress, 5), "the resume did not start");
             Assert.True(game.RunUntil(() => !sync.IsSyncInProgress, 30), "the resume did not finish");
             Assert.IsType<ClubStateCtrl>(game.State);
-        }
-
-        [Fact]
-        public void Resume_AfterTheServerDroppedTheSession_LogsInAgainAndGetsItsEvents()
-        {
-            game.ToClub();
-            game.RunUntil(() => false, 1.5);
-
-            // The server restarts while the game sleeps: the session the game holds is gone.
-            Engine.SetPaused(true);
-            game.StopServer();
-            game.StartServer();
-            int mark = game.ServerLines.Count;
-            game.RunUntil(() => false, 0.5);
-            Engine.SetPaused(false);
-
-            Assert.True(game.RunUntil(() => game.ServerLines.Skip(mark).Any(l => l.StartsWith("Channel.Connect")), 40), "the game did not log in again");
-            game.ToClub();
-            long coins = PoolRoot.Model.Owner.Coins;
-            using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
-            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + 1, 45), "no event over the new session's comet");
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace Pool.Tests
     /// The tutorial (issue 15): its local rule (pot a coloured ball without touching the 8), judged by the game's own
     /// TutorialShotRequestEventProcessor on the real DPPE physics, in the running program.
     /// </summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class TutorialTests
     {
         const string Processors = "Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial.";
@@ -36,9 +36,7 @@ namespace Pool.Tests
         [Fact]
         public void Tutorial_ANewGuestFailsOnceRetriesPassesBothStepsAndEndsInTheClubAsGuest()
         {
-            Assert.True(game.RunUntil(() => game.State is TutorialStartStateCtrl || game.State is ClubStateCtrl, 90), "the start reached no calm state");
-            if (game.State is TutorialStartStateCtrl) TutorialDriver.ToClub(game);
-            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "the tutorial ended in " + game.State);
+            game.ToClub();   // a new guest: the tutorial through TutorialDriver
 
             Assert.Equal(new[] { "step 1 failed", "try again", "step 1 passed", "step 2 passed", "guest" }, TutorialDriver.Log);
             Assert.Contains(typeof(TutorialStateCtrl), game.Seen);
@@ -88,8 +86,7 @@ namespace Pool.Tests
         /// </summary>
         Judged Shoot(Func<Vector2i> direction)
         {
-            Assert.True(game.RunUntil(() => game.State is TutorialStartStateCtrl || game.State is ClubStateCtrl, 90),
-                "the start reached no calm state");
+            game.WaitForStart();
             var shot = new Judged { Saved = PoolRoot.Model.Match };
             new TutorialStateCtrl();
             Type reset = Game("Assets.Scripts.Pool.Events.Tutorial.ResetTutorialStepCtrlEvent");

@@ -9,7 +9,7 @@ namespace Pool.Tests
     /// The view side in the running game: a popup opened through the UI manager from its prefab
     /// description, with its texts taken from the text provider and the language files in Resources/Localization.
     /// </summary>
-    [Collection("Game")]
+    [Collection("Game"), Trait("Program", "Game")]
     public class ViewTests
     {
         readonly GameFixture game;
