@@ -6,6 +6,7 @@ using Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.WheelOfFortune;
+using Assets.Scripts.Pool.View.PopUps.LevelUpPopUp;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Content;
@@ -213,6 +214,28 @@ namespace Pool.Tests
 
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + lying, 20), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins + lying));
             Assert.True(game.RunUntil(() => PoolRoot.Model.FreeCoinsState.CoinsOnPositions.Length == 0, 5), "coins still lying in the club");
+        }
+
+        [Fact]
+        public void XpChange_WithANewLevelPushedByTheServer_OpensTheLevelUpPopUp()
+        {
+            game.ToClub();
+            int level = PoolRoot.Model.Owner.Level;
+            var data = new Drarorel.Multiplayer.Events.XPChangeEventData { XPDelta = 50, Level = level + 1 };
+
+            // The consumer of the server's XPChange push (DrarorelPlatformContext routes it there).
+            new Assets.Scripts.Pool.Service.DrarorelPlatform.DrarorelPlatformEventConsumer().OnXpChange(data);
+
+            LevelUpPopUpMediator popUp = null;
+            Assert.True(game.RunUntil(() => (popUp = UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>()) != null, 10), "no level-up pop-up");
+            Assert.Equal(level + 1, PoolRoot.Model.Owner.Level);
+            Assert.True(game.RunUntil(() => popUp.View.LevelUpCaption.activeSelf, 10), "the level-up was not shown: " + string.Join(" | ", game.Errors.Where(x => x.Contains("LevelUp"))));
+            Assert.DoesNotContain(game.Errors, x => x.Contains("LevelUp"));
+            Press("Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressSeenEvent");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() == null, 10), "the pop-up stayed");
+            // Then the cues the new level unlocks, and back to the club.
+            Assert.True(game.RunUntil(() => GameObject.Find("CuePanelPrefab(Clone)") != null, 10), "no unlocked cues: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Unlock"))));
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
         }
     }
 }

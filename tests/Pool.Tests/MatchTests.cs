@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.AI;
+using Assets.Scripts.Utils;
 using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
@@ -27,6 +28,7 @@ namespace Pool.Tests
         public void BotMatch_FromTheClubThroughBothSidesShotsToTheGiveUpAndBack()
         {
             game.ToClub();
+            long coins = PoolRoot.Model.Owner.Coins, xp = PoolRoot.Model.Owner.Experience;
 
             // The player taps the table (again after a second while the club is still settling), then Play in the stage
             // selection.
@@ -42,6 +44,9 @@ namespace Pool.Tests
             Assert.Contains("PreMatchStateCtrl", Seen());
             Assert.True(Drarorel.Multiplayer.Users.AIPlayer.IsAI(PoolRoot.Model.Opponent.UserID));
             long owner = PoolRoot.Model.Owner.UserID, bot = PoolRoot.Model.Opponent.UserID;
+            var fee = PoolRoot.Model.Match.GetStage().EntryFee;
+            Assert.Equal(Drarorel.Multiplayer.CurrencyType.Coins, fee.Currency);
+            Assert.True(fee.Amount > 0);
 
             // Every shot goes to the server, which judges it and answers with its result.
             var judged = new List<long>();
@@ -57,6 +62,11 @@ namespace Pool.Tests
             }
             finally { PoolRoot.Observer.RemoveListener(listener); }
 
+            // The server's XP for the match (event 101 after MatchEnd) reaches the owner's model in the club after it.
+            Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressedEvent progressed = null;
+            Action<Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressedEvent> onProgress = e => progressed = e;
+            PoolRoot.Observer.AddListener(onProgress);
+
             // The give-up button in the match menu, confirmed in its dialog, ends the match for the bot.
             Shown("ButtonMenu").onClick.Invoke();
             Assert.True(game.RunUntil(() => Shown("ButtonGiveUp") != null, 5));
@@ -65,11 +75,29 @@ namespace Pool.Tests
             Shown("b2b1").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State != null && game.State.GetType().Name == "AfterMatchStateCtrl", 30), "states: " + Seen());
             Assert.Equal(bot, PoolRoot.Model.Match.Winner.UserID);
+            long score = PoolRoot.Model.Match.GetOwner().Score;
+
+            // The entry fee has left the owner's coins, and the after-match screen shows the lost fee.
+            Assert.Equal(coins - fee.Amount, PoolRoot.Model.Owner.Coins);
+            var popup = UnityEngine.Object.FindObjectsOfType<AfterMatchPopUpMediator>().Single();
+            Assert.Equal(fee.Amount.ToString(), popup.View.TextMoney.text.Replace(" ", ""));
+            Assert.True(popup.View.LoseGroup.activeSelf);
 
             // Exit, once the result has been shown, goes back to the club.
             Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 20));
             Shown("ButtonExit").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen());
+            try { Assert.True(game.RunUntil(() => progressed != null, 20), "no XP reached the club"); }
+            finally { PoolRoot.Observer.RemoveListener(onProgress); }
+            Assert.Equal(xp, progressed.OldXp);
+            Assert.True(progressed.NewXp > xp + score, progressed.OldXp + " -> " + progressed.NewXp + ", match score " + score);
+            Assert.Equal(progressed.NewXp, PoolRoot.Model.Owner.Experience);
+            Assert.Equal(progressed.NewLevel, PoolRoot.Model.Owner.Level);
+
+            // The club shows that progress in its pop-up, which the player closes.
+            Assert.True(game.RunUntil(() => Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
+            Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() == null, 10), "the progress pop-up stayed");
         }
 
         string Seen() { return string.Join(",", game.Seen.Select(t => t.Name)); }

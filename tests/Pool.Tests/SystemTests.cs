@@ -62,6 +62,70 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void SuspendAndResume_InABotMatch_SendsTheSyncAndGoesOnWhenItsEchoComesBack()
+        {
+            game.ToClub();
+            // The bot match is started as MatchTests starts it: the table tapped, then Play.
+            Assert.True(game.RunUntil(() =>
+            {
+                Vector3 at = Screen(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                Engine.SetMouse(at, true);
+                game.RunUntil(() => false, 0.05);
+                Engine.SetMouse(at, false);
+                return game.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
+            }, 20), "the table tap opened no stage selection");
+            Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started: " + string.Join(",", game.Seen.Select(t => t.Name)) + "; " + string.Join("\n", game.Errors.Take(8)));
+            object match = game.State;
+            var sync = (MatchSyncController)typeof(MatchStateCtrl).BaseType.GetField("matchSyncController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(match);
+            var router = PoolRoot.Controller.EventRouter;
+            game.RunUntil(() => false, 1.5);
+
+            int sent = 0, finished = 0;
+            sync.OnSyncStarted += () => sent++;
+            sync.OnSyncFinished += () => finished++;
+            Engine.SetPaused(true);
+            game.RunUntil(() => false, 0.5);
+            Engine.SetPaused(false);
+
+            // The resume holds the match and sends the sync to the room; only the server's echo of it (or the match's
+            // end) ends the sync.
+            Assert.True(game.RunUntil(() => sync.IsSyncInProgress, 5), "the resume did not hold the match");
+            Assert.True(game.RunUntil(() => sent == 1, 10), "no sync was sent");
+            Assert.True(game.RunUntil(() => finished == 1, 30), "the sync's echo did not come back");
+            Assert.Same(match, game.State);
+            Assert.Same(router, PoolRoot.Controller.EventRouter);
+
+            // The match goes on: its menu gives up to the bot, and the after-match screen leads back to the club.
+            Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(game.RunUntil(() => Shown("ButtonGiveUp") != null, 5));
+            Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => Shown("b2b1") != null, 5));
+            Shown("b2b1").onClick.Invoke();
+            Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 40), "the give-up ended no match");
+            Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30));
+        }
+
+        static UnityEngine.UI.Button Shown(string name, string view = null)
+        {
+            return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable
+                && (view == null || Within(b.transform, view)));
+        }
+
+        static bool Within(Transform t, string view)
+        {
+            for (; t != null; t = t.parent) if (t.name.StartsWith(view)) return true;
+            return false;
+        }
+
+        static Vector3 Screen(Vector3 world)
+        {
+            Vector3 v = Camera.main.WorldToViewportPoint(world);
+            return new Vector3(v.x * UnityEngine.Screen.width, v.y * UnityEngine.Screen.height, 0);
+        }
+
+        [Fact]
         public void ServerStopped_InTheClub_ShowsTheLostConnectionAndRecoversWhenItIsBack()
         {
             game.ToClub();
