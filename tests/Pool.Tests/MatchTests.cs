@@ -110,7 +110,7 @@ namespace Pool.Tests
         }
 
         /// <summary>A shown, usable button of that name (in a view of that name, if given).</summary>
-        static UnityEngine.UI.Button Shown(string name, string view = null)
+        internal static UnityEngine.UI.Button Shown(string name, string view = null)
         {
             return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable
                 && (view == null || Within(b.transform, view)));
@@ -122,7 +122,7 @@ namespace Pool.Tests
             return false;
         }
 
-        static Vector3 ScreenOf(Vector3 world)
+        internal static Vector3 ScreenOf(Vector3 world)
         {
             Vector3 v = Camera.main.WorldToViewportPoint(world);
             return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);

@@ -68,13 +68,13 @@ namespace Pool.Tests
             // The bot match is started as MatchTests starts it: the table tapped, then Play.
             Assert.True(game.RunUntil(() =>
             {
-                Vector3 at = Screen(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                Vector3 at = MatchTests.ScreenOf(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
                 Engine.SetMouse(at, true);
                 game.RunUntil(() => false, 0.05);
                 Engine.SetMouse(at, false);
-                return game.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
+                return game.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
             }, 20), "the table tap opened no stage selection");
-            Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started: " + string.Join(",", game.Seen.Select(t => t.Name)) + "; " + string.Join("\n", game.Errors.Take(8)));
             object match = game.State;
             var sync = (MatchSyncController)typeof(MatchStateCtrl).BaseType.GetField("matchSyncController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(match);
@@ -97,32 +97,14 @@ namespace Pool.Tests
             Assert.Same(router, PoolRoot.Controller.EventRouter);
 
             // The match goes on: its menu gives up to the bot, and the after-match screen leads back to the club.
-            Shown("ButtonMenu").onClick.Invoke();
-            Assert.True(game.RunUntil(() => Shown("ButtonGiveUp") != null, 5));
-            Shown("ButtonGiveUp").onClick.Invoke();
-            Assert.True(game.RunUntil(() => Shown("b2b1") != null, 5));
-            Shown("b2b1").onClick.Invoke();
-            Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 40), "the give-up ended no match");
-            Shown("ButtonExit").onClick.Invoke();
+            MatchTests.Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5));
+            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5));
+            MatchTests.Shown("b2b1").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 40), "the give-up ended no match");
+            MatchTests.Shown("ButtonExit").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30));
-        }
-
-        static UnityEngine.UI.Button Shown(string name, string view = null)
-        {
-            return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().FirstOrDefault(b => b.name == name && b.gameObject.activeInHierarchy && b.interactable
-                && (view == null || Within(b.transform, view)));
-        }
-
-        static bool Within(Transform t, string view)
-        {
-            for (; t != null; t = t.parent) if (t.name.StartsWith(view)) return true;
-            return false;
-        }
-
-        static Vector3 Screen(Vector3 world)
-        {
-            Vector3 v = Camera.main.WorldToViewportPoint(world);
-            return new Vector3(v.x * UnityEngine.Screen.width, v.y * UnityEngine.Screen.height, 0);
         }
 
         [Fact]
