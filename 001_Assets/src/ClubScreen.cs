@@ -60,7 +60,7 @@ public class ClubScreen : ControllableCameraViewScreen<ClubCameraController>
         Pool.Observer.RemoveListener<BenefitsButtonPressedEvent>(HandleBenefitsShowed);
         Pool.Observer.RemoveListener<ProductBuyButtonPressedEvent>(HandleProductBuyPressed);
 
-        UnityEngine.Object.Destroy(triggerManager);
+        UnityEngine.Object.Destroy(triggerManager.gameObject);
     }
 
     public override void In()

@@ -33,18 +33,11 @@ public class ConsumeCuePopUpMediator : BaseMediator, IPopUpMediator
     public int SliderUpgradeTime = 1500;
     public float DelayAfterAnimFinish = 2.0f;
 
-    protected override void SetListeners()
-    {
-        // Base listeners are set first here, unlike the other mediators, which add their handlers
-        // before calling base.
-        base.SetListeners();
-        OnClickHandlers.Add("ButtonCancel", Destroy);
-        OnClickHandlers.Add("ButtonConsume", HandleConsuming);
-    }
-
     protected override void OnInit()
     {
         base.OnInit();
+        AttachButtonListener("ButtonCancel", Destroy);
+        AttachButtonListener("ButtonConsume", HandleConsuming);
 
         _anim = UI.GetComponent<Animator>();
         _animHandler = UI.GetComponent<ConsumeCuePopUpAnimHandler>();

@@ -22,13 +22,6 @@ public class CueShopItemMediator : BaseMediator
     private Text CashPrice;
     private Button buyButton;
 
-    protected override void SetListeners()
-    {
-        OnClickHandlers.Add("ButtonBuy", HandlePurchase);
-
-        base.SetListeners();
-    }
-
     /// <summary>
     /// The loading popup and the cue listener are set up only when the command can execute, but the
     /// command is queued in both cases.
@@ -62,6 +55,7 @@ public class CueShopItemMediator : BaseMediator
     protected override void OnInit()
     {
         base.OnInit();
+        AttachButtonListener("ButtonBuy", HandlePurchase);
         image = this.GetComponentFromChildWithName<Image>("ImageItem");
         image.sprite = Pool.Assets.GetSpriteFromCollection("Items/Shop/shopitem_cuesbasic", _cuePackage.Key);
         PriceCash = GetChildGameObject("Cash");

@@ -11,9 +11,9 @@ public class DebugPanelMediator : BaseMediator
     private float m_lastFramerate = 0.0f;
     public float m_refreshTime = 0.5f;
 
-    protected override void SetListeners()
+    private void SetListeners()
     {
-        OnClickHandlers.Add("ButtonReset", Reset);
+        AttachButtonListener("ButtonReset", Reset);
     }
 
     private void Reset()
@@ -24,6 +24,7 @@ public class DebugPanelMediator : BaseMediator
     protected override void OnInit()
     {
         FPSText = GetTextField("FPSTextField");
+        SetListeners();
 
         base.OnInit();
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Common.View.Mediators;
 using UnityEngine;
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller.Commands;

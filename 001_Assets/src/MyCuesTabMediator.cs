@@ -128,7 +128,7 @@ public class MyCuesTabMediator : CuesTabMediator<long>
             .SetCue(c, CuePanelView.CuePanelType.MyCues);
     }
 
-    protected virtual void OnInitPanelPoolFinished()
+    protected override void OnInitPanelPoolFinished()
     {
         // Placed under the same parent as the cue panels, as a separate child that is not part of
         // the panel pool.

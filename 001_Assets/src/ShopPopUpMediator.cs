@@ -11,15 +11,10 @@ public class ShopPopUpMediator : TabsMediator, IPopUpMediator
         Cash
     }
 
-    protected override void SetListeners()
-    {
-        OnClickHandlers.Add("ButtonBack", Destroy);
-        base.SetListeners();
-    }
-
     protected override void OnInit()
     {
         base.OnInit();
+        AttachButtonListener("ButtonBack", Destroy);
 
         Pool.UI.GetInstance<TopBarMediator>().CloseMenus();
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
 using Drarorel.Collections;
 using Drarorel.Multiplayer;

@@ -1,6 +1,7 @@
 // Stands in for the game's server: the club's minigames (a play picks the won slot, the claim pays it), the free coins
 // lying in the club (they come back a while after a pick-up, event 102 on request) and the daily challenge (its tasks
-// count the player's matches, all done pays the calendar's day; event 110) and the offer screens shown at log-in.
+// count the player's matches, all done pays the calendar's day; event 110), the offer screens shown at log-in and the
+// club's attractivity that bought collectibles raise; a played match wears the active cue, a recharge costs by the wear.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -118,6 +119,38 @@ namespace GameServer
             {
                 Push(p.Session, Drarorel.Multiplayer.Events.EventIdentifier.OfferScreenTriggered, offer.DeepClone());
             }
+        }
+
+        /// <summary>A bought collectible adds its attractivity to the club's (event 103 {a}).</summary>
+        private void Collected(Player p, long productID)
+        {
+            JsonObject product = GameProduct(productID);
+            if ((string)product["group"] != "collectible") return;
+            p.Attractivity += (long?)product["profile"]["attractivity"] ?? 0;
+            Push(p.Session, Drarorel.Multiplayer.Events.EventIdentifier.AttractivityChange, new JsonObject { ["a"] = p.Attractivity });
+        }
+
+        /// <summary>A played match wears the player's active cue: its current value drops by a quarter of its origin (not below
+        /// 0), event UserProductChange {uid, p}; Product.Recharge gives the origin back.</summary>
+        private void WearCue(Player p)
+        {
+            JsonObject cue = p.Products.FirstOrDefault(o => (long)o["id"] == p.ActiveCueID);
+            if (cue == null || (long)cue["origin"] <= 0) return;
+            cue["current"] = Math.Max(0, (long)cue["current"] - Math.Max(1, (long)cue["origin"] / 4));
+            Push(p.Session, Drarorel.Multiplayer.Events.EventIdentifier.UserProductChange, new JsonObject { ["uid"] = p.ID, ["p"] = cue.DeepClone() });
+        }
+
+        /// <summary>A recharge costs the "recharge" price times the cue's wear, as the client shows it: the share of its stat points
+        /// lost, each stat falling from its full value towards its minimum as the current value runs down from the origin.</summary>
+        private JsonObject RechargePrice(JsonObject owned, JsonObject price)
+        {
+            JsonNode stats = owned["profile"]["specificProfile"];
+            Func<string, double> sum = prefix => new[] { "Speed", "Spin", "Boost", "Aim" }
+                .Sum(k => (double?)stats[prefix.Length == 0 ? k.ToLowerInvariant() : prefix + k] ?? 0);
+            double full = sum(""), left = Math.Min(1.0, (double)(long)owned["current"] / Math.Max(1L, (long)owned["origin"]));
+            JsonObject scaled = price.DeepClone().AsObject();
+            scaled["amount"] = full == 0 ? 0 : (long)Math.Ceiling((long)price["amount"] * (full - sum("min")) * (1 - left) / full);
+            return scaled;
         }
 
         private void RegisterClub()

@@ -167,7 +167,7 @@ namespace GameServer
             Result(room, shooter, result, skills, delta, animation);
         }
 
-        /// <summary>ShotResult to both sides, then the match end (once there's a winner) or the next turn.</summary>
+        /// <summary>ShotResult (and ReturnBall for a ball put back) to both sides, then the match end (once there's a winner) or the next turn.</summary>
         private void Result(Room room, long shooter, RulesResult result, Collection<SkillShotScore> skills, long delta, int animation)
         {
             Match m = room.Match;
@@ -179,6 +179,8 @@ namespace GameServer
             ShotResultData data = new ShotResultData { PlayerID = shooter, NextPlayerID = next.UserID, NextPlayerBallType = next.BallType, State = result.State,
                 Status = result.Status, ScoreDelta = delta, Score = m.GetPlayerByID(shooter).Score, SkillShots = skills, PocketedBalls = pocketed, FinalPositions = positions };
             Say(room, RoomMessageDataTypes.ShotResult, 0, Wire.Node(data));
+            // A ball the rules put back (the cue ball after a foul) goes out as ReturnBall: the clients put it back in their physics.
+            foreach (Ball ball in pocketed.Where(b => b.State == BallState.Live)) Say(room, RoomMessageDataTypes.ReturnBall, 0, Wire.Node(ball));
             room.BallInHand = result.State == ShotResultState.Foul;
             if (m.Winner != null) End(room, m.Winner.UserID, MatchPlayerStatus.Lost);
             else StartTurn(room, animation);
@@ -209,6 +211,7 @@ namespace GameServer
                 mp.Stars = (short)stage.GetStarCount(mp.Score);
                 end.Players.Add(mp);
             }
+            foreach (Player p in room.Players.ToList()) WearCue(p);
             Say(room, RoomMessageDataTypes.MatchEnd, 0, Wire.Node(end));
             foreach (Player p in room.Players.ToList())
             {

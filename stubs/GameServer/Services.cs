@@ -15,6 +15,8 @@ namespace GameServer
         public int MatchesPlayed, MatchesWon;
         public long BestMatchXp, WinningsCoins, WinningsCash;
         public string Nick, AvatarName, NotificationToken, Token = Guid.NewGuid().ToString("N");
+        /// <summary>The Facebook account linked to this player (null for a guest's own account).</summary>
+        public string FacebookID;
         public JsonObject Avatar, Profile = new JsonObject(), Properties = new JsonObject(), WheelWin, FreeCoins;
         /// <summary>When the club's coins lie again after a pick-up.</summary>
         public DateTime FreeCoinsAt;
@@ -36,7 +38,9 @@ namespace GameServer
     {
         private readonly Dictionary<long, Player> players = new Dictionary<long, Player>();
         private long nextUserID = 1000, nextProductID = 1;
-        private const int PowerGuest = 2;
+        private const int PowerGuest = 2, Facebook = 6;
+        /// <summary>ConnectSettingsFlags.AccountNetworkForceLink; ConnectStatusType.RequireForceNetworkAccountLink.</summary>
+        private const int NetworkForceLink = 4, RequireLink = 22;
 
         private JsonNode Data(string key) { return content[key] == null ? new JsonArray() : content[key].DeepClone(); }
 
@@ -53,6 +57,14 @@ namespace GameServer
             return p;
         }
 
+        /// <summary>The player a guest's nid {network PowerGuest, networkID, token} names, else null.</summary>
+        private Player Guest(JsonObject nid)
+        {
+            long id;
+            return nid != null && (int?)nid["network"] == PowerGuest && long.TryParse((string)nid["networkID"], out id) && players.ContainsKey(id) && players[id].Token == (string)nid["token"]
+                ? players[id] : null;
+        }
+
         private Player Find(long id)
         {
             Player p;
@@ -60,10 +72,11 @@ namespace GameServer
             return p;
         }
 
-        /// <summary>UserBase, then User (full), then GameUser (game) fields: the client's key order.</summary>
+        /// <summary>UserBase, then User (full), then GameUser (game) fields: the client's key order. A player's name (what a friend
+        /// list shows) is its nick.</summary>
         public JsonObject UserJson(Player p, bool full, bool game)
         {
-            JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = PowerGuest, ["nick"] = p.Nick, ["avatar"] = p.AvatarName };
+            JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = p.FacebookID == null ? PowerGuest : Facebook, ["nick"] = p.Nick, ["name"] = p.Nick, ["avatar"] = p.AvatarName };
             if (!full) return u;
             // The platform the player connected from, with its one UserPlatform {type, createTime, accessTime, activeTime, activeDays, profile}.
             u["platform"] = p.Platform;
@@ -185,7 +198,9 @@ namespace GameServer
         {
             JsonObject price = Price(productID, deal ?? "buy");
             Move(p, price, -1, ActBuy);
-            return new JsonObject { ["product"] = Own(p, productID).DeepClone() };
+            JsonObject owned = Own(p, productID);
+            Collected(p, productID);
+            return new JsonObject { ["product"] = owned.DeepClone() };
         }
 
         private JsonObject Own(Player p, long productID)
@@ -216,12 +231,32 @@ namespace GameServer
             methods["Channel.Connect"] = c =>
             {
                 JsonObject nid = c.Table(0), ctx = c.Table(1);
-                long id;
-                if (!((int?)nid["network"] == PowerGuest && long.TryParse((string)nid["networkID"], out id) && players.ContainsKey(id) && players[id].Token == (string)nid["token"]))
+                bool facebook = (int?)nid["network"] == Facebook;
+                Player p;
+                if (facebook)
                 {
-                    id = ctx["guestID"] == null ? 0 : (long)ctx["guestID"];
+                    // A Facebook account logs in to its player. An unknown one is first answered that it needs linking; the client
+                    // then connects again with the force-link flag and its guest's nid ("pairing"), and the guest's account takes it
+                    // (a new player does when there is no unlinked guest).
+                    p = players.Values.FirstOrDefault(x => x.FacebookID == (string)nid["networkID"]);
+                    if (p == null)
+                    {
+                        if ((((int?)ctx["flags"] ?? 0) & NetworkForceLink) == 0)
+                        {
+                            return new JsonObject { ["state"] = new JsonObject { ["status"] = RequireLink, ["code"] = 0, ["subCode"] = 0, ["message"] = "the Facebook account is not linked" } };
+                        }
+                        p = Guest(ctx["nid"] as JsonObject);
+                        if (p == null || p.FacebookID != null) p = NewPlayer(++nextUserID);
+                        p.FacebookID = (string)nid["networkID"];
+                    }
                 }
-                Player p = players.ContainsKey(id) ? players[id] : NewPlayer(++nextUserID);
+                else
+                {
+                    // A guest's nid, else the guest id the client was given; an account that Facebook has taken is no guest's any more.
+                    p = Guest(nid);
+                    long id = ctx["guestID"] == null ? 0 : (long)ctx["guestID"];
+                    if (p == null) p = players.ContainsKey(id) && players[id].FacebookID == null ? players[id] : NewPlayer(++nextUserID);
+                }
                 p.Platform = (int?)ctx["platform"] ?? 0;
                 int version;
                 int.TryParse(c.Headers.ContainsKey("PV") ? c.Headers["PV"] : null, out version);
@@ -232,7 +267,10 @@ namespace GameServer
                 string gw = BaseUrl + "gw/";
                 JsonObject server = new JsonObject { ["http"] = new JsonObject { ["url"] = gw, ["ping"] = 20000, ["events"] = new JsonObject { ["url"] = BaseUrl + "events/", ["timeout"] = 30000, ["cometID"] = "c" + p.ID } } };
                 PushOffers(p);
-                return new JsonObject { ["server"] = server, ["sessionID"] = s.ID, ["user"] = UserJson(p, true, true), ["friendIDs"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()), ["nid"] = new JsonObject { ["network"] = PowerGuest, ["networkID"] = p.ID.ToString(), ["token"] = p.Token } };
+                JsonObject result = new JsonObject { ["server"] = server, ["sessionID"] = s.ID, ["user"] = UserJson(p, true, true), ["friendIDs"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()) };
+                // A guest's connect hands out its nid (network PowerGuest); a Facebook login keeps the client's own.
+                if (!facebook) result["nid"] = new JsonObject { ["network"] = PowerGuest, ["networkID"] = p.ID.ToString(), ["token"] = p.Token };
+                return result;
             };
             foreach (string m in new[] { "Channel.SetListeners", "Channel.RemoveListeners", "Channel.SetListenersToFriends", "Channel.RemoveListenersFromFriends", "Channel.SetState", "Channel.Pair", "User.SetHomeLocation", "User.SetProfilePrivate", "Tracing.Send", "Product.SetChanges", "Room.SendReport" })
             {
@@ -313,7 +351,7 @@ namespace GameServer
             methods["Product.Recharge"] = c =>
             {
                 JsonObject owned = OwnedProduct(c.Session.Player, c.Long(0));
-                Move(c.Session.Player, Price((long)owned["productID"], c.Text(1) ?? "recharge"), -1, ActRecharge);
+                Move(c.Session.Player, RechargePrice(owned, Price((long)owned["productID"], c.Text(1) ?? "recharge")), -1, ActRecharge);
                 owned["current"] = (long)owned["origin"];
                 return null;
             };

@@ -57,9 +57,10 @@ namespace UnityEngine
             get { Directory.CreateDirectory(Headless.Engine.PersistentDataPath); return Headless.Engine.PersistentDataPath; }
         }
 
+        /// <summary>A Cache folder in the program's data folder, so each program (each test's second program too) has its own.</summary>
         public static string temporaryCachePath
         {
-            get { string p = Path.Combine(Path.GetTempPath(), "Pool"); Directory.CreateDirectory(p); return p; }
+            get { string p = Path.Combine(Headless.Engine.PersistentDataPath, "Cache"); Directory.CreateDirectory(p); return p; }
         }
 
         public static SystemLanguage systemLanguage
@@ -87,9 +88,10 @@ namespace UnityEngine
 
         public static void Quit() { Headless.Engine.RequestQuit(); }
 
-        /// <summary>Headless: there is no browser to open, so the address is logged.</summary>
+        /// <summary>Headless: there is no browser to open, so the address is kept (Engine.OpenedUrls) and logged.</summary>
         public static void OpenURL(string url)
         {
+            Headless.Engine.OpenedUrls.Add(url);
             Debug.Log("OpenURL: " + url);
         }
     }

@@ -56,6 +56,9 @@ namespace UnityEngine.Headless
         public static Touch[] Touches = new Touch[0];
         public static string GuiClick;
 
+        /// <summary>The addresses Application.OpenURL was given, in order: no browser opens them here.</summary>
+        public static readonly List<string> OpenedUrls = new List<string>();
+
         /// <summary>Is this thread inside a frame step (where Destroy, LoadLevel and Quit wait for the frame's end)?</summary>
         static bool InFrame { get { return s_frameThread == Environment.CurrentManagedThreadId; } }
 

@@ -6,8 +6,10 @@
 // A prefab described in a text file (<path>.prefab: one GameObject a line, two spaces of indent a level,
 // `Name: Component, Component @ x,y,z rot x,y,z scale x,y,z layer Name inactive`) is built from its description;
 // its empty serialized fields take the described descendant of the field's name (a list field: that descendant's
-// children; a child of the root named by a GameObject field is a template, an asset of its own, and leaves the
-// hierarchy), else blanks as for placeholders. A described renderer has one blank material.
+// children; a child of the root named by a GameObject field, and a line ending in ` template` (a prefab nested in a
+// template or listed), is a template, an asset of its own, and leaves the hierarchy), else blanks as for placeholders.
+// ` set Field=Value; Field=Value` (before ` template`/` inactive`) gives the line's scripts those inspector values.
+// A described renderer has one blank material.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -223,7 +225,7 @@ namespace UnityEngine
             {
                 GameObject root = null;
                 List<GameObject> levels = new List<GameObject>();
-                List<GameObject> inactive = new List<GameObject>();
+                List<GameObject> inactive = new List<GameObject>(), templates = new List<GameObject>();
                 foreach (string raw in File.ReadAllLines(file))
                 {
                     string line = raw.TrimEnd();
@@ -232,9 +234,13 @@ namespace UnityEngine
                     int level = (line.Length - body.Length) / 2;
                     if (root == null ? level != 0 : level < 1 || level > levels.Count)
                         throw new FormatException(file + ": bad indent at '" + line + "'");
+                    bool template = body.EndsWith(" template");
+                    if (template) body = body.Substring(0, body.Length - 9);
                     bool off = body.EndsWith(" inactive");
                     if (off) body = body.Substring(0, body.Length - 9);
-                    string layer = null;
+                    string layer = null, values = null;
+                    int st = body.IndexOf(" set ");
+                    if (st >= 0) { values = body.Substring(st + 5); body = body.Substring(0, st); }
                     int l = body.IndexOf(" layer ");
                     if (l >= 0) { layer = body.Substring(l + 7).Trim(); body = body.Substring(0, l); }
                     Vector3 pos = Vector3.zero, rot = Vector3.zero, scale = Vector3.one;
@@ -257,6 +263,7 @@ namespace UnityEngine
                     if (levels.Count > level) levels.RemoveRange(level, levels.Count - level);
                     levels.Add(go);
                     if (off) inactive.Add(go);
+                    if (template) templates.Add(go);
                     string[] comps = colon < 0 ? new string[0] : body.Substring(colon + 1).Split(',');
                     foreach (string c in comps)
                     {
@@ -269,12 +276,18 @@ namespace UnityEngine
                         if (added is Renderer) ((Renderer)added).sharedMaterial = new Material((Shader)null) { name = go.name };
                     }
                     if (go == root && comps.Length == 0 && ScriptType(go.name) != null) go.AddComponent(ScriptType(go.name));
+                    foreach (string kv in values == null ? new string[0] : values.Split(';'))
+                        foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
+                            foreach (FieldInfo f in Cloner.SerializedFields(m.GetType()))
+                                if (f.Name == kv.Split('=')[0].Trim()) f.SetValue(m, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv.Split('=')[1].Trim())
+                                    : Convert.ChangeType(kv.Split('=')[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
                 }
                 if (root == null) throw new FormatException(file + ": empty prefab description");
                 t_root = root.transform;
                 foreach (MonoBehaviour m in root.GetComponentsInChildren<MonoBehaviour>(true))
                     if (m.GetType().Assembly != typeof(Object).Assembly) Fill(m, 0);
                 foreach (GameObject go in inactive) go.SetActive(false);
+                foreach (GameObject go in templates) go.transform.SetParent(null, false);
                 root.name = Path.GetFileNameWithoutExtension(file);
                 return root;
             }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
+using Assets.Scripts.Pool.Service.DrarorelPlatform;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.Platform;
 using Drarorel.Context;
@@ -13,6 +16,7 @@ using Drarorel.ClientSDK.Localization;
 using Drarorel.SDK.Providers;
 using Drarorel.SDK.Providers.Notifications;
 using Drarorel.Multiplayer.Game;
+using Drarorel.Multiplayer.Users;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -46,6 +50,30 @@ namespace Pool.Tests
 
             sound.isOn = !sound.isOn;
             Assert.Equal(before, ContextContainer.LocalSettings.GetBoolean("settings", "soundOn", !before));
+            Close(settings);
+        }
+
+        [Fact]
+        public void Settings_TheLanguageButtonSwitchesToTheNextLanguageWhoseTextsFallBackToEnglish()
+        {
+            game.ToClub();
+            ITextProvider text = ProviderContainer.GetText();
+            Assert.Equal("en", text.CurrentLanguageCode);
+            int downloads = Calls("Application.GetStrings");
+            BaseMediator settings = Open("SettingsPopUpMediator", ClubMenuState.Settings);
+            Button language = Child(settings, "ButtonLanguage").GetComponent<Button>();
+
+            // The next language is kept in the local settings and its strings are asked of the server, which has none.
+            language.onClick.Invoke();
+            Assert.Equal("cs", text.CurrentLanguageCode);
+            Assert.Equal("cs", ContextContainer.LocalSettings.GetString("Language", "SelectedLanguageValue", ""));
+            Assert.True(game.RunUntil(() => Calls("Application.GetStrings") > downloads, 15), "no strings asked for");
+            Assert.Equal("Retry", text.GetText("SDK/General/Retry"));
+
+            // The button goes round the languages back to the first.
+            for (int i = 0; i < text.AvailableLanguagesInConfig.Count - 1; i++) language.onClick.Invoke();
+            Assert.Equal("en", text.CurrentLanguageCode);
+            Assert.Equal("en", ContextContainer.LocalSettings.GetString("Language", "SelectedLanguageValue", ""));
             Close(settings);
         }
 
@@ -85,6 +113,62 @@ namespace Pool.Tests
             Assert.Equal(Reason.Failed, failed.reason);
             Assert.False(PoolRoot.Service.Platform.LoginManager.IsFacebook);
             Assert.IsType<ClubStateCtrl>(game.State);
+        }
+
+        [Fact]
+        public void FacebookLogin_TakesTheGuestsAccountOffersTheFriendChooserAndLogsOutToANewGuest()
+        {
+            game.ToClub();
+            long guest = PoolRoot.Model.Owner.UserID;
+            var loggedIn = new System.Collections.Generic.List<bool>();
+            Action<OwnerLoggedInEvent> listener = e => loggedIn.Add(e.isFacebook);
+            PoolRoot.Observer.AddListener(listener);
+            Facebook.FB.SetAccount("fb-1906", "Test Player");
+            try
+            {
+                // The sign-in's nid is unknown to the server: the game connects again asking to link it to its guest's account.
+                BaseMediator settings = Open("SettingsPopUpMediator", ClubMenuState.Settings);
+                Child(settings, "ButtonLoginFb").GetComponent<Button>().onClick.Invoke();
+                Assert.True(game.RunUntil(() => loggedIn.Contains(true) && game.State is ClubStateCtrl, 30), "no Facebook login; server: " + Tail());
+                Assert.True(PoolRoot.Service.Platform.LoginManager.IsFacebook);
+                Assert.Equal(guest, PoolRoot.Model.Owner.UserID);
+
+                // The friends come again from Friends.GetFriends after the connect; the friend match opens the chooser with them.
+                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Friends != null && PoolRoot.Model.Owner.Friends.Count > 0, 10), "no friends");
+                string friend = PoolRoot.Model.Owner.Friends[0].Name;
+                AssertCanPayAStage();
+                Child(Open("StageSelectionMediator", ClubMenuState.StageSelectionPvP), "FriendMatchButton").GetComponent<Button>().onClick.Invoke();
+                BaseMediator chooser = null;
+                Assert.True(game.RunUntil(() => (chooser = Find("PreMatchFriendsSelectMediator")) != null, 20), "no friend chooser in " + game.State);
+                Assert.Contains(chooser.UI.GetComponentsInChildren<Text>(true), t => t.name == "NameText" && t.text == friend);
+                GameObject back = Child(chooser, "BackButton");
+                Assert.True(game.RunUntil(() => back.activeSelf, 5), "the chooser's back button stayed hidden");
+                back.GetComponent<Button>().onClick.Invoke();
+                Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 20), "the chooser's back did not lead to the club");
+
+                // Logging out connects the guest's nid, whose account is Facebook's now: the game drops it for a new guest.
+                settings = Open("SettingsPopUpMediator", ClubMenuState.Settings);
+                loggedIn.Clear();
+                Child(settings, "ButtonLogoutFb").GetComponent<Button>().onClick.Invoke();
+                Assert.True(game.RunUntil(() => loggedIn.Contains(false) && game.State is ClubStateCtrl, 30), "no logout; server: " + Tail());
+                Assert.False(PoolRoot.Service.Platform.LoginManager.IsFacebook);
+                Assert.NotEqual(guest, PoolRoot.Model.Owner.UserID);
+                settings = Open("SettingsPopUpMediator", ClubMenuState.Settings);
+                Assert.True(Child(settings, "ButtonLoginFb").activeSelf);
+                Close(settings);
+            }
+            finally
+            {
+                // A failed test logs out all the same, so the program goes on as a guest.
+                if (PoolRoot.Service.Platform.LoginManager.IsFacebook)
+                {
+                    loggedIn.Clear();
+                    PoolRoot.Service.Platform.LoginManager.Logout();
+                    game.RunUntil(() => loggedIn.Contains(false) && game.State is ClubStateCtrl, 30);
+                }
+                PoolRoot.Observer.RemoveListener(listener);
+                Facebook.FB.SetAccount(null, null);
+            }
         }
 
         [Fact]
@@ -130,12 +214,14 @@ namespace Pool.Tests
         public void Notifications_ACoinFromTheServerShowsTheCurrencyToast()
         {
             game.ToClub();
+            // A toast still shown from earlier changes would take the coin in as well: it goes first.
+            BaseMediator toast = null;
+            Assert.True(game.RunUntil(() => Find("CurrencyNotificationMediator") == null, 30), "an earlier toast stayed");
             // The server's test hook pushes one coin (a UserChange of no special reason) over the comet.
             using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
 
-            BaseMediator toast = null;
-            Assert.True(game.RunUntil(() => (toast = Find("CurrencyNotificationMediator")) != null, 45), "no currency toast");
-            Assert.Equal("1", Child(toast, "TextAmountOfCoins").GetComponent<Text>().text);
+            Assert.True(game.RunUntil(() => (toast = Find("CurrencyNotificationMediator")) != null
+                && Child(toast, "TextAmountOfCoins").GetComponent<Text>().text == "1", 45), "no currency toast of the coin");
             Assert.False(Child(toast, "TextAmountOfCash").activeSelf);
         }
 
@@ -190,6 +276,118 @@ namespace Pool.Tests
                 Assert.Null(UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited));
                 Assert.Contains(stranger.Events(), e => (int)e["type"] == 2 && (int)e["data"]["identifier"] == 452);
             }
+        }
+
+        [Fact]
+        public void FriendInvite_FromAnOnlineFriendIsRejectedThenAcceptedIntoAMatchWithIt()
+        {
+            game.ToClub();
+            var told = new BlockingCollection<string>();
+            var tell = new BlockingCollection<string>();
+            Isolated other = Isolated.Start(typeof(AccountTests).FullName, nameof(InvitingFriend), game.Port, (Action<string>)told.Add, tell, PoolRoot.Model.Owner.UserID);
+            try
+            {
+                AssertCanPayAStage();
+                // The other player is taken as a friend here (Friends.Insert, then the friend list again from the server).
+                long friend = long.Parse(Heard(told, "club", other));
+                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
+                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend");
+
+                // Its invite opens the invite dialog in the club (no "wait for me" there); Reject goes back to it as the answer.
+                tell.Add("invite");
+                Child(InviteDialog(), "RejectButton").GetComponent<Button>().onClick.Invoke();
+                Assert.Equal("Rejected", Heard(told, "answer", other));
+                Assert.IsType<ClubStateCtrl>(game.State);
+
+                // Accept starts the match on the invite's stage on both sides, against each other.
+                tell.Add("invite");
+                Child(InviteDialog(), "AcceptButton").GetComponent<Button>().onClick.Invoke();
+                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match; state " + game.State + "; server: " + Tail());
+                Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
+                Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
+
+                // Given up, the match ends; its exit leads back to the club.
+                MatchTests.Shown("ButtonMenu").onClick.Invoke();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5));
+                MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5));
+                MatchTests.Shown("b2b1").onClick.Invoke();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no after-match exit");
+                MatchTests.Shown("ButtonExit").onClick.Invoke();
+                Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "no way back to the club");
+                if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            }
+            finally
+            {
+                tell.Add("done");
+            }
+            other.Join(60);
+        }
+
+        /// <summary>The other program: a guest in the club who takes the test's player as a friend and tells its id, then
+        /// invites it to the first PvP stage on "invite" and tells the answer (its dialog's message type).</summary>
+        static void InvitingFriend(int port, Action<string> say, BlockingCollection<string> heard, long friend)
+        {
+            var me = new GameFixture(port);
+            try
+            {
+                me.ToClub();
+                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
+                Assert.True(me.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend there");
+                say("club " + PoolRoot.Model.Owner.UserID);
+                string told = null;
+                while (me.RunUntil(() => heard.TryTake(out told), 120) && told == "invite")
+                {
+                    PoolRoot.Service.Platform.FriendInviteService.InviteFriend(friend, PoolRoot.Defs.Stages.GetAllItems().First(s => s.Type == StageType.PvP).ID);
+                    // A rejection comes as a dialog, which the player confirms; an acceptance starts the match.
+                    DialogFriendMessagesPopUpMediator answer = null;
+                    Assert.True(me.RunUntil(() => (answer = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null
+                        || me.State is MatchStateCtrl, 60), "no answer there");
+                    if (answer == null)
+                    {
+                        say("match " + PoolRoot.Model.Opponent.UserID);
+                        continue;
+                    }
+                    say("answer " + answer.Type);
+                    Child(answer, "OkButton").GetComponent<Button>().onClick.Invoke();
+                }
+            }
+            finally
+            {
+                Application.Quit();
+                me.Dispose();
+            }
+        }
+
+        /// <summary>A friend match pays the first PvP stage's entry fee (the program's earlier matches may have spent the coins).</summary>
+        static void AssertCanPayAStage()
+        {
+            Stage stage = PoolRoot.Defs.Stages.GetAllItems().First(s => s.Type == StageType.PvP);
+            Assert.True(PoolRoot.Model.Owner.Coins >= stage.EntryFee.Amount, "the player cannot pay stage " + stage.ID + " (coins " + PoolRoot.Model.Owner.Coins + ")");
+        }
+
+        DialogFriendMessagesPopUpMediator InviteDialog()
+        {
+            DialogFriendMessagesPopUpMediator dialog = null;
+            Assert.True(game.RunUntil(() => (dialog = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null, 30), "no invite dialog");
+            Assert.Equal(FriendInviteMessageType.Invited, dialog.Type);
+            Assert.False(Child(dialog, "WaitForMeButton").activeSelf);
+            return dialog;
+        }
+
+        /// <summary>Steps this program until the other one says what (a line starting with it); returns the rest of the line.</summary>
+        string Heard(BlockingCollection<string> told, string what, Isolated other)
+        {
+            string line = null;
+            Assert.True(game.RunUntil(() => (told.TryTake(out line) && line.StartsWith(what)) || !other.IsAlive, 120), "the other program did not say " + what);
+            if (line == null || !line.StartsWith(what)) other.Join(1);
+            return line.Substring(what.Length).Trim();
+        }
+
+        /// <summary>The server's last answered methods (without the comet's polls).</summary>
+        string Tail()
+        {
+            return string.Join(", ", game.ServerLines.Where(l => !l.StartsWith("events") && !l.StartsWith("Gamble.")).Reverse().Take(12).Reverse());
         }
 
         int Calls(string method)

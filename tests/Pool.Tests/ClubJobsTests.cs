@@ -1,16 +1,23 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
+using Assets.Scripts.Pool.Controller.Commands.Platform;
 using Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState;
 using Assets.Scripts.Pool.Events.Club;
 using Assets.Scripts.Pool.Events.Platform;
 using Assets.Scripts.Pool.Events.WheelOfFortune;
+using Assets.Scripts.Pool.Events.User;
+using Assets.Scripts.Pool.View.PopUps.AvatarShopPopUp;
+using Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp;
 using Assets.Scripts.Pool.View.PopUps.LevelUpPopUp;
 using Assets.Scripts.Utils;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Content;
 using Drarorel.Multiplayer.Games;
+using Drarorel.Multiplayer.Products;
 using UnityEngine;
 using Xunit;
 using PoolRoot = Assets.Scripts.Pool.Pool;
@@ -32,6 +39,14 @@ namespace Pool.Tests
             Type type = typeof(ClubStateCtrl).Assembly.GetType(eventType, true);
             object e = Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
             typeof(IGlobalObserver).GetMethod("FireEvent").MakeGenericMethod(type).Invoke(PoolRoot.Observer, new[] { e });
+        }
+
+        /// <summary>Clicks the active button of this name, as the player does.</summary>
+        static void Click(string name)
+        {
+            GameObject button = GameObject.Find(name);
+            Assert.True(button != null, "no button " + name);
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         /// <summary>The last transaction state the game reports from now on.</summary>
@@ -66,6 +81,8 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Failed, 20), "the purchase ended " + transaction());
             game.RunUntil(() => false, 1);
             Assert.Equal(coins, PoolRoot.Model.Owner.Coins);
+            // The failure goes back to the shop it came from; back to the club.
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
         }
 
         [Fact]
@@ -73,7 +90,7 @@ namespace Pool.Tests
         {
             game.ToClub();
             game.RunUntil(() => false, 2);
-            GameProduct cue = PoolRoot.Defs.GetGameProduct(1);
+            GameProduct cue = PoolRoot.Defs.GetGameProduct(3);
             long price = cue.GetPrice("buy").Value.Amount;
             long coins = PoolRoot.Model.Owner.Coins;
             int cues = PoolRoot.Model.Inv.GetCues().Count;
@@ -85,6 +102,8 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "the purchase ended " + transaction());
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins - price, 10), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins - price));
             Assert.Equal(cues + 1, PoolRoot.Model.Inv.GetCues().Count);
+            // The new cue's case, then back to the club.
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
         }
 
         [Fact]
@@ -235,6 +254,231 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() == null, 10), "the pop-up stayed");
             // Then the cues the new level unlocks, and back to the club.
             Assert.True(game.RunUntil(() => GameObject.Find("CuePanelPrefab(Clone)") != null, 10), "no unlocked cues: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Unlock"))));
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            // Then the collectibles it unlocks, each on an item panel, and back to the club.
+            string unlocked = PoolRoot.Defs.Collectibles.GetAllItems().First(x => x.Level == level + 1).Name;
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Drarorel.ClientSDK.Localization.LocalizableText>().Any(t => t.name == "TextItemName" && t.text == unlocked), 10),
+                "no unlocked collectibles: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Unlock") || x.Contains("ItemPanel"))));
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+        }
+
+        [Fact]
+        public void ShopScreens_OpenedFromTheClubButtons_ShowTheirTabsItems()
+        {
+            game.ToClub();
+            Assert.True(game.RunUntil(() => PoolRoot.Defs.CoinsPackages.GetAllItems().Count > 0, 20), "no coins packages");
+
+            Click("ShopButton");
+
+            int coins = PoolRoot.Defs.CoinsPackages.GetAllItems().Count, cash = PoolRoot.Defs.CashPackages.GetAllItems().Count;
+            Func<int> items = () => UnityEngine.Object.FindObjectsOfType<CurrencyShopItemMediator>().Count(x => x.Inited);
+            Assert.True(game.RunUntil(() => items() == coins, 10), "coins items " + items() + " of " + coins + ": " + string.Join(" | ", game.Errors.Where(x => x.Contains("Shop"))));
+            GameObject.Find("ButtonCash").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CurrencyShopPopUpMediator>().CurrentTab == CurrencyShopPopUpMediator.ShopTab.Cash
+                && items() == cash, 10), "cash items " + items() + " of " + cash);
+            Click("ButtonBack");
+
+            // The cues button opens the cue shop; the premium tab offers the cues of its category the player doesn't own.
+            Click("CuesButton");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CuesPopUpMediator>() != null, 10), "no cues pop-up");
+            GameObject.Find("ButtonPremium").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+            Assert.True(game.RunUntil(() => GameObject.Find("ButtonBuy") != null, 10), "no cue on sale: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Cue"))));
+            Click("ButtonBack");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CuesPopUpMediator>() == null, 10), "the cues pop-up stayed");
+        }
+
+        [Fact]
+        public void Cues_SoldAndCombined_LeaveTheInventoryThroughTheServerAndTheSaleIsPaid()
+        {
+            game.ToClub();
+            GameProduct junior = PoolRoot.Defs.GetGameProduct(3);
+            Func<List<Cue>> spare = () => PoolRoot.Model.Inv.GetCues().Where(c => c.UserProductID != PoolRoot.Model.Owner.ActiveCueID).ToList();
+            while (spare().Count < 2)
+            {
+                var transaction = WatchTransactions();
+                Press("Assets.Scripts.Pool.Events.UI.ProductBuyConfirmedEvent", junior, Vector3.zero);
+                Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "no cue bought: " + transaction());
+                Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            }
+            Cue sold = spare()[0], source = spare()[1];
+            long coins = PoolRoot.Model.Owner.Coins, refund = PoolRoot.Defs.GetGameProduct(sold.ID).GetPrice("sell").Value.Amount;
+            long removed = -1;
+            Action<CueRemovedEvent> onRemoved = e => removed = e.cueID;
+            PoolRoot.Observer.AddListener(onRemoved);
+
+            PoolRoot.CmdQueue.Add(new SellCueCmd(sold.UserProductID));
+
+            Assert.True(game.RunUntil(() => removed == sold.UserProductID && PoolRoot.Model.Owner.Coins == coins + refund, 20),
+                "removed " + removed + ", coins " + PoolRoot.Model.Owner.Coins + " expected " + (coins + refund));
+            Assert.Null(PoolRoot.Model.Inv.GetCue(sold.UserProductID));
+            PoolRoot.Observer.RemoveListener(onRemoved);
+
+            // The other spare cue is combined into the active one, which comes back improved.
+            CombineCuesCompletedEvent combined = null;
+            Action<CombineCuesCompletedEvent> onCombined = e => combined = e;
+            PoolRoot.Observer.AddListener(onCombined);
+
+            PoolRoot.CmdQueue.Add(new CombineCuesCmd(source.UserProductID));
+
+            Assert.True(game.RunUntil(() => combined != null, 20), "no combined cue");
+            PoolRoot.Observer.RemoveListener(onCombined);
+            Assert.Equal(PoolRoot.Model.Owner.ActiveCueID, combined.newCue.UserProductID);
+            Assert.Null(PoolRoot.Model.Inv.GetCue(source.UserProductID));
+        }
+
+        [Fact]
+        public void Avatar_BoughtInTheAvatarShopThenAnotherChosen_BecomesTheCharacter()
+        {
+            game.ToClub();
+            PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.UserProfile));
+            Assert.True(game.RunUntil(() => GameObject.Find("ButtonSetCharacter") != null, 10), "no profile");
+            Click("ButtonSetCharacter");
+            Func<AvatarShopItemMediator[]> items = () => UnityEngine.Object.FindObjectsOfType<AvatarShopItemMediator>();
+            Assert.True(game.RunUntil(() => items().Any(x => x.ItemState == AvatarShopItemState.BuyForCoins), 10),
+                "no avatar for coins: " + string.Join(",", items().Select(x => x.ItemState)) + " " + string.Join(" | ", game.Errors.Where(x => x.Contains("Avatar"))));
+            Drarorel.Multiplayer.Products.Avatar casual = PoolRoot.Defs.Avatars.GetItemById(10);
+            long coins = PoolRoot.Model.Owner.Coins, price = casual.GetPrice("buy").Value.Amount;
+            var transaction = WatchTransactions();
+
+            items().First(x => x.ItemState == AvatarShopItemState.BuyForCoins).View.ButtonBuySC.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(game.RunUntil(() => GameObject.Find("ShopButton") != null, 5), "no purchase confirmation");
+            Click("ShopButton");
+
+            Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "the purchase ended " + transaction());
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins - price, 10), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins - price));
+            Assert.True(casual.ProfileEquals(PoolRoot.Model.Owner.GameAvatar), "the bought avatar is not worn");
+
+            // The free one is chosen back: it becomes the character.
+            Assert.True(game.RunUntil(() => items().Any(x => x.ItemState == AvatarShopItemState.Free), 10), "no free avatar: " + string.Join(",", items().Select(x => x.ItemState)));
+            items().First(x => x.ItemState == AvatarShopItemState.Free).View.ButtonSelect.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(PoolRoot.Defs.Avatars.GetItemById(12).ProfileEquals(PoolRoot.Model.Owner.GameAvatar), "the chosen avatar is not worn");
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+        }
+
+        [Fact]
+        public void Collectible_BoughtInTheCollectionsShop_ShowsItsDetailAndRaisesTheAttractivity()
+        {
+            game.ToClub();
+            Click("CollectiblesButton");
+            Collectible cup = PoolRoot.Defs.Collectibles.GetItemById(20);
+            Assert.True(game.RunUntil(() => GameObject.Find("ButtonBuy") != null, 10), "no collectible on sale: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Collect") || x.Contains("ItemPanel"))));
+            long coins = PoolRoot.Model.Owner.Coins, attractivity = PoolRoot.Model.Owner.Attractivity, price = cup.GetPrice("buy").Value.Amount;
+            var transaction = WatchTransactions();
+
+            Click("ButtonBuy");
+            Assert.True(game.RunUntil(() => GameObject.Find("ShopButton") != null, 5), "no purchase confirmation");
+            Click("ShopButton");
+
+            Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "the purchase ended " + transaction());
+            Assert.NotNull(PoolRoot.Model.Inv.GetCollectible(cup.ID));
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins - price && PoolRoot.Model.Owner.Attractivity == attractivity + cup.Attractivity, 10),
+                "coins " + PoolRoot.Model.Owner.Coins + ", attractivity " + PoolRoot.Model.Owner.Attractivity);
+            // The bought item's detail, then back to the club.
+            Assert.True(game.RunUntil(() => GameObject.Find("TextClubValue") != null, 10), "no item detail");
+            Assert.Equal(cup.Name, GameObject.Find("TextName").GetComponent<Drarorel.ClientSDK.Localization.LocalizableText>().text);
+            Click("BackButton");
+            Assert.True(game.RunUntil(() => GameObject.Find("TextClubValue") == null, 10), "the item detail stayed");
+        }
+
+        [Fact]
+        public void RankBenefits_AskedForInTheProfile_ShowEveryRank()
+        {
+            game.ToClub();
+            PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.UserProfile));
+            Assert.True(game.RunUntil(() => GameObject.Find("ButtonBenefits") != null, 10), "no profile");
+
+            Click("ButtonBenefits");
+
+            int ranks = PoolRoot.Defs.XpValues.Ranks.Count();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Assets.Scripts.Common.View.Mediators.View>().Count(v => v.GetType().Name == "RankPanelView") == ranks, 10),
+                "rank panels: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Rank") || x.Contains("Benefit"))));
+            Click("BackButton");
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+        }
+
+        [Fact]
+        public void Offer_PushedByTheServerAtLogIn_IsShownAndItsButtonLeadsToTheCueShop()
+        {
+            game.ToClub();
+            // The one the server pushed at log-in was shown on the first arrival (ToClub closed it).
+            Assert.Equal("A cue to start with", game.Offer);
+            // The same offer again, through the consumer of the server's push: its button goes where the offer says.
+            var parser = new Drarorel.Serialization.Json.JsonParser();
+            parser.Deserialize(0, "{\"id\":1,\"k\":\"junior_cue_offer\",\"t\":\"A cue to start with\",\"m\":\"\",\"km\":\"\",\"p\":\"\",\"ba\":1,"
+                + "\"bad\":{\"target\":\"CuesStandard\"},\"bt\":\"Show me\"}");
+            new Assets.Scripts.Pool.Service.DrarorelPlatform.DrarorelPlatformEventConsumer().OnScreenOfferTriggered(parser.To<Drarorel.Multiplayer.Events.OfferScreenEventData>());
+            Assert.True(game.RunUntil(() => GameObject.Find("ActionButton") != null, 10), "no offer screen: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Offer"))));
+
+            Click("ActionButton");
+
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CuesPopUpMediator>() != null, 10), "no cue shop");
+            Assert.Null(GameObject.Find("ActionButton"));
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+        }
+
+        [Fact]
+        public void OfferWall_WithNoAdToShow_AnswersTheTryLaterDialog()
+        {
+            game.ToClub();
+            PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.TrialPayShop));
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<TrialPayShopItemMediator>() != null, 10), "no offer-wall tab");
+
+            UnityEngine.Object.FindObjectOfType<TrialPayShopItemMediator>().View.ActionButton.onClick.Invoke();
+
+            Assert.True(game.RunUntil(() => GameObject.Find("b1b1") != null, 10), "no try-later dialog");
+            Click("b1b1");
+            Assert.True(UnityEngine.Object.FindObjectOfType<TrialPayShopItemMediator>().View.ActionButton.interactable);
+            Click("ButtonBack");
+        }
+
+        [Fact]
+        public void Cue_WornInAMatch_IsRechargedFromTheOwnedCuesForItsWear()
+        {
+            game.ToClub();
+            // The junior cue (its stats wear) is equipped, bought first if there is none.
+            long previous = PoolRoot.Model.Owner.ActiveCueID;
+            if (!PoolRoot.Model.Inv.GetCues().Any(c => c.ID == 3))
+            {
+                var bought = WatchTransactions();
+                Press("Assets.Scripts.Pool.Events.UI.ProductBuyConfirmedEvent", PoolRoot.Defs.GetGameProduct(3), Vector3.zero);
+                Assert.True(game.RunUntil(() => bought() == TransactionStateChangeEvent.State.Successful, 20), "no cue bought: " + bought());
+                Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            }
+            Press("Assets.Scripts.Pool.Events.UI.CueEquipButtonPressedEvent", PoolRoot.Model.Inv.GetCues().First(c => c.ID == 3).UserProductID);
+
+            // A bot match on the first stage, given up at once: the server wears the active cue after it.
+            PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.PreMatch.StageBetPaidEvent(1, Assets.Scripts.Pool.Controller.AppFsm.PreMatchState.PreMatchOpponentType.Random));
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonMenu") != null, 60), "no match started: " + game.State);
+            MatchTests.Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5), "no give-up");
+            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5), "no give-up dialog");
+            MatchTests.Shown("b2b1").onClick.Invoke();
+            try { Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.ActiveCue.IsDamaged(), 30), "the cue was not worn: " + game.State); }
+            finally
+            {
+                // Back to the club through the after-match exit and the progress pop-up, worn or not.
+                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20), "no after-match exit");
+                MatchTests.Shown("ButtonExit").onClick.Invoke();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 30), "no progress shown: " + game.State);
+                MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            }
+            Assert.True(game.RunUntil(() => GameObject.Find("CuesButton") != null, 10), "the club's menu is not back");
+
+            // The cues button leads to the owned cues while the active cue is worn; its repair button pays the wear.
+            Click("CuesButton");
+            long coins = PoolRoot.Model.Owner.Coins, price = PoolRoot.Model.Owner.ActiveCue.GetRechargePrice();
+            Assert.True(price > 0);
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonRepair") != null, 10), "no repair button");
+            var transaction = WatchTransactions();
+
+            MatchTests.Shown("ButtonRepair").onClick.Invoke();
+
+            Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "the recharge ended " + transaction());
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins - price, 10), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins - price));
+            Assert.False(PoolRoot.Model.Owner.ActiveCue.IsDamaged());
+            Press("Assets.Scripts.Pool.Events.UI.CueEquipButtonPressedEvent", previous);
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
         }
     }

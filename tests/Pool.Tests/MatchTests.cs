@@ -34,7 +34,7 @@ namespace Pool.Tests
             // selection.
             Assert.True(game.RunUntil(() =>
             {
-                TriggerManagerTap(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                TriggerManagerTap(game, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
                 return game.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
             }, 20), "the table tap opened no stage selection");
             Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
@@ -56,8 +56,8 @@ namespace Pool.Tests
             {
                 Assert.True(game.RunUntil(() =>
                 {
-                    if (MatchFsmState() == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) Shoot();
-                    return judged.Contains(owner) && judged.Contains(bot) && MatchFsmState() != MatchState.PlayerShot;
+                    if (MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) Shoot(game);
+                    return judged.Contains(owner) && judged.Contains(bot) && MatchFsmState(game) != MatchState.PlayerShot;
                 }, 150), "judged shots: " + string.Join(",", judged));
             }
             finally { PoolRoot.Observer.RemoveListener(listener); }
@@ -102,7 +102,7 @@ namespace Pool.Tests
 
         string Seen() { return string.Join(",", game.Seen.Select(t => t.Name)); }
 
-        MatchState? MatchFsmState()
+        internal static MatchState? MatchFsmState(GameFixture game)
         {
             object state = game.State;
             var field = state == null ? null : state.GetType().BaseType.GetField("matchFsm", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -129,7 +129,7 @@ namespace Pool.Tests
         }
 
         /// <summary>A quick tap (press and release) at a point of the scene.</summary>
-        void TriggerManagerTap(Vector3 world)
+        internal static void TriggerManagerTap(GameFixture game, Vector3 world)
         {
             Vector3 at = ScreenOf(world);
             Engine.SetMouse(at, true);
@@ -140,9 +140,9 @@ namespace Pool.Tests
 
         /// <summary>
         /// The player's shot as AimShooterOwner takes it: a press on the cue ball, a drag back away from the nearest ball
-        /// on the table (the drag's length sets the power), and a release after more than half a second.
+        /// on the table (or against the aim given; the drag's length sets the power), and a release after more than half a second.
         /// </summary>
-        void Shoot()
+        internal static void Shoot(GameFixture game, Vector3? aim = null, float drag = 2.4f)
         {
             List<GameObject> balls = BallUtil.GetAllBalls();
             Vector3 cue = balls[0].transform.position;
@@ -150,10 +150,10 @@ namespace Pool.Tests
             GameObject target = balls.Skip(1)
                 .Where(b => PoolRoot.Model.Match.Balls[b.GetComponent<Ball>().BallNum].State == Drarorel.Multiplayer.Simulation.BallState.Live)
                 .OrderBy(b => (b.transform.position - cue).sqrMagnitude).First();
-            Vector3 dir = target.transform.position - cue;
+            Vector3 dir = aim ?? target.transform.position - cue;
             dir.y = 0;
             dir.Normalize();
-            Vector3 from = ScreenOf(cue), to = ScreenOf(cue - dir * 2.4f);
+            Vector3 from = ScreenOf(cue), to = ScreenOf(cue - dir * drag);
             Engine.SetMouse(from, true);
             game.RunUntil(() => false, 0.1);
             for (int k = 1; k <= 10; k++)

@@ -30,16 +30,20 @@ namespace Pool.Tests
         readonly List<Type> seen = new List<Type>();
         string[] startErrors;
 
-        public GameFixture()
+        public GameFixture() : this(0) { }
+
+        /// <summary>Another program on the server stand-in already listening on port (0: starts its own on a free port);
+        /// its scene is the example's unless another is given (a tool's scene with its own starter).</summary>
+        internal GameFixture(int port, string sceneName = Example.Program.SceneName, Action buildScene = null)
         {
             folder = Path.Combine(Path.GetTempPath(), "pool-game-" + Guid.NewGuid().ToString("N"));
             string resources = Path.Combine(folder, "Resources");
             CopyFolder(Path.Combine(AppContext.BaseDirectory, "Resources"), resources);
-            Port = FreePort();
+            Port = port != 0 ? port : FreePort();
             string config = Path.Combine(resources, "platform_local.xml.txt");
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), @"127\.0\.0\.1:\d+", "127.0.0.1:" + Port));
 
-            StartServer();
+            if (port == 0) StartServer();
 
             Engine.ResourcesPath = resources;
             Engine.PersistentDataPath = Path.Combine(folder, "data");
@@ -48,8 +52,8 @@ namespace Pool.Tests
                 if (type == LogType.Error || type == LogType.Exception) lock (errors) errors.Add(text);
             };
             Example.Program.DefineLayers();
-            Engine.AddScene(Example.Program.SceneName, Example.Program.BuildScene);
-            Application.LoadLevel(Example.Program.SceneName);
+            Engine.AddScene(sceneName, buildScene ?? Example.Program.BuildScene);
+            Application.LoadLevel(sceneName);
         }
 
         /// <summary>The port the server stand-in listens on.</summary>
@@ -84,6 +88,7 @@ namespace Pool.Tests
         /// <summary>Stops the server stand-in and waits for its end.</summary>
         public void StopServer()
         {
+            if (server == null) return;
             if (!server.HasExited) server.Kill();
             server.WaitForExit();
             server.Dispose();
@@ -130,9 +135,21 @@ namespace Pool.Tests
         public void ToClub()
         {
             WaitForStart();
-            if (State is TutorialStartStateCtrl) TutorialDriver.ToClub(this);
+            bool arriving = State is TutorialStartStateCtrl;
+            if (arriving) TutorialDriver.ToClub(this);
             Assert.True(RunUntil(() => State is ClubStateCtrl, 30), "the tutorial ended in " + Describe(State));
+            // The server's offer screen, pushed at log-in, opens on the first arrival: its title is kept (Offer) and it is
+            // closed with its cancel button, so the club is calm.
+            if (arriving && RunUntil(() => GameObject.Find("CancelButton") != null, 5))
+            {
+                Offer = GameObject.Find("Header").GetComponent<Drarorel.ClientSDK.Localization.LocalizableText>().text;
+                GameObject.Find("CancelButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                RunUntil(() => GameObject.Find("CancelButton") == null, 5);
+            }
         }
+
+        /// <summary>The title of the server's offer screen that the first arrival in the club showed (ToClub closed it).</summary>
+        public string Offer { get; private set; }
 
         /// <summary>Runs until the start has ended (in the club, or in the tutorial start for a new player).</summary>
         public void WaitForStart()

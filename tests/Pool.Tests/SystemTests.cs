@@ -108,10 +108,11 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void ServerStopped_InTheClub_ShowsTheLostConnectionAndRecoversWhenItIsBack()
+        public void ServerStopped_InTheClub_ShowsTheLostConnection_AndTheNewServerLosingTheSessionRestartsTheGame()
         {
             game.ToClub();
             SyncController sync = Sync(game.State);
+            var router = PoolRoot.Controller.EventRouter;
 
             game.StopServer();
             try
@@ -122,12 +123,10 @@ namespace Pool.Tests
             {
                 game.StartServer();
             }
-            Assert.True(game.RunUntil(() => !sync.IsSyncInProgress, 30), "the connection did not come back");
 
-            // The new server knows no session: the game's own restart request logs in again.
-            var router = PoolRoot.Controller.EventRouter;
-            router.DispatchEvent(new RestartAppRequestCtrlEvent());
-            Assert.True(game.RunUntil(() => PoolRoot.Controller.EventRouter != router, 10), "the scene was not reloaded");
+            // The new server knows no session: the next comet or request gets SessionBad, and the error handler
+            // restarts the game, which logs in again and comes back to the club.
+            Assert.True(game.RunUntil(() => PoolRoot.Controller.EventRouter != router, 60), "the lost session restarted nothing");
             game.ToClub();
         }
 

@@ -26,7 +26,10 @@ namespace Drarorel.Multiplayer.Game
 
         ADVENTURE_PVE = PvE,
 
-        FFA = PvP + 1,
+        /// <summary>
+        /// The stages two humans play on, whose opponent's shot the client replays (ShotStartEventProcessor).
+        /// </summary>
+        FFA = PvP,
 
         Collection,
 

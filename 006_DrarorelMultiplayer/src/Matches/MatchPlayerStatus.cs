@@ -30,10 +30,6 @@ namespace Drarorel.Multiplayer.Matches
 		/// </summary>
 		TIMEOUT,
 
-		Connecting,
-
-		Connected,
-
 		FAILED_TO_RECONNECT,
 
 		// Other names the game uses for the statuses above.
@@ -48,6 +44,14 @@ namespace Drarorel.Multiplayer.Matches
 		DROPPED = Disconnected,
 
 		DISCONNECTED = Disconnected,
+
+		/// <summary>
+		/// A player still in the room when the match ends: the winner (a CONNECTED player is the winner, PrmMatchEndCmd)
+		/// and the loser of a match played to its end; only between such players is a rematch asked (AfterMatchStateCtrl).
+		/// </summary>
+		Connected = Won,
+
+		Connecting = Lost,
 
 		CONNECTED = Connected,
 

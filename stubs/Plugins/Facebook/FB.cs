@@ -1,6 +1,7 @@
 // Stands in for the Facebook SDK for Unity (the FB entry point, FBResult, Facebook.HttpMethod).
-// There is no Facebook account on this machine: init completes, sign-in answers with an error, and
-// every Graph, request and share call answers that no one is signed in. Answers come at once.
+// There is no Facebook account on this machine: init completes and, until a test's own call gives it an account
+// (SetAccount), sign-in answers with an error and every Graph, request and share call answers that no one is signed
+// in. With an account, sign-in opens a session for it and the Graph answers its profile. Answers come at once.
 using System;
 using System.Collections.Generic;
 
@@ -31,13 +32,16 @@ namespace Facebook
     {
         private const string NoAccount = "No Facebook account is available on this machine";
         private const string NotLoggedIn = "Not logged in to Facebook";
+        private const string NoDialog = "No Facebook dialog is available on this machine";
+
+        private static string userID, userName, token;
 
         public static bool IsInitialized { get; private set; }
 
-        /// <summary>Always false: no one can sign in.</summary>
+        /// <summary>True while a session is open (only after a sign-in with an account a test has set).</summary>
         public static bool IsLoggedIn
         {
-            get { return false; }
+            get { return token != null; }
         }
 
         /// <summary>No Facebook app is configured here.</summary>
@@ -49,12 +53,23 @@ namespace Facebook
         /// <summary>Empty while no one is signed in.</summary>
         public static string AccessToken
         {
-            get { return string.Empty; }
+            get { return token ?? string.Empty; }
         }
 
-        public static DateTime AccessTokenExpiresAt
+        public static DateTime AccessTokenExpiresAt { get; private set; }
+
+        /// <summary>
+        /// A test's own call: the account that signs in from now on (its id and name); a null id takes the account
+        /// away and closes its session.
+        /// </summary>
+        public static void SetAccount(string id, string name)
         {
-            get { return DateTime.MinValue; }
+            userID = id;
+            userName = name;
+            if (id == null)
+            {
+                LogOut();
+            }
         }
 
         public static void Init(Action onInitComplete, Action<bool> onHideUnity)
@@ -68,26 +83,57 @@ namespace Facebook
 
         public static void LogInWithReadPermissions(string permissions, Action<FBResult> callback)
         {
-            Answer(callback, NoAccount);
+            if (userID == null)
+            {
+                Answer(callback, NoAccount);
+                return;
+            }
+            token = Guid.NewGuid().ToString("N");
+            AccessTokenExpiresAt = DateTime.UtcNow.AddHours(2);
+            Reply(callback, "{\"user_id\":" + Quote(userID) + ",\"access_token\":" + Quote(token) + ",\"granted_permissions\":" + Quote(permissions ?? "") + "}");
         }
 
         public static void LogOut()
         {
+            token = null;
+            AccessTokenExpiresAt = DateTime.MinValue;
         }
 
+        /// <summary>The signed-in account's profile ("/me..."); any other query fails.</summary>
         public static void API(string query, HttpMethod method, Action<FBResult> callback, Dictionary<string, string> formData = null)
         {
-            Answer(callback, NotLoggedIn);
+            if (!IsLoggedIn)
+            {
+                Answer(callback, NotLoggedIn);
+            }
+            else if (query == "/me" || query.StartsWith("/me?"))
+            {
+                Reply(callback, Person(userID, userName));
+            }
+            else
+            {
+                Answer(callback, "Unknown query " + query);
+            }
         }
 
         public static void AppRequest(string message, string[] to, IEnumerable<object> filters, IEnumerable<string> excludeIds, int? maxRecipients, string data, string title, Action<FBResult> callback)
         {
-            Answer(callback, NotLoggedIn);
+            Answer(callback, IsLoggedIn ? NoDialog : NotLoggedIn);
         }
 
         public static void ShareLink(string contentURL, string contentTitle, string contentDescription, string photoURL, Action<FBResult> callback)
         {
-            Answer(callback, NotLoggedIn);
+            Answer(callback, IsLoggedIn ? NoDialog : NotLoggedIn);
+        }
+
+        private static string Person(string id, string name)
+        {
+            return "{\"id\":" + Quote(id) + ",\"name\":" + Quote(name ?? "") + "}";
+        }
+
+        private static string Quote(string s)
+        {
+            return System.Text.Json.JsonSerializer.Serialize(s);
         }
 
         private static void Answer(Action<FBResult> callback, string error)
@@ -95,6 +141,14 @@ namespace Facebook
             if (callback != null)
             {
                 callback(new FBResult(string.Empty, error));
+            }
+        }
+
+        private static void Reply(Action<FBResult> callback, string text)
+        {
+            if (callback != null)
+            {
+                callback(new FBResult(text, null));
             }
         }
     }

@@ -29,33 +29,32 @@ namespace Assets.Scripts.Pool.Physics
 
             List<GameObject> balls = bd.GetBalls();
             GameObject cueBall = bd.GetCueBall();
-            BallUtil.SetBalls(cueBall, balls);
+            // The table's balls are held in ball order, the cue ball in slot 0.
+            List<GameObject> tableBalls = new List<GameObject> { cueBall };
+            tableBalls.AddRange(balls);
+            BallUtil.SetBalls(tableBalls);
 
             //prepare transforms for physics transformation
-            List<GameObject> listGO = BallUtil.GetAllBalls();
-
-            // Slot 0 always holds the cue ball, so every ball from the shared list shifts up by
-            // one index.
-            goTransforms = new Transform[listGO.Count + 1];
-            goTransforms[0] = cueBall.transform;
-            for (int i = 1; i < goTransforms.Length ; i++)
-            {
-                goTransforms[i] = listGO[i - 1].transform;
-            }
+            goTransforms = BallUtil.BallTransforms;
 
             aimlineDraw = new AimShooterPhxTest();
             aimlineDraw.Init(cueBall, null, false);
-            Pool.Model = new ModelLocator();
+            Pool.Model = new ModelLocator { Physics = new PhysicsOwner() };
 
             // The physics scene is sized by sphereCount, not by the ball list, so the two counts
             // have to agree.
-            Pool.Model.Physics.Init(new Drarorel.Multiplayer.Simulation.Transformation2D[sphereCount]);
+            Transformation2D[] spheres = new Transformation2D[sphereCount];
+            for (int i = 0; i < sphereCount; i++) spheres[i] = AtOrigin();
+            Pool.Model.Physics.Init(spheres);
 
             // Physics must be initialised before the test runs, since SetSphereTransform reads the
             // scene id and world scale.
             yield return StartCoroutine(Test1(goTransforms));
         }
         private Transform[] goTransforms;
+
+        // A sphere at the origin of the plain area (the model's Transformation2D() leaves both to its parser).
+        static Transformation2D AtOrigin() { return new Transformation2D(new Drarorel.Multiplayer.Maths.Vector2i(), new Drarorel.Multiplayer.Maths.Quaternion()); }
 
         void Start()
         {
@@ -70,14 +69,16 @@ namespace Assets.Scripts.Pool.Physics
         /// </summary>
         void SetSphereTransform(int ballID, Transformation2D t, bool simulationEnabled)
         {
-            Pool.Model.Physics.Physics.SetSphereParameters(Pool.Model.Physics.SceneId, ballID, t, simulationEnabled);
+            var sphere = (Drarorel.DPPE.scene.DPPEActor)Pool.Model.Physics.Scene.FindActor(ballID);
+            sphere.Position = new Drarorel.DPPE.math.Vector2Int(t.Position.X, t.Position.Y);
+            sphere.IsActive = simulationEnabled;
             goTransforms[ballID].localPosition = new Vector3((float)t.Position.X / Pool.Model.Physics.WorldScale(), 0.25f, (float)t.Position.Y / Pool.Model.Physics.WorldScale());
         }
 
         //thow single goTransforms to test collission
         IEnumerator Test1(Transform[] goTransforms)
         {
-            SetSphereTransform(0, new Transformation2D(), true);
+            SetSphereTransform(0, AtOrigin(), true);
 
             yield return null;
         }

@@ -269,7 +269,8 @@ namespace Drarorel.Multiplayer.Plugins.Social
         }
 
         /// <summary>
-        /// Maps a response type to invite status. Canceled gives Declined|Finished, and
+        /// Maps a response type to invite status. Accept (the game's Accepted) gives Accepted|Finished, the match can start.
+        /// Reject (the game's Rejected) and Canceled give Declined|Finished, and
         /// DeclinedInProgress gives Declined without Finished. Response and Busy both give
         /// Finished|ResponseReceived, and other values change nothing.
         /// </summary>
@@ -277,6 +278,10 @@ namespace Drarorel.Multiplayer.Plugins.Social
         {
             switch (responseType)
             {
+                case InviteResponseCommand.InviteResponseType.Accept:
+                    ci.SetStatus(PlatformFriendInviteArgs.InviteStatus.AcceptedNow, true);
+                    break;
+                case InviteResponseCommand.InviteResponseType.Reject:
                 case InviteResponseCommand.InviteResponseType.Canceled:
                     ci.SetStatus(PlatformFriendInviteArgs.InviteStatus.Declined | PlatformFriendInviteArgs.InviteStatus.Finished, true);
                     break;

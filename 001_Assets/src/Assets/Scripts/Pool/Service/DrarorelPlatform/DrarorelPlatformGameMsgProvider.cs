@@ -347,6 +347,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
             using (IGameProductService service = ServiceProvider.Get<IGameProductService>()) {
                 service.Sell(cueUserProductID, "sell", CustomTable.Empty, (args) => {
                     if (!args.HasError) {
+                        Pool.Model.Inv.GetCues().Remove(Pool.Model.Inv.GetCue(cueUserProductID));
                         Pool.Observer.FireEvent(new CueRemovedEvent(cueUserProductID));
                     } else {
                         Logger.WriteError(
@@ -358,13 +359,16 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         }
 
         /// <summary>
-        /// Combines the source cue into the destination cue; the result is the improved cue.
+        /// Combines the source cue into the destination cue; the source leaves the inventory and the result is the
+        /// improved destination cue.
         /// </summary>
         public void CombineCues(long sourceCueID, long destinationCueID) {
             using (IGameProductService service = ServiceProvider.Get<IGameProductService>()) {
                 service.CombineCues(sourceCueID, destinationCueID, (args) => {
                     if (!args.HasError) {
+                        // The source cue is used up; the destination comes back improved.
                         Cue cue = new Cue(args.Result);
+                        Pool.Model.Inv.GetCues().Remove(Pool.Model.Inv.GetCue(sourceCueID));
                         Pool.Model.Inv.UpdateCue(cue);
                         Pool.Observer.FireEvent(new CombineCuesCompletedEvent(cue, sourceCueID));
                     } else {

@@ -140,13 +140,13 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.PreMatchState
 		{
 			TransitionInFinished();
 			
-			// The chooser screen is only shown when friends can be picked; in every other case the
-			// search starts at once.
+			// The chooser screen is only shown when friends can be picked; a random match searches at
+			// once, and an accepted invite's match already searches with its invitation.
 			if (IsOpponentChoosingPossible())
 			{
 				preMatchFsm.ChangeState(PreMatchState.OpponentChoosing, PreMatchImpulse.EnteringAnimationDone);
 			}
-			else
+			else if (type == PreMatchOpponentType.Random)
 			{
 				Pool.Controller.EventRouter.DispatchEvent(new SearchOpponentRequestCtrlEvent(stage, null));	
 			}

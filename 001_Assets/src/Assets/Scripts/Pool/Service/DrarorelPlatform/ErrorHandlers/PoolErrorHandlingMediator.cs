@@ -101,7 +101,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.ErrorHandlers {
         // The operation failed. Nothing we can do about it. Restart directly
         case ServiceErrorType.OperationFailure:
         // These fail every pending error at once, including this one, and then restart the
-        // application.
+        // application (a session the server no longer knows, too: the restart logs in again).
+        case ServiceErrorType.SessionRequired:
+        case ServiceErrorType.SessionBad:
         case ServiceErrorType.SessionReleased:
         case ServiceErrorType.ServerError:
           retry = false;

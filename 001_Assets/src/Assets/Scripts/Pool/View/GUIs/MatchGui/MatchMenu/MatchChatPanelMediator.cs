@@ -53,7 +53,7 @@ namespace Assets.Scripts.Pool.View.GUIs.MatchGui.MatchMenu
         {
             foreach (var emoticion in emotions)
             {
-                var emoticonMediator = Pool.UI.CreateView<ChatItemEmotionMediator>(this.View.EmoticonsParent, "QuickChatMenu");
+                var emoticonMediator = Pool.UI.CreateView<ChatItemEmotionMediator>(this.View.EmoticonsParent, "QuickChatMenu", true);
                 emoticonMediator.Init(emoticion, this.HandleChatMessageButtonClicked, this.View.EmoticonsParent);
 
                 this.emoticonObjects.Add(emoticonMediator);

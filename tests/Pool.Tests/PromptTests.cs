@@ -1,0 +1,219 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Controller.AppFsm.ClubState;
+using Assets.Scripts.Pool.Events.Club;
+using UnityEngine;
+using Xunit;
+using PoolRoot = Assets.Scripts.Pool.Pool;
+
+namespace Pool.Tests
+{
+    /// <summary>
+    /// After a win (issue 18): the daily challenge counts the won match, then the prompts: the game asks whether the
+    /// player likes it, a like leads to the rate prompt and its store page, each answer kept on the player's profile.
+    /// Also the fortune wheel's own canvas.
+    /// </summary>
+    [Collection("Game"), Trait("Program", "Game")]
+    public class PromptTests
+    {
+        readonly GameFixture game;
+
+        public PromptTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void Win_AgainstAPlayerWhoGivesUp_CountsForTheDailyChallengeThenAsksForALikeAndTheRatingOpensTheStore()
+        {
+            game.ToClub();
+            var owner = PoolRoot.Model.Owner;
+            // A player who hasn't answered the prompts yet and last saw them ten matches ago (the game's spacing).
+            owner.WantsToRateApp = true;
+            owner.AlreadySeenRateAppPopUp = false;
+            owner.RateAppShownAtMatchCount = owner.Stats.MatchesPlayed - 10;
+            int errors = game.Errors.Count;
+            Assert.True(game.RunUntil(() => PoolRoot.Model.DailyChallenge != null, 10), "no daily challenge");
+            bool winTaskOpen = !PoolRoot.Model.DailyChallenge.Tasks.Single(t => t.Key == "match_win").Completed;
+
+            PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.StageSelectionPvP));
+            StageSelectionMediator selection = null;
+            Assert.True(game.RunUntil(() => (selection = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>()) != null
+                && MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 10), "no stage selection");
+            // The first stage (the cheapest), whichever the player chose last.
+            Assert.True(game.RunUntil(() =>
+            {
+                if (StageSelectionMediator.SelectedStageIndex > 0) MatchTests.Shown("PreviousButton", "StageSelectionMediator")?.onClick.Invoke();
+                return StageSelectionMediator.SelectedStageIndex == 0 && MatchTests.Shown("PlayButton", "StageSelectionMediator") != null;
+            }, 15), "the first stage was not chosen");
+            var stage = selection.SelectedStage;
+            int joins = Calls("Lobby.Join");
+            MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            Assert.True(game.RunUntil(() => Calls("Lobby.Join") > joins, 20), "the owner joined no lobby");
+
+            // Another player joins the same stage's lobby, meets the owner, confirms the match and gives up at once.
+            Task<string> other = Task.Run(() => GiveUpOpponent(game.Port, stage.Settings.Lobby, stage.ID));
+            bool ended = game.RunUntil(() => game.State != null && game.State.GetType().Name == "AfterMatchStateCtrl" || other.IsFaulted, 90);
+            Assert.False(other.IsFaulted, other.Exception?.InnerException?.Message);
+            Assert.True(ended, "states: " + string.Join(",", game.Seen.Select(t => t.Name)));
+            Assert.Equal(owner.UserID, PoolRoot.Model.Match.Winner.UserID);
+
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20));
+            MatchTests.Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30));
+
+            // Back in the club: the progress pop-up, then the daily challenge with the won match's task done (the server
+            // counts the day's first win), then the like question.
+            bool challengeShown = false;
+            Assert.True(game.RunUntil(() =>
+            {
+                MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp")?.onClick.Invoke();
+                var back = MatchTests.Shown("BackButton", "DailyChallengePopUp");
+                if (back != null && UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == "CompletedGroup" && t.gameObject.activeInHierarchy))
+                {
+                    challengeShown = true;
+                    back.onClick.Invoke();
+                }
+                return MatchTests.Shown("LikeButton", "LikeDislikePopUp") != null;
+            }, 30), "no like question; errors: " + string.Join(" | ", game.Errors.Distinct().TakeLast(5)));
+            Assert.Equal(winTaskOpen, challengeShown);
+            Assert.True(PoolRoot.Model.DailyChallenge.Tasks.Single(t => t.Key == "match_win").Completed);
+            MatchTests.Shown("LikeButton", "LikeDislikePopUp").onClick.Invoke();
+
+            // A like opens the rate prompt (first time: no "don't ask"); rating opens the store page and ends the prompts.
+            Assert.True(game.RunUntil(() => MatchTests.Shown("RateButton", "RateAppPopUp") != null, 10), "no rate prompt");
+            Assert.Null(MatchTests.Shown("DontAskButton", "RateAppPopUp"));
+            int opened = UnityEngine.Headless.Engine.OpenedUrls.Count;
+            MatchTests.Shown("RateButton", "RateAppPopUp").onClick.Invoke();
+            Assert.StartsWith("market://details?id=", UnityEngine.Headless.Engine.OpenedUrls.Skip(opened).Single());
+            Assert.False(owner.WantsToRateApp);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RateAppPopUpMediator>() == null, 10), "the rate prompt stayed");
+            Assert.NotNull(other.Result);
+            Assert.DoesNotContain(game.Errors.Skip(errors), x => x.Contains("DailyChallenge") || x.Contains("LikeDislike") || x.Contains("RateApp"));
+        }
+
+        [Fact]
+        public void Dislike_WithTheFeedbackDeclined_SkipsTheFeedbackNextTimeAndEndsThePrompts()
+        {
+            game.ToClub();
+            var owner = PoolRoot.Model.Owner;
+            owner.WantsToRateApp = true;
+            owner.SkipFeedback = 0;
+
+            // The like question as the match's end asks for it after a win; a dislike asks whether to give feedback.
+            Dispatch("Assets.Scripts.Pool.Events.Club.ShowLikeMyAppCtrlEvent");
+            Assert.True(game.RunUntil(() => MatchTests.Shown("DislikeButton", "LikeDislikePopUp") != null, 10), "no like question");
+            MatchTests.Shown("DislikeButton", "LikeDislikePopUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("NoButton", "FeedbackQuestionPopUp") != null, 10), "no feedback question");
+            MatchTests.Shown("NoButton", "FeedbackQuestionPopUp").onClick.Invoke();
+            Assert.Equal(1, owner.SkipFeedback);
+            Assert.True(owner.WantsToRateApp);
+
+            // Next time a dislike goes without the feedback question, and the player isn't asked to rate any more.
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<FeedbackQuestionPopUpMediator>() == null, 10), "the feedback question stayed");
+            Dispatch("Assets.Scripts.Pool.Events.Club.ShowLikeMyAppCtrlEvent");
+            Assert.True(game.RunUntil(() => MatchTests.Shown("DislikeButton", "LikeDislikePopUp") != null, 10), "no like question");
+            MatchTests.Shown("DislikeButton", "LikeDislikePopUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LikeDislikePopUpMediator>() == null, 10), "the like question stayed");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<FeedbackQuestionPopUpMediator>());
+            Assert.False(owner.WantsToRateApp);
+        }
+
+        [Fact]
+        public void RateLater_ThenTheNextRatePromptOffersDontAsk_WhichEndsThePrompts()
+        {
+            game.ToClub();
+            var owner = PoolRoot.Model.Owner;
+            owner.WantsToRateApp = true;
+            owner.AlreadySeenRateAppPopUp = false;
+
+            Dispatch("Assets.Scripts.Pool.Events.Club.ShowRateMyAppCtrlEvent");
+            Assert.True(game.RunUntil(() => MatchTests.Shown("AskLaterButton", "RateAppPopUp") != null, 10), "no rate prompt");
+            Assert.Null(MatchTests.Shown("DontAskButton", "RateAppPopUp"));
+            MatchTests.Shown("AskLaterButton", "RateAppPopUp").onClick.Invoke();
+            Assert.True(owner.AlreadySeenRateAppPopUp);
+            Assert.True(owner.WantsToRateApp);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RateAppPopUpMediator>() == null, 10), "the rate prompt stayed");
+
+            // The club keeps its pop-ups while the player stays: asked again after a visit to the wheel (a new club
+            // screen), the player may now say never.
+            PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.Club.WheelOfFortuneOpenedEvent());
+            Assert.True(game.RunUntil(() => game.State is Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState.WheelOfFortuneStateCtrl, 10), "the wheel did not open");
+            Fire("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 10), "the wheel was not left");
+            Dispatch("Assets.Scripts.Pool.Events.Club.ShowRateMyAppCtrlEvent");
+            Assert.True(game.RunUntil(() => MatchTests.Shown("DontAskButton", "RateAppPopUp") != null, 10), "no don't-ask button");
+            MatchTests.Shown("DontAskButton", "RateAppPopUp").onClick.Invoke();
+            Assert.False(owner.WantsToRateApp);
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<RateAppPopUpMediator>() == null, 10), "the rate prompt stayed");
+        }
+
+        [Fact]
+        public void Wheel_OpenedFromTheClub_BuildsItsCanvasAndGivesTheCameraBackOnLeaving()
+        {
+            game.ToClub();
+            float far = Camera.main.farClipPlane;
+            int errors = game.Errors.Count;
+
+            PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.Club.WheelOfFortuneOpenedEvent());
+            Assets.Scripts.Pool.View.Canvases.FortuneWheel.WheelOfFortuneMediator wheel = null;
+            Assert.True(game.RunUntil(() => (wheel = UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.Canvases.FortuneWheel.WheelOfFortuneMediator>()) != null
+                && wheel.Inited, 10), "no wheel");
+            // The gold wheel of the three with one item per prize, and the main camera drawing almost nothing behind it.
+            Assert.NotNull(GameObject.Find("wheelGold"));
+            int prizes = Assets.Scripts.Utils.MinigameExt.Slots(PoolRoot.Defs.Minigames.GetMinigame(Drarorel.Multiplayer.Content.MinigameTypes.Wheel)).Count;
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<FortuneWheel3DItemMediator>().Count(i => i.Inited) == prizes, 5), "the ring has no item per prize");
+            Assert.Null(GameObject.Find("wheelBronze"));
+            Assert.True(Camera.main.farClipPlane < far);
+            Assert.DoesNotContain(game.Errors.Skip(errors), x => x.Contains("GetComponentFromChildWithName"));
+
+            Fire("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 10), "the wheel was not left");
+            Assert.Equal(far, Camera.main.farClipPlane);
+        }
+
+        /// <summary>Fires a view's event (internal to the game) as its button does.</summary>
+        static void Fire(string eventType)
+        {
+            Type type = typeof(ClubStateCtrl).Assembly.GetType(eventType, true);
+            typeof(IGlobalObserver).GetMethod("FireEvent").MakeGenericMethod(type).Invoke(PoolRoot.Observer, new[] { Activator.CreateInstance(type, true) });
+        }
+
+        /// <summary>Hands the game's controller a prompt event (internal to the game) as MatchEndEventProcessor does.</summary>
+        static void Dispatch(string eventType)
+        {
+            object e = Activator.CreateInstance(typeof(ClubStateCtrl).Assembly.GetType(eventType, true), true);
+            PoolRoot.Controller.EventRouter.DispatchEvent((Assets.Scripts.Common.Events.AbstractControllerEvent)e);
+        }
+
+        int Calls(string method) { return game.ServerLines.Count(l => l.StartsWith(method)); }
+
+        /// <summary>A second player (the server's own client protocol) who joins the stage's lobby, takes the room,
+        /// confirms the match start and gives up once the first turn starts.</summary>
+        static string GiveUpOpponent(int port, string lobby, short stageID)
+        {
+            using (var c = new GameServerTests.Client(port))
+            {
+                c.Login();
+                c.Call("Lobby.Join", "/gw/", "", lobby, "opponent", 0, "{\"stageID\":" + stageID + "}");
+                string room = null;
+                for (int i = 0; room == null && i < 30; i++)
+                {
+                    room = (string)c.Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
+                }
+                Assert.NotNull(room);
+                c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
+                c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
+                bool started = false;
+                for (int i = 0; !started && i < 60; i++)
+                {
+                    started = c.Events().Any(e => (int)e["type"] == 60 && (int)e["data"]["type"] == 25);
+                }
+                Assert.True(started, "no turn started");
+                JsonObject reply = c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":40}", "[]");
+                Assert.Null(reply["error"]);
+                return room;
+            }
+        }
+    }
+}

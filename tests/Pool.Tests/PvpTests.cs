@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Pool.Controller.AppFsm;
+using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
+using Assets.Scripts.Pool.Events.AI;
+using Assets.Scripts.Pool.Events.Platform.Room;
+using Assets.Scripts.Utils;
+using Xunit;
+using PoolRoot = Assets.Scripts.Pool.Pool;
+
+namespace Pool.Tests
+{
+    /// <summary>
+    /// A match between two players (issue 16): the test's program and a second one (Isolated, its own guest) pick the
+    /// same stage, the server stand-in pairs them, they play turns both ways (each side plays the other's shot back),
+    /// chat, one gives up, and the rematch both then ask for is refused (a give-up ends the pairing).
+    /// </summary>
+    [Collection("Game"), Trait("Program", "Game")]
+    public class PvpTests
+    {
+        readonly GameFixture game;
+
+        public PvpTests(GameFixture game) { this.game = game; }
+
+        [Fact]
+        public void PvpMatch_PairsTwoPlayersWhoShootBothWaysChatAndGiveUp()
+        {
+            game.ToClub();
+            var told = new BlockingCollection<string>();
+            var tell = new BlockingCollection<string>();
+            Isolated other = Isolated.Start(typeof(PvpTests).FullName, nameof(Opponent), game.Port, (Action<string>)told.Add, tell);
+            try
+            {
+                long opponent = long.Parse(Await(game, told, "club", other));
+                tell.Add("play");
+                Play(game);
+
+                // The lobby pairs the two: each side's match has the other as its opponent.
+                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started; states: " + Seen(game));
+                long owner = PoolRoot.Model.Owner.UserID;
+                Assert.Equal(opponent, PoolRoot.Model.Opponent.UserID);
+                Assert.Equal(owner.ToString(), Await(game, told, "match", other));
+
+                // Turns both ways: each side shoots on its turn and the server judges; the opponent's shot is played back
+                // here from its ShotStart.
+                var judged = new List<long>();
+                int replayed = 0;
+                Action<ShotResultEvent> onResult = e => judged.Add(e.Data.PlayerID);
+                Action<PlayShotEvent> onPlay = e => { if (PoolRoot.Model.Match.GetUserOnTurn().UserID == opponent) replayed++; };
+                PoolRoot.Observer.AddListener(onResult);
+                PoolRoot.Observer.AddListener(onPlay);
+                try { Assert.True(Turns(game, () => judged.Contains(owner) && judged.Contains(opponent), 180), "judged shots: " + string.Join(",", judged)); }
+                finally { PoolRoot.Observer.RemoveListener(onResult); PoolRoot.Observer.RemoveListener(onPlay); }
+                Assert.True(replayed > 0, "the opponent's shot was not played back");
+
+                // A preset message from the chat panel arrives on the other side.
+                MatchTests.Shown("ButtonChat").onClick.Invoke();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("Button", "ChatItemBubble") != null, 5), "the chat panel shows no message");
+                var bubble = UnityEngine.Object.FindObjectsOfType<ChatItemBubbleMediator>().First();
+                string text = bubble.View.Text.text;
+                bubble.View.Button.onClick.Invoke();
+                Assert.Equal(text, Await(game, told, "chat", other));
+
+                // The owner gives up: the other side wins; both are on the after-match screen.
+                GiveUp(game);
+                Assert.True(game.RunUntil(() => AfterMatch(game), 30), "no match end; states: " + Seen(game));
+                Assert.Equal(opponent, PoolRoot.Model.Match.Winner.UserID);
+                Assert.Equal(opponent.ToString(), Await(game, told, "after", other));
+
+                // A rematch is asked only between players who played the match out: after a give-up, play again is
+                // answered on both sides as refused, and both leave for the club.
+                tell.Add("rematch");
+                Assert.Equal(Refused, PlayAgainRefused(game));
+                Assert.Equal(Refused, Await(game, told, "refused", other));
+                ToClubAfterMatch(game);
+                tell.Add("done");
+                Await(game, told, "club", other);
+                other.Join(60);
+            }
+            finally
+            {
+                tell.Add("stop");
+            }
+        }
+
+        [Fact]
+        public void LeavingTheLobbyWhileSearching_GivesTheFeeBackAndReturnsToTheClub()
+        {
+            // Nobody else waits on the stage: once back is allowed, the player leaves the search before the bot comes.
+            game.ToClub();
+            long coins = PoolRoot.Model.Owner.Coins;
+            Play(game);
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonBack", "ConnectingPopUp") != null, 15), "no back in the search; states: " + Seen(game));
+            MatchTests.Shown("ButtonBack", "ConnectingPopUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen(game));
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins, 10), "the entry fee did not come back: " + coins + " -> " + PoolRoot.Model.Owner.Coins);
+        }
+
+        /// <summary>The other player, in its own program on the same server stand-in.</summary>
+        static void Opponent(int port, Action<string> say, BlockingCollection<string> heard)
+        {
+            var me = new GameFixture(port);
+            try
+            {
+                me.ToClub();
+                say("club " + PoolRoot.Model.Owner.UserID);
+                Await(me, heard, "play");
+                Play(me);
+                Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match started on the other side; states: " + Seen(me));
+                say("match " + PoolRoot.Model.Opponent.UserID);
+
+                // Shoots on its turns until a chat message arrives.
+                string chat = null;
+                Action<ChatMessageEvent> onChat = e => { if (!e.FromOwner) chat = e.Message.Data; };
+                PoolRoot.Observer.AddListener(onChat);
+                try { Assert.True(Turns(me, () => chat != null, 240), "no chat arrived; states: " + Seen(me)); }
+                finally { PoolRoot.Observer.RemoveListener(onChat); }
+                say("chat " + chat);
+                Assert.True(me.RunUntil(() => AfterMatch(me), 60), "no match end on the other side; states: " + Seen(me));
+                say("after " + PoolRoot.Model.Match.Winner.UserID);
+
+                Await(me, heard, "rematch");
+                say("refused " + PlayAgainRefused(me));
+                ToClubAfterMatch(me);
+                Await(me, heard, "done");
+                say("club");
+            }
+            finally
+            {
+                UnityEngine.Application.Quit();
+                me.Dispose();
+            }
+        }
+
+        /// <summary>From the club: a tap on the table, then Play in the stage selection (the stage it shows first).</summary>
+        static void Play(GameFixture g)
+        {
+            Assert.True(g.RunUntil(() =>
+            {
+                MatchTests.TriggerManagerTap(g, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                return g.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
+            }, 20), "the table tap opened no stage selection");
+            MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+        }
+
+        /// <summary>Steps g, shooting on the owner's turns (at the nearest ball), until done().</summary>
+        static bool Turns(GameFixture g, Func<bool> done, double seconds)
+        {
+            int tries = 0;
+            return g.RunUntil(() =>
+            {
+                MatchState? state = MatchTests.MatchFsmState(g);
+                if (state != MatchState.PlayerTurnStarted) tries = 0;
+                // A long drag can end off the table near a cushion: every other try drags shorter.
+                else if (!PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(g, null, tries++ % 2 == 0 ? 2.4f : 1.2f);
+                return done() && state != MatchState.PlayerShot;
+            }, seconds);
+        }
+
+        /// <summary>The give-up button in the match menu, confirmed in its dialog.</summary>
+        static void GiveUp(GameFixture g)
+        {
+            MatchTests.Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5), "no give-up button");
+            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(g.RunUntil(() => MatchTests.Shown("b2b1") != null, 5), "no give-up dialog");
+            MatchTests.Shown("b2b1").onClick.Invoke();
+        }
+
+        const string Refused = "PopUps/AfterMatchPopUp/AftermatchScorePopUp2/TextDontWant";
+
+        /// <summary>Play again on the after-match screen; returns the opponent's answer the screen shows once it is refused.</summary>
+        static string PlayAgainRefused(GameFixture g)
+        {
+            Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonPlayAgain") != null, 20), "no rematch button; states: " + Seen(g));
+            MatchTests.Shown("ButtonPlayAgain").onClick.Invoke();
+            var popup = UnityEngine.Object.FindObjectsOfType<AfterMatchPopUpMediator>().Single();
+            g.RunUntil(() => popup.View.BubbleOpponentText.text == Refused, 10);
+            Assert.True(AfterMatch(g), "states: " + Seen(g));
+            return popup.View.BubbleOpponentText.text;
+        }
+
+        /// <summary>Exit on the after-match screen, back to the club.</summary>
+        static void ToClubAfterMatch(GameFixture g)
+        {
+            Assert.True(g.RunUntil(() => AfterMatch(g), 30), "no match end; states: " + Seen(g));
+            Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no exit; states: " + Seen(g));
+            MatchTests.Shown("ButtonExit").onClick.Invoke();
+            Assert.True(g.RunUntil(() => g.State is ClubStateCtrl, 30), "states: " + Seen(g));
+            // The club shows the match's progress; it is closed so the club is calm for what comes next.
+            Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
+            MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            Assert.True(g.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() == null, 10), "the progress pop-up stayed");
+        }
+
+        /// <summary>Steps g until the other side's next message; it must start with what; returns the rest.</summary>
+        static string Await(GameFixture g, BlockingCollection<string> inbox, string what, Isolated other = null, double seconds = 120)
+        {
+            string got = null;
+            bool arrived = g.RunUntil(() => inbox.TryTake(out got) || other != null && !other.IsAlive, seconds);
+            if (got == null && other != null && !other.IsAlive) other.Join();
+            Assert.True(arrived && got != null, "no '" + what + "' from the other side; states: " + Seen(g));
+            Assert.StartsWith(what, got);
+            return got.Substring(what.Length).Trim();
+        }
+
+        static bool AfterMatch(GameFixture g) { return g.State != null && g.State.GetType().Name == "AfterMatchStateCtrl"; }
+
+        static string Seen(GameFixture g)
+        {
+            return string.Join(",", g.Seen.Select(t => t.Name)) + "\n" + string.Join("\n", g.Errors.Distinct().Take(20));
+        }
+    }
+}
