@@ -214,9 +214,11 @@ namespace Pool.Tests
         public void Notifications_ACoinFromTheServerShowsTheCurrencyToast()
         {
             game.ToClub();
-            // A toast still shown from earlier changes would take the coin in as well: it goes first.
+            // A toast of earlier changes waits for its hide animation's end, which the Unity stand-in never reports:
+            // it is hidden the way that end hides it, so the coin gets a toast of its own.
+            foreach (var shown in UnityEngine.Object.FindObjectsOfType<PoolNotificationBaseMediator>()) shown.Hide(true);
             BaseMediator toast = null;
-            Assert.True(game.RunUntil(() => Find("CurrencyNotificationMediator") == null, 30), "an earlier toast stayed");
+            Assert.True(game.RunUntil(() => Find("CurrencyNotificationMediator") == null, 10), "an earlier toast stayed");
             // The server's test hook pushes one coin (a UserChange of no special reason) over the comet.
             using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
 

@@ -189,10 +189,17 @@ namespace Pool.Tests
             Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no exit; states: " + Seen(g));
             MatchTests.Shown("ButtonExit").onClick.Invoke();
             Assert.True(g.RunUntil(() => g.State is ClubStateCtrl, 30), "states: " + Seen(g));
-            // The club shows the match's progress; it is closed so the club is calm for what comes next.
+            // The club shows the match's progress, and on a new level the cues it unlocks; both are closed so the club is
+            // calm for what comes next.
             Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
             MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
-            Assert.True(g.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() == null, 10), "the progress pop-up stayed");
+            string[] unlocked = { "UnlockCuesPopUp", "UnlockItemsPopUp" };
+            Assert.True(g.RunUntil(() =>
+            {
+                foreach (string view in unlocked) MatchTests.Shown("BackButton", view)?.onClick.Invoke();
+                return UnityEngine.Object.FindObjectsOfType<BaseMediator>().All(m => m.GetType().Name != "LevelUpPopUpMediator"
+                    && !unlocked.Any(view => m.GetType().Name == view + "Mediator"));
+            }, 10), "a pop-up stayed");
         }
 
         /// <summary>Steps g until the other side's next message; it must start with what; returns the rest.</summary>
