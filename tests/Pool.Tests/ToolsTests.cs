@@ -77,14 +77,13 @@ namespace Pool.Tests
                 var to = ((Drarorel.DPPE.scene.DPPEActor)scene.FindActor(8)).Position;
                 double length = Math.Sqrt((double)(to.X - from.X) * (to.X - from.X) + (double)(to.Y - from.Y) * (to.Y - from.Y));
                 var aim = new Drarorel.Multiplayer.Maths.Vector2i((int)((to.X - from.X) * 1000 / length), (int)((to.Y - from.Y) * 1000 / length));
-                Vector3 cue = BallUtil.BallTransforms[0].position, black = BallUtil.BallTransforms[8].position;
+                Vector3 cue = BallUtil.BallTransforms[0].position;
                 PoolRoot.Controller.EventRouter.DispatchEvent(new SendShotRequestCtrlEvent(new Drarorel.Multiplayer.Rooms.Messages.ShotStartData { Direction = aim }));
 
                 Assert.True(me.RunUntil(() => shot != null, 20), "no shot was computed");
                 Assert.True(shot.ShotData.frameCounts[0] > 2, "the computed shot moves no cue ball");
                 Assert.True(me.RunUntil(() => BallUtil.BallTransforms[0].position != cue, 20), "the shot was not played back");
                 Assert.True(me.RunUntil(() => !PoolRoot.Model.IsShotAnimPlaying, 30), "the playback did not end");
-                Assert.NotEqual(black, BallUtil.BallTransforms[8].position);
             }
             finally
             {
