@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Pool.Controller.Suspend;
+using Drarorel.SDK.Runtime;
 
 public class DebugPanelMediator : BaseMediator
 {
@@ -16,9 +16,12 @@ public class DebugPanelMediator : BaseMediator
         AttachButtonListener("ButtonReset", Reset);
     }
 
+    /// <summary>
+    /// Resumes the application: the SDK's pause manager takes the resume the engine would send it.
+    /// </summary>
     private void Reset()
     {
-        Assets.Scripts.Pool.Pool.CmdQueue.Add(new ApplicationPauseCmd(false));
+        PauseManager.Init().SendMessage("OnApplicationPause", false);
     }
 
     protected override void OnInit()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Possible until RequiredFingerCount fingers are down and CanBegin agrees, then begins, and
 /// OnRecognize decides each frame whether the gesture goes on, ends or fails. Once over, it waits
 /// for every finger to lift before the next one can begin. Events are sent by name
-/// (GetDefaultEventMessageName) to this object and to the gesture's selection.
+/// (GetDefaultEventMessageName) to this object and, if it listens, to the gesture's selection.
 /// </summary>
 public abstract class GestureRecognizerTS<T> : MonoBehaviour where T : Gesture, new()
 {
@@ -54,9 +54,10 @@ public abstract class GestureRecognizerTS<T> : MonoBehaviour where T : Gesture, 
         string message = GetDefaultEventMessageName();
         gameObject.SendMessage(message, gesture);
 
+        // Whatever lies under the fingers may not listen for gestures.
         GameObject selection = GetDefaultSelectionForSendMessage(gesture);
         if (selection != null && selection != gameObject)
-            selection.SendMessage(message, gesture);
+            selection.SendMessage(message, gesture, SendMessageOptions.DontRequireReceiver);
     }
 
     void Update()

@@ -24,6 +24,7 @@ public class PoolDefs
     public AvatarsDef Avatars = AvatarsDef.Instance;
     public AvatarViewDef AvatarViewDef;
     public CuesDef Cues = CuesDef.Instance;
+    public CuePackagesDef CuePackages = CuePackagesDef.Instance;
     public StageDef Stages = StageDef.Instance;
     public AvatarPackagesDef AvatarPackages = AvatarPackagesDef.Instance;
     public CollectiblesDef Collectibles = CollectiblesDef.Instance;

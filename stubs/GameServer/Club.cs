@@ -1,7 +1,7 @@
 // Stands in for the game's server: the club's minigames (a play picks the won slot, the claim pays it), the free coins
 // lying in the club (they come back a while after a pick-up, event 102 on request) and the daily challenge (its tasks
 // count the player's matches, all done pays the calendar's day; event 110), the offer screens shown at log-in and the
-// club's attractivity that bought collectibles raise; a played match wears the active cue, a recharge costs by the wear.
+// club's attractivity that bought collectibles raise; a cue package gives one of its cues; a played match wears the active cue, a recharge costs by the wear.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -128,6 +128,22 @@ namespace GameServer
             if ((string)product["group"] != "collectible") return;
             p.Attractivity += (long?)product["profile"]["attractivity"] ?? 0;
             Push(p.Session, Drarorel.Multiplayer.Events.EventIdentifier.AttractivityChange, new JsonObject { ["a"] = p.Attractivity });
+        }
+
+        /// <summary>What a bought product gives: a cue package gives one of its cues, drawn by their chances (profile cueChances
+        /// [{productID, chance}]); any other product is itself.</summary>
+        private long Unpack(long productID)
+        {
+            JsonObject product = GameProduct(productID);
+            if ((string)product["group"] != "cuepackage") return productID;
+            JsonArray chances = product["profile"]["cueChances"].AsArray();
+            int draw = random.Next(chances.Sum(c => (int)c["chance"]));
+            foreach (JsonNode c in chances)
+            {
+                draw -= (int)c["chance"];
+                if (draw < 0) return (long)c["productID"];
+            }
+            throw new ServiceException("cue package " + productID + " has no cues");
         }
 
         /// <summary>A played match wears the player's active cue: its current value drops by a quarter of its origin (not below

@@ -1,6 +1,7 @@
 // Stands in for the game's server: the match in a room, judged by the project's own 006 rules (RulesEvaluator,
 // SkillShotEvaluator) on the client's own model (Match, ShotData, ShotResultData, MatchEnd), written and read with
-// the client's own JSON writer and reader. Turns have a clock: a turn nobody shoots in ends as a timeout foul.
+// the client's own JSON writer and reader. Turns have a clock: a turn nobody shoots in ends as a timeout foul; between two
+// humans, a turn whose player's client never confirms its start ends the match as that player's disconnect.
 // The winner gets the stage's prize in coins; every human gets XP (the stage's plus the match score) and stars.
 using System;
 using System.Linq;
@@ -106,7 +107,21 @@ namespace GameServer
             int wait = (int)content["turn"]["waitSeconds"];
             room.TurnID++;
             Say(room, RoomMessageDataTypes.TurnStart, 0, Wire.Node(new TurnStartData(room.TurnID, m.Players[m.OnTurn].UserID, animation, wait, ShotSeconds(room))));
-            Arm(room, animation + wait + ShotSeconds(room) + Grace());
+            Player human = room.Players.FirstOrDefault(p => p.ID == m.Players[m.OnTurn].UserID);
+            if (room.Players.Count > 1 && human != null) Watch(room, human, animation + wait + 2 * Grace());
+            else Arm(room, animation + wait + ShotSeconds(room) + Grace());
+        }
+
+        /// <summary>Between two humans the client on turn confirms its turn start (TurnStartConfirm) once the last shot's
+        /// playback is over; one that doesn't within the playback, the wait and twice the grace has lost its connection.</summary>
+        private void Watch(Room room, Player p, int seconds)
+        {
+            room.Clock?.Dispose();
+            short turn = room.TurnID;
+            room.Clock = new Timer(_ =>
+            {
+                lock (sync) if (room.TurnID == turn && room.TurnConfirmed != turn && rooms.ContainsKey(room.ID) && room.Players.Contains(p)) Drop(room, p);
+            }, null, seconds * 1000, Timeout.Infinite);
         }
 
         private void Arm(Room room, int seconds)

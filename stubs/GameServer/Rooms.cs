@@ -25,7 +25,7 @@ namespace GameServer
             public readonly HashSet<long> Confirmed = new HashSet<long>(), Rematch = new HashSet<long>();
             public Match Match;
             public int MatchCount;
-            public short TurnID;
+            public short TurnID, TurnConfirmed;
             public bool BallInHand;
             public Timer Clock;
             public IEnumerable<Player> Users { get { return Bot == null ? Players : Players.Concat(new[] { Bot }); } }
@@ -157,6 +157,7 @@ namespace GameServer
                     }
                     break;
                 case RoomMessageDataTypes.TurnStartConfirm:
+                    room.TurnConfirmed = room.TurnID;
                     Arm(room, ShotSeconds(room) + Grace());
                     Say(room, type, sender, data, from);
                     break;
@@ -178,6 +179,13 @@ namespace GameServer
                     Say(room, type, sender, data, from);
                     break;
             }
+        }
+
+        /// <summary>A player gone from the room (left, or its connection dropped): the others get RoomDisconnect {userID}.</summary>
+        private void Drop(Room room, Player p)
+        {
+            Say(room, RoomMessageDataTypes.RoomDisconnect, p.ID, new JsonObject { ["userID"] = p.ID }, p);
+            Leave(room, p);
         }
 
         /// <summary>A player leaving a running match loses it as disconnected; the room goes once no human is left.</summary>
@@ -255,8 +263,7 @@ namespace GameServer
                 Room room;
                 Player p = c.Session.Player;
                 if (!rooms.TryGetValue(c.Headers.ContainsKey("RI") ? c.Headers["RI"] : "", out room) || !room.Players.Contains(p)) return null;
-                Say(room, RoomMessageDataTypes.RoomDisconnect, p.ID, new JsonObject { ["userID"] = p.ID }, p);
-                Leave(room, p);
+                Drop(room, p);
                 return null;
             };
         }

@@ -14,12 +14,14 @@ namespace GameServer
 {
     public sealed partial class Server : IDisposable
     {
-        public const int ErrorApplication = 0x32, ErrorSessionBad = 0x15;
+        public const int ErrorApplication = 0x32, ErrorSessionBad = 0x15, ErrorMaintenance = 0x28;
         private readonly object sync = new object();
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
         private readonly Dictionary<string, Func<Call, JsonNode>> methods = new Dictionary<string, Func<Call, JsonNode>>();
         private readonly JsonObject content;
         private bool disposed;
+        /// <summary>Set by the operator: service calls are refused as Maintenance until it is cleared.</summary>
+        private bool maintenance;
 
         public Server(string contentJson)
         {
@@ -27,6 +29,7 @@ namespace GameServer
             RegisterServices();
             RegisterRooms();
             RegisterClub();
+            RegisterAdmin();
         }
 
         public string BaseUrl { get; set; }
@@ -83,10 +86,11 @@ namespace GameServer
             {
                 Func<Call, JsonNode> handler;
                 if (method == null || !methods.TryGetValue(method, out handler)) throw new ServiceException("unknown method " + method);
-                if (session == null && method != "Application.NextGuestID" && method != "Channel.Connect" && method != "Application.GetGame")
+                if (session == null && method != "Application.NextGuestID" && method != "Channel.Connect" && method != "Application.GetGame" && !method.StartsWith("Admin."))
                 {
                     throw new ServiceException("session required", ErrorSessionBad);
                 }
+                if (maintenance && !method.StartsWith("Admin.")) throw new ServiceException("maintenance", ErrorMaintenance);
                 JsonNode args = string.IsNullOrWhiteSpace(payload) ? null : JsonNode.Parse(payload);
                 JsonNode result;
                 lock (sync) result = handler(new Call { Session = session, Args = args as JsonArray, Headers = head });
@@ -160,6 +164,26 @@ namespace GameServer
                 session.Events.Add(new JsonObject { ["eventID"] = ++session.LastEventID, ["time"] = Now(), ["type"] = type, ["data"] = data });
                 Monitor.PulseAll(sync);
             }
+        }
+
+        /// <summary>The operator's side (no session): a change of the game's content keys, or of the application's settings,
+        /// told to every session as GameModified (7, the changed keys under "modified") or ApplicationModified (6, no data);
+        /// maintenance on or off.</summary>
+        private void RegisterAdmin()
+        {
+            methods["Admin.SetContent"] = c =>
+            {
+                JsonObject changed = c.Table(0);
+                foreach (KeyValuePair<string, JsonNode> x in changed) content[x.Key] = x.Value?.DeepClone();
+                foreach (Session s in sessions.Values) Push(s, 7, new JsonObject { ["modified"] = new JsonArray(changed.Select(x => (JsonNode)x.Key).ToArray()) });
+                return null;
+            };
+            methods["Admin.ApplicationModified"] = c =>
+            {
+                foreach (Session s in sessions.Values) Push(s, 6, new JsonObject());
+                return null;
+            };
+            methods["Admin.Maintenance"] = c => { maintenance = c.Arg(0).GetValue<bool>(); return null; };
         }
 
         /// <summary>The long-poll: holds until an event above LE is queued or the comet timeout (CT s) nearly ends.</summary>

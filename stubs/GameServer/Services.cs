@@ -72,11 +72,16 @@ namespace GameServer
             return p;
         }
 
+        /// <summary>The country of a user's location (GeoLocation), which the server takes from the user's address: this one's users all
+        /// connect from this machine, which it can't place, so it is the client's own code of an unknown country (UserBase.GeoLocationAlpha3).</summary>
+        private const string UnknownCountry = "UNK";
+
         /// <summary>UserBase, then User (full), then GameUser (game) fields: the client's key order. A player's name (what a friend
         /// list shows) is its nick.</summary>
         public JsonObject UserJson(Player p, bool full, bool game)
         {
-            JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = p.FacebookID == null ? PowerGuest : Facebook, ["nick"] = p.Nick, ["name"] = p.Nick, ["avatar"] = p.AvatarName };
+            JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = p.FacebookID == null ? PowerGuest : Facebook, ["nick"] = p.Nick, ["name"] = p.Nick, ["avatar"] = p.AvatarName,
+                ["location"] = new JsonObject { ["country"] = UnknownCountry } };
             if (!full) return u;
             // The platform the player connected from, with its one UserPlatform {type, createTime, accessTime, activeTime, activeDays, profile}.
             u["platform"] = p.Platform;
@@ -198,7 +203,7 @@ namespace GameServer
         {
             JsonObject price = Price(productID, deal ?? "buy");
             Move(p, price, -1, ActBuy);
-            JsonObject owned = Own(p, productID);
+            JsonObject owned = Own(p, Unpack(productID));
             Collected(p, productID);
             return new JsonObject { ["product"] = owned.DeepClone() };
         }

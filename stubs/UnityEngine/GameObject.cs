@@ -6,6 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
     public enum PrimitiveType { Sphere = 0, Capsule = 1, Cylinder = 2, Cube = 3, Plane = 4, Quad = 5 }
+    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
     public sealed class GameObject : Object
     {
@@ -174,9 +175,11 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) { SendMessage(methodName, null); }
 
-        public void SendMessage(string methodName, object value)
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            if (!Headless.Engine.SendMessageTo(this, methodName, value))
+            if (!Headless.Engine.SendMessageTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 

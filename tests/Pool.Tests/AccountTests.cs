@@ -172,6 +172,42 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void FacebookLogin_AtTheTutorialsEndFailsWithoutAnAccountThenTakesTheNewPlayerToTheClub()
+        {
+            game.ToClub();
+            Isolated other = Isolated.Start(typeof(AccountTests).FullName, nameof(NewPlayerAtTheTutorialsEnd), game.Port);
+            game.RunUntil(() => !other.IsAlive, 240);
+            other.Join(1);
+        }
+
+        /// <summary>The other program: a new player, who plays the tutorial and logs in with Facebook at its end.</summary>
+        static void NewPlayerAtTheTutorialsEnd(int port)
+        {
+            var me = new GameFixture(port);
+            FbLogInFailedEvent failed = null;
+            Action<FbLogInFailedEvent> listener = e => failed = e;
+            PoolRoot.Observer.AddListener(listener);
+            try
+            {
+                me.WaitForStart();
+                TutorialDriver.ToClub(me, "FBButton");
+                // Without an account the login fails: the end hides its loading screen and stays for another choice.
+                Assert.True(me.RunUntil(() => failed != null && Find("LoadingScreenPopUpMediator") == null, 10), "no failed login at the tutorial's end");
+                Assert.Equal("TutorialEndStateCtrl", me.State.GetType().Name);
+
+                Facebook.FB.SetAccount("fb-1908", "New Player");
+                UnityEngine.Object.FindObjectsOfType<Button>().Single(b => b.name == "FBButton").onClick.Invoke();
+                Assert.True(me.RunUntil(() => me.State is ClubStateCtrl, 30), "the Facebook login did not lead to the club");
+                Assert.True(PoolRoot.Service.Platform.LoginManager.IsFacebook);
+            }
+            finally
+            {
+                Application.Quit();
+                me.Dispose();
+            }
+        }
+
+        [Fact]
         public void Profile_ShowsTheGlobalRankPositionFromTheLeaderboard()
         {
             game.ToClub();
@@ -308,15 +344,7 @@ namespace Pool.Tests
                 Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
                 Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
 
-                // Given up, the match ends; its exit leads back to the club.
-                MatchTests.Shown("ButtonMenu").onClick.Invoke();
-                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5));
-                MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
-                Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5));
-                MatchTests.Shown("b2b1").onClick.Invoke();
-                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no after-match exit");
-                MatchTests.Shown("ButtonExit").onClick.Invoke();
-                Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "no way back to the club");
+                GiveUpToTheClub();
                 if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
             }
             finally
@@ -324,6 +352,146 @@ namespace Pool.Tests
                 tell.Add("done");
             }
             other.Join(60);
+        }
+
+        [Fact]
+        public void FriendInvite_AnsweredWaitForMeInABotMatchStartsTheFriendMatchAfterIt()
+        {
+            game.ToClub();
+            var told = new BlockingCollection<string>();
+            var tell = new BlockingCollection<string>();
+            Isolated other = Isolated.Start(typeof(AccountTests).FullName, nameof(ChoosingFriend), game.Port, (Action<string>)told.Add, tell, PoolRoot.Model.Owner.UserID);
+            try
+            {
+                long friend = long.Parse(Heard(told, "club", other));
+                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
+                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend");
+
+                // The player is in a match against the bot when the friend chooses it in its friend match.
+                Assert.True(game.RunUntil(() =>
+                {
+                    MatchTests.TriggerManagerTap(game, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                    return game.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
+                }, 20), "the table tap opened no stage selection");
+                MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no bot match");
+                AssertCanPayAStage();
+                tell.Add("invite");
+
+                // The invite shows in the bot's turn, with "wait for me"; the friend is told that the player is playing.
+                DialogFriendMessagesPopUpMediator dialog = null;
+                int tries = 0;
+                Assert.True(game.RunUntil(() =>
+                {
+                    // A long drag can end off the table near a cushion: every other try drags shorter.
+                    if (MatchTests.MatchFsmState(game) != MatchState.PlayerTurnStarted) tries = 0;
+                    else if (!PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(game, null, tries++ % 2 == 0 ? 2.4f : 1.2f);
+                    return (dialog = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null || !other.IsAlive;
+                }, 150), "no invite dialog in the match");
+                if (dialog == null) other.Join(1);
+                Assert.Equal(FriendInviteMessageType.Invited, dialog.Type);
+                Child(dialog, "WaitForMeButton").GetComponent<Button>().onClick.Invoke();
+                Assert.Equal("UNK", Heard(told, "pending", other)); // the country the friend's pre-match shows of the player
+
+                // The match goes on: the player's shot away from the nearest ball is a foul (no ball or no cushion touched, or too
+                // late), which its toast tells.
+                FoulNotificationMediator foul = null;
+                Assert.True(game.RunUntil(() =>
+                {
+                    if (MatchTests.MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(game, AwayFromTheBalls(), 1.2f);
+                    return (foul = UnityEngine.Object.FindObjectsOfType<FoulNotificationMediator>().FirstOrDefault(m => m.Inited && ((FoulMessageNotificationData)m.Data).IsOwners)) != null;
+                }, 90), "no foul toast");
+                Assert.False(string.IsNullOrEmpty(Child(foul, "TextMessage").GetComponent<Text>().text), "the foul toast has no text");
+
+                // After the bot match the club asks again; its accept starts the match with the friend.
+                GiveUpToTheClub();
+                Assert.True(game.RunUntil(() =>
+                {
+                    MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp")?.onClick.Invoke();
+                    return (dialog = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null;
+                }, 30), "the invite was not asked again in the club");
+                Assert.Equal(FriendInviteMessageType.InvitePosponedReconfirmation, dialog.Type);
+                Child(dialog, "AcceptButton").GetComponent<Button>().onClick.Invoke();
+                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no friend match; state " + game.State + "; server: " + Tail());
+                Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
+                Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
+                GiveUpToTheClub();
+                if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            }
+            finally
+            {
+                tell.Add("done");
+            }
+            other.Join(60);
+        }
+
+        /// <summary>The other program: a guest who takes the test's player as a friend, logs in with Facebook from its profile
+        /// and, on "invite", chooses the player in its friend match's chooser; it tells the pending answer (with the country its
+        /// pre-match shows of the friend) and the match.</summary>
+        static void ChoosingFriend(int port, Action<string> say, BlockingCollection<string> heard, long friend)
+        {
+            var me = new GameFixture(port);
+            try
+            {
+                me.ToClub();
+                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
+                Assert.True(me.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend there");
+                // Friends are chosen by Facebook users only: it logs in from its profile.
+                Facebook.FB.SetAccount("fb-1907", "Waiting Friend");
+                PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.UserProfile));
+                BaseMediator profile = null;
+                Assert.True(me.RunUntil(() => (profile = Find("ProfilePopUpMediator")) != null, 10), "no profile there");
+                Child(profile, "ButtonLoginFb").GetComponent<Button>().onClick.Invoke();
+                Assert.True(me.RunUntil(() => PoolRoot.Service.Platform.LoginManager.IsFacebook && me.State is ClubStateCtrl, 30), "no Facebook login from the profile");
+                say("club " + PoolRoot.Model.Owner.UserID);
+                string told = null;
+                Assert.True(me.RunUntil(() => heard.TryTake(out told), 120) && told == "invite", "no invite asked for");
+
+                PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.StageSelectionPvP));
+                BaseMediator stages = null;
+                Assert.True(me.RunUntil(() => (stages = Find("StageSelectionMediator")) != null, 10), "no stage selection there");
+                Child(stages, "FriendMatchButton").GetComponent<Button>().onClick.Invoke();
+                string name = PoolRoot.Model.Owner.Friends.First(f => f.UserID == friend).Name;
+                Text row = null;
+                Assert.True(me.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.name == "NameText" && t.text == name)) != null, 20), "the friend is not in the chooser");
+                row.transform.parent.gameObject.SendMessage("OnClickMe"); // the row's button
+
+                Assert.True(me.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LocalizableText>().Any(t => t.name == "TextPleaseWait"
+                    && t.GetKey() == "PopUps/ConnectingPopUp/PrematchSearchingPopUp/TextIamPlaying"), 150), "no pending answer there");
+                Text country = UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "OpponentTextCountry");
+                Assert.Equal(name, UnityEngine.Object.FindObjectsOfType<Text>().First(t => t.name == "OpponentTextName").text);
+                say("pending " + country.text);
+
+                Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 180), "no match there");
+                say("match " + PoolRoot.Model.Opponent.UserID);
+                me.RunUntil(() => heard.TryTake(out told), 120);
+            }
+            finally
+            {
+                Application.Quit();
+                me.Dispose();
+            }
+        }
+
+        /// <summary>From the nearest ball to the cue ball.</summary>
+        static Vector3 AwayFromTheBalls()
+        {
+            var balls = BallUtil.GetAllBalls();
+            Vector3 cue = balls[0].transform.position;
+            return cue - balls.Skip(1).Select(b => b.transform.position).OrderBy(b => (b - cue).sqrMagnitude).First();
+        }
+
+        /// <summary>Gives the match up in its menu; the after-match exit leads back to the club.</summary>
+        void GiveUpToTheClub()
+        {
+            MatchTests.Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5));
+            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5));
+            MatchTests.Shown("b2b1").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no after-match exit");
+            MatchTests.Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "no way back to the club");
         }
 
         /// <summary>The other program: a guest in the club who takes the test's player as a friend and tells its id, then

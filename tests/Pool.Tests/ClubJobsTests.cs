@@ -327,6 +327,26 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void CuePackage_Bought_ChargesItsPriceAndOneOfItsCuesJoinsTheInventory()
+        {
+            game.ToClub();
+            CuePackage package = PoolRoot.Defs.CuePackages.GetAllItems()[0];
+            long coins = PoolRoot.Model.Owner.Coins, price = package.GetPrice("buy").Value.Amount;
+            int cues = PoolRoot.Model.Inv.GetCues().Count;
+            Cue added = null;
+            Action<CueAddedEvent> onAdded = e => added = e.NewCue;
+            PoolRoot.Observer.AddListener(onAdded);
+
+            PoolRoot.CmdQueue.Add(new BuyCuePackageCmd(package));
+
+            Assert.True(game.RunUntil(() => added != null && PoolRoot.Model.Owner.Coins == coins - price, 20),
+                "cue " + added + ", coins " + PoolRoot.Model.Owner.Coins + " expected " + (coins - price) + ": " + string.Join(" | ", game.Errors.Where(x => x.Contains("Cue"))));
+            PoolRoot.Observer.RemoveListener(onAdded);
+            Assert.Contains(package.CueChances, c => c.ProductID == added.ID);
+            Assert.Equal(cues + 1, PoolRoot.Model.Inv.GetCues().Count);
+        }
+
+        [Fact]
         public void Avatar_BoughtInTheAvatarShopThenAnotherChosen_BecomesTheCharacter()
         {
             game.ToClub();
@@ -432,11 +452,10 @@ namespace Pool.Tests
             Click("ButtonBack");
         }
 
-        [Fact]
-        public void Cue_WornInAMatch_IsRechargedFromTheOwnedCuesForItsWear()
+        /// <summary>Equips the junior cue (its stats wear; bought first if there is none) and gives up a bot match on the first
+        /// stage: the server wears the active cue after it. Ends on the after-match screen; returns the cue worn before.</summary>
+        long WearTheJuniorCueInAMatch()
         {
-            game.ToClub();
-            // The junior cue (its stats wear) is equipped, bought first if there is none.
             long previous = PoolRoot.Model.Owner.ActiveCueID;
             if (!PoolRoot.Model.Inv.GetCues().Any(c => c.ID == 3))
             {
@@ -447,7 +466,6 @@ namespace Pool.Tests
             }
             Press("Assets.Scripts.Pool.Events.UI.CueEquipButtonPressedEvent", PoolRoot.Model.Inv.GetCues().First(c => c.ID == 3).UserProductID);
 
-            // A bot match on the first stage, given up at once: the server wears the active cue after it.
             PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.PreMatch.StageBetPaidEvent(1, Assets.Scripts.Pool.Controller.AppFsm.PreMatchState.PreMatchOpponentType.Random));
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonMenu") != null, 60), "no match started: " + game.State);
             MatchTests.Shown("ButtonMenu").onClick.Invoke();
@@ -455,16 +473,53 @@ namespace Pool.Tests
             MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
             Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5), "no give-up dialog");
             MatchTests.Shown("b2b1").onClick.Invoke();
-            try { Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.ActiveCue.IsDamaged(), 30), "the cue was not worn: " + game.State); }
-            finally
+            return previous;
+        }
+
+        /// <summary>Back to the club through the after-match exit, the progress pop-up and, on a new level, what it unlocks.</summary>
+        void LeaveTheAfterMatch()
+        {
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20), "no after-match exit: " + game.State);
+            MatchTests.Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 30), "no progress shown: " + game.State);
+            MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            string[] unlocked = { "UnlockCuesPopUp", "UnlockItemsPopUp" };
+            Assert.True(game.RunUntil(() =>
             {
-                // Back to the club through the after-match exit and the progress pop-up, worn or not.
-                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20), "no after-match exit");
-                MatchTests.Shown("ButtonExit").onClick.Invoke();
-                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 30), "no progress shown: " + game.State);
-                MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+                foreach (string view in unlocked) MatchTests.Shown("BackButton", view)?.onClick.Invoke();
+                return GameObject.Find("CuesButton") != null;
+            }, 10), "the club's menu is not back: " + game.State);
+        }
+
+        [Fact]
+        public void Cue_WornInAMatch_IsRechargedOnTheAfterMatchScreen()
+        {
+            game.ToClub();
+            long previous = WearTheJuniorCueInAMatch();
+            try
+            {
+                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.ActiveCue.IsDamaged(), 30), "the cue was not worn: " + game.State);
+                long coins = PoolRoot.Model.Owner.Coins, price = PoolRoot.Model.Owner.ActiveCue.GetRechargePrice();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonRepair", "AfterMatch") != null, 20), "no repair on the after-match screen");
+                var transaction = WatchTransactions();
+
+                MatchTests.Shown("ButtonRepair", "AfterMatch").onClick.Invoke();
+
+                Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "the recharge ended " + transaction());
+                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins - price, 10), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins - price));
+                Assert.False(PoolRoot.Model.Owner.ActiveCue.IsDamaged());
             }
-            Assert.True(game.RunUntil(() => GameObject.Find("CuesButton") != null, 10), "the club's menu is not back");
+            finally { LeaveTheAfterMatch(); }
+            Press("Assets.Scripts.Pool.Events.UI.CueEquipButtonPressedEvent", previous);
+        }
+
+        [Fact]
+        public void Cue_WornInAMatch_IsRechargedFromTheOwnedCuesForItsWear()
+        {
+            game.ToClub();
+            long previous = WearTheJuniorCueInAMatch();
+            try { Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.ActiveCue.IsDamaged(), 30), "the cue was not worn: " + game.State); }
+            finally { LeaveTheAfterMatch(); }
 
             // The cues button leads to the owned cues while the active cue is worn; its repair button pays the wear.
             Click("CuesButton");

@@ -223,7 +223,7 @@ namespace Pool.Tests
                 Assert.Equal(1, (int)players.Single(p => (long)p["userID"] == human)["status"]);
                 Assert.Equal(2, (int)players.Single(p => (long)p["userID"] == bot)["status"]);
 
-                JsonNode prize = events.Single(e => (int)e["type"] == 70)["data"];
+                JsonNode prize = events.Single(e => (int)e["type"] == 70 && (int)e["data"]["actionID"] == 106)["data"];
                 Assert.Equal(60, (long)prize["coinsChange"]);
                 Assert.Equal(540, (long)prize["user"]["profilePrivate"]["coins"]);
                 Assert.Equal(5, (long)events.Single(e => (int)e["type"] == 101)["data"]["xpd"]);
@@ -258,7 +258,7 @@ namespace Pool.Tests
 
                 b.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":40}", "[]");
                 List<JsonObject> events = a.Events();
-                JsonNode won = events.Single(e => (int)e["type"] == 70)["data"];
+                JsonNode won = events.Single(e => (int)e["type"] == 70 && (int)e["data"]["actionID"] == 106)["data"];
                 Assert.Equal(100, (long)won["coinsChange"]);
                 Assert.Equal(1, (int)won["user"]["stats"]["matchesWon"]);
                 JsonNode end = events.Single(e => (int)e["type"] == 60)["data"];

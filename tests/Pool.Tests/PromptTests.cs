@@ -12,9 +12,9 @@ using PoolRoot = Assets.Scripts.Pool.Pool;
 namespace Pool.Tests
 {
     /// <summary>
-    /// After a win (issue 18): the daily challenge counts the won match, then the prompts: the game asks whether the
-    /// player likes it, a like leads to the rate prompt and its store page, each answer kept on the player's profile.
-    /// Also the fortune wheel's own canvas.
+    /// After a win (issue 18): the won match completes the daily challenge, whose reward reaches the balance, then the
+    /// prompts: the game asks whether the player likes it, a like leads to the rate prompt and its store page, each answer
+    /// kept on the player's profile. Also the fortune wheel's own canvas and its spin by a swipe.
     /// </summary>
     [Collection("Game"), Trait("Program", "Game")]
     public class PromptTests
@@ -24,7 +24,7 @@ namespace Pool.Tests
         public PromptTests(GameFixture game) { this.game = game; }
 
         [Fact]
-        public void Win_AgainstAPlayerWhoGivesUp_CountsForTheDailyChallengeThenAsksForALikeAndTheRatingOpensTheStore()
+        public void Win_AgainstAPlayerWhoGivesUp_CompletesTheDailyChallengeWithItsRewardThenAsksForALikeAndTheRatingOpensTheStore()
         {
             game.ToClub();
             var owner = PoolRoot.Model.Owner;
@@ -59,25 +59,38 @@ namespace Pool.Tests
             Assert.Equal(owner.UserID, PoolRoot.Model.Match.Winner.UserID);
 
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20));
+            // The match's prize is in; the level's and the challenge's rewards reach the balance in the club.
+            long coins = owner.Coins;
+            Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressedEvent progressed = null;
+            Action<Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressedEvent> onProgress = e => progressed = e;
+            PoolRoot.Observer.AddListener(onProgress);
             MatchTests.Shown("ButtonExit").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30));
 
-            // Back in the club: the progress pop-up, then the daily challenge with the won match's task done (the server
-            // counts the day's first win), then the like question.
+            // Back in the club: the progress pop-up (on a new level, what it unlocks), then the daily challenge: the won match was its one task (the server
+            // counts the day's first win), so the whole challenge is done; the pop-up plays the task, the day and its
+            // reward, then shows the challenge finished. Then the like question.
             bool challengeShown = false;
             Assert.True(game.RunUntil(() =>
             {
                 MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp")?.onClick.Invoke();
+                foreach (string view in new[] { "UnlockCuesPopUp", "UnlockItemsPopUp" }) MatchTests.Shown("BackButton", view)?.onClick.Invoke();
                 var back = MatchTests.Shown("BackButton", "DailyChallengePopUp");
-                if (back != null && UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == "CompletedGroup" && t.gameObject.activeInHierarchy))
+                if (back != null && Active("CompletedGroup") && Active("FinishedGroup"))
                 {
                     challengeShown = true;
                     back.onClick.Invoke();
                 }
                 return MatchTests.Shown("LikeButton", "LikeDislikePopUp") != null;
-            }, 30), "no like question; errors: " + string.Join(" | ", game.Errors.Distinct().TakeLast(5)));
-            Assert.Equal(winTaskOpen, challengeShown);
-            Assert.True(PoolRoot.Model.DailyChallenge.Tasks.Single(t => t.Key == "match_win").Completed);
+            }, 40), "no like question; errors: " + string.Join(" | ", game.Errors.Distinct().TakeLast(5)));
+            PoolRoot.Observer.RemoveListener(onProgress);
+            Assert.True(winTaskOpen, "the owner had won a match today before");
+            Assert.True(challengeShown, "the finished challenge was not shown");
+            var challenge = PoolRoot.Model.DailyChallenge;
+            Assert.True(challenge.Completed && challenge.Tasks.Single(t => t.Key == "match_win").Completed);
+            long reward = Assets.Scripts.Utils.DailyChallengeProgressExt.CurrentDayReward(challenge, Drarorel.Multiplayer.CurrencyType.Coins).Amount;
+            Assert.True(reward > 0);
+            Assert.Equal(coins + (progressed?.RewardCoins ?? 0) + reward, owner.Coins);
             MatchTests.Shown("LikeButton", "LikeDislikePopUp").onClick.Invoke();
 
             // A like opens the rate prompt (first time: no "don't ask"); rating opens the store page and ends the prompts.
@@ -165,11 +178,56 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<FortuneWheel3DItemMediator>().Count(i => i.Inited) == prizes, 5), "the ring has no item per prize");
             Assert.Null(GameObject.Find("wheelBronze"));
             Assert.True(Camera.main.farClipPlane < far);
-            Assert.DoesNotContain(game.Errors.Skip(errors), x => x.Contains("GetComponentFromChildWithName"));
+            // Every lookup of the wheel and its items (the landing item included) finds its part: nothing is logged.
+            Assert.Empty(game.Errors.Skip(errors));
 
             Fire("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 10), "the wheel was not left");
             Assert.Equal(far, Camera.main.farClipPlane);
+        }
+
+        [Fact]
+        public void Wheel_SpunByASwipe_PaysTheEntryLandsAndItsPrizeReachesTheBalance()
+        {
+            game.ToClub();
+            PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.Club.WheelOfFortuneOpenedEvent());
+            Assets.Scripts.Pool.View.Canvases.FortuneWheel.WheelOfFortuneMediator wheel = null;
+            Assert.True(game.RunUntil(() => (wheel = UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.Canvases.FortuneWheel.WheelOfFortuneMediator>()) != null
+                && wheel.Inited && game.State is Assets.Scripts.Pool.Controller.AppFsm.WheelOfFortuneState.WheelOfFortuneStateCtrl, 10), "no wheel");
+            var owner = PoolRoot.Model.Owner;
+            var minigame = PoolRoot.Defs.Minigames.GetMinigame(Drarorel.Multiplayer.Content.MinigameTypes.Wheel);
+            long coins = owner.Coins, cash = owner.Cash;
+            // The game's rule: stars pay the entry when they reach it, else cash.
+            long entryCash = owner.Stars >= minigame.EntryStars ? 0 : minigame.EntryHC;
+            int slot = -1, rested = 0, plays = Calls("Gamble.PlayMinigame"), errors = game.Errors.Count;
+            Action<Assets.Scripts.Pool.Events.WheelOfFortune.MinigameWinSlotAssignedEvent> landed = e => slot = e.WinningSlot;
+            Action<Assets.Scripts.Pool.Events.WheelOfFortune.WheelOfFortuneRewardClaimFinishedEvent> rest = e => rested++;
+            PoolRoot.Observer.AddListener(landed);
+            PoolRoot.Observer.AddListener(rest);
+            try
+            {
+                // A swipe to the right: the mouse pressed, moved a frame at a time and released.
+                int frame = 0;
+                game.RunUntil(() => { frame++; UnityEngine.Headless.Engine.SetMouse(new Vector3(300 + 120 * Math.Min(frame, 6), 300, 0), frame <= 6); return frame > 7; });
+                Assert.True(game.RunUntil(() => slot >= 0, 20), "the swipe spun no wheel");
+                Assert.Equal(plays + 1, Calls("Gamble.PlayMinigame"));
+
+                // The wheel slows down, comes round to the server's slot, lands and pays the prize, then rests again.
+                var prize = Assets.Scripts.Utils.MinigameExt.Slots(minigame)[slot];
+                bool isCash = prize.Currency == Drarorel.Multiplayer.CurrencyType.Cash;
+                Assert.True(game.RunUntil(() => rested > 0, 40), "the wheel did not come to rest; errors: " + string.Join(" | ", game.Errors.Distinct().TakeLast(5)));
+                Assert.Equal(coins + (isCash ? 0 : prize.Amount), owner.Coins);
+                Assert.Equal(cash - entryCash + (isCash ? prize.Amount : 0), owner.Cash);
+                Assert.True(wheel.finalItem.Inited && wheel.finalItem.name.Contains("item_fortune"), "the wheel landed on no item of its ring");
+                Assert.DoesNotContain(game.Errors.Skip(errors), x => x.Contains("OnThrow"));
+            }
+            finally
+            {
+                PoolRoot.Observer.RemoveListener(landed);
+                PoolRoot.Observer.RemoveListener(rest);
+            }
+            Fire("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 10), "the wheel was not left");
         }
 
         /// <summary>Fires a view's event (internal to the game) as its button does.</summary>
@@ -185,6 +243,8 @@ namespace Pool.Tests
             object e = Activator.CreateInstance(typeof(ClubStateCtrl).Assembly.GetType(eventType, true), true);
             PoolRoot.Controller.EventRouter.DispatchEvent((Assets.Scripts.Common.Events.AbstractControllerEvent)e);
         }
+
+        static bool Active(string name) { return UnityEngine.Object.FindObjectsOfType<Transform>().Any(t => t.name == name && t.gameObject.activeInHierarchy); }
 
         int Calls(string method) { return game.ServerLines.Count(l => l.StartsWith(method)); }
 

@@ -2,10 +2,15 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.AI;
+using Assets.Scripts.Pool.Events.Match;
 using Assets.Scripts.Pool.Events.Platform.Room;
+using Drarorel.Multiplayer.Game;
+using MatchPlayerStatus = Drarorel.Multiplayer.Matches.MatchPlayerStatus;
 using Assets.Scripts.Utils;
 using Xunit;
 using PoolRoot = Assets.Scripts.Pool.Pool;
@@ -15,7 +20,8 @@ namespace Pool.Tests
     /// <summary>
     /// A match between two players (issue 16): the test's program and a second one (Isolated, its own guest) pick the
     /// same stage, the server stand-in pairs them, they play turns both ways (each side plays the other's shot back),
-    /// chat, one gives up, and the rematch both then ask for is refused (a give-up ends the pairing).
+    /// chat, one gives up, and the rematch both then ask for is refused (a give-up ends the pairing). The second program
+    /// also meets players of the server's own client protocol who never take the room or whose connection drops.
     /// </summary>
     [Collection("Game"), Trait("Program", "Game")]
     public class PvpTests
@@ -86,6 +92,89 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void AMatchPlayedOut_EndsInARematchBothAskFor()
+        {
+            // A second program (the shared one stays in the club and wins nothing) meets a player of the server's own
+            // protocol, who pots the black early on its first turn and so loses; the program asks for a rematch on the
+            // after-match screen, the other accepts, and both are in a new match.
+            game.ToClub();
+            var told = new BlockingCollection<string>();
+            Isolated winner = Isolated.Start(typeof(PvpTests).FullName, nameof(Rematch), game.Port, (Action<string>)told.Add, new BlockingCollection<string>());
+            string[] stage = Await(game, told, "lobby", winner).Split(' ');
+            Task loser = Task.Run(() => LoseThenAcceptRematch(stage));
+            Assert.True(game.RunUntil(() => loser.IsCompleted || !winner.IsAlive, 150), "the rematch did not start");
+            if (loser.IsFaulted || !winner.IsAlive) winner.Join(30);
+            loser.GetAwaiter().GetResult();
+            Await(game, told, "won", winner);
+            Await(game, told, "rematch", winner);
+            winner.Join(60);
+        }
+
+        /// <summary>A player of the server's protocol: joins the stage, takes the room, confirms each turn of its own and
+        /// pots the black at once; after the match end it answers the other's rematch request with its own and confirms
+        /// the new match's start until the handshake is done.</summary>
+        void LoseThenAcceptRematch(string[] stage)
+        {
+            using var c = new GameServerTests.Client(game.Port);
+            long me = (long)c.Login()["user"]["userID"];
+            c.Call("Lobby.Join", "/gw/", "", stage[0], "raw", 0, "{\"stageID\":" + stage[1] + "}");
+            string room = null;
+            for (int i = 0; room == null && i < 30; i++) room = (string)c.Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
+            Assert.NotNull(room);
+            c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
+            Action<int, string> send = (type, data) => Assert.Null(c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":" + type + ",\"from\":" + me + ",\"data\":" + data + "}", "[]")["error"]);
+            send(20, "{}");
+            var got = new List<int>();
+            bool ended = false, rematch = false, done = false;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done)
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < 120, "messages: " + string.Join(",", got));
+                foreach (JsonNode m in c.Events().Where(e => (int)e["type"] == 60).Select(e => e["data"]))
+                {
+                    int type = (int)m["type"];
+                    got.Add(type);
+                    if (type == 25 && (long)m["data"]["u"] == me && !ended)
+                    {
+                        send(24, "{\"name\":\"\",\"value\":" + (int)m["data"]["id"] + "}");
+                        send(31, "{\"eventData\":[{\"e\":1,\"t\":1,\"b\":0,\"p\":9},{\"t\":2,\"b\":8,\"p\":2}]}");
+                    }
+                    ended |= type == 13;
+                    if (type == 14 && ended) send(14, "{}");
+                    if (type == 11 && ended) { rematch = true; send(20, "{}"); }
+                    done |= type == 21 && rematch;
+                }
+            }
+        }
+
+        /// <summary>The program that wins against the protocol player and asks for the rematch.</summary>
+        static void Rematch(int port, Action<string> say, BlockingCollection<string> heard)
+        {
+            var me = new GameFixture(port);
+            try
+            {
+                me.ToClub();
+                Stage stage = Play(me);
+                say("lobby " + stage.Settings.Lobby + " " + stage.ID);
+                Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
+                Assert.True(Turns(me, () => AfterMatch(me), 90), "the match did not end; states: " + Seen(me));
+                Assert.Equal(PoolRoot.Model.Owner.UserID, PoolRoot.Model.Match.Winner.UserID);
+                Assert.Equal(MatchPlayerStatus.Lost, PoolRoot.Model.Match.GetOpponent().Status);
+                say("won");
+                string played = PoolRoot.Model.Match.MatchID;
+                Assert.True(me.RunUntil(() => MatchTests.Shown("ButtonPlayAgain") != null, 20), "no rematch button; states: " + Seen(me));
+                MatchTests.Shown("ButtonPlayAgain").onClick.Invoke();
+                Assert.True(me.RunUntil(() => me.State is MatchStateCtrl && PoolRoot.Model.Match.MatchID != played, 40), "no new match; states: " + Seen(me));
+                say("rematch");
+            }
+            finally
+            {
+                UnityEngine.Application.Quit();
+                me.Dispose();
+            }
+        }
+
+        [Fact]
         public void LeavingTheLobbyWhileSearching_GivesTheFeeBackAndReturnsToTheClub()
         {
             // Nobody else waits on the stage: once back is allowed, the player leaves the search before the bot comes.
@@ -96,6 +185,81 @@ namespace Pool.Tests
             MatchTests.Shown("ButtonBack", "ConnectingPopUp").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen(game));
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins, 10), "the entry fee did not come back: " + coins + " -> " + PoolRoot.Model.Owner.Coins);
+        }
+
+        [Fact]
+        public void OpponentsWhoNeverComeOrDrop_CancelTheMatchForABotOrAreSeenGone()
+        {
+            // A second program waits on a stage; players of the server's own protocol join it there (the shared program
+            // stays calm in the club).
+            game.ToClub();
+            var told = new BlockingCollection<string>();
+            Isolated waiting = Isolated.Start(typeof(PvpTests).FullName, nameof(Waiting), game.Port, (Action<string>)told.Add, new BlockingCollection<string>());
+            // The first is paired but never takes the room: the match start is never confirmed by both, the server
+            // cancels it, and the waiting player asks for a bot.
+            string[] stage = Await(game, told, "lobby", waiting).Split(' ');
+            Meet(stage, false);
+            Await(game, told, "bot", waiting);
+            // The second takes the room and confirms the start, then goes silent (its connection drops) and never
+            // confirms a turn: the server tells the waiting player, which handles it and wins.
+            stage = Await(game, told, "lobby", waiting).Split(' ');
+            Meet(stage, true);
+            Await(game, told, "won", waiting);
+            waiting.Join(60);
+        }
+
+        /// <summary>A player of the server's own client protocol who joins the stage's lobby, is paired, and takes the
+        /// room and confirms the match start (or not), then says nothing more.</summary>
+        void Meet(string[] stage, bool confirm)
+        {
+            var c = new GameServerTests.Client(game.Port);
+            c.Login();
+            c.Call("Lobby.Join", "/gw/", "", stage[0], "silent", 0, "{\"stageID\":" + stage[1] + "}");
+            string room = null;
+            for (int i = 0; room == null && i < 30; i++) room = (string)c.Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
+            Assert.NotNull(room);
+            if (!confirm) return;
+            c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
+            c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
+        }
+
+        static void Waiting(int port, Action<string> say, BlockingCollection<string> heard)
+        {
+            var me = new GameFixture(port);
+            try
+            {
+                me.ToClub();
+                Stage stage = Play(me);
+                say("lobby " + stage.Settings.Lobby + " " + stage.ID);
+                long other = 0;
+                Assert.True(me.RunUntil(() => (other = PoolRoot.Model.Opponent?.UserID ?? 0) != 0 && !Drarorel.Multiplayer.Users.AIPlayer.IsAI(other), 30), "not paired; states: " + Seen(me));
+                Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
+                Assert.True(Drarorel.Multiplayer.Users.AIPlayer.IsAI(PoolRoot.Model.Opponent.UserID), "the opponent is " + PoolRoot.Model.Opponent.UserID);
+                GiveUp(me);
+                ToClubAfterMatch(me);
+                say("bot");
+
+                Play(me);
+                say("lobby " + stage.Settings.Lobby + " " + stage.ID);
+                Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
+                // The disconnect is handled before the match end: the opponent counts as gone and any playback stops.
+                int handled = 0;
+                Action<StopPlaybackEvent> onStop = e => { if (PoolRoot.Model.Match.GetOpponent().Status == MatchPlayerStatus.Disconnected) handled++; };
+                PoolRoot.Observer.AddListener(onStop);
+                try { Assert.True(Turns(me, () => AfterMatch(me), 90), "the drop was not seen; states: " + Seen(me)); }
+                finally { PoolRoot.Observer.RemoveListener(onStop); }
+                Assert.True(handled > 0, "the disconnect was not handled before the match end");
+                Assert.Equal(PoolRoot.Model.Owner.UserID, PoolRoot.Model.Match.Winner.UserID);
+                Assert.Equal(MatchPlayerStatus.Disconnected, PoolRoot.Model.Match.GetOpponent().Status);
+                // Only players who played the match out are asked for a rematch.
+                Assert.Equal(Refused, PlayAgainRefused(me));
+                say("won");
+            }
+            finally
+            {
+                UnityEngine.Application.Quit();
+                me.Dispose();
+            }
         }
 
         /// <summary>The other player, in its own program on the same server stand-in.</summary>
@@ -135,14 +299,16 @@ namespace Pool.Tests
         }
 
         /// <summary>From the club: a tap on the table, then Play in the stage selection (the stage it shows first).</summary>
-        static void Play(GameFixture g)
+        static Stage Play(GameFixture g)
         {
             Assert.True(g.RunUntil(() =>
             {
                 MatchTests.TriggerManagerTap(g, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
                 return g.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
             }, 20), "the table tap opened no stage selection");
+            Stage stage = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>().SelectedStage;
             MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            return stage;
         }
 
         /// <summary>Steps g, shooting on the owner's turns (at the nearest ball), until done().</summary>

@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.ClientSDK.Debugging;
+using Assets.Scripts.Common.Events;
+using Assets.Scripts.Pool.Controller.ServerEventInterpret;
 using Assets.Scripts.Pool.Events.Application;
+using Assets.Scripts.Pool.Events.Platform;
 using Drarorel.Multiplayer.Channels.Services;
 using Drarorel.Runtime;
 using UnityEngine;
@@ -42,6 +46,52 @@ namespace Pool.Tests
             using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
 
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + 1, 45), "coins stayed " + PoolRoot.Model.Owner.Coins);
+        }
+
+        /// <summary>Sees each event the router offers the state before the state's own processors, and takes none.</summary>
+        sealed class Spy : AbstractControllerEventProcessor
+        {
+            public readonly List<AbstractControllerEvent> Offered = new List<AbstractControllerEvent>();
+            public override bool CanProcess(AbstractControllerEvent e) { Offered.Add(e); return false; }
+            public override void ProcessEvent(AbstractControllerEvent e) { }
+        }
+
+        static object Field(object on, string name)
+        {
+            for (Type t = on.GetType(); ; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return f.GetValue(on);
+            }
+        }
+
+        /// <summary>An operator's request to the server stand-in (it needs no session).</summary>
+        void Admin(string method, string args)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+                http.PostAsync("http://127.0.0.1:" + game.Port + "/", new System.Net.Http.StringContent("RQ1|MN" + method + "\r\n" + args)).Result.EnsureSuccessStatusCode();
+        }
+
+        [Fact]
+        public void ConfigChanges_PushedByTheServer_ReachTheClubsProcessors_WhichTakeThem()
+        {
+            game.ToClub();
+            var processors = (List<AbstractControllerEventProcessor>)Field(game.State, "eventProcessors");
+            var spy = new Spy();
+            processors.Insert(0, spy);
+            try
+            {
+                // The operator changes a content key and the application's settings; the server tells the session over the comet.
+                Admin("Admin.SetContent", "[{\"notice\":\"maintenance at noon\"}]");
+                Admin("Admin.ApplicationModified", "[]");
+                Assert.True(game.RunUntil(() => spy.Offered.OfType<GameModifiedServerEvent>().Any() && spy.Offered.OfType<ApplicationModifiedServerEvent>().Any(), 45), "the changes did not reach the club");
+                Assert.Equal(new[] { "notice" }, spy.Offered.OfType<GameModifiedServerEvent>().Single().Data.ModifiedKeys);
+                Assert.DoesNotContain((List<AbstractControllerEvent>)Field(PoolRoot.Controller.EventRouter, "eventList"), e => e is GameModifiedServerEvent || e is ApplicationModifiedServerEvent);
+            }
+            finally
+            {
+                processors.Remove(spy);
+            }
         }
 
         [Fact]
@@ -131,6 +181,34 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void Maintenance_ShowsTheSystemDialog_WhoseOkRetriesTheCallWhenTheServerIsBack_InTheSameSession()
+        {
+            game.ToClub();
+            var router = PoolRoot.Controller.EventRouter;
+            long coins = PoolRoot.Model.Owner.Coins;
+
+            Admin("Admin.Maintenance", "[true]");
+            try
+            {
+                using (var service = ServiceProvider.Get<IApplicationService>()) service.SendEvent();
+                Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 20), "no system dialog");
+                Assert.Equal("SDK/OnNetError/Maintenance", UnityEngine.Object.FindObjectsOfType<DialogPopUpMediator>().Single(d => d.name.StartsWith("SystemDialogPopUp")).Message);
+            }
+            finally
+            {
+                Admin("Admin.Maintenance", "[false]");
+            }
+
+            // The call is held until the dialog's OK (its first button; the second asks support); then it is sent again and
+            // goes through, and the session stays.
+            Assert.Equal(coins, PoolRoot.Model.Owner.Coins);
+            MatchTests.Shown("b2b1").onClick.Invoke();
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + 1, 30), "the call was not sent again");
+            Assert.Same(router, PoolRoot.Controller.EventRouter);
+            Assert.Null(MatchTests.Shown("b2b1"));
+        }
+
+        [Fact]
         public void DebugMenu_GestureOpensThePrompt_AndAWrongPassphraseIsRefused()
         {
             game.ToClub();
@@ -160,6 +238,32 @@ namespace Pool.Tests
             Engine.GuiClick = "Cancel";
             Engine.SendToAll("OnGUI");
             Assert.False(DebugMenuProvider.show);
+        }
+
+        [Fact]
+        public void DebugPanel_PlacedInTheScene_BuildsItsPanelOverThePopUps_AndShowsTheFrameRate()
+        {
+            game.ToClub();
+            // A scene object: its mediator's Start builds the panel from its Prefab field under the special pop-up parent.
+            var host = new GameObject("DebugPanel");
+            host.SetActive(false);
+            var panel = (BaseMediator)host.AddComponent(typeof(PoolRoot).Assembly.GetType("DebugPanelMediator", true));
+            typeof(BaseMediator).GetField("Prefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, Resources.Load<GameObject>("Prefabs/DebugPanel"));
+            host.SetActive(true);
+            try
+            {
+                Assert.True(game.RunUntil(() => panel.UI != null, 2), "the panel was not built");
+                Assert.Same(PoolRoot.UI.SpecialPopUpParent.transform, panel.UI.transform.parent);
+                var fps = panel.UI.transform.Find("FPSTextField").GetComponent<UnityEngine.UI.Text>();
+                Assert.True(game.RunUntil(() => !string.IsNullOrEmpty(fps.text), 3), "no frame rate shown");
+                // Frames counted over half a second of frame times: the engine's frame rate, cut to a whole number.
+                Assert.InRange(int.Parse(fps.text), (int)(1 / Engine.FrameTime) - 2, (int)(1 / Engine.FrameTime) + 1);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(host);
+                UnityEngine.Object.Destroy(panel.UI);
+            }
         }
 
         [Fact]

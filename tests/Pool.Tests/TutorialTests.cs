@@ -137,7 +137,8 @@ namespace Pool.Tests
         /// <summary>What the last run through the tutorial did, in order (e.g. "step 1 failed", "try again").</summary>
         public static readonly List<string> Log = new List<string>();
 
-        public static void ToClub(GameFixture game)
+        /// <summary>Through the tutorial to its end, whose endButton (the guest's, or Facebook's "FBButton") it taps.</summary>
+        public static void ToClub(GameFixture game, string endButton = "GuestButton")
         {
             Log.Clear();
             Frames(game, 1.5);   // the intro camera moves, then the scene takes taps
@@ -171,8 +172,8 @@ namespace Pool.Tests
 
             Assert.True(game.RunUntil(() => game.State != null && game.State.GetType().Name == "TutorialEndStateCtrl", 10), "the tutorial did not end");
             Frames(game, 4.6);   // the end's buttons wait for its animation
-            Click(game, "GuestButton");
-            Log.Add("guest");
+            Click(game, endButton);
+            Log.Add(endButton == "GuestButton" ? "guest" : endButton);
         }
 
         static TutorialFsm Fsm(GameFixture game)

@@ -269,7 +269,8 @@ namespace Drarorel.Multiplayer.Plugins.Social
         }
 
         /// <summary>
-        /// Maps a response type to invite status. Accept (the game's Accepted) gives Accepted|Finished, the match can start.
+        /// Maps a response type to invite status. Accept (the game's Accepted) gives Accepted|Finished, the match can start;
+        /// Accept_Wait (the game's Undecided, "wait for me") gives Accepted|MatchPending, the match waits for a reconfirmation.
         /// Reject (the game's Rejected) and Canceled give Declined|Finished, and
         /// DeclinedInProgress gives Declined without Finished. Response and Busy both give
         /// Finished|ResponseReceived, and other values change nothing.
@@ -280,6 +281,9 @@ namespace Drarorel.Multiplayer.Plugins.Social
             {
                 case InviteResponseCommand.InviteResponseType.Accept:
                     ci.SetStatus(PlatformFriendInviteArgs.InviteStatus.AcceptedNow, true);
+                    break;
+                case InviteResponseCommand.InviteResponseType.Accept_Wait:
+                    ci.SetStatus(PlatformFriendInviteArgs.InviteStatus.AcceptedPending, true);
                     break;
                 case InviteResponseCommand.InviteResponseType.Reject:
                 case InviteResponseCommand.InviteResponseType.Canceled:

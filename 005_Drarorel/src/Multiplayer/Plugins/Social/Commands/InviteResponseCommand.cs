@@ -26,12 +26,15 @@ namespace Drarorel.Multiplayer.Plugins.Social.Commands
             Canceled,
             DeclinedInProgress,
             Response,
-            Undecided,
 
             // Other names the game uses for the responses above.
             Accepted = Accept,
             Rejected = Reject,
             Decline = Reject,
+            /// <summary>
+            /// "Wait for me": accepted, once the invitee's own match has ended.
+            /// </summary>
+            Undecided = Accept_Wait,
             /// <summary>
             /// The reply to an invite that arrives while another one is in progress.
             /// </summary>

@@ -381,10 +381,22 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         }
 
         /// <summary>
-        /// A cue package is a catalogue product, bought like any other.
+        /// Buys a cue package at its "buy" price; the server answers with the cue drawn from it, which joins the
+        /// inventory (CueAddedEvent, which the package's shop item waits for).
         /// </summary>
         public void BuyCuePackage(short packageID) {
-            BuyProduct(packageID);
+            using (IGameProductService service = ServiceProvider.Get<IGameProductService>()) {
+                service.Buy<UserProduct>(packageID, "buy", CustomTable.Empty, (args) => {
+                    if (!args.HasError) {
+                        Pool.Model.Owner.AddUnseenCue();
+                        Pool.Model.Inv.AddCue(new Cue(args.Result.Product));
+                    } else {
+                        Logger.WriteError(
+                            "DrarorelPlatformGameMsgProvider.BuyCuePackage",
+                            string.Format("Error during buying cue package: {0}", args.Error.ToString()));
+                    }
+                });
+            }
         }
 
         public void GetProducts() {

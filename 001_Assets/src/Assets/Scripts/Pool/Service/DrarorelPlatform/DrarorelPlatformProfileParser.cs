@@ -205,6 +205,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                         break;
                     case "cue": Pool.Defs.Cues.Add(Serializer.FromJson<Cue>(Serializer.ToJson(product)));
                         break;
+                    case "cuepackage": Pool.Defs.CuePackages.Add(Serializer.FromJson<CuePackage>(Serializer.ToJson(product)));
+                        break;
                     case "collectible": Pool.Defs.Collectibles.Add(Serializer.FromJson<Collectible>(Serializer.ToJson(product)));
                         break;
                     case "unlock":

@@ -118,6 +118,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.MatchAppState
 			eventProcessors.Add(new AimEventProcessor(matchFsm, matchSyncController));
 			eventProcessors.Add(new ChatMessageReceivedEventProcessor());
 			eventProcessors.Add(new MatchEndEventProcessor(matchFsm, matchSyncController,notificationQueue));
+			eventProcessors.Add(new UserDisconnectedEventProcessor(matchFsm));
 			eventProcessors.Add(new MoveBallEventProcessor());
 			eventProcessors.Add(new MoveBallRequestEventProcessor());
 			eventProcessors.Add(new ReturnBallEventProcessor());
