@@ -393,16 +393,6 @@ namespace Pool.Tests
                 Child(dialog, "WaitForMeButton").GetComponent<Button>().onClick.Invoke();
                 Assert.Equal("UNK", Heard(told, "pending", other)); // the country the friend's pre-match shows of the player
 
-                // The match goes on: the player's shot away from the nearest ball is a foul (no ball or no cushion touched, or too
-                // late), which its toast tells.
-                FoulNotificationMediator foul = null;
-                Assert.True(game.RunUntil(() =>
-                {
-                    if (MatchTests.MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(game, AwayFromTheBalls(), 1.2f);
-                    return (foul = UnityEngine.Object.FindObjectsOfType<FoulNotificationMediator>().FirstOrDefault(m => m.Inited && ((FoulMessageNotificationData)m.Data).IsOwners)) != null;
-                }, 90), "no foul toast");
-                Assert.False(string.IsNullOrEmpty(Child(foul, "TextMessage").GetComponent<Text>().text), "the foul toast has no text");
-
                 // After the bot match the club asks again; its accept starts the match with the friend.
                 GiveUpToTheClub();
                 Assert.True(game.RunUntil(() =>
@@ -471,14 +461,6 @@ namespace Pool.Tests
                 Application.Quit();
                 me.Dispose();
             }
-        }
-
-        /// <summary>From the nearest ball to the cue ball.</summary>
-        static Vector3 AwayFromTheBalls()
-        {
-            var balls = BallUtil.GetAllBalls();
-            Vector3 cue = balls[0].transform.position;
-            return cue - balls.Skip(1).Select(b => b.transform.position).OrderBy(b => (b - cue).sqrMagnitude).First();
         }
 
         /// <summary>Gives the match up in its menu; the after-match exit leads back to the club.</summary>

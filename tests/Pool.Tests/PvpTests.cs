@@ -21,7 +21,8 @@ namespace Pool.Tests
     /// A match between two players (issue 16): the test's program and a second one (Isolated, its own guest) pick the
     /// same stage, the server stand-in pairs them, they play turns both ways (each side plays the other's shot back),
     /// chat, one gives up, and the rematch both then ask for is refused (a give-up ends the pairing). The second program
-    /// also meets players of the server's own client protocol who never take the room or whose connection drops.
+    /// also meets players of the server's own client protocol who never take the room or whose connection drops, and one
+    /// who loses a match played out and accepts the rematch it is asked for.
     /// </summary>
     [Collection("Game"), Trait("Program", "Game")]
     public class PvpTests
@@ -101,7 +102,7 @@ namespace Pool.Tests
             var told = new BlockingCollection<string>();
             Isolated winner = Isolated.Start(typeof(PvpTests).FullName, nameof(Rematch), game.Port, (Action<string>)told.Add, new BlockingCollection<string>());
             string[] stage = Await(game, told, "lobby", winner).Split(' ');
-            Task loser = Task.Run(() => LoseThenAcceptRematch(stage));
+            Task loser = Task.Run(() => LoseThenAcceptRematch(stage, told));
             Assert.True(game.RunUntil(() => loser.IsCompleted || !winner.IsAlive, 150), "the rematch did not start");
             if (loser.IsFaulted || !winner.IsAlive) winner.Join(30);
             loser.GetAwaiter().GetResult();
@@ -111,9 +112,9 @@ namespace Pool.Tests
         }
 
         /// <summary>A player of the server's protocol: joins the stage, takes the room, confirms each turn of its own and
-        /// pots the black at once; after the match end it answers the other's rematch request with its own and confirms
-        /// the new match's start until the handshake is done.</summary>
-        void LoseThenAcceptRematch(string[] stage)
+        /// pots the black (once the other program shows the match); after the match end it answers the other's rematch
+        /// request with its own and confirms the new match's start until the handshake is done.</summary>
+        void LoseThenAcceptRematch(string[] stage, BlockingCollection<string> told)
         {
             using var c = new GameServerTests.Client(game.Port);
             long me = (long)c.Login()["user"]["userID"];
@@ -125,7 +126,7 @@ namespace Pool.Tests
             Action<int, string> send = (type, data) => Assert.Null(c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":" + type + ",\"from\":" + me + ",\"data\":" + data + "}", "[]")["error"]);
             send(20, "{}");
             var got = new List<int>();
-            bool ended = false, rematch = false, done = false;
+            bool ended = false, rematch = false, done = false, seen = false;
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done)
             {
@@ -136,6 +137,7 @@ namespace Pool.Tests
                     got.Add(type);
                     if (type == 25 && (long)m["data"]["u"] == me && !ended)
                     {
+                        Assert.True(seen || told.TryTake(out string shown, 60000) && (seen = shown == "match"), "the other program shows no match");
                         send(24, "{\"name\":\"\",\"value\":" + (int)m["data"]["id"] + "}");
                         send(31, "{\"eventData\":[{\"e\":1,\"t\":1,\"b\":0,\"p\":9},{\"t\":2,\"b\":8,\"p\":2}]}");
                     }
@@ -157,6 +159,7 @@ namespace Pool.Tests
                 Stage stage = Play(me);
                 say("lobby " + stage.Settings.Lobby + " " + stage.ID);
                 Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
+                say("match");
                 Assert.True(Turns(me, () => AfterMatch(me), 90), "the match did not end; states: " + Seen(me));
                 Assert.Equal(PoolRoot.Model.Owner.UserID, PoolRoot.Model.Match.Winner.UserID);
                 Assert.Equal(MatchPlayerStatus.Lost, PoolRoot.Model.Match.GetOpponent().Status);

@@ -200,7 +200,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         }
 
         public void SetProfile() {
-            ServiceProvider.Get<IGameUserService>().SetProfile(base.profile, null);
+            // The request is written on the service's thread: it gets a copy, which the next setter can't change meanwhile.
+            ServiceProvider.Get<IGameUserService>().SetProfile(new UserProfile(base.profile), null);
         }
 
         public void UpdateFriends() {
