@@ -339,13 +339,7 @@ namespace Pool.Tests
 
                 // Accept starts the match on the invite's stage on both sides, against each other.
                 tell.Add("invite");
-                Child(InviteDialog(), "AcceptButton").GetComponent<Button>().onClick.Invoke();
-                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match; state " + game.State + "; server: " + Tail());
-                Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
-                Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
-
-                GiveUpToTheClub();
-                if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+                AcceptIntoTheFriendMatch(InviteDialog(), friend, told, other);
             }
             finally
             {
@@ -401,12 +395,7 @@ namespace Pool.Tests
                     return (dialog = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null;
                 }, 30), "the invite was not asked again in the club");
                 Assert.Equal(FriendInviteMessageType.InvitePosponedReconfirmation, dialog.Type);
-                Child(dialog, "AcceptButton").GetComponent<Button>().onClick.Invoke();
-                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no friend match; state " + game.State + "; server: " + Tail());
-                Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
-                Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
-                GiveUpToTheClub();
-                if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+                AcceptIntoTheFriendMatch(dialog, friend, told, other);
             }
             finally
             {
@@ -461,6 +450,17 @@ namespace Pool.Tests
                 Application.Quit();
                 me.Dispose();
             }
+        }
+
+        /// <summary>Accepts the invite: the match with the friend starts on both sides; it is given up back to the club.</summary>
+        void AcceptIntoTheFriendMatch(DialogFriendMessagesPopUpMediator dialog, long friend, BlockingCollection<string> told, Isolated other)
+        {
+            Child(dialog, "AcceptButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no friend match; state " + game.State + "; server: " + Tail());
+            Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
+            Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
+            GiveUpToTheClub();
+            if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
         }
 
         /// <summary>Gives the match up in its menu; the after-match exit leads back to the club.</summary>
