@@ -153,6 +153,7 @@ namespace Pool.Tests
                 Assert.True(game.RunUntil(() => loggedIn.Contains(false) && game.State is ClubStateCtrl, 30), "no logout; server: " + Tail());
                 Assert.False(PoolRoot.Service.Platform.LoginManager.IsFacebook);
                 Assert.NotEqual(guest, PoolRoot.Model.Owner.UserID);
+                Assert.Single(PoolRoot.Model.Inv.GetCues()); // the new guest's own cue alone
                 settings = Open("SettingsPopUpMediator", ClubMenuState.Settings);
                 Assert.True(Child(settings, "ButtonLoginFb").activeSelf);
                 Close(settings);
@@ -219,6 +220,10 @@ namespace Pool.Tests
                 .GetField("localTokenValues", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .GetValue(Child(profile, "GlobalPositionText").GetComponent<LocalizableText>());
             Assert.Equal(PoolRoot.Model.Owner.GlobalPosition.ToString(), tokens["0"]);
+            // The stats, the rank and the country the server keeps for the player.
+            Assert.Equal(PoolRoot.Model.Owner.Stats.BallsPotted.ToString(), Child(profile, "TotalPocketedText").GetComponent<Text>().text);
+            Assert.Equal(PoolRoot.Defs.XpValues.GetRankById(PoolRoot.Model.Owner.Rank).Name, Child(profile, "RankText").GetComponent<LocalizableText>().text);
+            Assert.Equal("UNK", Child(profile, "CountryText").GetComponent<Text>().text);
             Close(profile);
         }
 
@@ -362,13 +367,8 @@ namespace Pool.Tests
                 Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend");
 
                 // The player is in a match against the bot when the friend chooses it in its friend match.
-                Assert.True(game.RunUntil(() =>
-                {
-                    MatchTests.TriggerManagerTap(game, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
-                    return game.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
-                }, 20), "the table tap opened no stage selection");
-                MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
-                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no bot match");
+                MatchTests.Play(game);
+                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no bot match in " + game.State + "; server: " + Tail() + "; " + string.Join(" | ", game.Errors));
                 AssertCanPayAStage();
                 tell.Add("invite");
 

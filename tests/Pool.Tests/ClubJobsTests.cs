@@ -167,31 +167,35 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void WheelOfFortune_PaidSpin_LandsOnTheServersSlotAndItsPrizeReachesTheBalance()
+        public void WheelOfFortune_WithTooFewStarsAndCash_OffersTheQuickPackageWhosePurchaseEndsUnpaid()
         {
             game.ToClub();
             PoolRoot.Observer.FireEvent(new WheelOfFortuneOpenedEvent());
-            Assert.True(game.RunUntil(() => game.State is WheelOfFortuneStateCtrl, 10), "the wheel did not open: " + game.State + "\n" + string.Join("\n", game.Errors));
+            Assert.True(game.RunUntil(() => game.State is WheelOfFortuneStateCtrl, 10), "the wheel did not open: " + game.State);
+            // The wheel's entry (the server's content) is set above the player's stars and cash.
             Minigame wheel = PoolRoot.Defs.Minigames.GetMinigame(MinigameTypes.WheelOfFortune);
-            long coins = PoolRoot.Model.Owner.Coins, cash = PoolRoot.Model.Owner.Cash;
-            // The game's rule: stars pay the entry when they reach it, else cash.
-            long entryCash = PoolRoot.Model.Owner.Stars >= wheel.EntryStars ? 0 : wheel.EntryHC;
-            int slot = -1;
-            Action<MinigameWinSlotAssignedEvent> landed = e => slot = e.WinningSlot;
-            PoolRoot.Observer.AddListener(landed);
+            FieldInfo stars = typeof(Minigame).GetField("entryStars", BindingFlags.Instance | BindingFlags.NonPublic), cash = typeof(Minigame).GetField("entryHC", BindingFlags.Instance | BindingFlags.NonPublic);
+            object entryStars = stars.GetValue(wheel), entryCash = cash.GetValue(wheel);
+            stars.SetValue(wheel, (int)PoolRoot.Model.Owner.Stars + 1);
+            cash.SetValue(wheel, (int)PoolRoot.Model.Owner.Cash + 1);
+            try
+            {
+                long owned = PoolRoot.Model.Owner.Cash;
+                var transaction = WatchTransactions();
+                PoolRoot.Observer.FireEvent(new WheelOfFortuneSpinningStartedEvent());
 
-            PoolRoot.Observer.FireEvent(new WheelOfFortuneSpinningStartedEvent());
-
-            Assert.True(game.RunUntil(() => slot >= 0, 20), "no slot from the server");
-            Money prize = wheel.Slots()[slot];
-            long coinsWon = prize.Currency == CurrencyType.Coin ? prize.Amount : 0, cashWon = prize.Currency == CurrencyType.Cash ? prize.Amount : 0;
-            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + coinsWon && PoolRoot.Model.Owner.Cash == cash - entryCash + cashWon, 20),
-                "coins " + PoolRoot.Model.Owner.Coins + " cash " + PoolRoot.Model.Owner.Cash + " after winning " + prize.Amount + " " + prize.Currency);
-            PoolRoot.Observer.RemoveListener(landed);
-
-            // The wheel lands (its animation's end) and the claimed prize is shown; then back to the club.
-            PoolRoot.Observer.FireEvent(new WheelOfFortuneSpinningStoppedEvent());
-            PoolRoot.Observer.FireEvent(new WheelOfFortuneRewardClaimFinishedEvent());
+                NotEnougthMoneyComplexPopUpMediator offer = null;
+                Assert.True(game.RunUntil(() => (offer = UnityEngine.Object.FindObjectOfType<NotEnougthMoneyComplexPopUpMediator>()) != null && offer.Inited, 5), "no quick package offered");
+                offer.UI.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "ShopButton").onClick.Invoke();
+                Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Failed, 20), "the quick package's purchase ended " + transaction());
+                Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<WheelOfFortuneUIMediator>() != null, 10), "the wheel is not ready again");
+                Assert.Equal(owned, PoolRoot.Model.Owner.Cash);
+            }
+            finally
+            {
+                stars.SetValue(wheel, entryStars);
+                cash.SetValue(wheel, entryCash);
+            }
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 10), "the wheel was not left: " + game.State);
         }
@@ -219,20 +223,36 @@ namespace Pool.Tests
 
             Assert.True(game.RunUntil(() => PoolRoot.Model.DailyChallenge != null, 10), "no daily challenge");
             Assert.True(PoolRoot.Model.DailyChallenge.RemainingTime().TotalSeconds > 0);
+
+            // The left bar's challenge button shows it: a row for each of its tasks, or its finished state once done.
+            UnityEngine.Object.FindObjectOfType<LeftBarMediator>().View.ChallengeButton.onClick.Invoke();
+            Func<string, int> shown = type => UnityEngine.Object.FindObjectsOfType<BaseMediator>().Count(t => t.GetType().Name == type && t.Inited);
+            Assert.True(game.RunUntil(() => shown("DailyChallengePopUpMediator") == 1
+                && (shown("DailyChallengeTaskMediator") == PoolRoot.Model.DailyChallenge.Tasks.Count || GameObject.Find("FinishedGroup") != null), 10), "the challenge pop-up shows no tasks");
+            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            Assert.True(game.RunUntil(() => shown("DailyChallengePopUpMediator") == 0, 10), "the challenge pop-up stayed");
         }
 
         [Fact]
-        public void FreeCoins_CollectedInTheClub_ReachTheBalance()
+        public void FreeCoins_CollectedWithTheTopBarButton_ReachTheBalance_ThenTheButtonShowsTheTimeToTheNextOnes()
         {
             game.ToClub();
             Assert.True(game.RunUntil(() => PoolRoot.Model.FreeCoinsState != null, 10), "no free coins state");
+            // The server fills every place for a player who hasn't collected within its refill time.
+            Assert.True(PoolRoot.Model.FreeCoinsState.IsFull, "the free coins were collected before");
             long lying = PoolRoot.Model.FreeCoinsState.CoinsOnPositions.Sum(x => (long)x.Value);
             long coins = PoolRoot.Model.Owner.Coins;
+            var button = UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.FreeCoin.AttractivityButton>();
 
-            PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.CoinsWithdrawPressedEvent());
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + lying, 20), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins + lying));
             Assert.True(game.RunUntil(() => PoolRoot.Model.FreeCoinsState.CoinsOnPositions.Length == 0, 5), "coins still lying in the club");
+            // Once the slider has drained, a press shows the time until the next coins instead.
+            game.RunUntil(() => false, 3);
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            Assert.True(button.transform.Find("BubbleInfoCoins/TextInfoCoinsEmpty1").gameObject.activeSelf, "no time to the next coins shown");
+            Assert.False(button.transform.Find("BubbleInfoCoins/TextInfoCoinsFull1").gameObject.activeSelf);
         }
 
         [Fact]

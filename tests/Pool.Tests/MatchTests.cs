@@ -30,14 +30,7 @@ namespace Pool.Tests
             game.ToClub();
             long coins = PoolRoot.Model.Owner.Coins, xp = PoolRoot.Model.Owner.Experience;
 
-            // The player taps the table (again after a second while the club is still settling), then Play in the stage
-            // selection.
-            Assert.True(game.RunUntil(() =>
-            {
-                TriggerManagerTap(game, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
-                return game.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
-            }, 20), "the table tap opened no stage selection");
-            Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            Play(game);
 
             // Nobody else waits on the stage, so the lobby gives a bot; the pre-match ends in the match.
             Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started; states: " + Seen());
@@ -129,6 +122,25 @@ namespace Pool.Tests
         }
 
         /// <summary>A quick tap (press and release) at a point of the scene.</summary>
+        /// <summary>From the club: a tap on the table (again after a second while the club is still settling), the first stage
+        /// in the stage selection (the cheapest, unlocked for every player, whichever the player chose last), then Play.</summary>
+        internal static Drarorel.Multiplayer.Game.Stage Play(GameFixture g)
+        {
+            Assert.True(g.RunUntil(() =>
+            {
+                TriggerManagerTap(g, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                return g.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
+            }, 20), "the table tap opened no stage selection");
+            Assert.True(g.RunUntil(() =>
+            {
+                if (StageSelectionMediator.SelectedStageIndex > 0) Shown("PreviousButton", "StageSelectionMediator")?.onClick.Invoke();
+                return StageSelectionMediator.SelectedStageIndex == 0 && Shown("PlayButton", "StageSelectionMediator") != null;
+            }, 15), "the first stage was not chosen");
+            var stage = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>().SelectedStage;
+            Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            return stage;
+        }
+
         internal static void TriggerManagerTap(GameFixture game, Vector3 world)
         {
             Vector3 at = ScreenOf(world);

@@ -36,19 +36,8 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => PoolRoot.Model.DailyChallenge != null, 10), "no daily challenge");
             bool winTaskOpen = !PoolRoot.Model.DailyChallenge.Tasks.Single(t => t.Key == "match_win").Completed;
 
-            PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.StageSelectionPvP));
-            StageSelectionMediator selection = null;
-            Assert.True(game.RunUntil(() => (selection = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>()) != null
-                && MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 10), "no stage selection");
-            // The first stage (the cheapest), whichever the player chose last.
-            Assert.True(game.RunUntil(() =>
-            {
-                if (StageSelectionMediator.SelectedStageIndex > 0) MatchTests.Shown("PreviousButton", "StageSelectionMediator")?.onClick.Invoke();
-                return StageSelectionMediator.SelectedStageIndex == 0 && MatchTests.Shown("PlayButton", "StageSelectionMediator") != null;
-            }, 15), "the first stage was not chosen");
-            var stage = selection.SelectedStage;
             int joins = Calls("Lobby.Join");
-            MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            var stage = MatchTests.Play(game);
             Assert.True(game.RunUntil(() => Calls("Lobby.Join") > joins, 20), "the owner joined no lobby");
 
             // Another player joins the same stage's lobby, meets the owner, confirms the match and gives up at once.

@@ -42,7 +42,7 @@ namespace Pool.Tests
             {
                 long opponent = long.Parse(Await(game, told, "club", other));
                 tell.Add("play");
-                Play(game);
+                MatchTests.Play(game);
 
                 // The lobby pairs the two: each side's match has the other as its opponent.
                 Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started; states: " + Seen(game));
@@ -156,7 +156,7 @@ namespace Pool.Tests
             try
             {
                 me.ToClub();
-                Stage stage = Play(me);
+                Stage stage = MatchTests.Play(me);
                 say("lobby " + stage.Settings.Lobby + " " + stage.ID);
                 Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
                 say("match");
@@ -183,7 +183,7 @@ namespace Pool.Tests
             // Nobody else waits on the stage: once back is allowed, the player leaves the search before the bot comes.
             game.ToClub();
             long coins = PoolRoot.Model.Owner.Coins;
-            Play(game);
+            MatchTests.Play(game);
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonBack", "ConnectingPopUp") != null, 15), "no back in the search; states: " + Seen(game));
             MatchTests.Shown("ButtonBack", "ConnectingPopUp").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen(game));
@@ -232,7 +232,7 @@ namespace Pool.Tests
             try
             {
                 me.ToClub();
-                Stage stage = Play(me);
+                Stage stage = MatchTests.Play(me);
                 say("lobby " + stage.Settings.Lobby + " " + stage.ID);
                 long other = 0;
                 Assert.True(me.RunUntil(() => (other = PoolRoot.Model.Opponent?.UserID ?? 0) != 0 && !Drarorel.Multiplayer.Users.AIPlayer.IsAI(other), 30), "not paired; states: " + Seen(me));
@@ -242,7 +242,7 @@ namespace Pool.Tests
                 ToClubAfterMatch(me);
                 say("bot");
 
-                Play(me);
+                MatchTests.Play(me);
                 say("lobby " + stage.Settings.Lobby + " " + stage.ID);
                 Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
                 // The disconnect is handled before the match end: the opponent counts as gone and any playback stops.
@@ -274,7 +274,7 @@ namespace Pool.Tests
                 me.ToClub();
                 say("club " + PoolRoot.Model.Owner.UserID);
                 Await(me, heard, "play");
-                Play(me);
+                MatchTests.Play(me);
                 Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match started on the other side; states: " + Seen(me));
                 say("match " + PoolRoot.Model.Opponent.UserID);
 
@@ -301,18 +301,6 @@ namespace Pool.Tests
             }
         }
 
-        /// <summary>From the club: a tap on the table, then Play in the stage selection (the stage it shows first).</summary>
-        static Stage Play(GameFixture g)
-        {
-            Assert.True(g.RunUntil(() =>
-            {
-                MatchTests.TriggerManagerTap(g, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
-                return g.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
-            }, 20), "the table tap opened no stage selection");
-            Stage stage = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>().SelectedStage;
-            MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
-            return stage;
-        }
 
         /// <summary>Steps g, shooting on the owner's turns (at the nearest ball), until done().</summary>
         static bool Turns(GameFixture g, Func<bool> done, double seconds)

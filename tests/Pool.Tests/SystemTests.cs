@@ -115,16 +115,7 @@ namespace Pool.Tests
         public void SuspendAndResume_InABotMatch_SendsTheSyncAndGoesOnWhenItsEchoComesBack()
         {
             game.ToClub();
-            // The bot match is started as MatchTests starts it: the table tapped, then Play.
-            Assert.True(game.RunUntil(() =>
-            {
-                Vector3 at = MatchTests.ScreenOf(UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
-                Engine.SetMouse(at, true);
-                game.RunUntil(() => false, 0.05);
-                Engine.SetMouse(at, false);
-                return game.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelectionMediator") != null, 1);
-            }, 20), "the table tap opened no stage selection");
-            MatchTests.Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
+            MatchTests.Play(game);
             Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started: " + string.Join(",", game.Seen.Select(t => t.Name)) + "; " + string.Join("\n", game.Errors.Take(8)));
             object match = game.State;
             var sync = (MatchSyncController)typeof(MatchStateCtrl).BaseType.GetField("matchSyncController", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(match);
@@ -167,7 +158,7 @@ namespace Pool.Tests
             game.StopServer();
             try
             {
-                Assert.True(game.RunUntil(() => sync.IsSyncInProgress, 30), "the lost connection was not shown");
+                Assert.True(game.RunUntil(() => sync.IsSyncInProgress && UnityEngine.Object.FindObjectsOfType<BaseMediator>().Any(m => m.GetType().Name == "MatchSyncPopUpMediator" && m.Inited), 30), "the lost connection was not shown");
             }
             finally
             {

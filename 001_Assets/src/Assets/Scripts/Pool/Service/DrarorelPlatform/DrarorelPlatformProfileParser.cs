@@ -163,6 +163,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                         return;
                     }
 
+                    // The owned products replace what the inventory held (a connect again, or another user after a logout).
+                    Pool.Model.Inv.Clear();
+
                     if (CollectionUtil.IsNullOrEmpty(args.Result)) {
                         Logger.WriteWarning("DrarorelPlatformProfileParser.OnGetUserProducts", "Empty result.");
                         return;
