@@ -140,7 +140,14 @@ namespace Pool.Tests
                 Child(Open("StageSelectionMediator", ClubMenuState.StageSelectionPvP), "FriendMatchButton").GetComponent<Button>().onClick.Invoke();
                 BaseMediator chooser = null;
                 Assert.True(game.RunUntil(() => (chooser = Find("PreMatchFriendsSelectMediator")) != null, 20), "no friend chooser in " + game.State);
-                Assert.Contains(chooser.UI.GetComponentsInChildren<Text>(true), t => t.name == "NameText" && t.text == friend);
+                Text row = chooser.UI.GetComponentsInChildren<Text>(true).First(t => t.name == "NameText" && t.text == friend);
+                // Choosing the friend sends the invite (a notification through the server); back while waiting for the
+                // answer cancels it, and the chooser is shown again.
+                int sent = Calls("Channel.SendNotification");
+                row.transform.parent.gameObject.SendMessage("OnClickMe"); // the row's button
+                Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent && MatchTests.Shown("ButtonBack", "ConnectingPopUp") != null, 15), "no invite sent, or no back while waiting");
+                MatchTests.Shown("ButtonBack", "ConnectingPopUp").onClick.Invoke();
+                Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent + 1 && (chooser = Find("PreMatchFriendsSelectMediator")) != null, 10), "the cancel did not reach the server");
                 GameObject back = Child(chooser, "BackButton");
                 Assert.True(game.RunUntil(() => back.activeSelf, 5), "the chooser's back button stayed hidden");
                 back.GetComponent<Button>().onClick.Invoke();
@@ -228,16 +235,6 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void Profile_AFlagKeptOnTheProfileIsSavedOnTheServer()
-        {
-            game.ToClub();
-            int saved = Calls("User.SetProfile");
-            // The rating prompt keeps its flags on the player's profile (PoolGameUser -> User.SetProfile).
-            PoolRoot.Model.Owner.SkipFeedback = PoolRoot.Model.Owner.SkipFeedback + 1;
-            Assert.True(game.RunUntil(() => Calls("User.SetProfile") > saved, 10), "the profile did not reach the server");
-        }
-
-        [Fact]
         public void Support_TheFaqAndTheContactFormOpenThroughTheSupportProvider()
         {
             game.ToClub();
@@ -283,24 +280,6 @@ namespace Pool.Tests
             receiver.DispatchOnRegistered("device-token-19");
             Assert.Equal("device-token-19", push.RegistrationToken);
             Assert.True(game.RunUntil(() => Calls("Channel.SetNotificationToken device-token-19") > 0, 15), "the token did not reach the server");
-        }
-
-        [Fact]
-        public void FriendInvite_GoesToTheServerAsANotificationAndIsCancelled()
-        {
-            game.ToClub();
-            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Friends != null && PoolRoot.Model.Owner.Friends.Count > 0, 10), "no friends from Friends.GetFriends");
-            long friend = PoolRoot.Model.Owner.Friends[0].UserID;
-            int sent = Calls("Channel.SendNotification");
-
-            string token = PoolRoot.Service.Platform.FriendInviteService.InviteFriend(friend, PoolRoot.Defs.Stages.GetAllItems().First(s => s.Type == StageType.PvP).ID);
-            Assert.False(string.IsNullOrEmpty(token));
-            Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent, 10), "the invite did not reach the server");
-
-            // Once the server has taken it, the invite waits for the friend's answer, so it can still be cancelled.
-            game.RunUntil(() => false, 1);
-            Assert.True(PoolRoot.Service.Platform.FriendInviteService.CancelFriendInvite(), "the invite is no longer pending");
-            Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent + 1, 10), "the cancel did not reach the server");
         }
 
         [Fact]

@@ -76,13 +76,18 @@ namespace Pool.Tests
             long coins = PoolRoot.Model.Owner.Coins;
             var transaction = WatchTransactions();
 
-            Press("Assets.Scripts.Pool.Events.UI.CurrencyPackageButtonPressedEvent", PoolRoot.Defs.CoinsPackages.GetAllItems()[0], CurrencyType.Coins);
+            Click("ShopButton");
+            CurrencyShopItemMediator item = null;
+            Assert.True(game.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<CurrencyShopItemMediator>().FirstOrDefault(x => x.Inited)) != null, 10), "no package in the shop");
+            item.UI.GetComponentsInChildren<UnityEngine.UI.Button>(true).First(b => b.name == "ButtonBuy").onClick.Invoke();
 
             Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Failed, 20), "the purchase ended " + transaction());
             game.RunUntil(() => false, 1);
             Assert.Equal(coins, PoolRoot.Model.Owner.Coins);
             // The failure goes back to the shop it came from; back to the club.
-            Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CurrencyShopPopUpMediator>() != null, 10), "the shop is not shown again");
+            Click("ButtonBack");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CurrencyShopPopUpMediator>() == null, 10), "the shop stayed");
         }
 
         [Fact]
@@ -231,6 +236,22 @@ namespace Pool.Tests
                 && (shown("DailyChallengeTaskMediator") == PoolRoot.Model.DailyChallenge.Tasks.Count || GameObject.Find("FinishedGroup") != null), 10), "the challenge pop-up shows no tasks");
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
             Assert.True(game.RunUntil(() => shown("DailyChallengePopUpMediator") == 0, 10), "the challenge pop-up stayed");
+        }
+
+        [Fact]
+        public void DailyChallenge_WhoseDayHasEnded_IsAskedForAgainWhileTheLeftBarWaitsForIt()
+        {
+            game.ToClub();
+            Assert.True(game.RunUntil(() => PoolRoot.Model.DailyChallenge != null, 10), "no daily challenge");
+            Func<int> asked = () => game.ServerLines.Count(l => l.StartsWith("Gamble.RequestDailyChallengeUpdate"));
+            int before = asked();
+            // The day's challenge has ended (as for a club opened after midnight): the left bar's countdown has nothing left.
+            typeof(Drarorel.Multiplayer.DailyChallenges.DailyChallengeProgress).GetField("nextStart", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(PoolRoot.Model.DailyChallenge, DateTime.UtcNow.AddSeconds(-5));
+            Press("Assets.Scripts.Pool.Events.DailyChallange.DailyChallengeUpdateEvent", PoolRoot.Model.DailyChallenge);
+
+            // The club asks the server for the next day's challenge; the left bar's countdown ends each tick until it comes.
+            Assert.True(game.RunUntil(() => asked() > before && PoolRoot.Model.DailyChallenge.RemainingTime().TotalSeconds > 60, 20), "the next challenge was not asked for");
+            Assert.IsType<ClubStateCtrl>(game.State);
         }
 
         [Fact]

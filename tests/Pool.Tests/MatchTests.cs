@@ -161,7 +161,8 @@ namespace Pool.Tests
             cue.y = 0;
             GameObject target = balls.Skip(1)
                 .Where(b => PoolRoot.Model.Match.Balls[b.GetComponent<Ball>().BallNum].State == Drarorel.Multiplayer.Simulation.BallState.Live)
-                .OrderBy(b => (b.transform.position - cue).sqrMagnitude).First();
+                // The black last: potting it early ends the match, which the tests that shoot don't want.
+                .OrderBy(b => b.GetComponent<Ball>().BallNum == 8).ThenBy(b => (b.transform.position - cue).sqrMagnitude).First();
             Vector3 dir = aim ?? target.transform.position - cue;
             dir.y = 0;
             dir.Normalize();

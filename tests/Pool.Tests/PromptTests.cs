@@ -107,8 +107,11 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => MatchTests.Shown("DislikeButton", "LikeDislikePopUp") != null, 10), "no like question");
             MatchTests.Shown("DislikeButton", "LikeDislikePopUp").onClick.Invoke();
             Assert.True(game.RunUntil(() => MatchTests.Shown("NoButton", "FeedbackQuestionPopUp") != null, 10), "no feedback question");
+            int saved = Calls("User.SetProfile");
             MatchTests.Shown("NoButton", "FeedbackQuestionPopUp").onClick.Invoke();
             Assert.Equal(1, owner.SkipFeedback);
+            // The prompts' flags are kept on the player's profile (PoolGameUser -> User.SetProfile).
+            Assert.True(game.RunUntil(() => Calls("User.SetProfile") > saved, 10), "the declined feedback was not saved on the server");
             Assert.True(owner.WantsToRateApp);
 
             // Next time a dislike goes without the feedback question, and the player isn't asked to rate any more.

@@ -63,10 +63,9 @@ namespace Assets.Scripts.Pool.Utils
 			{
 				left = Math.Max(0, endTime - Facebook.Unity.Utilities.TotalSeconds(DateTime.UtcNow));
 				text.text = Format(left);
-				if (left > 0)
-				{
-					yield return new WaitForSeconds(1f);
-				}
+				// A tick passes before the callback too, so a timer started after its end time calls back on the
+				// next tick and not inside Start (a callback that starts the next timer would recurse).
+				yield return new WaitForSeconds(1f);
 			} while (left > 0);
 
 			coroutine = null;
