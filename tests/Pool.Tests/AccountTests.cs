@@ -312,8 +312,7 @@ namespace Pool.Tests
                 AssertCanPayAStage();
                 // The other player is taken as a friend here (Friends.Insert, then the friend list again from the server).
                 long friend = long.Parse(Heard(told, "club", other));
-                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
-                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend");
+                TakeAsFriend(game, friend);
 
                 // Its invite opens the invite dialog in the club (no "wait for me" there); Reject goes back to it as the answer.
                 tell.Add("invite");
@@ -342,8 +341,7 @@ namespace Pool.Tests
             try
             {
                 long friend = long.Parse(Heard(told, "club", other));
-                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
-                Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend");
+                TakeAsFriend(game, friend);
 
                 // The player is in a match against the bot when the friend chooses it in its friend match.
                 MatchTests.Play(game);
@@ -392,8 +390,7 @@ namespace Pool.Tests
             try
             {
                 me.ToClub();
-                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
-                Assert.True(me.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend there");
+                TakeAsFriend(me, friend);
                 // Friends are chosen by Facebook users only: it logs in from its profile.
                 Facebook.FB.SetAccount("fb-1907", "Waiting Friend");
                 PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.UserProfile));
@@ -445,11 +442,7 @@ namespace Pool.Tests
         /// <summary>Gives the match up in its menu; the after-match exit leads back to the club.</summary>
         void GiveUpToTheClub()
         {
-            MatchTests.Shown("ButtonMenu").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5));
-            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5));
-            MatchTests.Shown("b2b1").onClick.Invoke();
+            MatchTests.GiveUp(game);
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no after-match exit");
             MatchTests.Shown("ButtonExit").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "no way back to the club");
@@ -463,8 +456,7 @@ namespace Pool.Tests
             try
             {
                 me.ToClub();
-                using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
-                Assert.True(me.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend there");
+                TakeAsFriend(me, friend);
                 say("club " + PoolRoot.Model.Owner.UserID);
                 string told = null;
                 while (me.RunUntil(() => heard.TryTake(out told), 120) && told == "invite")
@@ -488,6 +480,13 @@ namespace Pool.Tests
                 Application.Quit();
                 me.Dispose();
             }
+        }
+
+        /// <summary>The program's player takes the other as a friend (Friends.Insert), and g's friend list has it from the server.</summary>
+        static void TakeAsFriend(GameFixture g, long friend)
+        {
+            using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
+            Assert.True(g.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend " + friend);
         }
 
         /// <summary>A friend match pays the first PvP stage's entry fee (the program's earlier matches may have spent the coins).</summary>

@@ -509,11 +509,7 @@ namespace Pool.Tests
 
             PoolRoot.Observer.FireEvent(new Assets.Scripts.Pool.Events.PreMatch.StageBetPaidEvent(1, Assets.Scripts.Pool.Controller.AppFsm.PreMatchState.PreMatchOpponentType.Random));
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonMenu") != null, 60), "no match started: " + game.State);
-            MatchTests.Shown("ButtonMenu").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5), "no give-up");
-            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5), "no give-up dialog");
-            MatchTests.Shown("b2b1").onClick.Invoke();
+            MatchTests.GiveUp(game);
             return previous;
         }
 

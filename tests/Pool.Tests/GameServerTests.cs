@@ -84,6 +84,16 @@ namespace Pool.Tests
                 return result;
             }
 
+            /// <summary>Joins a stage's lobby and polls until the server has found it a room (event 50); returns the room's id.</summary>
+            public string JoinRoom(string lobby, object stageID, string token)
+            {
+                Call("Lobby.Join", "/gw/", "", lobby, token, 0, "{\"stageID\":" + stageID + "}");
+                string room = null;
+                for (int i = 0; room == null && i < 30; i++) room = (string)Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
+                Assert.NotNull(room);
+                return room;
+            }
+
             /// <summary>One comet poll for the events after the last seen.</summary>
             public List<JsonObject> Events()
             {

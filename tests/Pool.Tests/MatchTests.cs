@@ -61,11 +61,7 @@ namespace Pool.Tests
             PoolRoot.Observer.AddListener(onProgress);
 
             // The give-up button in the match menu, confirmed in its dialog, ends the match for the bot.
-            Shown("ButtonMenu").onClick.Invoke();
-            Assert.True(game.RunUntil(() => Shown("ButtonGiveUp") != null, 5));
-            Shown("ButtonGiveUp").onClick.Invoke();
-            Assert.True(game.RunUntil(() => Shown("b2b1") != null, 5));
-            Shown("b2b1").onClick.Invoke();
+            GiveUp(game);
             Assert.True(game.RunUntil(() => game.State != null && game.State.GetType().Name == "AfterMatchStateCtrl", 30), "states: " + Seen());
             Assert.Equal(bot, PoolRoot.Model.Match.Winner.UserID);
             long score = PoolRoot.Model.Match.GetOwner().Score;
@@ -139,6 +135,16 @@ namespace Pool.Tests
             var stage = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>().SelectedStage;
             Shown("PlayButton", "StageSelectionMediator").onClick.Invoke();
             return stage;
+        }
+
+        /// <summary>The give-up button in the match menu, confirmed in its dialog.</summary>
+        internal static void GiveUp(GameFixture g)
+        {
+            Shown("ButtonMenu").onClick.Invoke();
+            Assert.True(g.RunUntil(() => Shown("ButtonGiveUp") != null, 5), "no give-up button");
+            Shown("ButtonGiveUp").onClick.Invoke();
+            Assert.True(g.RunUntil(() => Shown("b2b1") != null, 5), "no give-up dialog in " + g.State);
+            Shown("b2b1").onClick.Invoke();
         }
 
         internal static void TriggerManagerTap(GameFixture game, Vector3 world)

@@ -247,13 +247,7 @@ namespace Pool.Tests
             using (var c = new GameServerTests.Client(port))
             {
                 c.Login();
-                c.Call("Lobby.Join", "/gw/", "", lobby, "opponent", 0, "{\"stageID\":" + stageID + "}");
-                string room = null;
-                for (int i = 0; room == null && i < 30; i++)
-                {
-                    room = (string)c.Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
-                }
-                Assert.NotNull(room);
+                string room = c.JoinRoom(lobby, stageID, "opponent");
                 c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
                 c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
                 bool started = false;

@@ -71,7 +71,7 @@ namespace Pool.Tests
                 Assert.Equal(text, Await(game, told, "chat", other));
 
                 // The owner gives up: the other side wins; both are on the after-match screen.
-                GiveUp(game);
+                MatchTests.GiveUp(game);
                 Assert.True(game.RunUntil(() => AfterMatch(game), 30), "no match end; states: " + Seen(game));
                 Assert.Equal(opponent, PoolRoot.Model.Match.Winner.UserID);
                 Assert.Equal(opponent.ToString(), Await(game, told, "after", other));
@@ -118,10 +118,7 @@ namespace Pool.Tests
         {
             using var c = new GameServerTests.Client(game.Port);
             long me = (long)c.Login()["user"]["userID"];
-            c.Call("Lobby.Join", "/gw/", "", stage[0], "raw", 0, "{\"stageID\":" + stage[1] + "}");
-            string room = null;
-            for (int i = 0; room == null && i < 30; i++) room = (string)c.Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
-            Assert.NotNull(room);
+            string room = c.JoinRoom(stage[0], stage[1], "raw");
             c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
             Action<int, string> send = (type, data) => Assert.Null(c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":" + type + ",\"from\":" + me + ",\"data\":" + data + "}", "[]")["error"]);
             send(20, "{}");
@@ -217,10 +214,7 @@ namespace Pool.Tests
         {
             var c = new GameServerTests.Client(game.Port);
             c.Login();
-            c.Call("Lobby.Join", "/gw/", "", stage[0], "silent", 0, "{\"stageID\":" + stage[1] + "}");
-            string room = null;
-            for (int i = 0; room == null && i < 30; i++) room = (string)c.Events().FirstOrDefault(e => (int)e["type"] == 50)?["data"]["roomID"];
-            Assert.NotNull(room);
+            string room = c.JoinRoom(stage[0], stage[1], "silent");
             if (!confirm) return;
             c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
             c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":20}", "[]");
@@ -238,7 +232,7 @@ namespace Pool.Tests
                 Assert.True(me.RunUntil(() => (other = PoolRoot.Model.Opponent?.UserID ?? 0) != 0 && !Drarorel.Multiplayer.Users.AIPlayer.IsAI(other), 30), "not paired; states: " + Seen(me));
                 Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match; states: " + Seen(me));
                 Assert.True(Drarorel.Multiplayer.Users.AIPlayer.IsAI(PoolRoot.Model.Opponent.UserID), "the opponent is " + PoolRoot.Model.Opponent.UserID);
-                GiveUp(me);
+                MatchTests.GiveUp(me);
                 ToClubAfterMatch(me);
                 say("bot");
 
@@ -314,16 +308,6 @@ namespace Pool.Tests
                 else if (!PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(g, null, tries++ % 2 == 0 ? 2.4f : 1.2f);
                 return done() && state != MatchState.PlayerShot;
             }, seconds);
-        }
-
-        /// <summary>The give-up button in the match menu, confirmed in its dialog.</summary>
-        static void GiveUp(GameFixture g)
-        {
-            MatchTests.Shown("ButtonMenu").onClick.Invoke();
-            Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5), "no give-up button");
-            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
-            Assert.True(g.RunUntil(() => MatchTests.Shown("b2b1") != null, 5), "no give-up dialog");
-            MatchTests.Shown("b2b1").onClick.Invoke();
         }
 
         const string Refused = "PopUps/AfterMatchPopUp/AftermatchScorePopUp2/TextDontWant";

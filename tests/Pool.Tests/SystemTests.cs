@@ -138,11 +138,7 @@ namespace Pool.Tests
             Assert.Same(router, PoolRoot.Controller.EventRouter);
 
             // The match goes on: its menu gives up to the bot, and the after-match screen leads back to the club.
-            MatchTests.Shown("ButtonMenu").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonGiveUp") != null, 5));
-            MatchTests.Shown("ButtonGiveUp").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("b2b1") != null, 5));
-            MatchTests.Shown("b2b1").onClick.Invoke();
+            MatchTests.GiveUp(game);
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 40), "the give-up ended no match");
             MatchTests.Shown("ButtonExit").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30));
