@@ -156,7 +156,10 @@ namespace Drarorel.Net.Http
                 return;
             }
 
-            monitoredClients.Add(new MonitoredClient(communicator, DateTime.UtcNow, timeoutMilis));
+            lock (monitoredClients)
+            {
+                monitoredClients.Add(new MonitoredClient(communicator, DateTime.UtcNow, timeoutMilis));
+            }
         }
 
         public static void OnEndAction(ICommunicator communicator)
