@@ -146,6 +146,50 @@ namespace Pool.Tests
             Assert.IsType<InvalidOperationException>(caught.InnerException);
         }
 
+        [Fact]
+        public void ConnectionManager_ForgetsEveryRequestThatEndedWhileOthersBeganAndEndedOnOtherThreads()
+        {
+            // The client's own config, whose timeouts are on: every request's begin is watched until its end.
+            ConfigManager.Init(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "platform_local.xml.txt")), "/tmp/app", null, null, null);
+            try
+            {
+                Assert.True(CommunicationSection.Instance.TimeoutEnabled);
+                var errors = new System.Collections.Concurrent.ConcurrentBag<Exception>();
+                var threads = new List<Thread>();
+                for (int t = 0; t < 4; t++)
+                {
+                    threads.Add(new Thread(() =>
+                    {
+                        for (int i = 0; i < 20000; i++)
+                        {
+                            var request = new Drarorel.Net.Http.TcpClientWrap();
+                            try
+                            {
+                                Drarorel.Net.Http.ConnectionManager.OnBeginAction(request, 60000);
+                                Drarorel.Net.Http.ConnectionManager.OnEndAction(request);
+                            }
+                            catch (Exception ex)
+                            {
+                                errors.Add(ex);
+                            }
+                        }
+                    }));
+                }
+                threads.ForEach(t => t.Start());
+                threads.ForEach(t => t.Join());
+
+                Assert.Empty(errors);
+                // A request still watched after its end would be timed out later, closing its connection under the next request.
+                var watched = (System.Collections.ICollection)typeof(Drarorel.Net.Http.ConnectionManager)
+                    .GetField("monitoredClients", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                Assert.Equal(0, watched.Count);
+            }
+            finally
+            {
+                ConfigManager.Clear();
+            }
+        }
+
         /// <summary>
         /// The application object as a host would write it: the configuration comes from a string,
         /// and status changes and log messages are recorded.
