@@ -129,7 +129,7 @@ namespace Pool.Tests
                 // The sign-in's nid is unknown to the server: the game connects again asking to link it to its guest's account.
                 BaseMediator settings = Open("SettingsPopUpMediator", ClubMenuState.Settings);
                 Child(settings, "ButtonLoginFb").GetComponent<Button>().onClick.Invoke();
-                Assert.True(game.RunUntil(() => loggedIn.Contains(true) && game.State is ClubStateCtrl, 30), "no Facebook login; server: " + Tail());
+                Assert.True(game.RunUntil(() => loggedIn.Contains(true) && game.State is ClubStateCtrl, 30), "no Facebook login (Facebook " + PoolRoot.Service.Platform.LoginManager.IsFacebook + ", logged in " + string.Join(",", loggedIn) + ", in " + game.State + "); server: " + Tail());
                 Assert.True(PoolRoot.Service.Platform.LoginManager.IsFacebook);
                 Assert.Equal(guest, PoolRoot.Model.Owner.UserID);
 

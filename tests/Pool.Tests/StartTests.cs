@@ -109,14 +109,17 @@ namespace Pool.Tests
         /// <summary>The state types RunUntil has seen, in order.</summary>
         public IList<Type> Seen { get { return seen.ToArray(); } }
 
-        /// <summary>Steps the engine's frames in real time until done() or the seconds have passed; returns done().</summary>
+        /// <summary>Steps the engine's frames in real time until done() or the seconds have passed, on the clock and in the
+        /// game's own time (a busy machine's slow frames don't shorten the wait); returns done().</summary>
         public bool RunUntil(Func<bool> done, double seconds = 30)
         {
             Stopwatch clock = Stopwatch.StartNew();
+            double played = 0;
             while (!done())
             {
-                if (clock.Elapsed.TotalSeconds >= seconds || Engine.HasQuit) return false;
+                if ((clock.Elapsed.TotalSeconds >= seconds && played >= seconds) || Engine.HasQuit) return false;
                 float frame = Engine.FrameTime;
+                played += frame;
                 TimeSpan due = clock.Elapsed + TimeSpan.FromSeconds(frame);
                 Engine.Step(frame);
                 object state = State;
