@@ -62,10 +62,11 @@ namespace Pool.Tests
         public void StoreCatalogue_FillsTheCurrencyShopsFromTheStoreProvider()
         {
             game.ToClub();
+            int before = game.Errors.Count; // earlier tests stop the server, when a fetch may fail
 
             Assert.True(game.RunUntil(() => PoolRoot.Defs.CoinsPackages.GetAllItems().Count > 0 && PoolRoot.Defs.CashPackages.GetAllItems().Count > 0, 20),
                 "no store packages: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Store"))));
-            Assert.DoesNotContain(game.Errors, x => x.Contains("OnGetStoreProducts"));
+            Assert.DoesNotContain(game.Errors.Skip(before), x => x.Contains("OnGetStoreProducts"));
         }
 
         [Fact]
