@@ -124,7 +124,8 @@ namespace Pool.Tests
         {
             Assert.True(g.RunUntil(() =>
             {
-                TriggerManagerTap(g, UnityEngine.Object.FindObjectsOfType<TableTrigger>().Single().transform.position);
+                var table = UnityEngine.Object.FindObjectsOfType<TableTrigger>().SingleOrDefault();
+                if (table != null) TriggerManagerTap(g, table.transform.position);
                 return g.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
             }, 20), "the table tap opened no stage selection");
             Assert.True(g.RunUntil(() =>

@@ -32,6 +32,8 @@ namespace Drarorel.Net.Servers
         /// </summary>
         private static bool initialized;
         private bool stopped;
+        /// <summary>The reconnect thread; its own ping does not wait for its own check.</summary>
+        private Thread thread;
 
         /// <summary>
         /// The first channel server ever set, used by CurrentServer whenever channelCurrent is
@@ -428,6 +430,7 @@ namespace Drarorel.Net.Servers
         {
             var connectAutoReconnectInteval = CommunicationSection.Instance.ConnectionAutoReconnectInterval;
             var nextTick = DateTime.MinValue;
+            thread = Thread.CurrentThread;
 
             while (!stopped)
             {
@@ -538,20 +541,24 @@ namespace Drarorel.Net.Servers
             if (toNotify.IsNullOrEmpty())
                 return;
 
-            var count = toNotify.Count;
-            for (var i = count - 1; i >= 0; i--)
+            lock (toNotify)
             {
-                toNotify[i].connectionChanged = changed;
-                toNotify[i].connectionStatus = cs;
-                toNotify[i].mre.Set();
-                toNotify.RemoveAt(i);
+                var count = toNotify.Count;
+                for (var i = count - 1; i >= 0; i--)
+                {
+                    toNotify[i].connectionChanged = changed;
+                    toNotify[i].connectionStatus = cs;
+                    toNotify[i].mre.Set();
+                    toNotify.RemoveAt(i);
+                }
             }
         }
 
         internal ConnectionStatus WaitForNextEnsure(ICommunicationProvider provider)
         {
+            if (Thread.CurrentThread == thread) return this.CurrentServer.connectionStatus;
             var waitEnsure = new WaitEnsure();
-            toNotify.Add(waitEnsure);
+            lock (toNotify) toNotify.Add(waitEnsure);
             // Waits TimeoutConnect plus 5 s, or one minute when timeouts are off. On a timeout the
             // status is the default value of ConnectionStatus.
             waitEnsure.mre.WaitOne(CommunicationSection.Instance.TimeoutEnabled ? TimeSpan.FromMilliseconds(CommunicationSection.Instance.TimeoutConnect + 5000) : DateTimeUtil.TS_MINUTES_01);

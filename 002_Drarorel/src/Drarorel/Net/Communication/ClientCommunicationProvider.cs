@@ -198,10 +198,10 @@ namespace Drarorel.Net.Communication
 
 					if (inputBytes == null) { inputBytes = StreamUtil.Empty; }
 
-					// If connection settings are changing, a possibly different server is swapped
-					// in before sending. The status is read, not waited for: the server manager's
-					// own ping comes through here, and waiting would block it on itself.
-					if (ContextContainer.CommunicatorSettings.ConnectionStatus == ConnectionStatus.Changing)
+					// Each attempt waits for the server manager's next check, which connects the
+					// endpoint again if it was closed; if connection settings are changing, a
+					// possibly different server is swapped in before sending.
+					if (ContextContainer.CommunicatorSettings.WaitForNextEnsure(this) == ConnectionStatus.Changing)
 					{
 						CheckConnectionAndExchange(ref server, headers);
 					}
