@@ -49,7 +49,7 @@ namespace UnityEngine
         internal static void SetMouse(Vector3 position, bool pressed) { mousePosition = position; s_down |= pressed && !s_pressed; s_up |= !pressed && s_pressed; s_pressed = pressed; }
         internal static void EndFrame() { s_down = s_up = false; }
 
-        public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+        public static Touch GetTouch(int index) { return Headless.Engine.Touches[index]; }
         public static bool GetMouseButton(int button) { return button == 0 && s_pressed; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_up; }

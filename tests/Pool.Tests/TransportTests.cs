@@ -79,6 +79,14 @@ namespace Pool.Tests
                     Assert.Null(result.Result);
                     Assert.Equal("Room.Ping", app.NetErrors[0].Method);
 
+                    // A call after its connection was closed (as a log-in or a restart closes it) waits for the
+                    // server manager to connect again, and goes through.
+                    ContextContainer.CommunicatorSettings.CurrentServer.CloseConnection();
+                    result = null;
+                    room.Ping("again", args => result = args);
+                    Assert.True(app.PumpUntil(() => result != null, 15000));
+                    Assert.Null(result.Error);
+
                     // The channel server from a connect result carries the comet endpoint.
                     server.PendingEvent = "{\"eventID\":7,\"time\":1424089534637,\"type\":5,\"data\":{\"text\":\"hi\"}}";
                     var descriptor = new ServerDescriptor(new[] { new ServerEntity(uri, "http://127.0.0.1:" + server.Port + "/events/", TimeSpan.FromSeconds(2), "c1") });
