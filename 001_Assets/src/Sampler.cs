@@ -21,7 +21,7 @@ public class Sampler : MonoBehaviour
     int currentX;
     int currentY;
     List<GameObject> balls;
-    AimShooterOwner shooter;
+    AimShooterPhxTest shooter;
 
     bool finished;
 
@@ -39,8 +39,10 @@ public class Sampler : MonoBehaviour
 
     void Start()
     {
-        shooter = new AimShooterOwner();
-        shooter.RegisterListeners();
+        // No match here: the model holds only the physics the shooter converts its shots with.
+        Assets.Scripts.Pool.Pool.Model = new ModelLocator { Physics = new Assets.Scripts.Pool.Physics.PhysicsOwner() };
+        Assets.Scripts.Pool.Pool.Model.Physics.Init(new Drarorel.Multiplayer.Simulation.Transformation2D[0]);
+        shooter = new AimShooterPhxTest();
 
         // One slot per spin x, spin y and power combination; each axis is sampled inclusively, so
         // 31*31*41 entries.
@@ -63,7 +65,7 @@ public class Sampler : MonoBehaviour
 
             balls.Add(g);
         }
-
+        shooter.Init(balls[0], null, true);
     }
 
     void Update()

@@ -262,14 +262,15 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => PoolRoot.Model.FreeCoinsState != null, 10), "no free coins state");
             // The server fills every place for a player who hasn't collected within its refill time.
             Assert.True(PoolRoot.Model.FreeCoinsState.IsFull, "the free coins were collected before");
-            long lying = PoolRoot.Model.FreeCoinsState.CoinsOnPositions.Sum(x => (long)x.Value);
+            // The full button shows the amount waiting, as the server's state gives it; the collect brings it to the balance.
+            long waiting = PoolRoot.Model.FreeCoinsState.NextAmount;
             long coins = PoolRoot.Model.Owner.Coins;
             var button = UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.FreeCoin.AttractivityButton>();
 
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
-            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + lying, 20), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins + lying));
-            Assert.True(game.RunUntil(() => PoolRoot.Model.FreeCoinsState.CoinsOnPositions.Length == 0, 5), "coins still lying in the club");
+            Assert.True(waiting > 0 && game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + waiting, 20), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + coins + " + " + waiting);
+            Assert.True(game.RunUntil(() => !PoolRoot.Model.FreeCoinsState.IsFull, 5), "the free coins are still full");
             // Once the slider has drained, a press shows the time until the next coins instead.
             game.RunUntil(() => false, 3);
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();

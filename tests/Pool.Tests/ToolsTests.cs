@@ -21,9 +21,6 @@ namespace Pool.Tests
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        static object Call(object on, string method, params object[] args) { return on.GetType().GetMethod(method, Any).Invoke(on, args); }
-        static object Get(object on, string field) { return on.GetType().GetField(field, Any).GetValue(on); }
-
         /// <summary>A game type by name (the tools kept out of the build until they compile are named, not referenced).</summary>
         static Type Game(string name) { return typeof(PoolRoot).Assembly.GetType(name, true); }
 
@@ -144,50 +141,41 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void Sampler_WritesItsTrajectoryFile_AndTheParserReadsTheSameDataBack()
+        public void Sampler_FromItsComponent_ShootsEverySpinAndPowerAndWritesTheFileTheParserReads()
         {
-            Isolated.Start(typeof(ToolsTests).FullName, nameof(SamplerRoundTrip)).Join(120);
+            Isolated.Start(typeof(ToolsTests).FullName, nameof(SamplerScene)).Join(120);
         }
 
-        static void SamplerRoundTrip()
+        static void SamplerScene()
         {
-            // The file is written to the persistent data folder and read back as the resource "trajectories".
             string folder = Path.Combine(Path.GetTempPath(), "pool-sampler-" + Guid.NewGuid().ToString("N"));
-            string balls = Path.Combine(folder, "Prefabs", "Balls");
-            Directory.CreateDirectory(balls);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Resources", "Prefabs", "Balls", "CueBall_Basic.prefab"), Path.Combine(balls, "CueBall_Basic.prefab"));
+            string file = Path.Combine(folder, "trajectories.bytes");
+            var errors = new System.Collections.Generic.List<string>();
+            Application.logMessageReceivedThreaded += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) lock (errors) errors.Add(text); };
+            Directory.CreateDirectory(folder);
             try
             {
-                Engine.ResourcesPath = Engine.PersistentDataPath = folder;
-                Example.Program.DefineLayers();
-                var host = new GameObject("Sampler");
-                host.SetActive(false);
-                var sampler = host.AddComponent<Sampler>();
-                Call(sampler, "Start");
+                Engine.PersistentDataPath = folder;
+                Scene("SceneSampler", () => new GameObject("Sampler").AddComponent<Sampler>());
+                Assert.True(Engine.RunUntil(() => UnityEngine.Object.FindObjectsOfType<Rigidbody>().Length > 0, 5));
 
-                // Unity's rigid bodies move the balls; here each shot's record is the ball's name as the sampler builds
-                // it (spin x, spin y, power, then the offsets in hundredths), and the sampler writes them.
-                var shotBalls = (System.Collections.Generic.List<GameObject>)Get(sampler, "balls");
-                int shots = (Sampler.X_SAMPLES + 1) * (Sampler.Y_SAMPLES + 1);
-                for (int shot = 0; shot < shots; shot++)
-                {
-                    if (shot == shots - 1) sampler.GetType().GetField("finished", Any).SetValue(sampler, true);
-                    for (int i = 0; i < shotBalls.Count; i++)
-                        shotBalls[i].name = (shot % 3 - 1) + "," + (shot % 5 - 2) + "," + (i * 7 / 40 + 1) + "," + (shot + i) + "," + (-i) + (i % 4 == 0 ? ",1800,-25" : "");
-                    Call(sampler, "WriteTrajectories");
-                }
-                Assert.True(File.Exists(Path.Combine(folder, "trajectories.bytes")));
+                // The stand-in's rigid bodies don't move: the first shot's balls are carried past the 18 units where the sampler
+                // stops recording them; its later shots wake none (the shooter leaves the rigid bodies alone), so each records its start.
+                foreach (Rigidbody ball in UnityEngine.Object.FindObjectsOfType<Rigidbody>()) ball.position += new Vector3(20, 0, 0);
+                Assert.True(Engine.RunUntil(() => File.Exists(file), 3000), "no file written: " + string.Join("\n", Engine.Exceptions.Take(3)));
+                Assert.Empty(Engine.Exceptions);
+                lock (errors) Assert.Empty(errors);
 
+                Engine.ResourcesPath = folder;
                 var parser = new SamplerDataParser();
                 parser.ParseFile();
-
-                var written = (short[][])Get(sampler, "trajectories");
-                Assert.Equal(shots * (Sampler.STRENGTH_SAMPLES + 1), parser.trajectories.Length);
-                for (int k = 0; k < written.Length; k++) Assert.Equal(written[k].Skip(1), parser.trajectories[k]);
-                Assert.Equal(new short[] { -1, -2, 1, 0, 0, 1800, -25 }, parser.trajectories[0]);
+                Assert.Equal((Sampler.X_SAMPLES + 1) * (Sampler.Y_SAMPLES + 1) * (Sampler.STRENGTH_SAMPLES + 1), parser.trajectories.Length);
+                Assert.Equal(new short[] { -1, -1, 1, 0, 0, 2000, 0 }, parser.trajectories[0]);
+                Assert.Equal(new short[] { 1, 1, 8, 0, 0 }, parser.trajectories[parser.trajectories.Length - 1]);
             }
             finally
             {
+                PoolRoot.Model?.Physics.StopAimLine(true);
                 Directory.Delete(folder, true);
             }
         }
