@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.Headless;
 using Xunit;
 using PoolRoot = Assets.Scripts.Pool.Pool;
+using Sim = Drarorel.Multiplayer.Simulation;
 
 namespace Pool.Tests
 {
@@ -183,6 +184,35 @@ namespace Pool.Tests
             }
             Engine.SetMouse(to, false);
             game.RunUntil(() => false, 0.2);
+        }
+
+        [Fact]
+        public void SkillShot_OnTheFirstStage_ShowsItsXpNotificationAndTheMatchStillEnds()
+        {
+            game.ToClub();
+            int errors = game.Errors.Count;
+            Assert.Equal(1, Play(game).ID);
+            Assert.True(game.RunUntil(() => MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying, 120), "states: " + Seen());
+
+            // The owner's shot, sent by the game's room manager: the cue ball hits a ball of the owner's, which drops (the
+            // server judges it a Pocket skill shot); its result opens the XP notification along the stage's star levels.
+            var owner = PoolRoot.Model.Match.GetOwner();
+            var ball = PoolRoot.Model.Match.Balls.First(b => b.State == Sim.BallState.Live && b.Type > Sim.BallTypes.Cue && b.Type < Sim.BallTypes.Black
+                && (owner.BallType == Sim.BallTypes.None || b.Type == owner.BallType));
+            PoolRoot.Service.Platform.Context.RoomManager.SendShot(new Drarorel.Multiplayer.Rooms.Messages.ShotData { EventData = new[] {
+                new Sim.EventData { EventType = Sim.ShotEventType.BallCollision, Ticks = 1, PairId = (byte)ball.ID },
+                new Sim.EventData { EventType = Sim.ShotEventType.BallPocketed, Ticks = 2, BallId = (byte)ball.ID } } });
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MatchXPNotificationMediator>() != null, 20), "no XP notification");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<MatchXPNotificationMediator>() == null, 20),
+                "the XP notification stayed; errors: " + string.Join(" | ", game.Errors.Skip(errors).Distinct()));
+            Assert.DoesNotContain(game.Errors.Skip(errors), e => e.Contains("initializing UI"));
+
+            // With the notification over, the give-up ends the match; the after-match screen shows the stars the server gave.
+            GiveUp(game);
+            Assert.True(game.RunUntil(() => game.State != null && game.State.GetType().Name == "AfterMatchStateCtrl", 30), "states: " + Seen());
+            var popup = UnityEngine.Object.FindObjectsOfType<AfterMatchPopUpMediator>().Single();
+            Assert.Equal(PoolRoot.Model.Match.GetOwner().Stars, popup.View.Stars.Count(s => s.activeSelf));
+            PvpTests.ToClubAfterMatch(game);
         }
     }
 

@@ -324,7 +324,7 @@ namespace Pool.Tests
         }
 
         /// <summary>Exit on the after-match screen, back to the club.</summary>
-        static void ToClubAfterMatch(GameFixture g)
+        internal static void ToClubAfterMatch(GameFixture g)
         {
             Assert.True(g.RunUntil(() => AfterMatch(g), 30), "no match end; states: " + Seen(g));
             Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 30), "no exit; states: " + Seen(g));
