@@ -1,6 +1,7 @@
 using Assets.Scripts.Pool;
 using Drarorel.ClientSDK.Core;
 using Drarorel.ClientSDK.Localization;
+using Drarorel.SDK.Providers;
 using UnityEngine;
 
 /// <summary>
@@ -31,8 +32,8 @@ class TimeUpdateCmd : AbstractCommand
             {
                 Pool.Notifications.Show(new HeaderNotificationData(PoolNotifications.Type.MatchGlobal)
                 {
-                    Header = Singleton<TextManager>.Instance.GetText("Notifications/Match/Warning"),
-                    Text = Singleton<TextManager>.Instance.GetText("Notifications/Match/LowTime")
+                    Header = ProviderContainer.GetText().GetText("Notifications/Match/Warning"),
+                    Text = ProviderContainer.GetText().GetText("Notifications/Match/LowTime")
                 });
             }
 

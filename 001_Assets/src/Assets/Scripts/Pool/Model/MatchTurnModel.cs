@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using Assets.Scripts.Pool.Events.Match;
 
@@ -10,6 +11,7 @@ namespace Assets.Scripts.Pool.Model
 		private bool timeOutSent;
 		private float turnTime;
 		private float turnTotalTime;
+		private long pauseTicks;
 
 		public MatchTurnModel()
 		{
@@ -67,6 +69,15 @@ namespace Assets.Scripts.Pool.Model
 			}
 		}
 		
+		/// <summary>
+		/// Time spent paused is added on resume, so a paused turn can still run out.
+		/// </summary>
+		public void SetAppPaused(bool isPaused)
+		{
+			if (isPaused) pauseTicks = DateTime.UtcNow.Ticks;
+			else UpdateTime((DateTime.UtcNow.Ticks - pauseTicks) / (float)TimeSpan.TicksPerSecond);
+		}
+
 		public void StopTime()
 		{
 			timeIsRunning = false;

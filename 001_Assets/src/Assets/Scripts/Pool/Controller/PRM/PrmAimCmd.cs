@@ -37,7 +37,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
                     // The direction is negated; the direction event gets half of it, the room
                     // event the full value plus spin.
                     Pool.Observer.FireEvent<AimDirectionChangedEvent>(new AimDirectionChangedEvent(new Vector3(-aimData.Direction.X/2f, 0, -aimData.Direction.Y/2f)));
-                    Pool.Observer.FireEvent<RoomAimChangedEvent>(new RoomAimChangedEvent(new Vector3(-aimData.Direction.X, 0, -aimData.Direction.Y), new Vector2(aimData.Spin.X, aimData.Spin.Y)));
+                    Pool.Observer.FireEvent<RoomAimChangedEvent>(new RoomAimChangedEvent(new Drarorel.Multiplayer.Maths.Vector2i(-aimData.Direction.X, -aimData.Direction.Y), aimData.Spin));
                     }
 
                 }

@@ -17,8 +17,8 @@ namespace Assets.Scripts.Pool.Controller.PRM
             }
 
         /// <summary>
-        /// When MATCH_START_PLAY is accepted, stores the match, picks PvP or PvE senders and turn
-        /// model by whether the opponent is an AI, then confirms the start.
+        /// When MATCH_START_PLAY is accepted, stores the match, picks PvP or PvE senders by whether
+        /// the opponent is an AI, starts a new turn model, then confirms the start.
         /// </summary>
         protected override void Execute()
             {
@@ -30,12 +30,12 @@ namespace Assets.Scripts.Pool.Controller.PRM
 				if (!Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID))
 					{
                     Pool.Model.Owner.MsgSender = new PvPUserMsgSender();
-                    Pool.Model.TurnModel = new PvpMatchTurnModel();
+                    Pool.Model.TurnModel = new MatchTurnModel();
 					}
 				else
 					{
                     Pool.Model.Owner.MsgSender = new PvEUserMsgSender();
-                    Pool.Model.TurnModel = new PveMatchTurnModel();
+                    Pool.Model.TurnModel = new MatchTurnModel();
 					}
 				// The confirmation is sent only after the sender for this match is set up.
 				Pool.Service.Platform.Context.User.MsgSender.SendMatchStartConfirm ();

@@ -8,6 +8,9 @@ using Drarorel.Diagnostics;
 using Drarorel.Multiplayer.Rooms.Messages;
 using Drarorel.Multiplayer.Simulation;
 using Drarorel.Multiplayer.Users;
+using Assets.Scripts.Pool.Controller.Commands.Match;
+using ShotData = Drarorel.Physics.Framework.ShotData;
+using ShotResultStatus = Drarorel.Multiplayer.Rules.ShotResultStatus;
 
 namespace Assets.Scripts.Pool.Controller.PRM
 {
@@ -36,9 +39,9 @@ namespace Assets.Scripts.Pool.Controller.PRM
 			Pool.Observer.AddListener<PhysxAnimationFinishedEvent>(HandlePhxAnimFinished);
 			Pool.Observer.AddListener<StopPhysxPlaybackEvent>(HandlePhxAnimCanceled);
 
-			// If the waiting-shot lock is not held, nothing runs and the command stays open until
-			// one of the two playback events arrives.
-			if (Pool.Service.Platform.RoomMsgStateManager.CheckMsg(MsgLockNames.waitingShot))
+			// If the room state does not accept a shot result, nothing runs and the command stays open
+			// until one of the two playback events arrives.
+			if (Pool.Service.Platform.RoomMsgStateManager.CheckMsg(Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult))
 			{
 				// Only the owner's own results are kept, so the model always holds the owner's
 				// latest shot and never the opponent's.
@@ -69,23 +72,23 @@ namespace Assets.Scripts.Pool.Controller.PRM
 						{
 							// Needs LastShotStartData to have been set by PrmShotStartCmd first,
 							// since it is cleared below after use.
-							PhxShotData pdata = Pool.Model.Physics.Shoot(Pool.Model.LastShotStartData, true);
+							ShotData pdata = Pool.Model.Physics.Shoot(Pool.Model.LastShotStartData);
 							Pool.Model.LastCuBallIntPos = pdata.lastCueBallPos;
-							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata.frameCounts, pdata.simData, pdata.eventData));
+							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata));
 						}
 						else
 						{
 							//Player shot was already validated and send to opponent so we can use it as is
-							PhxShotData pdata = Pool.Model.LastShotData;
-							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata.frameCounts, pdata.simData, pdata.eventData));
+							ShotData pdata = Pool.Model.LastShotData;
+							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata));
 						}
 					}
 					else
 					{
 						//local game
 						//use local data, everything was validated before
-						PhxShotData pdata = Pool.Model.LastShotData;
-						Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata.frameCounts, pdata.simData, pdata.eventData));
+						ShotData pdata = Pool.Model.LastShotData;
+						Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata));
 					}
 				}
 				// Cleared so a later result cannot reuse the start data of this shot.

@@ -22,7 +22,7 @@ namespace Assets.Scripts.Pool.Controller.Suspend
 				if (!isPaused) {
 					Pool.Observer.FireEvent<StopPhysxPlaybackEvent> (new StopPhysxPlaybackEvent ());
 					Pool.CmdQueue.Add (new MatchDisconnectCmd ());
-					if (Pool.UI.State is GameMenuState) {
+					if (Pool.Controller.Fsm.CurrentState is AppFsm.ClubStateCtrl) {
 						Pool.Observer.FireEvent<MatchStartingCancelEvent> (new MatchStartingCancelEvent ());
 						Pool.Observer.FireEvent<CameraCloseUpEvent> (new CameraCloseUpEvent (false));
 					}

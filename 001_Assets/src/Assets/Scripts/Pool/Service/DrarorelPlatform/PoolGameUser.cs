@@ -38,8 +38,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
         /// </summary>
         public Room.BaseUserMsgSender MsgSender { get; set; }
 
+        /// <summary>
+        /// The wheel of fortune's prize and rolls, set and raised by the wheel's commands.
+        /// </summary>
+        public GatchaModel Gatcha { get; private set; }
+
         public PoolGameUser() {
             this.friends = new List<GameFriend>();
+            this.Gatcha = new GatchaModel();
             // Friends are pulled at construction; if the social plugin is missing the list stays
             // empty.
             this.UpdateFriends();
