@@ -76,5 +76,23 @@ public class AvatarsManager : BaseUIManager
 
         return isFree;
     }
+
+    /// <summary>
+    /// Gives the owner the next of its avatars after the one it wears, wrapping round.
+    /// </summary>
+    public void GetNextUserAvatar() {
+        StepUserAvatar(1);
+    }
+
+    public void GetPrevUserAvatar() {
+        StepUserAvatar(-1);
+    }
+
+    private void StepUserAvatar(int step) {
+        var avatars = Pool.Model.Inv.GetAvatars();
+        if (avatars.Count == 0) return;
+        int current = avatars.FindIndex(a => a.AvatarProfile == Pool.Model.Owner.GameAvatar);
+        Pool.Model.Owner.SetGameAvatar(avatars[(current + step + avatars.Count) % avatars.Count]);
+    }
     
 }

@@ -100,7 +100,7 @@ class CameraRoomMovement{
 
 	public void SetCloseUp(CameraCloseUpEvent e)
 	{
-		if(e.closeUp)
+		if(e.CloseUp)
 		{
 			
 			Pool.UI.IsVisibleAvatarIcons = false;
@@ -147,11 +147,11 @@ class CameraRoomMovement{
 			{
 				iTween.RotateTo(Camera.main.gameObject, e.ToCamera.transform.rotation.eulerAngles, 1f);
 				// The move is named as the callback target, so HandleCamAnimComplete can chain a
-				// move to e.targetPos once the camera arrives.
+				// move to e.TargetPosition once the camera arrives.
 				iTween.MoveTo(Camera.main.gameObject, iTween.Hash("position", e.ToCamera.transform.position, 
 																  "oncomplete", "HandleCamAnimComplete",
 																  "oncompletetarget", Camera.main.gameObject,
-																  "oncompleteparams", e.targetPos));
+																  "oncompleteparams", e.TargetPosition));
 			
 			}
 			else
@@ -160,7 +160,7 @@ class CameraRoomMovement{
 				iTween.MoveTo(Camera.main.gameObject, iTween.Hash("position", returnPosition, 
 																  "oncomplete", "HandleCamAnimComplete",
 																  "oncompletetarget", Camera.main.gameObject,
-																  "oncompleteparams", e.targetPos));
+																  "oncompleteparams", e.TargetPosition));
 
 			}
 			canMove = false;

@@ -32,7 +32,7 @@ public class CueShopItemMediator : BaseMediator
         var cmd = new BuyCuePackageCmd(_cuePackage);
         if (cmd.CanExecute())
         {
-            Pool.UI.ShowPopUp<LoadingScreenPopUpMediator>();
+            Pool.UI.CreatePopUp<LoadingScreenPopUpMediator>();
             Pool.Observer.AddListener<CueAddedEvent>(OnPurchasedCue);
         }
         Pool.CmdQueue.Add(cmd);
@@ -44,8 +44,8 @@ public class CueShopItemMediator : BaseMediator
     {
         // Unsubscribes straight away so that one purchase opens only one received-cue popup.
         Pool.Observer.RemoveListener<CueAddedEvent>(OnPurchasedCue);
-        var popupCue = Pool.UI.ShowPopUp<CueReceivedPopUpMediator>();
-        popupCue.SetWonCue(cue.NewCue);
+        var popupCue = Pool.UI.CreatePopUp<CueReceivedPopUpMediator>();
+        popupCue.HandleCueAdded(cue);
     }
 
     /// <summary>

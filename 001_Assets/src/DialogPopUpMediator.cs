@@ -91,6 +91,19 @@ public class DialogPopUpMediator : BaseMediator, IModalPopUp
 		}
 	}
 
+	/// <summary>
+	/// A coin amount, shown in the dialog's coins text once set.
+	/// </summary>
+	public long CoinsAmount
+	{
+		set
+		{
+			var textField = GetTextField("TextCoinsAmount");
+			textField.gameObject.SetActive(true);
+			textField.text = value.ToString();
+		}
+	}
+
 	public ButtonProperties[] Buttons
     {
         get { return buttons; }

@@ -168,6 +168,33 @@ public class Inventory
         return this.collectibles;
     }
 
+    /// <summary>
+    /// True when the owner has every collectible of the collection; false for an unknown one.
+    /// </summary>
+    public bool HaveAllItemsFromCollection(short collectionID)
+    {
+        var collection = Pool.Defs.CollectibleCollections.GetItemById(collectionID);
+        return collection != null && Array.TrueForAll(collection.Order, id => GetCollectible(id) != null);
+    }
+
+    /// <summary>
+    /// The highest coin amount that a collectible of the collection is substituted with, at least
+    /// min and at most max (-1: no upper bound).
+    /// </summary>
+    public int HighestValueOfCollection(short collectionID, int min, int max)
+    {
+        int highest = min;
+        var collection = Pool.Defs.CollectibleCollections.GetItemById(collectionID);
+        foreach (short id in collection == null ? new short[0] : collection.Order)
+        {
+            foreach (var money in Pool.Defs.Collectibles.GetItemById(id).Substitutes ?? new List<Drarorel.Multiplayer.Money>())
+            {
+                if (money.Currency == Drarorel.Multiplayer.CurrencyType.Coins) highest = Math.Max(highest, money.Amount);
+            }
+        }
+        return max < 0 ? highest : Math.Min(highest, max);
+    }
+
 
     public void AddSystemProduct(UserProduct systemProduct)
     {

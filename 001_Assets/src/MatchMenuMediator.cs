@@ -1,6 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.Events.UI;
 
 /// <summary>
 /// In-match menu offering give-up and sound toggle.
@@ -12,15 +13,10 @@ public class MatchMenuMediator : BaseMediator, IMatchMenuMediator
     private GameObject _soundTextOn;
     private GameObject _soundTextOff;
 
-    protected override void SetListeners()
-    {
-        OnClickHandlers.Add("ButtonGiveUp", HandleGiveUp);
-        ToggleHandlers.Add("ToggleSound", (bool b) => { Pool.Defs.Settings.SoundOn = !Pool.Defs.Settings.SoundOn; });
-        base.SetListeners();
-    }
-
     protected override void OnInit()
     {
+        AttachButtonListener("ButtonGiveUp", HandleGiveUp);
+        AttachToggleListener("ToggleSound", (bool b) => { Pool.Defs.Settings.SoundOn = !Pool.Defs.Settings.SoundOn; });
         _giveUpButton = GetComponentFromChildWithName<Button>("ButtonGiveUp");
 
         // Without a running match there is nothing to give up.
@@ -57,7 +53,7 @@ public class MatchMenuMediator : BaseMediator, IMatchMenuMediator
 
     void HandleGiveUp()
     {
-        ((MatchState)Pool.UI.State).GiveUp();
+        Pool.Observer.FireEvent(new GiveUpButtonPressedEvent());
         
         // The menu closes right after giving up.
         Destroy();

@@ -18,13 +18,6 @@ public class MessageNotificationMediator : PoolNotificationBaseMediator
     [SerializeField]
     float _hideDurationInSecs = 1f;
     #endregion
-    protected override void SetListeners()
-    {
-        OnClickHandlers.Add("Button", CloseWithCallback);
-        OnClickHandlers.Add("MessageParentAnimated", MessageReaded);
-        base.SetListeners();
-    }
-
     /// <summary>
     /// Does not call the base Show; it only sets HideOnStart, and the UI becomes visible in
     /// PlayAnimation.
@@ -36,6 +29,8 @@ public class MessageNotificationMediator : PoolNotificationBaseMediator
 
     protected override void OnInit()
     {
+        AttachButtonListener("Button", CloseWithCallback);
+        AttachButtonListener("MessageParentAnimated", MessageReaded);
         // Kept hidden until PlayAnimation(true) activates it.
         this.UI.SetActive(false);
         _data = (HeaderNotificationData)Data;

@@ -136,7 +136,7 @@ public class MyCueTabMediator : TabMediator, IPopUpMediator
 
     private void HandleGetMoreCues()
     {
-        var shop = Pool.UI.ShowPopUp<ShopPopUpMediator>();
+        var shop = Pool.UI.CreatePopUp<ShopPopUpMediator>();
     }    
 
     private void HandlePanelClick(GameObject panel)
@@ -157,7 +157,7 @@ public class MyCueTabMediator : TabMediator, IPopUpMediator
         // Only credit prices are shown as the refund; a sell price in any other currency shows 0.
         var creditsReceived = sellCost.Value.Currency == CurrencyType.Credits ? sellCost.Value.Amount : 0;
 
-        var prompt = Pool.UI.ShowPopUp<DialogPopUpMediator>();
+        var prompt = Pool.UI.CreatePopUp<DialogPopUpMediator>();
         prompt.Header = Pool.Loc.Dialogs.SellCue.Header();
         prompt.Message = Pool.Loc.Dialogs.SellCue.Message();
         prompt.Message2 = Pool.Loc.Dialogs.SellCue.Message2();
@@ -170,7 +170,7 @@ public class MyCueTabMediator : TabMediator, IPopUpMediator
                 Label = Pool.Loc.ButtonOk,
                 CallBack = () =>
                 {
-                    Pool.UI.ShowPopUp<LoadingScreenPopUpMediator>();
+                    Pool.UI.CreatePopUp<LoadingScreenPopUpMediator>();
                     // Subscribed before the command is queued so the empty-queue signal that
                     // follows the sale is not missed; the handler unsubscribes itself.
                     Pool.Notifications.OnEmptyQueue += HandleNotificationQueueEmpty;
@@ -199,7 +199,7 @@ public class MyCueTabMediator : TabMediator, IPopUpMediator
 
     private void CombineCue(long cueId)
     {
-        _consumeCue = Pool.UI.ShowPopUp<ConsumeCuePopUpMediator>();
+        _consumeCue = Pool.UI.CreatePopUp<ConsumeCuePopUpMediator>();
         _consumeCue.sourceCueID = cueId;
         PoolAnalitics.LogGameUiAction("cues", "level-up", cueId);
         // Called with the ID of the open menu, so this closes it.

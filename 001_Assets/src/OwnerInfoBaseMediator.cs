@@ -1,5 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Common.View.Mediators;
 
 /// <summary>
 /// Base for owner info dialogs; fills the profile tab from the owner's model when that tab is
@@ -9,10 +10,15 @@ public class OwnerInfoBaseMediator : TabsMediator
 {
     protected ProfileMediator profileMediator;
 
-    protected override void SetListeners()
+    protected override void OnInit()
     {
-        OnClickHandlers.Add("ButtonBack", Destroy);
-        base.SetListeners();
+        base.OnInit();
+        SetListeners();
+    }
+
+    protected virtual void SetListeners()
+    {
+        AttachButtonListener("ButtonBack", Destroy);
     }
 
 
@@ -28,9 +34,9 @@ public class OwnerInfoBaseMediator : TabsMediator
 
     protected override void OnTabCreated(int index, TabMediator tab)
     {
-        if (tab is ProfileMediator)
+        if ((BaseMediator)tab is ProfileMediator)
         {
-            profileMediator = tab as ProfileMediator;
+            profileMediator = (BaseMediator)tab as ProfileMediator;
             UpdateProfile();
         }
     }

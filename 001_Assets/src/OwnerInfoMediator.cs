@@ -9,8 +9,8 @@ class OwnerInfoMediator : OwnerInfoBaseMediator
     {
         // The right button passes false and so calls GetPrevUserAvatar; the left passes true and
         // calls GetNextUserAvatar.
-        OnClickHandlers.Add("ButtonChangeAvatarRight", () => ChangeAvatar(false));
-        OnClickHandlers.Add("ButtonChangeAvatarLeft", () => ChangeAvatar(true));
+        AttachButtonListener("ButtonChangeAvatarRight", () => ChangeAvatar(false));
+        AttachButtonListener("ButtonChangeAvatarLeft", () => ChangeAvatar(true));
         base.SetListeners();
     }
 

@@ -6,6 +6,7 @@ using UnityEngine;
 using System;
 using static Assets.Scripts.Pool.Pool;
 using Assets.Scripts.Utils;
+using Drarorel.SDK.Providers;
 
 /// <summary>
 /// Maps screen button taps to analytics values, keyed by mediator type and button object name.
@@ -231,7 +232,7 @@ public class PoolAnalitics
             }
             else if (name == "ButtonLanguage")
             {
-                return ((ITextManagerInternal)TextManager.Instance).CurrentLanguage.Code;
+                return ProviderContainer.GetText().CurrentLanguage.Code;
             }
         }
 

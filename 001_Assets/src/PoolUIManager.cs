@@ -48,6 +48,15 @@ public class PoolUIManager : UIManager
 
     public GameObject AvatarParent { get; set; }
 
+    /// <summary>
+    /// Shows or hides the avatars' layer, AvatarParent.
+    /// </summary>
+    public bool IsVisibleAvatarIcons
+    {
+        get { return AvatarParent != null && AvatarParent.activeSelf; }
+        set { if (AvatarParent != null) AvatarParent.SetActive(value); }
+    }
+
     public AvatarView OwnerAvatar { get; set; }
 
     public ClubMediator Club { get; set; }
@@ -111,6 +120,16 @@ public class PoolUIManager : UIManager
         }
 
         return shownPopUp;
+    }
+
+    /// <summary>
+    /// The active mediator of this type in the scene; with none, a new one as a GUI, or null when
+    /// create is false.
+    /// </summary>
+    public T GetInstance<T>(bool create = true) where T : BaseMediator
+    {
+        T found = UnityEngine.Object.FindObjectOfType<T>();
+        return found != null || !create ? found : CreateUI<T>();
     }
 
     /// <summary>

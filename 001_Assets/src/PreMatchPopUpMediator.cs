@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.Controller.AppFsm.PreMatchState;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -33,14 +34,7 @@ public class PreMatchPopUpMediator :TabsMediator, IPopUpMediator
     private StartMatchCmd cmd;
 
 
-    protected override void SetListeners()
-    {
-        OnClickHandlers.Add("PlayButton", HandlePlayClick);
-        OnClickHandlers.Add("ButtonBack", Destroy);
-        base.SetListeners();
-    }
-
-    protected override void OnTabSwitch(int newIndex, bool value)
+    protected override void OnTabSwitch(int newIndex, bool value, bool dispatch = true)
     {
         // Once payment has started, tab switching is ignored so the selected stage can no longer
         // change.
@@ -48,7 +42,7 @@ public class PreMatchPopUpMediator :TabsMediator, IPopUpMediator
         {
             return;
         }
-        base.OnTabSwitch(newIndex,value);
+        base.OnTabSwitch(newIndex,value,dispatch);
 
         if (CreatedContent[newIndex] != null)
         {
@@ -125,6 +119,8 @@ public class PreMatchPopUpMediator :TabsMediator, IPopUpMediator
     protected override void OnInit()
     {
         base.OnInit();
+        AttachButtonListener("PlayButton", HandlePlayClick);
+        AttachButtonListener("ButtonBack", Destroy);
 
         Pool.Observer.FireEvent(new CameraCloseUpEvent(true));
 
@@ -179,7 +175,7 @@ public class PreMatchPopUpMediator :TabsMediator, IPopUpMediator
         // playing, and OK goes straight to StartPlay, skipping this check.
         if (stage.RewardCollectionID > 0 && Pool.Model.Inv.HaveAllItemsFromCollection(stage.RewardCollectionID))
         {
-            var prompt = Pool.UI.ShowPopUp<DialogPopUpMediator>();
+            var prompt = Pool.UI.CreatePopUp<DialogPopUpMediator>();
             prompt.Header = Pool.Loc.Dialogs.NoCollectionForPlay.Header();
             prompt.Message = Pool.Loc.Dialogs.NoCollectionForPlay.Message();
             prompt.Message2 = Pool.Loc.Dialogs.NoCollectionForPlay.Message2();
@@ -212,9 +208,9 @@ public class PreMatchPopUpMediator :TabsMediator, IPopUpMediator
         _playButton.interactable = false;
         _buttonBack.interactable = false;
 
-        if (CreatedContent[_tabIndex] != null)
+        if (CreatedContent[tabIndex] != null)
         {
-            var content = CreatedContent[_tabIndex];
+            var content = CreatedContent[tabIndex];
             if (content is StageSelectorTabMediator)
             {
                 var stageSelector = (StageSelectorTabMediator)content;
@@ -255,7 +251,7 @@ public class PreMatchPopUpMediator :TabsMediator, IPopUpMediator
             Pool.UI.IsVisibleAvatarIcons = true;
             // The camera close-up is kept for the match state, so DoDestroy must not reset it.
             _returnCamera = false;
-            Pool.UI.ShowState<PreMatchState>();
+            Pool.Controller.Fsm.SwitchState(new PreMatchStateCtrl(Pool.Defs.Stages.GetItemById(selectedStageID)));
             Destroy();
             // Queued after the pop-up is destroyed and the match state is shown.
             Pool.CmdQueue.Add(cmd);

@@ -16,6 +16,12 @@ public abstract class ProfileMediator : MediatorWithView<ProfileView>
 {
     protected abstract PoolGameUser User();
 
+    /// <summary>
+    /// The stats and attractivity that a dialog holding this profile gives it.
+    /// </summary>
+    public GameUserStats Stats { get; set; }
+    public long Attractivity { get; set; }
+
     protected override void OnInit()
     {
         base.OnInit();

@@ -1,11 +1,12 @@
 /// <summary>
-/// Activation only enables the dialog and does nothing else.
+/// Its init only enables the dialog and does nothing else.
 /// </summary>
 class ServerMessagePopUpMediator : DialogPopUpMediator
 {
 
-    public override void OnActivate()
+    protected override void OnInit()
     {
+        base.OnInit();
         SetEnable(true);
     }
 

@@ -6,6 +6,8 @@ using Drarorel.ClientSDK.Core;
 using Drarorel.ClientSDK.Support;
 using Drarorel.ClientSDK.Localization.Internal;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.Events.UI;
+using Drarorel.SDK.Providers;
 
 public class SettingsPanelMediator : BaseMediator 
 {
@@ -24,36 +26,20 @@ public class SettingsPanelMediator : BaseMediator
         LangToText.Add("en", "GuiFlagENG");
     }
 
-    protected override void SetListeners()
-    {
-        OnClickHandlers.Add("ButtonFeedback", ShowFeedback);
-        OnClickHandlers.Add("ButtonAbout", ShowAbout);
-        OnClickHandlers.Add("ButtonLogoutFb", LoginOrLogoutFb);
-        OnClickHandlers.Add("ButtonLoginFb", LoginOrLogoutFb);
-        OnClickHandlers.Add("ButtonLanguage", ChangeLanguage);
-
-        // The toggle's own value is ignored; each change flips the stored setting, so toggle and
-        // setting must stay in step through HandleSettingsChanged.
-        ToggleHandlers.Add("ToggleSound", (bool b) => { Pool.Defs.Settings.SoundOn = !Pool.Defs.Settings.SoundOn; });
-        base.SetListeners();
-    }
-
     private void LoginOrLogoutFb()
     {
-        var State = Pool.UI.GetCurrentState() as GameMenuState;
-        if(State != null)
-            State.LoginOrLogoutFb();
+        Pool.Observer.FireEvent(new LoginButtonPressedEvent());
 
     }
 
     private void ChangeLanguage()
     {
-        var tm = (ITextManagerInternal)Singleton<TextManager>.Instance;
+        var tm = ProviderContainer.GetText();
         var languages = tm.AvailableLanguages;
         // Cycles to the next available language, wrapping to the first after the last; if the
         // current code is not in the list, IndexOf gives -1 and the first language is chosen.
         string language = languages[(languages.IndexOf(tm.CurrentLanguage.Code) + 1) % languages.Count];
-        Singleton<TextManager>.Instance.ChangeLanguage(language);
+        tm.ChangeLanguage(language);
 
         // The button shows the language just switched to, so its code must have an entry in
         // LangToText.
@@ -68,6 +54,15 @@ public class SettingsPanelMediator : BaseMediator
 
     protected override void OnInit()
     {
+        AttachButtonListener("ButtonFeedback", ShowFeedback);
+        AttachButtonListener("ButtonAbout", ShowAbout);
+        AttachButtonListener("ButtonLogoutFb", LoginOrLogoutFb);
+        AttachButtonListener("ButtonLoginFb", LoginOrLogoutFb);
+        AttachButtonListener("ButtonLanguage", ChangeLanguage);
+
+        // The toggle's own value is ignored; each change flips the stored setting, so toggle and
+        // setting must stay in step through HandleSettingsChanged.
+        AttachToggleListener("ToggleSound", (bool b) => { Pool.Defs.Settings.SoundOn = !Pool.Defs.Settings.SoundOn; });
         _soundButton = GetComponentFromChildWithName<Toggle>("ToggleSound");
         _soundTextOn = GetChildGameObject("TextSoundOn");
         _soundTextOff = GetChildGameObject("TextSoundOff");
@@ -75,7 +70,7 @@ public class SettingsPanelMediator : BaseMediator
         // Called with null to sync the sound controls once before the listener is registered; the
         // handler does not read its argument.
         HandleSettingsChanged(null);
-        UpdateLanguageButton(((ITextManagerInternal)Singleton<TextManager>.Instance).CurrentLanguage.Code);
+        UpdateLanguageButton(ProviderContainer.GetText().CurrentLanguage.Code);
         UpdateFBStatus(Pool.Service.Platform.LoginManager.IsFacebook);
 
         // Listeners added here are removed in DoDestroy; the two lists must stay paired.
@@ -93,7 +88,7 @@ public class SettingsPanelMediator : BaseMediator
 
     void ShowAbout()
     {
-        Pool.UI.ShowPopUp<AboutPopUpMediator>();
+        Pool.UI.CreatePopUp<AboutPopUpMediator>();
     }
 
     void ShowFeedback()
@@ -108,7 +103,7 @@ public class SettingsPanelMediator : BaseMediator
 
     void HandleSettingsChanged(SettingsChangedEvent e)
     {
-        // The toggle is on when sound is off, matching the inverted handler in SetListeners.
+        // The toggle is on when sound is off, matching the inverted handler set in OnInit.
         _soundButton.isOn = !Pool.Defs.Settings.SoundOn;
         _soundTextOn.SetActive(Pool.Defs.Settings.SoundOn);
         _soundTextOff.SetActive(!Pool.Defs.Settings.SoundOn);

@@ -1,5 +1,6 @@
 using Assets.Scripts.Pool;
 using Assets.Scripts.Pool.Controller;
+using Assets.Scripts.Pool.Controller.AppFsm;
 
 public class ShopPopUpMediator : TabsMediator, IPopUpMediator
 {
@@ -18,9 +19,9 @@ public class ShopPopUpMediator : TabsMediator, IPopUpMediator
 
         Pool.UI.GetInstance<TopBarMediator>().CloseMenus();
 
-        // The camera vault move happens only in the game menu state; DoDestroy checks the same
+        // The camera vault move happens only in the club state; DoDestroy checks the same
         // state to reverse it.
-        if (Pool.UI.State is GameMenuState)
+        if (Pool.Controller.Fsm.CurrentState is ClubStateCtrl)
         {
             Pool.Observer.FireEvent(new CameraToVaultEvent(true));
         }
@@ -29,7 +30,7 @@ public class ShopPopUpMediator : TabsMediator, IPopUpMediator
     protected override void DoDestroy()
     {
         base.DoDestroy();
-        if (Pool.UI.State is GameMenuState)
+        if (Pool.Controller.Fsm.CurrentState is ClubStateCtrl)
         {
             Pool.Observer.FireEvent(new CameraToVaultEvent(false));
         }
@@ -38,7 +39,7 @@ public class ShopPopUpMediator : TabsMediator, IPopUpMediator
     public ShopTab CurrentTab
     {
         // Cast assumes the tab indices follow the ShopTab order: Cues 0, Coins 1, Cash 2.
-        get { return (ShopTab)_tabIndex; }
+        get { return (ShopTab)tabIndex; }
         set { TabIndex = (int)value; }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Common.View.Mediators;
 using Assets.Scripts.Pool;
+using Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp;
 using Drarorel.Collections;
 using Drarorel.Multiplayer;
 using Drarorel.Multiplayer.Products;

@@ -401,7 +401,7 @@ public class TopBarMediator : MediatorWithView<TopBarView> {
         StopTransfers();
     }
 
-    private void UpdateValues() {
+    public void UpdateValues() {
         // Transfers are stopped first; otherwise their pending callbacks would overwrite the fresh
         // model values.
         StopTransfers();

@@ -8,6 +8,10 @@ namespace Assets.Scripts.Pool.Events
     public class FreeCoinsStateUpdateEvent : AbstractEvent
     {
         public TimeStampedFreeCoinsState State;
+        /// <summary>
+        /// Set when every coin shown is to be built again; false unless the firer sets it.
+        /// </summary>
+        public bool isForceUpdate;
 
         public FreeCoinsStateUpdateEvent(TimeStampedFreeCoinsState state)
         {

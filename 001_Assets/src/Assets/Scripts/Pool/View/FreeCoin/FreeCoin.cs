@@ -32,8 +32,8 @@ namespace Assets.Scripts.Pool.View.FreeCoin
 
         void Update()
         {
-			// Taps only count while the game menu state is active.
-			if (!(Pool.UI.State is GameMenuState))
+			// Taps only count while the club state is active.
+			if (!(Pool.Controller.Fsm.CurrentState is Controller.AppFsm.ClubStateCtrl))
             {
 				return;
             }
