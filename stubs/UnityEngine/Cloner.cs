@@ -124,7 +124,7 @@ namespace UnityEngine
                 result = map.TryGetValue(o, out m) ? m : o;
                 return true;
             }
-            if (value is Events.UnityEventBase) { result = Activator.CreateInstance(t, true); return true; }
+            if (value is Events.UnityEventBase) { result = ((Events.UnityEventBase)value).Copy(x => { Object m; return map.TryGetValue(x, out m) ? m : x; }); return true; }
             if (depth > 7) return false;
             if (t.IsArray)
             {

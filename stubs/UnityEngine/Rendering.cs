@@ -163,8 +163,9 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
+        /// <summary>As the engine's: a filter without a mesh is given a new (empty) one when its mesh is asked for.</summary>
+        public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
+        public Mesh sharedMesh { get; set; }
     }
 
     public class Renderer : Component

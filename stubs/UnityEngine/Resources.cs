@@ -8,7 +8,8 @@
 // its empty serialized fields take the described descendant of the field's name (a list field: that descendant's
 // children; a child of the root named by a GameObject field, and a line ending in ` template` (a prefab nested in a
 // template or listed), is a template, an asset of its own, and leaves the hierarchy), else blanks as for placeholders.
-// ` set Field=Value; Field=Value` (before ` template`/` inactive`) gives the line's scripts those inspector values.
+// ` set Field=Value; Field=Value` (before ` template`/` inactive`) gives the line's scripts those inspector values: a
+// reference names a described object, an event (a button's m_OnClick) `Object.Method`, the persistent call of a script's method.
 // A described renderer has one blank material.
 using System;
 using System.Collections.Generic;
@@ -226,6 +227,7 @@ namespace UnityEngine
                 GameObject root = null;
                 List<GameObject> levels = new List<GameObject>();
                 List<GameObject> inactive = new List<GameObject>(), templates = new List<GameObject>();
+                List<Tuple<MonoBehaviour, FieldInfo, string>> sets = new List<Tuple<MonoBehaviour, FieldInfo, string>>();
                 foreach (string raw in File.ReadAllLines(file))
                 {
                     string line = raw.TrimEnd();
@@ -279,10 +281,10 @@ namespace UnityEngine
                     foreach (string kv in values == null ? new string[0] : values.Split(';'))
                         foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
                             foreach (FieldInfo f in Cloner.SerializedFields(m.GetType()))
-                                if (f.Name == kv.Split('=')[0].Trim()) f.SetValue(m, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, kv.Split('=')[1].Trim())
-                                    : Convert.ChangeType(kv.Split('=')[1].Trim(), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+                                if (f.Name == kv.Split('=')[0].Trim()) sets.Add(Tuple.Create(m, f, kv.Split('=')[1].Trim()));
                 }
                 if (root == null) throw new FormatException(file + ": empty prefab description");
+                foreach (Tuple<MonoBehaviour, FieldInfo, string> s in sets) s.Item2.SetValue(s.Item1, Value(s.Item2.FieldType, s.Item3, s.Item1.transform, root.transform, file));
                 t_root = root.transform;
                 foreach (MonoBehaviour m in root.GetComponentsInChildren<MonoBehaviour>(true))
                     if (m.GetType().Assembly != typeof(Object).Assembly) Fill(m, 0);
@@ -292,6 +294,26 @@ namespace UnityEngine
                 return root;
             }
             finally { Headless.Engine.MakingAssets = was; }
+        }
+
+        /// <summary>An inspector value: for a reference, the described object of that name (the line's own first, then any) or its
+        /// component of the field's type; for an event, `Object.Method`, a persistent call of that public method of the object's
+        /// script; else the text as the field's type.</summary>
+        static object Value(Type t, string v, Transform line, Transform root, string file)
+        {
+            if (t.IsEnum) return Enum.Parse(t, v);
+            if (!typeof(Object).IsAssignableFrom(t) && !typeof(Events.UnityEvent).IsAssignableFrom(t))
+                return Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
+            string name = typeof(Object).IsAssignableFrom(t) ? v : v.Substring(0, Math.Max(0, v.LastIndexOf('.')));
+            Transform found = line.name == name ? line : Descendant(line, name) ?? (root.name == name ? root : Descendant(root, name));
+            if (found == null) throw new FormatException(file + ": no object '" + name + "' for '" + v + "'");
+            if (t == typeof(GameObject)) return found.gameObject;
+            if (typeof(Object).IsAssignableFrom(t)) return found.GetComponent(t);
+            Events.UnityEvent e = (Events.UnityEvent)Activator.CreateInstance(t, true);
+            string method = v.Substring(name.Length + 1);
+            foreach (MonoBehaviour m in found.GetComponents<MonoBehaviour>())
+                if (m.GetType().GetMethod(method, Type.EmptyTypes) != null) e.m_persistent.Add(new KeyValuePair<Object, string>(m, method));
+            return e;
         }
 
         static Vector3 Triple(string s)
