@@ -11,6 +11,8 @@ namespace GameServer
     {
         public long ID, Coins, Cash, Experience, ActiveCueID, Attractivity;
         public int Level = 1, Stars;
+        /// <summary>The UserStatus the player's client last set (Channel.SetState); Offline (1) until then.</summary>
+        public int Status = 1;
         /// <summary>What the server counts of the player's ended matches (GameUserStats).</summary>
         public int MatchesPlayed, MatchesWon;
         public long BestMatchXp, WinningsCoins, WinningsCash;
@@ -77,11 +79,11 @@ namespace GameServer
         private const string UnknownCountry = "UNK";
 
         /// <summary>UserBase, then User (full), then GameUser (game) fields: the client's key order. A player's name (what a friend
-        /// list shows) is its nick.</summary>
+        /// list shows) is its nick; its state the status its client set, offline while it has no session.</summary>
         public JsonObject UserJson(Player p, bool full, bool game)
         {
             JsonObject u = new JsonObject { ["userID"] = p.ID, ["identity"] = p.ID.ToString(), ["type"] = p.FacebookID == null ? PowerGuest : Facebook, ["nick"] = p.Nick, ["name"] = p.Nick, ["avatar"] = p.AvatarName,
-                ["location"] = new JsonObject { ["country"] = UnknownCountry } };
+                ["location"] = new JsonObject { ["country"] = UnknownCountry }, ["state"] = new JsonObject { ["status"] = p.Session == null ? 1 : p.Status } };
             if (!full) return u;
             // The platform the player connected from, with its one UserPlatform {type, createTime, accessTime, activeTime, activeDays, profile}.
             u["platform"] = p.Platform;
@@ -277,10 +279,11 @@ namespace GameServer
                 if (!facebook) result["nid"] = new JsonObject { ["network"] = PowerGuest, ["networkID"] = p.ID.ToString(), ["token"] = p.Token };
                 return result;
             };
-            foreach (string m in new[] { "Channel.SetListeners", "Channel.RemoveListeners", "Channel.SetListenersToFriends", "Channel.RemoveListenersFromFriends", "Channel.SetState", "Channel.Pair", "User.SetHomeLocation", "User.SetProfilePrivate", "Tracing.Send", "Product.SetChanges", "Room.SendReport" })
+            foreach (string m in new[] { "Channel.SetListeners", "Channel.RemoveListeners", "Channel.SetListenersToFriends", "Channel.RemoveListenersFromFriends", "Channel.Pair", "User.SetHomeLocation", "User.SetProfilePrivate", "Tracing.Send", "Product.SetChanges", "Room.SendReport" })
             {
                 methods[m] = c => null;
             }
+            methods["Channel.SetState"] = c => { c.Session.Player.Status = (int?)c.Table(0)["status"] ?? 0; return null; };
             methods["Channel.Disconnect"] = c => { sessions.Remove(c.Session.ID); c.Session.Player.Session = null; return null; };
             methods["Channel.SendMessage"] = c =>
             {

@@ -140,11 +140,12 @@ namespace Pool.Tests
                 Child(Open("StageSelectionMediator", ClubMenuState.StageSelectionPvP), "FriendMatchButton").GetComponent<Button>().onClick.Invoke();
                 BaseMediator chooser = null;
                 Assert.True(game.RunUntil(() => (chooser = Find("PreMatchFriendsSelectMediator")) != null, 20), "no friend chooser in " + game.State);
+                // A row for the random opponent, then one for each friend; choosing the friend with its row's button sends the
+                // invite (a notification through the server); back while waiting for the answer cancels it, and the chooser is shown again.
+                Assert.Equal(PoolRoot.Model.Owner.Friends.Count + 1, chooser.UI.GetComponentsInChildren<MonoBehaviour>(true).Count(m => m.GetType().Name == "OpponentItemView"));
                 Text row = chooser.UI.GetComponentsInChildren<Text>(true).First(t => t.name == "NameText" && t.text == friend);
-                // Choosing the friend sends the invite (a notification through the server); back while waiting for the
-                // answer cancels it, and the chooser is shown again.
                 int sent = Calls("Channel.SendNotification");
-                row.transform.parent.gameObject.SendMessage("OnClickMe"); // the row's button
+                row.transform.parent.GetComponentInChildren<Button>().onClick.Invoke();
                 Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent && MatchTests.Shown("ButtonBack", "ConnectingPopUp") != null, 15), "no invite sent, or no back while waiting");
                 MatchTests.Shown("ButtonBack", "ConnectingPopUp").onClick.Invoke();
                 Assert.True(game.RunUntil(() => Calls("Channel.SendNotification") > sent + 1 && (chooser = Find("PreMatchFriendsSelectMediator")) != null, 10), "the cancel did not reach the server");
@@ -368,7 +369,7 @@ namespace Pool.Tests
                 GiveUpToTheClub();
                 Assert.True(game.RunUntil(() =>
                 {
-                    MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp")?.onClick.Invoke();
+                    ClubJobsTests.ThroughTheProgress();
                     return (dialog = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null;
                 }, 30), "the invite was not asked again in the club");
                 Assert.Equal(FriendInviteMessageType.InvitePosponedReconfirmation, dialog.Type);
@@ -409,7 +410,12 @@ namespace Pool.Tests
                 string name = PoolRoot.Model.Owner.Friends.First(f => f.UserID == friend).Name;
                 Text row = null;
                 Assert.True(me.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.name == "NameText" && t.text == name)) != null, 20), "the friend is not in the chooser");
-                row.transform.parent.gameObject.SendMessage("OnClickMe"); // the row's button
+                // The friend is connected (in the club when its list came from the server, or in its match since): its row shows it
+                // online or in a game, not as the random opponent.
+                Transform icons = row.transform.parent.Find("NormalOpononet/StateIconOptions");
+                Assert.True(icons.Find("Online").gameObject.activeSelf || icons.Find("InGame").gameObject.activeSelf, "the friend is not shown connected");
+                Assert.False(row.transform.parent.Find("RandomOponent").gameObject.activeSelf);
+                row.transform.parent.GetComponentInChildren<Button>().onClick.Invoke();
 
                 Assert.True(me.RunUntil(() => UnityEngine.Object.FindObjectsOfType<LocalizableText>().Any(t => t.name == "TextPleaseWait"
                     && t.GetKey() == "PopUps/ConnectingPopUp/PrematchSearchingPopUp/TextIamPlaying"), 150), "no pending answer there");
@@ -436,7 +442,7 @@ namespace Pool.Tests
             Assert.Equal(friend, PoolRoot.Model.Opponent.UserID);
             Assert.Equal(PoolRoot.Model.Owner.UserID.ToString(), Heard(told, "match", other));
             GiveUpToTheClub();
-            if (game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 5)) MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            if (game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() != null, 5)) Assert.True(game.RunUntil(ClubJobsTests.ThroughTheProgress, 20), "the progress pop-up stayed");
         }
 
         /// <summary>Gives the match up in its menu; the after-match exit leads back to the club.</summary>

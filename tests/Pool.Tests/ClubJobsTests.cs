@@ -164,11 +164,14 @@ namespace Pool.Tests
             var transaction = WatchTransactions();
             Assert.True(game.RunUntil(() => GameObject.Find("PayUnlockButton") != null, 5), "the stage shows no unlock");
 
+            Assert.Null(MatchTests.Shown("PlayButton", "StageSelection")); // a locked stage can't be played
+
             GameObject.Find("PayUnlockButton").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
             Assert.True(game.RunUntil(() => transaction() == TransactionStateChangeEvent.State.Successful, 20), "the unlock ended " + transaction());
             Assert.NotNull(PoolRoot.Model.Inv.GetSystemProduct(unlock.ID));
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins - price, 10), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + (coins - price));
+            Assert.True(game.RunUntil(() => MatchTests.Shown("PlayButton", "StageSelection") != null, 5), "the unlocked stage can't be played");
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
         }
 
@@ -207,17 +210,40 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void Cards_ChosenInTheMinigamesBar_EnterTheCardsMinigame()
+        public void Cards_ChosenInTheMinigamesBar_TurnThePickedCardWhosePrizeReachesTheBalance()
         {
             game.ToClub();
             PoolRoot.Observer.FireEvent(new WheelOfFortuneOpenedEvent());
             Assert.True(game.RunUntil(() => game.State is WheelOfFortuneStateCtrl, 10), "the wheel did not open: " + game.State);
+            int errors = game.Errors.Count;
 
-            GameObject cards = GameObject.Find("ButtonCards");
-            Assert.NotNull(cards);
-            cards.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-
+            Click("ButtonCards");
             Assert.True(game.RunUntil(() => game.State is CardStateCtrl, 10), "the cards did not open: " + game.State);
+
+            // Once shuffled, a card's back is pressed: the entry is paid (stars, else cash), and the server's won slot is the
+            // prize the card turns to show, paid to the balance.
+            Minigame cards = PoolRoot.Defs.Minigames.GetMinigame(MinigameTypes.Cards);
+            bool stars = PoolRoot.Model.Owner.Stars >= cards.EntryStars;
+            Assert.True(stars || PoolRoot.Model.Owner.Cash >= cards.EntryHC, "the player can't pay the cards");
+            long coins = PoolRoot.Model.Owner.Coins, cash = PoolRoot.Model.Owner.Cash - (stars ? 0 : cards.EntryHC);
+            int won = -1;
+            Action<MinigameWinSlotAssignedEvent> onWon = e => won = e.WinningSlot;
+            PoolRoot.Observer.AddListener(onWon);
+            UnityEngine.UI.Button back = null;
+            Assert.True(game.RunUntil(() => (back = MatchTests.Shown("BackSideButton2")) != null, 10), "no card to pick: " + string.Join(" | ", game.Errors.Skip(errors)));
+
+            back.onClick.Invoke();
+
+            try { Assert.True(game.RunUntil(() => won >= 0, 20), "no card won"); }
+            finally { PoolRoot.Observer.RemoveListener(onWon); }
+            Money prize = cards.Slots()[won];
+            Transform card = back.transform.parent;
+            Assert.True(card.Find("CardArt").GetComponent<Animator>().GetBool("Show"), "the card did not turn");
+            Assert.Equal(prize.Amount.ToString(), card.GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "TextCoinsAmount").text);
+            Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + (prize.Currency == CurrencyType.Coins ? prize.Amount : 0)
+                && PoolRoot.Model.Owner.Cash == cash + (prize.Currency == CurrencyType.Cash ? prize.Amount : 0), 10),
+                "coins " + PoolRoot.Model.Owner.Coins + ", cash " + PoolRoot.Model.Owner.Cash + " for " + prize.Amount + " " + prize.Currency);
+            Assert.Empty(game.Errors.Skip(errors));
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 10), "the cards were not left: " + game.State);
         }
@@ -292,8 +318,9 @@ namespace Pool.Tests
             Assert.Equal(level + 1, PoolRoot.Model.Owner.Level);
             Assert.True(game.RunUntil(() => popUp.View.LevelUpCaption.activeSelf, 10), "the level-up was not shown: " + string.Join(" | ", game.Errors.Where(x => x.Contains("LevelUp"))));
             Assert.DoesNotContain(game.Errors, x => x.Contains("LevelUp"));
-            Press("Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressSeenEvent");
-            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() == null, 10), "the pop-up stayed");
+            // The new level's reward comes first (claimed with its button, or by itself on a new rank); the check of what it unlocks after it.
+            Assert.Null(MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp"));
+            Assert.True(game.RunUntil(ThroughTheProgress, 20), "the pop-up stayed");
             // Then the cues the new level unlocks, and back to the club.
             Assert.True(game.RunUntil(() => GameObject.Find("CuePanelPrefab(Clone)") != null, 10), "no unlocked cues: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Unlock"))));
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
@@ -320,11 +347,25 @@ namespace Pool.Tests
                 && items() == cash, 10), "cash items " + items() + " of " + cash);
             Click("ButtonBack");
 
-            // The cues button opens the cue shop; the premium tab offers the cues of its category the player doesn't own.
-            Click("CuesButton");
-            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CuesPopUpMediator>() != null, 10), "no cues pop-up");
-            GameObject.Find("ButtonPremium").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-            Assert.True(game.RunUntil(() => GameObject.Find("ButtonBuy") != null, 10), "no cue on sale: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Cue"))));
+            // The cues button opens the cue shop; the premium tab offers the cues of its category the player doesn't own, a cue above
+            // the player's level locked, without a buy button.
+            Cue gold = PoolRoot.Defs.Cues.GetItemById(2);
+            FieldInfo level = typeof(Cue).GetField("level", BindingFlags.Instance | BindingFlags.NonPublic);
+            object was = level.GetValue(gold);
+            level.SetValue(gold, Convert.ChangeType(PoolRoot.Model.Owner.Level + 1, level.FieldType));
+            int errors = game.Errors.Count;
+            try
+            {
+                Click("CuesButton");
+                Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CuesPopUpMediator>() != null, 10), "no cues pop-up");
+                GameObject.Find("ButtonPremium").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+                UnityEngine.UI.Text name = null;
+                Assert.True(game.RunUntil(() => (name = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().FirstOrDefault(t => t.name == "CueNameText" && t.text == gold.Name)) != null, 10),
+                    "the gold cue is not offered: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Cue"))));
+                Assert.False(name.transform.parent.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "ButtonBuy").gameObject.activeInHierarchy);
+                Assert.Empty(game.Errors.Skip(errors));
+            }
+            finally { level.SetValue(gold, was); }
             Click("ButtonBack");
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<CuesPopUpMediator>() == null, 10), "the cues pop-up stayed");
         }
@@ -392,6 +433,7 @@ namespace Pool.Tests
         public void Avatar_BoughtInTheAvatarShopThenAnotherChosen_BecomesTheCharacter()
         {
             game.ToClub();
+            int errors = game.Errors.Count;
             PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(ClubMenuState.UserProfile));
             Assert.True(game.RunUntil(() => GameObject.Find("ButtonSetCharacter") != null, 10), "no profile");
             Click("ButtonSetCharacter");
@@ -414,6 +456,7 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => items().Any(x => x.ItemState == AvatarShopItemState.Free), 10), "no free avatar: " + string.Join(",", items().Select(x => x.ItemState)));
             items().First(x => x.ItemState == AvatarShopItemState.Free).View.ButtonSelect.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
             Assert.True(PoolRoot.Defs.Avatars.GetItemById(12).ProfileEquals(PoolRoot.Model.Owner.GameAvatar), "the chosen avatar is not worn");
+            Assert.DoesNotContain(game.Errors.Skip(errors), x => x.Contains("Avatar")); // the shop's avatars were shown
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
             Press("Assets.Scripts.Pool.Events.BackButtonPressedEvent");
         }
@@ -422,6 +465,7 @@ namespace Pool.Tests
         public void Collectible_BoughtInTheCollectionsShop_ShowsItsDetailAndRaisesTheAttractivity()
         {
             game.ToClub();
+            int errors = game.Errors.Count;
             Click("CollectiblesButton");
             Collectible cup = PoolRoot.Defs.Collectibles.GetItemById(20);
             Assert.True(game.RunUntil(() => GameObject.Find("ButtonBuy") != null, 10), "no collectible on sale: " + string.Join(" | ", game.Errors.Where(x => x.Contains("Collect") || x.Contains("ItemPanel"))));
@@ -441,6 +485,7 @@ namespace Pool.Tests
             Assert.Equal(cup.Name, GameObject.Find("TextName").GetComponent<Drarorel.ClientSDK.Localization.LocalizableText>().text);
             Click("BackButton");
             Assert.True(game.RunUntil(() => GameObject.Find("TextClubValue") == null, 10), "the item detail stayed");
+            Assert.DoesNotContain(game.Errors.Skip(errors), x => x.Contains("Exception")); // the shop's and the detail's previews were shown
         }
 
         [Fact]
@@ -514,13 +559,28 @@ namespace Pool.Tests
             return previous;
         }
 
+        /// <summary>A step of the player through the club's progress pop-up, if shown: a new level's reward claimed (a new rank claims it
+        /// itself), then what the level unlocks checked or, with nothing unlocked, "let's play more", whose stage selection back leaves.
+        /// True once the pop-up is gone.</summary>
+        internal static bool ThroughTheProgress()
+        {
+            foreach (string name in new[] { "ButtonGetReward", "ButtonCheckProducts", "ButtonLetsPlayMore" })
+            {
+                UnityEngine.UI.Button button = MatchTests.Shown(name, "LevelUpPopUp");
+                if (button == null) continue;
+                button.onClick.Invoke();
+                if (name == "ButtonLetsPlayMore") MatchTests.Shown("BackButton", "StageSelection").onClick.Invoke();
+            }
+            return UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() == null;
+        }
+
         /// <summary>Back to the club through the after-match exit, the progress pop-up and, on a new level, what it unlocks.</summary>
         void LeaveTheAfterMatch()
         {
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20), "no after-match exit: " + game.State);
             MatchTests.Shown("ButtonExit").onClick.Invoke();
-            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 30), "no progress shown: " + game.State);
-            MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() != null, 30), "no progress shown: " + game.State);
+            Assert.True(game.RunUntil(ThroughTheProgress, 30), "the progress pop-up stayed: " + game.State);
             string[] unlocked = { "UnlockCuesPopUp", "UnlockItemsPopUp" };
             Assert.True(game.RunUntil(() =>
             {

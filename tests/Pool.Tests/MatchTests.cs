@@ -84,9 +84,8 @@ namespace Pool.Tests
             Assert.Equal(progressed.NewLevel, PoolRoot.Model.Owner.Level);
 
             // The club shows that progress in its pop-up, which the player closes.
-            Assert.True(game.RunUntil(() => Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
-            Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
-            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() == null, 10), "the progress pop-up stayed");
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() != null, 10), "no progress shown");
+            Assert.True(game.RunUntil(ClubJobsTests.ThroughTheProgress, 20), "the progress pop-up stayed");
         }
 
         string Seen() { return string.Join(",", game.Seen.Select(t => t.Name)); }
@@ -126,7 +125,7 @@ namespace Pool.Tests
             {
                 var table = UnityEngine.Object.FindObjectsOfType<TableTrigger>().SingleOrDefault();
                 if (table != null) TriggerManagerTap(g, table.transform.position);
-                return g.RunUntil(() => Shown("PlayButton", "StageSelectionMediator") != null, 1);
+                return g.RunUntil(() => Shown("BackButton", "StageSelectionMediator") != null, 1);
             }, 20), "the table tap opened no stage selection");
             Assert.True(g.RunUntil(() =>
             {

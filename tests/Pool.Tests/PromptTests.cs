@@ -62,7 +62,7 @@ namespace Pool.Tests
             bool challengeShown = false;
             Assert.True(game.RunUntil(() =>
             {
-                MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp")?.onClick.Invoke();
+                ClubJobsTests.ThroughTheProgress();
                 foreach (string view in new[] { "UnlockCuesPopUp", "UnlockItemsPopUp" }) MatchTests.Shown("BackButton", view)?.onClick.Invoke();
                 var back = MatchTests.Shown("BackButton", "DailyChallengePopUp");
                 if (back != null && Active("CompletedGroup") && Active("FinishedGroup"))

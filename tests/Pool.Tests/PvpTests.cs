@@ -332,8 +332,8 @@ namespace Pool.Tests
             Assert.True(g.RunUntil(() => g.State is ClubStateCtrl, 30), "states: " + Seen(g));
             // The club shows the match's progress, and on a new level the cues it unlocks; both are closed so the club is
             // calm for what comes next.
-            Assert.True(g.RunUntil(() => MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
-            MatchTests.Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            Assert.True(g.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BaseMediator>().Any(m => m.GetType().Name == "LevelUpPopUpMediator"), 10), "no progress shown");
+            Assert.True(g.RunUntil(ClubJobsTests.ThroughTheProgress, 20), "the progress pop-up stayed");
             string[] unlocked = { "UnlockCuesPopUp", "UnlockItemsPopUp" };
             Assert.True(g.RunUntil(() =>
             {
