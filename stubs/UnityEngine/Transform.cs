@@ -1,5 +1,6 @@
 // Stands in for the Unity engine (UnityEngine.dll), the game's host, which can't be had here.
-// Transform: position/rotation/scale in a parent-child hierarchy, with name lookups.
+// Transform: position/rotation/scale in a parent-child hierarchy, with name lookups. A rotation is kept as a unit
+// quaternion, as Unity keeps it (one set as any other quaternion is normalised).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace UnityEngine
         void Changed() { hasChanged = true; }
 
         public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; Changed(); } }
-        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; Changed(); } }
+        public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value.normalized; Changed(); } }
         public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; Changed(); } }
         public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 

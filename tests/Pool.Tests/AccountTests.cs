@@ -351,12 +351,9 @@ namespace Pool.Tests
 
                 // The invite shows in the bot's turn, with "wait for me"; the friend is told that the player is playing.
                 DialogFriendMessagesPopUpMediator dialog = null;
-                int tries = 0;
                 Assert.True(game.RunUntil(() =>
                 {
-                    // A long drag can end off the table near a cushion: every other try drags shorter.
-                    if (MatchTests.MatchFsmState(game) != MatchState.PlayerTurnStarted) tries = 0;
-                    else if (!PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(game, null, tries++ % 2 == 0 ? 2.4f : 1.2f);
+                    if (MatchTests.MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(game);
                     return (dialog = UnityEngine.Object.FindObjectsOfType<DialogFriendMessagesPopUpMediator>().FirstOrDefault(m => m.Inited)) != null || !other.IsAlive;
                 }, 150), "no invite dialog in the match");
                 if (dialog == null) other.Join(1);

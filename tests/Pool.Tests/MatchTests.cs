@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
 using Assets.Scripts.Pool.Controller.AppFsm;
 using Assets.Scripts.Pool.Controller.AppFsm.MatchAppState;
 using Assets.Scripts.Pool.Events.AI;
@@ -41,19 +44,23 @@ namespace Pool.Tests
             Assert.Equal(Drarorel.Multiplayer.CurrencyType.Coins, fee.Currency);
             Assert.True(fee.Amount > 0);
 
-            // Every shot goes to the server, which judges it and answers with its result.
+            // Every shot goes to the server, which judges it and answers with its result; the player's shot moves the cue
+            // ball.
             var judged = new List<long>();
-            Action<ShotResultEvent> listener = e => judged.Add(e.Data.PlayerID);
+            bool moved = false;
+            Action<ShotResultEvent> listener = e => { judged.Add(e.Data.PlayerID); moved |= e.Data.PlayerID == owner && Moved(e); };
             PoolRoot.Observer.AddListener(listener);
             try
             {
                 Assert.True(game.RunUntil(() =>
                 {
-                    if (MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) Shoot(game);
+                    // The player aims once the camera's move to the turn (a second) is over.
+                    if (MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) { game.RunUntil(() => false, 1); Shoot(game); }
                     return judged.Contains(owner) && judged.Contains(bot) && MatchFsmState(game) != MatchState.PlayerShot;
                 }, 150), "judged shots: " + string.Join(",", judged));
             }
             finally { PoolRoot.Observer.RemoveListener(listener); }
+            Assert.True(moved, "the player's shot left the cue ball where it stood");
 
             // The server's XP for the match (event 101 after MatchEnd) reaches the owner's model in the club after it.
             Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressedEvent progressed = null;
@@ -87,6 +94,97 @@ namespace Pool.Tests
             Assert.True(game.RunUntil(() => Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
             Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<Assets.Scripts.Pool.View.PopUps.LevelUpPopUp.LevelUpPopUpMediator>() == null, 10), "the progress pop-up stayed");
+        }
+
+        [Fact]
+        public void BallInHand_AfterTheOpponentsFoul_IsDraggedByACushionAndTheShotAwayFromItGoesOut()
+        {
+            game.ToClub();
+            Drarorel.Multiplayer.Game.Stage stage = Play(game);
+            // A player of the server's own protocol meets the program on its stage and, on each of its turns, hits nothing.
+            bool inMatch = false, over = false, moved = false;
+            Task opponent = Task.Run(() =>
+            {
+                using var c = new GameServerTests.Client(game.Port);
+                long me = (long)c.Login()["user"]["userID"];
+                string room = c.JoinRoom(stage.Settings.Lobby, stage.ID, "raw");
+                c.Call("Room.Connect", "/gw/", "|RI" + room, "{}", 0);
+                Action<int, string> send = (type, data) => c.Call("Room.Send", "/gw/", "|RI" + room, "{\"type\":" + type + ",\"from\":" + me + ",\"data\":" + data + "}", "[]");
+                send(20, "{}");
+                while (!Volatile.Read(ref over))
+                    foreach (JsonNode m in c.Events().Where(e => (int)e["type"] == 60).Select(e => e["data"]).Where(m => (int)m["type"] == 25 && (long)m["data"]["u"] == me))
+                    {
+                        while (!Volatile.Read(ref inMatch)) Thread.Sleep(100);
+                        send(24, "{\"name\":\"\",\"value\":" + (int)m["data"]["id"] + "}");
+                        send(31, "{\"eventData\":[]}");
+                    }
+            });
+            ShotResultEvent foul = null, shot = null;
+            Action<ShotResultEvent> listener = e => { if (e.Data.PlayerID != PoolRoot.Model.Owner.UserID) foul = e; else { shot = e; moved = Moved(e); } };
+            PoolRoot.Observer.AddListener(listener);
+            try
+            {
+                Assert.True(game.RunUntil(() => game.State is MatchStateCtrl || opponent.IsFaulted, 60), "no match started; states: " + Seen());
+                Volatile.Write(ref inMatch, true);
+                // The player shoots its own turns (a break) until the opponent's foul gives it the ball in hand.
+                GameObject cue = null, finger = null;
+                Assert.True(game.RunUntil(() =>
+                {
+                    if (MatchFsmState(game) != MatchState.PlayerTurnStarted || PoolRoot.Model.IsShotAnimPlaying || opponent.IsFaulted) return opponent.IsFaulted;
+                    cue = BallUtil.BallTransforms[0].gameObject;
+                    finger = cue.transform.Find("ZeroRotation").Find("BallPlaceFinger").gameObject;
+                    if (foul == null) Shoot(game);
+                    return foul != null && finger.activeInHierarchy;
+                }, 120), "no ball in hand after a foul of the opponent; states: " + Seen());
+                if (opponent.IsFaulted) opponent.GetAwaiter().GetResult();
+                Assert.Equal(Drarorel.Multiplayer.Rules.ShotResultState.Foul, foul.Data.State);
+
+                // Once the camera's move to the turn (a second) is over, the finger drags the ball to the spot by a long
+                // cushion farthest from the other balls; the ball stays there, on the cloth.
+                game.RunUntil(() => false, 1);
+                Transform table = cue.transform.parent;
+                var others = BallUtil.BallTransforms.Skip(1).Where(b => b.gameObject.activeInHierarchy).ToList();
+                Vector3 spot = Enumerable.Range(0, 10).Select(i => new Vector3(-6 + 3 * (i % 5), 0.25f, i < 5 ? -3.3f : 3.3f))
+                    .OrderByDescending(p => others.Min(b => (b.localPosition - p).magnitude)).First();
+                Vector3 from = ScreenOf(finger.transform.position), to = ScreenOf(finger.transform.position + table.TransformPoint(spot) - cue.transform.position);
+                for (int k = 0; k <= 10; k++)
+                {
+                    Engine.SetMouse(Vector3.Lerp(from, to, k / 10f), true);
+                    game.RunUntil(() => false, 0.1);
+                }
+                Engine.SetMouse(to, false);
+                game.RunUntil(() => false, 1);
+                Vector3 placed = cue.transform.localPosition;
+                Assert.True((placed - spot).magnitude < 0.1f, "the ball in hand went to " + placed + ", not " + spot);
+
+                // The shot from there away from the cushion (its drag ends past the cloth) goes out: the server judges it and
+                // the cue ball has moved.
+                shot = null;
+                Assert.True(game.RunUntil(() =>
+                {
+                    if (shot == null && MatchFsmState(game) == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) Shoot(game, new Vector3(0, 0, -spot.z));
+                    return shot != null;
+                }, 30), "the shot after the ball in hand did not go out; states: " + Seen());
+                Assert.True(moved, "the shot left the cue ball where it was put");
+            }
+            finally
+            {
+                PoolRoot.Observer.RemoveListener(listener);
+                Volatile.Write(ref over, true);
+            }
+            GiveUp(game);
+            Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 30), "states: " + Seen());
+            Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen());
+            Assert.True(game.RunUntil(() => Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
+            Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+        }
+
+        /// <summary>Whether the shot's result has the cue ball away from where the match (not yet updated) had it.</summary>
+        static bool Moved(ShotResultEvent e)
+        {
+            Drarorel.Multiplayer.Maths.Vector2i before = PoolRoot.Model.Match.Balls[0].Position, after = e.Data.FinalPositions[0];
+            return after.X != before.X || after.Y != before.Y;
         }
 
         string Seen() { return string.Join(",", game.Seen.Select(t => t.Name)); }
@@ -158,14 +256,16 @@ namespace Pool.Tests
         }
 
         /// <summary>
-        /// The player's shot as AimShooterOwner takes it: a press on the cue ball, a drag back away from the nearest ball
-        /// on the table (or against the aim given; the drag's length sets the power), and a release after more than half a second.
+        /// The player's shot as AimShooterOwner takes it: a press on the cue ball (behind its centre), a drag back away from the
+        /// nearest ball on the table (or against the aim given; the drag's length sets the power), and a release after more than
+        /// half a second.
         /// </summary>
         internal static void Shoot(GameFixture game, Vector3? aim = null, float drag = 2.4f)
         {
             List<GameObject> balls = BallUtil.GetAllBalls();
+            // On the cloth, at the top of the balls' parent.
             Vector3 cue = balls[0].transform.position;
-            cue.y = 0;
+            cue.y = balls[0].transform.parent.position.y;
             GameObject target = balls.Skip(1)
                 .Where(b => PoolRoot.Model.Match.Balls[b.GetComponent<Ball>().BallNum].State == Drarorel.Multiplayer.Simulation.BallState.Live)
                 // The black last: potting it early ends the match, which the tests that shoot don't want.
@@ -173,7 +273,8 @@ namespace Pool.Tests
             Vector3 dir = aim ?? target.transform.position - cue;
             dir.y = 0;
             dir.Normalize();
-            Vector3 from = ScreenOf(cue), to = ScreenOf(cue - dir * drag);
+            // As a player's finger lands, the press is a little behind the ball's centre: the aim starts along the drag.
+            Vector3 from = ScreenOf(cue - dir * 0.1f), to = ScreenOf(cue - dir * drag);
             Engine.SetMouse(from, true);
             game.RunUntil(() => false, 0.1);
             for (int k = 1; k <= 10; k++)

@@ -299,13 +299,10 @@ namespace Pool.Tests
         /// <summary>Steps g, shooting on the owner's turns (at the nearest ball), until done().</summary>
         static bool Turns(GameFixture g, Func<bool> done, double seconds)
         {
-            int tries = 0;
             return g.RunUntil(() =>
             {
                 MatchState? state = MatchTests.MatchFsmState(g);
-                if (state != MatchState.PlayerTurnStarted) tries = 0;
-                // A long drag can end off the table near a cushion: every other try drags shorter.
-                else if (!PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(g, null, tries++ % 2 == 0 ? 2.4f : 1.2f);
+                if (state == MatchState.PlayerTurnStarted && !PoolRoot.Model.IsShotAnimPlaying) MatchTests.Shoot(g);
                 return done() && state != MatchState.PlayerShot;
             }, seconds);
         }

@@ -218,8 +218,8 @@ namespace Pool.Tests
         static Vector2 Away() { Vector2 p = Pot(3); return new Vector2(-p.x, -p.y); }
 
         /// <summary>
-        /// Presses on the cue ball, drags back over the floor <paramref name="pull"/> units against the shot's direction
-        /// (physics x/y are the table's x/z), holds there, and lets go.
+        /// Presses on the cue ball a little behind its centre (as a finger lands), drags back over the floor
+        /// <paramref name="pull"/> units against the shot's direction (physics x/y are the table's x/z), holds there, and lets go.
         /// </summary>
         static void Shoot(GameFixture game, Vector2 direction, float pull)
         {
@@ -229,7 +229,7 @@ namespace Pool.Tests
             Assert.True(Physics.Raycast(new Ray(cue + Vector3.up, Vector3.down), out floor, 100f, 1 << LayerMask.NameToLayer("Floor")), "no floor under the cue ball");
             Vector3 back = -table.TransformDirection(new Vector3(direction.x, 0f, direction.y)).normalized;
             Vector3 from = new Vector3(cue.x, floor.point.y, cue.z);
-            Engine.SetMouse(OnScreen(from), true);
+            Engine.SetMouse(OnScreen(from + back * 0.1f), true);
             Frames(game, 0.1);
             for (int i = 1; i <= 20; i++)
             {
