@@ -562,17 +562,13 @@ namespace Pool.Tests
 
         /// <summary>A step of the player through the club's progress pop-up, if shown: a new level's reward claimed (a new rank claims it
         /// itself), then what the level unlocks checked or, with nothing unlocked, "let's play more", whose stage selection back leaves.
-        /// True once the pop-up is gone.</summary>
+        /// True once the pop-up and that stage selection are gone.</summary>
         internal static bool ThroughTheProgress()
         {
-            foreach (string name in new[] { "ButtonGetReward", "ButtonCheckProducts", "ButtonLetsPlayMore" })
-            {
-                UnityEngine.UI.Button button = MatchTests.Shown(name, "LevelUpPopUp");
-                if (button == null) continue;
-                button.onClick.Invoke();
-                if (name == "ButtonLetsPlayMore") MatchTests.Shown("BackButton", "StageSelection").onClick.Invoke();
-            }
-            return UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() == null;
+            foreach (string name in new[] { "ButtonGetReward", "ButtonCheckProducts", "ButtonLetsPlayMore" }) MatchTests.Shown(name, "LevelUpPopUp")?.onClick.Invoke();
+            // "Let's play more" opens the stage selection, whose back button leads back to the club.
+            MatchTests.Shown("BackButton", "StageSelection")?.onClick.Invoke();
+            return UnityEngine.Object.FindObjectOfType<LevelUpPopUpMediator>() == null && UnityEngine.Object.FindObjectOfType<StageSelectionMediator>() == null;
         }
 
         /// <summary>Back to the club through the after-match exit, the progress pop-up and, on a new level, what it unlocks.</summary>

@@ -173,11 +173,7 @@ namespace Pool.Tests
                 Volatile.Write(ref over, true);
             }
             GiveUp(game);
-            Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 30), "states: " + Seen());
-            Shown("ButtonExit").onClick.Invoke();
-            Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30), "states: " + Seen());
-            Assert.True(game.RunUntil(() => Shown("ButtonCheckProducts", "LevelUpPopUp") != null, 10), "no progress shown");
-            Shown("ButtonCheckProducts", "LevelUpPopUp").onClick.Invoke();
+            PvpTests.ToClubAfterMatch(game);
         }
 
         /// <summary>Whether the shot's result has the cue ball away from where the match (not yet updated) had it.</summary>
