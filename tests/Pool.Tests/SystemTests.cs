@@ -267,5 +267,27 @@ namespace Pool.Tests
             Assert.NotSame(club, game.State);
             Assert.IsType<ClubStateCtrl>(game.State);
         }
+
+        [Fact]
+        public void RestartAppRequest_OnTheAfterMatchScreen_RefusesTheRematchAndGoesOnToTheClubsRestart()
+        {
+            game.ToClub();
+            MatchTests.Play(game);
+            Assert.True(game.RunUntil(() => game.State is MatchStateCtrl, 60), "no match started");
+            MatchTests.GiveUp(game);
+            Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 40), "the give-up ended no match");
+            var view = UnityEngine.Object.FindObjectsOfType<AfterMatchPopUpMediator>().Single().View;
+            Assert.False(view.BubbleOpponent.activeSelf);
+            var router = PoolRoot.Controller.EventRouter;
+
+            // The after-match screen takes the request at once: the rematch is refused, and the request goes back to the
+            // router, where the next state (the club, through Exit) restarts the game with it.
+            router.DispatchEvent(new RestartAppRequestCtrlEvent());
+            Assert.True(game.RunUntil(() => view.BubbleOpponent.activeSelf, 5), "the rematch was not refused");
+            Assert.EndsWith("TextDontWant", view.BubbleOpponentText.text);
+            MatchTests.Shown("ButtonExit").onClick.Invoke();
+            Assert.True(game.RunUntil(() => PoolRoot.Controller.EventRouter != router, 30), "the scene was not reloaded");
+            game.ToClub();
+        }
     }
 }

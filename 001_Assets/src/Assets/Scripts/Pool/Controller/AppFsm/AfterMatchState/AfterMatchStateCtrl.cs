@@ -63,6 +63,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.AfterMatchState
             eventProcessors.Add(new RematchHandshakeDoneEventProcessor(afterMatchFsm));
             eventProcessors.Add(new AfterMatchServerControlEventProcessor(afterMatchFsm));
             eventProcessors.Add(new DisconnectAfterMatchEventProcessor());
+            eventProcessors.Add(new AfterRestartAppRequestEventProcessor());
             eventProcessors.Add(new RematchEventProcessor());
             // Only currency changes with these reasons are handled on this screen.
             eventProcessors.Add(new CurrencyChangedEventProcessor(new HashSet<PoolResourceController.Reason>{PoolResourceController.Reason.Win, PoolResourceController.Reason.Bet, PoolResourceController.Reason.Buying, PoolResourceController.Reason.Recharge}));
