@@ -48,6 +48,9 @@ namespace Pool.Tests
             Assert.Equal(owner.UserID, PoolRoot.Model.Match.Winner.UserID);
 
             Assert.True(game.RunUntil(() => MatchTests.Shown("ButtonExit") != null, 20));
+            // The after-match screen counts the prize, twice the entry fee, up from 0.
+            var money = UnityEngine.Object.FindObjectsOfType<AfterMatchPopUpMediator>().Single().View.TextMoney;
+            Assert.True(game.RunUntil(() => money.text == (stage.EntryFee.Amount * 2).ToString(), 5), "the won money shows " + money.text);
             // The match's prize is in; the level's and the challenge's rewards reach the balance in the club.
             long coins = owner.Coins;
             Assets.Scripts.Pool.Events.AfterMatch.PlayerProgressedEvent progressed = null;
