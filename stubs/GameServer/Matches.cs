@@ -26,10 +26,11 @@ namespace GameServer
     using Ball = Drarorel.Multiplayer.Simulation.Ball;
     using ShotData = Drarorel.Multiplayer.Rooms.Messages.ShotData;
 
-    /// <summary>The client's own serializer between its model objects and the stand-in's JSON trees.</summary>
+    /// <summary>The client's own serializer between its model objects and the stand-in's JSON trees, at the protocol version the
+    /// client's config names (its code's newest forms).</summary>
     public static class Wire
     {
-        public const int Version = 40000;
+        public const int Version = 40500;
 
         public static JsonNode Node(ISerializable value)
         {

@@ -100,11 +100,12 @@ namespace GameServer
             }
         }
 
-        /// <summary>A room message {roomID, id, createTime, type, flags, from, to, data}, kept and pushed (event 60) to the
-        /// given players (by default every human but the sending connection's).</summary>
+        /// <summary>A room message {roomID, id, createTime, type, flags, from, to, data, turnID (from protocol 40300: the room's
+        /// turn)}, kept and pushed (event 60) to the given players (by default every human but the sending connection's).</summary>
         private JsonObject Say(Room room, short type, long from, JsonNode data, Player except = null, IEnumerable<Player> to = null, bool push = true)
         {
-            JsonObject m = new JsonObject { ["roomID"] = room.ID, ["id"] = room.Messages.Count + 1, ["createTime"] = Now(), ["type"] = type, ["from"] = from, ["data"] = data };
+            JsonObject m = new JsonObject { ["roomID"] = room.ID, ["id"] = room.Messages.Count + 1, ["createTime"] = Now(), ["type"] = type, ["from"] = from, ["data"] = data,
+                ["turnID"] = room.TurnID };
             room.Messages.Add(m);
             foreach (Player p in (to ?? room.Players).Where(p => push && p != except))
             {

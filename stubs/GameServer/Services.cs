@@ -89,6 +89,8 @@ namespace GameServer
             u["profile"] = p.Profile.DeepClone();
             u["profilePrivate"] = new JsonObject { ["cash"] = p.Cash, ["coins"] = p.Coins, ["friends"] = new JsonArray(p.Friends.Select(f => (JsonNode)f).ToArray()) };
             if (!game) return u;
+            // UserModel's products (from protocol 40100), then GameUser's fields.
+            u["products"] = new JsonArray(p.Products.Select(o => o.DeepClone()).ToArray());
             u["gameAvatar"] = p.Avatar.DeepClone();
             u["experience"] = p.Experience;
             u["level"] = p.Level;
@@ -166,9 +168,17 @@ namespace GameServer
         {
             foreach (JsonNode n in content["game"]["products"]["value"].AsArray())
             {
-                if ((long)n["id"] == productID) return n.AsObject();
+                if ((long)n["id"] == productID) return Versioned(n.AsObject());
             }
             throw new ServiceException("no product " + productID);
+        }
+
+        /// <summary>A game product in GameProduct's order at the wire's version: from protocol 40100 its amount (what it adds to a
+        /// wallet; nothing, unless the content says) stands before its profile.</summary>
+        private static JsonObject Versioned(JsonObject product)
+        {
+            if (!product.ContainsKey("amount")) product.Insert(product.IndexOf("profile"), "amount", 0);
+            return product;
         }
 
         private JsonObject OwnedProduct(Player p, long id)
@@ -227,7 +237,12 @@ namespace GameServer
         private void RegisterServices()
         {
             methods["Application.NextGuestID"] = c => new JsonObject { ["value"] = NewPlayer(++nextUserID).ID };
-            methods["Application.GetGame"] = c => Data("game");
+            methods["Application.GetGame"] = c =>
+            {
+                JsonNode game = Data("game");
+                foreach (JsonNode n in game["products"]["value"].AsArray()) Versioned(n.AsObject());
+                return game;
+            };
             methods["Application.GetStrings"] = c => new JsonObject { ["key"] = "strings", ["version"] = 1, ["value"] = Data("strings") };
             methods["Application.GetTrace"] = c => new JsonObject { ["key"] = "trace", ["version"] = 1, ["value"] = new JsonObject() };
             methods["Tracing.GetDescriptor"] = c => new JsonObject();
@@ -390,7 +405,13 @@ namespace GameServer
             methods["Gamble.CollectFreeCoins"] = c => { CollectFreeCoins(c.Session.Player, null); return FreeCoinsState(c.Session.Player); };
             methods["Leaderboard.GetPlayersRankPosition"] = c =>
                 new JsonObject { ["name"] = "rank", ["value"] = 1 + players.Values.Count(p => p.Experience > c.Session.Player.Experience) };
-            methods["Friends.GetFriends"] = c => new JsonArray(c.Session.Player.Friends.Where(players.ContainsKey).Select(f => (JsonNode)UserJson(players[f], false, false)).ToArray());
+            // UserFriend: the base user, then (from protocol 40400) its compatibility: every client here speaks the stand-in's version.
+            methods["Friends.GetFriends"] = c => new JsonArray(c.Session.Player.Friends.Where(players.ContainsKey).Select(f =>
+            {
+                JsonObject u = UserJson(players[f], false, false);
+                u["cmpbltStatus"] = 0;
+                return (JsonNode)u;
+            }).ToArray());
             methods["Friends.Insert"] = c => { Find(c.Long(0)); c.Session.Player.Friends.Add(c.Long(0)); Push(c.Session, 22, new JsonObject()); return null; };
             methods["Friends.Remove"] = c => { c.Session.Player.Friends.Remove(c.Long(0)); Push(c.Session, 22, new JsonObject()); return null; };
         }

@@ -483,7 +483,7 @@ namespace Pool.Tests
         }
 
         /// <summary>The program's player takes the other as a friend (Friends.Insert), and g's friend list has it from the server.</summary>
-        static void TakeAsFriend(GameFixture g, long friend)
+        internal static void TakeAsFriend(GameFixture g, long friend)
         {
             using (var friends = ServiceProvider.Get<Drarorel.Multiplayer.Friends.Services.IFriendsService>()) friends.Insert(friend);
             Assert.True(g.RunUntil(() => PoolRoot.Model.Owner.IsFriendWith(friend), 15), "no new friend " + friend);

@@ -20,9 +20,9 @@ namespace Pool.Tests
     /// <summary>
     /// A match between two players (issue 16): the test's program and a second one (Isolated, its own guest) pick the
     /// same stage, the server stand-in pairs them, they play turns both ways (each side plays the other's shot back),
-    /// chat, one gives up, and the rematch both then ask for is refused (a give-up ends the pairing). The second program
-    /// also meets players of the server's own client protocol who never take the room or whose connection drops, and one
-    /// who loses a match played out and accepts the rematch it is asked for.
+    /// chat (as friends, typed text too), one gives up, and the rematch both then ask for is refused (a give-up ends the
+    /// pairing). The second program also meets players of the server's own client protocol who never take the room or
+    /// whose connection drops, and one who loses a match played out and accepts the rematch it is asked for.
     /// </summary>
     [Collection("Game"), Trait("Program", "Game")]
     public class PvpTests
@@ -41,7 +41,9 @@ namespace Pool.Tests
             try
             {
                 long opponent = long.Parse(Await(game, told, "club", other));
-                tell.Add("play");
+                // The two are friends, so typed chat is open between them.
+                AccountTests.TakeAsFriend(game, opponent);
+                tell.Add("play " + PoolRoot.Model.Owner.UserID);
                 MatchTests.Play(game);
 
                 // The lobby pairs the two: each side's match has the other as its opponent.
@@ -69,6 +71,13 @@ namespace Pool.Tests
                 string text = bubble.View.Text.text;
                 bubble.View.Button.onClick.Invoke();
                 Assert.Equal(text, Await(game, told, "chat", other));
+                // Between friends the panel also takes typed text, which arrives as typed.
+                MatchTests.Shown("ButtonChat").onClick.Invoke();
+                UnityEngine.UI.InputField input = null;
+                Assert.True(game.RunUntil(() => (input = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>().FirstOrDefault(i => i.name == "Input" && i.gameObject.activeInHierarchy)) != null, 5), "no text field");
+                input.text = "Rematch after this?";
+                MatchTests.Shown("SendButton").onClick.Invoke();
+                Assert.Equal("Rematch after this?", Await(game, told, "typed", other));
 
                 // The owner gives up: the other side wins; both are on the after-match screen.
                 MatchTests.GiveUp(game);
@@ -267,18 +276,23 @@ namespace Pool.Tests
             {
                 me.ToClub();
                 say("club " + PoolRoot.Model.Owner.UserID);
-                Await(me, heard, "play");
+                AccountTests.TakeAsFriend(me, long.Parse(Await(me, heard, "play")));
                 MatchTests.Play(me);
                 Assert.True(me.RunUntil(() => me.State is MatchStateCtrl, 60), "no match started on the other side; states: " + Seen(me));
                 say("match " + PoolRoot.Model.Opponent.UserID);
 
-                // Shoots on its turns until a chat message arrives.
-                string chat = null;
-                Action<ChatMessageEvent> onChat = e => { if (!e.FromOwner) chat = e.Message.Data; };
+                // Shoots on its turns until a chat message arrives, then a typed one.
+                var chats = new List<string>();
+                Action<ChatMessageEvent> onChat = e => { if (!e.FromOwner) chats.Add(e.Message.Data); };
                 PoolRoot.Observer.AddListener(onChat);
-                try { Assert.True(Turns(me, () => chat != null, 240), "no chat arrived; states: " + Seen(me)); }
+                try
+                {
+                    Assert.True(Turns(me, () => chats.Count > 0, 240), "no chat arrived; states: " + Seen(me));
+                    say("chat " + chats[0]);
+                    Assert.True(Turns(me, () => chats.Count > 1, 60), "no typed chat arrived; states: " + Seen(me));
+                    say("typed " + chats[1]);
+                }
                 finally { PoolRoot.Observer.RemoveListener(onChat); }
-                say("chat " + chat);
                 Assert.True(me.RunUntil(() => AfterMatch(me), 60), "no match end on the other side; states: " + Seen(me));
                 say("after " + PoolRoot.Model.Match.Winner.UserID);
 
