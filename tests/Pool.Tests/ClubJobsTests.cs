@@ -33,6 +33,31 @@ namespace Pool.Tests
 
         public ClubJobsTests(GameFixture game) { this.game = game; }
 
+        /// <summary>Runs a job (a static method of this class taking the program) in a program of its own (Isolated) with a new
+        /// player in the club: the shared player may have reached the top level and rank, with no next level and no locked stage.</summary>
+        void AsANewPlayer(string job)
+        {
+            game.ToClub();
+            Isolated other = Isolated.Start(typeof(ClubJobsTests).FullName, nameof(NewPlayer), game.Port, job);
+            game.RunUntil(() => !other.IsAlive, 240);
+            other.Join(1);
+        }
+
+        static void NewPlayer(int port, string job)
+        {
+            var me = new GameFixture(port);
+            try
+            {
+                me.ToClub();
+                ((Action<GameFixture>)typeof(ClubJobsTests).GetMethod(job, BindingFlags.Static | BindingFlags.NonPublic).CreateDelegate(typeof(Action<GameFixture>)))(me);
+            }
+            finally
+            {
+                Application.Quit();
+                me.Dispose();
+            }
+        }
+
         /// <summary>Fires a view's event as its button does (the game's view events are internal to it).</summary>
         static void Press(string eventType, params object[] args)
         {
@@ -148,9 +173,10 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void Stage_UnlockedFromTheStageSelection_IsBoughtAndOwned()
+        public void Stage_UnlockedFromTheStageSelection_IsBoughtAndOwned() { AsANewPlayer(nameof(StageUnlock)); }
+
+        static void StageUnlock(GameFixture game)
         {
-            game.ToClub();
             PoolRoot.Observer.FireEvent(new ClubMenuTriggeredEvent(Assets.Scripts.Pool.Controller.AppFsm.ClubState.ClubMenuState.StageSelectionPvP));
             Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<StageSelectionMediator>() != null, 10), "no stage selection");
             var selection = UnityEngine.Object.FindObjectOfType<StageSelectionMediator>();
@@ -296,7 +322,8 @@ namespace Pool.Tests
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 
             Assert.True(waiting > 0 && game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + waiting, 20), "coins " + PoolRoot.Model.Owner.Coins + ", expected " + coins + " + " + waiting);
-            Assert.True(game.RunUntil(() => !PoolRoot.Model.FreeCoinsState.IsFull, 5), "the free coins are still full");
+            // A full state the club asked for before the collect may arrive after its answer; the club asks again about every ten seconds while full.
+            Assert.True(game.RunUntil(() => !PoolRoot.Model.FreeCoinsState.IsFull, 25), "the free coins are still full");
             // Once the slider has drained, a press shows the time until the next coins instead.
             game.RunUntil(() => false, 3);
             button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -305,9 +332,10 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void XpChange_WithANewLevelPushedByTheServer_OpensTheLevelUpPopUp()
+        public void XpChange_WithANewLevelPushedByTheServer_OpensTheLevelUpPopUp() { AsANewPlayer(nameof(XpChange)); }
+
+        static void XpChange(GameFixture game)
         {
-            game.ToClub();
             int level = PoolRoot.Model.Owner.Level;
             var data = new Drarorel.Multiplayer.Events.XPChangeEventData { XPDelta = 50, Level = level + 1 };
 

@@ -59,10 +59,12 @@ namespace Pool.Tests
             MatchTests.Shown("ButtonExit").onClick.Invoke();
             Assert.True(game.RunUntil(() => game.State is ClubStateCtrl, 30));
 
-            // Back in the club: the progress pop-up (on a new level, what it unlocks), then the daily challenge: the won match was its one task (the server
-            // counts the day's first win), so the whole challenge is done; the pop-up plays the task, the day and its
-            // reward, then shows the challenge finished. Then the like question.
-            bool challengeShown = false;
+            // Back in the club: the progress pop-up, the daily challenge and the like question. The won match was the challenge's one
+            // task (the server counts the day's first win), so the whole challenge is done; its pop-up plays the task, the day and
+            // its reward, then shows the challenge finished. On a new level that unlocks items, those come first, then the challenge,
+            // then the like question; without, "let's play more" opens the stage selection, over which the like question comes at
+            // once, and the challenge after it. A like leads to the rate prompt, which waits for the challenge.
+            bool challengeShown = false, liked = false;
             Assert.True(game.RunUntil(() =>
             {
                 ClubJobsTests.ThroughTheProgress();
@@ -73,9 +75,16 @@ namespace Pool.Tests
                     challengeShown = true;
                     back.onClick.Invoke();
                 }
-                return MatchTests.Shown("LikeButton", "LikeDislikePopUp") != null;
-            }, 40), "no like question; errors: " + string.Join(" | ", game.Errors.Distinct().TakeLast(5)));
+                var like = MatchTests.Shown("LikeButton", "LikeDislikePopUp");
+                if (like != null && !liked)
+                {
+                    liked = true;
+                    like.onClick.Invoke();
+                }
+                return MatchTests.Shown("RateButton", "RateAppPopUp") != null;
+            }, 40), "no rate prompt; errors: " + string.Join(" | ", game.Errors.Distinct().TakeLast(5)));
             PoolRoot.Observer.RemoveListener(onProgress);
+            Assert.True(liked, "no like question");
             Assert.True(winTaskOpen, "the owner had won a match today before");
             Assert.True(challengeShown, "the finished challenge was not shown");
             var challenge = PoolRoot.Model.DailyChallenge;
@@ -83,10 +92,8 @@ namespace Pool.Tests
             long reward = Assets.Scripts.Utils.DailyChallengeProgressExt.CurrentDayReward(challenge, Drarorel.Multiplayer.CurrencyType.Coins).Amount;
             Assert.True(reward > 0);
             Assert.Equal(coins + (progressed?.RewardCoins ?? 0) + reward, owner.Coins);
-            MatchTests.Shown("LikeButton", "LikeDislikePopUp").onClick.Invoke();
 
-            // A like opens the rate prompt (first time: no "don't ask"); rating opens the store page and ends the prompts.
-            Assert.True(game.RunUntil(() => MatchTests.Shown("RateButton", "RateAppPopUp") != null, 10), "no rate prompt");
+            // The rate prompt after a like (first time: no "don't ask"); rating opens the store page and ends the prompts.
             Assert.Null(MatchTests.Shown("DontAskButton", "RateAppPopUp"));
             int opened = UnityEngine.Headless.Engine.OpenedUrls.Count;
             MatchTests.Shown("RateButton", "RateAppPopUp").onClick.Invoke();
