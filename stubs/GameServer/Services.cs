@@ -170,17 +170,17 @@ namespace GameServer
         {
             foreach (JsonNode n in content["game"]["products"]["value"].AsArray())
             {
-                if ((long)n["id"] == productID) return Versioned(n.AsObject());
+                if ((long)n["id"] == productID) return n.AsObject();
             }
             throw new ServiceException("no product " + productID);
         }
 
-        /// <summary>A game product in GameProduct's order at the wire's version: from protocol 40100 its amount (what it adds to a
-        /// wallet; nothing, unless the content says) stands before its profile.</summary>
-        private static JsonObject Versioned(JsonObject product)
+        /// <summary>The content's game products in GameProduct's order at the wire's version: from protocol 40100 a product's amount
+        /// (what it adds to a wallet; nothing, unless the content says) stands before its profile.</summary>
+        private void VersionProducts()
         {
-            if (!product.ContainsKey("amount")) product.Insert(product.IndexOf("profile"), "amount", 0);
-            return product;
+            foreach (JsonNode n in content["game"]["products"]["value"].AsArray())
+                if (!n.AsObject().ContainsKey("amount")) n.AsObject().Insert(n.AsObject().IndexOf("profile"), "amount", 0);
         }
 
         private JsonObject OwnedProduct(Player p, long id)
@@ -239,12 +239,8 @@ namespace GameServer
         private void RegisterServices()
         {
             methods["Application.NextGuestID"] = c => new JsonObject { ["value"] = NewPlayer(++nextUserID).ID };
-            methods["Application.GetGame"] = c =>
-            {
-                JsonNode game = Data("game");
-                foreach (JsonNode n in game["products"]["value"].AsArray()) Versioned(n.AsObject());
-                return game;
-            };
+            VersionProducts();
+            methods["Application.GetGame"] = c => Data("game");
             methods["Application.GetStrings"] = c => new JsonObject { ["key"] = "strings", ["version"] = 1, ["value"] = Data("strings") };
             methods["Application.GetTrace"] = c => new JsonObject { ["key"] = "trace", ["version"] = 1, ["value"] = new JsonObject() };
             methods["Tracing.GetDescriptor"] = c => new JsonObject();
