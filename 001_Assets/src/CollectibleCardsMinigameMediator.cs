@@ -145,10 +145,10 @@ public class CollectibleCardsMinigameMediator : BaseMediator
         textCoins.text = prize.Amount.ToString();
         textCoins.enabled = (prize.Currency == CurrencyType.Coin);
 
-        GetChildGameObject(card, "Cash").SetActive(prize.Currency == CurrencyType.SoftCurrency);
+        GetChildGameObject(card, "Cash").SetActive(prize.Currency == CurrencyType.HardCurrency);
         var textCash = this.GetComponentFromChildWithName<Text>("TextCashAmount", card);
         textCash.text = prize.Amount.ToString();
-        textCash.enabled = (prize.Currency == CurrencyType.SoftCurrency);
+        textCash.enabled = (prize.Currency == CurrencyType.HardCurrency);
     }
 
     public void SetCardsClickable(bool value)

@@ -265,7 +265,10 @@ namespace Pool.Tests
             Money prize = cards.Slots()[won];
             Transform card = back.transform.parent;
             Assert.True(card.Find("CardArt").GetComponent<Animator>().GetBool("Show"), "the card did not turn");
-            Assert.Equal(prize.Amount.ToString(), card.GetComponentsInChildren<UnityEngine.UI.Text>(true).First(t => t.name == "TextCoinsAmount").text);
+            // The card shows the art and amount of its prize's currency and hides the other's.
+            bool coinsPrize = prize.Currency == CurrencyType.Coins;
+            Assert.Equal(new[] { coinsPrize, !coinsPrize }, new[] { card.Find("CardArt/Coins").gameObject.activeSelf, card.Find("CardArt/Cash").gameObject.activeSelf });
+            Assert.Equal(prize.Amount.ToString(), card.Find(coinsPrize ? "CardArt/Coins/TextCoinsAmount" : "CardArt/Cash/TextCashAmount").GetComponent<UnityEngine.UI.Text>().text);
             Assert.True(game.RunUntil(() => PoolRoot.Model.Owner.Coins == coins + (prize.Currency == CurrencyType.Coins ? prize.Amount : 0)
                 && PoolRoot.Model.Owner.Cash == cash + (prize.Currency == CurrencyType.Cash ? prize.Amount : 0), 10),
                 "coins " + PoolRoot.Model.Owner.Coins + ", cash " + PoolRoot.Model.Owner.Cash + " for " + prize.Amount + " " + prize.Currency);
