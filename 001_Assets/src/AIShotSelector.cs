@@ -57,7 +57,7 @@ internal class AIShotSelector
         }
 
         // When both are within the limit, rating decides.
-        if (anotherShot.Difficulty < profile.ShotsDifficulty)
+        if (anotherShot.Difficulty <= profile.ShotsDifficulty)
         {
 	        
             return CompareRaitings(shot, anotherShot);
