@@ -74,7 +74,8 @@ public class AimShooterBase
         RecalculatePower();
         // Set after RecalculatePower. ResetAiming uses this value as the list capacity; 60 fps
         // gives 10.
-        numOfLastDirections = Application.targetFrameRate / 6;
+        if (Application.targetFrameRate > 0)
+            numOfLastDirections = Math.Max(1, Application.targetFrameRate / 6);
     }
 
     public virtual void RegisterListeners()

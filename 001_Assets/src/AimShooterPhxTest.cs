@@ -26,6 +26,7 @@ public class AimShooterPhxTest : AimShooterBase
         draw.Init(ballRadius * ballScale);
         if (registerListeners)
             RegisterListeners();
-        numOfLastDirections = Application.targetFrameRate / 6;
+        if (Application.targetFrameRate > 0)
+            numOfLastDirections = System.Math.Max(1, Application.targetFrameRate / 6);
     }
 }
