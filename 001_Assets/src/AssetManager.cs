@@ -53,6 +53,8 @@ public class AssetManager : IAssetManager
 
     private LinkedList<LoadRequest> texturesToLoad;
 
+    private long loadingRequestId = -1;
+
     public AssetManager()
     {
         texturesToLoad = new LinkedList<LoadRequest>();
@@ -346,10 +348,9 @@ public class AssetManager : IAssetManager
             LinkedListNode<LoadRequest> current = node;
             node = node.Next;
 
-            // Removes every node with this id and calls its callback with null. Cancelling the
-            // head while it loads can drop the next request instead, as LoadTexture removes the
-            // first node.
-            if (current.Value.Id == requestId)
+            // Removes every node with this id and calls its callback with null. The request being
+            // loaded has already had its callback and is left for LoadTexture to remove.
+            if (current.Value.Id == requestId && current.Value.Id != loadingRequestId)
             {
                 texturesToLoad.Remove(current);
 
@@ -365,6 +366,7 @@ public class AssetManager : IAssetManager
     {
         // Loads one texture per run, then yields a frame so a long queue does not stall one frame.
         LoadRequest top = texturesToLoad.First.Value;
+        loadingRequestId = top.Id;
         Texture tex = LoadByPath<Texture>(top.Key);
         if (top.OnComplete != null)
         {
