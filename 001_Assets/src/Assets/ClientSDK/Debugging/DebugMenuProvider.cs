@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -224,6 +225,7 @@ namespace Assets.ClientSDK.Debugging {
             internal GameObject debugGameObject;
 
             private DebugMenuScript debugMenuScript;
+            private readonly List<KeyValuePair<string, DebugMenuPanelMono>> addedItems = new List<KeyValuePair<string, DebugMenuPanelMono>>();
             internal Canvas canvas;
             internal Image menuItems;
             internal Image itemsContent;
@@ -242,6 +244,10 @@ namespace Assets.ClientSDK.Debugging {
                     debugMenuScript.menuItemsPanel = menuItems;
                     debugMenuScript.contentPanel = itemsContent;
                     debugMenuScript.Init(settings);
+                    foreach(var item in addedItems)
+                    {
+                        debugMenuScript.AddItem(item.Key, item.Value);
+                    }
                 }
             }
 
@@ -369,6 +375,7 @@ namespace Assets.ClientSDK.Debugging {
 
             public void AddItem(string name, DebugMenuPanelMono panelPrefab)
             {
+                addedItems.Add(new KeyValuePair<string, DebugMenuPanelMono>(name, panelPrefab));
                 if(debugMenuScript != null)
                 {
                     debugMenuScript.AddItem(name, panelPrefab);
