@@ -92,7 +92,10 @@ namespace Assets.Scripts.Common.View
 		{
 			yield return 0;
 			
-			Show(typeToQueue[type].Dequeue());
+			if (typeToQueue[type].Count > 0)
+			{
+				Show(typeToQueue[type].Dequeue());
+			}
 		}
 
 		public void Hide(int type, bool force = false)
