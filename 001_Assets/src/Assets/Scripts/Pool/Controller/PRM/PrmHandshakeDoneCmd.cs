@@ -17,7 +17,7 @@ namespace Assets.Scripts.Pool.Controller.PRM
 
         /// <summary>
         /// When the handshake is accepted, sets whose turn it is and waits for MatchInitedEvent
-        /// before completing; if not accepted, it never completes.
+        /// before completing; if not accepted, it completes at once.
         /// </summary>
         protected override void Execute()
             {
@@ -36,6 +36,10 @@ namespace Assets.Scripts.Pool.Controller.PRM
                     Pool.Service.Platform.RoomMsgStateManager.State = new OpponentTurnRoomState();
                     }
                 Pool.Observer.FireEvent<MatchHandshakeDoneEvent>(new MatchHandshakeDoneEvent());
+                }
+            else
+                {
+                OnCompleted(this);
                 }
             }
 
