@@ -37,7 +37,14 @@ namespace Assets.Scripts.Pool.Controller.ServerEventRouter
                 {
                     // Skipped entirely during a transition, so queued events wait for the next
                     // call.
-                    fsm.CurrentState.TryProcessEvent(e);
+                    try
+                    {
+                        fsm.CurrentState.TryProcessEvent(e);
+                    }
+                    catch (Exception exc)
+                    {
+                        Drarorel.Diagnostics.Logger.WriteError(exc, "EventRouter.EmitAllEvents", "Error when processing ctrl event " + e.GetType().Name);
+                    }
                 }
             }
         }
