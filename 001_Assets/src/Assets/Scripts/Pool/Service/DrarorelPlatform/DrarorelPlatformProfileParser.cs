@@ -174,10 +174,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                     ReadOnlyCollection<GameProduct> gameProducts = game.Products;
 
                     foreach( UserProduct p in args.Result ) {
-                        // Find is assumed to match every owned product; a product ID missing from
-                        // the game catalogue leaves product null, and reading its Group then
-                        // throws.
+                        // A product ID missing from the game catalogue leaves product null, and
+                        // that owned product is skipped.
                         GameProduct product = gameProducts.Find( (g) => { return g.ID == p.ProductID; } );
+                        if( product == null ) {
+                            continue;
+                        }
                         switch( product.Group ) {
                             // The owned products go to the owner's inventory (the definitions come
                             // from ParseProductDefs), as ProductBoughtEventProcessor adds a bought one.
