@@ -176,7 +176,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 			// Velocity is the position difference between neighbouring frames, unscaled by their
 			// tick gap.
 			Vector2i prev = simData[fsi[ballId] + System.Math.Max(i - 1, 0)].Transform.Position;
-			Vector2i next = simData[fsi[ballId] + System.Math.Min(i + 1, frameCount)].Transform.Position;
+			Vector2i next = simData[fsi[ballId] + System.Math.Min(i + 1, frameCount - 1)].Transform.Position;
 
 			return new UnityEngine.Vector3(next.X - prev.X, 0, next.Y - prev.Y);
 		}
