@@ -161,7 +161,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director
             {
                 if (a.Attractiveness != b.Attractiveness)
                 {
-                    return a.Attractiveness.CompareTo(b.Attractiveness);
+                    return b.Attractiveness.CompareTo(a.Attractiveness);
                 }
                 else
                 {
