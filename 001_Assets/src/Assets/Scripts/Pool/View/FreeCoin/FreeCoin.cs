@@ -51,7 +51,7 @@ namespace Assets.Scripts.Pool.View.FreeCoin
                 {
                     // On touch devices, a tap that lands on UI over the coin is ignored. Otherwise
                     // the mouse pointer is checked against the UI.
-                    if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began)
+                    if (Input.touchCount > 0)
                     {//prevents peep through of ui for mobile
                         if (UnityEngine.EventSystems.EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
                         {
