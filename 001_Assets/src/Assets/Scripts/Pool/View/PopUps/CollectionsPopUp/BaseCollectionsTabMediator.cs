@@ -19,6 +19,8 @@ namespace Assets.Scripts.Pool.View.PopUps.CollectionsPopUp
         protected List<ItemPanelMediator> panels;
         protected Transform leftColumn;
         protected Transform rightColumn;
+        private GameObject leftPlaceholder;
+        private GameObject rightPlaceholder;
 
         protected override void OnInit()
         {
@@ -76,9 +78,15 @@ namespace Assets.Scripts.Pool.View.PopUps.CollectionsPopUp
             }
 
             // Each column ends with one placeholder panel. These are not tracked in the panel
-            // list, so they are not destroyed when the panels are rebuilt.
+            // list, so they are kept separately and destroyed here when the panels are rebuilt.
+            if (leftPlaceholder != null)
+                UnityEngine.Object.Destroy(leftPlaceholder);
+            if (rightPlaceholder != null)
+                UnityEngine.Object.Destroy(rightPlaceholder);
             InstantiateChild(NoCollectiblePanelPrefab, leftColumn);
+            leftPlaceholder = leftColumn.GetChild(leftColumn.childCount - 1).gameObject;
             InstantiateChild(NoCollectiblePanelPrefab, rightColumn);
+            rightPlaceholder = rightColumn.GetChild(rightColumn.childCount - 1).gameObject;
         }
 
         /// <summary>
