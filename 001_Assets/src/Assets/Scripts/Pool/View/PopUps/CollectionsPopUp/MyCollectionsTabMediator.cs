@@ -17,7 +17,7 @@ namespace Assets.Scripts.Pool.View.PopUps.CollectionsPopUp
                 collectiblesList.Add(pair.Value);
 
             collectiblesList = collectiblesList.OrderBy(x => x.Level)
-                .ThenBy(x => x.GetPrice("buy").Value.Amount).ToList();
+                .ThenBy(x => x.GetPrice("buy")?.Value.Amount).ToList();
 
             return collectiblesList;
         }
