@@ -49,15 +49,15 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
             var difference = FriendsObjects.Count - 1 - (fList != null ? fList.Count : 0);
             if (difference > 0)
             {
-                // Destroys the surplus entries just before the last one; the last entry is kept
-                // and reused.
-                for (int i = FriendsObjects.Count - 1 - difference; i < FriendsObjects.Count - 1; i++)
+                // Destroys the surplus entries at the end of the list; the random entry at index 0
+                // is always kept.
+                for (int i = FriendsObjects.Count - difference; i < FriendsObjects.Count; i++)
                 {
                     Destroy(FriendsObjects[i].gameObject);
                 }
                 // Must use the same start index as the loop above so the removed views are exactly
                 // the destroyed ones.
-                FriendsObjects.RemoveRange(FriendsObjects.Count - 1 - difference, difference);
+                FriendsObjects.RemoveRange(FriendsObjects.Count - difference, difference);
             }
             else
             {
