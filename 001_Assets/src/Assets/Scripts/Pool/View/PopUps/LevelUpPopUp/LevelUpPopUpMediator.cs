@@ -167,7 +167,7 @@ namespace Assets.Scripts.Pool.View.PopUps.LevelUpPopUp
             TweenerHelper.CustomUpdate(base.gameObject, delegate (float f)
             {
                 this.SetXpSliderValue((long)f, this.progress.OldXp, this.progress.OldLevel, this.progress.OldRank);
-            }, (float)this.progress.OldXp, (float)this.progress.NewXp, (int)duration * 1000, delegate (object o)
+            }, (float)this.progress.OldXp, (float)this.progress.NewXp, (int)(duration * 1000), delegate (object o)
             {
                 base.WaitFor(this.XPProgressAfterTime, new Action(this.HandleXpAnimEnded));
             }, Easing.Linear);
