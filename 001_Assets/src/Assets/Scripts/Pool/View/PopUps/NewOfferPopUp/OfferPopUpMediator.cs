@@ -22,6 +22,8 @@ namespace Assets.Scripts.Pool.View.PopUps.NewOfferPopUp
     {
         private CountDownTimer countDownTimer;
 
+        private NewOfferEvent currentOffer;
+
         protected override void OnInit()
         {
             base.OnInit();
@@ -55,6 +57,11 @@ namespace Assets.Scripts.Pool.View.PopUps.NewOfferPopUp
             this.View.Message2.text = e.Data.KarelMessage;
             this.View.ActionText.text = e.Data.ButtonTitle;
             // A countdown is created only when the message contains the {timer} placeholder.
+            if (this.countDownTimer != null)
+            {
+                this.countDownTimer.Destroy();
+                this.countDownTimer = null;
+            }
             if (this.View.Message1.text.Contains("{timer}"))
             {
                 this.countDownTimer = new CountDownTimer(Utilities.TotalSeconds(e.Data.EndTime), this.View.Message1, 3, Assets.Scripts.Pool.Utils.Time.TimeMode.Abbreviation, Assets.Scripts.Pool.Utils.Time.TimeUnit.None, Assets.Scripts.Pool.Utils.Time.TimeUnit.Seconds);
@@ -64,11 +71,16 @@ namespace Assets.Scripts.Pool.View.PopUps.NewOfferPopUp
             {
                 this.View.OfferPicture.sprite = sprite;
             });
-            // Each offer event attaches another listener to the action button.
-            base.AttachButtonListener(this.View.ActionButton.gameObject, delegate
+            // The action button listener is attached once and always uses the latest offer.
+            bool attachListener = this.currentOffer == null;
+            this.currentOffer = e;
+            if (attachListener)
             {
-                Pool.Observer.FireEvent<OfferActionButtonPressedEvent>(new OfferActionButtonPressedEvent(e.Data.ButtonAction, e.Data.ButtonActionData, this.View.ActionButton.transform.position));
-            });
+                base.AttachButtonListener(this.View.ActionButton.gameObject, delegate
+                {
+                    Pool.Observer.FireEvent<OfferActionButtonPressedEvent>(new OfferActionButtonPressedEvent(this.currentOffer.Data.ButtonAction, this.currentOffer.Data.ButtonActionData, this.View.ActionButton.transform.position));
+                });
+            }
             switch (e.Data.ButtonAction)
             {
                 case OfferScreenButtonActionTypes.BuyAction:
