@@ -17,7 +17,7 @@ namespace Assets.Scripts.Pool.View.Screen
         {
         }
 
-        public virtual void In()
+        public override void In()
         {
             base.In();
             // A new component is added on every In, so In and Destroy must come in pairs.
@@ -35,7 +35,7 @@ namespace Assets.Scripts.Pool.View.Screen
             cameraController = null; //do not keep reference, Destroy and reference cant be used at same time
         }
 
-        public virtual void Out()
+        public override void Out()
         {
             base.Out();
             // Out only disables the controller; it stays attached until Destroy.
