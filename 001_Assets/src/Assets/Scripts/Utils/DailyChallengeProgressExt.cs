@@ -34,9 +34,10 @@ namespace Assets.Scripts.Utils
         {
             int amount = 0;
 
-            // Indexes the day after the current one, so on the last day of the week this goes past
-            // the end of Days.
-            foreach (var money in challenge.Week.Days[challenge.Week.CurrentDay + 1])
+            // Indexes the day after the current one; on the last day of the week this wraps to
+            // the first day of Days.
+            int nextDay = (challenge.Week.CurrentDay + 1) % challenge.Week.Days.Count;
+            foreach (var money in challenge.Week.Days[nextDay])
             {
                 if (money.Currency == type)
                 {
