@@ -68,7 +68,7 @@ public class AvatarsShapeTabMediator : TabMediator
             foreach (var material in materials)
             {
 
-                var gameobj = InstantiateChild(ShapePreviewPrefab, MaterialsParent.transform);
+                var gameobj = InstantiateChild(MaterialPreviewPrefab, MaterialsParent.transform);
                 gameobj.GetComponentInChildren<Text>().text = material.name;
 
                 var matName = material.name;
