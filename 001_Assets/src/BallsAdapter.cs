@@ -48,7 +48,7 @@ public class BallsAdapter {
 		Pool.Observer.AddListener<PhysxAnimationFinishedEvent>(HandlePhysxAnimationFinishedEvent);
 		Pool.Observer.AddListener<PhysxAnimationStartedEvent>(HandlePhysxAnimationStarted);
 		Pool.Observer.AddListener<BallPositionsForcedEvent>(HandleBallPositionsForced);
-		Pool.Observer.RemoveListener<AimingStatusEvent>(HandleAimingStatusEvent);
+		Pool.Observer.AddListener<AimingStatusEvent>(HandleAimingStatusEvent);
 		Pool.Observer.AddListener<PlaceCueBallEvent>(HandleCueBallPlacement);
 		Pool.Observer.AddListener<PlayShotEvent>(HandleConditionToDestroyPlacer);
 		Pool.Observer.AddListener<TimeOutEvent>(HandleConditionToDestroyPlacer);
