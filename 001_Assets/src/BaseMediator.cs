@@ -53,8 +53,8 @@ public class BaseMediator : MonoBehaviorDrarorel
             try
             {
                 // Replacing an existing UI first tears it down: its listeners are removed and the
-                // mediator is marked destroyed.
-                if (ui != null) DestroyUI();
+                // old UI is destroyed, while the mediator itself stays live.
+                if (ui != null) { DestroyUI(); destroyed = false; }
                 ui = value;
                 // Drops Unity's "(Clone)" suffix so name lookups match the prefab name. A null
                 // value throws here; the error is logged and inited and OnInit are skipped.
