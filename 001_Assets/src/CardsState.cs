@@ -38,6 +38,12 @@ public class CardsState : AbstractViewState
     public override void Out()
     {
         topBarMed.SetEnable(false);
+
+        if (cardsView != null)
+        {
+            Object.Destroy(cardsView.gameObject);
+            cardsView = null;
+        }
     }
 
 
