@@ -301,8 +301,8 @@ public class ClubMediator : BaseMediator
 			this.fogTweener.StopAllCoroutines();
 		}
 
-		// RenderSettings.fog is only switched when a fade ends, so a repeat request while already
-		// in that state does nothing.
+		// RenderSettings.fog is switched on when a fade in starts and off when a fade out ends, so
+		// a repeat request while already in that state does nothing.
 		if (RenderSettings.fog == value)
 		{
 			return;
@@ -312,6 +312,11 @@ public class ClubMediator : BaseMediator
 		// Fades run as a fraction of the density captured in OnInit, from the current fraction to
 		// 0 or 1.
 		float start = RenderSettings.fogDensity / defaultFogDensity;
+
+		if (value)
+		{
+			RenderSettings.fog = true;
+		}
 
 		this.fogTweener = TweenerHelper.CustomUpdate(gameObject,  f => 
 			{
@@ -394,11 +399,10 @@ public class ClubMediator : BaseMediator
 
 				this.GenerateVisitors();
 
-				// The emotions are crossed: a winning owner complains and the losing opponent
-				// applauds.
-				this.OwnerAvatar.ShowEmotions( isWinner ? AvatarView.Emotions.Complain : AvatarView.Emotions.Applause );
+				// A winning owner applauds and the losing opponent complains.
+				this.OwnerAvatar.ShowEmotions( isWinner ? AvatarView.Emotions.Applause : AvatarView.Emotions.Complain );
 
-				this.OpponentAvatar.ShowEmotions(!isWinner ? AvatarView.Emotions.Complain : AvatarView.Emotions.Applause );
+				this.OpponentAvatar.ShowEmotions(isWinner ? AvatarView.Emotions.Complain : AvatarView.Emotions.Applause );
 
 				if(isWinner)
 				{

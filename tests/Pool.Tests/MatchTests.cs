@@ -79,6 +79,12 @@ namespace Pool.Tests
             var popup = UnityEngine.Object.FindObjectsOfType<AfterMatchPopUpMediator>().Single();
             Assert.Equal(fee.Amount.ToString(), popup.View.TextMoney.text.Replace(" ", ""));
             Assert.True(popup.View.LoseGroup.activeSelf);
+            // The club's avatars show the match's end: the losing owner complains, the winning bot applauds.
+            var club = UnityEngine.Object.FindObjectOfType<ClubMediator>();
+            var anim = typeof(AvatarView).GetField("anim", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Func<AvatarView, string, bool> shows = (avatar, emotion) => avatar != null && anim.GetValue(avatar) is Animator a && a.GetBool(emotion);
+            Assert.True(game.RunUntil(() => shows(club.OwnerAvatar, "Complain") && shows(club.OpponentAvatar, "Applause"), 10), "the avatars' emotions don't fit the loss");
+            Assert.False(shows(club.OwnerAvatar, "Applause") || shows(club.OpponentAvatar, "Complain"));
 
             // Exit, once the result has been shown, goes back to the club.
             Assert.True(game.RunUntil(() => Shown("ButtonExit") != null, 20));
