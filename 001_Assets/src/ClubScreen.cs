@@ -507,9 +507,10 @@ public class ClubScreen : ControllableCameraViewScreen<ClubCameraController>
     /// </summary>
     public void TransferCurrency(CurrencyType resource, long delta, float seconds, Vector3 source, Action onAnimationComplete = null, Action<float> onChange = null)
     {
-        // ShowMediator enables the bar before this test, so once the bar has been created the test
-        // reads true.
-        if(!ShowMediator<TopBarMediator>().enabled)
+        // The cached bar is read directly, since ShowMediator would enable it before this test.
+        createdMediators.TryGetValue(typeof(TopBarMediator), out BaseMediator cachedBar);
+        TopBarMediator topBar = cachedBar as TopBarMediator;
+        if(topBar == null || !topBar.gameObject.activeSelf)
         {
             if(onAnimationComplete != null)
             {
