@@ -69,14 +69,20 @@ public class CommandQueue
         }
         else
         {
-            // A plain command is removed before it runs, and after it the queue is not advanced,
-            // so later plain commands wait for the next Add.
+            // A plain command is removed before it runs, and after it the queue is advanced if
+            // commands were already waiting behind it.
             cmdList.RemoveFirst();
+            var hasNext = cmdList.Count != 0;
 
             if (!c.TryToExecute())
             {
                 UnityEngine.Debug.LogWarning("Failed command: " + c.GetType());
                 failedCommands.Add(c);
+            }
+
+            if (hasNext && cmdList.Count != 0)
+            {
+                runCommand();
             }
         }
     }
@@ -88,7 +94,7 @@ public class CommandQueue
         cmd.OnCompleted -= HandleAsyncCmdCompleted;
         cmd.OnFailed -= HandleAsyncCmdFailed;
 
-        cmdList.RemoveFirst();
+        cmdList.Remove(cmd);
 
         if (cmdList.Count != 0)
         {
@@ -103,7 +109,7 @@ public class CommandQueue
         cmd.OnCompleted -= HandleAsyncCmdCompleted;
         cmd.OnFailed -= HandleAsyncCmdFailed;
 
-        cmdList.RemoveFirst();
+        cmdList.Remove(cmd);
 
         failedCommands.Add(cmd);
 
