@@ -199,6 +199,7 @@ public class ConnectingPopUpMediator : BaseMediator
         picturesOnTV.SetActive(false);
         tvFrame.SetActive(false);
         opponentImage.sprite = s;
+        opponentImage.gameObject.SetActive(true);
     }
 
     protected override void DoDestroy()
