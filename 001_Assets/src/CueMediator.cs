@@ -17,12 +17,13 @@ public class CueMediator : BaseMediator
 	}
 
     /// <summary>
-    /// The same id again does not reload; it calls the callback stored from the previous request.
+    /// The same id again does not reload; it stores and calls the given callback at once.
     /// </summary>
     public void SetCueTexture(string textureID, System.Action onTextureSettedAction)
     {
         if (currentTextureId == textureID)
         {
+            _onTextureSetted = onTextureSettedAction;
             _onTextureSetted();
             return;
         }
