@@ -142,12 +142,12 @@ public class DialogFriendMessagesPopUpMediator : BaseMediator, IModalPopUp
     }
 
     /// <summary>
-    /// Confirm-only messages reject as their default, all others confirm.
+    /// Confirm-only messages confirm as their default, all others reject.
     /// </summary>
     public void CloseWithDefaultAction()
     {
-        if (hasOnlyConfirm) HandleReject();
-        else HandleConfirm();
+        if (hasOnlyConfirm) HandleConfirm();
+        else HandleReject();
     }
 
     private bool HasEnoughMoney()
