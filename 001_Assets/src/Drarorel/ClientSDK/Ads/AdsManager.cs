@@ -126,11 +126,17 @@ namespace Drarorel.ClientSDK.Ads
                 return;
             }
 
-            // Unlike the other early exits, this one returns without calling failed or raising
-            // ShowAdFailed. The caller gets no callback.
+            // Like the disabled and blocked exits, this one calls failed and raises
+            // ShowAdFailed, so the caller always gets a callback.
             if (!IsInitialized(providerType))
             {
                 Diagnostics.Logger.WriteDebug(TAG, string.Empty + providerType + " is not initialized, call AdManager.AddProvider before");
+
+                if (failed != null)
+                    failed();
+
+                AdsEvents.DispatchShowAdFailed(provider);
+
                 return;
             }
 
