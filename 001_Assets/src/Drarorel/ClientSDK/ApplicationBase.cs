@@ -210,17 +210,18 @@ namespace Drarorel.ClientSDK
                     retry = false;
                     restart = false;
                     break;
-                // Resolves every pending error with no retry, including this one, and then
-                // resolves this one again in done. No message is set, so the restart happens at
-                // once.
+                // Resolves and drops every other pending error with no retry; this one is
+                // resolved in done. No message is set, so the restart happens at once.
                 case ServiceErrorType.ResetStateError:
                     retry = false;
                     restart = true;
                     autoResolveErrors = true;
                     foreach (var resetError in pendingErrors)
                     {
-                        resetError.Resolve(false);
+                        if (resetError != args)
+                            resetError.Resolve(false);
                     }
+                    pendingErrors.RemoveAll(e => e != args);
                     break;
                 case ServiceErrorType.TokenExpired:
                     if (!wasErrorInProgress) message = "SDK/OnNetError/SessionExpired";
@@ -263,7 +264,8 @@ namespace Drarorel.ClientSDK
             Action<string> done = (logMsg) =>
             {
                 Logger.WriteWarning("OnNetError", logMsg);
-                args.Resolve(retry);
+                if (pendingErrors.Contains(args))
+                    args.Resolve(retry);
                 pendingErrors.Remove(args);
                 if (restart)
                     RestartApplication();

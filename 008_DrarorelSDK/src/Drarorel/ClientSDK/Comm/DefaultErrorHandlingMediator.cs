@@ -92,8 +92,8 @@ namespace Drarorel.ClientSDK.Comm
                         break;
 
                     case ServiceErrorType.ServerFatalError:
-                    // A fatal error resolves every pending error without retry, and this one later
-                    // triggers a restart. No dialog is shown because text stays null.
+                    // A fatal error resolves and drops every other pending error without retry, and
+                    // this one later triggers a restart. No dialog is shown because text stays null.
                     case ServiceErrorType.ClientFatalEror:
                     case ServiceErrorType.LoggedOut:
                         retry = false;
@@ -101,8 +101,10 @@ namespace Drarorel.ClientSDK.Comm
                         this.autoResolveErrors = true;
                         foreach (NetErrorArgs pendingError in this.pendingErrors)
                         {
-                            pendingError.Resolve(false);
+                            if (pendingError != args)
+                                pendingError.Resolve(false);
                         }
+                        this.pendingErrors.RemoveAll(e => e != args);
                         break;
 
                     default:
@@ -113,7 +115,8 @@ namespace Drarorel.ClientSDK.Comm
                 // This resolves with the chosen retry choice, removes args from the pending list
                 // and, for fatal errors, restarts the app.
                 Action<string> done = delegate (string logMsg) {
-                    args.Resolve(retry);
+                    if (this.pendingErrors.Contains(args))
+                        args.Resolve(retry);
                     this.pendingErrors.Remove(args);
                     if (restart)
                     {

@@ -100,8 +100,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.ErrorHandlers {
 
         // The operation failed. Nothing we can do about it. Restart directly
         case ServiceErrorType.OperationFailure:
-        // These fail every pending error at once, including this one, and then restart the
-        // application (a session the server no longer knows, too: the restart logs in again).
+        // These fail and drop every other pending error at once; this one is resolved in done, and
+        // then the application restarts (a session the server no longer knows, too: the restart
+        // logs in again).
         case ServiceErrorType.SessionRequired:
         case ServiceErrorType.SessionBad:
         case ServiceErrorType.SessionReleased:
@@ -111,8 +112,10 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.ErrorHandlers {
 
           this.autoResolveErrors = true;
           foreach (var e in this.pendingErrors) {
-            e.Resolve(false);
+            if (e != args)
+              e.Resolve(false);
           }
+          this.pendingErrors.RemoveAll(e => e != args);
           break;
 
         default:
@@ -124,7 +127,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.ErrorHandlers {
       // Runs once the user dismisses the box, or straight away when no box is shown; the log text
       // is ignored.
       Action<string> done = logMsg => {
-        args.Resolve(retry);
+        if (this.pendingErrors.Contains(args))
+          args.Resolve(retry);
         this.pendingErrors.Remove(args);
         if (restart) {
           // Restart happens only after args is resolved and removed from the pending list.
