@@ -19,6 +19,7 @@ namespace Drarorel.ClientSDK.Cloud
         private bool isCloudUpdated = false;
         private string loadedAsyncContent;
         private Coroutine loadedAsyncCoroutine;
+        private int pendingFileLoads;
 
         /// <summary>
         /// One of the possible cloud document states. 
@@ -156,6 +157,7 @@ namespace Drarorel.ClientSDK.Cloud
             // Null means "not yet loaded"; the loaded handler never stores null, so the wait below
             // ends only when a real result arrives.
             this.loadedAsyncContent = null;
+            this.pendingFileLoads++;
             this.provider.LoadFileFromCloud(fileName);
             // Only one load is awaited at a time; starting a new load drops the earlier waiter, so
             // its callback never runs.
@@ -250,6 +252,15 @@ namespace Drarorel.ClientSDK.Cloud
             if (content == null)
             {
                 content = string.Empty;
+            }
+            if (this.pendingFileLoads > 0)
+            {
+                this.pendingFileLoads--;
+            }
+            // Results of earlier loads that are still outstanding belong to dropped waiters.
+            if (this.pendingFileLoads > 0)
+            {
+                return;
             }
             this.loadedAsyncContent = content;
         }
