@@ -35,8 +35,9 @@ namespace Drarorel.ClientSDK.Cloud.Providers
 
         public void Reinit(Action<bool> finished)
         {
-            // The finished callback is never invoked here.
+            // The finished callback is invoked right after the update is dispatched.
             this.manager.Receiver.DispatchOnUpdateFiles(string.Empty);
+            finished(true);
         }
 
         public void Done()
