@@ -126,10 +126,11 @@ namespace Drarorel.ClientSDK.Cloud.Providers
 
         public void LoadFileFromCloud(string fileName)
         {
-            // Returns with no loaded event, so a load waiting in CloudManager will not complete.
+            // Dispatches empty text when not signed in, so a load waiting in CloudManager completes.
             if (!Social.localUser.authenticated)
             {
                 Logger.WriteWarning(TAG, "Social user is not authenticated");
+                this.manager.Receiver.DispatchOnFileLoaded(string.Empty);
                 return;
             }
             GooglePlayGames.BasicApi.SavedGame.ISavedGameClient openedClient = GooglePlayGames.PlayGamesPlatform.Instance.SavedGame;
