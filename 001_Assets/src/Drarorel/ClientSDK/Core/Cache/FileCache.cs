@@ -124,14 +124,13 @@ namespace Drarorel.ClientSDK.Core.Cache
 			var fn = new Action<object>((x) => {
 					var files = IOUtils.GetFilesRecursive(CACHE_STORAGE_PATH, "*");
 					foreach(var filePath in files) {
-						// Locks on the file name, which includes the extension, rather than the
-						// bare key, so this lock object differs from the one Get, Set and Remove
-						// use.
-						var fileName = IOUtils.GetFileName(filePath);
+						// Locks on the file name without the extension, which is the bare key,
+						// so this lock object matches the one Get, Set and Remove use.
+						var fileName = Path.GetFileNameWithoutExtension(filePath);
 
 						lock (string.Intern(fileName)) {
-							// GetFileCachePath appends the extension again, so this path is not
-							// the file that was just listed.
+							// GetFileCachePath appends the extension back, so this path is the
+							// file that was just listed.
 							var storagePath = this.GetFileCachePath(fileName);
 							File.Delete(storagePath);
 						}
