@@ -406,9 +406,11 @@ namespace Drarorel.ClientSDK.Core
         public static string UnityProjectToResourcesFile(string file)
         {
             var path = UnityProjectToResourcesPath(file);
-            // This cuts at the first period anywhere in the path, so a folder name containing '.'
-            // truncates the result. AbsoluteToUnityResourcesFile cuts at the last period instead.
-            var result = path.Split('.')[0];
+            // This cuts at the first period of the file name, so folder names are kept whole.
+            // AbsoluteToUnityResourcesFile cuts at the last period instead.
+            int nameStart = path.LastIndexOf(UNIX_STYLE_DELIMITER) + 1;
+            int periodIndex = path.IndexOf('.', nameStart);
+            var result = periodIndex != -1 ? path.Remove(periodIndex) : path;
             return RemoveForwardSlash(result);
         }
 
