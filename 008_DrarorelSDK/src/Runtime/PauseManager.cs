@@ -17,6 +17,7 @@ namespace Drarorel.SDK.Runtime
         public const string TAG = "PauseManager";
         private long lastPausedTime;
         private bool paused;
+        private bool ended;
 
         public static event Action OnDestroyed;
 
@@ -47,13 +48,19 @@ namespace Drarorel.SDK.Runtime
 
         private void OnApplicationQuit()
         {
+            if (this.ended)
+                return;
+            this.ended = true;
             Helpers.Dispatch(OnDestroyed);
             ApplicationManager.Unload();
         }
 
         private void OnDestroy()
         {
-            // This can run after OnApplicationQuit, so OnDestroyed may fire twice.
+            // This can run after OnApplicationQuit, which already dispatched and unloaded once.
+            if (this.ended)
+                return;
+            this.ended = true;
             Helpers.Dispatch(OnDestroyed);
             ApplicationManager.Unload();
         }

@@ -15,6 +15,7 @@ namespace Drarorel.ClientSDK.Core.Internal
 
         private long lastPausedTime = 0;
         private bool paused;
+        private bool ended;
 
         /// <summary>
         /// Safe to call repeatedly: at most one PauseManager is attached to the CoroutineManager
@@ -54,10 +55,13 @@ namespace Drarorel.ClientSDK.Core.Internal
         }
 
         /// <summary>
-        /// Quit and OnDestroy both log "app-end" and unload, and one shutdown can reach both.
+        /// Quit and OnDestroy share the "app-end" log and unload, which run once even when one shutdown reaches both.
         /// </summary>
         void OnApplicationQuit()
 		{
+		    if (ended)
+		        return;
+		    ended = true;
 		    AnalyticHelpers.LogSdkAppStart("app-end");
 
 		    ApplicationManager.Unload();
@@ -89,6 +93,9 @@ namespace Drarorel.ClientSDK.Core.Internal
 
         void OnDestroy()
         {
+            if (ended)
+                return;
+            ended = true;
             AnalyticHelpers.LogSdkAppStart("app-end");
             ApplicationManager.Unload();
         }
