@@ -36,8 +36,8 @@ namespace Drarorel.ClientSDK.Core
 
 			var util = gameObject.AddComponent<PrefabPoolManagerUtil>();
 			util.OnSceneReloaded += OnSceneReloaded;
-			// The pool root and every pooled child survive scene loads; only the bookkeeping is
-			// reset on reload.
+			// The pool root survives scene loads; its children are destroyed and the bookkeeping
+			// is reset on reload.
 			GameObject.DontDestroyOnLoad (gameObject);
 
 			poolCollection = new Dictionary<Transform, LinkedList<PrefabPoolItem>>();
@@ -46,11 +46,16 @@ namespace Drarorel.ClientSDK.Core
 
 		/// <summary>
 		/// After a scene load every list is emptied and the counts go back to zero. Items still
-		/// under the pool root are then no longer tracked, so the next Spawn creates fresh
+		/// under the pool root are destroyed, so the next Spawn creates fresh
 		/// instances.
 		/// </summary>
 		private static void OnSceneReloaded()
 		{
+			foreach (Transform child in gameObject.transform)
+			{
+				GameObject.Destroy(child.gameObject);
+			}
+
 			foreach (var pair in poolCollection)
 			{
 				pair.Value.Clear();
