@@ -74,8 +74,7 @@ namespace Drarorel.ClientSDK.Core.Tweener
 		public QuaternionRotationProperty(GameObject go, Quaternion to)
 		{
 			this.transform = go.transform;
-			// The start pose is read as world rotation but applied as localRotation, so the two
-			// agree only when the object has no rotated parent.
+			// The start pose is read as world rotation and applied as world rotation.
 			this.from = go.transform.rotation;
 			this.to = to;
 		}
@@ -84,7 +83,7 @@ namespace Drarorel.ClientSDK.Core.Tweener
 		{
 			// The tweened value is the angle in degrees to turn from the start toward the target.
 			// RotateTowards does not overshoot, so values past the full angle stop at the target.
-			this.transform.localRotation = Quaternion.RotateTowards(from, to, (float) value);
+			this.transform.rotation = Quaternion.RotateTowards(from, to, (float) value);
 		}
 
 		public object GetValue()
@@ -410,9 +409,10 @@ namespace Drarorel.ClientSDK.Core.Tweener
         public static Tweener Tint(Image mb, int duration, Color targetColor, System.Action<object> onEnd = null)
         {
             var changes = new List<PropertyChange>();
+            var startColor = mb.color;
             changes.Add(new PropertyChange()
             {
-                property = new ColorProperty(mb.material, targetColor),
+                property = new CustomProperty(t => mb.color = Color.Lerp(startColor, targetColor, t)),
                 startValue = 0,
                 targetValue = 1,
             });
