@@ -28,7 +28,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
         static LocalizationUtils()
         {
             // The mapping covers only the members listed; any other SystemLanguage member is
-            // absent and lookups for it throw.
+            // absent and converts to the unknown code.
             unityLanguageToCode = new Dictionary<SystemLanguage, string>();
             unityLanguageToCode[SystemLanguage.Afrikaans] = "af";
             unityLanguageToCode[SystemLanguage.Arabic] = "ar";
@@ -87,9 +87,9 @@ namespace Drarorel.ClientSDK.Localization.Internal
         /// <param name="lang">The SystemLanguage enum member to convert against </param>
         public static string ToLanguageCode(this SystemLanguage lang)
         {
-            // Uses the indexer rather than TryGetValue, so a language not registered above throws
-            // KeyNotFoundException instead of falling back to the unknown code.
-            return LocalizationUtils.unityLanguageToCode[lang];
+            // Uses TryGetValue, so a language not registered above falls back to the unknown code.
+            string code;
+            return LocalizationUtils.unityLanguageToCode.TryGetValue(lang, out code) ? code : UNKNOWN_LANG_CODE;
         }
 
         /// <summary>
