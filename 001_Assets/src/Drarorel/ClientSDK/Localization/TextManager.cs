@@ -457,7 +457,7 @@ namespace Drarorel.ClientSDK.Localization
 			}
 			// Passing true for changeSelectedLanguage makes the download request version 0,
 			// forcing a full fetch instead of trusting the stored version.
-			TryToInstantiateLanguage(languageCode, true, false);
+			TryToInstantiateLanguage(languageCode, true, true);
 		}
 
 		public void SetTokenizer(ITokenizer tokenizer)
