@@ -171,9 +171,8 @@ namespace Drarorel.ClientSDK.Plugins.Android
 
         public override void OpenRateApp(RuntimeCompletionHandler<VoidResult, DeviceProviderErrorTypes> onCompleted, string packageName = "")
         {
-            // packageName is not forwarded, so OpenAppStore runs with its default empty package
-            // name.
-            this.OpenAppStore(onCompleted);
+            // packageName is forwarded to OpenAppStore.
+            this.OpenAppStore(onCompleted, packageName);
         }
 
         /// <summary>
