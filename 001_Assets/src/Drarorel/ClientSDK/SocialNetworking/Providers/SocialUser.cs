@@ -43,7 +43,7 @@ namespace Drarorel.ClientSDK.SocialNetworking.Providers {
         public SocialUser() { }
 
         public SocialUser(AbstractSocialProvider provider, string json, Action<bool> onFinish) {
-            Logger.WriteDebug(TAG, "Create " +  provider.GetType().ToString() + " social user from json " + json);
+            Logger.WriteDebug(TAG, "Create " +  provider.GetType().ToString() + " social user from json");
             Parse(provider, json, onFinish);
         }
 
@@ -61,9 +61,8 @@ namespace Drarorel.ClientSDK.SocialNetworking.Providers {
         }
 
         public bool IsValid() {
-            // Compares against the empty string only, so a null Name or AccessToken still counts
-            // as valid.
-            return (Name != String.Empty && AccessToken != String.Empty);
+            // A null or empty Name or AccessToken counts as invalid.
+            return (!string.IsNullOrEmpty(Name) && !string.IsNullOrEmpty(AccessToken));
         }
 
         public void DeleteUserFromLocalCache() {
@@ -103,9 +102,8 @@ namespace Drarorel.ClientSDK.SocialNetworking.Providers {
                     {
                         Logger.WriteDebug(TAG, "Avatar created ");
                         AvatarSprite = sprite;
-                        // sprite.texture is read even when success is false, so a null sprite
-                        // would throw here before onFinish runs.
-                        Avatar = sprite.texture;
+                        // A null sprite leaves Avatar null, and onFinish still runs.
+                        Avatar = sprite != null ? sprite.texture : null;
                         onFinish(success);
 
                     }));
