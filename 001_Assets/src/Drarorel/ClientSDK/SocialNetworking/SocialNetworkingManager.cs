@@ -602,6 +602,7 @@ namespace Drarorel.ClientSDK.SocialNetworking
                     provider.Init(() =>
                     {
                         result(provider.IsInitialized());
+                        provider.Events.DispatchOnInitCompleted();
                     }, (isGameShown) =>
                     {
                     }
