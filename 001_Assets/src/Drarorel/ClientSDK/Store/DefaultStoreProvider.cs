@@ -67,6 +67,7 @@ namespace Drarorel.ClientSDK.Store
         protected override void RequestProductData(Collection<string> externalProductIDs, Collection<PayableProduct> payableProducts,
             RuntimeCompletionHandler<ProductData, StoreProviderErrorTypes> onCompleted)
         {
+            bool failed = false;
             try {
                 // Each request replaces the previous product list rather than merging into it.
                 productData.StoreProducts.Clear();
@@ -93,13 +94,15 @@ namespace Drarorel.ClientSDK.Store
                     productData.StoreProducts.Add(CreateProduct( ContextContainer.GameContext.Setup.GameID + "." + payableProduct.Key, payableProduct));
                 }
             } catch (Exception ex) {
+                failed = true;
                 onCompleted.DispatchError(ex);
             } finally {
-                // This runs in every case, even after an exception was dispatched, so the
-                // completion may carry only the products added before the failure.
-                onCompleted(
-                    new RuntimeCompletion<ProductData, StoreProviderErrorTypes>(this.productData)
-                );
+                // Success is reported only when no exception was dispatched.
+                if (!failed) {
+                    onCompleted(
+                        new RuntimeCompletion<ProductData, StoreProviderErrorTypes>(this.productData)
+                    );
+                }
             }
         }
 
