@@ -242,11 +242,11 @@ namespace Drarorel.ClientSDK.Store.Providers
             var priceInFloat = prod.priceAmountMicros / 1000000f;
 
             var currencySymbol = locale;
-            if (AbstractStoreProvider.currencySymbols != null)
+            if (currencySymbols != null)
             {
                 // Uses the mapped symbol when one exists, else falls back to the ISO currency code
                 // itself.
-                currencySymbol = AbstractStoreProvider.currencySymbols.GetString(locale, locale);
+                currencySymbol = currencySymbols.GetString(locale, locale);
             }
             var countryCode = Device.Instance.GetCountry();
             // The already formatted price string from Google, with its currency symbol, is shown

@@ -116,9 +116,9 @@ namespace Drarorel.ClientSDK.Store.Providers
             var currencyCode = price.Value.Currency.ToString();
             
             var currencySymbol = currencyCode;
-            if (AbstractStoreProvider.currencySymbols != null)
+            if (currencySymbols != null)
             {
-                currencySymbol = AbstractStoreProvider.currencySymbols.GetString(currencyCode, currencyCode);
+                currencySymbol = currencySymbols.GetString(currencyCode, currencyCode);
             }
 
             // The "c" format uses the thread's current culture for the symbol, which need not
