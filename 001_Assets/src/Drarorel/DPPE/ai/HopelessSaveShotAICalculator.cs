@@ -23,7 +23,7 @@ namespace Drarorel.DPPE.ai
 
             List<AIShot> result = new List<AIShot>();
 
-            if(balls.Count == 0)
+            if(!balls.Exists(b => b.IsActive))
             {
                 result.Add(this.DefaultShot());
             } else
@@ -31,7 +31,7 @@ namespace Drarorel.DPPE.ai
                 System.Random rnd = new System.Random();
                 DPPEActor ball;
                 int count;
-                // This loops forever when balls is not empty but none of them is active.
+                // At least one ball is active here, so this loop ends.
                 do
                 {
                     count = rnd.Next(0, balls.Count);
