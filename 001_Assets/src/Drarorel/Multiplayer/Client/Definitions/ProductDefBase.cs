@@ -77,8 +77,9 @@ namespace Drarorel.Multiplayer.Client.Definitions
 
             public void Clear()
             {
-                // Only the id table is emptied; itemsByKey still holds its entries.
+                // Both the id table and the key table are emptied.
                 items.Clear();
+                itemsByKey.Clear();
             }
         }
 }
