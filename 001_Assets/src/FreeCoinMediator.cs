@@ -104,6 +104,10 @@ public class FreeCoinMediator : BaseMediator
     private void UpdateState(bool isForceUpdate)
     {
         Drarorel.Multiplayer.Gambling.FreeCoinsState fcState = Assets.Scripts.Pool.Pool.Model.FreeCoinsState;
+        if (fcState.CoinsOnPositions.Length > this.currentFreeCoins.Length)
+        {
+            System.Array.Resize(ref this.currentFreeCoins, fcState.CoinsOnPositions.Length);
+        }
         Debug.Log("FORCE:  " + isForceUpdate);
         // A forced update tears down every coin so that all of them are rebuilt, without replacing
         // them one by one.
@@ -120,7 +124,12 @@ public class FreeCoinMediator : BaseMediator
 
             for (int i = 0; i < this.currentFreeCoins.Length; i++)
             {
-                Destroy(this.currentFreeCoins[i]);
+                if (this.currentFreeCoins[i] != null)
+                {
+                    this.currentFreeCoins[i].OnAnimComplete -= this.HandleCoinAnimComplete;
+                    this.currentFreeCoins[i].OnCollected -= HandleCoinCollected;
+                    Destroy(this.currentFreeCoins[i].gameObject);
+                }
                 this.currentFreeCoins[i] = null;
             }
         }
