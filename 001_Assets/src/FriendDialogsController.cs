@@ -135,24 +135,27 @@ public class FriendDialogsController
 
     public void ShowFriendDialog(FriendInviteServerEvent e, DialogFriendMessagesPopUpMediator.FriendDialogsBehaviour dialogBehaviour)
     {
-        inviteEvent = e;
         // For cancel and reject messages the other party is the invited user; for all other types
         // it is the sender.
         long searchedUser = (e.Type == FriendInviteMessageType.InviteCanceledByInvitee || e.Type == FriendInviteMessageType.Rejected) ? e.Args.Args.InvitedUser : e.Args.Args.OriginUser;
 
-        friend = null;
+        GameFriend inviteFriend = null;
 
         if (Pool.Model.Owner.Friends != null)
-            friend = Pool.Model.Owner.Friends.FirstOrDefault(x => x.UserID == searchedUser);
-        stage = Pool.Defs.Stages.GetItemById(e.Args.StageID);
+            inviteFriend = Pool.Model.Owner.Friends.FirstOrDefault(x => x.UserID == searchedUser);
+        Stage inviteStage = Pool.Defs.Stages.GetItemById(e.Args.StageID);
 
         // An invite from someone not in the friend list, or for an unknown stage, is rejected
         // automatically with no dialog.
-        if (stage == null || friend == null)
+        if (inviteStage == null || inviteFriend == null)
         {
             Pool.Service.Platform.FriendInviteService.RespondFriendInvite(e.Args.Args.InvitationToken, InviteResponseCommand.InviteResponseType.Rejected);
             return;
         }
+
+        inviteEvent = e;
+        friend = inviteFriend;
+        stage = inviteStage;
 
         // Only one invite dialog exists at a time; an open one is replaced.
         DestroyInviteDialog();
