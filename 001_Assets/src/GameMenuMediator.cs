@@ -10,7 +10,7 @@ using Assets.Scripts.Pool;
 /// Main menu buttons. Play opens PvP stage selection and settings opens the settings menu, both by
 /// firing ClubMenuTriggeredEvent.
 /// </summary>
-public class GameMenuMediator : BaseMediator
+public class GameMenuMediator : BaseMediator, IItemGroupGUIMenu
 {
 	public GameObject ButtonSettings;
 	public GameObject ButtonPlay;
