@@ -54,7 +54,7 @@ public class KickAIShotCalculator : BaseAIShotCalculator
 							continue;
 						}
 						
-						if (!PhysicsHelper.HasCleanWayToPoint (cushionDirs.cueHitPosition, mirrored)) {
+						if (!PhysicsHelper.HasCleanWayToPoint (cushionDirs.cueHitPosition, hitPosition)) {
 							Debug.Log("2");
 							continue;
 						}
