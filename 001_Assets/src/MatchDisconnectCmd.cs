@@ -46,7 +46,10 @@ public class MatchDisconnectCmd : AbstractCommand
                                                         // Runs only when OK is pressed, after Execute has
                                                         // returned, so Match is read again at that moment
                                                         // rather than captured.
-                                                        Pool.Model.Match.Winner = Pool.Model.Match.GetOpponent();
+                                                        if (Pool.Model.Match != null)
+                                                        {
+                                                            Pool.Model.Match.Winner = Pool.Model.Match.GetOpponent();
+                                                        }
                                                         Pool.Observer.FireEvent<StopPhysxPlaybackEvent>(new StopPhysxPlaybackEvent());
                                                         // MatchEndCmd refuses to run once Match is null, so
                                                         // a second end request becomes a no-op.
