@@ -26,10 +26,9 @@ public class MatchOnboardingMediator : PoolNotificationBaseMediator
             mainText.text = TypeToText(data.InfoType);
         }
 
-        // data is dereferenced here without the null check used above, so non-MatchOnboardData
-        // input throws.
-        var wait = data.InfoType == MatchOnboardData.InformationType.TutorialGoalA
-                         || data.InfoType == MatchOnboardData.InformationType.TutorialGoalB;
+        // Non-MatchOnboardData input is treated as a message that closes after the duration.
+        var wait = data != null && (data.InfoType == MatchOnboardData.InformationType.TutorialGoalA
+                         || data.InfoType == MatchOnboardData.InformationType.TutorialGoalB);
         if (wait)
         {
             Pool.Observer.AddListener<PlayerShotEvent>(HandlePlayerShot);
