@@ -96,6 +96,9 @@ public class NotEnougthMoneyComplexPopUpMediator : BaseMediator, IModalPopUp
 
     private void SetTexts()
     {
+        if (product == null)
+            return;
+
         txtResourceCost.text = product.FormattedPrice;
 
         var playerRank = Pool.Defs.XpValues.GetRankById(Pool.Model.Owner.Rank);
