@@ -65,6 +65,7 @@ public class PanelPool<E, I> : IPanelPool where I : struct
             distance++;
         }
 
+        firstCueInQueue = defaultElementIndex;
         for (int i = 0; i < Math.Min(elements.Count, bufferSize); i++)
         {
             GameObject panel = initPanel();
@@ -73,13 +74,14 @@ public class PanelPool<E, I> : IPanelPool where I : struct
             {
                 panel.transform.SetAsFirstSibling();
                 activePanels.Insert(0, panel);
+                firstCueInQueue = elementIndices[i];
             }
             else
             {
                 activePanels.Add(panel);
             }
 
-            updatePanelInternal(activePanels[i], elements[elementIndices[i]]);
+            updatePanelInternal(panel, elements[elementIndices[i]]);
             if (onPanelAdded != null)
             {
                 onPanelAdded();
