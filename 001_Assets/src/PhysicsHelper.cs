@@ -234,7 +234,7 @@ public static class PhysicsHelper
 	public static float GetAngleBetweenHitAndPocket(Vector3 shootingBallPosition, Vector3 hitPosition, Vector3 pocketPosition)
 	{
 		Vector3 a = hitPosition - shootingBallPosition;
-		// b points from the pocket to the hit point, so 0° means a straight-in shot.
+		// b points from the pocket to the hit point, so 180° means a straight-in shot.
 		Vector3 b = hitPosition - pocketPosition;
 		
 		return Vector3.Angle(a, b);
