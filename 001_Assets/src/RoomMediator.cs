@@ -97,7 +97,8 @@ public class RoomMediator : BaseMediator
     {
         if (from is MatchState)//This one occures when match is ended, players are in the result state
         {
-            WaitFor(1f, OpponentAvatar.Destroy);
+            if (OpponentAvatar != null)
+                WaitFor(1f, OpponentAvatar.Destroy);
         }else if (from is WheelOfFortuneState || from is CardsState)
         {
             GenerateVisitors();
