@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Shoots one ball per power step for each spin grid point, records positions into ball names, and
@@ -101,8 +102,8 @@ public class Sampler : MonoBehaviour
 
                     // Offsets are stored in hundredths, appended to the ball name as
                     // comma-separated values.
-                    balls[i].name += "," + Mathf.Round((r.position.x - startingPosition.x) * 100)
-                                         + "," + Mathf.Round((r.position.z - startingPosition.z) * 100);
+                    balls[i].name += "," + Mathf.Round((r.position.x - startingPosition.x) * 100).ToString(CultureInfo.InvariantCulture)
+                                         + "," + Mathf.Round((r.position.z - startingPosition.z) * 100).ToString(CultureInfo.InvariantCulture);
 
                     wasMod = true;
 
@@ -151,7 +152,7 @@ public class Sampler : MonoBehaviour
             for (int j = 0; j < tempArray.Length; j++)
             {
                 // Spin and power values in the name are cut to whole numbers by the short cast.
-                data.Add((short)float.Parse(tempArray[j]));
+                data.Add((short)float.Parse(tempArray[j], CultureInfo.InvariantCulture));
             }
 
             trajectories[nextIndex] = data.ToArray();
@@ -209,7 +210,7 @@ public class Sampler : MonoBehaviour
             shooter.Shoot(force, balls[i].GetComponent<Rigidbody>());
 
             // Name is reset to the shot parameters; positions are appended during FixedUpdate.
-            balls[i].name = spin.x + "," + spin.y + "," + velocityFactor;
+            balls[i].name = spin.x.ToString(CultureInfo.InvariantCulture) + "," + spin.y.ToString(CultureInfo.InvariantCulture) + "," + velocityFactor.ToString(CultureInfo.InvariantCulture);
         }
 
         currentX += 1;
