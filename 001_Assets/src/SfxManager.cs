@@ -171,7 +171,7 @@ public class SfxManager : MonoBehaviorDrarorel
         var playedEffect = new PlayedEffect(effect, volume, looped);
         playingEffects.Add(new KeyValuePair<PlayedEffect, AudioSource>(playedEffect, source));
         if (fadeInTime > float.Epsilon)
-            UnMuteSource(source, fadeInTime);
+            MuteSource(source, volume, fadeInTime);
     }
 
     private void HandleSettingsChanged(SettingsChangedEvent e)
@@ -219,9 +219,10 @@ public class SfxManager : MonoBehaviorDrarorel
                 {
                     MuteSource(source, 0, fadeOutTime, o =>
                     {
+                        if (!playingEffects.Remove(pair))
+                            return;
                         source.Stop();
                         audioSourcesPool.Enqueue(source);
-                        playingEffects.Remove(pair);
                     });
                 }
             }
