@@ -119,10 +119,10 @@ public class StageCollectionSelectorTabMediator : StageSelectorTabMediator
         //Sets the localizable text
         var localizableText = (owned ? onChanceToWin : offChanceToWin).GetComponent<Drarorel.ClientSDK.Localization.LocalizableText>();
 
-        // The text fills token "0" with the item's attractivity; c is not null-checked here,
-        // unlike above.
+        // The text fills token "0" with the item's attractivity, or leaves it empty when the
+        // item is unknown.
         var values = new System.Collections.Generic.Dictionary<string, string>() {
-            { "0" , c.Attractivity.ToString()}
+            { "0" , c != null ? c.Attractivity.ToString() : string.Empty}
         };
 
         localizableText.SetLocalTokenValues(values);
