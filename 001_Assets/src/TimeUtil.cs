@@ -17,11 +17,11 @@ public class TimeUtil
         TimeSpan interval = TimeSpan.FromSeconds(t);
 
         string msStr;
-        // Keeps two digits of the milliseconds: 5 ms gives "05", 123 ms gives "12". A value such
-        // as 50 ms also gives "50".
+        // Keeps the hundredths of a second: 5 ms gives "00", 123 ms gives "12". A value such
+        // as 50 ms gives "05".
         if (interval.Milliseconds.ToString().Length < 2)
         {
-            msStr = "0" + interval.Milliseconds.ToString();
+            msStr = "00";
         }
         else if (interval.Milliseconds.ToString().Length > 2)
         {
@@ -29,7 +29,7 @@ public class TimeUtil
         }
         else
         {
-            msStr = interval.Milliseconds.ToString();
+            msStr = "0" + interval.Milliseconds.ToString().Substring(0, 1);
         }
 
         string formatedTime = String.Format("{0:00}:{1:00}", interval.Minutes, interval.Seconds);
