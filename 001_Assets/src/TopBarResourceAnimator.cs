@@ -48,7 +48,7 @@ public class TopBarResourceAnimator {
         // Tweens from 0 to delta over the duration in milliseconds. For example, 2.5 s gives 2500.
         // When the tween finishes, it stops the particles; the final values are set in
         // onCompleteShowing.
-        Tweener tweener = TweenerHelper.CustomUpdate(topBarMediator.gameObject, onChange, 0, delta, (int)(seconds*1000f), (x) => { particles.Stop(true); }, Easing.Linear);
+        Tweener tweener = TweenerHelper.CustomUpdate(topBarMediator.gameObject, (x) => { if (IsCurrent(resource, particles)) onChange(x); }, 0, delta, (int)(seconds*1000f), (x) => { if (IsCurrent(resource, particles)) particles.Stop(true); }, Easing.Linear);
 
         AnimComponents[resource] = new CurrencyAnimComponents { Particle = particles, Tweener = tweener };
     }
@@ -134,6 +134,11 @@ public class TopBarResourceAnimator {
         foreach (var ac in keys) {
             StopAnimation(ac.Key);
         }
+    }
+
+    private bool IsCurrent(ResourceParticleType type, ResourceParticleMediator particles) {
+        CurrencyAnimComponents current;
+        return AnimComponents.TryGetValue(type, out current) && current.Particle == particles;
     }
 
     private class CurrencyAnimComponents {
