@@ -55,7 +55,7 @@ namespace UI
 
             // The first regular button becomes the default; when there are no regular buttons, the
             // support button at index 0 becomes the default instead.
-            if (len > 0)
+            if (exc.args.Buttons.Length > 0)
                 buttons[0].IsDefault = true;
 
             //Support button
@@ -83,6 +83,7 @@ namespace UI
                 };
                 // Keeps the error dialog open behind the contact form.
                 props.CloseDialog = false;
+                props.IsDefault = i == 0;
                 buttons[i] = props;
             }
 
