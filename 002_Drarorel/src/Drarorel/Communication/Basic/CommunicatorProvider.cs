@@ -33,13 +33,17 @@ namespace Drarorel.Communication.Basic
         }
         
         /// <summary>
-        /// Chooses only between HTTP and TCP communicators by the server URI, and binds state
+        /// Chooses between HTTPS, HTTP and TCP communicators by the server URI, and binds state
         /// changes to the server.
         /// </summary>
         public ICommunicator GetForServer(IServer server)
         {
             ICommunicator communicator;
-            if (ConnectionManager.IsHttp(server.Uri))
+            if (ConnectionManager.IsHttps(server.Uri))
+            {
+                communicator = Runtime.InstanceProvider.Get<IHttpsCommunicator>();
+            }
+            else if (ConnectionManager.IsHttp(server.Uri))
             {
                 communicator = Runtime.InstanceProvider.Get<IHttpCommunicator>();
             }
