@@ -85,12 +85,13 @@ namespace Drarorel.Framework.Net.Sockets
                     {
                         var stream = BinaryStream.GetFactory();
                         int count = stream.WriteFrom(socket, len, ref err);
-                        // A short read is reported as MessageSize, yet the stream is still
-                        // dispatched below.
+                        // A short read is reported as MessageSize and the stream is not
+                        // dispatched.
                         if (count != len)
                         {
                             Logger.WriteDebug("ThreadedTcpClientWrap.ReceiveLoop.Receive", "Received data length do not match expected value! received: " + count + " expected: " + len);
                             Close("ReceiveLoop.ReceivedMessageSize", new SocketException((int)SocketError.MessageSize), true);
+                            continue;
                         }
                         if (opcode == OpCodes.Events)
                         {
