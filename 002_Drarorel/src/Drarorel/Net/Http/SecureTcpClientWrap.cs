@@ -71,6 +71,7 @@ namespace Drarorel.Net.Http
         {
             message = null;
             fallbackData = new ConnectionFallbackData();
+            this.active = false;
 
             Exception exOut = null;
             System.Net.IPAddress resolvedAddress = null;
@@ -157,6 +158,7 @@ namespace Drarorel.Net.Http
 							throw;
 						}
 
+						this.active = false;
 						exOut = exSck;
 					}
 				}
