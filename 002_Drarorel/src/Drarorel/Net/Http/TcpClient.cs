@@ -111,6 +111,7 @@ namespace Drarorel.Net.Http
             #region Init
 
             fallbackData = null;
+            active = false;
 
             Exception exLast = null;
             message = null;
@@ -237,11 +238,19 @@ namespace Drarorel.Net.Http
                     {
                         // The TLS handshake runs only after state is already Connected, so
                         // listeners see Connected before authentication. A handshake failure
-                        // throws out of the finally with that state left in place.
+                        // closes the connection and throws out of the finally.
                         SslStream ssl = new SslStream(stream);
-                        if (!ssl.IsAuthenticated)
+                        try
                         {
-                            ssl.AuthenticateAsClient(uri.Host);
+                            if (!ssl.IsAuthenticated)
+                            {
+                                ssl.AuthenticateAsClient(uri.Host);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            Close("connect", null, false);
+                            throw;
                         }
                         stream = ssl;
                     }
@@ -317,6 +326,13 @@ namespace Drarorel.Net.Http
                 // err stays TimedOut, so Connect later throws a timeout SocketException instead of
                 // ConnectionRefused.
                 err = SocketError.TimedOut;
+                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                socket.SendTimeout = 600000;
+                socket.ReceiveTimeout = 600000;
+                socket.Blocking = true;
+                socket.NoDelay = true;
+                socket.SendBufferSize = 4096;
+                socket.ReceiveBufferSize = 4096;
                 // continue with for loop
                 throw new SocketException((int)SocketError.TimedOut);
             }

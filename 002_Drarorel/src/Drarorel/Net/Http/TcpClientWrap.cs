@@ -103,6 +103,7 @@ namespace Drarorel.Net.Http
 
             message = null;
             fallbackData = new ConnectionFallbackData();
+            active = false;
 
             Exception exLast = null;
             IPAddress addressLast = null;
