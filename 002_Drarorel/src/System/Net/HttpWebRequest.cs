@@ -218,7 +218,7 @@ namespace System.Net
 				WriteToStream(connection.GetStream(), httpUri);
 				connection.Send();
 				
-				return HttpWebResponse.Create(connection, null);
+				return HttpWebResponse.Create(connection, fallbackData);
 			}
 			catch (System.Net.Sockets.SocketException e)
 			{
