@@ -168,6 +168,7 @@ namespace Drarorel
 					computeStackTrace = true;
 				}
 				Type callerType = null;
+				bool dropMessage = false;
 				try
 				{
 					// Frame 3 is taken as the original caller, which depends on how many wrapper
@@ -185,6 +186,7 @@ namespace Drarorel
 								// dropped unless DebugSDK is set.
 								if (StringUtil.Contains(callerType.AssemblyQualifiedName, "Drarorel.Framework.Client") || StringUtil.Contains(callerType.AssemblyQualifiedName, "Drarorel.Multiplayer.Client"))
 								{
+									dropMessage = true;
 									return;
 								}
 							}
@@ -195,7 +197,7 @@ namespace Drarorel
 							// Debug output is dropped unless DebugSDK is set, because its origin
 							// cannot be checked.
 							callerType = f.GetMethod().GetType();
-							if (type == LogType.Debug && !this.descriptor.DebugSDK) { return; }
+							if (type == LogType.Debug && !this.descriptor.DebugSDK) { dropMessage = true; return; }
 						}
 					}
 				}
@@ -203,6 +205,7 @@ namespace Drarorel
 				{
 					// Runs in finally so the message is still logged when caller lookup throws,
 					// but not after the early returns that filter Debug messages.
+					if (!dropMessage)
 					this.AddInternal(new ClientLogMessage(type, // type
 						header, // textHeader
 						trace, // textTrace
