@@ -19,8 +19,8 @@ namespace Drarorel.Collections
     {
         internal static readonly Type TYPE = typeof(CustomTable);
         /// <summary>
-        /// Shared read-only instance; Add and Merge check the flag and throw, but the new indexer
-        /// setter does not check it.
+        /// Shared read-only instance; Add, Merge and the new indexer setter check the flag and
+        /// throw.
         /// </summary>
         public static readonly CustomTable Empty = new CustomTable(true); //do not modify always readonly!
         //
@@ -157,7 +157,7 @@ namespace Drarorel.Collections
             // Missing keys read as null instead of throwing KeyNotFoundException, so a missing key
             // and a stored null look the same.
             get { object obj; this.TryGetValue(key, out obj); return obj; } //IF KEY NOT EXIST OR IS NULL RETURN NULL (NOT THROW)
-            set { base[key] = value; }
+            set { if (this.isReadonly) throw new ReadOnlyException(); base[key] = value; }
         }
         
         public void AddRange(IDictionary<string, object> table, bool onlyIfNotExists = false)
@@ -202,9 +202,9 @@ namespace Drarorel.Collections
                     }
                     else
                     {
-                        // A string found on the path is overwritten by value at that level and the
-                        // walk stops, so the remaining keys are dropped.
-                        if (temp is string)
+                        // A value other than a table found on the path is overwritten by value at
+                        // that level and the walk stops, so the remaining keys are dropped.
+                        if (!(temp is CustomTable))
                         {
                             upperTable.Add(keys[i], value);
                             break;
@@ -214,8 +214,7 @@ namespace Drarorel.Collections
                             lowerTable = (CustomTable)temp;
                         }
                     }
-                    // A found value that is neither string nor table leaves lowerTable as it was,
-                    // which may be null and end the walk.
+                    // A found table becomes the next level; a null lowerTable ends the walk.
                     if ((upperTable = lowerTable) == null) break;
                 }
                 catch (Exception e)
