@@ -124,8 +124,12 @@ namespace Drarorel.Collections
 		/// <summary>
 		///  <para>新しいインスタンスを生成します。</para>
 		/// </summary>
-		public HeaderTable(HeaderTable header) : base(header)
+		public HeaderTable(HeaderTable header) : base(header, StringComparer.OrdinalIgnoreCase)
 		{
+			this.gzipEnabled = header.gzipEnabled;
+			this.repeatIfFails = header.repeatIfFails;
+			this.timeoutMilliseconds = header.timeoutMilliseconds;
+			this.allowAutoRedirect = header.allowAutoRedirect;
 		}
 		/// <summary>
 		///  <para>新しいインスタンスを生成します。</para>
@@ -160,6 +164,7 @@ namespace Drarorel.Collections
 		{
 			// Content-Type, Timeout, RepeatIfFails
 			this.ContentType = "application/octet-stream";
+			this.ContentFormat = format;
 			// The timeout is given in seconds here. Timeout stores milliseconds, and zero or less
 			// becomes 20000.
 			this.Timeout = timeoutSeconds;
@@ -616,9 +621,8 @@ namespace Drarorel.Collections
 			[System.Diagnostics.DebuggerStepThrough]
 			get
 			{
-				// This reads the stored number as seconds, but the setter writes milliseconds. A
-				// value of 1500 set as 1.5 s reads back as 1500 s.
-				return TimeSpan.FromSeconds(this.GetInt32(DURATION, 0));
+				// This reads the stored number as milliseconds, matching the setter.
+				return TimeSpan.FromMilliseconds(this.GetInt32(DURATION, 0));
 			}
 			[System.Diagnostics.DebuggerStepThrough]
 			set
@@ -1079,6 +1083,13 @@ namespace Drarorel.Collections
 				if((end = query.IndexOf('=', start)) == -1)
 				{
 					break;
+				}
+
+				// A valueless name before this pair is skipped, so the name starts after its '&'.
+				int flag = query.LastIndexOf('&', end - 1, end - position);
+				if(flag != -1)
+				{
+					position = flag + 1;
 				}
 
 				// Get Value
