@@ -32,7 +32,7 @@ namespace Drarorel.Collections
             tableRef = new Dictionary<TKeyRef, TValue>(capacity, typeof(string) == typeof(TKeyRef) ? (IEqualityComparer<TKeyRef>)(object)StringComparer.OrdinalIgnoreCase : null);
 
             keys = new Dictionary<TSortKey, List<TKeyRef>>();
-            keysReversed = new Dictionary<TKeyRef, TSortKey>();
+            keysReversed = new Dictionary<TKeyRef, TSortKey>(tableRef.Comparer);
 
             // check for string type
             if (typeof(string) == typeof(TSortKey)) keyNullable = true;
@@ -116,6 +116,7 @@ namespace Drarorel.Collections
 
             lock (this.syncRoot)
             {
+                this.RemoveByRef(keyRef);
                 List<TValue> list;
                 // Several values may share one sort key; they are kept in insertion order in a
                 // list.
@@ -127,8 +128,8 @@ namespace Drarorel.Collections
                 list.Add(value);
 
                 TValue prevValue;
-                // A repeated keyRef overwrites its value and sort key, while the earlier value
-                // stays in its sort-key list.
+                // A repeated keyRef overwrites its value and sort key; its earlier entry was
+                // removed above.
                 if (!this.tableRef.TryGetValue(keyRef, out prevValue))
                     this.tableRef.Add(keyRef, value);
                 else this.tableRef[keyRef] = value;
@@ -162,6 +163,7 @@ namespace Drarorel.Collections
 
             lock (this.syncRoot)
             {
+                this.RemoveByRef(keyRef);
                 List<TValue> list;
                 if (!this.table.TryGetValue(key, out list))
                 {
@@ -179,8 +181,8 @@ namespace Drarorel.Collections
                 if (!this.tableRef.TryGetValue(keyRef, out prevValue))
                     this.tableRef.Add(keyRef, value);
                 else this.tableRef[keyRef] = value;
-                // Unlike Add, this uses Add, so a repeated keyRef throws here after table and
-                // tableRef were already changed.
+                // Any earlier entry for keyRef was removed above, so this Add meets no
+                // duplicate.
                 this.keysReversed.Add(keyRef, key);
 
                 List<TKeyRef> list2;
@@ -223,11 +225,13 @@ namespace Drarorel.Collections
         //-----------------------------------------------------------------------------
         public void Clear()
         {
-            // Only table and tableRef are emptied; keys and keysReversed keep their entries.
+            // All four structures are emptied.
             lock (this.syncRoot)
             {
                 this.table.Clear();
                 this.tableRef.Clear();
+                this.keys.Clear();
+                this.keysReversed.Clear();
             }
         }
         public bool RemoveByRef(TKeyRef keyRef)
@@ -244,7 +248,7 @@ namespace Drarorel.Collections
                     List<TKeyRef> keysRefs;
                     if (result &= this.keys.TryGetValue(sortKey, out keysRefs))
                     {
-                        result &= keysRefs.Remove(keyRef);
+                        result &= keysRefs.RemoveAll(k => this.tableRef.Comparer.Equals(k, keyRef)) > 0;
                         if (result && keysRefs.Count == 0) this.keys.Remove(sortKey);
                     }
 
