@@ -58,12 +58,15 @@ namespace Drarorel.Collections
 
         public Boolean TryPeek(out T result)
         {
-            // Reads without the lock, so a concurrent TryDequeue can empty the queue between the
+            // Reads under the lock, so a concurrent TryDequeue cannot empty the queue between the
             // check and the Peek.
-            if (base.Count > 0)
+            lock (this.syncRoot)
             {
-                result = base.Peek();
-                return true;
+                if (base.Count > 0)
+                {
+                    result = base.Peek();
+                    return true;
+                }
             }
             result = default(T);
             return false;
