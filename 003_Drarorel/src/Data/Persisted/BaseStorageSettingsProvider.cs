@@ -81,11 +81,15 @@ namespace Drarorel.Data.Persisted {
         }
 
         /// <summary>
-        /// Removal does not set dataDirty, so it is persisted only by a later save.
+        /// Removal sets dataDirty, so it is persisted by the next timer save.
         /// </summary>
         public bool Remove(string section, string key) {
             lock (this.root) {
-                return this.data.Remove(this.GetSectionKey(section, key));
+                bool removed = this.data.Remove(this.GetSectionKey(section, key));
+                if (removed) {
+                    this.dataDirty = true;
+                }
+                return removed;
             }
         }
 
@@ -110,10 +114,14 @@ namespace Drarorel.Data.Persisted {
         }
 
         /// <summary>
-        /// defaultValue is not passed on here, unlike the other typed getters.
+        /// defaultValue is returned when the key is not stored.
         /// </summary>
         public byte GetByte(string section, string key, byte defaultValue) {
-            return this.data.GetByte(this.GetSectionKey(section, key));
+            string secKey = this.GetSectionKey(section, key);
+            if (!this.data.ContainsKey(secKey)) {
+                return defaultValue;
+            }
+            return this.data.GetByte(secKey);
         }
 
         public short GetInt16(string section, string key, short defaultValue) {
