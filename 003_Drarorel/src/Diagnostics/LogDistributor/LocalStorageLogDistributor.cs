@@ -137,9 +137,9 @@ namespace Drarorel.Diagnostics.LogDistributor
         this.logFile = DiagnosticsSection.Instance.GetLogFilename(DateTime.UtcNow);
         if (StringUtil.IsNotNullOrEmpty(this.logFile))
         {
-          // OpenOrCreate does not truncate, so if the file already exists it is written from the
-          // start. FileShare.ReadWrite lets other readers open the file while it is being written.
-          this.localStorageStream = new FileStream(this.logFile, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite, 1024);
+          // Append keeps existing entries and writes new ones after them. FileShare.ReadWrite lets
+          // other readers open the file while it is being written.
+          this.localStorageStream = new FileStream(this.logFile, FileMode.Append, FileAccess.Write, FileShare.ReadWrite, 1024);
           this.localStorageStreamWriter = new StreamWriter(this.localStorageStream);
         }
       }
