@@ -87,6 +87,8 @@ namespace Drarorel
 					if ((app = ApplicationManager.Get<ApplicationMain>()) == null)
 					{
 						console = false;
+						state = ApplicationLoader.State.Unknown;
+						throw new InvalidOperationException("ApplicationLoader.Open^app");
 					}
 
 					app.Create();
@@ -103,7 +105,7 @@ namespace Drarorel
 				Logger.UnityLogAction("ApplicationLoader.Open ERROR!");
 
 				// Without an application object there is nowhere to report the error, so it is
-				// logged and rethrown and the state is left at Initialised.
+				// logged and rethrown.
 				if (app == null)
 				{
 					Logger.WriteError(exception, "ApplicationLoader.Create");
