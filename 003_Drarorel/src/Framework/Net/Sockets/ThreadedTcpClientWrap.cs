@@ -91,6 +91,7 @@ namespace Drarorel.Framework.Net.Sockets
 						Logger.WriteDebug("ThreadedTcpClientWrap.ReceiveLoop.Receive",
 						                 "Received data length do not match expected value! received: " + received2 + " expected: " + length);
 						this.Close("ReceiveLoop.ReceivedMessageSize", new SocketException((int)SocketError.MessageSize), true);
+						continue;
 					}
 					
 					// Type 3 carries pushed events; every other type is a reply to a request.
