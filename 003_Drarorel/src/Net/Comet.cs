@@ -286,17 +286,22 @@ namespace Drarorel.Net
 
     public void ThreadHandler()
     {
+      CometState cometState = this.state;
       try
       {
-        // If Terminate sets state to null between the check and the call, OnComet receives null.
-        while (state != null && !this.state.cancelled)
+        // The state is read once, so this worker only ever polls the state it was spawned for.
+        while (cometState != null && !cometState.cancelled)
         {
-          OnComet(this.state);
+          OnComet(cometState);
         }
       }
       finally
       {
-        Threading.ThreadMultiworkerEmulator.Destroy(this);
+        CometState current = this.state;
+        if (current == null || current == cometState)
+        {
+          Threading.ThreadMultiworkerEmulator.Destroy(this);
+        }
       }
     }
 
