@@ -212,7 +212,8 @@ namespace Drarorel.Net.Communication
           if (value != -1)
           {
             messageBytes = BinaryStream.GetFactory();
-            messageBytes.Encoding = !StringUtil.IsNullOrEmpty(httpResponse.ContentEncoding) ? Encoding.GetEncoding(httpResponse.ContentEncoding) : null;
+            var encoding = httpResponse.ContentEncoding;
+            messageBytes.Encoding = StringUtil.IsNullOrEmpty(encoding) || string.CompareOrdinal(encoding, "gzip") == 0 ? null : Encoding.GetEncoding(encoding);
 
             messageBytes.WriteByte((byte)value);
             while ((value = responseStream.ReadByte()) != -1)

@@ -522,7 +522,8 @@ namespace Drarorel.Net.Communication
 					if (value != -1)
 					{
 						stream = BinaryStream.GetFactory();
-						stream.Encoding = StringUtil.IsNullOrEmpty(httpResponse.ContentEncoding) ? null : Encoding.GetEncoding(httpResponse.ContentEncoding);
+						string encoding = httpResponse.ContentEncoding;
+						stream.Encoding = StringUtil.IsNullOrEmpty(encoding) || string.CompareOrdinal(encoding, "gzip") == 0 ? null : Encoding.GetEncoding(encoding);
 						stream.WriteByte((byte) value);
 							
 						while ((value = httpResponseStream.ReadByte()) != -1)
