@@ -83,7 +83,7 @@ namespace Drarorel.Net
                       
             // BeginInvoke runs subscribers asynchronously, so a slow handler does not delay the
             // caller.
-            if (CommunicatorCreated != null) CommunicatorCreated.BeginInvoke(thisConnection, null, null);
+            if (CommunicatorCreated != null) foreach (Action<ServerConnection> handler in CommunicatorCreated.GetInvocationList()) handler.BeginInvoke(thisConnection, null, null);
         }
 
         public static void OnCommunicatorDestroyed(GwEndpoint server, ICommunicator client)
@@ -102,7 +102,7 @@ namespace Drarorel.Net
                 }
             }
 
-            if (CommunicatorDestroyed != null) CommunicatorDestroyed.BeginInvoke(destroyedConnection, null, null);
+            if (CommunicatorDestroyed != null) foreach (Action<ServerConnection> handler in CommunicatorDestroyed.GetInvocationList()) handler.BeginInvoke(destroyedConnection, null, null);
         }
 
         public static void OnCommunicatorTimeout(ICommunicator client, int timeoutMilis)
