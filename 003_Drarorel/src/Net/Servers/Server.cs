@@ -95,6 +95,7 @@ namespace Drarorel.Net.Servers
 				// overwritten, and OfflineForced is returned.
 				if (this.connectionStatus == ConnectionStatus.OfflineForced)
 				{
+					newConnectionStatus = preConnectionStatus;
 					return ConnectionStatus.OfflineForced;
 				}
 			}
