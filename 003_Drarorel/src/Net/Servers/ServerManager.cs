@@ -382,15 +382,18 @@ namespace Drarorel.Net.Servers
 				return;
 			}
 
-			int count = toNotify.Count;
-
-			// Iterates backwards so RemoveAt does not shift entries not yet visited.
-			for (int i = count - 1; i >= 0; i--)
+			lock (toNotify)
 			{
-				toNotify[i].connectionChanged = changed;
-				toNotify[i].connectionStatus = cs;
-				toNotify[i].mre.Set();
-				toNotify.RemoveAt(i);
+				int count = toNotify.Count;
+
+				// Iterates backwards so RemoveAt does not shift entries not yet visited.
+				for (int i = count - 1; i >= 0; i--)
+				{
+					toNotify[i].connectionChanged = changed;
+					toNotify[i].connectionStatus = cs;
+					toNotify[i].mre.Set();
+					toNotify.RemoveAt(i);
+				}
 			}
 		}
 
@@ -413,7 +416,10 @@ namespace Drarorel.Net.Servers
 		internal ConnectionStatus WaitForNextEnsure(ICommunicationProvider provider, bool reconnectUser)
 		{
 			WaitEnsure we;
-			toNotify.Add(we = new WaitEnsure(reconnectUser));
+			lock (toNotify)
+			{
+				toNotify.Add(we = new WaitEnsure(reconnectUser));
+			}
 			// With timeouts disabled the wait is one minute; otherwise it is twice the request
 			// timeout, e.g. 15000 ms waits 30000 ms. On timeout the returned status is the field's
 			// default value, not a check result.
