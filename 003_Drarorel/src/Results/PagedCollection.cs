@@ -28,10 +28,9 @@ namespace Drarorel.Results
                 int take = Math.Min(items.Count, pageSize);
                 lock (items)
                 {
-                    // Start is clamped into the list, so a page past the end returns the last item
-                    // instead of nothing; e.g. 5 items, pageSize 2, page 4 gives start 4 and one
-                    // item.
-                    int start = Math.Max(0, Math.Min(items.Count - 1, page * pageSize));
+                    // Start is clamped to the end of the list, so a page past the end returns
+                    // nothing; e.g. 5 items, pageSize 2, page 4 gives start 5 and no items.
+                    int start = Math.Max(0, Math.Min(items.Count, page * pageSize));
                     this.items = new Collection<T>(
                         items.GetRange(
                             start,
