@@ -65,8 +65,8 @@ namespace Drarorel.Results
         }
 
         /// <summary>
-        /// message is part of the cache key, yet the cached error still carries the enum's name as
-        /// its message.
+        /// message is part of the cache key, and the cached error carries it as its message (the
+        /// enum's name when message is empty).
         /// </summary>
         public static TResult GetFactory(TErrorEnum error, string message, IServiceHandler handler = null)
         {
@@ -79,7 +79,7 @@ namespace Drarorel.Results
             if (value == null)
             {
                 value = new TResult();
-                (value as IResult<TErrorEnum>).Error = new ResultError<TErrorEnum>(error);
+                (value as IResult<TErrorEnum>).Error = new ResultError<TErrorEnum>(error) { Message = !StringUtil.IsNullOrEmpty(message) ? message : error.ToString() };
                 Result<TResult, TErrorEnum>.cache.Add(key, value);
             }
 
@@ -96,7 +96,7 @@ namespace Drarorel.Results
         /// <summary>
         /// An error of code 0 counts as no error.
         /// </summary>
-        public bool HasError { get { return this.error != null && Convert.ToByte(this.error.Type) != 0; } }
+        public bool HasError { get { return this.error != null && Convert.ToInt64(this.error.Type) != 0; } }
 
         protected void SetError(TErrorEnum type, string message = null)
         {
