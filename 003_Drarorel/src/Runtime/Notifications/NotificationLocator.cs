@@ -28,7 +28,14 @@ namespace Drarorel.Runtime.Notifications
 			where T : class, INotificationMessagePayload, new()
 		{
 		    Func<Parser, object> parserHandler = ReadPayload<T>;
-		    this.triggeredNotifications.Add(actionID, new NotificationContext<T>(parserHandler, performHandler));
+		    Action<NotificationMessage, T> handler = performHandler ?? ((message, payload) =>
+		    {
+		        if (this.defaultPerformHandler != null)
+		        {
+		            this.defaultPerformHandler(message);
+		        }
+		    });
+		    this.triggeredNotifications.Add(actionID, new NotificationContext<T>(parserHandler, handler));
        }
    		
 		internal void RegisterScheduled(Action<NotificationMessage, NotificationMessagePayload> performHandler)
