@@ -150,7 +150,7 @@ namespace Drarorel.Runtime.Services
 			if (server == null)
 				throw new ArgumentNullException("IServer cannot be null!");
 
-			headers.ServiceMethod = serviceMethod;
+			this.headers.ServiceMethod = serviceMethod;
 
 			var headers = new HeaderTable();
 			headers.Insert(this.headers, false, false);
