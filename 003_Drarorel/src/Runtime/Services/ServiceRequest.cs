@@ -206,7 +206,7 @@ namespace Drarorel.Runtime.Services
                 builder.Write("result", bs as CustomList);
                 return;
             }
-            if (bs is System.Collections.ICollection) {
+            if (bs is System.Collections.ICollection && !(bs is byte[])) {
                 builder.WriteArray("result", bs as System.Collections.ICollection);
                 return;
             }
@@ -292,6 +292,11 @@ namespace Drarorel.Runtime.Services
             return (T)(object)resultValue;
         }
 
+        public override void Clear() {
+            base.Clear();
+            resultValue = null;
+        }
+
         public override void Serialize(Builder builder) {
             this.version = builder.Version;
             this.format = builder.Format;
@@ -301,6 +306,7 @@ namespace Drarorel.Runtime.Services
         public override void Deserialize(Parser parser) {
             this.version = parser.Version;
             this.format = parser.Format;
+            this.resultValue = null;
 
             this.error = parser.Read<ServiceError>("error");
 

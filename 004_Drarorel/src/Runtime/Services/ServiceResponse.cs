@@ -51,8 +51,8 @@ namespace Drarorel.Runtime.Services
 
 
         private void SerializeResult(Builder builder) {
-            // Order matters: these type checks go from specific to general, and byte[] is itself
-            // an ICollection, so it is written as an array.
+            // Order matters: these type checks go from specific to general; byte[] is itself an
+            // ICollection, so it is kept out of the array branch.
             if(cw == null)
                 builder.Write("result", cw as ISerializable);
             else if(cw is Unknown)
@@ -61,7 +61,7 @@ namespace Drarorel.Runtime.Services
                 builder.Write("result", cw as CustomTable);
             else if(cw is CustomList)
                 builder.Write("result", cw as CustomList);
-            else if(cw is System.Collections.ICollection)
+            else if(cw is System.Collections.ICollection && !(cw is byte[]))
                 builder.WriteArray("result", cw as System.Collections.ICollection);
             else if(cw is byte[])
                 builder.Write("result", cw as byte[], true);

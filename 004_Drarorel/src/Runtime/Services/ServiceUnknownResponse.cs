@@ -56,6 +56,12 @@ namespace Drarorel.Runtime.Services
             return (T)(object)resultValue;
         }
 
+        public override void Clear()
+        {
+            base.Clear();
+            resultValue = null;
+        }
+
 		public override void Serialize(Builder builder)
 		{
             version = builder.Version;
@@ -67,6 +73,7 @@ namespace Drarorel.Runtime.Services
 		{
             version = parser.Version;
             format = parser.Format;
+            resultValue = null;
             error = parser.Read<ServiceError>("error");
             cw = parser.Format == ContentFormat.Json ? (object)parser.ReadUnknown("result") : parser.ReadBytes("result");
 		}
