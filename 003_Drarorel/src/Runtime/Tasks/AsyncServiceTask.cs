@@ -31,7 +31,7 @@ namespace Drarorel.Runtime.Tasks
 		{
 			// The task is due only after its time has passed and more than 5 seconds after the
 			// last run.
-			return (DateTime.UtcNow > this.nextExecutionTime) && (this.nextExecutionTime - this.lastExecutionTime).TotalSeconds > 5;
+			return (DateTime.UtcNow > this.nextExecutionTime) && (DateTime.UtcNow - this.lastExecutionTime).TotalSeconds > 5;
 		}
 		
 		public int ExecutionsCount
