@@ -116,7 +116,9 @@ namespace Drarorel.Serialization.Binary
             if (stream == null) return;
             // Copies only the unread tail of the source, starting at its current position. For
             // example, Length32 = 100 and Position32 = 20 copy 80 bytes starting at offset 20.
-            Deserialize(version, value.GetBuffer(), parameters, (int)value.Position32, (int)(value.Length32 - value.Position32));
+            int count = (int)(value.Length32 - value.Position32);
+            if (count <= 0) { Deserialize(version, new byte[0], parameters); return; }
+            Deserialize(version, value.GetBuffer(), parameters, (int)value.Position32, count);
         } 
         #endregion
 
@@ -212,10 +214,10 @@ namespace Drarorel.Serialization.Binary
                 // when count exceeds types.Length. Slots without a type, or with a type skipped
                 // below, stay null.
                 for (int i = 0; i < Math.Min(count, list.Length); i++) {
-                    // Null entries and open CompletionHandler types are skipped without consuming
+                    // Null entries and CompletionHandler<T> types are skipped without consuming
                     // bytes. These positions are therefore expected not to be present in the
                     // stream.
-                    if (types[i] == null || types[i] == typeof(Runtime.Services.CompletionHandler<>)) continue;
+                    if (types[i] == null || (types[i].IsGenericType && types[i].GetGenericTypeDefinition() == typeof(Runtime.Services.CompletionHandler<>))) continue;
 
                     try {
                         list[i] = Parse(types[i]);
@@ -884,9 +886,8 @@ namespace Drarorel.Serialization.Binary
         protected object Parse(FieldTypeCode code, string name = null) {
             switch (code) {
                 case FieldTypeCode.Null: ParseCode(); return null;
-                // StringNull is returned without consuming its byte, so the next read sees that
-                // code again.
-                case FieldTypeCode.StringNull: return null;
+                // StringNull consumes its byte and reads as null.
+                case FieldTypeCode.StringNull: ParseCode(); return null;
                 case FieldTypeCode.Unknown: return ReadUnknown(name);
                 case FieldTypeCode.Identifier: return ReadIdentifier(name);
                 case FieldTypeCode.String: return ReadString(name);
