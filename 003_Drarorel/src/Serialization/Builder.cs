@@ -132,7 +132,19 @@ namespace Drarorel.Serialization {
             else if (value is byte[]) Write(name, value as byte[]);
             else if (value is CustomList) Write(name, value as CustomList);
             else if (value is ICollection) WriteArray(name, value as ICollection);
-
+            else if (value is string) Write(name, (string)value);
+            else if (value is Identifier) Write(name, (Identifier)value);
+            else if (value is DateTime) Write(name, (DateTime)value);
+            else if (value is TimeSpan) Write(name, (TimeSpan)value);
+            else if (value is Enum) Write(name, (Enum)value);
+            else if (value is double) Write(name, (double)value);
+            else if (value is float) Write(name, (float)value);
+            else if (value is long) Write(name, (long)value);
+            else if (value is int) Write(name, (int)value);
+            else if (value is short) Write(name, (short)value);
+            else if (value is byte) Write(name, (byte)value);
+            else if (value is char) Write(name, (char)value);
+            else if (value is bool) Write(name, (bool)value);
             else if (value is Unknown) Write(name, (Unknown)value);
             else if (value is ISerializable) Write(name, value as ISerializable);
             else throw new NotSupportedException(string.Format("Not supported type for serialization: '{0}'!", value.GetType().FullName));
