@@ -722,7 +722,12 @@ namespace Drarorel.Serialization.Json
 
 		private void WriteValue(Identifier value)
 		{
-			this.WriteValue(!value.IsNull ? value.ToString() : JsonConvert.Null);
+			if (value.IsNull)
+			{
+				this.WriteValueNull();
+				return;
+			}
+			this.WriteValue(value.ToString());
 		}
 
 		private void WriteValue(Unknown value)
@@ -867,6 +872,10 @@ namespace Drarorel.Serialization.Json
 					this.WriteStartArray(groupedNode.Key);
 					for (int i = 0; i < groupedNodes.Count; i++)
 					{
+						if (groupedNodes[i].NodeType != XmlNodeType.Comment)
+						{
+							this.AppendSeparator();
+						}
 						this.SerializeNode(groupedNodes[i], false);
 					}
 					this.WriteEndArray();
