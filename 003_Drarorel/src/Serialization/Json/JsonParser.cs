@@ -158,13 +158,12 @@ namespace Drarorel.Serialization.Json
             // returned.
             Object[] values = !CollectionUtil.IsNullOrEmpty(types) ? new Object[types.Length] : null;
 
-            if (values != null)
             {
                 Int32 index = 0;
                 while (true)
                 {
                     // remove ignored service response
-                    if (types.Length > index && (types[index] == null || types[index] == typeof(CompletionHandler<>)))
+                    if (types != null && types.Length > index && (types[index] == null || (types[index].IsGenericType && types[index].GetGenericTypeDefinition() == typeof(CompletionHandler<>))))
                     {
                         index++;
                     }
@@ -208,6 +207,10 @@ namespace Drarorel.Serialization.Json
 
         public override String ReadProperty()
         {
+            if (this.currentProperty != null)
+            {
+                return this.currentProperty;
+            }
             // The position is saved before whitespace, ',' or the name are consumed, so the rewind
             // below also restores them.
             Int32 position = this.reader.Position;
@@ -701,9 +704,8 @@ namespace Drarorel.Serialization.Json
 
         public override Char ReadChar(String name)
         {
-            // The char returned is whatever the property read left in currentChar; no value is
-            // parsed from the input.
-            return !this.ParseProperty(name, true) ? (Char)0 : this.currentChar;
+            // The char is parsed from the input as the value that follows the property name.
+            return !this.ParseProperty(name, true) ? (Char)0 : (Char)this.ParseValue(typeof(Char));
         }
 
         public override Boolean ReadBoolean(String name)
@@ -1053,7 +1055,8 @@ namespace Drarorel.Serialization.Json
             // fall through to the generic array branch and are read as a list of numbers.
             if (type == typeof(Byte[]) && this.Version >= 39000)
             {
-                return this.ReadBytes(null);
+                String bytes = this.ParseString(false);
+                return bytes != null ? bytes.ToBytes(EncodingMode.Base64Unicode) : null;
             }
 
             if (type.IsSubclass(typeof(Array), true))
@@ -1166,11 +1169,11 @@ namespace Drarorel.Serialization.Json
 
                 if (str != null)
                 {
-                    // A number holding '.', ',' or 'e' is returned as double; others are returned
+                    // A number holding '.', ',', 'e' or 'E' is returned as double; others are returned
                     // as Int32 when they fit and Int64 otherwise. For example "42" gives Int32 42
                     // and "3000000000" gives Int64. Int32.MaxValue and MinValue themselves are
                     // excluded by the strict comparisons and come back as Int64.
-                    if (str.ContainsOfAny(".", ",", "e"))
+                    if (str.ContainsOfAny(".", ",", "e", "E"))
                     {
                         return Convert.ToDouble(str, NumberFormatInfo.InvariantInfo);
                     }
@@ -1571,7 +1574,11 @@ namespace Drarorel.Serialization.Json
                             break;
                         }
 
-                        this.MoveNext();
+                        if (!this.MoveNext())
+                        {
+                            break;
+                        }
+
                         this.buffer.Append(this.currentChar);
                     }
 
