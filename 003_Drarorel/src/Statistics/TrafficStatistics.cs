@@ -9,8 +9,8 @@ namespace Drarorel.Statistics
 {
 	#region Traffic
 	/// <summary>
-	/// Keeps per-method samples of calls, bytes and durations, and every second rebuilds the
-	/// display strings from them.
+	/// Keeps per-method totals of calls and bytes and the last durations, and every second
+	/// rebuilds the display strings from them.
 	/// </summary>
 	public class TrafficStatistics : IContext
 	{
@@ -63,7 +63,10 @@ namespace Drarorel.Statistics
 			if (!table.TryGetValue(method, out counter))
 				table.Add(method, counter = new List<int>());
 
-			counter.Add(increment);
+			if (counter.Count == 0)
+				counter.Add(increment);
+			else
+				counter[0] += increment;
 		}
 
 		public void OnTimer()
@@ -103,6 +106,9 @@ namespace Drarorel.Statistics
 				if (!methodCallDurationCounter.TryGetValue(method, out srd))
 					methodCallDurationCounter.Add(method, srd = new List<TimeSpan>());
 
+				// Only the last 100 durations of a method are kept, so the recompute stays bounded.
+				if (srd.Count == 100)
+					srd.RemoveAt(0);
 				srd.Add(duration);
 			}
 		}

@@ -19,8 +19,7 @@ namespace Drarorel.Statistics {
 		private object sync;
 
 		/// <summary>
-		/// Each key maps to one list entry per call; no entries are ever dropped, so the lists keep
-		/// growing.
+		/// Each key maps to a running total of its calls or bytes, and to its last durations.
 		/// </summary>
 		public SyncTable<string, List<int>> methodCallCounter;
 		public SyncTable<string, List<int>> methodCallBytesCounter;
@@ -57,7 +56,10 @@ namespace Drarorel.Statistics {
 			
 			if (!table.TryGetValue(method, out list)) table.Add(method, list = new List<int>());
 			
-			list.Add(increment);
+			if (list.Count == 0)
+				list.Add(increment);
+			else
+				list[0] += increment;
 		}
 		
 		#region PROPERTIES
@@ -139,6 +141,9 @@ namespace Drarorel.Statistics {
 			
 				if (!this.methodCallDurationCounter.TryGetValue(method, out list)) this.methodCallDurationCounter.Add(method, list = new List<TimeSpan>());
 				
+				// Only the last 100 durations of a method are kept, so the recompute stays bounded.
+				if (list.Count == 100)
+					list.RemoveAt(0);
 				list.Add(duration);
 			}
 		}
