@@ -128,7 +128,7 @@ namespace System.Net
                     headers.ContentLength = responseStream.Length32;
                 } else {
                     responseStream.WriteFrom(stream, -1);
-
+                    responseStream.Position = 0;
                 }
             }
         }
