@@ -172,8 +172,11 @@ namespace Drarorel.Threading
         {        
             // A negative hash gives a negative remainder and an out-of-range index; callers must
             // pass a hash of zero or more. With no workers the modulo throws.
-            int index = this.workers.Count != 1 ? (int)(hash % this.workers.Count) : 0;
-            return this.workers[index].Enqueue(value);
+            lock (this.syncThreads)
+            {
+                int index = this.workers.Count != 1 ? (int)(hash % this.workers.Count) : 0;
+                return this.workers[index].Enqueue(value);
+            }
         }
 
         #endregion
