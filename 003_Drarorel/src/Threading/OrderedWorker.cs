@@ -167,10 +167,15 @@ namespace Drarorel.Threading
                 if (timeOut == true)
                 {
                     Entry entry = (Entry)value;
-                    // If the error handler returns true, the timed-out item is enqueued again with
-                    // its hash.
+                    // If the error handler returns true, the timed-out item is requeued as is, so
+                    // an ordered item stays the head of its order queue.
                     if (this.errorHandler.Invoke(new TimeoutException(string.Format("Worker [{0}] thread timeout!", this.name)), entry.Value) == true)
-                        this.Enqueue(entry.Hash, entry.Value);
+                    {
+                        InterlockedUtil.Increment(ref this.ordersQueueCount);
+                        this.queue.Enqueue(entry);
+                        if (this.suspend == false)
+                            this.semaphore.Release();
+                    }
                 }
             }
         }
@@ -275,6 +280,7 @@ namespace Drarorel.Threading
             string name = "worker." + this.name;
             bool out1 = false;
             bool retry = false;
+            bool running = false;
             Entry entry = default(Entry);
 
             while (out1 == false && w.Stopped == false)
@@ -303,11 +309,13 @@ namespace Drarorel.Threading
                         w.StartTime = DateTime.UtcNow;
 
                         // execute
+                        running = true;
                         this.handler.Invoke(entry.Value);
 
                         // navigate
                         PerfCounter.Increment("worker", this.name, w.StartTime);
                         w.StartTime = DateTime.MinValue;
+                        running = false;
                         // Only ordered items report Finished; without it the next item of that
                         // hash would never be released.
                         if (entry.Hash > 0)
@@ -336,11 +344,22 @@ namespace Drarorel.Threading
                             Logger.WriteError(ex, name, !entry.IsEmpty ? entry.ToString() : string.Empty);
                         if (this.errorHandler != null)
                         {
-                            // A handler exception skips the Finished report; unless retried, that
-                            // hash's order queue stays blocked.
+                            // A retried item keeps its order queue head; otherwise Finished is
+                            // reported below.
                             if (this.errorHandler.Invoke(ex, entry.Value) == true)
+                            {
                                 retry = true; /* retry again */
+                                InterlockedUtil.Increment(ref this.ordersQueueCount);
+                                this.semaphore.Release();
+                            }
                         }
+                        if (running == true && retry == false && entry.Hash > 0)
+                        {
+                            this.requests.Enqueue(new EntryAction(Action.Finished, entry));
+                            if (this.suspend == false)
+                                this.coordinatorSemaphore.Release();
+                        }
+                        running = false;
                     }
                     catch (Exception ex2)
                     {
