@@ -89,6 +89,7 @@ namespace Drarorel.Tracing
             {
                 if (CustomList.IsNullOrEmpty(user)) return;
 
+                while (user.Count < 3) user.Add(null);
                 user[2] = value;
             }
         }
@@ -107,6 +108,7 @@ namespace Drarorel.Tracing
             {
                 if (CustomList.IsNullOrEmpty(user)) return;
 
+                while (user.Count < 4) user.Add(user.Count == 2 ? KEYWORD_UNKNOWN : null);
                 user[3] = value;                
             }
         }
