@@ -102,7 +102,7 @@ namespace Drarorel.Utilities {
                     if (typeof(IDictionary).IsAssignableFrom(type)) {
                         // A non-generic IDictionary with a generic base defers to that base;
                         // otherwise the key type is unknown and null is cached.
-                        if (type.BaseType.IsGenericType) {
+                        if (type.BaseType != null && type.BaseType.IsGenericType) {
                             result = TypeUtil.GetTypeOfDictionaryKey(type.BaseType);
                         }
                         else {
@@ -134,7 +134,7 @@ namespace Drarorel.Utilities {
                 }
                 else {
                     if (typeof(IDictionary).IsAssignableFrom(type)) {
-                        if (type.BaseType.IsGenericType) {
+                        if (type.BaseType != null && type.BaseType.IsGenericType) {
                             result = TypeUtil.GetTypeOfDictionaryValue(type.BaseType);
                         }
                         else {
@@ -369,7 +369,7 @@ namespace Drarorel.Utilities {
         /// Determines whether the specified type is elementary, i.e. primmitives, enum, arrays, etc.
         /// </summary>
         public static bool IsElementary(Type t) {
-            // Null, arrays, and types that IList or IDictionary can be assigned to count as
+            // Null, arrays, and types assignable to IList or IDictionary count as
             // elementary.
             if (t == null) {
                 return true;
@@ -379,11 +379,11 @@ namespace Drarorel.Utilities {
                 return true;
             }
             
-            if (t.IsAssignableFrom(typeof(IList))) {
+            if (typeof(IList).IsAssignableFrom(t)) {
                 return true;
             }
             
-            if (t.IsAssignableFrom(typeof(IDictionary))) {
+            if (typeof(IDictionary).IsAssignableFrom(t)) {
                 return true;
             }
             
