@@ -40,7 +40,6 @@ namespace Drarorel
 				ApplicationManager.ConfigPath = ( appArgs.Length < 4 ? null : Trim( appArgs[3] ) );
 
 				// Check state
-				state = State.Unknown;
 				if( state == State.Closed && app == null )
 					state = State.Unknown;
 				if( state >= State.Initialised )
@@ -60,8 +59,10 @@ namespace Drarorel
 						console = false;
 
 					// Check app
-					if( app == null )
+					if( app == null ) {
+						state = State.Unknown;
 						throw new ApplicationException( "Application class derived from ApplicationMain doesn't registered!" );
+					}
 
 					app.Create();
 					app.OnCreate();
