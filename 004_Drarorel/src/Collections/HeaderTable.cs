@@ -324,7 +324,7 @@ namespace Drarorel.Collections
         /// <remarks>[<RESPONSE>]</remarks>
         public TimeSpan Duration
         {
-            get { return TimeSpan.FromSeconds(this.GetInt32(DURATION)); }
+            get { return TimeSpan.FromMilliseconds(this.GetInt32(DURATION)); }
             set { base[DURATION] = ((Int32)value.TotalMilliseconds).ToString(NumberFormatInfo.InvariantInfo); }
         }
         /// <summary>Call name of the route handler.</summary>
@@ -569,6 +569,12 @@ namespace Drarorel.Collections
                     // A pair without '=' ends parsing, so anything after the last '=' that has no
                     // '=' of its own is dropped.
                     break;
+                }
+                // A valueless name before this pair is skipped, so the name starts after its '&'.
+                Int32 flagIndex = query.LastIndexOf('&', terminatorIndex - 1, terminatorIndex - startIndex);
+                if (flagIndex != -1)
+                {
+                    startIndex = flagIndex + 1;
                 }
                 if ((separatorIndex = query.IndexOf('&', terminatorIndex + 1)) == -1)
                 {
