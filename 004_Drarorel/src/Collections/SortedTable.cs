@@ -35,7 +35,7 @@ namespace Drarorel.Collections {
             // and "ab" address one entry. For other types null is passed as the comparer.
             tableRef = new Table<TKeyRef, TValue>(capacity, typeof(string) == typeof(TKeyRef) ? StringComparer.OrdinalIgnoreCase as IEqualityComparer< TKeyRef >: null );
             keys = new Table<TSortKey, Collection<TKeyRef>>();
-            keysReversed = new Table<TKeyRef, TSortKey>();
+            keysReversed = new Table<TKeyRef, TSortKey>(capacity, tableRef.Comparer);
             // The null guards below apply only to string keys. Keys of other reference types are
             // not filtered.
             if (typeof(string) == typeof(TSortKey))
@@ -144,6 +144,9 @@ namespace Drarorel.Collections {
 		    // half-updated.
 		    lock ( syncRoot )
             {
+                if ( keysReversed.ContainsKey(keyRef) )
+                    RemoveByRef(keyRef);
+
                 Collection<TValue> value2;
                 if (!table.TryGetValue(key, out value2))
                 {
@@ -195,6 +198,9 @@ namespace Drarorel.Collections {
 
             lock (syncRoot)
             {
+                if ( keysReversed.ContainsKey(keyRef) )
+                    RemoveByRef(keyRef);
+
                 Collection<TValue> value2;
                 if (!table.TryGetValue(key, out value2))
                 {
@@ -284,7 +290,7 @@ namespace Drarorel.Collections {
 
                     if( result &= keys.TryGetValue(primary, out value2) )
                     {
-                        result &= value2.Remove( keyRef );
+                        result &= value2.RemoveAll( k => tableRef.Comparer.Equals( k, keyRef ) ) > 0;
                         if ( result && value2.Count == 0   )
                             keys.Remove( primary );
                     }
