@@ -38,10 +38,13 @@ namespace Drarorel.Collections
         }
         public bool TryPeek(out T result)
         {
-            if (this.Count > 0)
+            lock (syncRoot)
             {
-                result = this.Peek();
-                return true;
+                if (this.Count > 0)
+                {
+                    result = this.Peek();
+                    return true;
+                }
             }
             result = default(T);
             return false;
