@@ -349,10 +349,10 @@ namespace Drarorel.Context
         }
         internal static void OnConnectionStatusChanged(ConnectionStatus oldStatus, ConnectionStatus newStatus)
         {
-            // When no contexts are registered, this returns before PluginsContainer is called, so
-            // plugins are not told about the change in that case.
+            // When no contexts are registered, only the plugins are told about the change.
             if (appContexts == null || appContexts.Count == 0)
             {
+                PluginsContainer.OnConnectionStatusChanged(oldStatus, newStatus);
                 return;
             }
 
@@ -371,10 +371,11 @@ namespace Drarorel.Context
         }
         internal static void OnApplicationStatusChanged(ApplicationStatus oldStatus, ApplicationStatus newStatus)
 		{
-			// Same early return as the connection change: plugins are only notified when at least
-			// one context exists.
+			// Same early return as the connection change: with no contexts, only plugins are
+			// notified.
 			if (appContexts == null || appContexts.Count == 0)
 			{
+				PluginsContainer.OnApplicationStatusChanged(oldStatus, newStatus);
 				return;
 			}
 
