@@ -368,9 +368,16 @@ namespace Drarorel.Core
 		/// </summary>
 		protected void Suspend()
 		{
-			if (this.suspended)
+			lock (this.suspendLock)
 			{
-				return;
+				if (this.suspended)
+				{
+					if (this.resumePending)
+					{
+						this.suspendAfterResume = true;
+					}
+					return;
+				}
 			}
 			try
 			{
@@ -409,9 +416,14 @@ namespace Drarorel.Core
 		/// </summary>
 		protected void Resume()
 		{
-			if (!this.suspended || ApplicationFrameworkCore.applicationStatus == ApplicationStatus.Resuming)
+			lock (this.suspendLock)
 			{
-				return;
+				this.suspendAfterResume = false;
+				if (!this.suspended || ApplicationFrameworkCore.applicationStatus == ApplicationStatus.Resuming)
+				{
+					return;
+				}
+				this.resumePending = true;
 			}
 			this.OnResume();
 			WorkerFactory.Enqueue("suspendResume", new Action(this.ResumeAsync), new object[0]);
@@ -594,7 +606,25 @@ namespace Drarorel.Core
 				{
 					ApplicationFrameworkCore.ChangeApplicationStatus(ApplicationStatus.Running);
 				}
-				this.suspended = false;
+				bool suspendAgain;
+				lock (this.suspendLock)
+				{
+					this.suspended = false;
+					this.resumePending = false;
+					suspendAgain = this.suspendAfterResume;
+				}
+				if (suspendAgain)
+				{
+					DispatcherX.MainThreadEnqueue(delegate()
+					{
+						// A Resume that runs first clears the flag, so the app is not suspended again.
+						if (this.suspendAfterResume)
+						{
+							this.suspendAfterResume = false;
+							this.Suspend();
+						}
+					});
+				}
 			}
 		}
 
@@ -611,6 +641,12 @@ namespace Drarorel.Core
 		private List<Exception> pluginsEx = new List<Exception>();
 
 		private bool suspended;
+
+		private readonly object suspendLock = new object();
+
+		private bool resumePending;
+
+		private bool suspendAfterResume;
 
 		private DateTime lastSuspendTime;
 
