@@ -282,44 +282,47 @@ namespace Drarorel.Data.Persisted
         /// </summary>
         public T GetValue<T>(string section, string key, T defaultValue) where T : ISerializable, new()
         {
-            // This read is not locked, unlike GetString and HasKey.
-            var rawObject = data.GetValue(GetSectionKey(section, key));
-            if (rawObject == null)
+            // This read is locked, like GetString and HasKey.
+            lock (root)
             {
-                return defaultValue;
-            }
-
-            // A stored value may be a live object or, after loading, a JSON string; only the
-            // string form is deserialized.
-            if (rawObject is T)
-            {
-                // first time - not deserialized yet
-                return (T)rawObject;
-            }
-            else
-            {
-                // get the protocol version used
-                int protocolVersion = GetInt32(section, "PV" + key, -1);
-                // -1 means no version was stored, and the current protocol version is used
-                // instead.
-                if (protocolVersion == -1)
-                {
-                    Logger.WriteWarning("BaseSettingsProvider", "Cache item without ProtocolVersion: " + section + " / " + key);
-
-                    // fallback on the protocol version of current serializer
-                    protocolVersion = ContextContainer.CommunicatorSettings.ProtocolVersion;
-                }
-
-                // we have a string - for a serializableItem
-                T tempValue = Serializer.FromJson<T>(rawObject.ToString(), protocolVersion);
-                if (tempValue == null)
+                var rawObject = data.GetValue(GetSectionKey(section, key));
+                if (rawObject == null)
                 {
                     return defaultValue;
                 }
 
-                // store the deserialized object once
-                data.Add(GetSectionKey(section,key), tempValue);
-                return tempValue;
+                // A stored value may be a live object or, after loading, a JSON string; only the
+                // string form is deserialized.
+                if (rawObject is T)
+                {
+                    // first time - not deserialized yet
+                    return (T)rawObject;
+                }
+                else
+                {
+                    // get the protocol version used
+                    int protocolVersion = GetInt32(section, "PV" + key, -1);
+                    // -1 means no version was stored, and the current protocol version is used
+                    // instead.
+                    if (protocolVersion == -1)
+                    {
+                        Logger.WriteWarning("BaseSettingsProvider", "Cache item without ProtocolVersion: " + section + " / " + key);
+
+                        // fallback on the protocol version of current serializer
+                        protocolVersion = ContextContainer.CommunicatorSettings.ProtocolVersion;
+                    }
+
+                    // we have a string - for a serializableItem
+                    T tempValue = Serializer.FromJson<T>(rawObject.ToString(), protocolVersion);
+                    if (tempValue == null)
+                    {
+                        return defaultValue;
+                    }
+
+                    // store the deserialized object once
+                    data.Add(GetSectionKey(section,key), tempValue);
+                    return tempValue;
+                }
             }
         }
 
