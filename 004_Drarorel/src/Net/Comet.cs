@@ -354,11 +354,11 @@ namespace Drarorel.Net
 
         public void ThreadHandler()
         {
+            CometState current = this.state;
             try
             {
-                // The loop ends when Terminate clears or cancels the state; state is read again on
-                // every pass.
-                while (this.state != null && !this.state.cancelled)
+                // The loop ends when Terminate cancels the state this thread started with.
+                while (current != null && !current.cancelled)
                 {
                     if (suspend)
                     {
@@ -366,12 +366,18 @@ namespace Drarorel.Net
                         continue;
                     }
 
-                    OnComet(state);
+                    OnComet(current);
                 }
             }
             finally
             {
-                ThreadMultiworkerEmulator.Destroy(this);
+                lock (Comet.syncRoot)
+                {
+                    if (this.state == null || this.state == current)
+                    {
+                        ThreadMultiworkerEmulator.Destroy(this);
+                    }
+                }
             }
         }
 
