@@ -112,10 +112,13 @@ namespace Drarorel.Net.Servers
       try
       {
         newStatus = Establish();
-        // An OfflineForced status makes this return early. The finally block still reports a
-        // change, but SetConnectionStatus is skipped.
+        // An OfflineForced status makes this return early. newStatus is reset, so the finally
+        // block reports no change, and SetConnectionStatus is skipped.
         if (connectionStatus == ConnectionStatus.OfflineForced)
+        {
+          newStatus = oldStatus;
           return ConnectionStatus.OfflineForced;
+        }
       }
       finally
       {
@@ -213,6 +216,7 @@ namespace Drarorel.Net.Servers
             {
               // The comet diagnostics are not passed to the tracing action below; it only receives
               // the service fallbackData.
+              cometFallbackData = cometFallbackData ?? new ConnectionFallbackData();
               cometFallbackData.Add("11", 4);
             }
             #endregion
