@@ -33,10 +33,9 @@ namespace Drarorel.Results
 
                 lock (items)
                 {
-                    // Skip is clamped to 0..Count-1, so a page past the end returns the last item
-                    // rather than an empty page; with 5 items, page 3 and pageSize 2 gives skip 4
-                    // and one item.
-                    var skip = Math.Max(0, Math.Min(items.Count - 1, page * pageSize));
+                    // Skip is clamped to 0..Count, so a page past the end returns an empty page;
+                    // with 5 items, page 3 and pageSize 2 gives skip 5 and no items.
+                    var skip = Math.Max(0, Math.Min(items.Count, page * pageSize));
 
                     // The slice copies the page out under the lock, so later changes to the source
                     // collection do not alter this page.
