@@ -78,8 +78,8 @@ namespace Drarorel.Results
         }
 
         /// <summary>
-        /// The message is part of the cache key, but the cached error is built from the type alone,
-        /// so its Message is the enum name.
+        /// The message is part of the cache key and is stored on the cached error; an empty or null
+        /// message falls back to the enum name.
         /// </summary>
         public static TResult GetFactory(TErrorEnum error, string message, IServiceHandler handler = null)
         {
@@ -94,7 +94,9 @@ namespace Drarorel.Results
             {
                 factory = new TResult();
 
-                ((IResult<TErrorEnum>)factory).Error = new ResultError<TErrorEnum>(error);
+                ResultError<TErrorEnum> resultError = new ResultError<TErrorEnum>(error);
+                resultError.Message = StringUtil.IsNullOrEmpty(message) ? error.ToString() : message;
+                ((IResult<TErrorEnum>)factory).Error = resultError;
 
                 cache.Add(key, factory);
             }
@@ -125,11 +127,10 @@ namespace Drarorel.Results
         }
 
         /// <summary>
-        /// Also false when an error object exists but its type converts to zero; Convert.ToByte
-        /// throws for values above 255.
+        /// Also false when an error object exists but its type converts to zero.
         /// </summary>
         public bool HasError
-        { get { return error != null && Convert.ToByte(error.Type) != 0; } }
+        { get { return error != null && Convert.ToInt64(error.Type) != 0; } }
         #endregion
 
         #region ISerializable
