@@ -7,11 +7,11 @@ using Drarorel.Serialization;
 namespace Drarorel.Results
 {
     /// <summary>
-    /// Keyed result with DefaultErrorTypes; its base takes the three-argument TableResult as
-    /// TResult, so factories create that type, not this one.
+    /// Keyed result with DefaultErrorTypes; its base takes this same TableResult as TResult, so
+    /// factories create this type.
     /// </summary>
     [Serializable]
-    public class TableResult<TKey, TValue> : Result<TableResult<TKey, TValue, DefaultErrorTypes>, DefaultErrorTypes>
+    public class TableResult<TKey, TValue> : Result<TableResult<TKey, TValue>, DefaultErrorTypes>
     {
         protected Dictionary<TKey, TValue> table;
 

@@ -7,11 +7,11 @@ namespace Drarorel.Results
 
     #region TableResult<TKey, TValue>    
     /// <summary>
-    /// Shortcut over DefaultErrorTypes, but its factory type argument is the three-parameter
-    /// TableResult, so GetFactory builds that class, not this one.
+    /// Shortcut over DefaultErrorTypes; its factory type argument is this same
+    /// TableResult, so GetFactory builds this class.
     /// </summary>
     [Serializable]
-    public class TableResult<TKey, TValue> : Result<TableResult<TKey, TValue, DefaultErrorTypes>, DefaultErrorTypes>
+    public class TableResult<TKey, TValue> : Result<TableResult<TKey, TValue>, DefaultErrorTypes>
     {
         protected Table<TKey, TValue> table;
 
