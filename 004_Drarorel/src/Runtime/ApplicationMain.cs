@@ -178,7 +178,7 @@ namespace Drarorel.Runtime
                             return errorArgs;
                         }
                         else
-                            sbHandled.Add(InstanceProvider.Get<IGameContext>().SessionID);
+                            sbHandled.Add(InstanceProvider.Get<IGameContext>().SessionID ?? string.Empty);
                     }
                     break;
             }
