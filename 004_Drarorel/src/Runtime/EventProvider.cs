@@ -9,7 +9,7 @@ namespace Drarorel.Runtime
         private static readonly IEventLocator locator;
 
         static EventProvider()
-        { locator = ContainerProvider.Get<IEventLocator>() ?? ContainerProvider.Register(new EventLocator()); }
+        { locator = ContainerProvider.Get<IEventLocator>() ?? ContainerProvider.Register<IEventLocator>(new EventLocator()); }
 
         public static bool Contains(short typeID)
         { return locator.Contains(typeID); }
