@@ -26,9 +26,9 @@ namespace Drarorel.Runtime.Events
 
 		public void Perform(Event e)
 		{
-			// The handler is invoked without a null check, so an event registered with no handler
-			// fails here when it is performed.
-			this.performHandler.Invoke(e.Time, (T)(Object)e.Data);
+			// The handler is invoked when one was registered.
+			if (this.performHandler != null)
+				this.performHandler.Invoke(e.Time, (T)(Object)e.Data);
 		}
 	}
 }

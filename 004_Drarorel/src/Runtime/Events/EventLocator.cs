@@ -22,10 +22,10 @@ namespace Drarorel.Runtime.Events
         { return parserHandler.Invoke(parser); }
 
         /// <summary>
-        /// The event data is cast to T, and the handler is called without a null check.
+        /// The event data is cast to T, and the handler is called when one was registered.
         /// </summary>
         public void Perform(Event e)
-        { performHandler.Invoke(e.Time, (T)e.Data); }
+        { if (performHandler != null) performHandler.Invoke(e.Time, (T)e.Data); }
     }
 
     public class EventLocator : IEventLocator
