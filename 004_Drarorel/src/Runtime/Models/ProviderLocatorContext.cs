@@ -32,15 +32,18 @@ namespace Drarorel.Runtime.Models {
             switch (this.mode) {
                 case LocatorMode.Singleton:
                     if (this.singleton == null) {
+                        IProvider created = null;
                         // Checked again under the lock so two threads racing here still create
                         // only one instance.
                         lock (this) {
-                            this.singleton = this.singleton ?? this.Create();
+                            if (this.singleton == null) {
+                                this.singleton = created = this.Create();
+                                this.instanceOf = created.GetType();
+                            }
                         }
-                        this.instanceOf = singleton.GetType();
-						// Init runs outside the lock, and only on a call that saw singleton as
-						// null.
-						this.singleton.Init(localSettings);
+						// Only the call that created the instance runs Init. Init stays outside the
+						// lock, as a provider's Init may wait for the main thread.
+						if (created != null) created.Init(localSettings);
 					}
                     return singleton;
             }
