@@ -25,7 +25,11 @@ namespace Drarorel.Runtime.Notifications {
         internal void RegisterTriggered<T>(int actionID, Action<NotificationMessage, T> performHandler = null) where T : class, INotificationMessagePayload, new() {
             this.triggeredNotifications.Add(actionID, new NotificationContext<T>((parser) => {
                     return parser.Read<T>("payload");
-                }, performHandler));
+                }, performHandler ?? ((message, payload) => {
+                    if (this.defaultPerformHandler != null) {
+                        this.defaultPerformHandler(message);
+                    }
+                })));
         }
 
         internal void RegisterScheduled(Action<NotificationMessage, NotificationMessagePayload> performHandler) {
