@@ -117,10 +117,9 @@ namespace Drarorel.Runtime.Models
             var type = typeof(T);
             var items = new Collection<T>();
 
-            // Only subclasses match, so a registration under exactly T is skipped, and interfaces
-            // are never matched this way.
+            // T itself, its subclasses and the types implementing it match.
             foreach(var c in components)
-                if(c.Key.IsSubclassOf(type))
+                if(type.IsAssignableFrom(c.Key))
                     items.Add((T)c.Value.GetInstance());
 
             return items;

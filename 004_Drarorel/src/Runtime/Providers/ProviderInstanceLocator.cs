@@ -140,10 +140,11 @@ namespace Drarorel.Runtime.Providers {
         public Collection<T> GetInstancesOf<T> () {
             var result = new Collection<T>();
             var type = typeof(T);
+            var seen = new HashSet<ProviderLocatorContext>();
             foreach (var component in this.components) {
-                // IsSubclassOf matches derived classes only: it skips the type T itself and any
-                // interfaces T does not inherit from.
-                if (!component.Key.IsSubclassOf(type)) continue;
+                // IsAssignableFrom matches the type T itself, derived classes and implementing types;
+                // a context filed under several matching types is added once.
+                if (!type.IsAssignableFrom(component.Key) || !seen.Add(component.Value)) continue;
                 result.Add((T)component.Value.GetInstance());
             }
             return result;
@@ -152,12 +153,14 @@ namespace Drarorel.Runtime.Providers {
         #region Destroy
         /// <summary>
         /// Shuts down only providers that were created: DeInit first, then Destroy. A context filed
-        /// under several types is seen once for each of them.
+        /// under several types is shut down only once.
         /// </summary>
         public void Destroy() {
             IProvider provider;
             var contexts = this.components.Values;
+            var seen = new HashSet<ProviderLocatorContext>();
             for (int i = 0; i < contexts.Count; i++) {
+                if (!seen.Add(contexts[i])) continue;
                 if (contexts[i].HasInstance()) {
                     provider = contexts[i].GetInstance() as IProvider;
                     if (provider != null) {
