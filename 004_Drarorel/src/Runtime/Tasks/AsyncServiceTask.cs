@@ -25,10 +25,10 @@ namespace Drarorel.Runtime.Tasks {
 		}
 
 		public bool IsScheduled() {
-			// Due only once the next time has passed and lies more than 5 seconds after the last
-			// run, which keeps a task resolved with a near-immediate time from being picked up
-			// again.
-			return DateTime.UtcNow > nextExecutionTime && (nextExecutionTime - lastExecutionTime).TotalSeconds > 5;
+			// Due only once the next time has passed and more than 5 seconds have gone since the
+			// last run, which keeps a task resolved with a near-immediate time from being picked up
+			// again at once.
+			return DateTime.UtcNow > nextExecutionTime && (DateTime.UtcNow - lastExecutionTime).TotalSeconds > 5;
 		}
 
 		public int ExecutionsCount {
