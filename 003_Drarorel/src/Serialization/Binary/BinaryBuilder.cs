@@ -450,11 +450,15 @@ namespace Drarorel.Serialization.Binary
         public override void Write(String name, byte[] value, Boolean isObject = false)
         {
             // When isObject is set or the version is below 39000, the legacy layout is used: an
-            // Object tag followed directly by the bytes, with no length prefix and no separate
-            // null case. BinaryWriter.Write(byte[]) throws on a null array, so a null value on
-            // this path fails rather than writing a Null tag.
+            // Object tag followed directly by the bytes, with no length prefix; a null value
+            // writes a Null tag.
             if (isObject || this.Version < 39000)
             {
+                if (value == null)
+                {
+                    this.WriteProperty(name, FieldTypeCode.Null);
+                    return;
+                }
                 this.WriteProperty(name, FieldTypeCode.Object);
                 this.writer.Write(value);
             }

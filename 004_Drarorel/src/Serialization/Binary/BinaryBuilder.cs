@@ -424,6 +424,11 @@ namespace Drarorel.Serialization.Binary
         {
             if (isObject || Version < 39000)
             {
+                if (value == null)
+                {
+                    WriteProperty(name, FieldTypeCode.Null);
+                    return;
+                }
                 WriteProperty(name, FieldTypeCode.Object);
                 writer.Write(value);
             }
