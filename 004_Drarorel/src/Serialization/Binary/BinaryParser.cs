@@ -104,7 +104,8 @@ namespace Drarorel.Serialization.Binary
 			if ( stream == null ) return;
 
 			// Passes only the unread part of the stream, from the current position to the end.
-			Deserialize( version, value.GetBuffer(), parameters, value.Position32, value.Length32 - value.Position32 );
+			var count = value.Length32 - value.Position32;
+			Deserialize( version, count > 0 ? value.GetBuffer() : new byte[0], parameters, count > 0 ? value.Position32 : 0, count );
 		}
 
 		public override void Deserialize( int version, byte[] bytes, CustomTable parameters = null, int offset = 0, int count = 0 )
@@ -200,7 +201,7 @@ namespace Drarorel.Serialization.Binary
 			{
 				// Slots for completion handlers, or with no type, stay null and consume no bytes.
 				// The writer must therefore not send a value for them.
-				if ( types[i] == null || types[i] == typeof( Drarorel.Runtime.Services.CompletionHandler<> ) ) 
+				if ( types[i] == null || ( types[i].IsGenericType && types[i].GetGenericTypeDefinition() == typeof( Drarorel.Runtime.Services.CompletionHandler<> ) ) ) 
 					continue;
 				
 				try
