@@ -182,6 +182,20 @@ namespace Drarorel.Serialization
 				return;
 			}
 
+			if ( value is string ) { Write( name, (string)value ); return; }
+			if ( value is Int64 ) { Write( name, (Int64)value ); return; }
+			if ( value is Int32 ) { Write( name, (Int32)value ); return; }
+			if ( value is Int16 ) { Write( name, (Int16)value ); return; }
+			if ( value is byte ) { Write( name, (byte)value ); return; }
+			if ( value is char ) { Write( name, (char)value ); return; }
+			if ( value is bool ) { Write( name, (bool)value ); return; }
+			if ( value is double ) { Write( name, (double)value ); return; }
+			if ( value is float ) { Write( name, (float)value ); return; }
+			if ( value is System.DateTime ) { Write( name, (System.DateTime)value ); return; }
+			if ( value is System.TimeSpan ) { Write( name, (System.TimeSpan)value ); return; }
+			if ( value is Identifier ) { Write( name, (Identifier)value ); return; }
+			if ( value is Enum ) { Write( name, (Enum)value ); return; }
+
 			throw new NotSupportedException( string.Format( "Not supported type for serialization: '{0}'!", value.GetType().FullName ) );
 		}
 
