@@ -134,7 +134,7 @@ namespace Drarorel.Serialization.Json
             if (Move('['))
             {
                 Object[] items = CollectionUtil.IsNullOrEmpty(types) ? null : new Object[types.Length];
-                if (items != null)
+                if (!IsNextChar(']'))
                 {
                     Int32 index = 0;
                     while (true)
@@ -143,8 +143,8 @@ namespace Drarorel.Serialization.Json
                         // skipped and stay null in the result. At most one slot is skipped per
                         // loop pass, so two such slots in a row only both get skipped if they are
                         // separated by a parsed item.
-                        if (index < types.Length)
-                            if (types[index] == null || types[index] == typeof(Runtime.Services.CompletionHandler<>))
+                        if (types != null && index < types.Length)
+                            if (types[index] == null || (types[index].IsGenericType && types[index].GetGenericTypeDefinition() == typeof(Runtime.Services.CompletionHandler<>)))
                                 index++;
 
                         if (IsNextChar(']'))
@@ -183,6 +183,9 @@ namespace Drarorel.Serialization.Json
         /// </summary>
         public override String ReadProperty()
         {
+            if (this.currentProperty != null)
+                return this.currentProperty;
+
             Int32 position = this.reader.Position;
 
             if (this.IsNextChar(']', '}'))
@@ -610,7 +613,7 @@ namespace Drarorel.Serialization.Json
             if (!ParseProperty(name, true))
                 return Char.MinValue;
 
-            return currentChar;
+            return (Char)ParseValue(typeof(Char));
         }
         public override Boolean ReadBoolean(String name)
         {
@@ -874,7 +877,10 @@ namespace Drarorel.Serialization.Json
             else if (TypeUtil.IsSubclass(type, typeof(Unknown), true))
                 return ParseUnknown();
             else if (type == typeof(Byte[]) && Version >= 39000)
-                return ReadBytes(null);
+            {
+                String bytes = ParseString(false);
+                return bytes == null ? null : StringUtil.ToBytes(bytes, EncodingMode.Base64);
+            }
             else if (TypeUtil.IsSubclass(type, typeof(Array), true))
             {
                 CustomList table = ParseList(null) as CustomList;
@@ -947,11 +953,11 @@ namespace Drarorel.Serialization.Json
                             String value = this.ParseNumber();
                             if (value != null)
                             {
-                                // Only a token containing '.', ',' or 'e' becomes Double. Whole
+                                // Only a token containing '.', ',', 'e' or 'E' becomes Double. Whole
                                 // numbers stay integral: "42" gives Int32 42 and "5000000000"
                                 // gives Int64. The bounds are exclusive, so exactly Int32.MaxValue
                                 // or Int32.MinValue stays Int64.
-                                if (StringUtil.ContainsOfAny(value, ".", ",", "e"))
+                                if (StringUtil.ContainsOfAny(value, ".", ",", "e", "E"))
                                     return Convert.ToDouble(value, NumberFormatInfo.InvariantInfo);
                                 else
                                 {
