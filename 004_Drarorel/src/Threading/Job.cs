@@ -159,7 +159,12 @@ namespace Drarorel.Threading
             if (tmpInterval <= TimeSpan.Zero) tmpInterval = TimeSpan.Zero;
             // The timer may have been disposed while the handler ran, so it is checked again
             // before restarting.
-            if (this.timer != null) this.timer.Change(tmpInterval, tmpInterval);
+            Timer currentTimer = this.timer;
+            if (currentTimer != null)
+            {
+                try { currentTimer.Change(tmpInterval, tmpInterval); }
+                catch (ObjectDisposedException) { }
+            }
         }
 
         public override void Process(DateTime started)
