@@ -33,11 +33,15 @@ namespace Drarorel.Threading
             private readonly Int64 Ticks;
             public readonly Int64 Hash;
             public readonly TValue Value;
+            public readonly Boolean Ordered;
 
-            public Entry(Int64 hash, TValue value)
+            public Entry(Int64 hash, TValue value) : this(hash, value, false) { }
+
+            public Entry(Int64 hash, TValue value, Boolean ordered)
             {
                 this.Hash = hash;
                 this.Value = value;
+                this.Ordered = ordered;
                 this.Ticks = DateTime.UtcNow.Ticks;
             }
 
@@ -213,7 +217,7 @@ namespace Drarorel.Threading
             }
             else
             {
-                this.requests.Enqueue(new EntryAction(Action.Created, new Entry(hash, value)));
+                this.requests.Enqueue(new EntryAction(Action.Created, new Entry(hash, value, true)));
                 if (!this.suspend) this.coordinatorSemaphore.Release();
             }
             return true;
@@ -226,7 +230,10 @@ namespace Drarorel.Threading
                 Entry entry = (Entry)value;
                 if (this.errorHandler(new TimeoutException(String.Format("Worker [{0}] thread timeout!", this.name)), entry.Value))
                 {
-                    this.Enqueue(entry.Hash, entry.Value, false);
+                    // Requeued as is, so an ordered item stays the head of its key queue.
+                    InterlockedUtil.Increment(ref this.ordersQueueCount);
+                    queue.Enqueue(entry);
+                    if (!this.suspend) this.semaphore.Release();
                 }
             }
         }
@@ -330,6 +337,7 @@ namespace Drarorel.Threading
             String owner = "worker." + name;
             Boolean finished = false;
             Boolean errorProcessed = false;
+            Boolean processing = false;
             Entry value = new Entry();
 
             while (!finished && !worker.Stopped)
@@ -338,31 +346,32 @@ namespace Drarorel.Threading
                 {
                     while (!worker.Stopped)
                     {
-                        this.semaphore.Wait();
+                        if (!errorProcessed) this.semaphore.Wait();
                         // After an error-handler retry the previous value is run again without
                         // dequeuing or waiting for a new signal.
-                        if (suspend || (!errorProcessed && !queue.TryDequeue(out value))) continue;
+                        if (!errorProcessed && (suspend || !queue.TryDequeue(out value))) continue;
 
-                        errorProcessed = false;
                         this.queuePeak = Math.Max(this.queuePeak, ordersQueueCount);
-                        InterlockedUtil.Decrement(ref this.ordersQueueCount);
+                        if (!errorProcessed) InterlockedUtil.Decrement(ref this.ordersQueueCount);
+                        errorProcessed = false;
                         InterlockedUtil.Add(ref queueTicks, value.DurationTicks);
                         InterlockedUtil.Increment(ref counter);
 
                         worker.Container = value;
+                        processing = true;
                         worker.StartTime = DateTime.UtcNow;
                         this.handler(value.Value);
                         PerfCounter.Increment("worker", name, worker.StartTime);
                         worker.StartTime = DateTime.MinValue;
 
-                        // Only positive hashes report Finished. With hash 0 or below the key
-                        // queue's head is never removed, and later items of that key are never
-                        // dispatched.
-                        if (value.Hash > 0)
+                        // Only items dispatched by the coordinator report Finished, which removes
+                        // the key queue's head and dispatches the next item of that key.
+                        if (value.Ordered)
                         {
                             this.requests.Enqueue(new EntryAction(Action.Finished, value));
                             if (!this.suspend) this.coordinatorSemaphore.Release();
                         }
+                        processing = false;
                     }
                 }
                 catch (ThreadAbortException)
@@ -386,9 +395,14 @@ namespace Drarorel.Threading
                             Logger.WriteError(exc, owner, value.IsEmpty ? String.Empty : value.ToString());
                         }
                         // The error handler returning true retries the same item on this thread;
-                        // otherwise the item is dropped, and its key queue waits because no
-                        // Finished is sent.
+                        // otherwise the item is dropped and Finished lets its key queue move on.
                         if (this.errorHandler != null && this.errorHandler(exc, value.Value)) errorProcessed = true;
+                        else if (processing && value.Ordered)
+                        {
+                            this.requests.Enqueue(new EntryAction(Action.Finished, value));
+                            if (!this.suspend) this.coordinatorSemaphore.Release();
+                        }
+                        processing = false;
                     }
                     catch (Exception e)
                     {
