@@ -178,7 +178,7 @@ namespace Drarorel.Utilities
 							sb.Append('#').Append(items.Count - i).Append(' ');
 						}
 
-						sb.Append(items[i]);
+						sb.Append(html ? System.Net.WebUtility.HtmlEncode(items[i]) : items[i]);
 
 						if (i != 0)
 						{
@@ -188,8 +188,7 @@ namespace Drarorel.Utilities
 
 					if (html)
 					{
-						// HTML mode only turns line breaks into <br/>; other characters are left
-						// as they are.
+						// HTML mode encodes the entries above and turns line breaks into <br/>.
 						sb.Replace(Environment.NewLine, @"<br/>");
 					}
 
@@ -209,7 +208,7 @@ namespace Drarorel.Utilities
 					tsb.Append('#').Append(items.Count - i).Append(' ');
 				}
 
-				tsb.Append(items[i]);
+				tsb.Append(html ? System.Net.WebUtility.HtmlEncode(items[i]) : items[i]);
 
 				if (i != 0)
 				{

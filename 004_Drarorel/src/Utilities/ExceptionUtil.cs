@@ -171,7 +171,7 @@ namespace Drarorel.Utilities
                         if (items.Count > 1)
                             tb.Append('#').Append((items.Count - i)).Append(' ');
 
-                        tb.Append(items[i]);
+                        tb.Append(html ? System.Net.WebUtility.HtmlEncode(items[i]) : items[i]);
 
                         if (i != 0)
                             tb.AppendLine();
@@ -180,7 +180,7 @@ namespace Drarorel.Utilities
                     if (html)
                     {
                         // The line breaks are replaced after joining, so the breaks from entries
-                        // and separators all become <br/>. The text itself is not HTML-encoded.
+                        // and separators all become <br/>. The entry text is HTML-encoded above.
                         tb.Replace(Environment.NewLine, "<br/>");
                     }
 
@@ -199,7 +199,7 @@ namespace Drarorel.Utilities
                     if (items.Count > 1)
                         sb.Append('#').Append((items.Count - i)).Append(' ');
 
-                    sb.Append(items[i]);
+                    sb.Append(html ? System.Net.WebUtility.HtmlEncode(items[i]) : items[i]);
 
                     if (i != 0)
                         sb.AppendLine();
