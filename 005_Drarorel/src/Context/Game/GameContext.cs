@@ -406,7 +406,7 @@ namespace Drarorel.Context.Game
 			catch (Exception exception)
 			{
 				Logger.WriteError(exception, "GameContext.OnApplicationStart", "Error loading user object data from storage.");
-				this.game = new TGame();
+				this.user = new TUser();
 			}
 		}
 
