@@ -74,7 +74,9 @@ namespace Drarorel.Data.Bonus {
 					DateTime max = DateTime.MaxValue;
 					// MaxValue means nothing is scheduled; otherwise only an earlier claim
 					// replaces the current next one.
-					if (max.Equals(nextBonusTime) || nextBonusTime > claimBonusData.claimTime) {
+					if (nextBonusData == claimBonusData)
+						FindNextClaim();
+					else if (max.Equals(nextBonusTime) || nextBonusTime > claimBonusData.claimTime) {
 						nextBonusTime = claimBonusData.claimTime;
 						nextBonusData = claimBonusData;
 					}
@@ -86,27 +88,41 @@ namespace Drarorel.Data.Bonus {
 			else if (eventData.Action == ClaimBonusAction.Cancel) {
 #region Cancel
 				lock (syncRoot) {
-					// Cancelling clears the next pointer even when another key is still pending,
-					// so the remaining claims wait until a later grant sets a new next one.
+					// Cancelling clears the next pointer and picks the earliest remaining claim.
 					nextBonusTime = DateTime.MaxValue;
 					nextBonusData = null;
 					table.Remove(eventData.BonusActionKey);
+					FindNextClaim();
 				}
 #endregion
 			}
 		}
 
-		public void OnTimer() {
-			// Stays idle while nextBonusTime is MaxValue, which is the empty state.
-			if (nextBonusTime > DateTime.UtcNow)
-				return;
-
-			var claimBonusData = nextBonusData;
-
-			// The next pointer is cleared before the payout so a later tick does not fire the same
-			// claim again.
+		private void FindNextClaim() {
 			nextBonusTime = DateTime.MaxValue;
 			nextBonusData = null;
+			foreach (var kvp in table) {
+				if (kvp.Value.claimTime < nextBonusTime) {
+					nextBonusTime = kvp.Value.claimTime;
+					nextBonusData = kvp.Value;
+				}
+			}
+		}
+
+		public void OnTimer() {
+			ClaimBonusData claimBonusData;
+			lock (syncRoot) {
+				// Stays idle while nextBonusTime is MaxValue, which is the empty state.
+				if (nextBonusTime > DateTime.UtcNow)
+					return;
+
+				claimBonusData = nextBonusData;
+
+				// The next pointer is cleared before the payout so a later tick does not fire the same
+				// claim again.
+				nextBonusTime = DateTime.MaxValue;
+				nextBonusData = null;
+			}
 
 			((Drarorel.Runtime.Events.EventConsumer<TUser>)Drarorel.Runtime.InstanceProvider.Get<Drarorel.Framework.Core.Runtime.Events.IEventConsumer>()).PerformClaimBonusInternal(claimBonusData.claimTime, claimBonusData.bonusActionKey);
 
