@@ -107,7 +107,6 @@ namespace Drarorel.Multiplayer.Games
 			}
 
 			this.dealID = value.dealID;
-			this.id = value.id;
 			this.enabled = value.enabled;
 			// Money is shared by reference with the source.
 			this.value = value.value;
