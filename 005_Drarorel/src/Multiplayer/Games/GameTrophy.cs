@@ -109,6 +109,7 @@ namespace Drarorel.Multiplayer.Games
 			}
 
 			this.id = value.id;
+			this.key = value.key;
 			this.sectionID = value.sectionID;
 			this.enabled = value.enabled;
 			// Money is shared by reference with the source.
