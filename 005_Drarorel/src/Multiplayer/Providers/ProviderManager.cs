@@ -246,7 +246,8 @@ namespace Drarorel.Multiplayer.Providers
         /// <summary>
         /// Starts only the providers marked OnApplicationStarted. A provider with no singleton yet
         /// is created through its context. One that already has a singleton gets Init again with
-        /// its local settings. Does nothing before InitializeRuntime.
+        /// its local settings. Does nothing before InitializeRuntime. A provider whose activation
+        /// failed has no context and is skipped.
         /// </summary>
         public static void OnApplicationStarted()
         {
@@ -258,8 +259,9 @@ namespace Drarorel.Multiplayer.Providers
                 // Init only force init providers.
                 foreach (var providerI in section.Value)
                 {
-                    if (providerI.forceInitType == ProviderForceInitializationType.OnApplicationStarted
-                        || providerI.forceInitType == ProviderForceInitializationType.Asynchronous)
+                    if (providerI.Context != null
+                        && (providerI.forceInitType == ProviderForceInitializationType.OnApplicationStarted
+                        || providerI.forceInitType == ProviderForceInitializationType.Asynchronous))
                     {
                         if (providerI.Context.Singleton == null)
                         {
@@ -881,6 +883,11 @@ namespace Drarorel.Multiplayer.Providers
 
                         // Activate instance.
                         var provider = ActivateProvider(implementations[i].providerType);
+                        if (provider == null)
+                        {
+                            report.Append(" WARNING: activation failed, provider not registered.");
+                            continue;
+                        }
 
                         // Adds the provider to the event lists before its locator entries are
                         // made.
