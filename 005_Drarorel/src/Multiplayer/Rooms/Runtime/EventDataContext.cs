@@ -28,7 +28,7 @@ namespace Drarorel.Multiplayer.Rooms.Runtime
         /// </summary>
         public void Perform(RoomMessage e)
         {
-            performHandler(e.CreateTime, e.RoomID, (T)e.Data);
+            performHandler?.Invoke(e.CreateTime, e.RoomID, (T)e.Data);
         }
     }
 }
