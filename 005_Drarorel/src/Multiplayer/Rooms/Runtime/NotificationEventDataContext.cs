@@ -31,7 +31,7 @@ namespace Drarorel.Multiplayer.Rooms.Runtime
         /// </summary>
         public void Perform(NotificationEventData e)
         {
-            performHandler(new NotificationEventState(e.Identifier, e.Time, e.EventToken, e.UserOnline), (T)e.Data);
+            performHandler?.Invoke(new NotificationEventState(e.Identifier, e.Time, e.EventToken, e.UserOnline), (T)e.Data);
         }
     }
 }
