@@ -169,9 +169,8 @@ namespace Drarorel.Multiplayer.Storages
         public override void Deserialize(Parser parser)
         {
             id = parser.ReadInt32("id");
-            // On reading, the key comes from "name", not from the "key" that Serialize writes, so
-            // a value written here and read back does not carry its key.
-            key = parser.ReadString("name", false);
+            // The key is read from "key", the same field that Serialize writes.
+            key = parser.ReadString("key", false);
             count = parser.ReadInt64("count");
             index = parser.ReadInt64("index");
             databaseSize = parser.ReadInt64("databaseSize");
