@@ -65,6 +65,7 @@ namespace Drarorel.Multiplayer.Users {
 							customSource = parser.ReadString(propName, false);
 							break;
 						default:
+							parser.ReadUnknown(propName);
 							break;
 					}
 				}

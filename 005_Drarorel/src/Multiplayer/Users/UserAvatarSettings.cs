@@ -41,10 +41,10 @@ namespace Drarorel.Multiplayer.Users
         }
         public override void Deserialize(Parser parser)
         {
-            // In binary format, properties are read by name in whatever order they arrive, and a
+            // In non-binary formats, properties are read by name in whatever order they arrive, and a
             // null name ends the loop. Unknown names are skipped; a field that is absent keeps its
             // previous value.
-            if (parser.Format == ContentFormat.Binary)
+            if (parser.Format != ContentFormat.Binary)
             {
                 string t;
                 while ((t = parser.ReadProperty()) != null)
@@ -54,11 +54,12 @@ namespace Drarorel.Multiplayer.Users
                         case "copy": copy = parser.ReadBoolean("copy"); continue;
                         case "url": url = parser.ReadString("url", false); continue;
                         case "query": query = parser.ReadString("query", false); continue;
+                        default: parser.ReadUnknown(t); continue;
                     }
                 }
                 return;
             }
-            // Other formats read the three fields in a fixed order, which must match the write
+            // Binary format reads the three fields in a fixed order, which must match the write
             // order in Serialize.
             copy = parser.ReadBoolean("copy");
             url = parser.ReadString("url", false);
