@@ -72,8 +72,8 @@ namespace Drarorel.Multiplayer.Users
             this.language   = u.Language;
             // The country holds the user's three-letter geolocation code.
             this.country    = u.GeoLocationAlpha3;
-            // This throws if ProfilePrivate is null.
-            this.email      = u.ProfilePrivate.Email;
+            // With no private profile, no email is stored.
+            this.email      = (u.ProfilePrivate != null) ? u.ProfilePrivate.Email : null;
             // With no current platform, the enum's zero value is stored.
             this.platform   = (u.CurrentPlatform != null) ? u.CurrentPlatform.Type : 0;
         }
