@@ -30,8 +30,8 @@ namespace Drarorel.SDK.Localization.Internal
 
 
         /// <summary>
-        /// Only nodes without children count as leaves here. An empty inner node (Value null) would
-        /// throw a NullReferenceException at kv.Value.Value.Value.
+        /// Only nodes without children count as leaves here. An empty inner node (Value null) is
+        /// skipped.
         /// </summary>
         private Dictionary<string, string> GetFlattened(TreeNodeItem<string, EditorLanguageStringItem> tree, string parentKey, char delimiter)
         {
@@ -48,7 +48,7 @@ namespace Drarorel.SDK.Localization.Internal
                     foreach (var vkv in fchild)
                         result[vkv.Key] = vkv.Value;
                 }
-                else
+                else if (kv.Value.Value != null)
                     result[newKey] = kv.Value.Value.Value;
             }
             return result;
