@@ -34,9 +34,8 @@ namespace Drarorel.Multiplayer.Content
 
         public override void Deserialize(Parser parser)
         {
-            // The id is read back as a byte although it is written from a short, so ids above the
-            // byte range do not round-trip.
-            id = parser.ReadByte("id");
+            // The id is read back as a short, matching how it is written.
+            id = parser.ReadInt16("id");
             xp = parser.ReadInt64("xp");
             rewardSC = parser.ReadInt32("rsc");
             rewardHC = parser.ReadInt32("rhc");
