@@ -327,7 +327,8 @@ public class DPPEWorld : World
             DPPECollision collision = (DPPECollision)evts[i].Collision;
 
             // && binds tighter than ||, so each side pairs an actor ID with that actor's own
-            // trigger flag. Contacts with trigger actors never count as the first collision.
+            // trigger flag. The actor itself must not be a trigger; its contact with a trigger,
+            // such as a pocket, counts as the first collision.
             if (evts[i].SphereID == actorId && collision.Actor1.isTrigger == false || evts[i].OtherID == actorId && collision.Actor2.isTrigger == false)
             {
                 if (bd.collisionEvent != null)
