@@ -74,8 +74,17 @@ public class AimShooterBase
         RecalculatePower();
         // Set after RecalculatePower. ResetAiming uses this value as the list capacity; 60 fps
         // gives 10.
+        SetNumOfLastDirections(6);
+    }
+
+    /// <summary>
+    /// Averages one sample for every framesPerSample frames of the target frame rate, at least
+    /// one; an unset rate (-1) keeps the current count.
+    /// </summary>
+    protected void SetNumOfLastDirections(int framesPerSample)
+    {
         if (Application.targetFrameRate > 0)
-            numOfLastDirections = Math.Max(1, Application.targetFrameRate / 6);
+            numOfLastDirections = Math.Max(1, Application.targetFrameRate / framesPerSample);
     }
 
     public virtual void RegisterListeners()

@@ -26,7 +26,6 @@ public class AimShooterPhxTest : AimShooterBase
         draw.Init(ballRadius * ballScale);
         if (registerListeners)
             RegisterListeners();
-        if (Application.targetFrameRate > 0)
-            numOfLastDirections = System.Math.Max(1, Application.targetFrameRate / 6);
+        SetNumOfLastDirections(6);
     }
 }

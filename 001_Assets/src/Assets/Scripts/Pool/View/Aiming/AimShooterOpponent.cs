@@ -31,8 +31,7 @@ namespace Assets.Scripts.Pool.View.Aiming
 
             // The opponent averages more samples than the local player because streamed aim
             // arrives in steps; 60 fps gives 30.
-            if (Application.targetFrameRate > 0)
-                numOfLastDirections = System.Math.Max(1, Application.targetFrameRate / 2);
+            SetNumOfLastDirections(2);
         }
 
         public override void Destroy()

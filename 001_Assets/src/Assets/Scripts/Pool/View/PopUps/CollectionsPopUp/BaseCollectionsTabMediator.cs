@@ -83,10 +83,8 @@ namespace Assets.Scripts.Pool.View.PopUps.CollectionsPopUp
                 UnityEngine.Object.Destroy(leftPlaceholder);
             if (rightPlaceholder != null)
                 UnityEngine.Object.Destroy(rightPlaceholder);
-            InstantiateChild(NoCollectiblePanelPrefab, leftColumn);
-            leftPlaceholder = leftColumn.GetChild(leftColumn.childCount - 1).gameObject;
-            InstantiateChild(NoCollectiblePanelPrefab, rightColumn);
-            rightPlaceholder = rightColumn.GetChild(rightColumn.childCount - 1).gameObject;
+            leftPlaceholder = InstantiateChild(NoCollectiblePanelPrefab, leftColumn);
+            rightPlaceholder = InstantiateChild(NoCollectiblePanelPrefab, rightColumn);
         }
 
         /// <summary>
