@@ -84,7 +84,7 @@ namespace Drarorel.SDK
 				while (reader.Read())
 				{
 					reader.MoveToElement();
-					if (reader.Name == "property")
+					if (reader.NodeType == XmlNodeType.Element && reader.Name == "property")
 					{
 						reader.MoveToAttribute(0);
 						if (reader.Value == "build.version")
