@@ -110,8 +110,8 @@ namespace Drarorel.SDK.Localization.Internal
 
         public static string GetTokenVarName(string tokenText)
         {
-            // Drops only the leading character and keeps the last one.
-            tokenText = tokenText.Substring(1, tokenText.Length - 1);
+            // Drops the leading and the trailing character.
+            tokenText = tokenText.Substring(1, tokenText.Length - 2);
 
             if (tokenText.Has(TOKEN_VAR_SEGMENT))
             {
@@ -144,9 +144,9 @@ namespace Drarorel.SDK.Localization.Internal
 
                 var result = c.Find(x => x == value);
 
-                if(result != null)
+                if(result != null && item.Length > 1)
                 {
-                    // A case without ':' has only one part, so this index throws.
+                    // A case without ':' has only one part and is skipped.
                     return item[1];
                 }
             }
@@ -155,7 +155,7 @@ namespace Drarorel.SDK.Localization.Internal
             {
                 var defaultCase = splitCases.Find(x => x[0] == TOKEN_DEFAULT_CASE);
 
-                if (defaultCase != null)
+                if (defaultCase != null && defaultCase.Length > 1)
                 {
                     actionValue = defaultCase[1];
                 }
