@@ -312,13 +312,13 @@ namespace Drarorel.SDK.Providers.ResourceSystem
                     }
                 }
             }
-            // Null when the target bundle could not be loaded; the asset load below then depends
-            // on that value.
+            // Null when the target bundle could not be loaded, which gives the not-found result
+            // below.
             AssetBundle assetBundle = this.assetBundlesCache[bundleInfo];
             T result = null;
             Core.ApplicationFrameworkCore.DispatcherX.MainThreadExecute(() =>
             {
-                result = assetBundle.LoadAsset(resInfo.PathInBundle, typeof(T)) as T;
+                result = (assetBundle == null ? null : assetBundle.LoadAsset(resInfo.PathInBundle, typeof(T)) as T);
             });
             if (result == null)
             {
