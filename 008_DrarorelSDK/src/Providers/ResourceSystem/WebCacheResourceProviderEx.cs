@@ -183,9 +183,9 @@ namespace Drarorel.SDK.Providers.ResourceSystem
             //4.save it to the cache
             if (result.HasResult)
             {
-                // An existing cache item is kept and re-added. A new item is created only when
-                // nothing was cached, using the freshly received metadata.
-                item = item ?? new UnityObjectCacheItem(result.Result as UnityEngine.Object, binaryItem.Metadata);
+                // A new item is created from the transformed result with the freshly received
+                // metadata, replacing any cached item.
+                item = new UnityObjectCacheItem(result.Result as UnityEngine.Object, binaryItem.Metadata);
                 cache.Add(url, item, ResourcesCacheType.Temporary, caching);
             }
 
@@ -258,9 +258,9 @@ namespace Drarorel.SDK.Providers.ResourceSystem
             //4.save it to the cache
             if (result.HasResult)
             {
-                // The same reuse rule as the coroutine path applies: the cached item wins over the
-                // new result when both exist.
-                item = item ?? new UnityObjectCacheItem(result.Result as UnityEngine.Object, binaryItem.Metadata);
+                // The same rule as the coroutine path applies: the new result replaces any cached
+                // item.
+                item = new UnityObjectCacheItem(result.Result as UnityEngine.Object, binaryItem.Metadata);
                 cache.Add(url, item, ResourcesCacheType.Temporary, caching);
             }
             return result;
