@@ -71,7 +71,7 @@ namespace Drarorel.ClientSDK.Core
 				while (reader != null && reader.Read()) 
 				{
 					reader.MoveToElement ();
-					if (reader.Name == "property")
+					if (reader.NodeType == XmlNodeType.Element && reader.Name == "property")
 					{
 						// Expects the name at attribute index 0 and the value at index 1 of each
 						// property element; reordering the attributes breaks the lookup.
