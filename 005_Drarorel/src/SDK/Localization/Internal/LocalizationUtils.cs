@@ -119,14 +119,14 @@ namespace Drarorel.SDK.Localization.Internal
                 // "1,2:few|default:many", the value "2" gives "few" and "5" gives "many".
                 var foundKey = keys.Find(x => x == value);
 
-                if (foundKey != null)
+                if (foundKey != null && kase.Length > 1)
                     return kase[1];
             }
 
             if (result == null)
             {
                 var defaultCase = processesdCases.Find(x => x[0] == TOKEN_DEFAULT_CASE);
-                if (defaultCase != null)
+                if (defaultCase != null && defaultCase.Length > 1)
                     result = defaultCase[1];
             }
 

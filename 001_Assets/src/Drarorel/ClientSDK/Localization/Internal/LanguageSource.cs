@@ -355,7 +355,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
             string defaultCase = null;
 
             // Each case is "values:text"; "1,2:few" splits into ["1,2", "few"]. A case without ':'
-            // has no element 1 and fails when it matches.
+            // has no element 1 and is skipped.
             var caseComponents = CollectionHelpers.Select(cases, (string x) => { return x.Split(':'); });
             caseComponents.ForEach((string[] x) => { return; });
 
@@ -368,7 +368,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
                 string[] values = comp[0].Split(',');
 
                 string caseMatch = CollectionHelpers.Find(values, (string v) => { return v == value; });
-                if (caseMatch != null)
+                if (caseMatch != null && comp.Length > 1)
                 {
                     // Cases are tried in order and the first match wins, even if "default" appears
                     // earlier.
@@ -381,7 +381,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
             if (defaultCase == null)
             {
                 var component = caseComponents.Find((string[] x) => { return x[0] == TOKEN_DEFAULT_CASE; });
-                if (component != null)
+                if (component != null && component.Length > 1)
                 {
                     defaultCase = component[1];
                 }
