@@ -89,8 +89,6 @@ namespace Drarorel.Data.Bonus {
 #region Cancel
 				lock (syncRoot) {
 					// Cancelling clears the next pointer and picks the earliest remaining claim.
-					nextBonusTime = DateTime.MaxValue;
-					nextBonusData = null;
 					table.Remove(eventData.BonusActionKey);
 					FindNextClaim();
 				}
