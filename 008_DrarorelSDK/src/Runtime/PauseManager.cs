@@ -58,11 +58,7 @@ namespace Drarorel.SDK.Runtime
         private void OnDestroy()
         {
             // This can run after OnApplicationQuit, which already dispatched and unloaded once.
-            if (this.ended)
-                return;
-            this.ended = true;
-            Helpers.Dispatch(OnDestroyed);
-            ApplicationManager.Unload();
+            this.OnApplicationQuit();
         }
 
         private void OnPause()

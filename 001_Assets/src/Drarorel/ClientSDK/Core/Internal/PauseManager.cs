@@ -93,11 +93,7 @@ namespace Drarorel.ClientSDK.Core.Internal
 
         void OnDestroy()
         {
-            if (ended)
-                return;
-            ended = true;
-            AnalyticHelpers.LogSdkAppStart("app-end");
-            ApplicationManager.Unload();
+            OnApplicationQuit();
         }
     }
 }
