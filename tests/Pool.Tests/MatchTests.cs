@@ -17,7 +17,7 @@ using Sim = Drarorel.Multiplayer.Simulation;
 namespace Pool.Tests
 {
     /// <summary>
-    /// A match against the bot (issue 14) in the running program against the game-server stand-in: from the club's
+    /// A match against the bot in the running program against the game-server stand-in: from the club's
     /// table through the stage selection, the lobby and the room, turns of the player (the touch on the cue ball) and
     /// of the bot (the game's own AI), the server's shot results, the give-up button, the after-match screen, the club.
     /// </summary>

@@ -12,7 +12,7 @@ using PoolRoot = Assets.Scripts.Pool.Pool;
 namespace Pool.Tests
 {
     /// <summary>
-    /// After a win (issue 18): the won match completes the daily challenge, whose reward reaches the balance, then the
+    /// After a win: the won match completes the daily challenge, whose reward reaches the balance, then the
     /// prompts: the game asks whether the player likes it, a like leads to the rate prompt and its store page, each answer
     /// kept on the player's profile. Also the fortune wheel's own canvas and its spin by a swipe.
     /// </summary>

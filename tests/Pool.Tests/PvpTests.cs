@@ -18,7 +18,7 @@ using PoolRoot = Assets.Scripts.Pool.Pool;
 namespace Pool.Tests
 {
     /// <summary>
-    /// A match between two players (issue 16): the test's program and a second one (Isolated, its own guest) pick the
+    /// A match between two players: the test's program and a second one (Isolated, its own guest) pick the
     /// same stage, the server stand-in pairs them, they play turns both ways (each side plays the other's shot back),
     /// chat (as friends, typed text too), one gives up, and the rematch both then ask for is refused (a give-up ends the
     /// pairing). The second program also meets players of the server's own client protocol who never take the room or

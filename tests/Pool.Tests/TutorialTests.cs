@@ -22,7 +22,7 @@ using Vector3 = UnityEngine.Vector3;
 namespace Pool.Tests
 {
     /// <summary>
-    /// The tutorial (issue 15): its local rule (pot a coloured ball without touching the 8), judged by the game's own
+    /// The tutorial: its local rule (pot a coloured ball without touching the 8), judged by the game's own
     /// TutorialShotRequestEventProcessor on the real DPPE physics, in the running program.
     /// </summary>
     [Collection("Game"), Trait("Program", "Game")]
