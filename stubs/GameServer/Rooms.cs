@@ -95,7 +95,7 @@ namespace GameServer
             rooms[room.ID] = room;
             foreach (Waiting w in who)
             {
-                Push(w.Player.Session, 50, new JsonObject { ["tokenID"] = w.Token, ["key"] = key, ["status"] = 1,
+                Push(w.Player.Session, Drarorel.Multiplayer.Users.Events.EventType.LOBBY, new JsonObject { ["tokenID"] = w.Token, ["key"] = key, ["status"] = 1,
                     ["roomServer"] = new JsonObject { ["http"] = new JsonObject { ["url"] = BaseUrl + "gw/" } }, ["roomID"] = room.ID });
             }
         }
@@ -109,7 +109,7 @@ namespace GameServer
             room.Messages.Add(m);
             foreach (Player p in (to ?? room.Players).Where(p => push && p != except))
             {
-                Push(p.Session, 60, m.DeepClone());
+                Push(p.Session, Drarorel.Multiplayer.Users.Events.EventType.RoomDataEvent, m.DeepClone());
             }
             return m;
         }

@@ -175,12 +175,12 @@ namespace GameServer
             {
                 JsonObject changed = c.Table(0);
                 foreach (KeyValuePair<string, JsonNode> x in changed) content[x.Key] = x.Value?.DeepClone();
-                foreach (Session s in sessions.Values) Push(s, 7, new JsonObject { ["modified"] = new JsonArray(changed.Select(x => (JsonNode)x.Key).ToArray()) });
+                foreach (Session s in sessions.Values) Push(s, Drarorel.Multiplayer.Users.Events.EventType.GameModified, new JsonObject { ["modified"] = new JsonArray(changed.Select(x => (JsonNode)x.Key).ToArray()) });
                 return null;
             };
             methods["Admin.ApplicationModified"] = c =>
             {
-                foreach (Session s in sessions.Values) Push(s, 6, new JsonObject());
+                foreach (Session s in sessions.Values) Push(s, Drarorel.Multiplayer.Users.Events.EventType.ApplicationModified, new JsonObject());
                 return null;
             };
             methods["Admin.Maintenance"] = c => { maintenance = c.Arg(0).GetValue<bool>(); return null; };

@@ -155,7 +155,7 @@ namespace GameServer
         /// <summary>Event 70 (UserChange): {actionID, actionData, cashChange, coinsChange, user}.</summary>
         public void PushUserChange(Player p, int actionID, long cashChange, long coinsChange)
         {
-            Push(p.Session, 70, new JsonObject { ["actionID"] = actionID, ["cashChange"] = cashChange, ["coinsChange"] = coinsChange, ["user"] = UserJson(p, true, true) });
+            Push(p.Session, Drarorel.Multiplayer.Users.Events.EventType.UserChange, new JsonObject { ["actionID"] = actionID, ["cashChange"] = cashChange, ["coinsChange"] = coinsChange, ["user"] = UserJson(p, true, true) });
         }
 
         /// <summary>Moves coins (currency 1) or cash (2); refuses what the player can't pay.</summary>
@@ -301,7 +301,7 @@ namespace GameServer
                 // Event 2 carries a Message {id, type, identifier, time, data, user}; an offline peer is error 2 (UserIsOffline).
                 Player to = Find(c.Long(0));
                 if (to.Session == null) return new JsonObject { ["error"] = new JsonObject { ["type"] = 2, ["message"] = "user is offline" } };
-                Push(to.Session, 2, new JsonObject { ["id"] = to.Session.LastEventID + 1, ["type"] = c.Arg(1)?.DeepClone(), ["identifier"] = c.Arg(2)?.DeepClone(),
+                Push(to.Session, Drarorel.Multiplayer.Users.Events.EventType.Message, new JsonObject { ["id"] = to.Session.LastEventID + 1, ["type"] = c.Arg(1)?.DeepClone(), ["identifier"] = c.Arg(2)?.DeepClone(),
                     ["time"] = Now(), ["data"] = c.Arg(3)?.DeepClone(), ["user"] = UserJson(c.Session.Player, false, false) });
                 return new JsonObject();
             };
@@ -322,7 +322,7 @@ namespace GameServer
                     JsonObject n = new JsonObject { ["id"] = 0, ["type"] = 4, ["identifier"] = c.Arg(1)?.DeepClone(), ["time"] = Now(), ["data"] = c.Arg(3)?.DeepClone(),
                         ["user"] = UserJson(c.Session.Player, false, false) };
                     if (to.Session.Version >= 40300) { n["token"] = token; n["userOnline"] = true; }
-                    Push(to.Session, 86, n);
+                    Push(to.Session, Drarorel.Multiplayer.Users.Events.EventType.NotificationData, n);
                 }
                 // SendNotificationResult carries {token, analyticsIdentifier} from protocol 40300 on; below it is an empty result.
                 return c.Session.Version >= 40300 ? new JsonObject { ["token"] = token, ["analyticsIdentifier"] = "notification" } : new JsonObject();
@@ -411,8 +411,8 @@ namespace GameServer
                 u["cmpbltStatus"] = 0;
                 return (JsonNode)u;
             }).ToArray());
-            methods["Friends.Insert"] = c => { Find(c.Long(0)); c.Session.Player.Friends.Add(c.Long(0)); Push(c.Session, 22, new JsonObject()); return null; };
-            methods["Friends.Remove"] = c => { c.Session.Player.Friends.Remove(c.Long(0)); Push(c.Session, 22, new JsonObject()); return null; };
+            methods["Friends.Insert"] = c => { Find(c.Long(0)); c.Session.Player.Friends.Add(c.Long(0)); Push(c.Session, Drarorel.Multiplayer.Users.Events.EventType.FriendsChanged, new JsonObject()); return null; };
+            methods["Friends.Remove"] = c => { c.Session.Player.Friends.Remove(c.Long(0)); Push(c.Session, Drarorel.Multiplayer.Users.Events.EventType.FriendsChanged, new JsonObject()); return null; };
         }
     }
 }
