@@ -217,7 +217,6 @@ namespace Pool.Tests
             return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
         }
 
-        /// <summary>A quick tap (press and release) at a point of the scene.</summary>
         /// <summary>From the club: a tap on the table (again after a second while the club is still settling), the first stage
         /// in the stage selection (the cheapest, unlocked for every player, whichever the player chose last), then Play.</summary>
         internal static Drarorel.Multiplayer.Game.Stage Play(GameFixture g)
@@ -248,6 +247,7 @@ namespace Pool.Tests
             Shown("b2b1").onClick.Invoke();
         }
 
+        /// <summary>A quick tap (press and release) at a point of the scene.</summary>
         internal static void TriggerManagerTap(GameFixture game, Vector3 world)
         {
             Vector3 at = ScreenOf(world);
