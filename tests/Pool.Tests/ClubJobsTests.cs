@@ -211,7 +211,7 @@ namespace Pool.Tests
             Minigame wheel = PoolRoot.Defs.Minigames.GetMinigame(MinigameTypes.WheelOfFortune);
             FieldInfo stars = typeof(Minigame).GetField("entryStars", BindingFlags.Instance | BindingFlags.NonPublic), cash = typeof(Minigame).GetField("entryHC", BindingFlags.Instance | BindingFlags.NonPublic);
             object entryStars = stars.GetValue(wheel), entryCash = cash.GetValue(wheel);
-            stars.SetValue(wheel, (int)PoolRoot.Model.Owner.Stars + 1);
+            stars.SetValue(wheel, PoolRoot.Model.Owner.Stars + 1);
             cash.SetValue(wheel, (int)PoolRoot.Model.Owner.Cash + 1);
             try
             {
