@@ -29,7 +29,7 @@ namespace Pool.Tests
             var balls = new Ball[16];
             for (int i = 0; i < balls.Length; i++)
             {
-                BallTypes type = i == 0 ? BallTypes.Cue : i == 8 ? BallTypes.Black : i < 8 ? BallTypes.Solid : BallTypes.Stripe;
+                BallTypes type = i == Cue ? BallTypes.Cue : i == Black ? BallTypes.Black : i < Black ? BallTypes.Solid : BallTypes.Stripe;
                 balls[i] = new Ball(i, new Vector2i(i * 200 - 1500, 0), type);
             }
             match.Balls = balls;
