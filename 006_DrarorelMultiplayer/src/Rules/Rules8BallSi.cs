@@ -208,9 +208,9 @@ namespace Drarorel.Multiplayer.Rules
 			// Object ball cushion hits are counted only on the open table, for the break cushion
 			// rule.
 			if (ballRecord.EventType == ShotEventType.CushionCollision && match.TurnResult.State != ShotResultState.Foul) {
-				Ball cueball = match.Balls [ballRecord.BallId];
+				Ball cushionBall = match.Balls [ballRecord.BallId];
 				
-				if (cueball.Type != BallTypes.Cue)
+				if (cushionBall.Type != BallTypes.Cue)
 					match.CushionCollision ();
 				else
 					match.CueCushionCollision ();
@@ -269,9 +269,9 @@ namespace Drarorel.Multiplayer.Rules
 
 		    if (ballRecord.EventType == ShotEventType.CushionCollision && match.TurnResult.State != ShotResultState.Foul)
 			{
-		        Ball cueball = match.Balls[ballRecord.BallId];
+		        Ball cushionBall = match.Balls[ballRecord.BallId];
 				
-		        if (cueball.Type == BallTypes.Cue)
+		        if (cushionBall.Type == BallTypes.Cue)
 		            match.CueCushionCollision();
 			}
 		    
@@ -334,9 +334,9 @@ namespace Drarorel.Multiplayer.Rules
 
 		    if (ballRecord.EventType == ShotEventType.CushionCollision && match.TurnResult.State != ShotResultState.Foul)
 			{
-		        Ball cueball = match.Balls[ballRecord.BallId];
+		        Ball cushionBall = match.Balls[ballRecord.BallId];
 				
-		        if (cueball.Type == BallTypes.Cue)
+		        if (cushionBall.Type == BallTypes.Cue)
 		            match.CueCushionCollision();
 			}
 		    

@@ -43,10 +43,10 @@ namespace Drarorel.Multiplayer.Rules
 			}
 			match.Players[match.OnTurn].Score += score;
 
-			long max = match.Players[match.OnTurn].Score;
+			long shooterScore = match.Players[match.OnTurn].Score;
 			// A player wins at 12 or more while at least 2 ahead, or at 30 regardless of the lead.
 			// For example, 13 against 12 does not win, but 14 against 12 does.
-			if (((max >= GOAL_SCORE) && (max >= match.Players[match.OnWait].Score + SCORE_DIFFERENCE)) || max >= MAX_SCORE) {
+			if (((shooterScore >= GOAL_SCORE) && (shooterScore >= match.Players[match.OnWait].Score + SCORE_DIFFERENCE)) || shooterScore >= MAX_SCORE) {
 				match.Winner = match.Players[match.OnTurn];
 				return new RulesResult(ShotResultStatus.S_Win);
 			} else {

@@ -86,35 +86,35 @@ namespace Drarorel.Multiplayer.Rules
         /// </summary>
         private void CheckAndRepairBallPosition(Match match, Ball ball)
         {
-            var checkPosition = true;
+            var isPositionFree = true;
             var tryCnt = 0;
-            var dist = 0f;
-            Ball actual;
+            var distanceSquared = 0f;
+            Ball otherBall;
             var radius = 0;
             var angle = 0;
             var move = new Vector2i(0, 0);
             do
             {
-                checkPosition = true;
+                isPositionFree = true;
                 ++tryCnt;
                 //Checks active balls for collusion
                 for (int i = 0; i < match.Balls.Length; i++)
                 {
-                    actual = match.Balls[i];
+                    otherBall = match.Balls[i];
 
-                    if (actual.State.Equals(BallState.Normal) && !ball.ID.Equals(actual.ID))
+                    if (otherBall.State.Equals(BallState.Normal) && !ball.ID.Equals(otherBall.ID))
                     {
                         // Squared distances are compared so no square root is needed.
-                        dist = ((actual.Position.X - (ball.Position.X + move.X)) * (actual.Position.X - (ball.Position.X + move.X)) + (actual.Position.Y - (ball.Position.Y + move.Y)) * (actual.Position.Y - (ball.Position.Y + move.Y)));
-                        if (dist < match.Table.BallDiameter * 1.2f * (match.Table.BallDiameter * 1.2f))
+                        distanceSquared = ((otherBall.Position.X - (ball.Position.X + move.X)) * (otherBall.Position.X - (ball.Position.X + move.X)) + (otherBall.Position.Y - (ball.Position.Y + move.Y)) * (otherBall.Position.Y - (ball.Position.Y + move.Y)));
+                        if (distanceSquared < match.Table.BallDiameter * 1.2f * (match.Table.BallDiameter * 1.2f))
                         {
-                            checkPosition = false;
+                            isPositionFree = false;
                             break;
                         }
                     }
                 }
                 //Move the ball if was collusion
-                if (!checkPosition)
+                if (!isPositionFree)
                 {
                     //We try find a new position
                     do
@@ -143,7 +143,7 @@ namespace Drarorel.Multiplayer.Rules
                 }
             }
             //It's true if the ball collusion and try cnt less as 480                    
-            while (!checkPosition && tryCnt < 480);
+            while (!isPositionFree && tryCnt < 480);
 
             if (tryCnt >= 480)
             {
