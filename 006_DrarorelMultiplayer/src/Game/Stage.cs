@@ -135,7 +135,7 @@ namespace Drarorel.Multiplayer.Game
 	            // gives 1, xp 50 gives 0.
 	            if (xp >= level.Min &&
 	                starCount < level.Stars) {
-	                starCount = (int)level.Stars;
+	                starCount = level.Stars;
 	            }
 	        }
 
@@ -182,16 +182,16 @@ namespace Drarorel.Multiplayer.Game
 	    /// </summary>
 	    public List<long> GetStarXpLevels()
 	    {
-	        var list = new List<long>();
+	        var thresholds = new List<long>();
 
 	        for (var i = 0; i < scoreLevels.Count; i++)
 	        {
 	            var level = scoreLevels[i];
-	            list.Add(level.Min);
+	            thresholds.Add(level.Min);
 	        }
 
-	        list.Sort();
-	        return list;
+	        thresholds.Sort();
+	        return thresholds;
 	    }
 
 	    /// <summary>

@@ -50,9 +50,9 @@ namespace Drarorel.Multiplayer.Client.Definitions
 		/// </summary>
 		public Avatar GetRandomAvatar(Func<Avatar, bool> condition)
 		{
-            var list = items.Values.FindAll(avatar => condition(avatar));
-            if (list.Count == 0) return null;
-            return list[RandomUtil.NextInt32(0, list.Count - 1)];
+            var matchingAvatars = items.Values.FindAll(avatar => condition(avatar));
+            if (matchingAvatars.Count == 0) return null;
+            return matchingAvatars[RandomUtil.NextInt32(0, matchingAvatars.Count - 1)];
 		}
 	}
 }
