@@ -41,7 +41,7 @@ namespace Drarorel.Multiplayer.Content
             entryHC = parser.ReadInt32("ehc");
             // Configuration is null on a new instance, and Serialize writes whatever it holds,
             // including null.
-            configuration = parser.ReadTable("c", (Collections.CustomTable)null);
+            configuration = parser.ReadTable("c", null);
         }
 
         public override void Serialize(Builder builder)
