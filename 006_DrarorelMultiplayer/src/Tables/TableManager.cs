@@ -79,7 +79,7 @@ namespace Drarorel.Multiplayer.Tables
             List<Ball> ballsCreate = new List<Ball>();
 
             int pyrX = TableManager.RandInt(0, TRIANGLE_RANDOM_MAX) * TRIANGLE_RANDOM_MAX;
-            int yCalibration = TableManager.RandInt(0, 5) + 1;
+            int yCalibration = TableManager.RandInt(0, BALL_DISTANCE_RANDOM_MAX) + 1;
             // The rack is centred at a quarter of the width. With a width of 1500 that is x = 375,
             // y = 0.
             Vector2i trianglePosition = new Vector2i((int)( table.TableWidth * 0.25f ), 0);
