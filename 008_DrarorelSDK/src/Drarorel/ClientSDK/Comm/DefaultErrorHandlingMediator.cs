@@ -43,7 +43,7 @@ namespace Drarorel.ClientSDK.Comm
         {
             // This is read before args is added, so it tells whether an earlier error is still
             // waiting for a reply.
-            bool flag = this.pendingErrors.Count > 0;
+            bool hadPendingErrors = this.pendingErrors.Count > 0;
             if (this.autoResolveErrors)
             {
                 // After a fatal error, later errors are resolved with no retry and no dialog until
@@ -53,12 +53,12 @@ namespace Drarorel.ClientSDK.Comm
             else
             {
                 this.pendingErrors.Add(args);
-                string text = null;
+                string messageKey = null;
                 Dictionary<string, string> additionalMessages = null;
                 bool retry = true;
                 bool restart = false;
                 bool silentClose = false;
-                MessageBoxArgs.SeverityTypes error = MessageBoxArgs.SeverityTypes.Error;
+                MessageBoxArgs.SeverityTypes severity = MessageBoxArgs.SeverityTypes.Error;
                 switch (args.Status)
                 {
                     case ServiceErrorType.Offline:
@@ -66,26 +66,26 @@ namespace Drarorel.ClientSDK.Comm
                     case ServiceErrorType.RestoreAttempt:
                         // If a dialog is already pending, no new one is shown and done runs at
                         // once.
-                        if (!flag)
+                        if (!hadPendingErrors)
                         {
-                            text = "SDK/OnNetError/Offline";
+                            messageKey = "SDK/OnNetError/Offline";
                         }
-                        error = MessageBoxArgs.SeverityTypes.Warning;
+                        severity = MessageBoxArgs.SeverityTypes.Warning;
                         retry = true;
                         restart = false;
                         break;
 
                     case ServiceErrorType.Maintenance:
-                        if (!flag)
+                        if (!hadPendingErrors)
                         {
-                            text = "SDK/OnNetError/Maintenance";
-                            Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                            messageKey = "SDK/OnNetError/Maintenance";
+                            Dictionary<string, string> maintenanceTokens = new Dictionary<string, string>();
                             // The maintenance text from the server fills the "Info" slot of the
                             // message.
-                            dictionary.Add("Info", args.Details.Message);
-                            additionalMessages = dictionary;
+                            maintenanceTokens.Add("Info", args.Details.Message);
+                            additionalMessages = maintenanceTokens;
                         }
-                        error = MessageBoxArgs.SeverityTypes.Information;
+                        severity = MessageBoxArgs.SeverityTypes.Information;
                         retry = true;
                         restart = false;
                         silentClose = true;
@@ -93,7 +93,7 @@ namespace Drarorel.ClientSDK.Comm
 
                     case ServiceErrorType.ServerFatalError:
                     // A fatal error resolves and drops every other pending error without retry, and
-                    // this one later triggers a restart. No dialog is shown because text stays null.
+                    // this one later triggers a restart. No dialog is shown because messageKey stays null.
                     case ServiceErrorType.ClientFatalEror:
                     case ServiceErrorType.LoggedOut:
                         retry = false;
@@ -123,9 +123,9 @@ namespace Drarorel.ClientSDK.Comm
                         ApplicationManager.Get<Drarorel.SDK.ApplicationSdk>().RestartApplication();
                     }
                 };
-                if (text != null)
+                if (messageKey != null)
                 {
-                    MessageBoxArgs messageBoxArgs = new MessageBoxArgs(error, text, additionalMessages, new MessageBoxArgs.Button("SDK/General/OK", delegate {
+                    MessageBoxArgs messageBoxArgs = new MessageBoxArgs(severity, messageKey, additionalMessages, new MessageBoxArgs.Button("SDK/General/OK", delegate {
                         done("ShowMessageBox done");
                     }), silentClose, false);
                     InstanceProvider.Get<IMessageBoxProvider>().ShowMessageBox(messageBoxArgs);
@@ -139,7 +139,7 @@ namespace Drarorel.ClientSDK.Comm
 
         public void OnSessionReleased(SessionReleasedMode releaseType)
         {
-            string text = null;
+            string messageKey = null;
             switch (releaseType)
             {
                 case SessionReleasedMode.Normal:
@@ -150,23 +150,23 @@ namespace Drarorel.ClientSDK.Comm
                     // The client is forced offline first. Only the Yes button lifts this and
                     // reconnects, with the flag set to take the session back.
                     ContextContainer.CommunicatorSettings.ForceOffline(true);
-                    text = "SDK/OnSessionReleased/Overridden";
+                    messageKey = "SDK/OnSessionReleased/Overridden";
                     break;
 
                 case SessionReleasedMode.System:
                     ContextContainer.CommunicatorSettings.ForceOffline(true);
-                    text = "SDK/OnSessionReleased/System";
+                    messageKey = "SDK/OnSessionReleased/System";
                     break;
             }
-            if (text != null)
+            if (messageKey != null)
             {
-                MessageBoxArgs messageBoxArgs = new MessageBoxArgs(MessageBoxArgs.SeverityTypes.Information, text, null, new MessageBoxArgs.Button[] {
+                MessageBoxArgs messageBoxArgs = new MessageBoxArgs(MessageBoxArgs.SeverityTypes.Information, messageKey, null, new MessageBoxArgs.Button[] {
                     new MessageBoxArgs.Button("SDK/General/Yes", delegate {
                         Logger.WriteDebug("TestEventConsumer::OnSessionReleased", "Done, Forcing back", null, null, LogOutputFlags.Location, null);
                         ContextContainer.CommunicatorSettings.ForceOffline(false);
                         ConnectionSetup connectionSetup = ConnectionSetup.Create(PreferencesBase.Nid);
                         connectionSetup.Flags |= ConnectSettingsFlags.OverrideSession;
-                        ((IGameContext) (InstanceProvider.Get<IGameContext>() as IGameContextMultiplayer)).Connect(connectionSetup, null);
+                        (InstanceProvider.Get<IGameContext>() as IGameContextMultiplayer).Connect(connectionSetup, null);
                     }),
                     new MessageBoxArgs.Button("SDK/General/No", delegate {
                         Logger.WriteDebug("TestEventConsumer::OnSessionReleased", "Done, Offline", null, null, LogOutputFlags.Location, null);
