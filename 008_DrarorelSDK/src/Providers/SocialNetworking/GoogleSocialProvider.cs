@@ -108,7 +108,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking {
                     pluginInitialized = true;
                     // Init already returns a user ID and auth code. They are stored now and
                     // overwritten by PerformLogin when that login succeeds.
-                    nid.NetworkID = ((SocialLoginResult)args.Result).UserID;
+                    nid.NetworkID = args.Result.UserID;
                     nid.Token = args.Result.ServerAuthCode;
                     PerformLogin(onCompleted);
                 });
@@ -174,7 +174,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking {
                 }
                 onCompleted.DispatchError(runtimeCompletion.RuntimeError);
             } else {
-                nid.NetworkID = ((SocialLoginResult)loginArgs).UserID;
+                nid.NetworkID = loginArgs.UserID;
                 nid.Token = loginArgs.ServerAuthCode;
                 if (DebugEnabled) {
                     Logger.WriteDebug(GetTag("OnPerformLogin"), "GPG login finished with nid: " + nid.NetworkID);

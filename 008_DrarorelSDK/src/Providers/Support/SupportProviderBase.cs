@@ -45,7 +45,7 @@ namespace Drarorel.SDK.Providers.Support
             {
                 // At this point the user id comes from the game context; OnUserConnected
                 // overwrites it later.
-                this.AddMetadata("UserId", (object) ContextContainer.GameContext.UserIndex);
+                this.AddMetadata("UserId", ContextContainer.GameContext.UserIndex);
             }
             if ((ContextContainer.CommunicatorSettings != null) && (ContextContainer.CommunicatorSettings.CurrentServer != null))
             {
