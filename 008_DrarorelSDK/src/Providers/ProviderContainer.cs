@@ -146,8 +146,7 @@ namespace Drarorel.SDK.Providers
         /// <returns>The text provider instance.</returns>
         public static MpModels.ITextProvider GetText()
         {
-            MpModels.ITextProvider provider = ContainerProvider.Providers.TryGet<MpModels.ITextProvider>();
-            return provider;
+            return ContainerProvider.Providers.TryGet<MpModels.ITextProvider>();
         }
 
         /// <summary>
@@ -156,8 +155,7 @@ namespace Drarorel.SDK.Providers
         /// <returns>The resources provider instance.</returns>
         public static MpModels.IResourcesProvider GetResources()
         {
-            MpModels.IResourcesProvider provider = ContainerProvider.Providers.TryGet<MpModels.IResourcesProvider>();
-            return provider;
+            return ContainerProvider.Providers.TryGet<MpModels.IResourcesProvider>();
         }
 
         /// <summary>
@@ -187,8 +185,7 @@ namespace Drarorel.SDK.Providers
         /// <returns>The analytics provider instance.</returns>
         public static IAnalyticsProvider GetAnalytics()
         {
-            IAnalyticsProvider provider = ContainerProvider.Providers.TryGet<IAnalyticsProvider>();
-            return provider;
+            return ContainerProvider.Providers.TryGet<IAnalyticsProvider>();
         }
 
         /// <summary>

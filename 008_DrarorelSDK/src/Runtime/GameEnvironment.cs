@@ -256,8 +256,7 @@ namespace Drarorel.SDK.Runtime
                 return null;
             try
             {
-                var deserializedGame = Serializer.From<TGame>(ContentFormat.Json, gameJson, CommunicationSection.Instance.ProtocolVersion);
-                return deserializedGame;
+                return Serializer.From<TGame>(ContentFormat.Json, gameJson, CommunicationSection.Instance.ProtocolVersion);
             }
             catch (System.Exception ex)
             {
@@ -275,8 +274,7 @@ namespace Drarorel.SDK.Runtime
             // Local cache
             try
             {
-                var user = ContextContainer.LocalSettings.GetValue<TUser>("SDK_Cache", "user", null);
-                return user;
+                return ContextContainer.LocalSettings.GetValue<TUser>("SDK_Cache", "user", null);
             }
             catch (System.Exception ex)
             {
@@ -345,8 +343,7 @@ namespace Drarorel.SDK.Runtime
                 {
                     // The SDK table sits at setting, Value, Value, SDK. Any exception while
                     // walking this path is logged and gives null.
-                    var retVal = game.GetTable("setting").GetTable("Value").GetTable("Value").GetTable("SDK");
-                    return retVal;
+                    return game.GetTable("setting").GetTable("Value").GetTable("Value").GetTable("SDK");
                 }
                 catch (System.Exception ex)
                 {
