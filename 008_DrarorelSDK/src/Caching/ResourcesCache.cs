@@ -30,7 +30,7 @@ namespace Drarorel.SDK.Caching
             // unless the settings say otherwise.
             this.fileCache = settings.FileCacheEnabled ?
                                         new BinaryFileCache(settings.GetString("fileCache.name", "BinaryCache"),
-                                                            settings.GetInt64("fileCache.maxSize", 50 * 1024 * 1024),
+                                                            settings.GetInt64("fileCache.maxSize", BinaryFileCache.CACHE_STORAGE_MAX_CACHE_SIZE),
                                                             settings.GetTimeSpan("fileCache.expirationInterval", TimeSpan.Zero)) :
                                         null;
             this.memoryCache = settings.MemoryCacheEnabled ? new BinaryMemoryCache() : null;
