@@ -169,7 +169,7 @@ namespace Drarorel.SDK.Providers
             {
                 Logger.WriteDebug(GetTag("Init"), 
                     string.Format("Init will be skipped. Provider is in {0} state.", state.status), 
-                    null, null, 0, null);
+                    null, null, LogOutputFlags.None, null);
                 return;
             }
             

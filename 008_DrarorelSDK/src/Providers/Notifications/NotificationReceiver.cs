@@ -37,37 +37,37 @@ namespace Drarorel.SDK.Providers.Notifications
         /// </summary>
         public void DispatchOnError(string errorId)
         {
-            Logger.WriteWarning(TAG, "Error: " + errorId, null, null, 0, null);
+            Logger.WriteWarning(TAG, "Error: " + errorId, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnError, errorId);
         }
 
         public void DispatchOnMessage(string message)
         {
-            Logger.WriteDebug(TAG, "DispatchOnMessage Message: " + message, null, null, 0, null);
+            Logger.WriteDebug(TAG, "DispatchOnMessage Message: " + message, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnMessage, message);
         }
 
         public void DispatchOnNotificationOpened(string message)
         {
-            Logger.WriteDebug(TAG, "DispatchOnNotificationOpened Message: " + message, null, null, 0, null);
+            Logger.WriteDebug(TAG, "DispatchOnNotificationOpened Message: " + message, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnNotificationOpened, message);
         }
 
         public void DispatchOnRegistered(string registrationId)
         {
-            Logger.WriteDebug(TAG, "DispatchOnRegistered registerID: " + registrationId, null, null, 0, null);
+            Logger.WriteDebug(TAG, "DispatchOnRegistered registerID: " + registrationId, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnRegistered, registrationId);
         }
 
         public void DispatchOnRegisteredFailed(string error)
         {
-            Logger.WriteDebug(TAG, "DispatchOnRegisteredFailed error: " + error, null, null, 0, null);
+            Logger.WriteDebug(TAG, "DispatchOnRegisteredFailed error: " + error, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnRegisteredFailed, error);
         }
 
         public void DispatchOnUnregistered(string registrationId)
         {
-            Logger.WriteDebug(TAG, "Unregistered: " + registrationId, null, null, 0, null);
+            Logger.WriteDebug(TAG, "Unregistered: " + registrationId, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnUnregistered, registrationId);
         }
         
@@ -76,7 +76,7 @@ namespace Drarorel.SDK.Providers.Notifications
         /// </summary>
         public void DispatchOnDeleteMessages(string total)
         {
-            Logger.WriteDebug(TAG, "DeleteMessages: " + total, null, null, 0, null);
+            Logger.WriteDebug(TAG, "DeleteMessages: " + total, null, null, LogOutputFlags.None, null);
             Helpers.Dispatch(OnDeleteMessages, total);
         }
     }

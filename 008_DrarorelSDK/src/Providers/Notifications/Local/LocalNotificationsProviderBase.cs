@@ -44,7 +44,7 @@ namespace Drarorel.SDK.Providers.Notifications.Local
 
         protected override void OnInit()
         {
-            Logger.WriteDebug(TAG, "Init abstract local notification provider settings=" + settings, null, null, 0, null);
+            Logger.WriteDebug(TAG, "Init abstract local notification provider settings=" + settings, null, null, LogOutputFlags.None, null);
 
             // Defaults apply both when settings is null and when a key is absent: 10
             // notifications, quiet time from hour 20 to hour 8.
@@ -78,7 +78,7 @@ namespace Drarorel.SDK.Providers.Notifications.Local
         {
             if (localNotificationSortedList.ContainsKey(priority))
             {
-                Logger.WriteWarning(TAG, "Priority already taken.", null, null, 0, null);
+                Logger.WriteWarning(TAG, "Priority already taken.", null, null, LogOutputFlags.None, null);
                 localNotificationSortedList[priority] = notification;
             }
             else
@@ -89,14 +89,14 @@ namespace Drarorel.SDK.Providers.Notifications.Local
 
         private void ScheduleLocalNotifications()
         {
-            Logger.WriteDebug(TAG, "Schedule local notifications", null, null, 0, null);
+            Logger.WriteDebug(TAG, "Schedule local notifications", null, null, LogOutputFlags.None, null);
 
             // The limit counts notifications, not messages; a notification whose GetMessages
             // returns several messages still uses one slot.
-            int total = maxNotificationPerTime;
+            int remainingSlots = maxNotificationPerTime;
             foreach (KeyValuePair<int, ILocalNotification> it in localNotificationSortedList)
             {
-                if (total <= 0)
+                if (remainingSlots <= 0)
                 {
                     break;
                 }
@@ -105,7 +105,7 @@ namespace Drarorel.SDK.Providers.Notifications.Local
                 // lets the next priority be tried.
                 if (SheduleLocalNotification(it.Value))
                 {
-                    --total;
+                    --remainingSlots;
                 }
             }
 
@@ -120,7 +120,7 @@ namespace Drarorel.SDK.Providers.Notifications.Local
 
             if (messages != null)
             {
-                Logger.WriteDebug(TAG, "SheduleLocalNotification count" + messages.Count, null, null, 0, null);
+                Logger.WriteDebug(TAG, "SheduleLocalNotification count" + messages.Count, null, null, LogOutputFlags.None, null);
 
                 foreach (LocalNotificationMessage localNotificationMessage in messages)
                 {
@@ -128,7 +128,7 @@ namespace Drarorel.SDK.Providers.Notifications.Local
                     {
                         DateTime date = localNotificationMessage.NotifyTime;
                         int notificationHour = date.Hour;
-                        Logger.WriteDebug(TAG, "IsQuietTime notification schedule time: " + date + " notification hour " + notificationHour, null, null, 0, null);
+                        Logger.WriteDebug(TAG, "IsQuietTime notification schedule time: " + date + " notification hour " + notificationHour, null, null, LogOutputFlags.None, null);
                         // With defaults 20 and 8, hour 20 itself is not shifted because the start
                         // comparison is strict; hours 21-23 and 0-7 are.
                         if (notificationHour > quietTimeStartHour || notificationHour < quietTimeEndHour)
@@ -146,7 +146,7 @@ namespace Drarorel.SDK.Providers.Notifications.Local
                             date = date.AddHours(addHours);
                         }
 
-                        Logger.WriteDebug(TAG, "New schedule time: " + date, null, null, 0, null);
+                        Logger.WriteDebug(TAG, "New schedule time: " + date, null, null, LogOutputFlags.None, null);
 
                         // The new time is written back into the message object returned by
                         // GetMessages.
