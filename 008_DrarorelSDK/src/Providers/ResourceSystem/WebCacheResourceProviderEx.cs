@@ -342,9 +342,9 @@ namespace Drarorel.SDK.Providers.ResourceSystem
                     return msg.Code;
                 }
             }
-            catch (Exception t)
+            catch (Exception ex)
             {
-                Logger.WriteWarning(t, "WebCacheResourceProviderEx.LoadUrlResource");
+                Logger.WriteWarning(ex, "WebCacheResourceProviderEx.LoadUrlResource");
             }
             return HttpStatusCode.BadRequest;
         }
