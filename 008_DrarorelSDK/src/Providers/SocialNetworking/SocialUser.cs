@@ -143,7 +143,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
         /// </summary>
         public override void Serialize(Builder builder)
         {
-            if (builder.Version >= 40400)
+            if (builder.Version >= Drarorel.Multiplayer.VersionInfo.V040400)
             {
                 builder.Write("name", Name);
                 builder.Write("id", UserId);
@@ -176,7 +176,7 @@ namespace Drarorel.SDK.Providers.SocialNetworking
         /// </summary>
         public override void Deserialize(Parser parser)
         {
-            if (parser.Version >= 40400)
+            if (parser.Version >= Drarorel.Multiplayer.VersionInfo.V040400)
             {
                 Name = parser.ReadString("name");
                 UserId = parser.ReadString("id");
