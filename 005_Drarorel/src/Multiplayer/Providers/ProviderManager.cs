@@ -278,7 +278,7 @@ namespace Drarorel.Multiplayer.Providers
 
         /// <summary>
         /// Each provider's callback is queued on the main thread. The loop variable is copied into
-        /// t so every closure keeps its own provider. The try/catch guards only the enqueue; an
+        /// provider so every closure keeps its own provider. The try/catch guards only the enqueue; an
         /// exception thrown inside the callback happens later on the main thread and is not caught
         /// here.
         /// </summary>
@@ -296,12 +296,12 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = userAwareProviders[i];
+                        var provider = userAwareProviders[i];
                         // The user, connectionSetup and gameContextSetup references are captured,
                         // so the callback sees these objects as they are when it runs.
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnUserConnected(user, connectionSetup, gameContextSetup);
+                            provider.OnUserConnected(user, connectionSetup, gameContextSetup);
                         });
                     }
                     catch (Exception e)
@@ -326,10 +326,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = userAwareProviders[i];
+                        var provider = userAwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnUserDisconnected(user);
+                            provider.OnUserDisconnected(user);
                         });                        
                     }
                     catch (Exception e)
@@ -358,10 +358,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = userAwareProviders[i];
+                        var provider = userAwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnFriendsUpdated(friendIDs);
+                            provider.OnFriendsUpdated(friendIDs);
                         });                        
                     }
                     catch (Exception e)
@@ -409,10 +409,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = gameAwareProviders[i];
+                        var provider = gameAwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnGameReceived(game);
+                            provider.OnGameReceived(game);
                         });
                     }
                     catch (Exception e)
@@ -474,10 +474,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = appEventwareProviders[i];
+                        var provider = appEventwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnApplicationModified(dt, eventData);
+                            provider.OnApplicationModified(dt, eventData);
                         });
                     }
                     catch (Exception e)
@@ -506,10 +506,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = appEventwareProviders[i];
+                        var provider = appEventwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnGameModified(dt, eventData);
+                            provider.OnGameModified(dt, eventData);
                         });
                     }
                     catch (Exception e)
@@ -538,10 +538,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = userEventAwareProviders[i];
+                        var provider = userEventAwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnFriendsChanged(dt, eventData);
+                            provider.OnFriendsChanged(dt, eventData);
                         });
                     }
                     catch (Exception e)
@@ -566,10 +566,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = userEventAwareProviders[i];
+                        var provider = userEventAwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnUserChanges(dt, eventData);
+                            provider.OnUserChanges(dt, eventData);
                         });
                     }
                     catch (Exception e)
@@ -598,10 +598,10 @@ namespace Drarorel.Multiplayer.Providers
                     try
                     {
                         // Sync with unity thead.
-                        var t = paymentAwareProviders[i];
+                        var provider = paymentAwareProviders[i];
                         threadQueue.MainThreadEnqueue(() =>
                         {
-                            t.OnPayment(dt, eventData);
+                            provider.OnPayment(dt, eventData);
                         });
                     }
                     catch (Exception e)
