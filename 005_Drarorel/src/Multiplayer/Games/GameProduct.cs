@@ -201,16 +201,16 @@ namespace Drarorel.Multiplayer.Games
 				// Second pass walks backwards so removing an item does not shift those still to
 				// visit. Any local price without a source match is dropped, so an empty source
 				// empties the list.
-				Collection<GameProductPrice> local2 = this.prices;
-				for (int i = local2.Count - 1; i >= 0; i--)
+				Collection<GameProductPrice> localPrices = this.prices;
+				for (int i = localPrices.Count - 1; i >= 0; i--)
 				{
-					GameProductPrice item = local2[i];
+					GameProductPrice item = localPrices[i];
 					GameProductPrice desired = valuePrices.Find(l => StringUtil.IsEquals(l.Deal, item.Deal, true)
 						&& l.Value.Currency == item.Value.Currency);
 
 					if (desired == null)
 					{
-						local2.Remove(item);
+						localPrices.Remove(item);
 					}
 				}
 			}
@@ -291,8 +291,8 @@ namespace Drarorel.Multiplayer.Games
 				return null;
 			}
 
-			GameProductPrice result = null;
-			GameProductPrice result2 = null;
+			GameProductPrice coinsPrice = null;
+			GameProductPrice cashPrice = null;
 			foreach (GameProductPrice gameDeal in this.prices)
 			{
 				if (gameDeal.Enabled == false)
@@ -309,16 +309,16 @@ namespace Drarorel.Multiplayer.Games
 					switch (gameDeal.Value.Currency)
 					{
 						case CurrencyType.Coins:
-							result = gameDeal;
+							coinsPrice = gameDeal;
 							break;
 						case CurrencyType.Cash:
-							result2 = gameDeal;
+							cashPrice = gameDeal;
 							break;
 					}
 				}
 			}
 
-			return result2 ?? result;
+			return cashPrice ?? coinsPrice;
 		}
 
 		/// <summary>
