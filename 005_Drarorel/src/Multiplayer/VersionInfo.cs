@@ -42,10 +42,10 @@ namespace Drarorel.Multiplayer
         {
             // The default applies only while no version has been chosen yet.
             if (currentVersion <= 0) currentVersion = versions[(versions.Length - 1)];
-            var t = ConfigUtil.GetValue<int>("//drarorel", "version");
-            if (configVersion != t)
+            var configValue = ConfigUtil.GetValue<int>("//drarorel", "version");
+            if (configVersion != configValue)
             {
-                configVersion = t;
+                configVersion = configValue;
                 // A configured value of zero or less leaves the current version unchanged. An
                 // unsupported value is logged and ignored.
                 if (configVersion > 0)

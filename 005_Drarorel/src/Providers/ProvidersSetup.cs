@@ -119,16 +119,16 @@ namespace Drarorel.Providers
 			{
 				try
 				{
-					int l;
+					int lengthBefore;
 					for (int i = 0; i < sections.Count; i++)
 					{
 						// The builder length is recorded before each section so that a blank line
 						// is added only after sections that logged something.
-						l = builder.Length;
+						lengthBefore = builder.Length;
 
 						sectionRegistrations.Add(sections[i], sectionProviders[sections[i]].GetRegistrations(isApplicationPlaying, type, platformType, builder));
 
-						if (builder.Length > l)
+						if (builder.Length > lengthBefore)
 							builder.AppendLine();
 					}
 				}

@@ -170,18 +170,18 @@ namespace Drarorel.Multiplayer.Rooms
 		/// </summary>
 		public CustomTable To()
 		{
-			var t = new CustomTable();
-			t.Add( "nick", user.Nick );
-			t.Add( "country", user.GeoLocationAlpha3 );
-			t.Add( "isReady", isReady );
-			t.Add( "accessTime", accessTime );
-			t.Add( "leaveTime", leaveTime );
-			t.Add( "leaveMode", leaveMode.ToString() );
-			t.Add( "clientVersion", ClientVersion );
-			t.Add( "latency", latency );
-			t.Add( "status", status.ToString() );
+			var table = new CustomTable();
+			table.Add( "nick", user.Nick );
+			table.Add( "country", user.GeoLocationAlpha3 );
+			table.Add( "isReady", isReady );
+			table.Add( "accessTime", accessTime );
+			table.Add( "leaveTime", leaveTime );
+			table.Add( "leaveMode", leaveMode.ToString() );
+			table.Add( "clientVersion", ClientVersion );
+			table.Add( "latency", latency );
+			table.Add( "status", status.ToString() );
 
-			return t;
+			return table;
 		}
 
 		#endregion IUser Members

@@ -46,15 +46,15 @@ namespace Drarorel.Multiplayer.Users
             // previous value.
             if (parser.Format != ContentFormat.Binary)
             {
-                string t;
-                while ((t = parser.ReadProperty()) != null)
+                string propName;
+                while ((propName = parser.ReadProperty()) != null)
                 {
-                    switch (t)
+                    switch (propName)
                     {
                         case "copy": copy = parser.ReadBoolean("copy"); continue;
                         case "url": url = parser.ReadString("url", false); continue;
                         case "query": query = parser.ReadString("query", false); continue;
-                        default: parser.ReadUnknown(t); continue;
+                        default: parser.ReadUnknown(propName); continue;
                     }
                 }
                 return;

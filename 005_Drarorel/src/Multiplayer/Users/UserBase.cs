@@ -200,16 +200,16 @@ namespace Drarorel.Multiplayer.Users {
 				return true;
 			}
 
-			bool c = false;
+			bool changed = false;
 			if (state.Status != status) {
 				state.Status = status;
-				c = true;
+				changed = true;
 			}
 			if (state.Emotion != section) {
 				state.Emotion = section;
-				c = true;
+				changed = true;
 			}
-			return c;
+			return changed;
 		}
 
         protected void Merge(UserBase from) {

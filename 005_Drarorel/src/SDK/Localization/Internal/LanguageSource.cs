@@ -61,9 +61,9 @@ namespace Drarorel.SDK.Localization.Internal
                     tokenToKeys.TryGetValue(token, out keys);
                     if (keys == null)
                     {
-                        var v = new List<string>();
-                        tokenToKeys[token] = v;
-                        keys = v;
+                        var newKeys = new List<string>();
+                        tokenToKeys[token] = newKeys;
+                        keys = newKeys;
                     }
 
                     // A key is added once per occurrence, so a token used twice in one string
