@@ -32,7 +32,7 @@ namespace Drarorel.Multiplayer.Friends
             base.Deserialize(parser);
             if (parser.Version >= VersionInfo.V040400)
             {
-                compatibilityStatus = (UserFriendCompatibilityStatus)(object)parser.ReadEnum(typeof(UserFriendCompatibilityStatus), "cmpbltStatus");
+                compatibilityStatus = (UserFriendCompatibilityStatus)parser.ReadEnum(typeof(UserFriendCompatibilityStatus), "cmpbltStatus");
             }
         }
         public override void Serialize(Builder builder)

@@ -80,7 +80,7 @@ namespace Drarorel.Multiplayer.Users
         /// </summary>
         public override void Deserialize(Parser parser)
         {
-            status = (UserStatus)(object)parser.ReadEnum(typeof(UserStatus), "status");
+            status = (UserStatus)parser.ReadEnum(typeof(UserStatus), "status");
             level = parser.ReadString("level");
             mode = parser.ReadString("mode");
             message = parser.ReadString("message");

@@ -104,15 +104,15 @@ namespace Drarorel.Multiplayer.Users
         public override void Deserialize(Parser parser)
         {
             userID      = parser.ReadInt64("userID");
-            // The cast through object unboxes the result of the non-generic ReadEnum into the enum
+            // The cast unboxes the object that the non-generic ReadEnum returns into the enum
             // type.
-            network     = (NetworkType)(object)parser.ReadEnum(typeof(NetworkType), "network");
+            network     = (NetworkType)parser.ReadEnum(typeof(NetworkType), "network");
             networkID   = parser.ReadString("networkID");
             nick        = parser.ReadString("nick");
             language    = parser.ReadString("language", true);
             country     = parser.ReadString("country", true);
             email       = parser.ReadString("email");
-            platform    = (PlatformType)(object)parser.ReadEnum(typeof(PlatformType), "platform");
+            platform    = (PlatformType)parser.ReadEnum(typeof(PlatformType), "platform");
         }
     }
 }

@@ -127,7 +127,7 @@ namespace Drarorel.Multiplayer.Users
             // Below V040500, clientVersion keeps whatever value it had before.
             if (parser.Version >= VersionInfo.V040500)
             {
-                type = (PlatformType)(object)parser.ReadEnum(typeof(PlatformType), "type");
+                type = (PlatformType)parser.ReadEnum(typeof(PlatformType), "type");
                 createTime = parser.ReadDateTime("createTime");
                 accessTime = parser.ReadDateTime("accessTime");
                 activeTime = parser.ReadTimeSpan("activeTime");
@@ -137,7 +137,7 @@ namespace Drarorel.Multiplayer.Users
             }
             else //compatibility<1>
             {
-                type = (PlatformType)(object)parser.ReadEnum(typeof(PlatformType), "type");
+                type = (PlatformType)parser.ReadEnum(typeof(PlatformType), "type");
                 createTime = parser.ReadDateTime("createTime");
                 accessTime = parser.ReadDateTime("accessTime");
                 activeTime = parser.ReadTimeSpan("activeTime");

@@ -68,7 +68,7 @@ namespace Drarorel.Multiplayer.Users
         }
         public override void Deserialize(Parser parser)
         {
-            status = (UserStatus)(object)parser.ReadEnum(typeof(UserStatus), "status");
+            status = (UserStatus)parser.ReadEnum(typeof(UserStatus), "status");
             emotion = parser.ReadString("emotion");
         }
     }

@@ -43,7 +43,7 @@ namespace Drarorel.Multiplayer.Bonus.Results
         }
         public override void Deserialize(Parser parser)
         {
-            status = (BonusPerformStatus)(object)parser.ReadEnum(typeof(BonusPerformStatus), "status");
+            status = (BonusPerformStatus)parser.ReadEnum(typeof(BonusPerformStatus), "status");
             grantAfter = parser.ReadTimeSpan("grantAfter");
         }
     }

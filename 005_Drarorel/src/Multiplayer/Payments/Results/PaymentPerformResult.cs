@@ -45,7 +45,7 @@ namespace Drarorel.Multiplayer.Payments.Results
         {
             get
             {
-                return (this.data ?? Drarorel.Collections.CustomTable.Empty).GetInt16("productID", (short) 0);
+                return (this.data ?? Drarorel.Collections.CustomTable.Empty).GetInt16("productID", 0);
             }
         }
 
@@ -53,7 +53,7 @@ namespace Drarorel.Multiplayer.Payments.Results
         {
             get
             {
-                return (this.data ?? Drarorel.Collections.CustomTable.Empty).GetInt64("transID", (long) 0L);
+                return (this.data ?? Drarorel.Collections.CustomTable.Empty).GetInt64("transID", 0L);
             }
         }
 
