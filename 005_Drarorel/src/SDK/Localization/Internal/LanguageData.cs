@@ -141,8 +141,7 @@ namespace Drarorel.SDK.Localization.Internal
         public EditorLanguageStringItem[] ToEditorLanguage()
         {
             // Inner nodes are skipped, and the order follows dictionary enumeration.
-            var items = Tree.GetValues().Values.ToArray<EditorLanguageStringItem>();
-            return items;
+            return Tree.GetValues().Values.ToArray<EditorLanguageStringItem>();
         }
 
         public CustomTable ToReadOnlyLanguage()
