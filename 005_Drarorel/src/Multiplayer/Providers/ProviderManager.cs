@@ -257,19 +257,19 @@ namespace Drarorel.Multiplayer.Providers
             foreach (var section in currentSetup.SectionRegistrations)
             {
                 // Init only force init providers.
-                foreach (var providerI in section.Value)
+                foreach (var implementation in section.Value)
                 {
-                    if (providerI.Context != null
-                        && (providerI.forceInitType == ProviderForceInitializationType.OnApplicationStarted
-                        || providerI.forceInitType == ProviderForceInitializationType.Asynchronous))
+                    if (implementation.Context != null
+                        && (implementation.forceInitType == ProviderForceInitializationType.OnApplicationStarted
+                        || implementation.forceInitType == ProviderForceInitializationType.Asynchronous))
                     {
-                        if (providerI.Context.Singleton == null)
+                        if (implementation.Context.Singleton == null)
                         {
-                            providerI.Context.CreateInstance();
+                            implementation.Context.CreateInstance();
                         }
                         else
                         {
-                            providerI.Instance.Init(providerI.Context.localSettings);
+                            implementation.Instance.Init(implementation.Context.localSettings);
                         }
                     }
                 }
@@ -764,11 +764,11 @@ namespace Drarorel.Multiplayer.Providers
 
             if (result != null)
             {
-                var pInstance = result as IProvider;
-                if (pInstance != null)
+                var providerInstance = result as IProvider;
+                if (providerInstance != null)
                 {
-                    pInstance.TAG = providerType.Name;
-                    return pInstance;
+                    providerInstance.TAG = providerType.Name;
+                    return providerInstance;
                 }
                 else
                 {
@@ -959,18 +959,18 @@ namespace Drarorel.Multiplayer.Providers
             //now lets do the default initialization.
             foreach (var kv in currentSetup.SectionRegistrations)
             {
-                foreach (var providerI in kv.Value)
+                foreach (var implementation in kv.Value)
                 {
 
                     // init only providers forced to initialize on registration. the rest are initialized when anything is requested from them.
-                    if (providerI.Instance != null
+                    if (implementation.Instance != null
                         &&
-                        providerI.Context != null
+                        implementation.Context != null
                         &&
-                        providerI.forceInitType == ProviderForceInitializationType.OnRegistration
+                        implementation.forceInitType == ProviderForceInitializationType.OnRegistration
                         )
                     {
-                        providerI.Context.CreateInstance();
+                        implementation.Context.CreateInstance();
                     }
                 }
             }
