@@ -57,11 +57,11 @@ namespace Drarorel.Rooms
 			// Kept so Reconnect can ask for the same role.
 			this.requiredRole = requiredRole;
 
-			using (IRoomService ms = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
+			using (IRoomService roomService = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
 			{
-				ms.Headers.RoomID = this.CurrentRoomID;
+				roomService.Headers.RoomID = this.CurrentRoomID;
 
-				ms.Connect<TRoom>(properties, requiredRole, delegate(CompletionArgs<TRoom> args)
+				roomService.Connect<TRoom>(properties, requiredRole, delegate(CompletionArgs<TRoom> args)
 				{
 					if (args.HasError)
 					{
@@ -98,11 +98,11 @@ namespace Drarorel.Rooms
 
 		public override void Disconnect(CustomTable properties, CompletionHandler<NullObject> handler)
 		{
-			using (IRoomService ms = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
+			using (IRoomService roomService = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
 			{
-				ms.Headers.RoomID = this.CurrentRoomID;
+				roomService.Headers.RoomID = this.CurrentRoomID;
 
-				ms.Disconnect(properties, delegate(CompletionArgs<NullObject> args)
+				roomService.Disconnect(properties, delegate(CompletionArgs<NullObject> args)
 				{
 					// Room state is reset in the finally block even if the handler throws.
 					try
@@ -124,13 +124,13 @@ namespace Drarorel.Rooms
 
 		public override void Reconnect()
 		{
-			using (IRoomService ms = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
+			using (IRoomService roomService = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
 			{
-				ms.Headers.RoomID = this.CurrentRoomID;
+				roomService.Headers.RoomID = this.CurrentRoomID;
 
 				// Passes a lastMessageID of 0, and neither updates currentRoom nor handles
 				// returned messages.
-				ms.Connect<TRoom>(new CustomTable { { "lastMessageID", 0 } }, this.requiredRole, delegate(CompletionArgs<TRoom> args)
+				roomService.Connect<TRoom>(new CustomTable { { "lastMessageID", 0 } }, this.requiredRole, delegate(CompletionArgs<TRoom> args)
 				{
 					if (args.HasError)
 					{
@@ -146,11 +146,11 @@ namespace Drarorel.Rooms
 
 		public override void Send(RoomMessage message, Collection<UserProductChange> changes, CompletionHandler<NullObject> handler)
 		{
-			using (IRoomService ms = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
+			using (IRoomService roomService = ServiceProvider.Get<Drarorel.Multiplayer.Rooms.Services.IRoomService>(null))
 			{
-				ms.Headers.RoomID = this.CurrentRoomID;
+				roomService.Headers.RoomID = this.CurrentRoomID;
 
-				ms.Send(message, changes, delegate(CompletionArgs<NullObject> args)
+				roomService.Send(message, changes, delegate(CompletionArgs<NullObject> args)
 				{
 					if (handler != null)
 					{

@@ -112,13 +112,13 @@ namespace Drarorel.Multiplayer.Runtime.Tasks
 							cv = new ContentVersion("strings-" + languageCode, currentCachedVersion);
 						}
 
-						using (var ms = ServiceProvider.Get<IApplicationService>(null))
+						using (var applicationService = ServiceProvider.Get<IApplicationService>(null))
 						{
 							// No need to encrypt
-							ms.SetExecutionMode(true);
+							applicationService.SetExecutionMode(true);
 							// retryIn is set inside this callback, so the finally block only sees
 							// it if the callback has already run when GetStrings returns.
-							ms.GetStrings(cv,
+							applicationService.GetStrings(cv,
 								args =>
 								{
 									if (args.HasError)

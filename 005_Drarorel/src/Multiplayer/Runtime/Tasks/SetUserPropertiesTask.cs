@@ -58,13 +58,13 @@ namespace Drarorel.Multiplayer.Runtime.Tasks
 					if (user != null && user.IsConnected)
 					{
 						// Session made, and the user is connected
-						using (var ms = ServiceProvider.Get<IUserService>(null))
+						using (var userService = ServiceProvider.Get<IUserService>(null))
 						{
 							// No need to encrypt
-							ms.SetExecutionMode(true);
+							userService.SetExecutionMode(true);
 							// retryIn is set inside this callback; a server error asks for another
 							// run 20 seconds later, within the execution limit.
-							ms.SetProperties(this.props, delegate(CompletionArgs<NullObject> args){
+							userService.SetProperties(this.props, delegate(CompletionArgs<NullObject> args){
 								if (args.HasError)
 								{
 									retryIn = DateTimeUtil.TS_SECONDS_20;
