@@ -44,8 +44,8 @@ namespace Drarorel.SDK.Localization.Internal
 
                 if (kv.Value.ChildNodes.Count > 0)
                 {
-                    var fchild = GetFlattened(kv.Value, newKey, delimiter);
-                    foreach (var vkv in fchild)
+                    var flattenedChild = GetFlattened(kv.Value, newKey, delimiter);
+                    foreach (var vkv in flattenedChild)
                         result[vkv.Key] = vkv.Value;
                 }
                 else if (kv.Value.Value != null)
