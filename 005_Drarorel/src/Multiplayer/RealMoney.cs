@@ -89,7 +89,7 @@ namespace Drarorel.Multiplayer
         {
             // From version 40000 on, the amount is stored under "amount"; older data stores it
             // under "value". The currency key is the same in both.
-            if(parser.Version >= 40000)
+            if(parser.Version >= VersionInfo.V040000)
             {
                 this.amount = parser.ReadSingle("amount");
                 this.currency = (RealCurrencyType)parser.ReadEnum(typeof(RealCurrencyType), "currency");

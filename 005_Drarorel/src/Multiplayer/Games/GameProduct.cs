@@ -381,7 +381,7 @@ namespace Drarorel.Multiplayer.Games
 #pragma warning disable 618
 			// From format version 40100 the amount field is also written; older peers get the
 			// earlier layout without it. Field order must match Deserialize.
-			if (builder.Version >= 40100)
+			if (builder.Version >= VersionInfo.V040100)
 			{
 				builder.Write("id", this.id);
 				builder.Write("key", this.key);
@@ -412,7 +412,7 @@ namespace Drarorel.Multiplayer.Games
 #pragma warning disable 618
 			// Must mirror Serialize for the same version, or fields are read under the wrong
 			// layout.
-			if (parser.Version >= 40100)
+			if (parser.Version >= VersionInfo.V040100)
 			{
 				this.id = parser.ReadInt16("id");
 				this.key = parser.ReadString("key", false);

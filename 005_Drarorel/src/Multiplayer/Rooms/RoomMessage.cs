@@ -159,7 +159,7 @@ namespace Drarorel.Multiplayer.Rooms
 
             // Streams older than version 40300 have no turnID, so the field is only written at or
             // above that version to keep them parsable.
-            if (builder.Version >= 40300)
+            if (builder.Version >= VersionInfo.V040300)
             {
                 builder.Write("turnID", turnID);
             }
@@ -180,7 +180,7 @@ namespace Drarorel.Multiplayer.Rooms
             data = EventDataProvider.Parse(type, parser) as ISerializable;
 
             // Must match the version check in Serialize, or the fields will drift out of step.
-            if (parser.Version >= 40300)
+            if (parser.Version >= VersionInfo.V040300)
             {
                 turnID = parser.ReadInt16("turnID");
             }

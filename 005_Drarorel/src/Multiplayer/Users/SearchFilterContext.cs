@@ -53,7 +53,7 @@ namespace Drarorel.Multiplayer.Users {
 		public override void Serialize(Builder builder) {
 			// Email was added at wire version 40400. Older peers neither send nor expect it, so
 			// both sides must branch on the same version number.
-			if (builder.Version >= 40400) {
+			if (builder.Version >= VersionInfo.V040400) {
                 builder.Write("network", network);
                 builder.Write("networkID", networkID);
                 builder.Write("ipAddress", ipAddress);
@@ -75,7 +75,7 @@ namespace Drarorel.Multiplayer.Users {
 		public override void Deserialize(Parser parser) {
 			// Below version 40400 email is not read and keeps its previous value, null on a fresh
 			// instance.
-			if (parser.Version >= 40400) {
+			if (parser.Version >= VersionInfo.V040400) {
 				network = (NetworkType)parser.ReadEnum(typeof(NetworkType), "network");
 				networkID = parser.ReadString("networkID", false);
 				ipAddress = parser.ReadString("ipAddress", false);

@@ -467,7 +467,7 @@ namespace Drarorel.Multiplayer.Users
         public override void Serialize(Builder builder) {
             base.Serialize(builder);
 
-            if (builder.Version >= 40100)
+            if (builder.Version >= VersionInfo.V040100)
 				builder.Write("products", this.products);
         }
 
@@ -477,7 +477,7 @@ namespace Drarorel.Multiplayer.Users
 
             // Must match the version check in Serialize, or the reader gets out of step with the
             // data.
-            if (parser.Version >= 40100)
+            if (parser.Version >= VersionInfo.V040100)
 				this.products = parser.ReadCollection<UserProduct>("products");
         }
         #endregion

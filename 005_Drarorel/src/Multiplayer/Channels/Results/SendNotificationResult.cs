@@ -52,7 +52,7 @@ namespace Drarorel.Multiplayer.Channels.Results
 			base.Serialize(builder);
 			// Older peers get no token or analytics identifier; this check must match the one in
 			// Deserialize or the two sides disagree on the fields.
-			if (builder.Version >= 40300)
+			if (builder.Version >= VersionInfo.V040300)
 			{
 				//since 4.3.0: Sending external notification support to API.
 				builder.Write("token", eventToken);
@@ -66,7 +66,7 @@ namespace Drarorel.Multiplayer.Channels.Results
 		{
 			base.Deserialize(parser);
 			// For versions below 40300 both fields stay null after reading.
-			if (parser.Version >= 40300)
+			if (parser.Version >= VersionInfo.V040300)
 			{
 				//since 4.3.0: Sending external notification support to API.
 				eventToken = parser.ReadString("token", false);

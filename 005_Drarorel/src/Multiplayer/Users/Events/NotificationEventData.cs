@@ -163,7 +163,7 @@ namespace Drarorel.Multiplayer.Users.Events
             // NotificationStatusEventData.
             builder.Param_Add("s_b", true);
 
-            if(builder.Version >= 40300)
+            if(builder.Version >= VersionInfo.V040300)
             {
                 // The id is always written as 0. Deserialize reads it as Int64 and then discards
                 // it.
@@ -193,7 +193,7 @@ namespace Drarorel.Multiplayer.Users.Events
         {
             parser.ReadInt64("id");
 
-            if(parser.Version >= 40300)
+            if(parser.Version >= VersionInfo.V040300)
             {
                 this.type = (MessageType)parser.ReadEnum(typeof(MessageType), "type");
                 this.identifier = parser.ReadInt16("identifier");
