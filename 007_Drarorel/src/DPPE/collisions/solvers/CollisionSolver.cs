@@ -35,29 +35,29 @@ namespace Drarorel.DPPE.collisions.solvers
 			collision.Actor1.Velocity = DPPEPhysics.ReflectRay(collision.Actor1.Velocity, collision.Normal) * DPPE.PHYSICS.CushionBounciness / 1000;
 			collision.Actor1.LastCollisionPoint = collision.ContactPoint;
 			collision.Actor1.LastGroupID = collision.Actor2.GroupID;
-			int length = collision.Actor1.AngularVelocity.Length;
+			int oldSpinLength = collision.Actor1.AngularVelocity.Length;
 			// Spin is replaced by an axis perpendicular to the new velocity, with a magnitude
 			// derived from the old spin, so it follows the rebound.
-			Vector3Int vector3Int = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor1.Velocity.X, 0, collision.Actor1.Velocity.Y));
-			vector3Int.Normalize();
-			collision.Actor1.AngularVelocity = vector3Int * length / 2000;
+			Vector3Int spinAxis = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor1.Velocity.X, 0, collision.Actor1.Velocity.Y));
+			spinAxis.Normalize();
+			collision.Actor1.AngularVelocity = spinAxis * oldSpinLength / 2000;
 			collision.Actor1.State = State.Sliding;
 			return true;
 		}
 
 		public static bool ResolveDynamicCollision(DPPECollision collision)
 		{
-			Vector2Int vector2Int = collision.Actor2.Velocity - collision.Actor1.Velocity;
-			int num = vector2Int * collision.Normal / 1000;
+			Vector2Int relativeVelocity = collision.Actor2.Velocity - collision.Actor1.Velocity;
+			int relativeNormalSpeed = relativeVelocity * collision.Normal / 1000;
 			// A positive value means the balls already move apart along the normal.
-			if (num > 0)
+			if (relativeNormalSpeed > 0)
 			{
 				return false;
 			}
 			// With zero approach speed, the balls are pushed apart by half the overlap (rounded up
 			// to even, at least 1) times 50/1000 along the normal. An overlap of 7 becomes 8, so
 			// each ball gets a speed of 200.
-			if (num == 0)
+			if (relativeNormalSpeed == 0)
 			{
 				if (collision.Actor1.Collider.Type != ColliderType.Circle)
 				{
@@ -67,12 +67,12 @@ namespace Drarorel.DPPE.collisions.solvers
 				{
 					return false;
 				}
-				int num2 = (collision.Actor1.Collider as DPPECircleCollider).Radius + (collision.Actor2.Collider as DPPECircleCollider).Radius;
-				int num3 = num2 - (collision.Actor1ContactPosition - collision.Actor2ContactPosition).Length;
-				num3 += (num3 & 1);
-				int num4 = Math.Max(num3 / 2, 1);
-				collision.Actor1.Velocity = collision.Normal * -num4 * 50 / 1000;
-				collision.Actor2.Velocity = collision.Normal * num4 * 50 / 1000;
+				int radiusSum = (collision.Actor1.Collider as DPPECircleCollider).Radius + (collision.Actor2.Collider as DPPECircleCollider).Radius;
+				int overlap = radiusSum - (collision.Actor1ContactPosition - collision.Actor2ContactPosition).Length;
+				overlap += (overlap & 1);
+				int halfOverlap = Math.Max(overlap / 2, 1);
+				collision.Actor1.Velocity = collision.Normal * -halfOverlap * 50 / 1000;
+				collision.Actor2.Velocity = collision.Normal * halfOverlap * 50 / 1000;
 			}
 			collision.Actor1.Position = collision.Actor1ContactPosition;
 			collision.Actor2.Position = collision.Actor2ContactPosition;
@@ -81,30 +81,30 @@ namespace Drarorel.DPPE.collisions.solvers
 			// Clears the cushion group so the next cushion hit is not filtered out.
 			collision.Actor1.LastGroupID = 0;
 			collision.Actor2.LastGroupID = 0;
-			int num5 = collision.Actor1.Velocity * collision.Normal / 1000;
-			int num6 = collision.Actor2.Velocity * collision.Normal / 1000;
+			int normalSpeed1 = collision.Actor1.Velocity * collision.Normal / 1000;
+			int normalSpeed2 = collision.Actor2.Velocity * collision.Normal / 1000;
 			// One ball gets 105% of the exchange and the other 95%, and each share is at least 2.
 			// The parity of the ID sum decides which, so the result is deterministic. Example with
 			// masses 1, normal speeds 1000 and 0, and an odd ID sum: Actor1 ends at -50 and Actor2
 			// at 950.
-			int num7 = 2 * (num5 - num6) / (collision.Actor1.Mass + collision.Actor2.Mass);
-			int num8 = num7 * 1050 / 1000;
-			int num9 = num7 * 950 / 1000;
+			int exchange = 2 * (normalSpeed1 - normalSpeed2) / (collision.Actor1.Mass + collision.Actor2.Mass);
+			int share1 = exchange * 1050 / 1000;
+			int share2 = exchange * 950 / 1000;
 			if ((collision.Actor1.ID + collision.Actor2.ID) % 2 == 0)
 			{
-				CollisionSolver.SwitchValues(ref num8, ref num9);
+				CollisionSolver.SwitchValues(ref share1, ref share2);
 			}
-			collision.Actor1.Velocity -= Math.Max(num8, 2) * collision.Actor2.Mass * collision.Normal / 1000;
-			collision.Actor2.Velocity += Math.Max(num9, 2) * collision.Actor1.Mass * collision.Normal / 1000;
-			int length = collision.Actor1.Velocity.Length;
-			Vector3Int vector3Int = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor1.Velocity.X, 0, collision.Actor1.Velocity.Y));
-			vector3Int.Normalize();
-			int length2 = collision.Actor2.Velocity.Length;
-			Vector3Int vector3Int2 = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor2.Velocity.X, 0, collision.Actor2.Velocity.Y));
-			vector3Int2.Normalize();
+			collision.Actor1.Velocity -= Math.Max(share1, 2) * collision.Actor2.Mass * collision.Normal / 1000;
+			collision.Actor2.Velocity += Math.Max(share2, 2) * collision.Actor1.Mass * collision.Normal / 1000;
+			int speed1 = collision.Actor1.Velocity.Length;
+			Vector3Int spinAxis1 = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor1.Velocity.X, 0, collision.Actor1.Velocity.Y));
+			spinAxis1.Normalize();
+			int speed2 = collision.Actor2.Velocity.Length;
+			Vector3Int spinAxis2 = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor2.Velocity.X, 0, collision.Actor2.Velocity.Y));
+			spinAxis2.Normalize();
 			// Adds rolling-axis spin from each new velocity, then halves the total.
-			collision.Actor1.AngularVelocity += vector3Int * length / 2000;
-			collision.Actor2.AngularVelocity += vector3Int2 * length2 / 2000;
+			collision.Actor1.AngularVelocity += spinAxis1 * speed1 / 2000;
+			collision.Actor2.AngularVelocity += spinAxis2 * speed2 / 2000;
 			collision.Actor1.AngularVelocity = collision.Actor1.AngularVelocity / 2;
 			collision.Actor2.AngularVelocity = collision.Actor2.AngularVelocity / 2;
 			collision.Actor1.State = State.Sliding;
@@ -137,9 +137,9 @@ namespace Drarorel.DPPE.collisions.solvers
 
 		private static void SwitchValues(ref int a, ref int b)
 		{
-			int num = a;
+			int temp = a;
 			a = b;
-			b = num;
+			b = temp;
 		}
 
 		private const int FORCE_ASYMMETRY_MODIFIER = 50;
