@@ -71,8 +71,8 @@ namespace Drarorel.DPPE.collisions.solvers
 				int overlap = radiusSum - (collision.Actor1ContactPosition - collision.Actor2ContactPosition).Length;
 				overlap += (overlap & 1);
 				int halfOverlap = Math.Max(overlap / 2, 1);
-				collision.Actor1.Velocity = collision.Normal * -halfOverlap * 50 / 1000;
-				collision.Actor2.Velocity = collision.Normal * halfOverlap * 50 / 1000;
+				collision.Actor1.Velocity = collision.Normal * -halfOverlap * REPULTION_FORCE_AMOUNT / 1000;
+				collision.Actor2.Velocity = collision.Normal * halfOverlap * REPULTION_FORCE_AMOUNT / 1000;
 			}
 			collision.Actor1.Position = collision.Actor1ContactPosition;
 			collision.Actor2.Position = collision.Actor2ContactPosition;
@@ -94,8 +94,8 @@ namespace Drarorel.DPPE.collisions.solvers
 			{
 				CollisionSolver.SwitchValues(ref share1, ref share2);
 			}
-			collision.Actor1.Velocity -= Math.Max(share1, 2) * collision.Actor2.Mass * collision.Normal / 1000;
-			collision.Actor2.Velocity += Math.Max(share2, 2) * collision.Actor1.Mass * collision.Normal / 1000;
+			collision.Actor1.Velocity -= Math.Max(share1, MIN_REFLECT_FORCE_FACTOR) * collision.Actor2.Mass * collision.Normal / 1000;
+			collision.Actor2.Velocity += Math.Max(share2, MIN_REFLECT_FORCE_FACTOR) * collision.Actor1.Mass * collision.Normal / 1000;
 			int speed1 = collision.Actor1.Velocity.Length;
 			Vector3Int spinAxis1 = Vector3Int.Cross(new Vector3Int(0, 1, 0), new Vector3Int(collision.Actor1.Velocity.X, 0, collision.Actor1.Velocity.Y));
 			spinAxis1.Normalize();
