@@ -40,16 +40,16 @@ namespace Drarorel.DPPE.colliders
 			this.p2 = p2;
 			// Cross product of the endpoints. Its sign tells which side of the line the origin
 			// lies on.
-			int num = p1.X * p2.Y - p2.X * p1.Y;
+			int endpointCross = p1.X * p2.Y - p2.X * p1.Y;
 			this.paramNormal = p2 - p1;
 			this.paramOfset = p1;
 			this.normal = new Vector2Int(this.paramNormal.Y, -this.paramNormal.X);
 			int length = this.normal.Length;
 			// Normal scaled to a length of about 1000.
 			this.normal = this.normal * 1000 / length;
-			int num2 = -length * Math.Sign(num);
-			this.distToCenter = num / num2;
-			this.normalToZero = this.normal * -Math.Sign(num);
+			int signedLength = -length * Math.Sign(endpointCross);
+			this.distToCenter = endpointCross / signedLength;
+			this.normalToZero = this.normal * -Math.Sign(endpointCross);
 			this.paramProjKoef = this.paramNormal.X * this.Normal.Y - this.paramNormal.Y * this.Normal.X;
 		}
 

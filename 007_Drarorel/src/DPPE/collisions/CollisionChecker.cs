@@ -124,28 +124,28 @@ namespace Drarorel.DPPE.collisions
 		/// </summary>
 		private static void FixCollisionOverlap(DPPEActor a1, DPPEActor a2, bool updatePosition = true)
 		{
-			Vector2Int vector2Int = a2.Position - a1.Position;
-			int num = (a1.Collider as DPPECircleCollider).Radius + (a2.Collider as DPPECircleCollider).Radius;
-			if (vector2Int.LengthSquard > num * num)
+			Vector2Int direction = a2.Position - a1.Position;
+			int radiusSum = (a1.Collider as DPPECircleCollider).Radius + (a2.Collider as DPPECircleCollider).Radius;
+			if (direction.LengthSquard > radiusSum * radiusSum)
 			{
 				return;
 			}
-			int length = vector2Int.Length;
+			int length = direction.Length;
 			if (length != 0)
 			{
-				vector2Int = vector2Int * 1000 / length;
+				direction = direction * 1000 / length;
 			}
 			else
 			{
-				vector2Int = new Vector2Int(1, 0) * 1000;
+				direction = new Vector2Int(1, 0) * 1000;
 			}
-			Vector2Int vector2Int2 = (a1.Position + a2.Position) / 2;
-			Vector2Int vector2Int3 = vector2Int2 - vector2Int * (num + 1) / 2000;
-			Vector2Int vector2Int4 = vector2Int2 + vector2Int * (num + 1) / 2000;
-			if (updatePosition && (a1.Position != vector2Int3 || a2.Position != vector2Int4))
+			Vector2Int midpoint = (a1.Position + a2.Position) / 2;
+			Vector2Int newPosition1 = midpoint - direction * (radiusSum + 1) / 2000;
+			Vector2Int newPosition2 = midpoint + direction * (radiusSum + 1) / 2000;
+			if (updatePosition && (a1.Position != newPosition1 || a2.Position != newPosition2))
 			{
-				a1.Position = vector2Int3;
-				a2.Position = vector2Int4;
+				a1.Position = newPosition1;
+				a2.Position = newPosition2;
 			}
 		}
 
@@ -157,16 +157,16 @@ namespace Drarorel.DPPE.collisions
 		{
 			int radius = (a1.Collider as DPPECircleCollider).Radius;
 			int radiusSqr = (a1.Collider as DPPECircleCollider).RadiusSqr;
-			bool flag = DPPEPhysics.IsIntersectRaySphere(a2.Collider as DPPELineCollider, a1.Position, radius, radiusSqr);
-			if (flag)
+			bool overlapsWall = DPPEPhysics.IsIntersectRaySphere(a2.Collider as DPPELineCollider, a1.Position, radius, radiusSqr);
+			if (overlapsWall)
 			{
-				int num = (a1.Position - (a2.Collider as DPPELineCollider).P1) * (a2.Collider as DPPELineCollider).Normal;
-				if (num < 0)
+				int distanceToLine = (a1.Position - (a2.Collider as DPPELineCollider).P1) * (a2.Collider as DPPELineCollider).Normal;
+				if (distanceToLine < 0)
 				{
-					num = -num;
+					distanceToLine = -distanceToLine;
 				}
-				num /= 1000;
-				a1.Position += (a2.Collider as DPPELineCollider).Normal * (radius + 1 - num) / 1000;
+				distanceToLine /= 1000;
+				a1.Position += (a2.Collider as DPPELineCollider).Normal * (radius + 1 - distanceToLine) / 1000;
 			}
 		}
 	}
