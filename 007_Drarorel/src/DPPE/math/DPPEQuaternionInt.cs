@@ -80,21 +80,19 @@ namespace Drarorel.DPPE.math
         }
 
         /// <summary>
-        /// Hamilton product computed in w, x, y, z order. The temporaries are named one slot off,
-        /// so each one is written into the field listed after it. Dividing by 1000 keeps the result
-        /// at scale 1000.
+        /// Hamilton product. Dividing by 1000 keeps the result at scale 1000.
         /// </summary>
         public void Multiply(DPPEQuaternionInt q)
         {
-            var _w = w * q.x + x * q.w + y * q.z - z * q.y;
-            var _x = w * q.y - x * q.z + y * q.w + z * q.x;
-            var _y = w * q.z + x * q.y - y * q.x + z * q.w;
-            var _z = w * q.w - x * q.x - y * q.y - z * q.z;
+            var newX = w * q.x + x * q.w + y * q.z - z * q.y;
+            var newY = w * q.y - x * q.z + y * q.w + z * q.x;
+            var newZ = w * q.z + x * q.y - y * q.x + z * q.w;
+            var newW = w * q.w - x * q.x - y * q.y - z * q.z;
 
-            x = _w / 1000;
-            y = _x / 1000;
-            z = _y / 1000;
-            w = _z / 1000;
+            x = newX / 1000;
+            y = newY / 1000;
+            z = newZ / 1000;
+            w = newW / 1000;
         }
 
         /// <summary>
