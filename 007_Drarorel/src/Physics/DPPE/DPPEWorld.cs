@@ -136,7 +136,7 @@ public class DPPEWorld : World
 
             var a = scene.FindActor(i) as DPPEActor;
 
-            var dt = new SimulationData
+            var finalFrame = new SimulationData
             {
 				Ticks = simComponentData.simDatas[i][simComponentData.simDatas[i].Count - 1].Ticks,
                 Transform = new Transformation2D(a.Position.ToVector2i(), new Quaternion((float)a.Rotation.x, (float)a.Rotation.y, (float)a.Rotation.z, (float)a.Rotation.w))
@@ -144,7 +144,7 @@ public class DPPEWorld : World
 
             // frameCounts and totalFrames must grow with every Add, because totalFrames sizes the
             // flat array below.
-            simComponentData.simDatas[i].Add(dt);
+            simComponentData.simDatas[i].Add(finalFrame);
 
             simComponentData.frameCounts[i]++;
             simComponentData.totalFrames++;
@@ -317,7 +317,7 @@ public class DPPEWorld : World
         }
     }
 
-    bool CollectFirstCollision(DPPEScene scene, int actorId, ref ShotSimulationData bd)
+    bool CollectFirstCollision(DPPEScene scene, int actorId, ref ShotSimulationData simulationData)
     {
         var res = false;
         var evts = scene.GetLastEvents();
@@ -331,18 +331,18 @@ public class DPPEWorld : World
             // such as a pocket, counts as the first collision.
             if (evts[i].SphereID == actorId && collision.Actor1.isTrigger == false || evts[i].OtherID == actorId && collision.Actor2.isTrigger == false)
             {
-                if (bd.collisionEvent != null)
+                if (simulationData.collisionEvent != null)
                 {
                     // Keeps the event with the smallest Collision.Time, so the earliest contact
                     // wins even when one step reports several.
-                    if (evts[i].Collision.Time < bd.collisionEvent.Collision.Time)
+                    if (evts[i].Collision.Time < simulationData.collisionEvent.Collision.Time)
                     {
-                        bd.collisionEvent = evts[i];
+                        simulationData.collisionEvent = evts[i];
                     }
                 }
                 else
                 {
-                    bd.collisionEvent = evts[i];
+                    simulationData.collisionEvent = evts[i];
                 }
                 res = true;
             }

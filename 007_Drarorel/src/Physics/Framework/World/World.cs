@@ -40,28 +40,28 @@ namespace Drarorel.Physics.Framework.World
 		/// </summary>
 		public StaticBody[] GetStaticData()
 		{
-			StaticBody[] array = new StaticBody[18];
+			StaticBody[] walls = new StaticBody[18];
 			// The gaps between groups are the pocket mouths covered by the triggers below, for
 			// example x from -220 to 220 at the top.
-			array[0] = this.CreateWall(-8050, 4800, -6780, 3756, 1);
-			array[1] = this.CreateWall(-6780, 3756, -620, 3756, 1);
-			array[2] = this.CreateWall(-620, 3756, -220, 4600, 1);
-			array[3] = this.CreateWall(220, 4600, 620, 3756, 2);
-			array[4] = this.CreateWall(620, 3756, 6780, 3756, 2);
-			array[5] = this.CreateWall(6780, 3756, 8050, 4800, 2);
-			array[6] = this.CreateWall(8570, 4250, 7507, 3010, 3);
-			array[7] = this.CreateWall(7507, 3010, 7507, -3010, 3);
-			array[8] = this.CreateWall(7507, -3010, 8570, -4250, 3);
-			array[9] = this.CreateWall(8050, -4800, 6780, -3756, 4);
-			array[10] = this.CreateWall(6780, -3756, 620, -3756, 4);
-			array[11] = this.CreateWall(620, -3756, 220, -4600, 4);
-			array[12] = this.CreateWall(-220, -4600, -620, -3756, 5);
-			array[13] = this.CreateWall(-620, -3756, -6780, -3756, 5);
-			array[14] = this.CreateWall(-6780, -3756, -8050, -4800, 5);
-			array[15] = this.CreateWall(-8570, -4250, -7507, -3010, 6);
-			array[16] = this.CreateWall(-7507, -3010, -7507, 3010, 6);
-			array[17] = this.CreateWall(-7507, 3010, -8570, 4250, 6);
-			return array;
+			walls[0] = this.CreateWall(-8050, 4800, -6780, 3756, 1);
+			walls[1] = this.CreateWall(-6780, 3756, -620, 3756, 1);
+			walls[2] = this.CreateWall(-620, 3756, -220, 4600, 1);
+			walls[3] = this.CreateWall(220, 4600, 620, 3756, 2);
+			walls[4] = this.CreateWall(620, 3756, 6780, 3756, 2);
+			walls[5] = this.CreateWall(6780, 3756, 8050, 4800, 2);
+			walls[6] = this.CreateWall(8570, 4250, 7507, 3010, 3);
+			walls[7] = this.CreateWall(7507, 3010, 7507, -3010, 3);
+			walls[8] = this.CreateWall(7507, -3010, 8570, -4250, 3);
+			walls[9] = this.CreateWall(8050, -4800, 6780, -3756, 4);
+			walls[10] = this.CreateWall(6780, -3756, 620, -3756, 4);
+			walls[11] = this.CreateWall(620, -3756, 220, -4600, 4);
+			walls[12] = this.CreateWall(-220, -4600, -620, -3756, 5);
+			walls[13] = this.CreateWall(-620, -3756, -6780, -3756, 5);
+			walls[14] = this.CreateWall(-6780, -3756, -8050, -4800, 5);
+			walls[15] = this.CreateWall(-8570, -4250, -7507, -3010, 6);
+			walls[16] = this.CreateWall(-7507, -3010, -7507, 3010, 6);
+			walls[17] = this.CreateWall(-7507, 3010, -8570, 4250, 6);
+			return walls;
 		}
 
 		protected StaticBody CreateWall(int p1x, int p1y, int p2x, int p2y, int groupdID)
@@ -79,14 +79,14 @@ namespace Drarorel.Physics.Framework.World
 		/// </summary>
 		public TriggerBody[] GetTriggerData()
 		{
-			TriggerBody[] array = new TriggerBody[6];
-			array[0] = this.CreateTrigger(7900, -4150, 515);
-			array[1] = this.CreateTrigger(0, -4496, 515);
-			array[2] = this.CreateTrigger(-7900, -4150, 515);
-			array[3] = this.CreateTrigger(-7900, 4150, 515);
-			array[4] = this.CreateTrigger(0, 4496, 515);
-			array[5] = this.CreateTrigger(7900, 4150, 515);
-			return array;
+			TriggerBody[] triggers = new TriggerBody[6];
+			triggers[0] = this.CreateTrigger(7900, -4150, 515);
+			triggers[1] = this.CreateTrigger(0, -4496, 515);
+			triggers[2] = this.CreateTrigger(-7900, -4150, 515);
+			triggers[3] = this.CreateTrigger(-7900, 4150, 515);
+			triggers[4] = this.CreateTrigger(0, 4496, 515);
+			triggers[5] = this.CreateTrigger(7900, 4150, 515);
+			return triggers;
 		}
 
 		protected TriggerBody CreateTrigger(int x, int y, int radius)
@@ -123,12 +123,12 @@ namespace Drarorel.Physics.Framework.World
 		protected IScene GetSceneSimulationClone(int sceneID)
 		{
 			IScene scene = this.manager.GetScene(sceneID);
-			IScene scene2 = this.manager.GetScene(-sceneID);
-			if (scene2 == null)
+			IScene clone = this.manager.GetScene(-sceneID);
+			if (clone == null)
 			{
 				return null;
 			}
-			return scene2.UpdateSimulationClone(scene);
+			return clone.UpdateSimulationClone(scene);
 		}
 
 		public abstract IScene GetSceneByID(int sceneID);
