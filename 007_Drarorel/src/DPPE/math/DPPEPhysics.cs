@@ -162,7 +162,7 @@ namespace Drarorel.DPPE.math
             // 0..1000. For example, lengthOfIntersect 30 with mr 120 gives 250000, so Time is 250.
             // A negative length is clamped to zero when the spheres already overlap.
             var fast = (int) (Math.Max(lengthOfIntersect, 0) * 1000 * 1000 / mr);
-            collision.Time = (int)(fast / 1000);
+            collision.Time = fast / 1000;
             
             // Точка на сфере 1, где произошло столкновение.
             var intersectOnPoint1 = sphere1Start + velocity1*(fast/1000) / 1000;
@@ -300,10 +300,8 @@ namespace Drarorel.DPPE.math
         /// </summary>
         public static Vector2Int ReflectRay(Vector2Int direction, Vector2Int normal)
         {
-            Vector2Int reflect;
             var dotNormal = direction * normal / 1000;
-            reflect = direction - 2 * dotNormal * normal/1000;
-            return reflect;
+            return direction - 2 * dotNormal * normal/1000;
         }
 
         /// <summary>

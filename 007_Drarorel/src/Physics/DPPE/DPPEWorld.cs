@@ -139,7 +139,7 @@ public class DPPEWorld : World
             var finalFrame = new SimulationData
             {
 				Ticks = simComponentData.simDatas[i][simComponentData.simDatas[i].Count - 1].Ticks,
-                Transform = new Transformation2D(a.Position.ToVector2i(), new Quaternion((float)a.Rotation.x, (float)a.Rotation.y, (float)a.Rotation.z, (float)a.Rotation.w))
+                Transform = new Transformation2D(a.Position.ToVector2i(), new Quaternion(a.Rotation.x, a.Rotation.y, a.Rotation.z, a.Rotation.w))
             };
 
             // frameCounts and totalFrames must grow with every Add, because totalFrames sizes the
