@@ -216,8 +216,8 @@ namespace System.Net
         {
             for (string name = ReadTo(stream, (byte)':', (byte)'\n').Trim(); name != string.Empty; name = ReadTo(stream, (byte)':', (byte)'\n'))
             {
-                string str = ReadTo(stream, (byte)'\n');
-                AddHeader(name, str);
+                string value = ReadTo(stream, (byte)'\n');
+                AddHeader(name, value);
             }
         }
 

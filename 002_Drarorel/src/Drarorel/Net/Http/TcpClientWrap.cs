@@ -133,14 +133,14 @@ namespace Drarorel.Net.Http
                     throw new SocketException((int)SocketError.HostNotFound);
                 }
 
-                var list = new Collection<IPAddress>(addresses);
+                var addressList = new Collection<IPAddress>(addresses);
 
                 string ips = string.Empty;
                 // Builds the address list in reverse order, e.g. addresses A,B give "B;A;", while
                 // connection attempts below go in forward order.
-                for (int i = list.Count - 1; i > -1; i--)
+                for (int i = addressList.Count - 1; i > -1; i--)
                 {
-                    ips += (list[i] as IPAddress).ToString() + ";";
+                    ips += (addressList[i] as IPAddress).ToString() + ";";
                 }
                 fallbackData.Add("50", ips);
 
@@ -156,7 +156,7 @@ namespace Drarorel.Net.Http
 
                 // A new socket is needed per attempt because a socket that failed to connect
                 // cannot be reused for another address.
-                foreach (var address in list)
+                foreach (var address in addressList)
                 {
                     try
                     {
