@@ -171,7 +171,7 @@ namespace System.Net
 			response.statusCode = (HttpStatusCode)status;
 
             string rem = string.Empty;
-            if (rawStatus.Length > 0 && (rawStatus[rawStatus.Length - 1] != 10 && rawStatus[rawStatus.Length - 1] != 13))
+            if (rawStatus.Length > 0 && (rawStatus[rawStatus.Length - 1] != LF && rawStatus[rawStatus.Length - 1] != CR))
                 rem = ReadTo(stream, (byte)'\n');
             else
                 rem = string.Empty;

@@ -93,7 +93,7 @@ namespace Drarorel.Net.Http
 				addresses = Dns.GetHostAddresses(uri.Host);
 				if (CollectionUtil.IsNullOrEmpty (addresses)) {
 					fallbackData.Add ("01", 0);
-					throw new SocketException (11001);
+					throw new SocketException ((int)SocketError.HostNotFound);
 				}
 			
 				var usableList = new Collection<IPAddress> (addresses);
@@ -106,7 +106,7 @@ namespace Drarorel.Net.Http
                 if( CollectionUtil.IsNullOrEmpty( addresses ) )
                 {
                     fallbackData.Add( "01", 1 );
-                    throw new SocketException(11001);
+                    throw new SocketException((int)SocketError.HostNotFound);
                 }
 
 				foreach (var address in usableList) {
@@ -218,7 +218,7 @@ namespace Drarorel.Net.Http
         {
             if (!this.Connected)
             {
-                this.Close("Send", new SocketException(10057), true);
+                this.Close("Send", new SocketException((int)SocketError.NotConnected), true);
                 return;
             }
 
@@ -243,7 +243,7 @@ namespace Drarorel.Net.Http
             }
             else if (!this.socket.Connected)
             {
-                this.Close("Receive", new SocketException(10057), true);
+                this.Close("Receive", new SocketException((int)SocketError.NotConnected), true);
                 return 0;
             }
 

@@ -199,7 +199,7 @@ namespace Drarorel.Framework.Net.Sockets
 				this.pongBytes[0] = (byte)lastReadEventID;
 				this.pongBytes[1] = (byte)(lastReadEventID >> 8);
 				this.pongBytes[2] = (byte)(lastReadEventID >> 16);
-				this.pongBytes[3] = 2;
+				this.pongBytes[3] = (byte)OpCodes.Pong;
 
 				e = InstanceProvider.Get<TcpListenerArgs>();
 
