@@ -253,8 +253,7 @@ namespace Drarorel.Net.Http
                 return 0;
             }
 
-            var recvd = 0;
-            return recvd;
+            return 0;
         }
 
         public void Reset()

@@ -302,7 +302,7 @@ namespace Drarorel.Net.Http
             var mre = new ManualResetEvent(false);
             var iar = socket.BeginConnect(address, uri.Port, (IAsyncResult ar) =>
             {
-                (mre as EventWaitHandle).Set();
+                mre.Set();
             }, null);
 
             // Wait limit comes from the communication configuration section; a false result means

@@ -140,7 +140,7 @@ namespace Drarorel.Net.Http
                 // connection attempts below go in forward order.
                 for (int i = addressList.Count - 1; i > -1; i--)
                 {
-                    ips += (addressList[i] as IPAddress).ToString() + ";";
+                    ips += addressList[i].ToString() + ";";
                 }
                 fallbackData.Add("50", ips);
 

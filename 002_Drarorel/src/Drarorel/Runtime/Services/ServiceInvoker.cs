@@ -356,29 +356,19 @@ namespace Drarorel.Runtime.Services
 		                // never retried.
 		                if (args.IsTracing)
 		                {
-		                    Exception err_Ex = err.Ex;
-		                    string err_Source = "Invoke." + args.headers.ServiceMethod;
-		                    string err_Message = "DURATION: " + started.ToDurationString() + Environment.NewLine + "RQ: " + args.headers.RequestID + Environment.NewLine + "URL: " + args.server.Uri + Environment.NewLine + "REQUEST: " + args.sr + Environment.NewLine + "SERVICE_ERROR: " + err.FormatToError();
-		                    LogOutputFlags err_traceFlags = traceFlags | LogOutputFlags.UseLogger;
-		
-		                    Exception ex = err_Ex;
-		                    string source = err_Source;
-		                    string message = err_Message;
-		                    LogOutputFlags flags = err_traceFlags;
+		                    Exception ex = err.Ex;
+		                    string source = "Invoke." + args.headers.ServiceMethod;
+		                    string message = "DURATION: " + started.ToDurationString() + Environment.NewLine + "RQ: " + args.headers.RequestID + Environment.NewLine + "URL: " + args.server.Uri + Environment.NewLine + "REQUEST: " + args.sr + Environment.NewLine + "SERVICE_ERROR: " + err.FormatToError();
+		                    LogOutputFlags flags = traceFlags | LogOutputFlags.UseLogger;
 		                    
 		                    Logger.WriteDebug(ex, source, message, null, flags, null);
 		                }
 		                else
 		                {
-		                    Exception err_Ex = err.Ex;
-		                    string err_Source = "InvokeService";
-		                    string err_Message = "DURATION: " + started.ToDurationString() + Environment.NewLine + "RQ: " + args.headers.RequestID + Environment.NewLine + "URL: " + args.server.Uri + Environment.NewLine + "REQUEST: " + args.sr + Environment.NewLine + "SERVICE_ERROR: " + err.FormatToError();
-		                    LogOutputFlags err_traceFlags = traceFlags | LogOutputFlags.UseEventLog;
-		
-		                    Exception ex = err_Ex;
-		                    string source = err_Source;
-		                    string message = err_Message;
-		                    LogOutputFlags flags = err_traceFlags;
+		                    Exception ex = err.Ex;
+		                    string source = "InvokeService";
+		                    string message = "DURATION: " + started.ToDurationString() + Environment.NewLine + "RQ: " + args.headers.RequestID + Environment.NewLine + "URL: " + args.server.Uri + Environment.NewLine + "REQUEST: " + args.sr + Environment.NewLine + "SERVICE_ERROR: " + err.FormatToError();
+		                    LogOutputFlags flags = traceFlags | LogOutputFlags.UseEventLog;
 		
 		                    CustomLogEventData data = new CustomLogEventData();
 		                    
@@ -487,7 +477,7 @@ namespace Drarorel.Runtime.Services
             }
             catch (Exception ex)
             {
-                ex.WriteError("ServiceInvoker.Invoke", "DURATION: " + started.ToDurationString() + Environment.NewLine + "URL: " + (server == null ? "?" : server.Uri) + "METHOD: " + headers.ServiceMethod + Environment.NewLine + "PARAMS: " + (object[]) request.Parameters);
+                ex.WriteError("ServiceInvoker.Invoke", "DURATION: " + started.ToDurationString() + Environment.NewLine + "URL: " + (server == null ? "?" : server.Uri) + "METHOD: " + headers.ServiceMethod + Environment.NewLine + "PARAMS: " + request.Parameters);
 
                 if (completionHandler != null)
                 {
