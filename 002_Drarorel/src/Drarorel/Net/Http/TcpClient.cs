@@ -422,7 +422,7 @@ namespace Drarorel.Net.Http
 
             if (connectionStateChangedHandler != null)
             {
-                // BeginInvoke runs the handler asynchronously, so listeners may see transitions
+                // Task.Run runs the handler asynchronously, so listeners may see transitions
                 // after later state changes have already happened.
                 { var h = connectionStateChangedHandler; System.Threading.Tasks.Task.Run(() => h(id, stateOld, stateNew)); }
             }
