@@ -1,3 +1,6 @@
+using System;
+using System.Collections;
+using Drarorel.Collections;
 using Drarorel.Caching;
 using Drarorel.Runtime;
 
@@ -25,5 +28,30 @@ namespace Drarorel.Caching
         RuntimeCompletion<VoidResult, CacheOperationErrorType> Remove(string key);
         void ClearAsync(RuntimeCompletionHandler<VoidResult, CacheOperationErrorType> onCompleted);
         RuntimeCompletion<VoidResult, CacheOperationErrorType> Clear();
+    }
+
+    /// <summary>
+    /// Common contract for named caches whose entries are scheduled through a heap queue.
+    /// </summary>
+    public interface ICache : IDisposable
+    {
+        string Name { get; }
+
+        int Count { get; }
+
+        IHeapQueue Queue { get; }
+
+        new string ToString();
+
+        IList GetKeys();
+
+        /// <summary>
+        /// Also returns when the entry was last accessed.
+        /// </summary>
+        object GetValue(object key, out DateTime accessTime);
+
+        void RemoveValue(object key);
+
+        void Clean();
     }
 }

@@ -12,4 +12,10 @@ namespace Drarorel.Results
     public class EmptyResult<TErrorEnum> : Result<EmptyResult<TErrorEnum>, TErrorEnum>
           where TErrorEnum : IConvertible, IFormattable, IComparable
     { }
+
+    /// <summary>
+    /// Shorthand for an empty result using DefaultErrorTypes.
+    /// </summary>
+    [Serializable]
+    public class EmptyResult : EmptyResult<DefaultErrorTypes> { }
 }

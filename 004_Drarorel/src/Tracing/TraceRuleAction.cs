@@ -8,9 +8,4 @@ namespace Drarorel.Tracing {
         Include,
         Exclude,
     }
-
-    public enum TraceRuleMode : byte {
-        Action,
-        Namespace
-    }
 }

@@ -1,0 +1,8 @@
+using System;
+
+namespace Drarorel.Tracing {
+    public enum TraceRuleMode : byte {
+        Action,
+        Namespace
+    }
+}
