@@ -1086,10 +1086,10 @@ namespace Drarorel.Collections
 				}
 
 				// A valueless name before this pair is skipped, so the name starts after its '&'.
-				int flag = query.LastIndexOf('&', end - 1, end - position);
-				if(flag != -1)
+				int ampersandIndex = query.LastIndexOf('&', end - 1, end - position);
+				if(ampersandIndex != -1)
 				{
-					position = flag + 1;
+					position = ampersandIndex + 1;
 				}
 
 				// Get Value

@@ -137,13 +137,13 @@ namespace Drarorel.Collections
                     this.keysReversed.Add(keyRef, key);
                 else this.keysReversed[keyRef] = key;
 
-                List<TKeyRef> list2;
-                if (!this.keys.TryGetValue(key, out list2))
+                List<TKeyRef> keyRefs;
+                if (!this.keys.TryGetValue(key, out keyRefs))
                 {
-                    list2 = new List<TKeyRef>();
-                    this.keys.Add(key, list2);
+                    keyRefs = new List<TKeyRef>();
+                    this.keys.Add(key, keyRefs);
                 }
-                list2.Add(keyRef);
+                keyRefs.Add(keyRef);
             }
 
         }
@@ -185,13 +185,13 @@ namespace Drarorel.Collections
                 // duplicate.
                 this.keysReversed.Add(keyRef, key);
 
-                List<TKeyRef> list2;
-                if (!this.keys.TryGetValue(key, out list2))
+                List<TKeyRef> keyRefs;
+                if (!this.keys.TryGetValue(key, out keyRefs))
                 {
-                    list2 = new List<TKeyRef>();
-                    this.keys.Add(key, list2);
+                    keyRefs = new List<TKeyRef>();
+                    this.keys.Add(key, keyRefs);
                 }
-                list2.Add(keyRef);
+                keyRefs.Add(keyRef);
             }
 
         }

@@ -174,15 +174,15 @@ namespace Drarorel.Compression
 
         internal void InternalWrite(byte[] array, int offset, int count)
         {
-            int num;
+            int compressedCount;
             // Earlier output is flushed first so SetInput does not replace input the deflater has
             // not consumed.
             while (!this.deflater.NeedsInput())
             {
-                num = this.deflater.GetCompressedOutput(this.buffer);
-                if (num != 0)
+                compressedCount = this.deflater.GetCompressedOutput(this.buffer);
+                if (compressedCount != 0)
                 {
-                    this.stream.Write(this.buffer, 0, num);
+                    this.stream.Write(this.buffer, 0, compressedCount);
                 }
             }
             this.deflater.SetInput(array, offset, count);
@@ -191,10 +191,10 @@ namespace Drarorel.Compression
             // needed when this returns.
             while (!this.deflater.NeedsInput())
             {
-                num = this.deflater.GetCompressedOutput(this.buffer);
-                if (num != 0)
+                compressedCount = this.deflater.GetCompressedOutput(this.buffer);
+                if (compressedCount != 0)
                 {
-                    this.stream.Write(this.buffer, 0, num);
+                    this.stream.Write(this.buffer, 0, compressedCount);
                 }
             }
         }

@@ -137,9 +137,9 @@ namespace Drarorel.Runtime
 
         public override string ToString()
         {
-            IPoolable[] array = this.ToArray();
+            IPoolable[] items = this.ToArray();
             // Sorted by descending Capacity; at most the first 100 capacities are listed.
-            Array.Sort<IPoolable>(array, delegate (IPoolable a, IPoolable b) {
+            Array.Sort<IPoolable>(items, delegate (IPoolable a, IPoolable b) {
                 return b.Capacity.CompareTo(a.Capacity);
             });
             using (TextBuilder builder = InstanceProvider.Get<TextBuilder>())
@@ -147,11 +147,11 @@ namespace Drarorel.Runtime
                 builder.Append("{\"total\":").Append(this.total).Append(",\"available\":").Append(base.Count).Append(",\"capacities\":\"");
                 // When the largest capacity is zero, every capacity is zero and the list stays
                 // empty.
-                if ((array.Length > 0) && (array[0].Capacity > 0))
+                if ((items.Length > 0) && (items[0].Capacity > 0))
                 {
-                    for (int i = 0; i < Math.Min(100, array.Length); i++)
+                    for (int i = 0; i < Math.Min(100, items.Length); i++)
                     {
-                        builder.Append(array[i].Capacity).Append(',');
+                        builder.Append(items[i].Capacity).Append(',');
                     }
                     // Drops the trailing comma after the last capacity.
                     builder.Length--;
