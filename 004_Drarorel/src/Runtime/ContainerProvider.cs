@@ -39,11 +39,11 @@ namespace Drarorel.Runtime
         public static T Get<T>(bool throwMode = true)
             where T : class, Models.IContainer
         {
-            Models.IContainer obj;
+            Models.IContainer container;
 
             // An entry of another type yields null through the "as" cast.
-            if (containers.TryGetValue(typeof(T), out obj))
-                return obj as T;
+            if (containers.TryGetValue(typeof(T), out container))
+                return container as T;
 
             // With throwMode false, a missing container returns null instead of throwing.
             if (throwMode)

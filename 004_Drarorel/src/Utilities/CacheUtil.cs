@@ -79,10 +79,10 @@ namespace Drarorel.Utilities
 
         public static Boolean TryGetValue<T>(String key, out T value)
         {
-            Object obj;
-            if (isEnabled && cache.TryGetValue(key, out obj))
+            Object cached;
+            if (isEnabled && cache.TryGetValue(key, out cached))
             {
-                value = (T)obj;
+                value = (T)cached;
                 return true;
             }
 
@@ -117,18 +117,18 @@ namespace Drarorel.Utilities
         {
             if (!isEnabled) { return null; }
 
-            Table<String, Object> rs = new Table<String, Object>();
+            Table<String, Object> matches = new Table<String, Object>();
 
             foreach (String key in FindKeyStartWith(keyPrefix))
             {
-                Object obj;
-                if (cache.TryGetValue(key, out obj))
+                Object cached;
+                if (cache.TryGetValue(key, out cached))
                 {
-                    rs.Add(key, obj);
+                    matches.Add(key, cached);
                 }
             }
 
-            return rs;
+            return matches;
         }
 
         public static Boolean Remove(String key)

@@ -26,15 +26,15 @@ namespace Drarorel.Runtime.Models
 
 
         public T Dequeue() {
-            T obj;
+            T instance;
 
-            if(!stack.TryPop(out obj))
-                obj = locator.Create();
+            if(!stack.TryPop(out instance))
+                instance = locator.Create();
 
-            if(obj as IPoolable != null)
-                (obj as IPoolable).Mode = PoolableMode.Poolable;
+            if(instance as IPoolable != null)
+                (instance as IPoolable).Mode = PoolableMode.Poolable;
 
-            return obj;
+            return instance;
         }
 
 
@@ -61,19 +61,19 @@ namespace Drarorel.Runtime.Models
             // Sorted in descending order so the list begins with the largest capacities.
             Array.Sort(items, (a, b) => (b as IPoolable).Capacity.CompareTo((a as IPoolable).Capacity));
 
-            using(var text = InstanceProvider.Get<TextBuilder>()) {
+            using(var builder = InstanceProvider.Get<TextBuilder>()) {
                 // Nothing is written when the largest capacity is 0, which is the default for
                 // Poolable.
                 if(items.Length > 0 && (items[0] as IPoolable).Capacity > 0) {
                     // At most 10 values are listed. Example: capacities 64, 32, 8 give "64,32,8".
                     for(Int32 i = 0; i < Math.Min(10, items.Length); i++)
-                        text.Append((items[i] as IPoolable).Capacity).Append(',');
+                        builder.Append((items[i] as IPoolable).Capacity).Append(',');
 
                     // Drops the trailing comma.
-                    text.Length--;
+                    builder.Length--;
                 }
 
-                return text.ToString();
+                return builder.ToString();
             }
         }
     }

@@ -127,21 +127,21 @@ namespace Drarorel.Runtime.Models
 
             Array.Sort(items, (a, b) => b.Capacity.CompareTo(a.Capacity));
 
-            using(var text = InstanceProvider.Get<TextBuilder>()) {
+            using(var builder = InstanceProvider.Get<TextBuilder>()) {
                 // Produces JSON-like text; capacities is a quoted string listing up to 100 values,
                 // for example "capacities":"64,32".
-                text.Append("{\"total\":").Append(total).Append(",\"available\":").Append(Count).Append(",\"capacities\":\"");
+                builder.Append("{\"total\":").Append(total).Append(",\"available\":").Append(Count).Append(",\"capacities\":\"");
 
                 if(items.Length > 0 && items[0].Capacity > 0) {
                     for(Int32 i = 0; i < Math.Min(100, items.Length); i++)
-                        text.Append(items[i].Capacity).Append(',');
+                        builder.Append(items[i].Capacity).Append(',');
 
-                    text.Length--;
+                    builder.Length--;
                 }
 
-                text.Append("\"}");
+                builder.Append("\"}");
 
-                return text.ToString();
+                return builder.ToString();
             }
         }
     }

@@ -86,17 +86,17 @@ namespace Drarorel.Runtime.Services
 
 
         public string FormatToError() {
-            using(var text = InstanceProvider.Get<TextBuilder>()) {
-                text.Append("Type: ").Append(type.ToString()).AppendLine();
-                text.Append("Message: ").Append(message).AppendLine();
+            using(var builder = InstanceProvider.Get<TextBuilder>()) {
+                builder.Append("Type: ").Append(type.ToString()).AppendLine();
+                builder.Append("Message: ").Append(message).AppendLine();
 
                 if(ex != null) {
-                    text.Append("EX_HEADER: ").Append(ExceptionUtil.ToHeader(ex)).AppendLine();
-                    text.Append("EX_MESSAGE: ").Append(ExceptionUtil.ToMessage(ex, false)).AppendLine();
-                    text.Append("EX_STACK: ").Append(ExceptionUtil.ToTrace(ex, false)).AppendLine();
+                    builder.Append("EX_HEADER: ").Append(ExceptionUtil.ToHeader(ex)).AppendLine();
+                    builder.Append("EX_MESSAGE: ").Append(ExceptionUtil.ToMessage(ex, false)).AppendLine();
+                    builder.Append("EX_STACK: ").Append(ExceptionUtil.ToTrace(ex, false)).AppendLine();
                 }
 
-                return text.ToString();
+                return builder.ToString();
             }
         }
 

@@ -669,7 +669,7 @@ namespace Drarorel.Serialization.Json
         /// </summary>
         private void RemoveEmptyChars(Boolean next)
         {
-            Boolean flag = false;
+            Boolean skippedBlank = false;
 
             while (true)
             {
@@ -683,13 +683,13 @@ namespace Drarorel.Serialization.Json
                     }
                     else if (Array.IndexOf(emptyChars, (Char)index) != -1)
                     {
-                        flag = true;
+                        skippedBlank = true;
                         if (!this.MoveNext())
                             return;
                     }
                     else
                     {
-                        if (flag)
+                        if (skippedBlank)
                             ClearCurrentChar();
 
                         break;
@@ -775,19 +775,19 @@ namespace Drarorel.Serialization.Json
             Int32 position = this.reader.Position;
 
             this.RemoveEmptyChars(true);
-            Boolean flag = true;
+            Boolean matched = true;
             for (Int32 i = 0; i < value.Length && this.MoveNext(); i++)
             {
                 if (Char.ToLower(this.currentChar) == value[i])
                     continue;
                 else
                 {
-                    flag = false;
+                    matched = false;
                     break;
                 }
             }
 
-            if (!flag)
+            if (!matched)
             {
                 this.reader.Position = position;
                 this.ClearCurrentChar();

@@ -55,10 +55,10 @@ namespace Drarorel.Serialization.Json
 		public void Append( string value )
 		{
 			if( string.IsNullOrEmpty( value ) ) return;
-			int num = this.length + value.Length;
-			if( num > this.Capacity ) this.EnsureSize( num );
+			int requiredLength = this.length + value.Length;
+			if( requiredLength > this.Capacity ) this.EnsureSize( requiredLength );
 			value.CopyTo( 0, this.buffer, this.length, value.Length );
-			this.length = num;
+			this.length = requiredLength;
 		}
 		public void Append( char value )
 		{
@@ -78,8 +78,8 @@ namespace Drarorel.Serialization.Json
 			if( this.buffer.Length > requiredLength ) return;
 			// Grows by at least 256 or 10 percent of the need, whichever is larger; e.g. needing
 			// 5000 gives 5000 + 500 = 5500.
-			int num = requiredLength + Math.Max( 256, requiredLength / 10 );
-			Array.Resize( ref this.buffer, num );
+			int newSize = requiredLength + Math.Max( 256, requiredLength / 10 );
+			Array.Resize( ref this.buffer, newSize );
 		}
 
 		public override string ToString() { return new string( this.buffer, 0, this.length ); }
