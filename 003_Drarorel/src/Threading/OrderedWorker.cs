@@ -278,12 +278,12 @@ namespace Drarorel.Threading
         {
             WorkerThread w = state as WorkerThread;
             string name = "worker." + this.name;
-            bool out1 = false;
+            bool aborted = false;
             bool retry = false;
             bool running = false;
             Entry entry = default(Entry);
 
-            while (out1 == false && w.Stopped == false)
+            while (aborted == false && w.Stopped == false)
             {
                 try
                 {
@@ -328,11 +328,11 @@ namespace Drarorel.Threading
                 }
                 catch (ThreadAbortException)
                 {
-                    out1 = true;
+                    aborted = true;
                 }
                 catch (ThreadInterruptedException)
                 {
-                    out1 = true;
+                    aborted = true;
                 }
                 catch (Exception ex)
                 {
@@ -368,7 +368,7 @@ namespace Drarorel.Threading
                 }
                 finally
                 {
-                    if (out1 == true || w.Stopped == true)
+                    if (aborted == true || w.Stopped == true)
                     {
                         try
                         {

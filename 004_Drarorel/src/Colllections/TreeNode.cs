@@ -51,9 +51,9 @@ namespace Drarorel.Colllections
 
 		private void PostOrderTraverseRoutine(Action<T, int> func, TreeNode<T> node, int level)
 		{
-			foreach (TreeNode<T> node2 in node.ChildNodes)
+			foreach (TreeNode<T> child in node.ChildNodes)
 			{
-				this.PostOrderTraverseRoutine(func, node2, level + 1);
+				this.PostOrderTraverseRoutine(func, child, level + 1);
 			}
 			func(node.Value, level);
 		}
@@ -61,9 +61,9 @@ namespace Drarorel.Colllections
 		private void PreOrderTraverseRoutine(Action<T, int> func, TreeNode<T> node, int level)
 		{
 			func(node.Value, level);
-			foreach (TreeNode<T> node2 in node.ChildNodes)
+			foreach (TreeNode<T> child in node.ChildNodes)
 			{
-				this.PreOrderTraverseRoutine(func, node2, level + 1);
+				this.PreOrderTraverseRoutine(func, child, level + 1);
 			}
 		}
 

@@ -286,14 +286,14 @@ namespace Drarorel.Net.Http
                 Close("Receive", new ArgumentNullException("Stream cannot be null during socket.Receive() !"), true);
             }
 
-            SocketError err1 = SocketError.Success;
+            SocketError receiveError = SocketError.Success;
             int ret = 0;
 
             try
             {
-                // err1 receives the socket error code from WriteFrom, so a failure can be recorded
+                // receiveError receives the socket error code from WriteFrom, so a failure can be recorded
                 // in err below.
-                ret = stream.WriteFrom(socket, expectedSize, out err1);
+                ret = stream.WriteFrom(socket, expectedSize, out receiveError);
             }
             catch (Exception e)
             {
@@ -305,7 +305,7 @@ namespace Drarorel.Net.Http
                 }
                 else
                 {
-                    err = err1;
+                    err = receiveError;
                 }
 
                 Close("Receive", e, true);
@@ -323,7 +323,7 @@ namespace Drarorel.Net.Http
                     }
                     else
                     {
-                        err = err1;
+                        err = receiveError;
                         e = new SocketException((int)err);
                     }
 

@@ -85,11 +85,11 @@ namespace Drarorel.Framework.Net.Sockets
 					
 					SocketError err = SocketError.Success;
 					BinaryStream stream = BinaryStream.GetFactory();
-					int received2 = stream.WriteFrom(this.socket, length, ref err);
-					if (received2 != length)
+					int bodyReceived = stream.WriteFrom(this.socket, length, ref err);
+					if (bodyReceived != length)
 					{
 						Logger.WriteDebug("ThreadedTcpClientWrap.ReceiveLoop.Receive",
-						                 "Received data length do not match expected value! received: " + received2 + " expected: " + length);
+						                 "Received data length do not match expected value! received: " + bodyReceived + " expected: " + length);
 						this.Close("ReceiveLoop.ReceivedMessageSize", new SocketException((int)SocketError.MessageSize), true);
 						continue;
 					}
