@@ -147,17 +147,17 @@ namespace Drarorel.Collections {
                 if ( keysReversed.ContainsKey(keyRef) )
                     RemoveByRef(keyRef);
 
-                Collection<TValue> value2;
-                if (!table.TryGetValue(key, out value2))
+                Collection<TValue> values;
+                if (!table.TryGetValue(key, out values))
                 {
-                    value2 = new Collection<TValue>();
-				    table.Add(key, value2);
+                    values = new Collection<TValue>();
+				    table.Add(key, values);
                 }
-			    value2.Add(value);
+			    values.Add(value);
 
-			    TValue value3;
+			    TValue prevValue;
 
-			    if ( !tableRef.TryGetValue(keyRef, out value3) )
+			    if ( !tableRef.TryGetValue(keyRef, out prevValue) )
 				    tableRef.Add(keyRef, value);
 			    else
 				    tableRef[keyRef] = value;
@@ -167,13 +167,13 @@ namespace Drarorel.Collections {
 			    else
 				    keysReversed[keyRef] = key;
 
-			    Collection<TKeyRef> value4;
-			    if ( !keys.TryGetValue(key, out value4) )
+			    Collection<TKeyRef> keyRefs;
+			    if ( !keys.TryGetValue(key, out keyRefs) )
 			    {
-				    value4 = new Collection<TKeyRef>();
-				    keys.Add(key, value4);
+				    keyRefs = new Collection<TKeyRef>();
+				    keys.Add(key, keyRefs);
 			    }
-			    value4.Add(keyRef);
+			    keyRefs.Add(keyRef);
 		    }
 	    }
         public void Insert(TSortKey key, TKeyRef keyRef, TValue value, int position, bool throwExIfExists = false)
@@ -201,34 +201,34 @@ namespace Drarorel.Collections {
                 if ( keysReversed.ContainsKey(keyRef) )
                     RemoveByRef(keyRef);
 
-                Collection<TValue> value2;
-                if (!table.TryGetValue(key, out value2))
+                Collection<TValue> values;
+                if (!table.TryGetValue(key, out values))
                 {
-                    value2 = new Collection<TValue>();
-                    table.Add(key, value2);
+                    values = new Collection<TValue>();
+                    table.Add(key, values);
                 }
                 // A position at or past the key's count appends and a negative one inserts at 0.
                 // With 3 items, position 5 lands at index 3 and position -2 at index 0.
-                if (value2.Count > position)
-                    value2.Insert(position < 0 ? 0 : position, value);
+                if (values.Count > position)
+                    values.Insert(position < 0 ? 0 : position, value);
                 else
-                    value2.Add(value);
+                    values.Add(value);
 
-                TValue value3;
-                if (!tableRef.TryGetValue(keyRef, out value3))
+                TValue prevValue;
+                if (!tableRef.TryGetValue(keyRef, out prevValue))
                     tableRef.Add(keyRef, value);
                 else
                     tableRef[keyRef] = value;
 
                 keysReversed.Add(keyRef, key);
 
-                Collection<TKeyRef> value4;
-                if (!keys.TryGetValue(key, out value4))
+                Collection<TKeyRef> keyRefs;
+                if (!keys.TryGetValue(key, out keyRefs))
                 {
-                    value4 = new Collection<TKeyRef>();
-                    keys.Add(key, value4);
+                    keyRefs = new Collection<TKeyRef>();
+                    keys.Add(key, keyRefs);
                 }
-                value4.Add(keyRef);
+                keyRefs.Add(keyRef);
             }
         }
 
@@ -286,12 +286,12 @@ namespace Drarorel.Collections {
                 // always runs.
                 if( result &= keysReversed.TryGetValue(keyRef, out primary) )
                 {
-                    Collection<TKeyRef> value2;
+                    Collection<TKeyRef> keyRefs;
 
-                    if( result &= keys.TryGetValue(primary, out value2) )
+                    if( result &= keys.TryGetValue(primary, out keyRefs) )
                     {
-                        result &= value2.RemoveAll( k => tableRef.Comparer.Equals( k, keyRef ) ) > 0;
-                        if ( result && value2.Count == 0   )
+                        result &= keyRefs.RemoveAll( k => tableRef.Comparer.Equals( k, keyRef ) ) > 0;
+                        if ( result && keyRefs.Count == 0   )
                             keys.Remove( primary );
                     }
 
@@ -300,12 +300,12 @@ namespace Drarorel.Collections {
                     if ( result &= tableRef.TryGetValue(keyRef, out value) )
                     {
                         result &= tableRef.Remove(keyRef);
-                        Collection<TValue> value4;
+                        Collection<TValue> values;
 
-                        if ( result &= table.TryGetValue(primary, out value4) )
+                        if ( result &= table.TryGetValue(primary, out values) )
                         {
-                            value4.Remove( value );
-                            if (value4.Count == 0)
+                            values.Remove( value );
+                            if (values.Count == 0)
                                 table.Remove( primary );
                         }
                     }

@@ -257,17 +257,17 @@ namespace Drarorel.Serialization.Json
                 throw SerializationException.Create("ReadTable<,> unexcepted char '{0}'!", this.currentChar);
             }
 
-            Type type1 = typeof(TKey);
-            Type type2 = typeof(TValue);
+            Type keyType = typeof(TKey);
+            Type valueType = typeof(TValue);
 
-            if (type1 != typeof(String))
+            if (keyType != typeof(String))
             {
                 throw new ArgumentException("JSON support 'key' only as string!");
             }
 
             // The key type has already been checked to be String, so the case-insensitive comparer
             // is always the one used.
-            Dictionary<TKey, TValue> table = instance ?? new Dictionary<TKey, TValue>(10, (IEqualityComparer<TKey>)(Object)(type1 == typeof(String) ? StringComparer.OrdinalIgnoreCase : null));
+            Dictionary<TKey, TValue> table = instance ?? new Dictionary<TKey, TValue>(10, (IEqualityComparer<TKey>)(Object)(keyType == typeof(String) ? StringComparer.OrdinalIgnoreCase : null));
 
             while (true)
             {
@@ -278,7 +278,7 @@ namespace Drarorel.Serialization.Json
 
                 // Keys compare case-insensitively, and a repeated key, even one that differs only
                 // in case, throws from Add.
-                table.Add((TKey)(Object)this.ParseString(true), (TValue)this.ParseValue(type2));
+                table.Add((TKey)(Object)this.ParseString(true), (TValue)this.ParseValue(valueType));
 
                 if (this.IsNextChar('}'))
                 {
@@ -312,17 +312,17 @@ namespace Drarorel.Serialization.Json
                 throw SerializationException.Create("ReadTable<,> unexcepted char '{0}'!", this.currentChar);
             }
 
-            Type type1 = typeof(TKey);
-            Type type2 = typeof(TValue);
+            Type keyType = typeof(TKey);
+            Type valueType = typeof(TValue);
 
-            if (type1 != typeof(String))
+            if (keyType != typeof(String))
             {
                 throw new ArgumentException("JSON support 'key' only as string!");
             }
 
             // As with the dictionary, keys are case-insensitive; adding a duplicate key is left to
             // SyncTable.Add.
-            SyncTable<TKey, TValue> table = instance ?? new SyncTable<TKey, TValue>(10, (IEqualityComparer<TKey>)(Object)(type1 == typeof(String) ? StringComparer.OrdinalIgnoreCase : null));
+            SyncTable<TKey, TValue> table = instance ?? new SyncTable<TKey, TValue>(10, (IEqualityComparer<TKey>)(Object)(keyType == typeof(String) ? StringComparer.OrdinalIgnoreCase : null));
 
             while (true)
             {
@@ -331,7 +331,7 @@ namespace Drarorel.Serialization.Json
                     break;
                 }
 
-                table.Add((TKey)(Object)this.ParseString(true), (TValue)this.ParseValue(type2));
+                table.Add((TKey)(Object)this.ParseString(true), (TValue)this.ParseValue(valueType));
 
                 if (this.IsNextChar('}'))
                 {
@@ -1643,8 +1643,8 @@ namespace Drarorel.Serialization.Json
                                         }
                                     }
 
-                                    Char code2 = (Char)UInt16.Parse(code, NumberStyles.HexNumber);
-                                    if (code2 >= 0x020)
+                                    Char unicodeChar = (Char)UInt16.Parse(code, NumberStyles.HexNumber);
+                                    if (unicodeChar >= 0x020)
                                     {
                                         this.buffer.Append((Char)UInt16.Parse(code, NumberStyles.HexNumber));
                                     }
