@@ -321,7 +321,7 @@ namespace Drarorel.Collections
         {
             // Uses the serializer's current version with no parameters, the same text ToUnknown()
             // wraps.
-            return Serializer.ToString(this, Serializer.Version, (CustomTable)null);
+            return Serializer.ToString(this, Serializer.Version, null);
         }
 
         public Unknown ToUnknown(int version, CustomTable parameters = null)
@@ -331,7 +331,7 @@ namespace Drarorel.Collections
 
         public Unknown ToUnknown()
         {
-            return new Unknown(Serializer.ToString(this, Serializer.Version, (CustomTable)null));
+            return new Unknown(Serializer.ToString(this, Serializer.Version, null));
         }
 
         public void Serialize(Builder builder)

@@ -181,7 +181,7 @@ namespace Drarorel.Collections
             if (this.isReadonly) throw new ReadOnlyException();
             if (keys == null) return;
             CustomTable upperTable = this;
-            CustomTable lowerTable = (CustomTable)null;
+            CustomTable lowerTable = null;
             for (int i = 0; i < keys.Length; i++)
             {
                 try
@@ -681,7 +681,7 @@ namespace Drarorel.Collections
         
         public override string ToString()
         {
-            return Serializer.ToString(this, Serializer.Version, (CustomTable)null);
+            return Serializer.ToString(this, Serializer.Version, null);
         }
 
         /// <summary>The JSON text of the table, as ToString gives it.</summary>
@@ -719,7 +719,7 @@ namespace Drarorel.Collections
 
         public Unknown ToUnknown()
         {
-            return new Unknown(Serializer.ToString(this, Serializer.Version, (CustomTable)null));
+            return new Unknown(Serializer.ToString(this, Serializer.Version, null));
         }
 
         /// <summary>

@@ -668,7 +668,7 @@ namespace Drarorel.Collections
 			{
 				const string STAGE_ID = "ST";
 				// The boxed short is stored through ToString, so it reads back through GetInt16.
-				this.Add(STAGE_ID, (object)value);
+				this.Add(STAGE_ID, value);
 			}
 		}
 
@@ -755,7 +755,7 @@ namespace Drarorel.Collections
 			set
 			{
 				const string CONTENT_LENGTH = "Content-Length";
-				this.Add(CONTENT_LENGTH, (object)value);
+				this.Add(CONTENT_LENGTH, value);
 			}
 		}
 
@@ -860,7 +860,7 @@ namespace Drarorel.Collections
 			set
 			{
 				const string KEEP_ALIVE = "Keep-Alive";
-				this.Add(KEEP_ALIVE, (object)value);
+				this.Add(KEEP_ALIVE, value);
 			}
 		}
 
@@ -881,7 +881,7 @@ namespace Drarorel.Collections
 			set
 			{
 				const string CONNECTION_LEASE_TIMEOUT = "ConnectionLeaseTimeout";
-				this.Add(CONNECTION_LEASE_TIMEOUT, (object)value);
+				this.Add(CONNECTION_LEASE_TIMEOUT, value);
 			}
 		}
 
@@ -1275,7 +1275,7 @@ namespace Drarorel.Collections
 		/// </summary>
 		public new void Add(string name, string value)
 		{
-			this.Add(name, (object)value, false, false);
+			this.Add(name, value, false, false);
 		}
 		/// <summary>
 		///  <para>指定したメタ データ名のエントリの値を取得します。</para>

@@ -115,7 +115,7 @@ namespace Drarorel.Runtime
                 }
                 catch (Exception exception)
                 {
-                    Logger.WriteError(exception, "Reusable.Remove." + value.GetType().Name, (string)null, (Drarorel.Net.IHandler)null, LogOutputFlags.None);
+                    Logger.WriteError(exception, "Reusable.Remove." + value.GetType().Name, null, null, LogOutputFlags.None);
                 }
             }
         }

@@ -69,7 +69,7 @@ namespace Drarorel.Utilities
                 byte[] inputBytes = ServiceUtil.CreateRequest(headers, request, parameters, out bytesLengthOriginal);
                 Logger.WriteMethodStart(headers.ServiceMethod, server.Uri, headers, request, (inputBytes != null ? inputBytes.Length : 0), bytesLengthOriginal, LogOutputFlags.None);
 
-                message = ServiceUtil.Invoke((IServer)server, headers, inputBytes);
+                message = ServiceUtil.Invoke(server, headers, inputBytes);
                 if (message.Code == HttpStatusCode.OK)
                 {
                     ServiceUtil.CreateResponse(headers.Version, ref message, headers.ServiceMethod);
@@ -221,7 +221,7 @@ namespace Drarorel.Utilities
             headers.RepeatIfFails = false;
             try
             {
-                using (Message msg = ServiceUtil.GetResponse((GwEndpoint)server, parameters, headers, request))
+                using (Message msg = ServiceUtil.GetResponse(server, parameters, headers, request))
                 {
                     return msg.Code;
                 }

@@ -91,7 +91,7 @@ namespace Drarorel.Diagnostics.LogDistributor
                       // kept twice.
                       foreach (ClientTraceEvent log in dequeued)
                       {
-                        requeue.Add(log as ClientTraceEvent);
+                        requeue.Add(log);
                       }
                       this.queue.Prepend(requeue);
                       requeue.Clear();

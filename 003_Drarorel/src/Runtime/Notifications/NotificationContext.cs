@@ -33,7 +33,7 @@ namespace Drarorel.Runtime.Notifications
 
 		public void Perform(NotificationMessage e)
 		{
-			this.performHandler((NotificationMessage)e, (T)e.payload);
+			this.performHandler(e, (T)e.payload);
 		}
 	}
 }

@@ -68,7 +68,7 @@ namespace Drarorel.Runtime.Services
 
         public override void Serialize(Builder builder)
         {
-            builder.Write("error", (ISerializable)this.error);
+            builder.Write("error", this.error);
             // Writes the error and events but not the result, so a result is lost in transport.
             builder.WriteArray("events", this.events);
         }

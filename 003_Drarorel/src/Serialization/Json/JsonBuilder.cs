@@ -249,7 +249,7 @@ namespace Drarorel.Serialization.Json
 			if (this.includeNull || values != null)
 			{
 				this.WriteProperty(name);
-				this.WriteValue((object)values);
+				this.WriteValue(values);
 			}
 		}
 
@@ -375,7 +375,7 @@ namespace Drarorel.Serialization.Json
 				}
 				else
 				{
-					this.WriteValue((object)value);
+					this.WriteValue(value);
 				}
 			}
 
@@ -600,7 +600,7 @@ namespace Drarorel.Serialization.Json
 			object[] array = new object[values.Count];
 			values.CopyTo(array, 0);
 
-			this.WriteValue((IList)array);
+			this.WriteValue(array);
 		}
 
 		private void WriteValue(IList values)
@@ -896,11 +896,11 @@ namespace Drarorel.Serialization.Json
 
 						// An element with no attributes and only one Text child collapses to a
 						// plain string. A CDATA child does not collapse.
-						if (CollectionUtil.IsNullOrEmpty((ICollection)node.Attributes) && node.ChildNodes.Count == 1 && (node.ChildNodes[0].NodeType == XmlNodeType.Text))
+						if (CollectionUtil.IsNullOrEmpty(node.Attributes) && node.ChildNodes.Count == 1 && (node.ChildNodes[0].NodeType == XmlNodeType.Text))
 						{
 							this.WriteValue(node.ChildNodes[0].Value);
 						}
-						else if ((node.ChildNodes.Count == 0) && (CollectionUtil.IsNullOrEmpty((ICollection)node.Attributes)))
+						else if ((node.ChildNodes.Count == 0) && (CollectionUtil.IsNullOrEmpty(node.Attributes)))
 						{
 							// An element with no attributes and no children becomes null.
 							this.WriteValueNull();

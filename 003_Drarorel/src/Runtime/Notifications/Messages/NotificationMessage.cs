@@ -79,7 +79,7 @@ namespace Drarorel.Runtime.Notifications.Messages
 			builder.Write("header", this.header);
 			builder.Write("title", this.title);
 			builder.Write("message", this.message);
-			builder.Write("type", (Enum)this.type);
+			builder.Write("type", this.type);
 			builder.Write("token", this.token);
 			builder.Write("actionID", this.actionID);
 			builder.Write("payload", this.payload);
