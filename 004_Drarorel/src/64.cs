@@ -28,7 +28,7 @@ namespace Drarorel
     /// </summary>
     public int CompareTo( Item64 entry )
     {
-      return entry == null ? 0 : ( entry.Value as IComparable<long> ).CompareTo( this.value );
+      return entry == null ? 0 : entry.Value.CompareTo( this.value );
     }
     #endregion
 

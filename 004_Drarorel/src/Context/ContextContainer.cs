@@ -108,7 +108,7 @@ namespace Drarorel.Context
 
             // The job payload arrives as IContext already; the check guards against a null
             // payload.
-            var update = context as IContext;
+            var update = context;
             if (update == null){
                 return;
             }
@@ -133,7 +133,7 @@ namespace Drarorel.Context
 				{
                     // Example: an interval of 30 ms is raised to 100 ms, while 1000 ms stays 1000
                     // ms.
-                    JobFactory.Register<IContext>(TimeSpan.FromMilliseconds(Math.Max(MIN_CONTEXT_SCHEDULER_INTERVAL, (long)update.TimerIntervalMilis)), OnScheduledTimer, update);
+                    JobFactory.Register<IContext>(TimeSpan.FromMilliseconds(Math.Max(MIN_CONTEXT_SCHEDULER_INTERVAL, update.TimerIntervalMilis)), OnScheduledTimer, update);
 				}
 			}
         }

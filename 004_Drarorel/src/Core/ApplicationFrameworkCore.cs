@@ -451,7 +451,7 @@ namespace Drarorel.Core
 			{
 				// Ticks are 100 ns, so dividing by 10000 gives milliseconds: 25,000,000 ticks
 				// gives 2500.
-				return (long)((double)(DateTime.UtcNow.Ticks - ApplicationFrameworkCore.rootTimestamp) / 10000.0);
+				return (long)((DateTime.UtcNow.Ticks - ApplicationFrameworkCore.rootTimestamp) / 10000.0);
 			}
 		}
 

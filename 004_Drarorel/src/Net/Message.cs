@@ -19,7 +19,7 @@ namespace Drarorel.Net
     /// <summary>
     /// Shared OK response with no headers and no body, so HasBytes is false.
     /// </summary>
-    public static readonly Message Empty = new Message( HttpStatusCode.OK, null, ( BinaryStream )null );
+    public static readonly Message Empty = new Message( HttpStatusCode.OK, null, null );
 
     #region Constructor
     public Message( HttpStatusCode code, HeaderTable headers, byte[] bytes, Encoding encoding )

@@ -116,7 +116,7 @@ namespace Drarorel.Tracing
             enabled = parser.ReadBoolean("enabled");
             debugEnabled = parser.ReadBoolean("debugEnabled");
             rules = parser.ReadCollection<TraceRule>("rules");
-            profile = parser.ReadTable("profile", (CustomTable)null);
+            profile = parser.ReadTable("profile", null);
         }
     }
 }

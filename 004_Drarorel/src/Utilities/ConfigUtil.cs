@@ -139,7 +139,7 @@ namespace Drarorel.Utilities
         /// </summary>
         public static TimeSpan GetTimeSpan(String name)
         {
-            return DefaultSection.GetValue(name, (TimeSpan)default(TimeSpan));
+            return DefaultSection.GetValue(name, default(TimeSpan));
         }
 
         public static DateTime GetDateTime(String name, DateTime defaultValue)
@@ -150,7 +150,7 @@ namespace Drarorel.Utilities
         public static DateTime GetDateTime(String name)
         {
             // A missing value gives DateTime.MinValue.
-            return DefaultSection.GetValue(name, (DateTime)default(DateTime));
+            return DefaultSection.GetValue(name, default(DateTime));
         }
 
         public static String GetString(String name, String defaultValue = null)
@@ -240,7 +240,7 @@ namespace Drarorel.Utilities
 
         public static TimeSpan GetTimeSpan(String section, String name)
         {
-            return GetDefaultSection(section, true).GetValue(name, (TimeSpan)default(TimeSpan));
+            return GetDefaultSection(section, true).GetValue(name, default(TimeSpan));
         }
 
         public static DateTime GetDateTime(String section, String name, DateTime defaultValue)
@@ -250,7 +250,7 @@ namespace Drarorel.Utilities
 
         public static DateTime GetDateTime(String section, String name)
         {
-            return GetDefaultSection(section, true).GetValue(name, (DateTime)default(DateTime));
+            return GetDefaultSection(section, true).GetValue(name, default(DateTime));
         }
 
         public static String GetString(String section, String name, String defaultValue)

@@ -341,8 +341,8 @@ namespace Drarorel.Net.Servers
             {
                 httpServer = new Server
                 {
-                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Http, ConnectionType.Http, this.OnServiceEndpointConnectionStateChanged, (byte)11),
-                    cometEndpoint = ServerManager.CreateEventEndpoint(communicatorSettings, descriptor.Http.Events, ConnectionType.Http, this.OnRoomCometEndpointConnectionStateChanged, (byte)2)
+                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Http, ConnectionType.Http, this.OnServiceEndpointConnectionStateChanged, 11),
+                    cometEndpoint = ServerManager.CreateEventEndpoint(communicatorSettings, descriptor.Http.Events, ConnectionType.Http, this.OnRoomCometEndpointConnectionStateChanged, 2)
                 };
             }
 
@@ -350,7 +350,7 @@ namespace Drarorel.Net.Servers
             {
                 tcpServer = new Server
                 {
-                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Tcp, ConnectionType.Tcp, this.OnServiceEndpointConnectionStateChanged, (byte)11),
+                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Tcp, ConnectionType.Tcp, this.OnServiceEndpointConnectionStateChanged, 11),
                 };
             }
 
@@ -387,8 +387,8 @@ namespace Drarorel.Net.Servers
             {
                 httpServer = new Server
                 {
-                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Http, ConnectionType.Http, this.OnServiceEndpointConnectionStateChanged, (byte)10),
-                    cometEndpoint = ServerManager.CreateEventEndpoint(communicatorSettings, descriptor.Http.Events, ConnectionType.Http, this.OnCometEndpointConnectionStateChanged, (byte)1),
+                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Http, ConnectionType.Http, this.OnServiceEndpointConnectionStateChanged, 10),
+                    cometEndpoint = ServerManager.CreateEventEndpoint(communicatorSettings, descriptor.Http.Events, ConnectionType.Http, this.OnCometEndpointConnectionStateChanged, 1),
                 };
             }
 
@@ -396,7 +396,7 @@ namespace Drarorel.Net.Servers
             {
                 tcpServer = new Server
                 {
-                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Tcp, ConnectionType.Tcp, this.OnServiceEndpointConnectionStateChanged, (byte)10),
+                    serviceEndpoint = ServerManager.CreateServiceEndpoint(communicatorSettings, descriptor.Tcp, ConnectionType.Tcp, this.OnServiceEndpointConnectionStateChanged, 10),
                 };
             }
 

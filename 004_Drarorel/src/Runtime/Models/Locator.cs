@@ -184,7 +184,7 @@ namespace Drarorel.Runtime.Models
             if(!components.TryGetValue(instance.GetType(), out component))
                 throw new ApplicationException("Unregistered type '" + instance.GetType().FullName + "' cannot release!");
 
-            component.Release((Object)instance);
+            component.Release(instance);
         }
 
 
@@ -194,7 +194,7 @@ namespace Drarorel.Runtime.Models
             if(!components.TryGetValue(instance.GetType(), out component))
                 throw new ApplicationException("Unregistered type '" + instance.GetType().FullName + "' cannot remove!");
 
-            component.Remove((Object)instance);
+            component.Remove(instance);
         }
 
 

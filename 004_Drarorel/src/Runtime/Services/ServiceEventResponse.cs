@@ -116,13 +116,13 @@ namespace Drarorel.Runtime.Services
 		{
             if (builder.Version >= 40400)
             {
-                builder.Write("error", (ISerializable)this.error);
+                builder.Write("error", this.error);
 			    builder.Write("latency", this.latency);
 			    builder.WriteArray("events", this.events);
             }
             else
             {
-                builder.Write("error", (ISerializable)this.error);
+                builder.Write("error", this.error);
 			    builder.WriteArray("events", this.events);
             }
 		}

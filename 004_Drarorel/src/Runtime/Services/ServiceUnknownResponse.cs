@@ -46,11 +46,11 @@ namespace Drarorel.Runtime.Services
             {
                 if (cw is byte[])
                 {
-                    resultValue = (ISerializable)Serializer.From<T>(format, ResultBytes, version);
+                    resultValue = Serializer.From<T>(format, ResultBytes, version);
                 }
                 else
                 {
-                    resultValue = (ISerializable)Serializer.From<T>(format, ResultString, version);
+                    resultValue = Serializer.From<T>(format, ResultString, version);
                 }
             }
             return (T)(object)resultValue;
