@@ -22,8 +22,7 @@ namespace System.Collections.Concurrent
 		{
 			// Count check and Pop are done under the same lock, so two callers cannot both pop the
 			// last item. Any exception is swallowed and reported as false with a default value.
-			object obj = this.syncRoot;
-			lock (obj)
+			lock (this.syncRoot)
 			{
 				try
 				{
@@ -49,8 +48,7 @@ namespace System.Collections.Concurrent
 		{
 			// Hides Stack.Push. Calls made through a Stack<T> reference skip this lock, as do Pop
 			// and Peek.
-			object obj = this.syncRoot;
-			lock (obj)
+			lock (this.syncRoot)
 			{
 				base.Push(item);
 			}
