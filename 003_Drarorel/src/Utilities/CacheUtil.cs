@@ -123,9 +123,9 @@ namespace Drarorel.Utilities {
                 return false;
             }
 
-            object tmp_value;
-            if (cache.TryGetValue(key, out tmp_value)) {
-                value = (T)tmp_value;
+            object cached;
+            if (cache.TryGetValue(key, out cached)) {
+                value = (T)cached;
                 return true;
             }
             else {

@@ -222,9 +222,9 @@ namespace Drarorel.Framework.Net.Sockets
 				foreach (var kvp in requestsTable)
 				{
 					Request request;
-					foreach (var kvp2 in kvp.Value)
+					foreach (var requestEntry in kvp.Value)
 					{
-						request = kvp2.Value;
+						request = requestEntry.Value;
 						
 						if (request.mre != null)
 						{

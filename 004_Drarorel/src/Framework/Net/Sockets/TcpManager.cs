@@ -227,9 +227,9 @@ namespace Drarorel.Framework.Net.Sockets
             {
                 foreach (var entry in requestsTable)
                 {
-                    foreach (var entry2 in entry.Value)
+                    foreach (var requestEntry in entry.Value)
                     {
-                        var req = entry2.Value;
+                        var req = requestEntry.Value;
 
                         if (req.mre != null)
                         {
