@@ -571,10 +571,10 @@ namespace Drarorel.Collections
                     break;
                 }
                 // A valueless name before this pair is skipped, so the name starts after its '&'.
-                Int32 flagIndex = query.LastIndexOf('&', terminatorIndex - 1, terminatorIndex - startIndex);
-                if (flagIndex != -1)
+                Int32 ampersandIndex = query.LastIndexOf('&', terminatorIndex - 1, terminatorIndex - startIndex);
+                if (ampersandIndex != -1)
                 {
-                    startIndex = flagIndex + 1;
+                    startIndex = ampersandIndex + 1;
                 }
                 if ((separatorIndex = query.IndexOf('&', terminatorIndex + 1)) == -1)
                 {
