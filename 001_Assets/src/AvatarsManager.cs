@@ -15,13 +15,13 @@ public class AvatarsManager : BaseUIManager
 {
     public AvatarView CreateAvatarBy(string bodyType){
 
-        var obj = this.CreateAvatarBy();
+        var avatar = this.CreateAvatarBy();
 
         // Only the body type is set; the rest stays at PoolAvatar defaults.
         var modelAvatar = new PoolAvatar() { BodyType = bodyType };
-        obj.UpdateAvatar(modelAvatar);
+        avatar.UpdateAvatar(modelAvatar);
 
-        return obj;
+        return avatar;
     }
 
     public AvatarView CreateAvatarBy(GameObject parent = null){

@@ -262,18 +262,18 @@ public class BallsAdapter {
 		}
 		this.balls = new List<GameObject>();
 		for (int i = 0; i < ballsData.Length; i++) {
-			GameObject obj = (GameObject)Object.Instantiate(ballPrefab);
-			Ball ball = obj.GetComponent<Ball>();
+			GameObject ballObject = (GameObject)Object.Instantiate(ballPrefab);
+			Ball ball = ballObject.GetComponent<Ball>();
 			// BallNum equals the index in the match model. Index 0 is the cue ball, as CueBall
 			// returns.
 			ball.BallNum = i;
-			this.balls.Add(obj);
-			obj.transform.SetParent(balls.transform, false);
-			obj.GetComponent<BallGaffer>().Init();
+			this.balls.Add(ballObject);
+			ballObject.transform.SetParent(balls.transform, false);
+			ballObject.GetComponent<BallGaffer>().Init();
 			// Physics positions use thousandths of a unit. Y on the physics vector maps to Unity's
 			// z axis.
-			obj.transform.localPosition = new Vector3(ballsPositions[i].X / 1000f, startingYPos, ballsPositions[i].Y / 1000f);
-			obj.transform.rotation = ballsRotations[i].DrarorelToUnityQuaternion();
+			ballObject.transform.localPosition = new Vector3(ballsPositions[i].X / 1000f, startingYPos, ballsPositions[i].Y / 1000f);
+			ballObject.transform.rotation = ballsRotations[i].DrarorelToUnityQuaternion();
 			if (ballsData[i].State == Drarorel.Multiplayer.Simulation.BallState.Pocketed) {
 				ball.SetBallPocketed();
 			}

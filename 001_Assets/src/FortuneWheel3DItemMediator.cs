@@ -71,13 +71,13 @@ public class FortuneWheel3DItemMediator : BaseMediator
         }
     }
 
-    private void OnDownloadIconComplete(Texture obj)
+    private void OnDownloadIconComplete(Texture texture)
     {
         // The icon loads asynchronously and may finish after the image is gone.
         if (icon == null)
             return;
         icon.gameObject.SetActive(true);
-        icon.texture = obj;
+        icon.texture = texture;
     }
     void UpdateText()
     {

@@ -182,11 +182,11 @@ public class GameMenuState : AbstractViewState
     /// <summary>
     /// Method want to say that we can only open one bar on screen other bars would be closed
     /// </summary>
-    private void MenuOpenHandler(BaseMediator obj)
+    private void MenuOpenHandler(BaseMediator openedMenu)
     {
         foreach (IItemGroupGUIMenu iMed in _menuGroups)
         {
-            if (iMed != obj)
+            if (iMed != openedMenu)
             {
                 iMed.CloseMenus();
             }

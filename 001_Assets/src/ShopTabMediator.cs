@@ -87,8 +87,8 @@ public class ShopTabMediator : TabMediator
                 if (price == null) continue;
                 if (price.Deal == "buy")
                 {
-                    var obj = InstantiateChild(CuePrefabMediatorGameObject, UI.transform);
-                    var cueMediator = obj.GetComponent<CueShopItemMediator>();
+                    var cueItem = InstantiateChild(CuePrefabMediatorGameObject, UI.transform);
+                    var cueMediator = cueItem.GetComponent<CueShopItemMediator>();
                     cueMediator.InitBy(cuePackage);
                     cues.Add(cueMediator);
                 }

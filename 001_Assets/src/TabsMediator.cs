@@ -134,10 +134,10 @@ public class TabsMediator : BaseMediator
 		{
 			if (CreatedContent[newIndex] == null)
 			{
-				GameObject obj = InstantiateChild(TabsContentMediatorPrefabs[newIndex], ContentsParent);
-				if (obj != null)
+				GameObject contentObject = InstantiateChild(TabsContentMediatorPrefabs[newIndex], ContentsParent);
+				if (contentObject != null)
 				{
-					TabMediator tab = obj.GetComponent<TabMediator>();
+					TabMediator tab = contentObject.GetComponent<TabMediator>();
 					tab.TabIndex = newIndex;
 					CreatedContent[newIndex] = tab;
 					OnTabCreated(newIndex, tab);

@@ -160,11 +160,11 @@ public class UIManager : BaseUIManager
 		return baseMediator;
 	}
 
-	private void OnOpened(Type obj)
+	private void OnOpened(Type mediatorType)
 	{
 		if (Opened != null)
 		{
-			Opened(obj);
+			Opened(mediatorType);
 		}
 	}
 

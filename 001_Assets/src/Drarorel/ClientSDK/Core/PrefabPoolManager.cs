@@ -129,11 +129,11 @@ namespace Drarorel.ClientSDK.Core
 
 		private static PrefabPoolItem SpawnNewPoolItem(Transform prefab, Vector3 pos, Quaternion rot)
 		{
-			Transform obj = SpawnNew(prefab, pos, rot);
-			var poolItem = obj.GetComponent<PrefabPoolItem>();
+			Transform spawned = SpawnNew(prefab, pos, rot);
+			var poolItem = spawned.GetComponent<PrefabPoolItem>();
 			if (poolItem == null)
 			{
-				poolItem = obj.gameObject.AddComponent<PrefabPoolItem>();
+				poolItem = spawned.gameObject.AddComponent<PrefabPoolItem>();
 			}
 			return poolItem;
 		}
