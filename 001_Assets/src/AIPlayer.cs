@@ -39,14 +39,14 @@ public class AIPlayer : IAIPlayer
 		// Uses the first child of Table that has a Pockets child and expects six pockets named
 		// Pocket1 to Pocket6; missing names are added as null.
 		foreach (Transform child in GameObject.Find("Table").transform) {
-			Transform temp = child.FindChild("Pockets");
-			if (temp != null) {
-				allPockets.Add(temp.FindChild("Pocket1"));
-				allPockets.Add(temp.FindChild("Pocket2"));
-				allPockets.Add(temp.FindChild("Pocket3"));
-				allPockets.Add(temp.FindChild("Pocket4"));
-				allPockets.Add(temp.FindChild("Pocket5"));
-				allPockets.Add(temp.FindChild("Pocket6"));
+			Transform pocketsRoot = child.FindChild("Pockets");
+			if (pocketsRoot != null) {
+				allPockets.Add(pocketsRoot.FindChild("Pocket1"));
+				allPockets.Add(pocketsRoot.FindChild("Pocket2"));
+				allPockets.Add(pocketsRoot.FindChild("Pocket3"));
+				allPockets.Add(pocketsRoot.FindChild("Pocket4"));
+				allPockets.Add(pocketsRoot.FindChild("Pocket5"));
+				allPockets.Add(pocketsRoot.FindChild("Pocket6"));
 				break;
 			}
 		}
@@ -115,13 +115,13 @@ public class AIPlayer : IAIPlayer
 			if (tempShots.Count == 0) {
 				pocketPositions = new List<Vector3>();
 				for (int i = 0; i < pockets.Count; ++i) {
-					Vector3 temp = pockets [i].transform.position;
+					Vector3 pocketPosition = pockets [i].transform.position;
 					// Pocket positions are set to the first ball's height, so balls must not be
 					// empty here.
-					temp.y = balls [0].transform.position.y;
-					temp.x += circleRadius.x;
-					temp.z += circleRadius.y;
-					pocketPositions.Add (temp);
+					pocketPosition.y = balls [0].transform.position.y;
+					pocketPosition.x += circleRadius.x;
+					pocketPosition.z += circleRadius.y;
+					pocketPositions.Add (pocketPosition);
 				}
 				tempShots = GetPossibleShots ();
 			}

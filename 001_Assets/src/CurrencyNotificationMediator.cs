@@ -115,10 +115,10 @@ public class CurrencyNotificationMediator : PoolNotificationBaseMediator
     /// <summary>
     /// Remaining amount shown during the transfer: Amount 100 with 37.4 transferred shows 63.
     /// </summary>
-    private void ChangeLabel(float obj)
+    private void ChangeLabel(float transferred)
     {
-        var val = data.Amount - (long)Mathf.Round(obj);
-        amount.text = val.ToString();
+        var remaining = data.Amount - (long)Mathf.Round(transferred);
+        amount.text = remaining.ToString();
     }
 
     private void OnCurrencyAdded()

@@ -214,8 +214,8 @@ public class MatchXPNotificationMediator : PoolNotificationBaseMediator, IMergin
     {
         for (int i = 0; i < data.StarsPosition.Count; i++)
         {
-            var val = data.StarsPosition[i];
-            if (val > from && val <= to)
+            var starThreshold = data.StarsPosition[i];
+            if (starThreshold > from && starThreshold <= to)
             {
                 starAnim[i].SetTrigger("ShowFast");
             }

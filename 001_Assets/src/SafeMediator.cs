@@ -117,11 +117,11 @@ public class SafeMediator : BaseMediator
         {
             case CurrencyType.Cash:
                 // Prefab names end in the level 1 to 5, e.g. MoneySafeHC3 for 41 to 100 cash.
-                var res = Resources.Load<GameObject>("Prefabs/MoneySafe/MoneySafeHC" + level);
-                return Instantiate(res);
+                var cashPrefab = Resources.Load<GameObject>("Prefabs/MoneySafe/MoneySafeHC" + level);
+                return Instantiate(cashPrefab);
             case CurrencyType.Coins:
-                var res2 = Resources.Load<GameObject>("Prefabs/MoneySafe/MoneySafeSC" + level);
-                return Instantiate(res2);
+                var coinsPrefab = Resources.Load<GameObject>("Prefabs/MoneySafe/MoneySafeSC" + level);
+                return Instantiate(coinsPrefab);
         }
 
         return null;

@@ -66,8 +66,8 @@ public class TabsMediator : BaseMediator
 		for (int i = 0; i < Buttons.Count; i++)
 		{
 			// A copy of i, so each listener keeps its own index and not the loop's final value.
-			int temp = i;
-			AttachToggleListener(Buttons[i].gameObject, (val) => OnTabSwitch(temp, val));
+			int buttonIndex = i;
+			AttachToggleListener(Buttons[i].gameObject, (val) => OnTabSwitch(buttonIndex, val));
 		}
 
 		// Slots start empty; each tab is instantiated the first time it is selected.
