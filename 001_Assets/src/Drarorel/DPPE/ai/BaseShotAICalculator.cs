@@ -131,7 +131,7 @@ namespace Drarorel.DPPE.ai
 			// Out-of-range input falls back to full force.
 			if (angle > 180 || angle < 0 || distance < 0)
 			{
-				return (int)AIShot.Forces.MAX;
+				return AIShot.Forces.MAX;
 			}
 
 			float coeff = 1.0f;

@@ -92,7 +92,7 @@ namespace Drarorel.DPPE.ai
 
         protected override int GetForce(float angle, int distance)
         {
-            return (int) AIShot.Forces.MAX;
+            return AIShot.Forces.MAX;
         }
     }
 }

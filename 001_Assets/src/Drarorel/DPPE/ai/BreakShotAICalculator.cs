@@ -28,7 +28,7 @@ namespace Drarorel.DPPE.ai
 			AIShot shot = new AIShot (shotType);
 			// Aims straight along negative X; the ball layout is not checked.
 			shot.Direction = new Vector2i(-1000, 0);
-            shot.Force = (int)(AIShot.Forces.MAX);
+            shot.Force = AIShot.Forces.MAX;
 			shot.Difficulty = BaseDifficultyForShotType(shotType);
             shot.Rating = 500;
 			shots.Add(shot);

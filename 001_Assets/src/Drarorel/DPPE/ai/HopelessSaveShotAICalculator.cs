@@ -48,7 +48,7 @@ namespace Drarorel.DPPE.ai
 
         private AIShot DefaultShot()
         {
-            AIShot shot = new AIShot(this.shotType, (DPPEActor)null, true);
+            AIShot shot = new AIShot(this.shotType, null, true);
             // The direction points from the cue towards Vector2Int.Zero. No ball is attached to
             // this shot.
             shot.Direction = AIHelper.GetDirection(cue.Position, Vector2Int.Zero).ToVector2i();
