@@ -145,11 +145,11 @@ namespace Drarorel.ClientSDK.Localization.Internal
                         // Each regex match is a whole token including its braces, and
                         // GetTokenVarName strips them, so "{count?1:one|default:many}" is filed
                         // under "count" and "{name}" under "name".
-                        this.tokenToKeys.TryGetValue(GetTokenVarName(((System.Text.RegularExpressions.Capture)((System.Text.RegularExpressions.Match)(x))).Value), out keys);
+                        this.tokenToKeys.TryGetValue(GetTokenVarName(((System.Text.RegularExpressions.Match)(x)).Value), out keys);
                         if (keys == null)
                         {
                             List<string> keyList = new List<string>();
-                            this.tokenToKeys[this.GetTokenVarName(((System.Text.RegularExpressions.Capture)((System.Text.RegularExpressions.Match)(x))).Value)] = keyList;
+                            this.tokenToKeys[this.GetTokenVarName(((System.Text.RegularExpressions.Match)(x)).Value)] = keyList;
                             keys = keyList;
                         }
 
@@ -202,7 +202,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
         public void SetTranslation(string term, string value)
         {
             var key = term.Split(DELIMITER);
-            rawSource.Add(key, (object)value);
+            rawSource.Add(key, value);
 
             // SetTranslation and AddKey rebuild the token maps, while AddNode and RemoveNode leave
             // them unchanged.
@@ -414,7 +414,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
         /// <param name="value">Value.</param>
         public void AddKey(string[] key, string value)
         {
-            this.rawSource.Add(key, (object)value);
+            this.rawSource.Add(key, value);
 
             this.GenerateTokenToKeysMapping();
         }
@@ -430,7 +430,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
             var parent = CollectionHelpers.Join(CollectionHelpers.SubArray(key, 0, key.Length - 1), '.');
             var parentTable = this.rawSource.SelectTable(parent);
 
-            ((Dictionary<string, object>)parentTable).Remove(CollectionHelpers.Last(key));
+            parentTable.Remove(CollectionHelpers.Last(key));
 
             this.GenerateTokenToKeysMapping();
         }
@@ -453,7 +453,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
                 source = source[levelKey] as CustomTable;
             }
 
-            source.Add(newKey, (object)new CustomTable());
+            source.Add(newKey, new CustomTable());
         }
 
         /// <summary>
@@ -472,7 +472,7 @@ namespace Drarorel.ClientSDK.Localization.Internal
                 source = source[levelKey] as CustomTable;
             }
 
-            ((Dictionary<string, object>)source).Remove(newKey);
+            source.Remove(newKey);
         }
     }
 }
