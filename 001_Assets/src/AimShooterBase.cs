@@ -196,7 +196,7 @@ public class AimShooterBase
         // The break boost shrinks as the cue gets faster. At speed 10 there is no boost; at speed
         // 0 the full BreakshotAmplifier applies.
         if (Pool.Model.Match.IsBreakShot())
-            maxPower *= 1f + ((float)Pool.Defs.Settings.BreakshotAmplifier - 1f) * ((1f - (float)cue.CurrentSpeed / MAX_AIM));
+            maxPower *= 1f + (Pool.Defs.Settings.BreakshotAmplifier - 1f) * ((1f - (float)cue.CurrentSpeed / MAX_AIM));
 
         // Cue spin 0..10 maps to 4%..25%, so the multiplier runs from 0.04 to 0.25.
         spinMultiplier = ((minSpinPct + (maxSpinPct - minSpinPct) * ((float)cue.CurrentSpin / MAX_AIM))) / 100f;

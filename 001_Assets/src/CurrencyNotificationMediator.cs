@@ -107,7 +107,7 @@ public class CurrencyNotificationMediator : PoolNotificationBaseMediator
         }
         else if (val == 1)
         {
-            (redispatcher as AnimRedispatcher).OnAnimComplete -= HandleAnimComplete;
+            redispatcher.OnAnimComplete -= HandleAnimComplete;
             Hide(true);
         }
     }

@@ -30,7 +30,7 @@ public class MatchGUIMediator : BaseMatchGUIMediator
             newTransform.localPosition = Vector3.zero;
             newTransform.localRotation = Quaternion.identity;
             newTransform.localScale = Vector3.one;
-            this.inGameCountDown = (InGameCountDown)newObject.GetComponent<InGameCountDown>();
+            this.inGameCountDown = newObject.GetComponent<InGameCountDown>();
 
             newObject = (GameObject)Instantiate(this.inGamePromptTextPrefab);
             newTransform = (RectTransform)newObject.transform;
@@ -38,7 +38,7 @@ public class MatchGUIMediator : BaseMatchGUIMediator
             newTransform.localPosition = Vector3.zero;
             newTransform.localRotation = Quaternion.identity;
             newTransform.localScale = Vector3.one;
-            this.inGamePromptText = (InGamePromptText)newObject.GetComponent<InGamePromptText>();
+            this.inGamePromptText = newObject.GetComponent<InGamePromptText>();
         }
     }
 

@@ -152,7 +152,7 @@ public class MyCueTabMediator : TabMediator, IPopUpMediator
         // Called with the ID of the cue whose menu is open, so this toggles that menu closed.
         ShowMenu(cueId);
         var cue = Pool.Model.Inv.GetCue(cueId);
-        var cueDef = (Cue)(Pool.Defs.Cues.GetItemById(cue.ID));
+        var cueDef = Pool.Defs.Cues.GetItemById(cue.ID);
         var sellCost = cueDef.GetPrice("sell");
         // Only credit prices are shown as the refund; a sell price in any other currency shows 0.
         var creditsReceived = sellCost.Value.Currency == CurrencyType.Credits ? sellCost.Value.Amount : 0;

@@ -225,12 +225,12 @@ namespace Drarorel.ClientSDK.Core.Tweener
             
             if(property != null)
             {
-                return (IProperty) new Property(property, o);
+                return new Property(property, o);
             }
             
             // If the name matches neither a property nor a field, GetField returns null and the
             // failure only shows on first get or set.
-            return (IProperty)new FieldProperty(type.GetField(propertyName), o);
+            return new FieldProperty(type.GetField(propertyName), o);
         }
 
         //helper method for retriving struct properties (ie: transform.position.x)

@@ -23,7 +23,7 @@ namespace Drarorel.ClientSDK.Crasher.HockeyApp
 		        GameObject go = new GameObject();
 		        go.name = GAME_OBJECT_NAME;
 
-		        var ya = go.AddComponent<global::HockeyAppAndroid>() as global::HockeyAppAndroid;
+		        var ya = go.AddComponent<global::HockeyAppAndroid>();
 		        ya.appID = settings.AppID;
 				ya.packageID = settings.PackageName;
 				ya.autoUpload = settings.AutoUpload;
