@@ -28,8 +28,7 @@ public class AvatarsManager : BaseUIManager
 
         // All avatars come from the single AvatarBase prefab.
         var prefab = CommonLocator.Assets.GetAvatarMediatorPrefabByID("AvatarBase", string.Empty);
-        var view = Instantiate<AvatarView>(prefab, parent);
-        return view;
+        return Instantiate<AvatarView>(prefab, parent);
     }
 
     public AvatarView CreateRandomAvatar(GameObject parent){

@@ -319,8 +319,7 @@ public class CuesMediator : BaseMediator
             return null;
         if (!_idToTexture[item.CueId].ContainsKey(item.rotation))
             return null;
-        Sprite s = _idToTexture[item.CueId][item.rotation];
-        return s;
+        return _idToTexture[item.CueId][item.rotation];
     }
 
     void AddToCache(TextureForShow item, Sprite s)

@@ -75,9 +75,7 @@ public class UIManager : BaseUIManager
 			
 		T popup = InstantiateMediator<T>(prefab, PopUpParent);
 		// Returns the result of CreateView, not the raw instance.
-		T view = popup.CreateView<T>();
-
-		return view;
+		return popup.CreateView<T>();
 	}
 
 	public T ShowSpecialPopUp<T>() where T : BaseMediator
@@ -88,18 +86,14 @@ public class UIManager : BaseUIManager
 
 		GameObject prefab = CommonLocator.Assets.GetPopUpMediatorPrefabByID(id);
 			
-		T popup = InstantiateMediator<T>(prefab, SpecialPopUpParent);
-
-		return popup;
+		return InstantiateMediator<T>(prefab, SpecialPopUpParent);
 	}
 
 	public GameObject ShowNewCanvas(string canvasName)
 	{
 		GameObject prefabCanvas = CommonLocator.Assets.GetCanvasMediatorPrefabByID(canvasName);
 
-		GameObject canvas = InstantiateCanvas(prefabCanvas);
-
-		return canvas;
+		return InstantiateCanvas(prefabCanvas);
 	}
 
 	public T ShowNewCanvas<T>() where T : BaseMediator
@@ -117,8 +111,7 @@ public class UIManager : BaseUIManager
 		GameObject prefab = CommonLocator.Assets.GetNotificationMediatorPrefabByID(id);
 
 		// Notifications are created without a parent.
-		T popup = InstantiateMediator<T>(prefab);
-		return popup;
+		return InstantiateMediator<T>(prefab);
 	}
 
 	protected GameObject InstantiateCanvas(GameObject prefabMediator, GameObject parent = null)

@@ -398,8 +398,7 @@ namespace Drarorel.ClientSDK
 
         protected override ISocialNetworkingManager CreateSocialNetworkingManager()
         {
-            var result = new SocialNetworkingManager();
-            return result;
+            return new SocialNetworkingManager();
         }
 
         protected override INotificationManager CreateNotificationManager()
@@ -410,8 +409,7 @@ namespace Drarorel.ClientSDK
         protected override IDispatcher CreateDispatcher()
         {
             RuntimeDispatcher runtimeDispatcher = Singleton<RuntimeDispatcher>.Instance;
-            IDispatcher dispatcher = runtimeDispatcher.Dispatcher;
-            return dispatcher;
+            return runtimeDispatcher.Dispatcher;
         }
         /// <summary>
         /// Always passes the current server type, which stays Live in this class.

@@ -219,9 +219,7 @@ namespace Drarorel.DPPE.ai
 		    }
 		    this.cue = scene.GetActor(cue) as DPPEActor;
 
-		    var res = phase == GamePhase.Break ? GetBreakShot() : GetPossibleShots();
-		    
-            return res;
+		    return phase == GamePhase.Break ? GetBreakShot() : GetPossibleShots();
 		}
         
 		private List<AIShot> GetPossibleShots()

@@ -144,8 +144,7 @@ namespace Drarorel.DPPE.ai
 	        // Total path length, cue to ball plus ball to cushion plus cushion to pocket, is used
 	        // for rating and force.
 	        var distance = AIHelper.GetDistance(ball.Position, cue.Position) + AIHelper.GetDistance(ball.Position, ballHit.ContactPoint) + AIHelper.GetDistance(ballHit.ContactPoint, pocket);
-	        var shot = CreateAIShot(ball, pos, angle, distance);
-	        return shot;
+	        return CreateAIShot(ball, pos, angle, distance);
 	    }
 
 	    private Vector2Int TweakPocket(AIPocket pocket, DPPEActor ball)

@@ -239,8 +239,7 @@ namespace Drarorel.ClientSDK.Core.Tweener
             var property = GetProperty(o, propertyName);
             var instance = property.GetValue();
             // Throws if the property's current value is null.
-            var structProperty = new StructProperty(property, instance.GetType().GetField(structFieldName), o);
-            return structProperty;
+            return new StructProperty(property, instance.GetType().GetField(structFieldName), o);
         }
 
         public void SetValue(object value)
