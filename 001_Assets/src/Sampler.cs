@@ -193,7 +193,7 @@ public class Sampler : MonoBehaviour
         areBallsSleeping = false;
 
         // Maps grid index 0..30 onto spin -1..1; index 15 gives 0.
-        spin = new Vector2( (currentX * 2) / 30.0f - 1, (currentY * 2) / 30.0f - 1);
+        spin = new Vector2( (currentX * 2) / (float)X_SAMPLES - 1, (currentY * 2) / (float)Y_SAMPLES - 1);
 
         Assets.Scripts.Pool.Pool.Observer.FireEvent(new CueSpinChangedEvent(spin.x, spin.y, true));
 
@@ -204,7 +204,7 @@ public class Sampler : MonoBehaviour
 
             Vector3 force = new Vector3(1, 0, 0);
             // Power runs from 1 for ball 0 to 8 for ball 40, matching MIN_POWER and MAX_POWER.
-            float velocityFactor = i * 7.0f/ 40 + 1;
+            float velocityFactor = i * 7.0f/ STRENGTH_SAMPLES + 1;
             force = force * velocityFactor;
 
             shooter.Shoot(force, balls[i].GetComponent<Rigidbody>());

@@ -61,7 +61,7 @@ namespace Drarorel.DPPE.ai
 
         protected override int GetForce(float angle, int distance)
         {
-            return 3000;
+            return AIShot.Forces.SIMPLE;
         }
     }
 }
