@@ -51,9 +51,9 @@ public class AvatarsManager : BaseUIManager
 
     public PoolAvatar GetRandomAvatar() {
 
-        var srv = Assets.Scripts.Pool.Pool.Defs.Avatars;
+        var avatarDefs = Assets.Scripts.Pool.Pool.Defs.Avatars;
         // Random choice is limited to avatars that IsForFree accepts.
-        return srv.GetRandomAvatar(IsForFree).AvatarProfile;
+        return avatarDefs.GetRandomAvatar(IsForFree).AvatarProfile;
     }
 
     /// <summary>

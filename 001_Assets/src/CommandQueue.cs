@@ -54,13 +54,13 @@ public class CommandQueue
 
     private void runCommand()
     {
-        var c = cmdList.First.Value;
+        var command = cmdList.First.Value;
 
         // A continuous command stays in the list while running so Add sees the queue as busy; it
         // is removed in its completion or failure handler.
-        if (c is AbstractContinuousCmd)
+        if (command is AbstractContinuousCmd)
         {
-            var cmd = c as AbstractContinuousCmd;
+            var cmd = command as AbstractContinuousCmd;
 
             cmd.OnCompleted += HandleAsyncCmdCompleted;
             cmd.OnFailed += HandleAsyncCmdFailed;
@@ -74,10 +74,10 @@ public class CommandQueue
             cmdList.RemoveFirst();
             var hasNext = cmdList.Count != 0;
 
-            if (!c.TryToExecute())
+            if (!command.TryToExecute())
             {
-                UnityEngine.Debug.LogWarning("Failed command: " + c.GetType());
-                failedCommands.Add(c);
+                UnityEngine.Debug.LogWarning("Failed command: " + command.GetType());
+                failedCommands.Add(command);
             }
 
             if (hasNext && cmdList.Count != 0)

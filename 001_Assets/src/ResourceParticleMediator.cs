@@ -190,10 +190,10 @@ public class ResourceParticleMediator : MonoBehaviour
 		// places.
 		if(this._reverse)
 		{
-			var aux = this._particleEnd.transform.position;
+			var endPosition = this._particleEnd.transform.position;
 
 			this._particleEnd.transform.position = this._particleResource.transform.position;
-			this._particleResource.transform.position = aux;
+			this._particleResource.transform.position = endPosition;
 		}
 	}
 

@@ -50,13 +50,13 @@ public class SettingsPopUpMediator : BaseMediator {
     /// list, IndexOf gives -1 and the search starts at the first entry.
     /// </summary>
     private void ChangeLanguage() {
-        var text = ProviderContainer.GetText();
-        var Locals = text.AvailableLanguagesInConfig;
-        var fallback = text.CurrentLanguageCode;
-        var next = text.CurrentLanguageCode;
+        var textProvider = ProviderContainer.GetText();
+        var languages = textProvider.AvailableLanguagesInConfig;
+        var fallback = textProvider.CurrentLanguageCode;
+        var next = textProvider.CurrentLanguageCode;
         int idx = 0;
         do {
-            next = Locals[(Locals.IndexOf(next) + 1) % Locals.Count];
+            next = languages[(languages.IndexOf(next) + 1) % languages.Count];
             if (LangToText.ContainsKey(next))
                 break;
         } while (idx++ < 100);
@@ -64,7 +64,7 @@ public class SettingsPopUpMediator : BaseMediator {
             next = fallback;
         }
 
-        text.ChangeLanguage(next);
+        textProvider.ChangeLanguage(next);
         UpdateLanguageButton(next);
     }
 

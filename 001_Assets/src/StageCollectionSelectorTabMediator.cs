@@ -44,15 +44,15 @@ public class StageCollectionSelectorTabMediator : StageSelectorTabMediator
     /// </summary>
     bool HasCollectedAll(Stage s)
     {
-        var c = Pool.Defs.CollectibleCollections.GetItemById(s.RewardCollectionID);
+        var collection = Pool.Defs.CollectibleCollections.GetItemById(s.RewardCollectionID);
 
         var collected = true;
 
-        if (c != null && c.Order != null)
+        if (collection != null && collection.Order != null)
         {
-            for (int j = 0; j < c.Order.Length; j++)
+            for (int j = 0; j < collection.Order.Length; j++)
             {
-                bool isOwned = !(Pool.Model.Inv.GetCollectible(c.Order[j]) == null); ;
+                bool isOwned = !(Pool.Model.Inv.GetCollectible(collection.Order[j]) == null); ;
                 collected = collected && isOwned;
             }
         }
@@ -63,24 +63,24 @@ public class StageCollectionSelectorTabMediator : StageSelectorTabMediator
     protected override void UpdateStagePanel(GameObject panel, Stage stage)
     {
         panel.name = "PanelGameCollection" + stage.ID;
-        var c = Pool.Defs.CollectibleCollections.GetItemById(stage.RewardCollectionID);
+        var collection = Pool.Defs.CollectibleCollections.GetItemById(stage.RewardCollectionID);
 
-        if (c != null)
+        if (collection != null)
         {
             // The illustration is loaded by the collection's key, and that key also names the
             // sprite inside it.
-            GetChildGameObject(panel, "ImageStage").GetComponent<Image>().sprite =  Pool.Assets.GetSpriteFromCollection("Illustrations/TableStages/" + c.Key, c.Key);
+            GetChildGameObject(panel, "ImageStage").GetComponent<Image>().sprite =  Pool.Assets.GetSpriteFromCollection("Illustrations/TableStages/" + collection.Key, collection.Key);
         }
         
 
-        if (c != null && c.Order != null)
+        if (collection != null && collection.Order != null)
         {
-            for (int j = 0; j < c.Order.Length; j++)
+            for (int j = 0; j < collection.Order.Length; j++)
             {
-                bool isOwned = !(Pool.Model.Inv.GetCollectible(c.Order[j]) == null); ;
+                bool isOwned = !(Pool.Model.Inv.GetCollectible(collection.Order[j]) == null); ;
                 // Slot order follows Order; child names are one-based, so index j fills
                 // "CollectedItem(j+1)".
-                SetRewardImgOwned(panel, Pool.Defs.Collectibles.GetItemById(c.Order[j]), isOwned, j);
+                SetRewardImgOwned(panel, Pool.Defs.Collectibles.GetItemById(collection.Order[j]), isOwned, j);
             }
         }
         else
@@ -89,18 +89,18 @@ public class StageCollectionSelectorTabMediator : StageSelectorTabMediator
         }
     }
 
-    void SetRewardImgOwned(GameObject stagePanel, Drarorel.Multiplayer.Products.Collectible c, bool owned, int index)
+    void SetRewardImgOwned(GameObject stagePanel, Drarorel.Multiplayer.Products.Collectible collectible, bool owned, int index)
     {
 
         var collectableGarphics = GetChildGameObject(stagePanel, "CollectedItem" + (index + 1));
         GetChildGameObject(collectableGarphics, "ImageBackgroundCategoryOn").SetActive(owned);
         GetChildGameObject(collectableGarphics, "ImageBackgroundCategoryOff").SetActive(!owned);
 
-        if (c != null)
+        if (collectible != null)
         {
             // Owned and unowned states share one sprite; only the visibility of the two images
             // changes.
-            var sprite = Pool.Assets.GetSpriteFromCollection("Illustrations/CollectibleItems/collectibleatlas01", c.Key);
+            var sprite = Pool.Assets.GetSpriteFromCollection("Illustrations/CollectibleItems/collectibleatlas01", collectible.Key);
             GetChildGameObject(collectableGarphics, "ImageItemOn").GetComponent<Image>().sprite = sprite;
             GetChildGameObject(collectableGarphics, "ImageItemOff").GetComponent<Image>().sprite = sprite;
         }
@@ -122,7 +122,7 @@ public class StageCollectionSelectorTabMediator : StageSelectorTabMediator
         // The text fills token "0" with the item's attractivity, or leaves it empty when the
         // item is unknown.
         var values = new System.Collections.Generic.Dictionary<string, string>() {
-            { "0" , c != null ? c.Attractivity.ToString() : string.Empty}
+            { "0" , collectible != null ? collectible.Attractivity.ToString() : string.Empty}
         };
 
         localizableText.SetLocalTokenValues(values);

@@ -23,16 +23,16 @@ namespace Drarorel.ClientSDK.Crasher.HockeyApp
 		        GameObject go = new GameObject();
 		        go.name = GAME_OBJECT_NAME;
 
-		        var ya = go.AddComponent<global::HockeyAppAndroid>();
-		        ya.appID = settings.AppID;
-				ya.packageID = settings.PackageName;
-				ya.autoUpload = settings.AutoUpload;
-				ya.exceptionLogging = settings.ExceptionLogging;
+		        var hockeyApp = go.AddComponent<global::HockeyAppAndroid>();
+		        hockeyApp.appID = settings.AppID;
+				hockeyApp.packageID = settings.PackageName;
+				hockeyApp.autoUpload = settings.AutoUpload;
+				hockeyApp.exceptionLogging = settings.ExceptionLogging;
 				// An empty server URL and disabled update manager are passed on as-is. Init must
 				// run after all fields are assigned.
-				ya.serverURL = string.Empty;
-				ya.updateManager = false;
-				ya.Init();
+				hockeyApp.serverURL = string.Empty;
+				hockeyApp.updateManager = false;
+				hockeyApp.Init();
                 
                 InitFinished(true);
             }
@@ -56,14 +56,14 @@ namespace Drarorel.ClientSDK.Crasher.HockeyApp
 
 	        if (go != null)
 	        {
-	            var ya = go.GetComponent<global::HockeyAppAndroid>();
-	            if (ya == null) return;
+	            var hockeyApp = go.GetComponent<global::HockeyAppAndroid>();
+	            if (hockeyApp == null) return;
 
-				ya.appID = settings.AppID;
-				ya.packageID = settings.PackageName;
-				ya.exceptionLogging = settings.ExceptionLogging;
-				ya.autoUpload = settings.AutoUpload;
-				ya.Init();
+				hockeyApp.appID = settings.AppID;
+				hockeyApp.packageID = settings.PackageName;
+				hockeyApp.exceptionLogging = settings.ExceptionLogging;
+				hockeyApp.autoUpload = settings.AutoUpload;
+				hockeyApp.Init();
 	        }
         }
     }
