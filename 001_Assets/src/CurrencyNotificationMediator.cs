@@ -46,9 +46,9 @@ public class CurrencyNotificationMediator : PoolNotificationBaseMediator
         amount.gameObject.SetActive(true);
         amount.text = data.Amount.ToString();
         
-        Text amount2 =
+        Text otherAmount =
             GetTextField(data.Currency == CurrencyType.SoftCurrency ? "TextAmountOfCash" : "TextAmountOfCoins");
-        amount2.gameObject.SetActive(false);
+        otherAmount.gameObject.SetActive(false);
         
         GetChildGameObject("IconCoin").SetActive(data.Currency == CurrencyType.SoftCurrency);
         GetChildGameObject("IconCash").SetActive(data.Currency == CurrencyType.HardCurrency);

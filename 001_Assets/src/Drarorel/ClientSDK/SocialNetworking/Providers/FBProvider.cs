@@ -122,16 +122,16 @@ namespace Drarorel.ClientSDK.SocialNetworking.Providers {
 
                         Logger.WriteDebug(TAG, "FB.API " + QueryProfile);
                         FB.API(QueryProfile, HttpMethod.GET,
-                            delegate(FBResult result2) {
-                                if (!string.IsNullOrEmpty(result2.Error)) {
-                                    Logger.WriteDebug(TAG, "LoginSuccess with error: " + result2.Error);
+                            delegate(FBResult profileResult) {
+                                if (!string.IsNullOrEmpty(profileResult.Error)) {
+                                    Logger.WriteDebug(TAG, "LoginSuccess with error: " + profileResult.Error);
                                     // A profile error after a successful sign-in is still reported
                                     // as a login failure, and success is not called.
-                                    fail(result2.Error);
+                                    fail(profileResult.Error);
                                 } else {
-                                    Logger.WriteDebug(TAG, "LoginSuccess text" + result2.Text);
+                                    Logger.WriteDebug(TAG, "LoginSuccess text" + profileResult.Text);
                                     // parsed data are in case FBProvider
-                                    user.Parse(this, result2.Text, avatarSuccess);
+                                    user.Parse(this, profileResult.Text, avatarSuccess);
                                     success();
                                 }
                             }
