@@ -22,10 +22,10 @@ namespace Assets.Scripts.Pool.View.Camera
        
 		public void Start()
 		{
-			var cam = cameraPresets["Intro1"];
-			var cms = camera.gameObject;
-			cms.transform.position = cam.Position;
-			cms.transform.rotation = Quaternion.Euler(cam.Rotation);
+			var introPreset = cameraPresets["Intro1"];
+			var cameraObject = camera.gameObject;
+			cameraObject.transform.position = introPreset.Position;
+			cameraObject.transform.rotation = Quaternion.Euler(introPreset.Rotation);
 			MoveAndRotateCamera("Intro2", CAMERA_MOVEMENT_TIME);
 
 			// Uses the same duration as the movement, so the callback is raised as the move ends;

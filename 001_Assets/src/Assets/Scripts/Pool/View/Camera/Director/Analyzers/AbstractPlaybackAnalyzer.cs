@@ -84,40 +84,40 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 		protected int[] FrameStartingIndices(int[] frameCounts)
 		{
 			var numBalls = frameCounts.Length;
-			var fsi = new int[numBalls];
-			var acc = 0;
+			var startIndices = new int[numBalls];
+			var nextStart = 0;
 			for (var i = 0; i < numBalls; i++)
 			{
-				fsi[i] = acc;
-				acc += frameCounts[i];
+				startIndices[i] = nextStart;
+				nextStart += frameCounts[i];
 			}
-			return fsi;
+			return startIndices;
 		}
 
 		protected Vector2i[] BallsInitialPositions(SimulationData[] simData, int[] frameCounts)
 		{
 			var numBalls = frameCounts.Length;
-			var fsi = FrameStartingIndices(frameCounts);
-			var pos = new Vector2i[numBalls];
+			var startIndices = FrameStartingIndices(frameCounts);
+			var positions = new Vector2i[numBalls];
 			for (var i = 0; i < numBalls; i++)
 			{
-				pos[i] = simData[fsi[i]].Transform.Position;
+				positions[i] = simData[startIndices[i]].Transform.Position;
 			}
-			return pos;
+			return positions;
 		}
 
 		protected Vector2i[] BallsFinalPositions(SimulationData[] simData, int[] frameCounts)
 		{
 			var numBalls = frameCounts.Length;
-			var fsi = FrameStartingIndices(frameCounts);
-			var pos = new Vector2i[numBalls];
+			var startIndices = FrameStartingIndices(frameCounts);
+			var positions = new Vector2i[numBalls];
 			for (var i = 0; i < numBalls; i++)
 			{
 				// Last frame of ball i sits just before the next ball's first frame, so a ball
 				// with zero frames would read another ball's data.
-				pos[i] = simData[fsi[i] + frameCounts[i] - 1].Transform.Position;
+				positions[i] = simData[startIndices[i] + frameCounts[i] - 1].Transform.Position;
 			}
-			return pos;
+			return positions;
 		}
 
 		/// <summary>
@@ -127,14 +127,14 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 		protected float[] BallsTravelDistance(SimulationData[] simData, int[] frameCounts)
 		{
 			var numBalls = frameCounts.Length;
-			var dst = new float[numBalls];
-			var pi = this.BallsInitialPositions(simData, frameCounts);
-			var pf = this.BallsFinalPositions(simData, frameCounts);
+			var distances = new float[numBalls];
+			var initialPositions = this.BallsInitialPositions(simData, frameCounts);
+			var finalPositions = this.BallsFinalPositions(simData, frameCounts);
 			for (var i = 0; i < numBalls; i++)
 			{
-				dst[i] = pf[i].DistanceTo(pi[i]);
+				distances[i] = finalPositions[i].DistanceTo(initialPositions[i]);
 			}
-			return dst;
+			return distances;
 		}
 
 		/// <summary>
@@ -143,11 +143,11 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 		/// </summary>
 		protected Vector2i BallPositionInTicks(SimulationData[] simData, int[] frameCounts, int ballId, int ticks)
 		{
-			var fsi = FrameStartingIndices(frameCounts);
-			var current = simData[fsi[ballId]].Transform.Position;
+			var startIndices = FrameStartingIndices(frameCounts);
+			var current = simData[startIndices[ballId]].Transform.Position;
 			for (int i = 0; i < frameCounts[ballId]; i++)
 			{
-				var frame = simData[fsi[ballId] + i];
+				var frame = simData[startIndices[ballId] + i];
 				if (frame.Ticks > ticks)
 				{
 					break;
@@ -159,14 +159,14 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 
 		protected UnityEngine.Vector3 BallVelocity(SimulationData[] simData, int[] frameCounts, int ballId, int ticks = int.MaxValue)
 		{
-			var fsi = FrameStartingIndices(frameCounts);
+			var startIndices = FrameStartingIndices(frameCounts);
 
 			var frameCount = frameCounts[ballId];
 			var i = 0;
 			// After the loop, i is the first frame past the tick, or frameCount when none is.
 			for (; i < frameCount; i++)
 			{
-				var frame = simData[fsi[ballId] + i];
+				var frame = simData[startIndices[ballId] + i];
 				if (frame.Ticks > ticks)
 				{
 					break;
@@ -175,16 +175,16 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 
 			// Velocity is the position difference between neighbouring frames, unscaled by their
 			// tick gap.
-			Vector2i prev = simData[fsi[ballId] + System.Math.Max(i - 1, 0)].Transform.Position;
-			Vector2i next = simData[fsi[ballId] + System.Math.Min(i + 1, frameCount - 1)].Transform.Position;
+			Vector2i prev = simData[startIndices[ballId] + System.Math.Max(i - 1, 0)].Transform.Position;
+			Vector2i next = simData[startIndices[ballId] + System.Math.Min(i + 1, frameCount - 1)].Transform.Position;
 
 			return new UnityEngine.Vector3(next.X - prev.X, 0, next.Y - prev.Y);
 		}
 
 		protected int TicksOfLastFrame(SimulationData[] simData, int[] frameCounts, int ballId)
 		{
-			var fsi = FrameStartingIndices(frameCounts);
-			return simData[fsi[ballId] + frameCounts[ballId] - 1].Ticks;
+			var startIndices = FrameStartingIndices(frameCounts);
+			return simData[startIndices[ballId] + frameCounts[ballId] - 1].Ticks;
 		}
 
 		/// <summary>

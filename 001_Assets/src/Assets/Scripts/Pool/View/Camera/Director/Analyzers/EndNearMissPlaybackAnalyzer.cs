@@ -33,11 +33,11 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 
 		protected override List<AbstractCameraCut> AnalyzeData(ShotData shData, ShotResultData shrData)
 		{
-			var list = new List<AbstractCameraCut>();
+			var cuts = new List<AbstractCameraCut>();
 
 			if (shData == null)
 			{
-				return list;
+				return cuts;
 			}
 
 			// Key ball is 8 in eight-ball and 9 in nine-ball; other game types yield no cuts.
@@ -51,7 +51,7 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 					balldId = 9;
 					break;
 				default:
-					return list;
+					return cuts;
 			}
 
 			var ballRadius = Pool.Model.Physics.GetBallRadius(balldId);
@@ -74,16 +74,16 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 						// Starts the cut 1.25 s before the ball stops so the approach is shown;
 						// the value may be negative.
 						float time = (this.TicksOfLastFrame(shData.simData, shData.frameCounts, balldId) / TICKS_PER_SECOND) - CUT_PRE_DURATION;
-						list.Add(new FromPocketCameraCut(ATTRACTIVITY, time, nearMissCutTime, CUT_FADE_IN_DURATION, i, balldId));
+						cuts.Add(new FromPocketCameraCut(ATTRACTIVITY, time, nearMissCutTime, CUT_FADE_IN_DURATION, i, balldId));
 					}
 					i++;
 				}
 			}
 
 			// Final-rest near misses win; cushion hits are only checked when none were found.
-			if (list.Count > 0)
+			if (cuts.Count > 0)
 			{
-				return list;
+				return cuts;
 			}
 
 			// Each cushion hit near any pocket adds its own cut, so one hit can give several
@@ -99,14 +99,14 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 						if (pocketDistance <= nearPocketDistanceInHalfBalls * ballRadius)
 						{
 							float time = eventData.Ticks / TICKS_PER_SECOND - CUT_PRE_DURATION;
-							list.Add(new FromPocketCameraCut(ATTRACTIVITY, time, nearMissCutTime, CUT_FADE_IN_DURATION, i, balldId));
+							cuts.Add(new FromPocketCameraCut(ATTRACTIVITY, time, nearMissCutTime, CUT_FADE_IN_DURATION, i, balldId));
 						}
 						i++;
 					}
 				}
 			}
 
-			return list;
+			return cuts;
 		}
 	}
 }

@@ -29,16 +29,16 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 
 		protected override List<AbstractCameraCut> AnalyzeData(ShotData shData, ShotResultData shrData)
 		{
-			var list = new List<AbstractCameraCut>();
+			var cuts = new List<AbstractCameraCut>();
 
 			if (shData == null)
 			{
-				return list;
+				return cuts;
 			}
 
 			if (shrData == null || (shrData.State != ShotResultState.OWNER_WIN && shrData.State != ShotResultState.OPPONENT_WIN))
 			{
-				return list;
+				return cuts;
 			}
 
 			foreach (var eventData in shData.eventData)
@@ -51,11 +51,11 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 					float fadeIn = time < 0.0f ? 0 : CUT_FADE_IN_DURATION;
 
 					var followingCameraCut = new FollowingCameraCut((int)AbstractCameraCut.AttractivenessValues.Maximal, time, CUT_PRE_DURATION + CUT_POST_DURATION, fadeIn, eventData.BallId, new Vector3(eventData.Velocity.X, 0, eventData.Velocity.Y).normalized);
-					list.Add(followingCameraCut);
+					cuts.Add(followingCameraCut);
 				}
 			}
 
-			return list;
+			return cuts;
 		}
 	}
 }

@@ -27,11 +27,11 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 
 		protected override List<AbstractCameraCut> AnalyzeData(ShotData shData, ShotResultData shrData)
 		{
-			var list = new List<AbstractCameraCut>();
+			var cuts = new List<AbstractCameraCut>();
 
 			if (shData == null)
 			{
-				return list;
+				return cuts;
 			}
 
 			foreach (var eventData in shData.eventData)
@@ -60,12 +60,12 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 					}
 					if (cut != null)
 					{
-						list.Add(cut);
+						cuts.Add(cut);
 					}
 				}
 			}
 
-			return list;
+			return cuts;
 		}
 	}
 }

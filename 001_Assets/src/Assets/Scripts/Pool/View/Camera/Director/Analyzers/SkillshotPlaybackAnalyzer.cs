@@ -27,11 +27,11 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 
 		protected override List<AbstractCameraCut> AnalyzeData(ShotData shData, ShotResultData shrData)
 		{
-			var list = new List<AbstractCameraCut>();
+			var cuts = new List<AbstractCameraCut>();
 
 			if (shData == null)
 			{
-				return list;
+				return cuts;
 			}
 
 			// Both arrays are indexed by ball id, so event ids must stay below the match's ball
@@ -88,13 +88,13 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Analyzers
 						}
 						if (cut != null)
 						{
-							list.Add(cut);
+							cuts.Add(cut);
 						}
 					}
 				}
 			}
 
-			return list;
+			return cuts;
 		}
 	}
 }

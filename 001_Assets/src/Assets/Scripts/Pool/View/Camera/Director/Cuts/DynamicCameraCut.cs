@@ -46,8 +46,8 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 
 			// ratio is progress through the cut, so the move completes once FadeInDuration seconds
 			// have passed; zero fade jumps straight to the target.
-			var t2 = MathUtils.Clamp(Duration / FadeInDuration * ratio, 0.0f, 1.0f);
-			t.position = Vector3.Lerp(cameraInitialPosition, cameraTargetPosition, t2);
+			var fadeProgress = MathUtils.Clamp(Duration / FadeInDuration * ratio, 0.0f, 1.0f);
+			t.position = Vector3.Lerp(cameraInitialPosition, cameraTargetPosition, fadeProgress);
 			t.rotation = Quaternion.LookRotation((GetAveragedBallPosition() + ballOffset - t.position), Vector3.up);
 		}
 

@@ -21,12 +21,12 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 
 		public FollowingCameraCut(int attractiveness, float time, float duration, float fadeInDuration, int targetBallId, Vector3 initialDirection) : base (attractiveness, time, duration, fadeInDuration, Vector3.zero, targetBallId, new Vector3(0.0f, 2.0f, 0.0f), 3.0f)
 		{
-			var v = initialDirection.normalized;
+			var direction = initialDirection.normalized;
 			// Direction history is twice the position history so the heading turns more slowly
 			// than the aim point.
 			this.lastDirectionCount = this.lastBallPositionsCount * 2;
 			this.lastDirections = new LinkedList<Vector3>();
-			this.lastDirections.AddLast(v);
+			this.lastDirections.AddLast(direction);
 		}
 
 
@@ -43,12 +43,12 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 
 			// Unlike the target position, the chase point is recomputed each frame so the camera
 			// keeps trailing the ball.
-			var t2 = this.Duration / this.FadeInDuration * ratio;
-			var t3 = MathUtils.Clamp(t2, 0.0f, 1.0f);
+			var fadeRatio = this.Duration / this.FadeInDuration * ratio;
+			var fadeProgress = MathUtils.Clamp(fadeRatio, 0.0f, 1.0f);
 			var ballPosition = this.GetAveragedBallPosition() + this.ballOffset;
 			var ballDirection = this.GetAverageBallMovingDirection();
 			var cameraTargetPosition = ballPosition + (-ballDirection * CAMERA_DISTANCE) + Vector3.up * CAMERA_UP_SHIFT;
-			t.position = Vector3.Lerp(this.cameraInitialPosition, cameraTargetPosition, t3);
+			t.position = Vector3.Lerp(this.cameraInitialPosition, cameraTargetPosition, fadeProgress);
 			t.rotation = Quaternion.LookRotation(ballPosition - t.position, Vector3.up);
 		}
 
@@ -61,11 +61,11 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 		{
 			// Heading is taken across the whole position window; a still ball gives zero and adds
 			// nothing.
-			var v = (this.lastBallPositions.Last.Value - this.lastBallPositions.First.Value).normalized;
+			var heading = (this.lastBallPositions.Last.Value - this.lastBallPositions.First.Value).normalized;
 			// Only flat directions are kept, so any vertical movement of the ball is ignored.
-			if (v.magnitude > float.Epsilon && v.y == 0)
+			if (heading.magnitude > float.Epsilon && heading.y == 0)
 			{
-				this.lastDirections.AddLast(v);
+				this.lastDirections.AddLast(heading);
 			}
 			// At most one entry is dropped per frame, keeping the initial direction until real
 			// headings build up.

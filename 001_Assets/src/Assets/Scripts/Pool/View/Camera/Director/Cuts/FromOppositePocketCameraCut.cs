@@ -16,9 +16,9 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 		{
 			// With six pockets, adding 3 modulo 6 picks the opposite one; pocket 1 maps to pocket
 			// 4.
-			var t = BallUtil.GetPocketByNum((pocketId + 3) % 6).transform.position;
-			var v = (Pool.UI.Table.TableCenter - t).normalized;
-			this.cameraTargetPosition = t - v * POCKET_HOR_OFFSET + Vector3.up * POCKET_VERT_OFFSET;
+			var pocketPosition = BallUtil.GetPocketByNum((pocketId + 3) % 6).transform.position;
+			var towardCentre = (Pool.UI.Table.TableCenter - pocketPosition).normalized;
+			this.cameraTargetPosition = pocketPosition - towardCentre * POCKET_HOR_OFFSET + Vector3.up * POCKET_VERT_OFFSET;
 		}
 	}
 }

@@ -12,9 +12,9 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 
 		public OverviewCameraCut(int attractiveness, float time, float duration, float fadeInDuration, int pocketId, int targetBallId) : base(attractiveness, time, duration, fadeInDuration, Vector3.zero, targetBallId, new Vector3(0.0f, 2.0f, 0.0f), 2.0f)
 		{
-			var t = BallUtil.GetPocketByNum((pocketId + 3) % 6).transform.position;
-			var v = (Pool.UI.Table.TableCenter - t).normalized;
-			this.cameraTargetPosition = t - v * POCKET_HOR_OFFSET + Vector3.up * POCKET_VERT_OFFSET;
+			var pocketPosition = BallUtil.GetPocketByNum((pocketId + 3) % 6).transform.position;
+			var towardCentre = (Pool.UI.Table.TableCenter - pocketPosition).normalized;
+			this.cameraTargetPosition = pocketPosition - towardCentre * POCKET_HOR_OFFSET + Vector3.up * POCKET_VERT_OFFSET;
 		}
 	}
 }

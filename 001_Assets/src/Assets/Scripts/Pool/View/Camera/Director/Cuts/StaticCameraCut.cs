@@ -31,9 +31,9 @@ namespace Assets.Scripts.Pool.View.Camera.Director.Cuts
 
 			// Same fade rule as the dynamic cuts: the move finishes FadeInDuration seconds into
 			// the cut.
-			var t2 = MathUtils.Clamp(Duration / FadeInDuration * ratio, 0.0f, 1.0f);
+			var fadeProgress = MathUtils.Clamp(Duration / FadeInDuration * ratio, 0.0f, 1.0f);
 
-			t.position = Vector3.Lerp(initialPos, position, t2);
+			t.position = Vector3.Lerp(initialPos, position, fadeProgress);
 			t.rotation = Quaternion.LookRotation(target - t.position, Vector3.up);
 		}
 	}
