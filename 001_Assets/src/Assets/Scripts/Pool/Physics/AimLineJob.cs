@@ -74,12 +74,12 @@ namespace Assets.Scripts.Pool.Physics
 					// immediately and the loop spins until cancelled.
 					state.mre.WaitOne();
 				}
-				var sd = nextShotData;
+				var shotData = nextShotData;
 				nextShotData = null;
-				if (sd != null)
+				if (shotData != null)
 				{
-					var done = computeHandler(sd, 0);
-					OnComputed(done, state);
+					var aimLineResult = computeHandler(shotData, 0);
+					OnComputed(aimLineResult, state);
 				}
 			}
 		}

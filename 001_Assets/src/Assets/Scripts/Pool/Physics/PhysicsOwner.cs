@@ -265,12 +265,12 @@ namespace Assets.Scripts.Pool.Physics
 			{
 				return 0f;
 			}
-			var col = dppeActor.Collider as Drarorel.DPPE.colliders.DPPECircleCollider;
-			if (col == null)
+			var circleCollider = dppeActor.Collider as Drarorel.DPPE.colliders.DPPECircleCollider;
+			if (circleCollider == null)
 			{
 				return 0f;
 			}
-			return col.Radius;
+			return circleCollider.Radius;
 		}		
 
 		public Vector2i GetPhxSpin (UnityEngine.Vector2 spin)

@@ -104,7 +104,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
         /// Shared by the leave event and the back button, so the parameter is the common base event
         /// type.
         /// </summary>
-        private void HandleCardsLeft(AbstractEvent obj)
+        private void HandleCardsLeft(AbstractEvent e)
         {
             this.fsm.SwitchState(new ClubStateCtrl(ClubMenuState.None));
         }

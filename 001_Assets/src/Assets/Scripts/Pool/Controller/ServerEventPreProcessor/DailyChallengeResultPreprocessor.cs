@@ -20,9 +20,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventPreProcessor
 
             DailyChallengeResultCtrlEvent challengeResult = null;
 
-            foreach (var event1 in list)
+            foreach (var queuedEvent in list)
             {
-                var current = event1 as DailyChallengeResultCtrlEvent;
+                var current = queuedEvent as DailyChallengeResultCtrlEvent;
                 if (current == null) continue;
 
                 if (challengeResult == null)
@@ -39,7 +39,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventPreProcessor
                     // its task list grows.
                     challengeResult.Challenge = current.Challenge;
                     challengeResult.CompletedTasks.AddRange(current.CompletedTasks);
-                    result.Add(event1);
+                    result.Add(queuedEvent);
                 }
             }
 

@@ -20,9 +20,9 @@ namespace Assets.Scripts.Pool.Controller.ServerEventPreProcessor
 
             XpChangedServerEvent xpChange = null;
 
-            foreach (var event1 in list)
+            foreach (var queuedEvent in list)
             {
-                var current = event1 as XpChangedServerEvent;
+                var current = queuedEvent as XpChangedServerEvent;
                 if (current == null) continue;
 
                 if (xpChange == null)
@@ -39,7 +39,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventPreProcessor
                 xpChange.Data.XPDelta += current.Data.XPDelta;
                 xpChange.Data.RewardCash += current.Data.RewardCash;
                 xpChange.Data.RewardCoins += current.Data.RewardCoins;
-                result.Add(event1);
+                result.Add(queuedEvent);
             }
 
             // The merged event is returned only when its summed XP delta is zero.

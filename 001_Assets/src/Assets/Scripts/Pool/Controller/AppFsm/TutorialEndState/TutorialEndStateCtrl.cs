@@ -80,14 +80,14 @@ namespace Assets.Scripts.Pool.Controller.AppFsm.TutorialEndState
 			}
 		}
 
-		private void HandleLogInFailed(FbLogInFailedEvent obj)
+		private void HandleLogInFailed(FbLogInFailedEvent e)
 		{
 			// On a failed Facebook login the screen stays up and only the loading indicator is
 			// hidden, so the player can choose again.
 			screen.HideLoading();
 		}
 
-		private void HandleLogInFinished(OwnerLoggedInEvent obj)
+		private void HandleLogInFinished(OwnerLoggedInEvent e)
 		{
 			fsm.SwitchState(new ClubStateCtrl());
 		}

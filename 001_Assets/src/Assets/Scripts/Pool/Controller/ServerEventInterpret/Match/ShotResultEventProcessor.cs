@@ -66,7 +66,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
             // The physics comparison runs after the balls are updated from the server, so the
             // model holds the server positions it is checked against.
             CheckRevertOfPhx(shotResult);
-            UpdateAnals(shotResult);
+            UpdateAnalytics(shotResult);
             UpdateMatchState(shotResult, e);
             // The foul is checked last, after the turn has ended, so a place-ball request for the
             // next player follows the state change.
@@ -176,8 +176,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 {
                     for (int i = 0; i < skillshots.Count; i++)
                     {
-                        var ss = skillshots[i];
-                        var descShot = Pool.Defs.SkillShots.GetItemById(ss.SkillShotID);
+                        var skillShot = skillshots[i];
+                        var descShot = Pool.Defs.SkillShots.GetItemById(skillShot.SkillShotID);
                         var xpSteps = Pool.Model.Match.GetStage().GetStarXpLevels();
                         var xpData = new MatchXPNotificationData
                         {
@@ -185,21 +185,21 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                             StarsPosition = xpSteps,
                             FromBoosted = totalXpadded,
                             FromBase = Pool.Model.Match.GetOwner().ScoreBase,
-                            DeltaBase = ss.Score,
-                            DeltaBoosted = ss.Score + ss.Boost
+                            DeltaBase = skillShot.Score,
+                            DeltaBoosted = skillShot.Score + skillShot.Boost
                         };
 
                         notificationQueue.Enqueue(xpData);
 
-                        totalXpadded += ss.Score + ss.Boost;
+                        totalXpadded += skillShot.Score + skillShot.Boost;
                         // ScoreBase tracks the unboosted total beside the boosted one.
-                        Pool.Model.Match.GetOwner().ScoreBase += ss.Score;
+                        Pool.Model.Match.GetOwner().ScoreBase += skillShot.Score;
                     }
                 }
             }
         }
 
-        private void UpdateAnals(ShotResultData shotResult)
+        private void UpdateAnalytics(ShotResultData shotResult)
         {
             Pool.Model.MatchAnaliticsData.ShotResultCame = DateTime.Now;
 
@@ -230,16 +230,16 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 return;
             }
 
-            var ourPSt = Pool.Model.Match.GetPhysicsState();
-            var clientPSt = Pool.Model.Physics.GetCurrentPhysicsState();
+            var matchPhysicsState = Pool.Model.Match.GetPhysicsState();
+            var clientPhysicsState = Pool.Model.Physics.GetCurrentPhysicsState();
 
-            if (ourPSt != clientPSt)
+            if (matchPhysicsState != clientPhysicsState)
             {
                 string detail = "wrong-positions";
 
                 // If only the positions match, the difference lies in other state and the log says
                 // so.
-                if (CheckPositionsOnly(ourPSt, clientPSt))
+                if (CheckPositionsOnly(matchPhysicsState, clientPhysicsState))
                     detail = "wrong-state-only";
 
                 // A timeout overrides the other details in the log.
@@ -248,8 +248,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
                 PoolAnalytics.LogGameAction("phx-revert", "match", null, null, Pool.Service.Platform.Context.RoomManager.CurrentTurnId, 0L, Pool.Model.Match.MatchID, detail, null, (byte)Pool.Model.Match.GetStage().ID);
 
-                Logger.WriteDebug("ShotResultEventProcessor.CheckRevertOfPhx", "Pool.Model.Match physics state: " + ourPSt);
-                Logger.WriteDebug("ShotResultEventProcessor.CheckRevertOfPhx", "Pool.Model.Physics physics state: " + clientPSt);
+                Logger.WriteDebug("ShotResultEventProcessor.CheckRevertOfPhx", "Pool.Model.Match physics state: " + matchPhysicsState);
+                Logger.WriteDebug("ShotResultEventProcessor.CheckRevertOfPhx", "Pool.Model.Physics physics state: " + clientPhysicsState);
 
                 matchSyncController.RevertPhysicsState();
             }
@@ -257,8 +257,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
 
         private void GenerateSoundEffects(ShotResultData shotResult)
         {
-            var pl = Pool.Model.Match.GetPlayerByID(shotResult.PlayerID);
-            if (pl.UserID == Pool.Model.Match.GetOwner().UserID)
+            var shooter = Pool.Model.Match.GetPlayerByID(shotResult.PlayerID);
+            if (shooter.UserID == Pool.Model.Match.GetOwner().UserID)
             {
                 var switchedSoundPlayed = false;
                 var playedUsersBall = false;
@@ -267,8 +267,8 @@ namespace Assets.Scripts.Pool.Controller.ServerEventInterpret.Match
                 {
                     foreach (var pocketedBall in shotResult.PocketedBalls)
                     {
-                        switchedSoundPlayed = switchedSoundPlayed || Pool.Model.Match.GetBallOwner(pocketedBall.ID, pl) != Pool.Model.Match.GetOwner();
-                        playedUsersBall = playedUsersBall || Pool.Model.Match.GetBallOwner(pocketedBall.ID, pl) == Pool.Model.Match.GetOwner();
+                        switchedSoundPlayed = switchedSoundPlayed || Pool.Model.Match.GetBallOwner(pocketedBall.ID, shooter) != Pool.Model.Match.GetOwner();
+                        playedUsersBall = playedUsersBall || Pool.Model.Match.GetBallOwner(pocketedBall.ID, shooter) == Pool.Model.Match.GetOwner();
                     }
                 }
 

@@ -38,10 +38,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             ComputeShot(e.Data, ProcessShot);
         }
 
-        private void ProcessShotStart(ShotStartData ssd)
+        private void ProcessShotStart(ShotStartData shotStartData)
         {
             Pool.Model.MatchAnaliticsData.ShotStart = DateTime.Now;
-            Pool.Service.Platform.Context.RoomManager.SendShotStart(ssd);
+            Pool.Service.Platform.Context.RoomManager.SendShotStart(shotStartData);
 
             if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID)
             {
@@ -55,20 +55,20 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             Pool.Model.TurnModel.StopTime();
         }
 
-        private void ComputeShot(ShotStartData ssd, Action<ShotData> onComputationFinished)
+        private void ComputeShot(ShotStartData shotStartData, Action<ShotData> onComputationFinished)
         {
             // Physics runs off the main thread; the callback is queued back to the main thread
             // because it touches the model, the fsm and the network.
             WorkerFactory.Enqueue("shoot", new Action<ShotStartData>((data) => {
-                var psd = Pool.Model.Physics.Shoot(data);
+                var shotData = Pool.Model.Physics.Shoot(data);
                 ApplicationFrameworkCore.DispatcherX.MainThreadEnqueue(() =>
                 {
-                    onComputationFinished(psd);
+                    onComputationFinished(shotData);
                 });
-            }), ssd);
+            }), shotStartData);
         }
 			
-        private void ProcessShot(ShotData psd)
+        private void ProcessShot(ShotData shotData)
         {
             Pool.Model.MatchAnaliticsData.PhxComputed = DateTime.Now;
 
@@ -89,23 +89,23 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // simData holds every ball's frames back to back, frameCounts[i] frames per ball. The
             // running total minus one is the index of ball i's last frame, e.g. counts 3,5 give
             // indices 2 and 7.
-            var finalPositions = new Vector2i[psd.frameCounts.Length];
+            var finalPositions = new Vector2i[shotData.frameCounts.Length];
             var totalShotFrames = 0;
             var maxFrames = 0;
 
             for (int i = 0; i < finalPositions.Length; i++)
             {
-                totalShotFrames += psd.frameCounts[i];
+                totalShotFrames += shotData.frameCounts[i];
                 // The longest ball track sets the animation length, e.g. counts 3,5 give 5 frames.
-                maxFrames = Math.Max(maxFrames, psd.frameCounts[i]);
+                maxFrames = Math.Max(maxFrames, shotData.frameCounts[i]);
 
-                var ball = psd.simData[totalShotFrames - 1];
+                var ball = shotData.simData[totalShotFrames - 1];
                 finalPositions[i] = ball.Transform.Position;
             }
 
             var data = new Drarorel.Multiplayer.Rooms.Messages.ShotData
             {
-                EventData = psd.eventData,
+                EventData = shotData.eventData,
                 FinalPositions = finalPositions,
                 AnimationFrameCount = maxFrames,
                 DeviceFrameRate = Pool.Model.Physics.FramesPerSecond
@@ -116,7 +116,7 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             // During a sync the shot is sent but not played back.
             if (!syncController.IsSyncInProgress)
             {
-				Pool.Observer.FireEvent(new PlayShotEvent(psd));
+				Pool.Observer.FireEvent(new PlayShotEvent(shotData));
             }
 
             if (Pool.Model.Match.GetUserOnTurn().UserID == Pool.Model.Owner.UserID)

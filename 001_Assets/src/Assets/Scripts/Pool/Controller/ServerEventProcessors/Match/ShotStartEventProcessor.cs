@@ -43,10 +43,10 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Match
             if (Pool.Model.Match.GetStage().Type == StageType.FFA
                 && !Drarorel.Multiplayer.Users.AIPlayer.IsAI(Pool.Model.Opponent.UserID) && !matchSyncController.IsSyncInProgress)
             {
-                var psd = Pool.Model.Physics.Shoot(data);
+                var shotData = Pool.Model.Physics.Shoot(data);
 
                 Pool.Observer.FireEvent(new RoomAimChangedEvent(data.Direction, new Drarorel.Multiplayer.Maths.Vector2i(data.SpinX, data.SpinY)));
-				Pool.Observer.FireEvent(new PlayShotEvent(psd));
+				Pool.Observer.FireEvent(new PlayShotEvent(shotData));
             }
 
             Pool.Model.MatchAnaliticsData.PhxComputed = DateTime.Now;

@@ -20,20 +20,20 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Sandbox
         /// The physics runs on a worker; the result is returned to the main thread because
         /// listeners touch Unity objects.
         /// </summary>
-        private void ComputeShot(ShotStartData ssd, Action<ShotData> onComputationFinished)
+        private void ComputeShot(ShotStartData shotStartData, Action<ShotData> onComputationFinished)
         {
             WorkerFactory.Enqueue("shoot", new Action<ShotStartData>(
                 (data) =>
                 {
                     // Runs off the main thread and reads the shared physics model.
-                    ShotData psd = Pool.Model.Physics.Shoot(data);
-                    DispatcherX.MainThreadEnqueue(() => { onComputationFinished(psd); });
-                }), ssd);
+                    ShotData shotData = Pool.Model.Physics.Shoot(data);
+                    DispatcherX.MainThreadEnqueue(() => { onComputationFinished(shotData); });
+                }), shotStartData);
         }
 
-        private void ProcessShot(ShotData psd)
+        private void ProcessShot(ShotData shotData)
         {
-            Pool.Observer.FireEvent(new PlayShotEvent(psd));
+            Pool.Observer.FireEvent(new PlayShotEvent(shotData));
         }
     }
 }

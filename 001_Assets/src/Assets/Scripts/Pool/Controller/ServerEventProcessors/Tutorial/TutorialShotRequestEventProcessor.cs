@@ -46,41 +46,41 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.Tutorial
             ComputeShot(e.Data, ProcessShot);
         }
 
-        private void ComputeShot(ShotStartData ssd, Action<ShotData> onComputationFinished)
+        private void ComputeShot(ShotStartData shotStartData, Action<ShotData> onComputationFinished)
         {
             // The physics simulation runs on a worker, and the result is handed back on the main
             // thread for Unity and event code.
             WorkerFactory.Enqueue("shoot", new Action<ShotStartData>((data)=>
             {
-                ShotData psd = Pool.Model.Physics.Shoot(data);
+                ShotData shotData = Pool.Model.Physics.Shoot(data);
 
                 DispatcherX.MainThreadEnqueue(delegate
                 {
-                    onComputationFinished(psd);
+                    onComputationFinished(shotData);
 
                 });
-            }), ssd);
+            }), shotStartData);
 
         }
 
-        private void ProcessShot(ShotData psd)
+        private void ProcessShot(ShotData shotData)
         {
-            Pool.Observer.FireEvent(new PlayShotEvent(psd));
-            CheckRules(psd);
+            Pool.Observer.FireEvent(new PlayShotEvent(shotData));
+            CheckRules(shotData);
         }
 
         /// <summary>
         /// A shot passes when some ball other than 0 and 8 is pocketed and ball 8 was never
         /// touched.
         /// </summary>
-        private void CheckRules(ShotData psd)
+        private void CheckRules(ShotData shotData)
         {
             bool workedOut = false;
             bool someColouredBallPocketed = false;
             bool pocketedRedBall = false;
             List<Drarorel.Multiplayer.Simulation.Ball> pocketedBalls = new List<Drarorel.Multiplayer.Simulation.Ball>();
                
-            foreach (EventData e in psd.eventData)
+            foreach (EventData e in shotData.eventData)
             {
                 if (e.EventType == ShotEventType.BALL_POCKETED)
                 {

@@ -105,7 +105,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             }
         }
 
-        private void HandleTurnStartConfirm(DateTime dateTime, Identifier roomID, Item32 arg2)
+        private void HandleTurnStartConfirm(DateTime dateTime, Identifier roomID, Item32 data)
         {
             Pool.Controller.EventRouter.DispatchEvent(new TurnStartConfirmServerEvent(roomID, dateTime));
         }
