@@ -21,28 +21,26 @@ namespace Assets.Scripts.Utils
         {
             var products = Pool.Pool.Defs.UnlockProducts;
 
-            var p = products.GetItemById(stage.UnlockProductID);
+            var product = products.GetItemById(stage.UnlockProductID);
 
-            if (p == null)
+            if (product == null)
                 return null;
 
-            var pr = p.GetPrice("buy");
+            var price = product.GetPrice("buy");
 
-            return pr != null ? pr.Value : null;
+            return price != null ? price.Value : null;
         }
 
         public static GameProduct UnlockProduct(this Stage stage)
         {
-            GameProduct p = Pool.Pool.Defs.UnlockProducts.GetItemById(stage.UnlockProductID);
-            return p;
+            return Pool.Pool.Defs.UnlockProducts.GetItemById(stage.UnlockProductID);
         }
 
         public static short UnlockLevel(this Stage stage)
         {
             // Ranks is zero-based while UnlockRank starts at 1. An UnlockRank of 0 indexes out of
             // range.
-            short level = Pool.Pool.Defs.XpValues.Ranks[stage.UnlockRank - 1].Level;
-            return level;
+            return Pool.Pool.Defs.XpValues.Ranks[stage.UnlockRank - 1].Level;
         }
     }
 }

@@ -63,8 +63,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
         /// </summary>
         public float NormalizedProactivity {
             get{
-                float a = Proactivity;
-                return ((a + MAX_VALUE) / RANGE);
+                return ((Proactivity + MAX_VALUE) / RANGE);
             }
         }
 
@@ -86,8 +85,7 @@ namespace Assets.Scripts.Pool.Controller.AI.Social
 
         public float NormalizedEnjoyment {
             get{
-                float a = Enjoyment;
-                return ((a + MAX_VALUE) / (RANGE));
+                return ((Enjoyment + MAX_VALUE) / (RANGE));
             }
         }
 

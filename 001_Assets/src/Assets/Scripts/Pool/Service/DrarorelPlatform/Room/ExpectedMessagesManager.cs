@@ -29,8 +29,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         /// </summary>
         public bool CheckMsg(short msg)
         {
-            var res = expectedMessages.Contains(msg);
-            return res;
+            return expectedMessages.Contains(msg);
         }
     }
 
