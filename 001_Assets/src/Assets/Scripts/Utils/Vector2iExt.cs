@@ -16,8 +16,8 @@ namespace Assets.Scripts.Utils
         {
             // Components are truncated toward zero, so a non-axis vector such as (3,4) normalises
             // to (0,0). A zero vector gives an infinite scale.
-            float ls = 1.0f / Length(a);
-            return new Vector2i((int) (a.X*ls), (int) (a.Y*ls));
+            float inverseLength = 1.0f / Length(a);
+            return new Vector2i((int) (a.X*inverseLength), (int) (a.Y*inverseLength));
         }
 
         public static float DistanceTo(this Vector2i a, Vector2i b)

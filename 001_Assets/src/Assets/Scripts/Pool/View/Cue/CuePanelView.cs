@@ -119,14 +119,14 @@ namespace Assets.Scripts.Pool.View.Cue {
             // reassigned.
             this.CueObject = CueReplacer.Replace(this.CueObject, cue, CueReplacer.CueRenderType.Ui);
             if (this.CueObject != null) {
-                var rend = this.CueObject.GetComponent<MeshRenderer>();
+                var meshRenderer = this.CueObject.GetComponent<MeshRenderer>();
                 var fitter = this.CueObject.GetComponent<MeshUiFitter>();
                 // добавляем фиттер если в префабе его нет.
                 if (fitter == null) {
                     fitter = this.CueObject.AddComponent<MeshUiFitter>();
                 }
                 fitter.parentRectTransform = this.CueFitTransform;
-                fitter.mesh = rend;
+                fitter.mesh = meshRenderer;
             }
         }
 

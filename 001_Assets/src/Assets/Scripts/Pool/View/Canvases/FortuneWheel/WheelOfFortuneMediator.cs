@@ -129,9 +129,9 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             this.deltaRad = this.DegreesPerItem * Mathf.Deg2Rad;
 
             for (int i = 0; i < this.MaxItems; i++) {
-                var obj = InstantiateChild(this.ItemPrefab, this.itemsParent);
-                obj.name = " item_fortune" + i;
-                var item = obj.GetComponent<FortuneWheel3DItemMediator>();
+                var itemObject = InstantiateChild(this.ItemPrefab, this.itemsParent);
+                itemObject.name = " item_fortune" + i;
+                var item = itemObject.GetComponent<FortuneWheel3DItemMediator>();
                 // Prefab variant index is zero-based, while starCount starts at 1.
                 item.PrefabIndex = this.starCount - 1;
                 this.ReInitItem(item, i);

@@ -31,10 +31,10 @@ namespace Assets.Scripts.Pool.View.GUIs.BadgeRank
             {
                 ranks.Add(rank.gameObject);
 
-                foreach (Transform ttf in rank)
+                foreach (Transform child in rank)
                 {
-                    var tt = ttf.GetComponent<Text>();
-                    if (tt != null) levelTexts.Add(tt);
+                    var levelText = child.GetComponent<Text>();
+                    if (levelText != null) levelTexts.Add(levelText);
                 }
             }
         }

@@ -145,11 +145,11 @@ namespace Assets.Scripts.Pool.View.PopUps.AvatarShopPopUp
 
 		private void BuyForCoinsOrCash(Vector3 buyButtonPosition)
 		{
-			var loc = ProviderContainer.GetText();
+			var textProvider = ProviderContainer.GetText();
 			// The series id is everything after the first underscore; with no underscore IndexOf
 			// returns -1 and the whole key is kept.
 			var seriesId = avatar.Key.Substring(avatar.Key.IndexOf("_") + 1);
-			var name = loc.GetText("Avatar/" + seriesId, true);
+			var name = textProvider.GetText("Avatar/" + seriesId, true);
 
 			Pool.Observer.FireEvent(new ProductBuyButtonPressedEvent(name, avatar, buyButtonPosition));
 		}

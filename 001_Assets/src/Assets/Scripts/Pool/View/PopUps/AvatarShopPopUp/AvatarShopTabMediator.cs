@@ -156,9 +156,9 @@ namespace Assets.Scripts.Pool.View.PopUps.AvatarShopPopUp
         private bool IsItemAvailable(Avatar avatar)
         {
             bool hasOwned = Pool.Model.Inv.HasAvatar(avatar.ID);
-            bool item = avatar.Category == AvatarCategory && (avatar.Enabled || hasOwned);
+            bool isListableInTab = avatar.Category == AvatarCategory && (avatar.Enabled || hasOwned);
 
-            return item && (avatar.IsShopItemAvailable());
+            return isListableInTab && (avatar.IsShopItemAvailable());
         }
 
         private int SelectedAvatarIndex()

@@ -110,10 +110,10 @@ namespace Assets.Scripts.Pool.View.PopUps.CollectionsPopUp
             GetChildGameObject(this.UI, "ButtonsLocked").SetActive(!isItemUnlocked);
             GetChildGameObject(this.UI, "IconLocked").SetActive(!isItemUnlocked);
 
-            UnityEngine.UI.Text t =  GetChildGameObject( GetChildGameObject(this.UI, "ButtonsLocked"), "TextLevelNumber").GetComponent<UnityEngine.UI.Text>();
+            UnityEngine.UI.Text levelNumberText =  GetChildGameObject( GetChildGameObject(this.UI, "ButtonsLocked"), "TextLevelNumber").GetComponent<UnityEngine.UI.Text>();
             {
-                int temp = collectible.Level;
-                t.text = temp.ToString();
+                int level = collectible.Level;
+                levelNumberText.text = level.ToString();
             }
 
             // The preview animation only plays for unlocked items.

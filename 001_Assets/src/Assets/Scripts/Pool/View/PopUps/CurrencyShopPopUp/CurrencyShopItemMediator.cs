@@ -131,12 +131,12 @@ namespace Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp
                 var showSave = save > 0;
                 // The Save label sits under defaultGroup, so it is looked up there even when the
                 // sale group is the one showing.
-                var saveGmObj = GetChildGameObject(defaultGroup, "Save");
-                saveGmObj.SetActive(showSave);
+                var saveLabel = GetChildGameObject(defaultGroup, "Save");
+                saveLabel.SetActive(showSave);
 
                 if (showSave)
                 {
-                    var saveText = saveGmObj.GetComponent<Text>();
+                    var saveText = saveLabel.GetComponent<Text>();
                     saveText.text = ProviderContainer.Get<TextProvider>().GetText("PopUps/ShopPopUp/ShopPopUp/SaveAmount", true, new Dictionary<string, string>{{"value", save.ToString()}});
                 }
             }

@@ -82,11 +82,11 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
         private void CreateInstanceOfFriendButton()
         {
 
-            var opObj = Instantiate(FriendPrefab);
-            opObj.transform.SetParent(PanelTrans);
-            opObj.transform.localScale = new Vector3(1, 1, 1);
+            var friendButton = Instantiate(FriendPrefab);
+            friendButton.transform.SetParent(PanelTrans);
+            friendButton.transform.localScale = new Vector3(1, 1, 1);
 
-            FriendsObjects.Add(opObj.GetComponent<OpponentItemView>());
+            FriendsObjects.Add(friendButton.GetComponent<OpponentItemView>());
         }
 
         private void SetScroll()

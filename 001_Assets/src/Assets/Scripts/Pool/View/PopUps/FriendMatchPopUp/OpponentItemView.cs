@@ -31,7 +31,7 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
 
         private Button button;
 
-        bool iamRandom = false;
+        bool isRandomEntry = false;
 
         public void Init(GameFriend data)
         {
@@ -42,7 +42,7 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
             AllowTargetState(user.State == null ? UserStatus.Offline : user.State.Status);
 
             // The random entry has no avatar to download.
-            if (!iamRandom)
+            if (!isRandomEntry)
             {
                 Pool.Assets.GetSpriteFromUrl(data.Avatar, OnSpriteDownloaded);
             }
@@ -99,7 +99,7 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
         {
             NormalOpononet.SetActive(false);
             RandomOponent.SetActive(true);
-            iamRandom = true;
+            isRandomEntry = true;
 
             button = GetComponentInChildren<Button>();
             button.interactable = true;
@@ -109,7 +109,7 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
         public void OnClickMe()
         {
             // The button is disabled before the event fires, so one row sends its event only once.
-            if (iamRandom)
+            if (isRandomEntry)
             {
                 Hide();
                 Pool.Observer.FireEvent(new RandomOpponentButtonPressedEvent());
