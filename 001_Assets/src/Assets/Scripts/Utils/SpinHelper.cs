@@ -97,35 +97,33 @@ namespace Assets.Scripts.Utils
             float[] topFloor = GetInterpolatedArray(leftTopFloor, leftBottomFloor, rightRatio);
             float[] bottomFloor = GetInterpolatedArray(rightTopFloor, rightBottomFloor, rightRatio);
 
-            float[] finalPosition = GetInterpolatedArray(topFloor, bottomFloor, ceilingRatio);
-
-            return finalPosition;
+            return GetInterpolatedArray(topFloor, bottomFloor, ceilingRatio);
         }
 
         private static float[] GetInterpolatedArray(short[] a1, short[] a2, float ratio)
         {
             // Output is truncated to the shorter sample, so trajectories of unequal length lose
             // their tail.
-            float[] array = new float[Mathf.Min(a1.Length, a2.Length)];
+            float[] interpolated = new float[Mathf.Min(a1.Length, a2.Length)];
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < interpolated.Length; i++)
             {
-                array[i] = (1.0f - ratio) * a1[i] + ratio * a2[i];
+                interpolated[i] = (1.0f - ratio) * a1[i] + ratio * a2[i];
             }
 
-            return array;
+            return interpolated;
         }
 
         private static float[] GetInterpolatedArray(float[] a1, float[] a2, float ratio)
         {
-            float[] array = new float[Mathf.Min(a1.Length, a2.Length)];
+            float[] interpolated = new float[Mathf.Min(a1.Length, a2.Length)];
             
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < interpolated.Length; i++)
             {
-                array[i] = (1.0f - ratio) * a1[i] + ratio * a2[i];
+                interpolated[i] = (1.0f - ratio) * a1[i] + ratio * a2[i];
             }
             
-            return array;
+            return interpolated;
         }
 
         public static BallSpinData GetSpinTrajectory(ShotSimulationData bd, Vector3 sceneOffset)
@@ -140,23 +138,23 @@ namespace Assets.Scripts.Utils
             }
             
             BallSpinData data = new BallSpinData();
-            for (int v = 0; v < bd.positions.Count; v++)
+            for (int i = 0; i < bd.positions.Count; i++)
             {
                 // Engine units are converted to scene units (÷1000, Y→Z) and shifted by the scene
                 // offset.
-                Vector3 p = new Vector3(bd.positions[v].X / 1000f, 0, bd.positions[v].Y / 1000f);
-                p += sceneOffset;
-                data.trajectoryPositions.Add(p);
+                Vector3 position = new Vector3(bd.positions[i].X / 1000f, 0, bd.positions[i].Y / 1000f);
+                position += sceneOffset;
+                data.trajectoryPositions.Add(position);
             }
             
             if (bd.collisionEvent != null)
             {
                 data.collisionEvent = bd.collisionEvent as DPPEEvent;
                 
-                var c = (DPPECollision)bd.collisionEvent.Collision;
+                var collision = (DPPECollision)bd.collisionEvent.Collision;
                 
-                Vector3 end = new Vector3(c.Actor1.Position.X / 1000f, 0, c.Actor1.Position.Y / 1000f);
-                Vector3 start = new Vector3(c.Actor1.LastPosition.X / 1000f, 0, c.Actor1.LastPosition.Y / 1000f);
+                Vector3 end = new Vector3(collision.Actor1.Position.X / 1000f, 0, collision.Actor1.Position.Y / 1000f);
+                Vector3 start = new Vector3(collision.Actor1.LastPosition.X / 1000f, 0, collision.Actor1.LastPosition.Y / 1000f);
                 
                 // Unnormalised displacement of the first actor over its last engine step. It is
                 // left zero when there is no collision.

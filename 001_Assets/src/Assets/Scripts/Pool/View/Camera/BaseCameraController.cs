@@ -58,8 +58,7 @@ namespace Assets.Scripts.Pool.View.Camera
         {
             Vector3 a = Vector3.Lerp(p1, p2, t);
             Vector3 b = Vector3.Lerp(p2, p3, t);
-            Vector3 c = Vector3.Lerp(a, b, t);
-            return c;
+            return Vector3.Lerp(a, b, t);
         }
 
         private Dictionary<string, CameraTransform> GetCameraPresets()
