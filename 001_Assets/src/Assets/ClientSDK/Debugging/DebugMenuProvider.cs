@@ -486,8 +486,8 @@ namespace Assets.ClientSDK.Debugging {
                     currentActivePanel = isPrefab ? GameObject.Instantiate<GameObject>(panelGO) : panelGO;
 
                     // add close notification
-                    var dpm = currentActivePanel.GetComponent<DebugMenuPanelMono>();
-                    dpm.OnPanelCloseRequested += this.CloseWindow;
+                    var panelMono = currentActivePanel.GetComponent<DebugMenuPanelMono>();
+                    panelMono.OnPanelCloseRequested += this.CloseWindow;
 
                     RectTransform rt = currentActivePanel.GetComponent<RectTransform>();
                     if(rt == null)

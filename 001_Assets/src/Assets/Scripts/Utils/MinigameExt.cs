@@ -15,11 +15,11 @@ namespace Assets.Scripts.Utils
 
         public static Minigame GetCheapestMinigame(this MinigamesDef minigamesDef)
         {
-            var list = minigamesDef.AllMinigames();
+            var minigames = minigamesDef.AllMinigames();
             // Returns null when there are none; on a tie in EntryStars, the first in list order
             // wins.
-            return list.Count > 0
-                ? list.OrderBy(minigame => minigame.EntryStars).First()
+            return minigames.Count > 0
+                ? minigames.OrderBy(minigame => minigame.EntryStars).First()
                 : null;
         }
     }

@@ -24,9 +24,9 @@ namespace Assets.Scripts.Pool.Physics {
       // table units, so a scale of 1000 turns 2500 into 2.5.
       var vx = (float)e.Velocity.X / Pool.Model.Physics.WorldScale();
       var vz = (float)e.Velocity.Y / Pool.Model.Physics.WorldScale();
-      var v = new Vector3(vx, 0.0f, vz);
+      var velocity = new Vector3(vx, 0.0f, vz);
 
-      float speed = v.magnitude;
+      float speed = velocity.magnitude;
 
       // BallCollidedWithOtherBallEvent
       if (e.EventType == ShotEventType.BallCollisionOccured) {
@@ -45,12 +45,12 @@ namespace Assets.Scripts.Pool.Physics {
           // Throws if GetBallByNum returns null for this BallId, so ball numbers in events must
           // match balls in the scene.
           var ball = BallUtil.GetBallByNum(e.BallId).GetComponent<Ball>();
-          Pool.Observer.FireEvent(new BallPocketingStartedEvent(ball, e.PairId, v, 28f));
+          Pool.Observer.FireEvent(new BallPocketingStartedEvent(ball, e.PairId, velocity, 28f));
       }
     }
 
     public static void ShowCurrentBallPositions(Transform[] transforms) {
-      Vector2i[] p = Pool.Model.Physics.GetCurrentBallsPositions();
+      Vector2i[] positions = Pool.Model.Physics.GetCurrentBallsPositions();
       Drarorel.Multiplayer.Maths.Quaternion[] quats = Pool.Model.Physics.GetCurrentBallsRotations();
 
       // Assumes the physics arrays hold at least transforms.Length entries, in the same order as
@@ -58,17 +58,17 @@ namespace Assets.Scripts.Pool.Physics {
       for (int i = 0; i < transforms.Length; i++) {
         // Height is fixed at 0.25; only X and Y from the simulation map onto the table plane as X
         // and Z.
-        Vector3 pos = new Vector3((p[i].X / (float)Pool.Model.Physics.WorldScale()), 0.25f, (p[i].Y / (float)Pool.Model.Physics.WorldScale()));
+        Vector3 pos = new Vector3((positions[i].X / (float)Pool.Model.Physics.WorldScale()), 0.25f, (positions[i].Y / (float)Pool.Model.Physics.WorldScale()));
         transforms[i].localPosition = pos;
         transforms[i].rotation = new UnityEngine.Quaternion(quats[i].X, quats[i].Y, quats[i].Z, quats[i].W);
       }
     }
 
     public static void ShowCurrentBallPosition(Transform transform, int ballId) {
-      Vector2i[] p = Pool.Model.Physics.GetCurrentBallsPositions();
+      Vector2i[] positions = Pool.Model.Physics.GetCurrentBallsPositions();
       Drarorel.Multiplayer.Maths.Quaternion[] quats = Pool.Model.Physics.GetCurrentBallsRotations();
       // ballId indexes the position and rotation arrays directly, so it must be in range of both.
-      Vector3 pos = new Vector3((p[ballId].X / (float)Pool.Model.Physics.WorldScale()), 0.25f, (p[ballId].Y / (float)Pool.Model.Physics.WorldScale()));
+      Vector3 pos = new Vector3((positions[ballId].X / (float)Pool.Model.Physics.WorldScale()), 0.25f, (positions[ballId].Y / (float)Pool.Model.Physics.WorldScale()));
       transform.localPosition = pos;
       transform.rotation = new UnityEngine.Quaternion(quats[ballId].X, quats[ballId].Y, quats[ballId].Z, quats[ballId].W);
     }

@@ -650,9 +650,9 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
 
             // The product id in the offer data must parse as a short; the purchase then follows
             // the normal confirmed-buy path, with its funds check.
-            var uproduct = Pool.Defs.GetGameProduct(short.Parse(product));
+            var gameProduct = Pool.Defs.GetGameProduct(short.Parse(product));
             
-            Pool.Observer.FireEvent(new ProductBuyConfirmedEvent(uproduct, moneyTarget));
+            Pool.Observer.FireEvent(new ProductBuyConfirmedEvent(gameProduct, moneyTarget));
         }
 
         private void PerformOfferBuyPackage(CustomTable data)

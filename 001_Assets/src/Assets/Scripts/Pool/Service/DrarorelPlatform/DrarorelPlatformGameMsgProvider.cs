@@ -228,8 +228,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 Logger.WriteError("DrarorelPlatformGameMsgProvider.OnLobbyFinished", "Lobby finished with null LobbyEventData.");
             } else if (result.LobbyEventData.Status == LobbyStatus.FoundServer) {
                 Logger.WriteDebug("DrarorelPlatformGameMsgProvider.OnLobbyFinished", "Joining room");
-                var uModel = ContextContainer.GetGameContext<IGameContextMultiplayer>().GetUser<UserModel>();
-                uModel.RoomConnect<PlatformRoomClient, PoolGameUser, LobbyEventData>(result.LobbyEventData, null, RoomUserRole.Normal, HandleJoinRoomComplete);
+                var userModel = ContextContainer.GetGameContext<IGameContextMultiplayer>().GetUser<UserModel>();
+                userModel.RoomConnect<PlatformRoomClient, PoolGameUser, LobbyEventData>(result.LobbyEventData, null, RoomUserRole.Normal, HandleJoinRoomComplete);
                 // Dispatched as soon as the connect is requested, before it completes. A later
                 // connect error still raises LobbyJoinFailedServerEvent from
                 // HandleJoinRoomComplete, so listeners may see both events.
@@ -257,15 +257,15 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
         public void LeaveLobby() {
             Logger.WriteDebug("DrarorelPlatformGameMsgProvider.LeaveLobby", "Leave lobby");
-            var uModel = ContextContainer.GetGameContext<IGameContextMultiplayer>().GetUser<UserModel>();
+            var userModel = ContextContainer.GetGameContext<IGameContextMultiplayer>().GetUser<UserModel>();
             // Leaving is best effort. Any exception is logged and swallowed, so callers never see
             // a failure.
             try {
-                if (uModel != null)
+                if (userModel != null)
                 {
-                    var jr = uModel.LobbyLeave<LobbyState, LobbyEventData>();
-                    if (jr != null)
-                        jr.RetryOnTimeout = false;
+                    var leaveRequest = userModel.LobbyLeave<LobbyState, LobbyEventData>();
+                    if (leaveRequest != null)
+                        leaveRequest.RetryOnTimeout = false;
                 }
             } catch(Exception e) {
                 Logger.WriteError(e, "DrarorelPlatformGameMsgProvider.LeaveLobby");
