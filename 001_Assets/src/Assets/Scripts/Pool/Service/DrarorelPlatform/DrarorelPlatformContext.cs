@@ -47,7 +47,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform
 
         public PlatformRoomManager RoomManager
         {
-            get { return (PlatformRoomManager)GetRoomManager<PlatformRoomManager>(); }
+            get { return GetRoomManager<PlatformRoomManager>(); }
         }
 
 

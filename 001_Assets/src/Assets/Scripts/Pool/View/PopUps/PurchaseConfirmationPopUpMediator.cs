@@ -70,14 +70,14 @@ namespace Assets.Scripts.Pool.View.PopUps
             {
                 // Only hard and soft currency are handled; any other currency leaves both groups
                 // as the prefab set them.
-                if ((CurrencyType)price.Value.Currency == CurrencyType.HardCurrency)
+                if (price.Value.Currency == CurrencyType.HardCurrency)
                 {
                     cashGroup.SetActive(true);
                     coinsGroup.SetActive(false);
                     // "n" format with the group settings from GroupFormatInfo.
                     amountCashText.text = price.Value.Amount.ToString("n", FormatingUtils.GroupFormatInfo());
                 }
-                else if ((CurrencyType)price.Value.Currency == CurrencyType.SoftCurrency)
+                else if (price.Value.Currency == CurrencyType.SoftCurrency)
                 {
                     cashGroup.SetActive(false);
                     coinsGroup.SetActive(true);

@@ -47,10 +47,10 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.UserConnect,           //   1
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.UserConnect,           //   1
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
             };
         }
     }
@@ -66,12 +66,12 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             { 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchStart,            //  11
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchStart,            //  11
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.UserConnect,           //   1
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.UserConnect,           //   1
             };
         }
     }
@@ -91,11 +91,11 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.HandshakeDone,         //  21
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.HandshakeDone,         //  21
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
             };
         }
     }
@@ -111,15 +111,15 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,            //  32
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,            //  32
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,              //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,              //  13
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,           // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,           // 52
             }; 
         }
     }
@@ -139,20 +139,20 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,           //  32
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,           //  32
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotStart,            //  30
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.Aim,                  //  29
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MoveBall,             //  27
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ReturnBall,           //  26
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MoveBallEnd,          //  28
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotStart,            //  30
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.Aim,                  //  29
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MoveBall,             //  27
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ReturnBall,           //  26
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MoveBallEnd,          //  28
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
             };
         }
     }
@@ -168,14 +168,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,           //  32
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,           //  32
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
             };
         }
     }
@@ -193,14 +193,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.Shot,                 //  31
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.Shot,                 //  31
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
             };
         }
     }
@@ -216,14 +216,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,           //  32
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,           //  32
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,             //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,       //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,          // 52
 
             };
         }
@@ -243,16 +243,16 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,             //  32
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.TurnStartConfirm,       //  24
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ShotResult,             //  32
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.TurnStartConfirm,       //  24
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,               //  13
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,         //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,               //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,         //   2
 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand,   // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,              //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MoveBall,               //  27
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,            // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand,   // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,              //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MoveBall,               //  27
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,            // 52
             };
         }
     }
@@ -268,14 +268,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.TurnStart,              //  25 
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.TurnStart,              //  25 
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,               //  13
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,         //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchEnd,               //  13
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,         //   2
                 
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand,   // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,              //  60
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,            // 52
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand,   // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,              //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ChatMessage,            // 52
             };
         }
     }
@@ -295,9 +295,9 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         {
             expectedMessages = new short[]
             {
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
-                (short)Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.RoomDisconnect,        //   2
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.ServerControlCommand, // 100
+                Drarorel.Multiplayer.Rooms.RoomMessageDataTypes.MatchSync,             //  60
  
             };
         }

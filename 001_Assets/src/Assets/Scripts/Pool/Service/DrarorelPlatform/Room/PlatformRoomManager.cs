@@ -208,7 +208,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendMatchStartConfirm()
         {
             Logger.WriteDebug("PlatformRoomManager.SendMatchStartConfirm", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MatchStartConfirm, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {1}, null, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.MatchStartConfirm, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {1}, null, currentTurnId));
         }
         /// <summary>
         /// Ball id 0 is always used here, so only the cue ball position is sent. Reliable, because
@@ -220,7 +220,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             
             Logger.WriteDebug("PlatformRoomManager.SendMoveBall", "Trying to send.");
             var moveBallData = new BallMoveData() { BallId = 0, Position = cueBallPos };
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MoveBall, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, moveBallData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.MoveBall, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, moveBallData, currentTurnId));
         }
         
         
@@ -234,7 +234,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             
             Logger.WriteDebug("PlatformRoomManager.SendMovingBall", "Trying to send.");
             var moveBallData = new BallMoveData() { BallId = 0, Position = cueBallPos };
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MovingBall, RoomMessageFlags.Unreliable, CurrentPlayerID, OpponentID, moveBallData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.MovingBall, RoomMessageFlags.Unreliable, CurrentPlayerID, OpponentID, moveBallData, currentTurnId));
         }
 
         public void SendAim(AimData aimData)
@@ -242,7 +242,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (!isMatchActive) return;
             
             Logger.WriteDebug("PlatformRoomManager.SendAim", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.Aim, RoomMessageFlags.Unreliable, CurrentPlayerID, OpponentID, aimData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.Aim, RoomMessageFlags.Unreliable, CurrentPlayerID, OpponentID, aimData, currentTurnId));
         }
         
         /// <summary>
@@ -255,7 +255,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             
             Logger.WriteDebug("PlatformRoomManager.SendAimEnd", "Trying to send.");
             var aimData = new AimData() {Direction = new Vector2i(0, 0)};
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.Aim, RoomMessageFlags.Unreliable, CurrentPlayerID, OpponentID, aimData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.Aim, RoomMessageFlags.Unreliable, CurrentPlayerID, OpponentID, aimData, currentTurnId));
         }
 
         public void SendShotStart(ShotStartData shotStartData)
@@ -263,7 +263,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (!isMatchActive) return;
             
             Logger.WriteDebug("PlatformRoomManager.SendShotStart", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ShotStart, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, shotStartData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.ShotStart, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, shotStartData, currentTurnId));
         }
         
         /// <summary>
@@ -275,7 +275,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (!isMatchActive) return;
             
             Logger.WriteDebug("PlatformRoomManager.SendTurnStartConfirm", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.TurnStartConfirm, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, id, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.TurnStartConfirm, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, id, currentTurnId));
         }
         
         /// <summary>
@@ -285,7 +285,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendSync(MatchSyncData matchSyncData)
         {
             Logger.WriteDebug("PlatformRoomManager.SendSync", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.MatchSync, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Owner.UserID}, matchSyncData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.MatchSync, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Owner.UserID}, matchSyncData, currentTurnId));
         }
 
         /// <summary>
@@ -297,7 +297,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (!isMatchActive) return;
             
             Logger.WriteDebug("PlatformRoomManager.SendShot", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.Shot, RoomMessageFlags.Reliable, CurrentPlayerID, new Collection<long>() {1}, shotData, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.Shot, RoomMessageFlags.Reliable, CurrentPlayerID, new Collection<long>() {1}, shotData, currentTurnId));
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             if (!isMatchActive) return;
             
             Logger.WriteDebug("PlatformRoomManager.SendGiveUp", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.GiveUp, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, null, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.GiveUp, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, null, currentTurnId));
         }
 
         /// <summary>
@@ -318,14 +318,14 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendChatMessage(ChatMessage msg)
         {
             Logger.WriteDebug("PlatformRoomManager.SendChatMessage", "Trying to send.");
-            if (msg.Type == ChatMessageTypes.Custom) Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, new ChatMessageData() {CustomText = msg.Data}, currentTurnId));
-            else Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, new ChatMessageData() {MessageID = msg.ID}, currentTurnId));
+            if (msg.Type == ChatMessageTypes.Custom) Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, new ChatMessageData() {CustomText = msg.Data}, currentTurnId));
+            else Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.ChatMessage, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, new ChatMessageData() {MessageID = msg.ID}, currentTurnId));
         }
 
         public void SendRematchRequest()
         {
             Logger.WriteDebug("PlatformRoomManager.SendRematchRequest", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.Reroll, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, null, currentTurnId));
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.Reroll, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, null, currentTurnId));
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
         public void SendDisconnect()
         {
             Logger.WriteDebug("PlatformRoomManager.SendDisconnect", "Trying to send.");
-            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, (short)RoomMessageDataTypes.RoomDisconnect, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, 
+            Send(new RoomMessage(CurrentRoomId, 0, DateTime.Now, RoomMessageDataTypes.RoomDisconnect, RoomMessageFlags.Reliable, Pool.Model.Owner.UserID, new Collection<long>() {Pool.Model.Opponent.UserID}, 
                 new DisconnectEventData(Pool.Model.Owner.UserID, RoomUserStatus.Disconnected, RoomUserRole.Disconnecter, RoomLeaveMode.Normal, TimeSpan.Zero), currentTurnId));
         }
 

@@ -80,7 +80,7 @@ namespace Assets.Scripts.Pool.View.PopUps.CurrencyShopPopUp
             defaultGroup.SetActive(!saleActive);
             if (saleActive)
             {
-                var bonusValue = (long)product.PayableProduct.Profile.GetInt64("bonusValue", 0);
+                var bonusValue = product.PayableProduct.Profile.GetInt64("bonusValue", 0);
                 // The sale bonus gets the same rank percentage as the base amount, rounded up. For
                 // example, a bonus of 500 at 15% becomes 575.
                 bonusValue += (int)Math.Ceiling(bonusValue * (rankIncrease / 100f));
