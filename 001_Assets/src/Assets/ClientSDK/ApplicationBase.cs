@@ -278,9 +278,9 @@ namespace Assets.ClientSDK
         #endregion
 
         #region static method
-        private static void UnityLogAction(string s)
+        private static void UnityLogAction(string message)
         {
-            UnityEngine.Debug.Log(s);
+            UnityEngine.Debug.Log(message);
         }
 
         #endregion

@@ -213,7 +213,7 @@ namespace Assets.Scripts.Pool.View.FreeCoin
             } 
         }
 
-        private void SetAttIconGfx(string s)
+        private void SetAttIconGfx(string iconName)
         {
             for (int i = 0; i < iconTransform.childCount; i++)
             {
@@ -221,18 +221,18 @@ namespace Assets.Scripts.Pool.View.FreeCoin
             }
             // The child must exist under this exact name, or Find returns null and this line
             // throws.
-            iconTransform.Find(s).gameObject.SetActive(true);
+            iconTransform.Find(iconName).gameObject.SetActive(true);
         }
 
-        private void SetViewStateFull(bool b)
+        private void SetViewStateFull(bool isFull)
         {
-            viewStateFull = b;
+            viewStateFull = isFull;
 
-            textTime.gameObject.SetActive(!b);
-            transform.Find("TextNextVisitor").gameObject.SetActive(!b);
-            transform.Find("TextFull").gameObject.SetActive(b);
+            textTime.gameObject.SetActive(!isFull);
+            transform.Find("TextNextVisitor").gameObject.SetActive(!isFull);
+            transform.Find("TextFull").gameObject.SetActive(isFull);
 
-            sliderTime.value = b ? 1.0f : 0.0f;
+            sliderTime.value = isFull ? 1.0f : 0.0f;
         }
 
         private void ResetMsgGo()

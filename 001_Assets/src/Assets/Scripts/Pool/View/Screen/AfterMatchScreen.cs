@@ -104,7 +104,7 @@ namespace Assets.Scripts.Pool.View.Screen
 		/// Closing the after-match pop-up ends this screen: the top bar goes and the outward
 		/// transition is reported.
 		/// </summary>
-		private void HandleAfterMatchPopUpClosed(System.Type t)
+		private void HandleAfterMatchPopUpClosed(System.Type popUpType)
 		{
 			if (this.topBar != null)
 				this.topBar.Destroy ();

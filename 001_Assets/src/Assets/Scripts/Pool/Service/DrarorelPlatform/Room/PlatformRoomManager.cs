@@ -183,7 +183,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             Pool.Controller.EventRouter.DispatchEvent(new AimServerEvent(roomID, dateTime, data));
         }
 
-        private void HandleRematch(DateTime dateTime, Identifier roomID, NullObject obj)
+        private void HandleRematch(DateTime dateTime, Identifier roomID, NullObject data)
         {
             Pool.Controller.EventRouter.DispatchEvent(new RematchServerEvent(roomID, dateTime));
         }

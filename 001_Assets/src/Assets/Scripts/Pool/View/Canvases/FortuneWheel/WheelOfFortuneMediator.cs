@@ -175,13 +175,13 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             }
         }
 
-        private void OnRotationChanged(float val) {
-            this.currentDegRotation = val;
+        private void OnRotationChanged(float degRotation) {
+            this.currentDegRotation = degRotation;
             float yRot = this.itemsAnimator.transform.rotation.eulerAngles.y;
 
             // Maps the animator's 0..360 yaw to -180..180 so it adds as a signed offset.
             yRot = yRot > 180 ? yRot - 360 : yRot;
-            float rotation = val + yRot;
+            float rotation = degRotation + yRot;
             SetRotYTo(this.itemsParent.gameObject, rotation);
 
             this.pointerAnimator.SimplifiedDeviation = 0;

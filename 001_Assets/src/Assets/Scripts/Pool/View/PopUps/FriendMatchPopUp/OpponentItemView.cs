@@ -56,11 +56,11 @@ namespace Assets.Scripts.Pool.View.PopUps.FriendMatchPopUp
             IncompatibleFriend.SetActive(!canBePlayedWithFriend);
         }
 
-        private void OnSpriteDownloaded(Sprite s)
+        private void OnSpriteDownloaded(Sprite sprite)
         {
             // The sprite arrives later, so the row or its image may be gone by then.
             if (Avatar != null)
-                Avatar.sprite = s;
+                Avatar.sprite = sprite;
         }
 
         private void AllowTargetState(UserStatus userStatus)
