@@ -39,19 +39,19 @@ namespace Assets.Scripts.Pool.Controller
 
         private void Update()
         {
-            foreach (FrameAction a in actions.ToArray())
+            foreach (FrameAction frameAction in actions.ToArray())
             {
                 // An action removed by one that ran before it in this frame is skipped.
-                if (!actions.Contains(a))
+                if (!actions.Contains(frameAction))
                 {
                     continue;
                 }
-                if (--a.FramesLeft > 0)
+                if (--frameAction.FramesLeft > 0)
                 {
                     continue;
                 }
-                a.FramesLeft = a.Interval;
-                a.Action();
+                frameAction.FramesLeft = frameAction.Interval;
+                frameAction.Action();
             }
         }
     }

@@ -47,13 +47,13 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
             // IntDescComparer orders keys so higher priorities are visited first; processors with
             // equal priority share one bucket in their registration order.
             bucketedProcessors = new SortedList<int, List<AbstractControllerEventProcessor>>(new IntDescComparer());
-            foreach (AbstractControllerEventProcessor p in eventProcessors)
+            foreach (AbstractControllerEventProcessor processor in eventProcessors)
             {
-                if (!bucketedProcessors.ContainsKey(p.Priority()))
+                if (!bucketedProcessors.ContainsKey(processor.Priority()))
                 {
-                    bucketedProcessors.Add(p.Priority(), new List<AbstractControllerEventProcessor>());
+                    bucketedProcessors.Add(processor.Priority(), new List<AbstractControllerEventProcessor>());
                 }
-                bucketedProcessors[p.Priority()].Add(p);
+                bucketedProcessors[processor.Priority()].Add(processor);
             }
         }
         protected override void TransitionInFinished()
@@ -86,9 +86,9 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
         {
             // An event is queued only if at least one processor can handle it; otherwise it is not
             // added here. The first match suffices, so an event is queued at most once per call.
-            foreach (AbstractControllerEventProcessor p in eventProcessors)
+            foreach (AbstractControllerEventProcessor processor in eventProcessors)
             {
-                if (p.CanProcess(e))
+                if (processor.CanProcess(e))
                 {
                     processedEvents.Add(e);
                     break;
@@ -119,19 +119,19 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
 
             PreprocessQueuedEvents();
 
-            foreach (int i in bucketedProcessors.Keys)
+            foreach (int priority in bucketedProcessors.Keys)
             {
                 // Snapshot of the queue so handled events can be removed while looping; each
                 // priority bucket sees all events still pending.
                 foreach (AbstractControllerEvent e in processedEvents.ToArray())
                 {
-                    foreach (AbstractControllerEventProcessor p in bucketedProcessors[i])
+                    foreach (AbstractControllerEventProcessor processor in bucketedProcessors[priority])
                     {
                         try
                         {
                             // Only the first processor in a bucket that can take the event is
                             // tried; a postponed event stays queued for a later pass.
-                            if (p.CanProcess(e) && !p.IsProcessingPostponed(e) && fsm.CurrentTransition == TransitionType.None)
+                            if (processor.CanProcess(e) && !processor.IsProcessingPostponed(e) && fsm.CurrentTransition == TransitionType.None)
                             {
                                 // An earlier processor in this pass may already have consumed the
                                 // event, so it is checked before removal to avoid handling it
@@ -143,7 +143,7 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
                                     // see it again.
                                     processedEvents.Remove(e);
                                     router.SetEventProcessed(e);
-                                    p.ProcessEvent(e);
+                                    processor.ProcessEvent(e);
                                 }
                                 break;
                             }
@@ -165,18 +165,18 @@ namespace Assets.Scripts.Pool.Controller.AppFsm
 
         protected void PreprocessQueuedEvents()
         {
-            foreach (AbstractControllerEventPreprocessor o in eventPreprocessors)
+            foreach (AbstractControllerEventPreprocessor preprocessor in eventPreprocessors)
             {
                 try
                 {
                     // Events the preprocessor returns are discarded without reaching any
                     // processor. An exception in one preprocessor is logged and the rest still
                     // run.
-                    List<AbstractControllerEvent> l = o.PreprocessEventList(processedEvents);
-                    foreach (AbstractControllerEvent m in l)
+                    List<AbstractControllerEvent> discardedEvents = preprocessor.PreprocessEventList(processedEvents);
+                    foreach (AbstractControllerEvent discardedEvent in discardedEvents)
                     {
-                        processedEvents.Remove(m);
-                        router.SetEventProcessed(m);
+                        processedEvents.Remove(discardedEvent);
+                        router.SetEventProcessed(discardedEvent);
                     }
                 }
                 catch (System.Exception exc)

@@ -173,24 +173,24 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
                     ReadOnlyCollection<GameProduct> gameProducts = game.Products;
 
-                    foreach( UserProduct p in args.Result ) {
+                    foreach( UserProduct userProduct in args.Result ) {
                         // A product ID missing from the game catalogue leaves product null, and
                         // that owned product is skipped.
-                        GameProduct product = gameProducts.Find( (g) => { return g.ID == p.ProductID; } );
+                        GameProduct product = gameProducts.Find( (g) => { return g.ID == userProduct.ProductID; } );
                         if( product == null ) {
                             continue;
                         }
                         switch( product.Group ) {
                             // The owned products go to the owner's inventory (the definitions come
                             // from ParseProductDefs), as ProductBoughtEventProcessor adds a bought one.
-                            case "avatar": Pool.Model.Inv.AddAvatar(new Avatar(p));
+                            case "avatar": Pool.Model.Inv.AddAvatar(new Avatar(userProduct));
                                 break;
-                            case "cue": Pool.Model.Inv.AddCue(new Cue(p));
+                            case "cue": Pool.Model.Inv.AddCue(new Cue(userProduct));
                                 break;
-                            case "collectible": Pool.Model.Inv.AddCollectible(Pool.Defs.Collectibles.GetItemById(p.ProductID));
+                            case "collectible": Pool.Model.Inv.AddCollectible(Pool.Defs.Collectibles.GetItemById(userProduct.ProductID));
                                 break;
                             case "unlock":
-                                Pool.Model.Inv.AddSystemProduct(p);
+                                Pool.Model.Inv.AddSystemProduct(userProduct);
                                 break;
                         }
                     }

@@ -230,8 +230,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
         public bool IsFriendWith(long friendId) {
             if (this.friends != null) {
-                foreach (GameFriend f in this.friends) {
-                    if (f.UserID == friendId) {
+                foreach (GameFriend friend in this.friends) {
+                    if (friend.UserID == friendId) {
                         return true;
                     }
                 }

@@ -64,11 +64,11 @@ namespace Assets.Scripts.Pool.Controller.ServerEventProcessors.LoadingApp
             // below.
             base.ProcessEvent(e);
 
-            using (var c = Drarorel.Runtime.ServiceProvider.Get<Drarorel.Multiplayer.Content.IContentService>())
+            using (var contentService = Drarorel.Runtime.ServiceProvider.Get<Drarorel.Multiplayer.Content.IContentService>())
             {
-                c.GetPlayerLevels(HandlePlayerLevelsObtained);
-                c.GetPlayerRanks(HandlePlayerRanksObtained);
-                c.GetChatMessages(HandleChatMessagesObtained);
+                contentService.GetPlayerLevels(HandlePlayerLevelsObtained);
+                contentService.GetPlayerRanks(HandlePlayerRanksObtained);
+                contentService.GetChatMessages(HandleChatMessagesObtained);
             }
 
             Pool.Service.Platform.GameMsgProvider.UpdateFreeCoins();

@@ -59,9 +59,9 @@ namespace Assets.Scripts.Pool.View.GUIs.BadgeRank
         {
             // Writes to the level text of every rank, so the level stays correct when the rank
             // changes later.
-            foreach (Text t in levelTexts)
+            foreach (Text levelText in levelTexts)
             {
-                t.text = level.ToString();
+                levelText.text = level.ToString();
             }
         }
 

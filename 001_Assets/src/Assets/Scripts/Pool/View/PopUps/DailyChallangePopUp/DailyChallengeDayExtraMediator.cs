@@ -14,10 +14,10 @@ namespace Assets.Scripts.Pool.View.PopUps.DailyChallangePopUp {
          base.UpdateView(dayReward, dayIndex, completed, today);
 
          Int32 extraStarsAmount = 0;
-         foreach (Money dre in dayReward) 
+         foreach (Money reward in dayReward) 
          {
              // All star entries are added up. For example, 5 and 10 stars show as "+15".
-             if (dre.Currency == CurrencyType.StarPoints) { extraStarsAmount += dre.Amount; }
+             if (reward.Currency == CurrencyType.StarPoints) { extraStarsAmount += reward.Amount; }
          }
 
          var totalText = String.Format("+{0}", extraStarsAmount);

@@ -19,9 +19,9 @@ namespace Assets.Scripts.Pool.View.PopUps.DailyChallangePopUp {
 
       protected virtual void UpdateView(Collection<Money> dayReward, Int32 dayIndex, Boolean completed, Boolean today) {
          Int32 coinsAmount = 0;
-         foreach(Money dre in dayReward) {
+         foreach(Money reward in dayReward) {
             // Only coin entries are added up. With no coin entries the text reads "+0".
-            if(dre.Currency == CurrencyType.Coins) { coinsAmount += dre.Amount;}
+            if(reward.Currency == CurrencyType.Coins) { coinsAmount += reward.Amount;}
          }
 
          // If we are on page beyond max available proper checks will take care of the situation.
