@@ -43,8 +43,8 @@ namespace Assets.Scripts.Utils
 		{
 			if (toggle.isOn && toggle.interactable)
 			{
-				PointerEventData p = new PointerEventData(EventSystem.current);
-				ExecuteEvents.Execute<IPointerEnterHandler>(gameObject, p, ExecuteEvents.pointerEnterHandler);
+				PointerEventData pointerData = new PointerEventData(EventSystem.current);
+				ExecuteEvents.Execute<IPointerEnterHandler>(gameObject, pointerData, ExecuteEvents.pointerEnterHandler);
 			}
 
 			// "Highlighted" and "Pressed" are set together for an active toggle, and "Disabled"

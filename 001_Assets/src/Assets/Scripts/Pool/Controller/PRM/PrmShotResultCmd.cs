@@ -72,23 +72,21 @@ namespace Assets.Scripts.Pool.Controller.PRM
 						{
 							// Needs LastShotStartData to have been set by PrmShotStartCmd first,
 							// since it is cleared below after use.
-							ShotData pdata = Pool.Model.Physics.Shoot(Pool.Model.LastShotStartData);
-							Pool.Model.LastCuBallIntPos = pdata.lastCueBallPos;
-							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata));
+							ShotData shotData = Pool.Model.Physics.Shoot(Pool.Model.LastShotStartData);
+							Pool.Model.LastCuBallIntPos = shotData.lastCueBallPos;
+							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(shotData));
 						}
 						else
 						{
 							//Player shot was already validated and send to opponent so we can use it as is
-							ShotData pdata = Pool.Model.LastShotData;
-							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata));
+							Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(Pool.Model.LastShotData));
 						}
 					}
 					else
 					{
 						//local game
 						//use local data, everything was validated before
-						ShotData pdata = Pool.Model.LastShotData;
-						Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(pdata));
+						Pool.Observer.FireEvent<PlayShotEvent>(new PlayShotEvent(Pool.Model.LastShotData));
 					}
 				}
 				// Cleared so a later result cannot reuse the start data of this shot.

@@ -221,8 +221,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 // thrown so construction does not fail.
                 this.friends = socialPlugin.GetFriends("plt2.lobby.v1");
 
-                FriendsUpdatedEvent evt = new FriendsUpdatedEvent(this.friends);
-                Pool.Observer.FireEvent<FriendsUpdatedEvent>(evt);
+                Pool.Observer.FireEvent<FriendsUpdatedEvent>(new FriendsUpdatedEvent(this.friends));
             } catch (Exception ex) {
                 Logger.WriteError(ex, "PoolGameUser.UpdateFriends");
             }

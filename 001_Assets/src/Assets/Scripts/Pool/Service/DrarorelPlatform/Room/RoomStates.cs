@@ -80,8 +80,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform.Room
             // the cue ball locally before sending, so both sides use the same truncated position.
             Pool.Model.LastCuBallIntPos = new Vector2i((int)(position.x * Pool.Model.Physics.WorldScale()), (int)(position.z * Pool.Model.Physics.WorldScale()));
             Pool.Model.Physics.PlaceCueBall(Pool.Model.LastCuBallIntPos);
-            BallMoveData bdata = new BallMoveData() { BallId = 0, Position = Pool.Model.LastCuBallIntPos };
-            this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_MOVE_BALL, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, bdata), null, HandleResponse);
+            BallMoveData moveBallData = new BallMoveData() { BallId = 0, Position = Pool.Model.LastCuBallIntPos };
+            this.user.RoomSend(new RoomMessage(roomID, 0, System.DateTime.Now, PoolMessageTypes.MSG_w2s_MOVE_BALL, RoomMessageFlags.Reliable, CurrentPlayerID, OpponentID, moveBallData), null, HandleResponse);
         }
 
         public void SendAim(AimData aimData)
