@@ -360,7 +360,7 @@ namespace Assets.ClientSDK
         /// Never called from the shown code. It references generic serializer paths for short, int,
         /// long and string with empty inputs.
         /// </summary>
-        private void Foo()
+        private void ReferenceGenericSerializers()
         {
             using (var jsonParser = Parser.GetFactory(ContentFormat.Json) as JsonParser)
             {

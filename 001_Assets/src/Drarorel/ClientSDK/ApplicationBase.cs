@@ -316,7 +316,7 @@ namespace Drarorel.ClientSDK
         /// Never called; it names generic parser, builder and table forms so their code is kept for
         /// serialization by type.
         /// </summary>
-        void Foo()
+        void ReferenceGenericSerializers()
         {
             using (var jsonParser = Parser.GetFactory(ContentFormat.Json) as JsonParser)
             {
