@@ -263,7 +263,7 @@ namespace Drarorel.Multiplayer.Plugins.Social
                 return null;
             }
 
-            Foo(currentInvite, cmd.ResponseType);
+            SetStatusFromResponse(currentInvite, cmd.ResponseType);
 
             return null;
         }
@@ -275,7 +275,7 @@ namespace Drarorel.Multiplayer.Plugins.Social
         /// DeclinedInProgress gives Declined without Finished. Response and Busy both give
         /// Finished|ResponseReceived, and other values change nothing.
         /// </summary>
-        private static void Foo(PlatformFriendInviteArgs ci, InviteResponseCommand.InviteResponseType responseType)
+        private static void SetStatusFromResponse(PlatformFriendInviteArgs ci, InviteResponseCommand.InviteResponseType responseType)
         {
             switch (responseType)
             {
@@ -440,7 +440,7 @@ namespace Drarorel.Multiplayer.Plugins.Social
                     }
                     else
                     {
-                        Foo(currentArgs, cmd.ResponseType);
+                        SetStatusFromResponse(currentArgs, cmd.ResponseType);
                     }
                 }
             }
