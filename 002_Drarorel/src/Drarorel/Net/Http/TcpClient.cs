@@ -418,7 +418,7 @@ namespace Drarorel.Net.Http
 
             var stateOld = connectionState;
             connectionState = stateNew;
-            Logger.WriteDebug("TcpClientWrap.SetConnectionState", "Socket connection state of communicatorID " + ID + " changed " + stateOld + " -> " + stateNew, null, null, 0, null);
+            Logger.WriteDebug("TcpClientWrap.SetConnectionState", "Socket connection state of communicatorID " + ID + " changed " + stateOld + " -> " + stateNew, null, null, LogOutputFlags.None, null);
 
             if (connectionStateChangedHandler != null)
             {
