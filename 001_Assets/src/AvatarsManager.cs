@@ -15,21 +15,20 @@ public class AvatarsManager : BaseUIManager
 {
     public AvatarView CreateAvatarBy(string bodyType){
 
-        var obj = this.CreateAvatarBy();
+        var avatar = this.CreateAvatarBy();
 
         // Only the body type is set; the rest stays at PoolAvatar defaults.
         var modelAvatar = new PoolAvatar() { BodyType = bodyType };
-        obj.UpdateAvatar(modelAvatar);
+        avatar.UpdateAvatar(modelAvatar);
 
-        return obj;
+        return avatar;
     }
 
     public AvatarView CreateAvatarBy(GameObject parent = null){
 
         // All avatars come from the single AvatarBase prefab.
         var prefab = CommonLocator.Assets.GetAvatarMediatorPrefabByID("AvatarBase", string.Empty);
-        var view = Instantiate<AvatarView>(prefab, parent);
-        return view;
+        return Instantiate<AvatarView>(prefab, parent);
     }
 
     public AvatarView CreateRandomAvatar(GameObject parent){
@@ -52,9 +51,9 @@ public class AvatarsManager : BaseUIManager
 
     public PoolAvatar GetRandomAvatar() {
 
-        var srv = Assets.Scripts.Pool.Pool.Defs.Avatars;
+        var avatarDefs = Assets.Scripts.Pool.Pool.Defs.Avatars;
         // Random choice is limited to avatars that IsForFree accepts.
-        return srv.GetRandomAvatar(IsForFree).AvatarProfile;
+        return avatarDefs.GetRandomAvatar(IsForFree).AvatarProfile;
     }
 
     /// <summary>

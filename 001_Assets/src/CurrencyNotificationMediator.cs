@@ -46,9 +46,9 @@ public class CurrencyNotificationMediator : PoolNotificationBaseMediator
         amount.gameObject.SetActive(true);
         amount.text = data.Amount.ToString();
         
-        Text amount2 =
+        Text otherAmount =
             GetTextField(data.Currency == CurrencyType.SoftCurrency ? "TextAmountOfCash" : "TextAmountOfCoins");
-        amount2.gameObject.SetActive(false);
+        otherAmount.gameObject.SetActive(false);
         
         GetChildGameObject("IconCoin").SetActive(data.Currency == CurrencyType.SoftCurrency);
         GetChildGameObject("IconCash").SetActive(data.Currency == CurrencyType.HardCurrency);
@@ -107,7 +107,7 @@ public class CurrencyNotificationMediator : PoolNotificationBaseMediator
         }
         else if (val == 1)
         {
-            (redispatcher as AnimRedispatcher).OnAnimComplete -= HandleAnimComplete;
+            redispatcher.OnAnimComplete -= HandleAnimComplete;
             Hide(true);
         }
     }
@@ -115,10 +115,10 @@ public class CurrencyNotificationMediator : PoolNotificationBaseMediator
     /// <summary>
     /// Remaining amount shown during the transfer: Amount 100 with 37.4 transferred shows 63.
     /// </summary>
-    private void ChangeLabel(float obj)
+    private void ChangeLabel(float transferred)
     {
-        var val = data.Amount - (long)Mathf.Round(obj);
-        amount.text = val.ToString();
+        var remaining = data.Amount - (long)Mathf.Round(transferred);
+        amount.text = remaining.ToString();
     }
 
     private void OnCurrencyAdded()

@@ -66,8 +66,8 @@ public class TabsMediator : BaseMediator
 		for (int i = 0; i < Buttons.Count; i++)
 		{
 			// A copy of i, so each listener keeps its own index and not the loop's final value.
-			int temp = i;
-			AttachToggleListener(Buttons[i].gameObject, (val) => OnTabSwitch(temp, val));
+			int buttonIndex = i;
+			AttachToggleListener(Buttons[i].gameObject, (val) => OnTabSwitch(buttonIndex, val));
 		}
 
 		// Slots start empty; each tab is instantiated the first time it is selected.
@@ -134,10 +134,10 @@ public class TabsMediator : BaseMediator
 		{
 			if (CreatedContent[newIndex] == null)
 			{
-				GameObject obj = InstantiateChild(TabsContentMediatorPrefabs[newIndex], ContentsParent);
-				if (obj != null)
+				GameObject contentObject = InstantiateChild(TabsContentMediatorPrefabs[newIndex], ContentsParent);
+				if (contentObject != null)
 				{
-					TabMediator tab = obj.GetComponent<TabMediator>();
+					TabMediator tab = contentObject.GetComponent<TabMediator>();
 					tab.TabIndex = newIndex;
 					CreatedContent[newIndex] = tab;
 					OnTabCreated(newIndex, tab);

@@ -17,7 +17,7 @@ using Sim = Drarorel.Multiplayer.Simulation;
 namespace Pool.Tests
 {
     /// <summary>
-    /// A match against the bot (issue 14) in the running program against the game-server stand-in: from the club's
+    /// A match against the bot in the running program against the game-server stand-in: from the club's
     /// table through the stage selection, the lobby and the room, turns of the player (the touch on the cue ball) and
     /// of the bot (the game's own AI), the server's shot results, the give-up button, the after-match screen, the club.
     /// </summary>
@@ -217,7 +217,6 @@ namespace Pool.Tests
             return new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
         }
 
-        /// <summary>A quick tap (press and release) at a point of the scene.</summary>
         /// <summary>From the club: a tap on the table (again after a second while the club is still settling), the first stage
         /// in the stage selection (the cheapest, unlocked for every player, whichever the player chose last), then Play.</summary>
         internal static Drarorel.Multiplayer.Game.Stage Play(GameFixture g)
@@ -248,6 +247,7 @@ namespace Pool.Tests
             Shown("b2b1").onClick.Invoke();
         }
 
+        /// <summary>A quick tap (press and release) at a point of the scene.</summary>
         internal static void TriggerManagerTap(GameFixture game, Vector3 world)
         {
             Vector3 at = ScreenOf(world);

@@ -171,7 +171,7 @@ namespace System.Net
 			response.statusCode = (HttpStatusCode)status;
 
             string rem = string.Empty;
-            if (rawStatus.Length > 0 && (rawStatus[rawStatus.Length - 1] != 10 && rawStatus[rawStatus.Length - 1] != 13))
+            if (rawStatus.Length > 0 && (rawStatus[rawStatus.Length - 1] != LF && rawStatus[rawStatus.Length - 1] != CR))
                 rem = ReadTo(stream, (byte)'\n');
             else
                 rem = string.Empty;
@@ -216,8 +216,8 @@ namespace System.Net
         {
             for (string name = ReadTo(stream, (byte)':', (byte)'\n').Trim(); name != string.Empty; name = ReadTo(stream, (byte)':', (byte)'\n'))
             {
-                string str = ReadTo(stream, (byte)'\n');
-                AddHeader(name, str);
+                string value = ReadTo(stream, (byte)'\n');
+                AddHeader(name, value);
             }
         }
 

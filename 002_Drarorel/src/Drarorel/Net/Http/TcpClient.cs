@@ -302,7 +302,7 @@ namespace Drarorel.Net.Http
             var mre = new ManualResetEvent(false);
             var iar = socket.BeginConnect(address, uri.Port, (IAsyncResult ar) =>
             {
-                (mre as EventWaitHandle).Set();
+                mre.Set();
             }, null);
 
             // Wait limit comes from the communication configuration section; a false result means
@@ -418,11 +418,11 @@ namespace Drarorel.Net.Http
 
             var stateOld = connectionState;
             connectionState = stateNew;
-            Logger.WriteDebug("TcpClientWrap.SetConnectionState", "Socket connection state of communicatorID " + ID + " changed " + stateOld + " -> " + stateNew, null, null, 0, null);
+            Logger.WriteDebug("TcpClientWrap.SetConnectionState", "Socket connection state of communicatorID " + ID + " changed " + stateOld + " -> " + stateNew, null, null, LogOutputFlags.None, null);
 
             if (connectionStateChangedHandler != null)
             {
-                // BeginInvoke runs the handler asynchronously, so listeners may see transitions
+                // Task.Run runs the handler asynchronously, so listeners may see transitions
                 // after later state changes have already happened.
                 { var h = connectionStateChangedHandler; System.Threading.Tasks.Task.Run(() => h(id, stateOld, stateNew)); }
             }

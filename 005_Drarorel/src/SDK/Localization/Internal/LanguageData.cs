@@ -44,8 +44,8 @@ namespace Drarorel.SDK.Localization.Internal
 
                 if (kv.Value.ChildNodes.Count > 0)
                 {
-                    var fchild = GetFlattened(kv.Value, newKey, delimiter);
-                    foreach (var vkv in fchild)
+                    var flattenedChild = GetFlattened(kv.Value, newKey, delimiter);
+                    foreach (var vkv in flattenedChild)
                         result[vkv.Key] = vkv.Value;
                 }
                 else if (kv.Value.Value != null)
@@ -141,8 +141,7 @@ namespace Drarorel.SDK.Localization.Internal
         public EditorLanguageStringItem[] ToEditorLanguage()
         {
             // Inner nodes are skipped, and the order follows dictionary enumeration.
-            var items = Tree.GetValues().Values.ToArray<EditorLanguageStringItem>();
-            return items;
+            return Tree.GetValues().Values.ToArray<EditorLanguageStringItem>();
         }
 
         public CustomTable ToReadOnlyLanguage()

@@ -221,8 +221,7 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
                 // thrown so construction does not fail.
                 this.friends = socialPlugin.GetFriends("plt2.lobby.v1");
 
-                FriendsUpdatedEvent evt = new FriendsUpdatedEvent(this.friends);
-                Pool.Observer.FireEvent<FriendsUpdatedEvent>(evt);
+                Pool.Observer.FireEvent<FriendsUpdatedEvent>(new FriendsUpdatedEvent(this.friends));
             } catch (Exception ex) {
                 Logger.WriteError(ex, "PoolGameUser.UpdateFriends");
             }
@@ -230,8 +229,8 @@ namespace Assets.Scripts.Pool.Service.DrarorelPlatform {
 
         public bool IsFriendWith(long friendId) {
             if (this.friends != null) {
-                foreach (GameFriend f in this.friends) {
-                    if (f.UserID == friendId) {
+                foreach (GameFriend friend in this.friends) {
+                    if (friend.UserID == friendId) {
                         return true;
                     }
                 }

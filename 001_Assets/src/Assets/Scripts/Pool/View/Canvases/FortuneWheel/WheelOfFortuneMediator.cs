@@ -129,9 +129,9 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             this.deltaRad = this.DegreesPerItem * Mathf.Deg2Rad;
 
             for (int i = 0; i < this.MaxItems; i++) {
-                var obj = InstantiateChild(this.ItemPrefab, this.itemsParent);
-                obj.name = " item_fortune" + i;
-                var item = obj.GetComponent<FortuneWheel3DItemMediator>();
+                var itemObject = InstantiateChild(this.ItemPrefab, this.itemsParent);
+                itemObject.name = " item_fortune" + i;
+                var item = itemObject.GetComponent<FortuneWheel3DItemMediator>();
                 // Prefab variant index is zero-based, while starCount starts at 1.
                 item.PrefabIndex = this.starCount - 1;
                 this.ReInitItem(item, i);
@@ -175,13 +175,13 @@ namespace Assets.Scripts.Pool.View.Canvases.FortuneWheel {
             }
         }
 
-        private void OnRotationChanged(float val) {
-            this.currentDegRotation = val;
+        private void OnRotationChanged(float degRotation) {
+            this.currentDegRotation = degRotation;
             float yRot = this.itemsAnimator.transform.rotation.eulerAngles.y;
 
             // Maps the animator's 0..360 yaw to -180..180 so it adds as a signed offset.
             yRot = yRot > 180 ? yRot - 360 : yRot;
-            float rotation = val + yRot;
+            float rotation = degRotation + yRot;
             SetRotYTo(this.itemsParent.gameObject, rotation);
 
             this.pointerAnimator.SimplifiedDeviation = 0;

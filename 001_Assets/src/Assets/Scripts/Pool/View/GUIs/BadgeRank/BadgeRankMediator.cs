@@ -31,10 +31,10 @@ namespace Assets.Scripts.Pool.View.GUIs.BadgeRank
             {
                 ranks.Add(rank.gameObject);
 
-                foreach (Transform ttf in rank)
+                foreach (Transform child in rank)
                 {
-                    var tt = ttf.GetComponent<Text>();
-                    if (tt != null) levelTexts.Add(tt);
+                    var levelText = child.GetComponent<Text>();
+                    if (levelText != null) levelTexts.Add(levelText);
                 }
             }
         }
@@ -59,9 +59,9 @@ namespace Assets.Scripts.Pool.View.GUIs.BadgeRank
         {
             // Writes to the level text of every rank, so the level stays correct when the rank
             // changes later.
-            foreach (Text t in levelTexts)
+            foreach (Text levelText in levelTexts)
             {
-                t.text = level.ToString();
+                levelText.text = level.ToString();
             }
         }
 
