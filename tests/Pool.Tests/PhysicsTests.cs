@@ -114,5 +114,20 @@ namespace Pool.Tests
             Assert.Equal(0, firstHit.BallId);
             Assert.Equal(3, firstHit.PairId);
         }
+
+        [Fact]
+        public void MirrorOffTheSideCushions_LiesAcrossTheLineTheBallCentreMeets()
+        {
+            var owner = Init(new[] { new Ball(0, new Vector2i(-1000, 500), BallTypes.Cue) });
+            var cue = (DPPEActor)owner.Scene.GetActor(0);
+            var at = new Drarorel.DPPE.math.Vector2Int(-1000, 500);
+
+            var left = Drarorel.DPPE.ai.AIHelper.GetMirroredBallPosition(owner.Scene, cue, at, Drarorel.DPPE.ai.CushionPosition.Left);
+            var right = Drarorel.DPPE.ai.AIHelper.GetMirroredBallPosition(owner.Scene, cue, at, Drarorel.DPPE.ai.CushionPosition.Right);
+
+            // The side cushions lie on x = -7507 and x = 7507; a ball's centre meets them one radius (250) inside.
+            Assert.Equal((2 * (-7507 + 250) + 1000, 500), (left.X, left.Y));
+            Assert.Equal((2 * (7507 - 250) + 1000, 500), (right.X, right.Y));
+        }
     }
 }

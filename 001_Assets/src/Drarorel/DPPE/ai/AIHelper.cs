@@ -232,10 +232,10 @@ namespace Drarorel.DPPE.ai {
                 hitNormal = new Vector2Int(0, 1);
             } else if (cushion == CushionPosition.Left) {
                 normalProjection = new Vector2Int(1, 0);
-                hitNormal = new Vector2Int(-1, 0);
+                hitNormal = new Vector2Int(1, 0);
             } else if (cushion == CushionPosition.Right) {
                 normalProjection = new Vector2Int(1, 0);
-                hitNormal = new Vector2Int(1, 0);
+                hitNormal = new Vector2Int(-1, 0);
             }
 
             // Zip keeps only the component along the cushion normal. For example, a ball at Y =
