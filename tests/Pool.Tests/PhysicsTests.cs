@@ -129,5 +129,28 @@ namespace Pool.Tests
             Assert.Equal((2 * (-7507 + 250) + 1000, 500), (left.X, left.Y));
             Assert.Equal((2 * (7507 - 250) + 1000, 500), (right.X, right.Y));
         }
+
+        [Fact]
+        public void BankShot_OffTheLeftCushion_PotsTheBallInARightCornerPocket()
+        {
+            var owner = Init(new[]
+            {
+                new Ball(0, new Vector2i(-2000, -600), BallTypes.Cue),
+                new Ball(1, new Vector2i(-5000, -1000), BallTypes.Solid)
+            });
+            var pocket = new AIPocket { Position = new Drarorel.DPPE.math.Vector2Int(7200, -3500), Type = AIPocket.PocketType.Corner90 };
+
+            var shots = new Drarorel.DPPE.ai.BankShotAICalculator().ComputeShot(owner.Scene,
+                new System.Collections.Generic.List<DPPEActor> { (DPPEActor)owner.Scene.GetActor(1) },
+                new System.Collections.Generic.List<AIPocket> { pocket },
+                (DPPEActor)owner.Scene.GetActor(0));
+
+            var shot = Assert.Single(shots);
+            int force = System.Math.Max(1000, System.Math.Min(shot.Force, 9000));
+            var result = Shoot(owner, shot.Direction.X * force / 1000, shot.Direction.Y * force / 1000);
+            // Ball 1 comes off the left cushion (group 6) into the bottom right pocket (trigger 0).
+            Assert.Equal(new[] { (ShotEventType.CushionCollision, 6), (ShotEventType.PocketCollision, 0) },
+                         result.eventData.Where(e => e.BallId == 1).Select(e => (e.EventType, (int)e.PairId)));
+        }
     }
 }

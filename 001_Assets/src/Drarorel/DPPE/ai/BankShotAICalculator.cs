@@ -82,9 +82,9 @@ namespace Drarorel.DPPE.ai
                 case CushionPosition.Bottom:
                     return pocket.Position.Y < 0;
                 case CushionPosition.Left:
-                    return pocket.Position.X > 0;
-                case CushionPosition.Right:
                     return pocket.Position.X < 0;
+                case CushionPosition.Right:
+                    return pocket.Position.X > 0;
                 default:
                     return true;
 	        }
