@@ -222,10 +222,11 @@ public class TopBarMediator : MediatorWithView<TopBarView> {
         }
 
         nameText.text = e.userName;
-        // Unlike in OnInit, the country code is not null-checked here, so ToLower requires the
-        // event to carry a country code.
-        countryText.text = e.CountryAlpha3;
-        flagImage.sprite = Pool.Assets.GetFlagSprite(e.CountryAlpha3.ToLower());
+        // As in OnInit, without a country code the country text and flag are left as they are.
+        if (e.CountryAlpha3 != null) {
+            countryText.text = e.CountryAlpha3;
+            flagImage.sprite = Pool.Assets.GetFlagSprite(e.CountryAlpha3.ToLower());
+        }
         UpdateValues();
     }
 

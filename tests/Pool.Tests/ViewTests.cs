@@ -1,3 +1,4 @@
+using System.Linq;
 using Drarorel.ClientSDK.Localization;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,21 @@ namespace Pool.Tests
                 popUp.Destroy();
             }
             Assert.True(game.RunUntil(() => !PoolRoot.UI.IsModalPopUpActive(), 5));
+        }
+
+        [Fact]
+        public void TopBar_OwnerLoggedInWithoutACountry_KeepsTheCountryAndShowsTheOwnersValues()
+        {
+            game.ToClub();
+            TopBarMediator bar = UnityEngine.Object.FindObjectOfType<TopBarMediator>();
+            UnityEngine.UI.Text country = bar.UI.GetComponentsInChildren<UnityEngine.UI.Text>(true).Single(t => t.name == "TextCountry");
+            string shown = country.text;
+            bar.Coins = PoolRoot.Model.Owner.Coins + 1;
+
+            PoolRoot.Observer.FireEvent(new OwnerLoggedInEvent(null, null, PoolRoot.Model.Owner.Nick, null));
+
+            Assert.Equal(PoolRoot.Model.Owner.Coins, bar.Coins);
+            Assert.Equal(shown, country.text);
         }
     }
 }
