@@ -344,7 +344,8 @@ public class TopBarMediator : MediatorWithView<TopBarView> {
         }
 
         if (show) {
-            buttonPortrait.interactable = true;
+            // A shown portrait stays unclickable while DisableButtons has the buttons disabled.
+            buttonPortrait.interactable = !doDisableButtons;
             // Force snaps the portrait into place with no tween. SetAppearance passes
             // immediateChange here.
             if (force) {

@@ -67,5 +67,25 @@ namespace Pool.Tests
             Assert.Equal(PoolRoot.Model.Owner.Coins, bar.Coins);
             Assert.Equal(shown, country.text);
         }
+
+        [Fact]
+        public void TopBar_WithDisabledButtonsAndThePortraitShown_LeavesThePortraitButtonUnclickable()
+        {
+            game.ToClub();
+            TopBarMediator bar = UnityEngine.Object.FindObjectOfType<TopBarMediator>();
+            UnityEngine.UI.Button portrait = bar.UI.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "ButtonPortrait");
+            try
+            {
+                bar.SetAppearance(TopBarMediator.Appearance.DisabledButtons, true);
+
+                Assert.False(portrait.interactable);
+            }
+            finally
+            {
+                // The club's own appearance.
+                bar.SetAppearance(TopBarMediator.Appearance.Default, true);
+            }
+            Assert.True(portrait.interactable);
+        }
     }
 }
