@@ -447,5 +447,15 @@ namespace Pool.Tests
                 args.Resolve(false);
             }
         }
+
+        [Fact]
+        public void InvokeOnAUrlThatIsNotHttp_ThrowsInsteadOfLoopingForever()
+        {
+            var provider = new Drarorel.Net.Communication.ClientCommunicationProvider();
+            var call = System.Threading.Tasks.Task.Run(() => provider.Invoke("ftp://127.0.0.1/manifest.txt", new HeaderTable(), null));
+
+            Assert.True(call.ContinueWith(t => { }).Wait(30000));
+            Assert.IsType<NotSupportedException>(call.Exception.InnerException);
+        }
     }
 }

@@ -32,7 +32,7 @@ namespace Drarorel.Net.Communication
 		#region ICommunicationProvider implementation
 		/// <summary>
 		/// Sends to a raw URL and follows 302 redirects by looping with the new location; a
-		/// non-HTTP URL loops without sending anything.
+		/// non-HTTP URL is not supported and throws.
 		/// </summary>
 		public Message Invoke(string url, HeaderTable headers, byte[] inputBytes)
 		{
@@ -123,6 +123,7 @@ namespace Drarorel.Net.Communication
 							return response;
 						}
 					}
+					throw new NotSupportedException("Only http urls are supported!");
 				}
 				catch (Exception e)
 				{
