@@ -282,5 +282,44 @@ namespace Pool.Tests
             {
             }
         }
+
+        [Fact]
+        public void BinaryFileCache_KeySetTwiceCountsAsNewestAndEvictionEnds()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
+            ConfigManager.Init(ConfigXml, folder, folder, null, null);
+            try
+            {
+                // The cache metadata is written with the binary serializer, which the framework
+                // registers at start; here it is registered in the provider's locator.
+                object locator = typeof(InstanceProvider).GetField("locator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                System.Reflection.MethodInfo register = System.Linq.Enumerable.First(locator.GetType().GetMethods(), m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+                foreach (Type type in new[] { typeof(Drarorel.Serialization.Binary.BinaryBuilder), typeof(Drarorel.Serialization.Binary.BinaryParser) })
+                {
+                    if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
+                }
+
+                // 100 bytes allowed; a second cache reads a (10) and c (50) back from the metadata.
+                var first = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+                first.Set("a", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                first.Set("c", new Drarorel.Caching.BinaryCacheItem(new byte[50]));
+                var cache = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+
+                // a is set again, which makes it the newest; b (90) then needs the oldest, c, evicted.
+                cache.Set("a", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                var set = System.Threading.Tasks.Task.Run(() => cache.Set("b", new Drarorel.Caching.BinaryCacheItem(new byte[90])));
+
+                Assert.True(set.Wait(30000));
+                Assert.False(set.Result.HasRuntimeError);
+                Assert.False(cache.Has("c"));
+                Assert.True(cache.Has("a"));
+                Assert.True(cache.Has("b"));
+            }
+            finally
+            {
+                ConfigManager.Clear();
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

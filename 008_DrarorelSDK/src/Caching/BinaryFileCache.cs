@@ -194,10 +194,11 @@ namespace Drarorel.SDK.Caching
                     try
                     {
                         // An existing key reuses its table and gets new time, hash and size
-                        // values. The old time entry is not removed from the sorted list here.
+                        // values. Its old time entry is removed from the sorted list here.
                         var metadata = this.FilesMetadata.ContainsKey(key)
                                            ? this.FilesMetadata.GetTable(key)
                                            : new CustomTable();
+                        this.filesMetadataSortedList.Remove(metadata.GetDateTime(CACHE_METADATA_KEY_TIME));
 
                         var time = DateTime.UtcNow;
                         metadata.Add(CACHE_METADATA_KEY_TIME, time);
@@ -216,8 +217,8 @@ namespace Drarorel.SDK.Caching
 
                         this.FilesMetadata.Add(key, metadata);
 
-                        // The metadata is saved before the in-memory sorted list is updated, so a
-                        // failed save leaves the list unchanged.
+                        // The metadata is saved before the new time is added to the in-memory
+                        // sorted list, so a failed save leaves it out of the list.
                         FileUtil.Write<CustomTable>(string.Concat("../", this.cacheStoragePath, "/cache.dat"), FilesMetadata, CACHE_METADATA_VERSION);
                         // A duplicate timestamp throws here, after the file and metadata are
                         // already written, and the cleanup in finally then deletes them.
