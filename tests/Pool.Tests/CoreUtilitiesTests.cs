@@ -249,5 +249,28 @@ namespace Pool.Tests
             Assert.Equal("tsid", item.Name);
             Assert.Equal(12, item.Value);
         }
+
+        [Fact]
+        public void HeaderTable_FiltersTheCharactersThatDecodingGivesAndKeepsPlainValues()
+        {
+            Register(typeof(TextBuilder));
+            var headers = new HeaderTable();
+            headers.Add("q", "a%0Ab%C3%A9+c", true, true);
+            headers.Add("p", "plain-1", true, true);
+
+            Assert.Equal("aXbX c", headers["q"]);
+            Assert.Equal("plain-1", headers["p"]);
+        }
+
+        // Registers a pooled type in the provider's locator, as the framework does at start.
+        private static void Register(Type type)
+        {
+            lock (registerLock)
+            {
+                object locator = typeof(InstanceProvider).GetField("locator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                MethodInfo register = locator.GetType().GetMethods().First(m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+                if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
+            }
+        }
     }
 }

@@ -1256,12 +1256,12 @@ namespace Drarorel.Collections
 				return;
 			}
 
-			// Non-ASCII characters are stripped before URL decoding, so characters produced by
-			// decoding are not filtered.
-			string valueString = (!removeNonAsciiChars) ? value.ToString() : RemoveNonAsciiChars(value.ToString());
+			// Non-ASCII characters are stripped after URL decoding, so characters produced by
+			// decoding are filtered too.
+			string valueString = !decode ? value.ToString() : NetUtil.UrlDecode(value.ToString());
 			// Names are interned because the same short header names recur. The table compares
 			// keys without regard to case, so "ri" replaces "RI".
-			base[string.Intern(name)] = !decode ? valueString : NetUtil.UrlDecode(valueString);
+			base[string.Intern(name)] = (!removeNonAsciiChars) ? valueString : RemoveNonAsciiChars(valueString);
 		}
 		/// <summary>
 		///  <para>指定された名前と値をハッシュテーブルに設定します。既存の値は上書きされます。</para>

@@ -629,10 +629,10 @@ namespace Drarorel.Collections
             {
                 return;
             }
-            String valueString = removeNonAsciiChars ? RemoveNonAsciiChars(value.ToString()) : value.ToString();
+            String valueString = decode ? NetUtil.UrlDecode(value.ToString()) : value.ToString();
             // The key is interned so that names coming from parsed input share one instance with
             // the constant names.
-            base[String.Intern(name)] = decode ? NetUtil.UrlDecode(valueString) : valueString;
+            base[String.Intern(name)] = removeNonAsciiChars ? RemoveNonAsciiChars(valueString) : valueString;
         }
         /// <overloads>Object</overloads>
         /// <summary>Add a element.</summary>
