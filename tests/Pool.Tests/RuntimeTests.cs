@@ -321,5 +321,20 @@ namespace Pool.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        [Fact]
+        public void MultiWorker_SetToNoThreads_HandsTheItemsItsWorkersStillHeldToTheHandler()
+        {
+            var handled = new System.Collections.Concurrent.ConcurrentBag<string>();
+            MultiWorker<string> multi = WorkerFactory.CreateMulti<string>("runtime-tests-multi", handled.Add, 2);
+            multi.Suspend();
+            for (int i = 0; i < 4; i++) multi.Enqueue(i, "item" + i);
+
+            typeof(MultiWorker<string>).GetMethod("SetThreads", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(multi, new object[] { 0 });
+
+            string[] items = handled.ToArray();
+            Array.Sort(items);
+            Assert.Equal(new[] { "item0", "item1", "item2", "item3" }, items);
+        }
     }
 }

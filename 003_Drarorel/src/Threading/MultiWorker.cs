@@ -111,10 +111,11 @@ namespace Drarorel.Threading
                     {
                         Worker<TValue> worker = removed[index];
                         // Closed first so it stops taking items, then its leftover queue is handed
-                        // to the remaining workers.
+                        // to the remaining workers, or to the handler here when none is left.
                         worker.Close();
                         foreach (Worker<TValue>.Entry entry in worker.ToQueueList(true))
-                            this.Enqueue(this.workers.Count + index, entry.Value);
+                            if (this.workers.Count == 0) this.handler(entry.Value);
+                            else this.Enqueue(this.workers.Count + index, entry.Value);
                     }
                     catch (Exception ex)
                     {

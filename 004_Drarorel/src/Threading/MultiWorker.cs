@@ -100,11 +100,13 @@ namespace Drarorel.Threading
                         Worker<TValue> worker = splits[j];
                         // Each removed worker is closed first and its pending items are then
                         // re-enqueued. The index count + j is reduced modulo the new count, so the
-                        // items land on a surviving worker.
+                        // items land on a surviving worker; with none left, the handler takes them
+                        // here.
                         worker.Close();
                         foreach (Worker<TValue>.Entry entry in worker.ToQueueList(true))
                         {
-                            this.Enqueue(this.workers.Count + j, entry.Value);
+                            if (this.workers.Count == 0) this.handler(entry.Value);
+                            else this.Enqueue(this.workers.Count + j, entry.Value);
                         }
                     }
                     catch (Exception exc)
