@@ -336,5 +336,20 @@ namespace Pool.Tests
             Array.Sort(items);
             Assert.Equal(new[] { "item0", "item1", "item2", "item3" }, items);
         }
+
+        [Fact]
+        public void JobEntry_DisposedBeforeItsRun_NeitherRunsNorComesBack()
+        {
+            int runs = 0;
+            Type type = typeof(WorkerFactory).Assembly.GetType("Drarorel.Threading.JobEntry", true);
+            object entry = Activator.CreateInstance(type, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null,
+                new object[] { "runtime-tests-job", (Action<object>)(state => runs++), null, TimeSpan.FromMinutes(1) }, null);
+            ((IDisposable)entry).Dispose();
+
+            type.GetMethod("OnPerform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(entry, null);
+
+            Assert.Equal(0, runs);
+            Assert.True((long)type.GetProperty("Priority").GetValue(entry) <= 0);
+        }
     }
 }

@@ -70,6 +70,9 @@ namespace Drarorel.Threading
 
         internal override void OnPerform()
         {
+            // An entry disposed before its run is neither run nor rescheduled.
+            if (this.Canceled)
+                return;
             DateTime start = DateTime.UtcNow;
             // A disabled job still runs this method so it stays scheduled; only the handler is
             // skipped and the measured duration is near zero.
@@ -87,8 +90,8 @@ namespace Drarorel.Threading
             TimeSpan rest = this.Interval - this.duration;
             // Next run is due one interval after this run started, e.g. interval 60s and run took
             // 15s gives due in 45s; a run longer than the interval is due immediately. This
-            // overwrites the cancel flag set by the base OnPerform, so a disposed JobEntry is
-            // rescheduled anyway.
+            // overwrites the cancel flag set by the base OnPerform, so an entry disposed while its
+            // handler runs is still rescheduled.
             this.priority = DateTime.UtcNow.Add(rest <= TimeSpan.Zero ? TimeSpan.Zero : rest).Ticks;
         }
 
