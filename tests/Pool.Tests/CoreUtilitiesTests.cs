@@ -262,6 +262,13 @@ namespace Pool.Tests
             Assert.Equal("plain-1", headers["p"]);
         }
 
+        [Fact]
+        public void TypeUtil_ListValueTypeOfACollectionNotDerivedFromListIsItsItemType()
+        {
+            Assert.Equal(typeof(int), TypeUtil.GetTypeOfListValue(typeof(System.Collections.ObjectModel.Collection<int>)));
+            Assert.Null(TypeUtil.GetTypeOfListValue(typeof(System.Collections.ArrayList)));
+        }
+
         // Registers a pooled type in the provider's locator, as the framework does at start.
         private static void Register(Type type)
         {

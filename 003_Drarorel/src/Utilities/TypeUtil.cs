@@ -63,9 +63,10 @@ namespace Drarorel.Utilities {
                     }
                     else {
                         if (IsSubclass(type, typeof(IList)) || IsSubclass(type, typeof(ICollection))) {
-                            // For non-array IList or ICollection types GetElementType returns
-                            // null, so null is what gets cached and returned here.
-                            result = type.GetElementType();
+                            // Other IList or ICollection types take the element type from
+                            // their IEnumerable<T>; a non-generic one such as ArrayList gives null.
+                            Type items = type.GetInterface(typeof(IEnumerable<>).Name);
+                            result = items != null ? items.GetGenericArguments()[0] : null;
                         }
                         else {
                             // Walks up the base chain; only a type with no base left (object)
