@@ -269,6 +269,16 @@ namespace Pool.Tests
             Assert.Null(TypeUtil.GetTypeOfListValue(typeof(System.Collections.ArrayList)));
         }
 
+        [Fact]
+        public void PagedCollection_KeepsTheTotalCountItIsGivenBesideThePage()
+        {
+            var all = new Collection<Item32> { new Item32("a", 1), new Item32("b", 2), new Item32("c", 3), new Item32("d", 4), new Item32("e", 5) };
+            var page = new Drarorel.Results.PagedCollection<Item32>(5, all, 1, 2);
+
+            Assert.Equal(5, page.Count);
+            Assert.Equal(new[] { "c", "d" }, page.Items.Select(i => i.Name));
+        }
+
         // Registers a pooled type in the provider's locator, as the framework does at start.
         private static void Register(Type type)
         {

@@ -22,7 +22,6 @@ namespace Drarorel.Results
             this.count = count;
             this.items = items;
 
-            // After paging, count is the page's length, not the count passed in.
             if (items != null)
             {
                 int take = Math.Min(items.Count, pageSize);
@@ -38,8 +37,6 @@ namespace Drarorel.Results
                                 take,
                                 Math.Min(pageSize, Math.Max(0, items.Count - start)))));
                 }
-
-                this.count = this.items.Count;
             }
         }
 

@@ -41,10 +41,6 @@ namespace Drarorel.Results
                     // collection do not alter this page.
                     this.items = new Collection<T>(items.GetRange(skip, Math.Min(take, Math.Min(pageSize, Math.Max(0, items.Count - skip)))));
                 }
-
-                // When items are given, count becomes the page's item count and the passed-in
-                // count is discarded; it survives only when items is null.
-                this.count = this.items.Count;
             }
         }
 
