@@ -10,6 +10,7 @@ using Drarorel.Diagnostics;
 using Drarorel.Diagnostics.Configuration;
 using Drarorel.Net;
 using Drarorel.Runtime;
+using Drarorel.Runtime.Services;
 using Drarorel.Threading;
 using Drarorel.Utilities;
 using Xunit;
@@ -350,6 +351,52 @@ namespace Pool.Tests
 
             Assert.Equal(0, runs);
             Assert.True((long)type.GetProperty("Priority").GetValue(entry) <= 0);
+        }
+
+        [Fact]
+        public void ConnectionMonitor_MarksAConnectionDestroyedAfterAFailedCreationForTheSameServer()
+        {
+            IServer server = Answering.Create<IServer>(name => name == "get_ID" ? (object)-4242 : null);
+            var client = new Drarorel.Net.Http.TcpClientWrap();
+            ConnectionMonitor.ServerConnection destroyed = null;
+            var raised = new ManualResetEventSlim();
+            Action<ConnectionMonitor.ServerConnection> onDestroyed = connection => { destroyed = connection; raised.Set(); };
+            ConnectionMonitor.CommunicatorDestroyed += onDestroyed;
+            try
+            {
+                // ConnectionManager.Pop registers a creation that failed with a null client.
+                ConnectionMonitor.OnCommunicatorCreated(server, null);
+                ConnectionMonitor.OnCommunicatorCreated(server, client);
+                ConnectionMonitor.OnCommunicatorDestroyed(server, client);
+
+                Assert.True(raised.Wait(30000));
+                Assert.Same(client, destroyed.client);
+                Assert.True(destroyed.destroyed);
+            }
+            finally
+            {
+                ConnectionMonitor.CommunicatorDestroyed -= onDestroyed;
+            }
+        }
+
+        /// <summary>
+        /// An interface whose calls are answered by name, for the framework's endpoint interfaces.
+        /// </summary>
+        public class Answering : System.Reflection.DispatchProxy
+        {
+            private Func<string, object> answer;
+
+            public static T Create<T>(Func<string, object> answer)
+            {
+                T proxy = Create<T, Answering>();
+                ((Answering)(object)proxy).answer = answer;
+                return proxy;
+            }
+
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                return answer(method.Name);
+            }
         }
     }
 }

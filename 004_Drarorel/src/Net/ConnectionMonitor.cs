@@ -151,7 +151,8 @@ namespace Drarorel.Net
 
             for(int i = 0; i < communicators[server.ID].Count; i++)
             {
-                if(communicators[server.ID][i].client.ID == client.ID)
+                // A failed creation is registered with a null client, which matches no client.
+                if(communicators[server.ID][i].client != null && communicators[server.ID][i].client.ID == client.ID)
                 {
                     serverCon = communicators[server.ID][i];
                     communicators[server.ID][i].SetDestroyed();
