@@ -379,6 +379,19 @@ namespace Pool.Tests
             }
         }
 
+        [Fact]
+        public void ServiceLocator_RegistersAServiceWithItsCodeAndServerSelector()
+        {
+            var locator = new ComponentsLocator();
+            Func<IService, IServer> selector = service => null;
+            locator.Register<IService>("game", 12, ServiceMethodFlags.None, selector);
+
+            var context = (ServiceLocatorContext<IService>)locator.Find(typeof(IService));
+            Assert.Equal("game", context.Name);
+            Assert.Equal(12, context.Code);
+            Assert.Same(selector, context.ServerSelector);
+        }
+
         /// <summary>
         /// An interface whose calls are answered by name, for the framework's endpoint interfaces.
         /// </summary>
@@ -396,6 +409,17 @@ namespace Pool.Tests
             protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
             {
                 return answer(method.Name);
+            }
+        }
+
+        /// <summary>
+        /// The service locator with its registered contexts open to the test.
+        /// </summary>
+        private sealed class ComponentsLocator : Drarorel.Runtime.Services.ServiceLocator
+        {
+            public object Find(Type type)
+            {
+                return components.GetValue(type);
             }
         }
     }

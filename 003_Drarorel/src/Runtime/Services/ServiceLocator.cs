@@ -4,8 +4,8 @@ namespace Drarorel.Runtime.Services
     using System;
 
     /// <summary>
-    /// Service registry; Register stores only the name and code, and the flags and server selector
-    /// arguments are not applied.
+    /// Service registry; Register stores the name, code and server selector. The flags argument is
+    /// not applied, since the context takes flags only through its As methods.
     /// </summary>
     public class ServiceLocator : Locator, IContainer, ILocator, IServiceLocator
     {
@@ -15,7 +15,7 @@ namespace Drarorel.Runtime.Services
 
         public void Register<T>(string name, short code, ServiceMethodFlags flags, Func<IService, IServer> serverSelector) where T : class, IService
         {
-            this.Register<T>(new ServiceLocatorContext<T>(name, code));
+            this.Register<T>(new ServiceLocatorContext<T>(name, code).Selector(serverSelector));
         }
     }
 }

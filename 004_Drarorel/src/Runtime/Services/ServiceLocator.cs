@@ -10,7 +10,7 @@ namespace Drarorel.Runtime.Services
     public class ServiceLocator : Locator, IServiceLocator
     {
         public ServiceLocatorContext<T> Register<T>(string name, Int16 code, ServiceMethodFlags flags, Func<IService, IServer> serverSelector) where T : class, IService {
-            return Register(new ServiceLocatorContext<T>(name)) as ServiceLocatorContext<T>;
+            return Register(new ServiceLocatorContext<T>(name).Selector(serverSelector)) as ServiceLocatorContext<T>;
         }
     }
 }
