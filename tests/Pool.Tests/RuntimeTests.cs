@@ -392,6 +392,22 @@ namespace Pool.Tests
             Assert.Same(selector, context.ServerSelector);
         }
 
+        [Fact]
+        public void ServiceResponse_ATypedResultReadFromTheWireCountsAsAResultUntilCleared()
+        {
+            var parser = new Drarorel.Serialization.Json.JsonParser();
+            parser.Deserialize(0, "{\"error\":null,\"result\":{\"name\":\"tsid\",\"value\":12}}");
+            var response = parser.To<ServiceResponse<Item32>>();
+
+            Assert.Null(response.Error);
+            Assert.Equal(12, response.Result.Value);
+            Assert.True(response.HasResult);
+
+            response.Clear();
+            Assert.False(response.HasResult);
+            Assert.Null(response.Result);
+        }
+
         /// <summary>
         /// An interface whose calls are answered by name, for the framework's endpoint interfaces.
         /// </summary>

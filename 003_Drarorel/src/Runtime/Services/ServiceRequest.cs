@@ -226,27 +226,25 @@ namespace Drarorel.Runtime.Services
 
     public class ServiceResponse<T> : ServiceResponse where T : ISerializable, new()
     {
-        private T result;
-
         public ServiceResponse() {
         }
 
         /// <summary>
-        /// Hides the base Result, so the typed and untyped results are separate fields.
+        /// Hides the base Result with a typed view of the same field, so HasResult and Clear see it.
         /// </summary>
         public T Result {
-            get { return result; }
-            set { result = value; }
+            get { return this.bs is T ? (T)this.bs : default(T); }
+            set { this.bs = value; }
         }
 
         public override void Serialize(Builder builder) {
             builder.Write("error", (ISerializable)this.error);
-            builder.Write("result", (ISerializable)this.result);
+            builder.Write("result", (ISerializable)this.Result);
         }
 
         public override void Deserialize(Parser parser) {
             this.error = parser.Read<ServiceError>("error");
-            this.result = parser.Read<T>("result");
+            this.bs = parser.Read<T>("result");
         }
     }
 

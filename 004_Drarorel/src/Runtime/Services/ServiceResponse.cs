@@ -77,29 +77,26 @@ namespace Drarorel.Runtime.Services
 
     public class ServiceResponse<T> : ServiceResponse where T : ISerializable, new()
     {
-        private T result;
-
         public ServiceResponse() {
         }
 
         /// <summary>
-        /// Hides the base Result, so the value set here is separate from the base field, which the
-        /// overrides below never write.
+        /// Hides the base Result with a typed view of the same field, so HasResult and Clear see it.
         /// </summary>
         public new T Result {
-            get { return result; }
-            set { result = value; }
+            get { return cw is T ? (T)cw : default(T); }
+            set { cw = value; }
         }
 
         public override void Serialize(Builder builder) {
             builder.Write("error", error);
-			builder.Write("result", result);
+			builder.Write("result", Result);
 		}
 
 
         public override void Deserialize(Parser parser) {
             error = parser.Read<ServiceError>("error");
-            result = parser.Read<T>("result");
+            cw = parser.Read<T>("result");
 		}
 	}
 }
