@@ -260,5 +260,19 @@ namespace Pool.Tests
             Assert.Equal(cue.Speed, cue.CurrentSpeed);
             Assert.Equal(cue.XpBoost, cue.CurrentXpBoost);
         }
+
+        [Fact]
+        public void GameClone_KeepsTheCreationTimeAndDefaultStage()
+        {
+            var created = new System.DateTime(2020, 5, 17, 10, 30, 0);
+            var game = new Drarorel.Multiplayer.Games.GameModel<CustomTable, Drarorel.Multiplayer.Games.GameProduct, Drarorel.Multiplayer.Games.GameTrophy>(
+                7, "pool", Drarorel.Multiplayer.Games.GameType.Multiplayer, "Pool") { CreateTime = created, DefaultStageID = 3 };
+
+            var clone = game.Clone(null, null, null);
+
+            Assert.Equal(7, clone.ID);
+            Assert.Equal(created, clone.CreateTime);
+            Assert.Equal(3, clone.DefaultStageID);
+        }
     }
 }

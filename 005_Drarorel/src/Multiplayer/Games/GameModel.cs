@@ -82,6 +82,8 @@ namespace Drarorel.Multiplayer.Games
 		public GameModel<TProfile, TProduct, TTrophy> Clone(IUser user, string settingKey, Collection<ContentVersion> entries, bool onlyEnabled = false)
 		{
 			var game = new GameModel<TProfile, TProduct, TTrophy>(id, key, type, name);
+			game.createTime = createTime;
+			game.stageID = stageID;
 			if (entries == null)
 			{
 				// With no entries every existing content counts as modified and is copied.
