@@ -274,5 +274,22 @@ namespace Pool.Tests
             Assert.Equal(created, clone.CreateTime);
             Assert.Equal(3, clone.DefaultStageID);
         }
+
+        [Fact]
+        public void ProductCopy_WithoutCopyIndex_KeepsTheTargetsIndexAndKey()
+        {
+            RegisterJson();
+            var target = new Drarorel.Multiplayer.Games.GameProduct { ID = 5, Key = "cue_a", Group = "cue", Lifetime = 10, Profile = new CustomTable(), Prices = new Collection<Drarorel.Multiplayer.Games.GameProductPrice>() };
+            var source = new Drarorel.Multiplayer.Games.GameProduct { ID = 9, Key = "cue_b", Group = "cue", Lifetime = 60, Profile = new CustomTable(), Prices = new Collection<Drarorel.Multiplayer.Games.GameProductPrice>() };
+
+            target.Copy(source);
+            Assert.Equal(5, target.ID);
+            Assert.Equal("cue_a", target.Key);
+            Assert.Equal(60, target.Lifetime);
+
+            target.Copy(source, true);
+            Assert.Equal(9, target.ID);
+            Assert.Equal("cue_b", target.Key);
+        }
     }
 }

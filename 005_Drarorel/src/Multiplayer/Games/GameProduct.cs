@@ -142,9 +142,8 @@ namespace Drarorel.Multiplayer.Games
 
 			if (!object.ReferenceEquals(this, value))
 			{
-				// Key and amount are not part of this block; the key is taken only when copyIndex
-				// is set.
-				this.id = value.id;
+				// Id, key and amount are not part of this block; the id and key are taken only when
+				// copyIndex is set.
 				this.group = value.group;
 				this.enabled = value.enabled;
 				this.priority = value.priority;
@@ -155,6 +154,7 @@ namespace Drarorel.Multiplayer.Games
 
 			if (copyIndex)
 			{
+				this.id = value.id;
 				this.key = value.key;
 			}
 
