@@ -291,5 +291,27 @@ namespace Pool.Tests
             Assert.Equal(9, target.ID);
             Assert.Equal("cue_b", target.Key);
         }
+
+        [Fact]
+        public void BundleManifest_KeepsSharedAndAtlasFlags_AndReadsAManifestWithoutThem()
+        {
+            RegisterJson();
+            var manifest = new Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleManifest("1.0", "android");
+            var bundle = new Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleInfo(4, "tables", "pool", true) { isAtlas = true };
+            manifest.Bundles.Add(bundle);
+
+            var back = Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleManifest.Parse(System.Text.Encoding.UTF8.GetString(manifest.ToJson()));
+            Assert.Equal("tables", back.Bundles[0].Name);
+            Assert.True(back.Bundles[0].IsShared);
+            Assert.True(back.Bundles[0].IsAtlas);
+
+            var old = Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleManifest.Parse(
+                "{\"clientVersion\":\"1.0\",\"platformKey\":\"android\",\"bundles\":[{\"id\":4,\"name\":\"tables\",\"path\":\"pool\",\"size\":10,\"crc\":7,\"hash\":\"ab\","
+                + "\"resources\":[{\"path\":\"cue.png\",\"pathInBundle\":\"a/cue.png\",\"crc\":3,\"dependencies\":[]}]}]}");
+            Assert.Equal("ab", old.Bundles[0].Hash);
+            Assert.Equal("a/cue.png", old.Bundles[0].Resources[0].PathInBundle);
+            Assert.False(old.Bundles[0].IsShared);
+            Assert.False(old.Bundles[0].IsAtlas);
+        }
     }
 }

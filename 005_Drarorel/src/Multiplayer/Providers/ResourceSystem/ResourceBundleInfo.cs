@@ -87,6 +87,8 @@ namespace Drarorel.Multiplayer.Providers.ResourceSystem
 			builder.Write(nameof(crc), crc);
 			builder.Write(nameof(hash), hash);
 			builder.Write(nameof(resources), resources);
+			builder.Write(nameof(isShared), isShared);
+			builder.Write(nameof(isAtlas), isAtlas);
 		}
 
 		public override void Deserialize(Parser parser)
@@ -98,6 +100,9 @@ namespace Drarorel.Multiplayer.Providers.ResourceSystem
 			crc = parser.ReadInt64(nameof(crc));
 			hash = parser.ReadString(nameof(hash));
 			resources = parser.ReadCollection<ResourceInfo>(nameof(resources));
+			// The flags come last, so a manifest written without them still reads, with both false.
+			isShared = parser.ReadBoolean(nameof(isShared));
+			isAtlas = parser.ReadBoolean(nameof(isAtlas));
 		}
 
 		/// <summary>
