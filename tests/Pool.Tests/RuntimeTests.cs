@@ -315,6 +315,11 @@ namespace Pool.Tests
                 Assert.False(cache.Has("c"));
                 Assert.True(cache.Has("a"));
                 Assert.True(cache.Has("b"));
+
+                // The bytes set in this session count too: d (10) then needs the oldest, a, evicted.
+                cache.Set("d", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                Assert.False(cache.Has("a"));
+                Assert.True(cache.Has("d"));
             }
             finally
             {

@@ -209,6 +209,8 @@ namespace Drarorel.SDK.Caching
                         }
 
                         metadata.Add(CACHE_METADATA_KEY_HASHSUM, hashString);
+                        // The size counts the new bytes in place of the ones a key set again had.
+                        this.currentCacheSize += data.Bytes.Length - metadata.GetInt64(CACHE_METADATA_KEY_SIZE);
                         metadata.Add(CACHE_METADATA_KEY_SIZE, data.Bytes.Length);
                         if (data.Metadata != null)
                         {
