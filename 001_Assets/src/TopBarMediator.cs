@@ -222,10 +222,11 @@ public class TopBarMediator : MediatorWithView<TopBarView> {
         }
 
         nameText.text = e.userName;
-        // Unlike in OnInit, the country code is not null-checked here, so ToLower requires the
-        // event to carry a country code.
-        countryText.text = e.CountryAlpha3;
-        flagImage.sprite = Pool.Assets.GetFlagSprite(e.CountryAlpha3.ToLower());
+        // As in OnInit, without a country code the country text and flag are left as they are.
+        if (e.CountryAlpha3 != null) {
+            countryText.text = e.CountryAlpha3;
+            flagImage.sprite = Pool.Assets.GetFlagSprite(e.CountryAlpha3.ToLower());
+        }
         UpdateValues();
     }
 
@@ -343,7 +344,8 @@ public class TopBarMediator : MediatorWithView<TopBarView> {
         }
 
         if (show) {
-            buttonPortrait.interactable = true;
+            // A shown portrait stays unclickable while DisableButtons has the buttons disabled.
+            buttonPortrait.interactable = !doDisableButtons;
             // Force snaps the portrait into place with no tween. SetAppearance passes
             // immediateChange here.
             if (force) {

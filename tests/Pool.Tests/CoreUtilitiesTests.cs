@@ -249,5 +249,45 @@ namespace Pool.Tests
             Assert.Equal("tsid", item.Name);
             Assert.Equal(12, item.Value);
         }
+
+        [Fact]
+        public void HeaderTable_FiltersTheCharactersThatDecodingGivesAndKeepsPlainValues()
+        {
+            Register(typeof(TextBuilder));
+            var headers = new HeaderTable();
+            headers.Add("q", "a%0Ab%C3%A9+c", true, true);
+            headers.Add("p", "plain-1", true, true);
+
+            Assert.Equal("aXbX c", headers["q"]);
+            Assert.Equal("plain-1", headers["p"]);
+        }
+
+        [Fact]
+        public void TypeUtil_ListValueTypeOfACollectionNotDerivedFromListIsItsItemType()
+        {
+            Assert.Equal(typeof(int), TypeUtil.GetTypeOfListValue(typeof(System.Collections.ObjectModel.Collection<int>)));
+            Assert.Null(TypeUtil.GetTypeOfListValue(typeof(System.Collections.ArrayList)));
+        }
+
+        [Fact]
+        public void PagedCollection_KeepsTheTotalCountItIsGivenBesideThePage()
+        {
+            var all = new Collection<Item32> { new Item32("a", 1), new Item32("b", 2), new Item32("c", 3), new Item32("d", 4), new Item32("e", 5) };
+            var page = new Drarorel.Results.PagedCollection<Item32>(5, all, 1, 2);
+
+            Assert.Equal(5, page.Count);
+            Assert.Equal(new[] { "c", "d" }, page.Items.Select(i => i.Name));
+        }
+
+        // Registers a pooled type in the provider's locator, as the framework does at start.
+        private static void Register(Type type)
+        {
+            lock (registerLock)
+            {
+                object locator = typeof(InstanceProvider).GetField("locator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                MethodInfo register = locator.GetType().GetMethods().First(m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+                if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
+            }
+        }
     }
 }

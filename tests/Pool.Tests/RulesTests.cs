@@ -260,5 +260,58 @@ namespace Pool.Tests
             Assert.Equal(cue.Speed, cue.CurrentSpeed);
             Assert.Equal(cue.XpBoost, cue.CurrentXpBoost);
         }
+
+        [Fact]
+        public void GameClone_KeepsTheCreationTimeAndDefaultStage()
+        {
+            var created = new System.DateTime(2020, 5, 17, 10, 30, 0);
+            var game = new Drarorel.Multiplayer.Games.GameModel<CustomTable, Drarorel.Multiplayer.Games.GameProduct, Drarorel.Multiplayer.Games.GameTrophy>(
+                7, "pool", Drarorel.Multiplayer.Games.GameType.Multiplayer, "Pool") { CreateTime = created, DefaultStageID = 3 };
+
+            var clone = game.Clone(null, null, null);
+
+            Assert.Equal(7, clone.ID);
+            Assert.Equal(created, clone.CreateTime);
+            Assert.Equal(3, clone.DefaultStageID);
+        }
+
+        [Fact]
+        public void ProductCopy_WithoutCopyIndex_KeepsTheTargetsIndexAndKey()
+        {
+            RegisterJson();
+            var target = new Drarorel.Multiplayer.Games.GameProduct { ID = 5, Key = "cue_a", Group = "cue", Lifetime = 10, Profile = new CustomTable(), Prices = new Collection<Drarorel.Multiplayer.Games.GameProductPrice>() };
+            var source = new Drarorel.Multiplayer.Games.GameProduct { ID = 9, Key = "cue_b", Group = "cue", Lifetime = 60, Profile = new CustomTable(), Prices = new Collection<Drarorel.Multiplayer.Games.GameProductPrice>() };
+
+            target.Copy(source);
+            Assert.Equal(5, target.ID);
+            Assert.Equal("cue_a", target.Key);
+            Assert.Equal(60, target.Lifetime);
+
+            target.Copy(source, true);
+            Assert.Equal(9, target.ID);
+            Assert.Equal("cue_b", target.Key);
+        }
+
+        [Fact]
+        public void BundleManifest_KeepsSharedAndAtlasFlags_AndReadsAManifestWithoutThem()
+        {
+            RegisterJson();
+            var manifest = new Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleManifest("1.0", "android");
+            var bundle = new Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleInfo(4, "tables", "pool", true) { isAtlas = true };
+            manifest.Bundles.Add(bundle);
+
+            var back = Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleManifest.Parse(System.Text.Encoding.UTF8.GetString(manifest.ToJson()));
+            Assert.Equal("tables", back.Bundles[0].Name);
+            Assert.True(back.Bundles[0].IsShared);
+            Assert.True(back.Bundles[0].IsAtlas);
+
+            var old = Drarorel.Multiplayer.Providers.ResourceSystem.ResourceBundleManifest.Parse(
+                "{\"clientVersion\":\"1.0\",\"platformKey\":\"android\",\"bundles\":[{\"id\":4,\"name\":\"tables\",\"path\":\"pool\",\"size\":10,\"crc\":7,\"hash\":\"ab\","
+                + "\"resources\":[{\"path\":\"cue.png\",\"pathInBundle\":\"a/cue.png\",\"crc\":3,\"dependencies\":[]}]}]}");
+            Assert.Equal("ab", old.Bundles[0].Hash);
+            Assert.Equal("a/cue.png", old.Bundles[0].Resources[0].PathInBundle);
+            Assert.False(old.Bundles[0].IsShared);
+            Assert.False(old.Bundles[0].IsAtlas);
+        }
     }
 }

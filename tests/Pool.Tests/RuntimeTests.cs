@@ -10,6 +10,7 @@ using Drarorel.Diagnostics;
 using Drarorel.Diagnostics.Configuration;
 using Drarorel.Net;
 using Drarorel.Runtime;
+using Drarorel.Runtime.Services;
 using Drarorel.Threading;
 using Drarorel.Utilities;
 using Xunit;
@@ -280,6 +281,166 @@ namespace Pool.Tests
 
             protected override void OnReset(ResetFlags flags)
             {
+            }
+        }
+
+        [Fact]
+        public void BinaryFileCache_KeySetTwiceCountsAsNewestAndEvictionEnds()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
+            ConfigManager.Init(ConfigXml, folder, folder, null, null);
+            try
+            {
+                // The cache metadata is written with the binary serializer, which the framework
+                // registers at start; here it is registered in the provider's locator.
+                object locator = typeof(InstanceProvider).GetField("locator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                System.Reflection.MethodInfo register = System.Linq.Enumerable.First(locator.GetType().GetMethods(), m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
+                foreach (Type type in new[] { typeof(Drarorel.Serialization.Binary.BinaryBuilder), typeof(Drarorel.Serialization.Binary.BinaryParser) })
+                {
+                    if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
+                }
+
+                // 100 bytes allowed; a second cache reads a (10) and c (50) back from the metadata.
+                var first = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+                first.Set("a", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                first.Set("c", new Drarorel.Caching.BinaryCacheItem(new byte[50]));
+                var cache = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+
+                // a is set again, which makes it the newest; b (90) then needs the oldest, c, evicted.
+                cache.Set("a", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                var set = System.Threading.Tasks.Task.Run(() => cache.Set("b", new Drarorel.Caching.BinaryCacheItem(new byte[90])));
+
+                Assert.True(set.Wait(30000));
+                Assert.False(set.Result.HasRuntimeError);
+                Assert.False(cache.Has("c"));
+                Assert.True(cache.Has("a"));
+                Assert.True(cache.Has("b"));
+
+                // The bytes set in this session count too: d (10) then needs the oldest, a, evicted.
+                cache.Set("d", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                Assert.False(cache.Has("a"));
+                Assert.True(cache.Has("d"));
+            }
+            finally
+            {
+                ConfigManager.Clear();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void MultiWorker_SetToNoThreads_HandsTheItemsItsWorkersStillHeldToTheHandler()
+        {
+            var handled = new System.Collections.Concurrent.ConcurrentBag<string>();
+            MultiWorker<string> multi = WorkerFactory.CreateMulti<string>("runtime-tests-multi", handled.Add, 2);
+            multi.Suspend();
+            for (int i = 0; i < 4; i++) multi.Enqueue(i, "item" + i);
+
+            typeof(MultiWorker<string>).GetMethod("SetThreads", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(multi, new object[] { 0 });
+
+            string[] items = handled.ToArray();
+            Array.Sort(items);
+            Assert.Equal(new[] { "item0", "item1", "item2", "item3" }, items);
+        }
+
+        [Fact]
+        public void JobEntry_DisposedBeforeItsRun_NeitherRunsNorComesBack()
+        {
+            int runs = 0;
+            Type type = typeof(WorkerFactory).Assembly.GetType("Drarorel.Threading.JobEntry", true);
+            object entry = Activator.CreateInstance(type, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null,
+                new object[] { "runtime-tests-job", (Action<object>)(state => runs++), null, TimeSpan.FromMinutes(1) }, null);
+            ((IDisposable)entry).Dispose();
+
+            type.GetMethod("OnPerform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(entry, null);
+
+            Assert.Equal(0, runs);
+            Assert.True((long)type.GetProperty("Priority").GetValue(entry) <= 0);
+        }
+
+        [Fact]
+        public void ConnectionMonitor_MarksAConnectionDestroyedAfterAFailedCreationForTheSameServer()
+        {
+            IServer server = Answering.Create<IServer>(name => name == "get_ID" ? (object)-4242 : null);
+            var client = new Drarorel.Net.Http.TcpClientWrap();
+            ConnectionMonitor.ServerConnection destroyed = null;
+            var raised = new ManualResetEventSlim();
+            Action<ConnectionMonitor.ServerConnection> onDestroyed = connection => { destroyed = connection; raised.Set(); };
+            ConnectionMonitor.CommunicatorDestroyed += onDestroyed;
+            try
+            {
+                // ConnectionManager.Pop registers a creation that failed with a null client.
+                ConnectionMonitor.OnCommunicatorCreated(server, null);
+                ConnectionMonitor.OnCommunicatorCreated(server, client);
+                ConnectionMonitor.OnCommunicatorDestroyed(server, client);
+
+                Assert.True(raised.Wait(30000));
+                Assert.Same(client, destroyed.client);
+                Assert.True(destroyed.destroyed);
+            }
+            finally
+            {
+                ConnectionMonitor.CommunicatorDestroyed -= onDestroyed;
+            }
+        }
+
+        [Fact]
+        public void ServiceLocator_RegistersAServiceWithItsCodeAndServerSelector()
+        {
+            var locator = new ComponentsLocator();
+            Func<IService, IServer> selector = service => null;
+            locator.Register<IService>("game", 12, ServiceMethodFlags.None, selector);
+
+            var context = (ServiceLocatorContext<IService>)locator.Find(typeof(IService));
+            Assert.Equal("game", context.Name);
+            Assert.Equal(12, context.Code);
+            Assert.Same(selector, context.ServerSelector);
+        }
+
+        [Fact]
+        public void ServiceResponse_ATypedResultReadFromTheWireCountsAsAResultUntilCleared()
+        {
+            var parser = new Drarorel.Serialization.Json.JsonParser();
+            parser.Deserialize(0, "{\"error\":null,\"result\":{\"name\":\"tsid\",\"value\":12}}");
+            var response = parser.To<ServiceResponse<Item32>>();
+
+            Assert.Null(response.Error);
+            Assert.Equal(12, response.Result.Value);
+            Assert.True(response.HasResult);
+
+            response.Clear();
+            Assert.False(response.HasResult);
+            Assert.Null(response.Result);
+        }
+
+        /// <summary>
+        /// An interface whose calls are answered by name, for the framework's endpoint interfaces.
+        /// </summary>
+        public class Answering : System.Reflection.DispatchProxy
+        {
+            private Func<string, object> answer;
+
+            public static T Create<T>(Func<string, object> answer)
+            {
+                T proxy = Create<T, Answering>();
+                ((Answering)(object)proxy).answer = answer;
+                return proxy;
+            }
+
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args)
+            {
+                return answer(method.Name);
+            }
+        }
+
+        /// <summary>
+        /// The service locator with its registered contexts open to the test.
+        /// </summary>
+        private sealed class ComponentsLocator : Drarorel.Runtime.Services.ServiceLocator
+        {
+            public object Find(Type type)
+            {
+                return components.GetValue(type);
             }
         }
     }

@@ -1,3 +1,4 @@
+using System.Linq;
 using Drarorel.ClientSDK.Localization;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,41 @@ namespace Pool.Tests
                 popUp.Destroy();
             }
             Assert.True(game.RunUntil(() => !PoolRoot.UI.IsModalPopUpActive(), 5));
+        }
+
+        [Fact]
+        public void TopBar_OwnerLoggedInWithoutACountry_KeepsTheCountryAndShowsTheOwnersValues()
+        {
+            game.ToClub();
+            TopBarMediator bar = UnityEngine.Object.FindObjectOfType<TopBarMediator>();
+            UnityEngine.UI.Text country = bar.UI.GetComponentsInChildren<UnityEngine.UI.Text>(true).Single(t => t.name == "TextCountry");
+            string shown = country.text;
+            bar.Coins = PoolRoot.Model.Owner.Coins + 1;
+
+            PoolRoot.Observer.FireEvent(new OwnerLoggedInEvent(null, null, PoolRoot.Model.Owner.Nick, null));
+
+            Assert.Equal(PoolRoot.Model.Owner.Coins, bar.Coins);
+            Assert.Equal(shown, country.text);
+        }
+
+        [Fact]
+        public void TopBar_WithDisabledButtonsAndThePortraitShown_LeavesThePortraitButtonUnclickable()
+        {
+            game.ToClub();
+            TopBarMediator bar = UnityEngine.Object.FindObjectOfType<TopBarMediator>();
+            UnityEngine.UI.Button portrait = bar.UI.GetComponentsInChildren<UnityEngine.UI.Button>(true).Single(b => b.name == "ButtonPortrait");
+            try
+            {
+                bar.SetAppearance(TopBarMediator.Appearance.DisabledButtons, true);
+
+                Assert.False(portrait.interactable);
+            }
+            finally
+            {
+                // The club's own appearance.
+                bar.SetAppearance(TopBarMediator.Appearance.Default, true);
+            }
+            Assert.True(portrait.interactable);
         }
     }
 }
