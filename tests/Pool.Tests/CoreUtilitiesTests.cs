@@ -24,15 +24,9 @@ namespace Pool.Tests
         // at start; here they are registered once in the provider's locator.
         private static void RegisterCoders()
         {
-            lock (registerLock)
+            foreach (string name in new[] { "DeflateEncoder", "GZipEncoder", "DeflateDecoder", "GZipDecoder", "ZLibDecoder" })
             {
-                object locator = typeof(InstanceProvider).GetField("locator", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                MethodInfo register = locator.GetType().GetMethods().First(m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-                foreach (string name in new[] { "DeflateEncoder", "GZipEncoder", "DeflateDecoder", "GZipDecoder", "ZLibDecoder" })
-                {
-                    Type type = typeof(CompressionUtil).Assembly.GetType("Drarorel.Compression." + name, true);
-                    if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
-                }
+                Register(typeof(CompressionUtil).Assembly.GetType("Drarorel.Compression." + name, true));
             }
         }
 
@@ -280,7 +274,7 @@ namespace Pool.Tests
         }
 
         // Registers a pooled type in the provider's locator, as the framework does at start.
-        private static void Register(Type type)
+        internal static void Register(Type type)
         {
             lock (registerLock)
             {

@@ -190,12 +190,8 @@ namespace Pool.Tests
             lock (registerLock)
             {
                 if (Serializer.VersionInfo == null) Serializer.VersionInfo = new Drarorel.Multiplayer.VersionInfo();
-                object locator = typeof(Drarorel.Runtime.InstanceProvider).GetField("locator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-                System.Reflection.MethodInfo register = System.Linq.Enumerable.First(locator.GetType().GetMethods(), m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-                foreach (System.Type type in new[] { typeof(Drarorel.Serialization.Json.JsonBuilder), typeof(Drarorel.Serialization.Json.JsonParser) })
-                {
-                    if (Drarorel.Runtime.InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
-                }
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Json.JsonBuilder));
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Json.JsonParser));
             }
         }
 

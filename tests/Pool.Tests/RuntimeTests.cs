@@ -293,12 +293,8 @@ namespace Pool.Tests
             {
                 // The cache metadata is written with the binary serializer, which the framework
                 // registers at start; here it is registered in the provider's locator.
-                object locator = typeof(InstanceProvider).GetField("locator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-                System.Reflection.MethodInfo register = System.Linq.Enumerable.First(locator.GetType().GetMethods(), m => m.Name == "Register" && m.IsGenericMethodDefinition && m.GetGenericArguments().Length == 1 && m.GetParameters().Length == 0);
-                foreach (Type type in new[] { typeof(Drarorel.Serialization.Binary.BinaryBuilder), typeof(Drarorel.Serialization.Binary.BinaryParser) })
-                {
-                    if (InstanceProvider.TryGet<object>(type) == null) register.MakeGenericMethod(type).Invoke(locator, null);
-                }
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryBuilder));
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryParser));
 
                 // 100 bytes allowed; a second cache reads a (10) and c (50) back from the metadata.
                 var first = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
