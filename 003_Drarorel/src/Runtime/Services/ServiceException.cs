@@ -39,10 +39,10 @@ namespace Drarorel.Runtime.Services
 		}
 
 		/// <summary>
-		/// Without an explicit type, wrapped failures are classed as OperationFail.
+		/// Without an explicit type, wrapped failures are classed as Application.
 		/// </summary>
 		public ServiceException(Exception inner, params String[] messageValues)
-			: this(ServiceErrorType.OperationFail, inner, messageValues)
+			: this(ServiceErrorType.Application, inner, messageValues)
 		{
 		}
 

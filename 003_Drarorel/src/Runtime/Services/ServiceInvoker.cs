@@ -203,7 +203,7 @@ namespace Drarorel.Runtime.Services
 				{
 					if (status != ConnectionStatus.Online)
 					{
-						err = new ServiceError(ServiceErrorType.ServerOffline, 99, "Cannot call service methods while not online! ConnectionStatus: " + Context.ContextContainer.CommunicatorSettings.ConnectionStatus);
+						err = new ServiceError(ServiceErrorType.Offline, 99, "Cannot call service methods while not online! ConnectionStatus: " + Context.ContextContainer.CommunicatorSettings.ConnectionStatus);
 						// Continue still runs the finally block, which reports this error and
 						// decides whether to repeat.
 						continue;
@@ -234,7 +234,7 @@ namespace Drarorel.Runtime.Services
 				}
 				catch (SerializationException ex)
 				{
-					err = new ServiceError(ServiceErrorType.InvalidData, 0, ex);
+					err = new ServiceError(ServiceErrorType.Deserialize, 0, ex);
 					continue;
 				}
 				catch (HttpException ex)
@@ -258,7 +258,7 @@ namespace Drarorel.Runtime.Services
 				}
 				catch (Exception ex)
 				{
-					err = new ServiceError(ServiceErrorType.ServiceInvocationFail, 0, ex);
+					err = new ServiceError(ServiceErrorType.ServiceInvokeFail, 0, ex);
 					continue;
 				}
 				finally
@@ -266,7 +266,7 @@ namespace Drarorel.Runtime.Services
 					// A response without an error leaves err null, so a successful call is neither
 					// logged nor retried.
 					if (err == null)
-						err = response != null ? response.Error : new ServiceError(ServiceErrorType.NullObject, 0, "Empty response!");
+						err = response != null ? response.Error : new ServiceError(ServiceErrorType.Deserialize, 0, "Empty response!");
 					NetErrorArgs ar = null;
 					if (err != null)
 					{
@@ -404,7 +404,7 @@ namespace Drarorel.Runtime.Services
 				// Enqueue or wait failures are reported to the handler directly on the calling
 				// thread, not on the main thread.
 				if (completionHandler != null)
-					completionHandler(new CompletionArgs<T>(new ServiceError(ServiceErrorType.ServiceInvocationFail, 0, 
+					completionHandler(new CompletionArgs<T>(new ServiceError(ServiceErrorType.ServiceInvokeFail, 0, 
 						ExceptionUtil.ToMessage(ex, false) + Environment.NewLine +
 						ExceptionUtil.ToTrace(ex, false)), default(T)));
 			}
