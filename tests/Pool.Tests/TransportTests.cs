@@ -223,8 +223,8 @@ namespace Pool.Tests
             {
                 string first = ReadLine(stream);
                 if (string.IsNullOrEmpty(first)) return null;
-                // The client writes the absolute form: POST http://host:port/path HTTP/1.1.
-                var request = new Request { Path = new Uri(first.Split(' ')[1]).AbsolutePath };
+                // The client writes the absolute form: POST http://host:port/path HTTP/1.1; WWW writes the path alone.
+                var request = new Request { Path = new Uri(new Uri("http://127.0.0.1/"), first.Split(' ')[1]).AbsolutePath };
                 string header;
                 while ((header = ReadLine(stream)).Length > 0)
                 {
@@ -232,7 +232,9 @@ namespace Pool.Tests
                     request.HttpHeaders[header.Substring(0, colon).Trim()] = header.Substring(colon + 1).Trim();
                 }
 
-                var body = new byte[int.Parse(request.HttpHeaders["Content-Length"])];
+                // A body-less request (a GET) has no Content-Length and no header line.
+                string length;
+                var body = new byte[request.HttpHeaders.TryGetValue("Content-Length", out length) ? int.Parse(length) : 0];
                 for (int read = 0; read < body.Length;)
                 {
                     int n = stream.Read(body, read, body.Length - read);
@@ -242,6 +244,7 @@ namespace Pool.Tests
 
                 string text = Encoding.UTF8.GetString(body);
                 int end = text.IndexOf("\r\n", StringComparison.Ordinal);
+                if (end < 0) return request;
                 foreach (string entry in text.Substring(0, end).Split('|'))
                 {
                     if (entry.Length >= 2) request.Headers[entry.Substring(0, 2)] = entry.Substring(2);
@@ -456,6 +459,29 @@ namespace Pool.Tests
 
             Assert.True(call.ContinueWith(t => { }).Wait(30000));
             Assert.IsType<NotSupportedException>(call.Exception.InnerException);
+        }
+
+        [Fact]
+        public void InvokeCRWithInputBytes_SendsThemAsTheBody()
+        {
+            using (var server = new HttpListenerStub())
+            {
+                var provider = new Drarorel.Net.Communication.ClientCommunicationProvider();
+                Message? response = null;
+                System.Collections.IEnumerator cr = provider.InvokeCR("http://127.0.0.1:" + server.Port + "/gw/", new HeaderTable(),
+                    Encoding.UTF8.GetBytes("RQ1|MNRoom.Ping\r\n[\"body\"]"), m => response = m);
+
+                // Stepped by hand as a coroutine runner would: the first step yields the WWW, the next
+                // runs once it is no longer waiting.
+                Assert.True(cr.MoveNext());
+                var www = (UnityEngine.CustomYieldInstruction)cr.Current;
+                Assert.True(SpinWait.SpinUntil(() => !www.keepWaiting, 30000));
+                Assert.False(cr.MoveNext());
+
+                Assert.Equal("[\"body\"]", server.Requests[0].Payload);
+                Assert.Equal(HttpStatusCode.OK, response.Value.Code);
+                Assert.EndsWith("pong:body\"}}", Encoding.UTF8.GetString(response.Value.Stream.ToArray()));
+            }
         }
     }
 }

@@ -151,12 +151,12 @@ namespace Drarorel.Net.Communication
 		}
 
 		/// <summary>
-		/// Coroutine variant using Unity's WWW; the input bytes are ignored, so this always issues
-		/// a body-less request.
+		/// Coroutine variant using Unity's WWW; the input bytes are sent as the request body, and
+		/// null input issues a body-less request.
 		/// </summary>
 		public System.Collections.IEnumerator InvokeCR(string url, HeaderTable headers, byte[] inputBytes, Action<Message> callback)
 		{
-			var www = new UnityEngine.WWW(url, null, headers);
+			var www = new UnityEngine.WWW(url, inputBytes, headers);
 			yield return www;
 			HeaderTable responseHeaders = new HeaderTable();
 
