@@ -110,7 +110,7 @@ class CameraRoomMovement{
 			}
 			// A close-up aimed at another camera leaves isCloseUp unset, so a later close-up
 			// request is not ignored.
-			if(e.ToCamera == null || e.ToCamera == Camera.main.gameObject)
+			if(e.ToCamera == null || e.ToCamera == Camera.main)
 			{
 				isCloseUp = true;
 			}
@@ -137,7 +137,7 @@ class CameraRoomMovement{
 			{
 				return;
 			}
-			if(e.ToCamera == null || e.ToCamera == Camera.main.gameObject)
+			if(e.ToCamera == null || e.ToCamera == Camera.main)
 			{
 				isCloseUp = false;
 			}
