@@ -35,8 +35,8 @@ class CameraRoomMovement{
 	private Vector3 closeUpPosition = new Vector3(-21f, 30f, 60f);
 	private Vector3 closeUpRotation = new Vector3(16.46968f, 137.3952f, 0f);
 	/// <summary>
-	/// Filled from the menu camera position each time a close-up or vault move starts, and used as
-	/// the target when returning.
+	/// Filled from the menu camera position each time a close-up, vault or reset move starts, and
+	/// used as the target when returning.
 	/// </summary>
 	private Vector3 returnPosition = new Vector3();
 	private Vector3 returnRotation = new Vector3(53f, 180f, 0f);
@@ -174,6 +174,7 @@ class CameraRoomMovement{
 	
 	public void ResetCamera(CameraResetEvent e)
 	{
+		returnPosition = Camera.main.GetComponent<CameraAnimation>().GetMenuCameraPosition();
 		iTween.RotateTo(e.MainCamera.gameObject, returnRotation, 1f);
 		// No time is given, so iTween's default duration applies.
 		iTween.MoveTo(e.MainCamera.gameObject, iTween.Hash("position", returnPosition));
