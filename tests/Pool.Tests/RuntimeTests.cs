@@ -325,6 +325,28 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void BinaryFileCache_ClearDeletesAKeyWithADotInIt()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
+            ConfigManager.Init(ConfigXml, folder, folder, null, null);
+            try
+            {
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryBuilder));
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryParser));
+                var cache = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+                cache.Set("a.png", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+
+                Assert.False(cache.Clear().HasRuntimeError);
+                Assert.False(cache.Has("a.png"));
+            }
+            finally
+            {
+                ConfigManager.Clear();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void MultiWorker_SetToNoThreads_HandsTheItemsItsWorkersStillHeldToTheHandler()
         {
             var handled = new System.Collections.Concurrent.ConcurrentBag<string>();

@@ -271,14 +271,14 @@ namespace Drarorel.SDK.Caching
             {
                 try
                 {
-                    // File names are passed as keys, but GetFileName keeps the .bytes extension,
-                    // so DeleteFile receives the name with the extension still on it.
+                    // The key is the file name less only its last extension, .bytes, so a key
+                    // with a dot in it stays whole and DeleteFile drops its file and metadata.
                     string[] files = FileUtil.GetFilesRecursive(this.GetFileCacheDirectoryPath(), "*");
                     if (CollectionUtil.IsNotNullOrEmpty(files))
                     {
                         for (int i = 0; i < files.Length; i++)
                         {
-                            string fileName = IOUtils.GetFileName(files[i]);
+                            string fileName = System.IO.Path.GetFileNameWithoutExtension(files[i]);
                             this.DeleteFile(fileName);
                         }
                     }
