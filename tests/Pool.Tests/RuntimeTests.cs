@@ -347,6 +347,42 @@ namespace Pool.Tests
         }
 
         [Fact]
+        public void BinaryFileCache_MetadataThatFailsToLoadLeavesTheCacheEmpty()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
+            ConfigManager.Init(ConfigXml, folder, folder, null, null);
+            try
+            {
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryBuilder));
+                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryParser));
+
+                // p and q share one write time, so the load stops part-way at q.
+                var metadata = new Drarorel.Collections.CustomTable();
+                var time = DateTime.UtcNow;
+                foreach (string key in new[] { "p", "q" })
+                {
+                    var entry = new Drarorel.Collections.CustomTable();
+                    entry.Add("time", time);
+                    entry.Add("size", 10);
+                    metadata.Add(key, entry);
+                }
+                FileUtil.Write<Drarorel.Collections.CustomTable>("../BinaryCache/cache.dat", metadata, 0);
+                var cache = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+
+                // Nothing stale is counted: q (10) and r (85) fit in 100 bytes.
+                cache.Set("q", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                cache.Set("r", new Drarorel.Caching.BinaryCacheItem(new byte[85]));
+                Assert.True(cache.Has("q"));
+                Assert.True(cache.Has("r"));
+            }
+            finally
+            {
+                ConfigManager.Clear();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void MultiWorker_SetToNoThreads_HandsTheItemsItsWorkersStillHeldToTheHandler()
         {
             var handled = new System.Collections.Concurrent.ConcurrentBag<string>();

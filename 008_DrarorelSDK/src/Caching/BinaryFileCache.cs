@@ -292,8 +292,8 @@ namespace Drarorel.SDK.Caching
             }
 
             /// <summary>
-            /// Rebuilds the current size and the age order from cache.dat. Any failure is only
-            /// printed to the console, leaving whatever state was built up to that point.
+            /// Rebuilds the current size and the age order from cache.dat. A failure part-way is
+            /// printed to the console and the cache starts empty, as for an unreadable file.
             /// </summary>
             internal void Initialize()
             {
@@ -318,6 +318,9 @@ namespace Drarorel.SDK.Caching
                 catch (Exception ex)
                 {
                     Console.WriteLine("Failed to Load cache meta data. Reason: " + ex.Message);
+                    this.FilesMetadata = new CustomTable();
+                    this.filesMetadataSortedList.Clear();
+                    this.currentCacheSize = 0;
                 }
             }
 
