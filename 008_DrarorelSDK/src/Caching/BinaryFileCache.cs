@@ -91,8 +91,8 @@ namespace Drarorel.SDK.Caching
 
             protected CustomTable FilesMetadata;
             /// <summary>
-            /// Maps write time to key and keeps the oldest first. Keys are DateTime values, so two
-            /// writes with the same timestamp make Add throw.
+            /// Maps write time to key and keeps the oldest first. Keys are DateTime values, so Set
+            /// gives a write in the same clock tick as another the next free tick.
             /// </summary>
             protected SortedList<DateTime, string> filesMetadataSortedList = new SortedList<DateTime, string>();
 
@@ -201,6 +201,11 @@ namespace Drarorel.SDK.Caching
                         this.filesMetadataSortedList.Remove(metadata.GetDateTime(CACHE_METADATA_KEY_TIME));
 
                         var time = DateTime.UtcNow;
+                        while (this.filesMetadataSortedList.ContainsKey(time))
+                        {
+                            time = time.AddTicks(1);
+                        }
+
                         metadata.Add(CACHE_METADATA_KEY_TIME, time);
                         string hashString;
                         using (var sha1 = new SHA1CryptoServiceProvider())
@@ -222,8 +227,7 @@ namespace Drarorel.SDK.Caching
                         // The metadata is saved before the new time is added to the in-memory
                         // sorted list, so a failed save leaves it out of the list.
                         FileUtil.Write<CustomTable>(string.Concat("../", this.cacheStoragePath, "/cache.dat"), FilesMetadata, CACHE_METADATA_VERSION);
-                        // A duplicate timestamp throws here, after the file and metadata are
-                        // already written, and the cleanup in finally then deletes them.
+                        // The time was made free above, so the add does not throw.
                         this.filesMetadataSortedList.Add(time, key);
                     }
                     catch (Exception ex)
