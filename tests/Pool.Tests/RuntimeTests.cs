@@ -285,7 +285,7 @@ namespace Pool.Tests
         }
 
         [Fact]
-        public void BinaryFileCache_KeySetTwiceCountsAsNewestAndEvictionEnds()
+        public void BinaryFileCache_KeySetTwiceCountsAsNewestAndEvictionEnds_ClearAndAFailedLoadLeaveNothingStale()
         {
             string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
             ConfigManager.Init(ConfigXml, folder, folder, null, null);
@@ -316,47 +316,14 @@ namespace Pool.Tests
                 cache.Set("d", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
                 Assert.False(cache.Has("a"));
                 Assert.True(cache.Has("d"));
-            }
-            finally
-            {
-                ConfigManager.Clear();
-                Directory.Delete(folder, true);
-            }
-        }
 
-        [Fact]
-        public void BinaryFileCache_ClearDeletesAKeyWithADotInIt()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
-            ConfigManager.Init(ConfigXml, folder, folder, null, null);
-            try
-            {
-                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryBuilder));
-                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryParser));
-                var cache = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+                // Clear deletes a key with a dot in it too.
                 cache.Set("a.png", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
-
                 Assert.False(cache.Clear().HasRuntimeError);
                 Assert.False(cache.Has("a.png"));
-            }
-            finally
-            {
-                ConfigManager.Clear();
-                Directory.Delete(folder, true);
-            }
-        }
 
-        [Fact]
-        public void BinaryFileCache_MetadataThatFailsToLoadLeavesTheCacheEmpty()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "pool-binary-cache-" + Guid.NewGuid().ToString("N"));
-            ConfigManager.Init(ConfigXml, folder, folder, null, null);
-            try
-            {
-                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryBuilder));
-                CoreUtilitiesTests.Register(typeof(Drarorel.Serialization.Binary.BinaryParser));
-
-                // p and q share one write time, so the load stops part-way at q.
+                // p and q share one write time, so the load stops part-way at q; nothing stale is
+                // counted then: q (10) and r (85) fit in 100 bytes.
                 var metadata = new Drarorel.Collections.CustomTable();
                 var time = DateTime.UtcNow;
                 foreach (string key in new[] { "p", "q" })
@@ -367,13 +334,11 @@ namespace Pool.Tests
                     metadata.Add(key, entry);
                 }
                 FileUtil.Write<Drarorel.Collections.CustomTable>("../BinaryCache/cache.dat", metadata, 0);
-                var cache = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
-
-                // Nothing stale is counted: q (10) and r (85) fit in 100 bytes.
-                cache.Set("q", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
-                cache.Set("r", new Drarorel.Caching.BinaryCacheItem(new byte[85]));
-                Assert.True(cache.Has("q"));
-                Assert.True(cache.Has("r"));
+                var reloaded = new Drarorel.SDK.Caching.BinaryFileCache("BinaryCache", 100);
+                reloaded.Set("q", new Drarorel.Caching.BinaryCacheItem(new byte[10]));
+                reloaded.Set("r", new Drarorel.Caching.BinaryCacheItem(new byte[85]));
+                Assert.True(reloaded.Has("q"));
+                Assert.True(reloaded.Has("r"));
             }
             finally
             {
